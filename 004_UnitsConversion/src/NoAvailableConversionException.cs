@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace UnitsConversion {
+	/// <summary>
+	/// The exception that is thrown in the case of attempt to find conversion that doesn't present in  <see cref="BasicUnitTable"/> table.
+	/// </summary>
+	[Serializable]public class NoAvailableConversionException : Exception {
+		/// <summary>
+		/// Initializes a new instance of the <see cref="NoAvailableConversionException"/> class.
+		/// </summary>
+		public NoAvailableConversionException() {
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="NoAvailableConversionException"/> class with a specified error message.
+		/// </summary>
+		/// <param name="message">The message that describes the error.</param>
+		public NoAvailableConversionException(string message) : base(message) {
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="NoAvailableConversionException"/> class with a specified error message and a reference to the inner exception that is the cause of this exception.
+		/// </summary>
+		/// <param name="message">The error message that explains the reason for the exception. </param>
+		/// <param name="inner">The exception that is the cause of the current exception, or a null reference (Nothing in Visual Basic) if no inner exception is specified. </param>
+		public NoAvailableConversionException(string message, Exception inner) : base(message, inner) {
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="NoAvailableConversionException"/> class.
+		/// </summary>
+		/// <param name="info">The <see cref="SerializationInfo"/> that holds the serialized object data about the exception being thrown.</param>
+		/// <param name="context">The <see cref="StreamingContext"/> that contains contextual information about the source or destination.</param>
+		protected NoAvailableConversionException(SerializationInfo info, StreamingContext context) : base(info, context) {
+		}
+	}
+}

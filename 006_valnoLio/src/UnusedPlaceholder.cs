@@ -1,0 +1,6 @@
+namespace valnoLio
+{
+    class UnusedPlaceholder
+    {
+    }
+}

@@ -1,0 +1,136 @@
+namespace Aldenex.ChillerSelector
+{
+    using System;
+
+    public static partial class Calculator
+    {
+        public partial class UnitInfos
+        {
+            public double MinimumLockCoolingAir = double.NaN;
+            public double MinimumLockHeatingAir = double.NaN;
+
+            /// <summary>
+            /// Every type except Undefined and HeatingOnly counts as cooling-capable, including
+            /// FreeCooling, CondenserLess and EvaporatorLess, unless cooling is explicitly blocked.
+            /// </summary>
+            public bool HasCoolingMode()
+            {
+                if (NotAllowedOperatingMode == NotAllowedOperatingModes.Cooling)
+                    return false;
+
+                if (Type == Types.Undefined || Type == Types.HeatingOnly)
+                    return false;
+
+                return true;
+            }
+
+            /// <summary>
+            /// Only HeatingOnly, CoolingAndHeating and Polyvalent can heat; a blocked heating mode
+            /// overrides even those.
+            /// </summary>
+            public bool HasHeatingMode()
+            {
+                if (NotAllowedOperatingMode == NotAllowedOperatingModes.Heating)
+                    return false;
+
+                switch (Type)
+                {
+                    case Types.HeatingOnly:
+                    case Types.CoolingAndHeating:
+                    case Types.Polyvalent:
+                        return true;
+                }
+                return false;
+            }
+
+            /// <summary>
+            /// Explicit values are kept so that stored numeric codes keep mapping to the same
+            /// members.
+            /// </summary>
+            public enum Families
+            {
+                Undefined = 0,
+                AirCondensed = 1,
+                WaterCondensed = 2,
+            }
+
+            public enum NotAllowedOperatingModes
+            {
+                None = 0,
+                Cooling = 1,
+                Heating = 2,
+            }
+
+            /// <summary>
+            /// Explicit values are kept so that stored numeric codes keep mapping to the same
+            /// members; adding a type means deciding whether HasCoolingMode and HasHeatingMode
+            /// should include it.
+            /// </summary>
+            public enum Types
+            {
+                Undefined = 0,
+                CoolingOnly = 1,
+                HeatingOnly = 2,
+                CoolingAndHeating = 3,
+                FreeCooling = 4,
+                GlycolFree = 5,
+                Polyvalent = 6,
+                CondenserLess = 7,
+                EvaporatorLess = 8,
+            }
+        }
+
+        public class control_item
+        {
+            public double value;
+            public int decimals;
+            public double? minimum_value;
+            public double? maximum_value;
+        }
+
+        public enum CalculationRules
+        {
+            none = 0,
+            EN14511_2004 = 1,
+            EN14511_2011 = 2,
+            EN14511_2013 = 3,
+            EN14511_2018 = 4,
+            EN14511_2022 = 5,
+        }
+
+        public enum ChillerType
+        {
+            NotDefined = 0,
+            AirToWater = 1,
+            WaterToWater = 2,
+        }
+
+        public enum ExchangersAs
+        {
+            Evaporator = 0,
+            Condenser = 1,
+        }
+
+        public enum MotorDrivers
+        {
+            None = 0,
+            OnOff = 1,
+            Inverter = 2,
+            OnOff_Inverter = 3,
+            SlideValveModulation = 4,
+            SpeedRegulation = 5,
+        }
+
+        public enum OperatingMode
+        {
+            Cooling = 0,
+            Heating = 1,
+        }
+
+        public enum SelectionCalculationMode
+        {
+            Simply = 0,
+            Full = 1,
+        }
+    }
+}

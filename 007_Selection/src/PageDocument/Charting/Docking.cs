@@ -1,0 +1,13 @@
+namespace PageDocument.Charting
+{
+  public enum Docking
+  {    
+    /// <summary>
+    /// Top is value 0, so default(Docking) is Top.
+    /// </summary>
+    Top,
+    Right,
+    Bottom,
+    Left
+  }
+}
