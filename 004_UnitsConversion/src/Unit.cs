@@ -407,7 +407,12 @@ namespace UnitsConversion {
 			/// <summary>
 			/// Degree Fahrenheit. (0 Degree Celsius = 32.0 Degree Fahrenheit)
 			/// </summary>
-			Fahrenheit = 3
+			Fahrenheit = 3,
+
+			/// <summary>
+			/// A difference of temperature in degrees Celsius (kelvin): it converts to the other units without their offsets.
+			/// </summary>
+			DeltaTemperature = 4
 		}
 
 		/// <summary>

@@ -24,11 +24,11 @@ namespace UnitsConversion
 		{
 			// This reinterprets the struct's raw bytes. It does not convert Value numerically, so
 			// the resulting long depends on field layout and byte order, not on the magnitude of
-			// Value.
+			// Value. Only the first sizeof(long) bytes (the code) fit into the long.
 			long ret = 0;
 			byte* pSource = (byte*)&x;
 			byte* pDestination = (byte*)&ret;
-			CopyBytes(pSource, pDestination, sizeof(UnitValue));
+			CopyBytes(pSource, pDestination, sizeof(long));
 			return ret;
 		}
 
@@ -39,12 +39,11 @@ namespace UnitsConversion
 		/// <returns>UnitValue structure.</returns>
 		public static unsafe explicit operator UnitValue (long x)
 		{
-			// ret is written only through the byte copy. Its fields are never assigned one by one,
-			// so its content is whatever bytes come from x.
-			UnitValue ret;
+			// The long's bytes fill the first sizeof(long) bytes of ret (the code); Value stays 0.
+			UnitValue ret = new UnitValue();
 			byte* pSource = (byte*)&x;
 			byte* pDestination = (byte*)&ret;
-			CopyBytes(pSource, pDestination, sizeof(UnitValue));
+			CopyBytes(pSource, pDestination, sizeof(long));
 			return ret;
 		}
 

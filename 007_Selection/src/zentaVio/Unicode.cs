@@ -233,9 +233,9 @@ namespace zentaVio
          if (to_system.UsedMeasureSystem == Generic.MeasureSystems.International
             && Certification == Certifications.AHRI_551)
          {
-            to_system.CoolingCOP_Chiller = UnitsConversion.Unit.Efficiency.kW_W;
-            to_system.HeatingCOP_Chiller = UnitsConversion.Unit.Efficiency.kW_W;
-            to_system.Fouling = UnitsConversion.Unit.Fouling.m2KW_W;
+            to_system.CoolingCOP_Chiller = UnitsConversion.Unit.Efficiency.KiloWattPerKiloWatt;
+            to_system.HeatingCOP_Chiller = UnitsConversion.Unit.Efficiency.KiloWattPerKiloWatt;
+            to_system.Fouling = UnitsConversion.Unit.Fouling.SquareMetersForKelvinPerKiloWatt;
          }
 
          #region UnitsConversion index
@@ -405,9 +405,9 @@ namespace zentaVio
          if (what == Units.Altitude || what == Units.BoxMethod)
          {
             if (to_system.IsMetricLength())
-               some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.mm, UnitsConversion.Unit.Length.mm);
+               some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Millimeter);
             else
-               some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.mm, UnitsConversion.Unit.Length.inch);
+               some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Inch);
          }
          if (what == Units.Length)
          {

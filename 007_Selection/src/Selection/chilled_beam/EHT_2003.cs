@@ -144,7 +144,7 @@ namespace Selection.chilled_beam {
             data.NozzleSpacing = nozzleSpacings[i2];
 
             // calcolo della potenza in aria
-            double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.m3_h).Value / data.ActiveLength;
+            double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.CubicMeterPerHour).Value / data.ActiveLength;
             // Specific capacity per metre times active length: flow in m3/h per metre divided by
             // 1000 (the constants are mixed), times air density p/(R*T), times cp and the
             // room-to-fresh-air difference. Example: 60 m3/h over 1.58 m, fresh 16 C, room 26 C
@@ -249,7 +249,7 @@ namespace Selection.chilled_beam {
             data.NozzleSpacing = nozzleSpacings[i2];
 
             // calcolo della potenza in aria
-            double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.m3_h).Value / data.ActiveLength;
+            double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.CubicMeterPerHour).Value / data.ActiveLength;
             // Sign is flipped so that heating capacity is positive when fresh air is warmer than
             // the room; the cast truncates before the flip.
             data.CapacityAir = ((int) ((airFlow / 1000) * PRESSURE_AIR / (GAS_AIR * (data.FreshAirTemperature + 273.15)) * HEAT_CAPACITY_AIR * (data.RoomTemperature - data.FreshAirTemperature) * data.ActiveLength)) * -1;

@@ -150,7 +150,7 @@ namespace Magellano.Tools
 					// Height is stored in meters. It is converted to feet for the input row when
 					// the active system does not use metric lengths.
 					if (this.mSystem_converter.IsMetricLength()) Cooling.HeightASL.InputValue = this.preLoadedUnit.Results.HeightASL;
-					else Cooling.HeightASL.InputValue = Generic.ConvertTo(this.preLoadedUnit.Results.HeightASL, UnitsConversion.Unit.Length.METER, UnitsConversion.Unit.Length.FEET).FullValue;
+					else Cooling.HeightASL.InputValue = Generic.ConvertTo(this.preLoadedUnit.Results.HeightASL, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
 					Cooling.LowAirTemperature.InputValue = this.preLoadedUnit.Results.LowAirTemperature;
 					// The visibility of the FreeCooling, Heating and Recovery boxes was already
 					// set by the model and configuration handlers fired above.
@@ -1005,7 +1005,7 @@ namespace Magellano.Tools
 				unitDS.Results.Cooling.WaterExchanger.Glycol = (int)Cooling.Glycol.InputValue.Value;
 				unitDS.Results.Cooling.WaterExchanger.Fouling = Cooling.Fouling.InputValue.Value;
 				if (this.mSystem_converter.IsMetricLength()) unitDS.Results.HeightASL = Cooling.HeightASL.InputValue.Value;
-				else unitDS.Results.HeightASL = Generic.ConvertTo(Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.FEET, UnitsConversion.Unit.Length.METER).FullValue;
+				else unitDS.Results.HeightASL = Generic.ConvertTo(Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue;
 				if (this.Cooling.CalculationMethod.SelectedIndex == 1) unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
 				else unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
 			}

@@ -1710,7 +1710,7 @@ namespace Magellano.Tools
                 if (mSystem_converter.IsMetricLength())
                     unitDS.Results.HeightASL = Cooling.HeightASL.InputValue.Value;
                 else
-                    unitDS.Results.HeightASL = ConvertTo(Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meters).FullValue;
+                    unitDS.Results.HeightASL = ConvertTo(Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue;
 
                 if (Cooling.CalculationMethod.SelectedIndex == 1)
                     unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.By_GPM;

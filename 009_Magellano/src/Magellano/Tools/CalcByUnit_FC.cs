@@ -972,7 +972,7 @@ namespace Magellano.Tools
                 //Error on overhead with dt (9°C)
                 if (room.cool.enabled && room.cool.temperatureWaterOut > room.cool.temperatureWaterIn + MAX_COOL_DT)
                 {
-                    UnitsConversion.Unit t = zentaVio.Generic.ConvertTo(MAX_COOL_DT, UnitsConversion.Unit.Temperature.Delta, mSystem_converter.WaterTemperature);
+                    UnitsConversion.Unit t = zentaVio.Generic.ConvertTo(MAX_COOL_DT, UnitsConversion.Unit.Temperature.DeltaTemperature, mSystem_converter.WaterTemperature);
                     MessageBox.Show(this, Common.ResX(string.Format(valnoLio.Selection.noSelection_highDT, valnoLio.Selection.Cooling, t.Value, t.UnitSymbol)), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     b.Enabled = true;
                     return;
@@ -980,7 +980,7 @@ namespace Magellano.Tools
                 else
                 if (room.heat.enabled && room.heat.temperatureWaterOut < room.heat.temperatureWaterIn - MAX_HEAT_DT)
                 {
-                    UnitsConversion.Unit t = zentaVio.Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.Delta, mSystem_converter.WaterTemperature);
+                    UnitsConversion.Unit t = zentaVio.Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.DeltaTemperature, mSystem_converter.WaterTemperature);
                     MessageBox.Show(this, Common.ResX(string.Format(valnoLio.Selection.noSelection_highDT, valnoLio.Selection.Heating, t.Value, t.UnitSymbol)), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     b.Enabled = true;
                     return;

@@ -1086,7 +1086,7 @@ namespace Magellano.Tools
                 if (mSystem_converter.IsMetricLength())
                     unitDS.Results.HeightASL = (double)Cooling.HeightASL.InputValue;
                 else
-                    unitDS.Results.HeightASL = zentaVio.Generic.ConvertTo((double)Cooling.HeightASL.InputValue, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meters).FullValue;
+                    unitDS.Results.HeightASL = zentaVio.Generic.ConvertTo((double)Cooling.HeightASL.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue;
                 unitDS.Results.LowAirTemperature = (double)Cooling.LowAirTemperature.InputValue;
 
                 if (Cooling.CalculationMethod.SelectedIndex == 1)

@@ -239,10 +239,10 @@ namespace Magellano.Tools
       }
       else
       {
-        UnitsConversion.Unit temp = zentaVio.Generic.ConvertTo(10, UnitsConversion.Unit.Length.meter, UnitsConversion.Unit.Length.footus);
+        UnitsConversion.Unit temp = zentaVio.Generic.ConvertTo(10, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
         var new_from = temp.Value;
-        var new_to = temp.Convert(1, (int)UnitsConversion.Unit.Length.footus).Value;
-        var new_max = temp.Convert(99, (int)UnitsConversion.Unit.Length.footus).Value;
+        var new_to = temp.Convert(1, (int)UnitsConversion.Unit.Length.Foot).Value;
+        var new_max = temp.Convert(99, (int)UnitsConversion.Unit.Length.Foot).Value;
         BoxMethod.Setup(new double?(new_from), new double?(new_to), new double?(new_max), temp.UnitSymbol);
       }
       // special data
@@ -515,16 +515,16 @@ namespace Magellano.Tools
       {
         if (mSystem_converter.IsMetricLength())
         {
-          var cDist = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.footus, UnitsConversion.Unit.Length.meter);
+          var cDist = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
           BoxMethod.Setup(new double?(cDist.Value), new double?(0), new double?(99), Common.Usymb[(int)Common.Usymbol.meter]);
-          cDist = zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.footus, UnitsConversion.Unit.Length.meter);
+          cDist = zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
           HeightASL.Setup(new double?(cDist.Value), new double?(0), new double?(3000), Common.Usymb[(int)Common.Usymbol.meter]);
         }
         else
         {
-          var cDist = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.meter, UnitsConversion.Unit.Length.footus);
+          var cDist = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
           BoxMethod.Setup(new double?(cDist.Value), new double?(0), new double?(99), Common.Usymb[(int)Common.Usymbol.footus]);
-          cDist = zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.meter, UnitsConversion.Unit.Length.footus);
+          cDist = zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
           HeightASL.Setup(new double?(cDist.Value), new double?(0), new double?(9900), Common.Usymb[(int)Common.Usymbol.footus]);
         }
       }
@@ -552,7 +552,7 @@ namespace Magellano.Tools
       if (mSystem_converter.IsMetricLength())
         this.UnitData.Results.Fans.HeightASL = (int)(HeightASL.InputValue).Value;
       else
-        this.UnitData.Results.Fans.HeightASL = (int)(zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.footus, UnitsConversion.Unit.Length.meter).FullValue);
+        this.UnitData.Results.Fans.HeightASL = (int)(zentaVio.Generic.ConvertTo(HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue);
 
       this.UnitData.Results.Fans.Humidity = RelativeHumidity.InputValue.Value;
       this.UnitData.Results.Exchangers.InletTemperature = WaterInTemperature.InputValue.Value;
@@ -567,7 +567,7 @@ namespace Magellano.Tools
       if (mSystem_converter.IsMetricLength())
         this.UnitData.Sounds.PressureDistance = (int)((BoxMethod.InputValue).Value);
       else
-        this.UnitData.Sounds.PressureDistance = (int)(zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.footus, UnitsConversion.Unit.Length.meter).Value);
+        this.UnitData.Sounds.PressureDistance = (int)(zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).Value);
 
       this.UnitData.Results.AxiTop.isOnBoard = cb_AxiTop.Checked;
       this.UnitData.Results.SpraySystem.isOnBoard = cb_SpraySystem.Checked;

@@ -235,10 +235,10 @@ namespace Magellano.Tools
 				double val, minv, maxv;
 				// The 10 m default distance is expressed in feet when the session uses imperial
 				// lengths.
-				Unit h = 10.0.ConvertTo(Unit.Length.Meter, Unit.Length.Feet);
+				Unit h = 10.0.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
 				val = h.Value;
-				minv = h.Convert(1.0, Unit.Length.Feet).Value;
-				maxv = h.Convert(99.0, Unit.Length.Feet).Value;
+				minv = h.Convert(1.0, Unit.Length.Foot).Value;
+				maxv = h.Convert(99.0, Unit.Length.Foot).Value;
 				BoxMethod.Setup(val, minv, maxv, h.UnitSymbol);
 			}
 
@@ -504,16 +504,16 @@ namespace Magellano.Tools
 				{
 					// Converts the current entries before resetting the ranges, so the user's
 					// values carry over into the new unit.
-					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Feet, Unit.Length.Meter);
+					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
 					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[30]);
-					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Feet, Unit.Length.Meter);
+					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
 					HeightASL.Setup(h.Value, 0, 3000, Common.Usymb[30]);
 				}
 				else
 				{
-					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Feet);
+					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
 					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[32]);
-					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Feet);
+					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
 					HeightASL.Setup(h.Value, 0, 9900, Common.Usymb[32]);
 				}
 			}
@@ -541,7 +541,7 @@ namespace Magellano.Tools
 			{
 				// The calculator takes altitude in metres, so imperial input is converted and
 				// truncated to whole metres.
-				UnitData.Results.Fans.HeightASL = (int)(HeightASL.InputValue.Value.ConvertTo(Unit.Length.Feet, Unit.Length.Meter)).FullValue;
+				UnitData.Results.Fans.HeightASL = (int)(HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter)).FullValue;
 			}
 
 			UnitData.Results.Fans.Humidity = RelativeHumidity.InputValue.Value;
@@ -554,7 +554,7 @@ namespace Magellano.Tools
 			else
 			{
 				// The sound pressure distance is also passed in whole metres, truncated.
-				UnitData.Sounds.PressureDistance = (int)BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Feet, Unit.Length.Meter).Value;
+				UnitData.Sounds.PressureDistance = (int)BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter).Value;
 			}
 
 			UnitData.Results.AxiTop.isOnBoard = cb_AxiTop.Checked;

@@ -35,10 +35,10 @@ namespace Magellano.Tools
             else {
                 // In imperial lengths the default of 10 m is shown as about 32.8 ft. The 1 and 99
                 // bounds are converted by the same quantity.
-                var q = zentaVio.Generic.ConvertTo( 10, Unit.Length.Meter, Unit.Length.Feet );
+                var q = zentaVio.Generic.ConvertTo( 10, Unit.Length.Meter, Unit.Length.Foot );
                 double u = q.Value;
-                double min = q.Convert(1, Unit.Length.Feet).Value;
-                double max = q.Convert(99, Unit.Length.Feet).Value;
+                double min = q.Convert(1, Unit.Length.Foot).Value;
+                double max = q.Convert(99, Unit.Length.Foot).Value;
                 BoxMethod.Setup( u, min, max, q.UnitSymbol );
             }
 
@@ -130,15 +130,15 @@ namespace Magellano.Tools
                     // Converting only when the metric/imperial length choice actually flips stops
                     // a value from being converted twice. For example, 10 m becomes about 32.8 ft
                     // (1 ft = 0.3048 m), and switching back turns 32.8 ft into 10 m again.
-                    var q = BoxMethod.InputValue.Value.ConvertTo( Unit.Length.Feet, Unit.Length.Meter );
+                    var q = BoxMethod.InputValue.Value.ConvertTo( Unit.Length.Foot, Unit.Length.Meter );
                     BoxMethod.Setup( q.Value, 0, 99, Common.Usymb[30] );
-                    q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Feet, Unit.Length.Meter);
+                    q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
                     Cooling.HeightASL.Setup(q.Value, 0, 3000, Common.Usymb[30]);
                 }
                 else {
-                    var q = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Feet);
+                    var q = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
                     BoxMethod.Setup(q.Value, 0, 99, Common.Usymb[32]);
-                    q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Feet);
+                    q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
                     Cooling.HeightASL.Setup(q.Value, 0, 6500, Common.Usymb[32]);
                 }
 

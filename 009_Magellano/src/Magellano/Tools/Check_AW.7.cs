@@ -180,7 +180,7 @@ namespace Magellano.Tools
 			if (this.mSystem_converter.IsMetricLength())
 				unitDS.Results.SoundPressureDistance = (int)this.BoxMethod.InputValue;
 			else
-				unitDS.Results.SoundPressureDistance = (int)zentaVio.Generic.ConvertTo(this.BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.m, UnitsConversion.Unit.Length.feet).Value;
+				unitDS.Results.SoundPressureDistance = (int)zentaVio.Generic.ConvertTo(this.BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).Value;
 
             //prevalenza richiesta 
             if (this.RequiredPressure.Visible)
@@ -226,7 +226,7 @@ namespace Magellano.Tools
                 if (this.mSystem_converter.IsMetricLength())
 					unitDS.Results.HeightASL = this.Cooling.HeightASL.InputValue.Value;
 				else
-					unitDS.Results.HeightASL = zentaVio.Generic.ConvertTo(this.Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.m, UnitsConversion.Unit.Length.feet).FullValue;
+					unitDS.Results.HeightASL = zentaVio.Generic.ConvertTo(this.Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
                 
 				// min air temperature
                 unitDS.Results.LowAirTemperature = this.Cooling.LowAirTemperature.InputValue.Value;

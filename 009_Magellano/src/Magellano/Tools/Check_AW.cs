@@ -404,7 +404,7 @@ namespace Magellano.Tools
             }
             else
             {
-                Cooling.HeightASL.InputValue = Generic.ConvertTo(UnitData.Results.HeightASL, UnitsConversion.Unit.Length.meters, UnitsConversion.Unit.Length.feets).FullValue;
+                Cooling.HeightASL.InputValue = Generic.ConvertTo(UnitData.Results.HeightASL, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
             }
 
             Cooling.LowAirTemperature.InputValue = UnitData.Results.LowAirTemperature;

@@ -277,7 +277,7 @@ namespace Magellano.Tools
                 }
                 else
                 {
-                    HeightASL.InputValue = Generic.ConvertTo((double)UnitData.Results.Fans.HeightASL, Unit.Length.Meter, Unit.Length.Feet).FullValue;
+                    HeightASL.InputValue = Generic.ConvertTo((double)UnitData.Results.Fans.HeightASL, Unit.Length.Meter, Unit.Length.Foot).FullValue;
                 }
                 RelativeHumidity.InputValue = UnitData.Results.Fans.Humidity;
                 WaterInTemperature.InputValue = UnitData.Results.Exchangers.InletTemperature;
@@ -1092,10 +1092,10 @@ namespace Magellano.Tools
             else
             {
                 // Imperial setup converts the 10 m default, and the 1 and 99 bounds, to feet.
-                Unit U_Meter = Generic.ConvertTo(10, Unit.Length.Meter, Unit.Length.Feet);
+                Unit U_Meter = Generic.ConvertTo(10, Unit.Length.Meter, Unit.Length.Foot);
                 MIN = U_Meter.Value;
-                MED = U_Meter.Convert(1.0, Unit.Length.Feet).Value;
-                MAX = U_Meter.Convert(99.0, Unit.Length.Feet).Value;
+                MED = U_Meter.Convert(1.0, Unit.Length.Foot).Value;
+                MAX = U_Meter.Convert(99.0, Unit.Length.Foot).Value;
                 BoxMethod.Setup(MIN, MED, MAX, U_Meter.UnitSymbol);
             }
             // temperatura esterna
@@ -1173,17 +1173,17 @@ namespace Magellano.Tools
                 if (mSystem_converter.IsMetricLength())
                 {
                     // metrico
-                    uconv = Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Feet, Unit.Length.Meter);
+                    uconv = Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter);
                     this.BoxMethod.Setup(uconv.Value, 0d, 99d, Common.Usymb[(int)Generic.Units.Type.Distance]);
-                    uconv = Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Feet, Unit.Length.Meter);
+                    uconv = Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter);
                     this.HeightASL.Setup(uconv.Value, 0d, 3000d, Common.Usymb[(int)Generic.Units.Type.Distance]);
                 }
                 else
                 {
                     // imperial
-                    uconv = Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Meter, Unit.Length.Feet);
+                    uconv = Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Meter, Unit.Length.Foot);
                     this.BoxMethod.Setup(uconv.Value, 0d, 99d, Common.Usymb[(int)Generic.Units.Type.Distance_FT]);
-                    uconv = Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Meter, Unit.Length.Feet);
+                    uconv = Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Meter, Unit.Length.Foot);
                     this.HeightASL.Setup(uconv.Value, 0d, 9900d, Common.Usymb[(int)Generic.Units.Type.Distance_FT]);
                 }
             }
@@ -1436,7 +1436,7 @@ namespace Magellano.Tools
             }
             else
             {
-                UnitData.Sounds.PressureDistance = (int)Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Feet, Unit.Length.Meter).Value;
+                UnitData.Sounds.PressureDistance = (int)Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter).Value;
             }
             UnitData.UnitFamily = unit_code;
             UnitData.Refrigerant = RefrigerantTypes.WATER;
@@ -1460,7 +1460,7 @@ namespace Magellano.Tools
             }
             else
             {
-                UnitData.Results.Fans.HeightASL = (int)Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Feet, Unit.Length.Meter).FullValue;
+                UnitData.Results.Fans.HeightASL = (int)Generic.ConvertTo(HeightASL.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter).FullValue;
             }
             UnitData.Results.Fans.Humidity = (double)RelativeHumidity.InputValue;
             UnitData.Results.Exchangers.InletTemperature = Math.Round((double)WaterInTemperature.InputValue, 5);

@@ -279,7 +279,7 @@ namespace Magellano.Tools
 			// Error evaluation: high outlet water temperatures on heat pumps
 			if (room.cool.enabled == true && room.cool.temperatureWaterOut > (room.cool.temperatureWaterIn + 9d) && Cooling.WaterCalculationMethod.SelectedIndex == 0)
 			{
-				UnitsConversion.Unit dt = Generic.ConvertTo(9d, UnitsConversion.Unit.Temperature.deltaCelsius100, mSystem_converter.WaterTemperature);
+				UnitsConversion.Unit dt = Generic.ConvertTo(9d, UnitsConversion.Unit.Temperature.DeltaTemperature, mSystem_converter.WaterTemperature);
 				
 				MessageBox.Show(this, Common.ResX(string.Format(valnoLio.Selection.noSelection_highDT, valnoLio.Selection.Cooling, dt.Value, dt.UnitSymbol)), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				pressed_button.Enabled = true;
@@ -289,7 +289,7 @@ namespace Magellano.Tools
 			// Error evaluation: low outlet water temperatures on heat pumps
 			if (room.heat.enabled == true && room.heat.temperatureWaterOut < (room.heat.temperatureWaterIn - MAX_HEAT_DT) && Heating.WaterCalculationMethod.SelectedIndex == 0)
 			{
-				UnitsConversion.Unit dt = Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.deltaCelsius100, mSystem_converter.WaterTemperature);
+				UnitsConversion.Unit dt = Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.DeltaTemperature, mSystem_converter.WaterTemperature);
 
 				MessageBox.Show(this, Common.ResX(string.Format(valnoLio.Selection.noSelection_highDT, valnoLio.Selection.Heating, dt.Value, dt.UnitSymbol)), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				pressed_button.Enabled = true;

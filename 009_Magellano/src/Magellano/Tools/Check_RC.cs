@@ -245,7 +245,7 @@ namespace Magellano.Tools
                 if (mSystem_converter.IsMetricLength() == true)
                     this.HeightASL.InputValue = this.UnitData.Results.Fans.HeightASL;
                 else
-                    this.HeightASL.InputValue = zentaVio.Generic.ConvertTo(this.UnitData.Results.Fans.HeightASL, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Feet).FullValue;
+                    this.HeightASL.InputValue = zentaVio.Generic.ConvertTo(this.UnitData.Results.Fans.HeightASL, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
                 this.RelativeHumidity.InputValue = this.UnitData.Results.Fans.Humidity;
                 this.CondensingTemperature.InputValue = this.UnitData.Results.Exchangers.CondensingTemperature;
 
@@ -1076,10 +1076,10 @@ namespace Magellano.Tools
             }
             else
             {
-                UnitsConversion.Unit theValue = zentaVio.Generic.ConvertTo(10d, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Feet);
+                UnitsConversion.Unit theValue = zentaVio.Generic.ConvertTo(10d, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
                 double boxMethod = theValue.Value;
-                double minValue = theValue.Convert(1d, (int)UnitsConversion.Unit.Length.Feet).Value;
-                double maxValue = theValue.Convert(99d, (int)UnitsConversion.Unit.Length.Feet).Value;
+                double minValue = theValue.Convert(1d, (int)UnitsConversion.Unit.Length.Foot).Value;
+                double maxValue = theValue.Convert(99d, (int)UnitsConversion.Unit.Length.Foot).Value;
                 this.BoxMethod.Setup(boxMethod, minValue, maxValue, theValue.UnitSymbol);
             }
 
@@ -1154,18 +1154,18 @@ namespace Magellano.Tools
             {
                 if (mSystem_converter.IsMetricLength() == true)
                 {
-                    UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meter);
+                    UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
                     this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[30]);
 
-                    minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meter);
+                    minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
                     this.HeightASL.Setup(minor.Value, 0d, 3000d, Common.Usymb[30]);
                 }
                 else
                 {
-                    UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Feet);
+                    UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
                     this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[32]);
 
-                    minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Feet);
+                    minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
                     this.HeightASL.Setup(minor.Value, 0d, 9900d, Common.Usymb[32]);
                 }
             }
@@ -1264,7 +1264,7 @@ namespace Magellano.Tools
             if (mSystem_converter.IsMetricLength() == true)
                 this.UnitData.Sounds.PressureDistance = (int)this.BoxMethod.InputValue;
             else
-                this.UnitData.Sounds.PressureDistance = (int)zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meter).Value;
+                this.UnitData.Sounds.PressureDistance = (int)zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).Value;
 
             this.UnitData.UnitFamily = this.unit_code;
             this.UnitData.Refrigerant = (RefrigerantTypes)this.cbo_Refrigerant.SelectedValue;
@@ -1284,7 +1284,7 @@ namespace Magellano.Tools
             if (mSystem_converter.IsMetricLength() == true)
                 this.UnitData.Results.Fans.HeightASL = (int)this.HeightASL.InputValue;
             else
-                this.UnitData.Results.Fans.HeightASL = (int)zentaVio.Generic.ConvertTo((double)HeightASL.InputValue, UnitsConversion.Unit.Length.Feet, UnitsConversion.Unit.Length.Meter).FullValue;
+                this.UnitData.Results.Fans.HeightASL = (int)zentaVio.Generic.ConvertTo((double)HeightASL.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue;
             this.UnitData.Results.Fans.Humidity = (double)this.RelativeHumidity.InputValue;
             this.UnitData.Results.Exchangers.CondensingTemperature = Math.Round((double)this.CondensingTemperature.InputValue, 5);
 

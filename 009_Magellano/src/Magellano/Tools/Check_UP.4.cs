@@ -235,7 +235,7 @@ namespace Magellano.Tools
             if (mSystem_converter.IsMetricLength())
                 unitDS.GeneralData.Cooling_Booster.SoundData.PressureDistance = (int)BoxMethod.InputValue.Value; // Prima versione magSel
             else
-                unitDS.GeneralData.Cooling_Booster.SoundData.PressureDistance = (int)zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.foot, Unit.Length.metre).Value; // Prima versione magSel
+                unitDS.GeneralData.Cooling_Booster.SoundData.PressureDistance = (int)zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter).Value; // Prima versione magSel
 
 
             // --------------------------------------------------------Cooling ONLY (Source per Cooling and Recovery, Cooling and Booster, Cooling and Recovery and Booster)

@@ -40,10 +40,10 @@ public partial class Check_WW : BackPanel
 		{
 			// The default of 10 and the limits 1 to 99 are internal lengths; they are converted so
 			// the box opens in the user's unit.
-			UnitsConversion.Unit unit = Generic.ConvertTo(10.0, UnitsConversion.Unit.Length.Internal, UnitsConversion.Unit.Length.UserLenght);
+			UnitsConversion.Unit unit = Generic.ConvertTo(10.0, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
 			double value = unit.Value;
-			double? num = unit.Convert(1.0, (int)UnitsConversion.Unit.Length.UserLenght);
-			double? num2 = unit.Convert(99.0, (int)UnitsConversion.Unit.Length.UserLenght);
+			double? num = unit.Convert(1.0, (int)UnitsConversion.Unit.Length.Foot);
+			double? num2 = unit.Convert(99.0, (int)UnitsConversion.Unit.Length.Foot);
 			BoxMethod.Setup(value, num.Value, num2.Value, unit.UnitSymbol);
 		}
 		Cooling.OuterWaterInTemperature.Setup(uCalc.COOLING_GEO_WATER_IN, uCalc.COOLING_GEO_WATER_IN_MIN, uCalc.COOLING_GEO_WATER_IN_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
@@ -141,12 +141,12 @@ public partial class Check_WW : BackPanel
 		{
 			if (mSystem_converter.IsMetricLength())
 			{
-				Unit unit = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.UserLenght, UnitsConversion.Unit.Length.Internal);
+				Unit unit = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
 				BoxMethod.Setup(unit.Value, 0.0, 99.0, Common.Usymb[30]);
 			}
 			else
 			{
-				Unit unit2 = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Internal, UnitsConversion.Unit.Length.UserLenght);
+				Unit unit2 = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
 				BoxMethod.Setup(unit2.Value, 0.0, 99.0, Common.Usymb[32]);
 			}
 		}

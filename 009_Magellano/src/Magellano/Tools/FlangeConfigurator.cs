@@ -882,7 +882,7 @@ namespace Magellano.Tools
         {
             // Metric systems show millimetres. Otherwise the diameter is converted to inches.
             if (zentaVio.MySession.Current.AppSystem.IsMetricLength()) return flangeSize.ToString() + " " + Selection.MSU_mm;
-            else return (zentaVio.Generic.ConvertTo(flangeSize, UnitsConversion.Unit.Length.MM, UnitsConversion.Unit.Length.INCH).Value.ToString() + " " + Selection.MSU_inch);
+            else return (zentaVio.Generic.ConvertTo(flangeSize, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Inch).Value.ToString() + " " + Selection.MSU_inch);
         }
 
         /// <summary>

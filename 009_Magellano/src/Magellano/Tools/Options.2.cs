@@ -59,13 +59,13 @@ namespace Magellano.Tools
             int index = 0;
             // The air pressure combos list Pa, mmH2O and inH2O in that order. A unit outside these
             // three leaves the index as it already was.
-            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.Pa) index = 0;
-            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.mmH2O) index = 1;
-            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.inH2O) index = 2;
+            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.Pascal) index = 0;
+            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.MillimeterOfWaterColumn) index = 1;
+            if (MySession.Current.UserSystem.AirPressureDrops == Unit.Pressure.InchOfWaterColumn) index = 2;
             this.combo_airDrops.SelectedIndex = index;
-            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.Pa) index = 0;
-            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.mmH2O) index = 1;
-            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.inH2O) index = 2;
+            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.Pascal) index = 0;
+            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.MillimeterOfWaterColumn) index = 1;
+            if (MySession.Current.UserSystem.AirEffectivePressure == Unit.Pressure.InchOfWaterColumn) index = 2;
             this.combo_airHeads.SelectedIndex = index;
             this.combo_waterDrops.SelectedIndex = (int)MySession.Current.UserSystem.WaterPressureDrops - 1;
             this.combo_waterHeads.SelectedIndex = (int)MySession.Current.UserSystem.WaterEffectivePressure - 1;

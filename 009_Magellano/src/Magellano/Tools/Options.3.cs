@@ -134,8 +134,8 @@ namespace Magellano.Tools
                 // Air combos get only three of the pressure units, so their indices no longer line
                 // up with the enum. MeasureSystemSet maps them by hand, and that mapping must
                 // change whenever this filter does.
-                if (cU.UnitCode == (int)Unit.Pressure.PASCAL 
-                 || cU.UnitCode == (int)Unit.Pressure.mmWG 
+                if (cU.UnitCode == (int)Unit.Pressure.Pascal 
+                 || cU.UnitCode == (int)Unit.Pressure.MillimeterOfWaterColumn 
                  || cU.UnitCode == 8)
                 {
                     combo_airDrops.Items.Add($"{cU.UnitSymbol} - {cU.UnitName}");
@@ -207,17 +207,17 @@ namespace Magellano.Tools
             // Air indices 0..2 match the three entries let through by the filter in
             // MeasureSystemCustomize, in enum order. Any other index leaves Pres at its prior
             // value.
-            Unit.Pressure Pres = Unit.Pressure.PASCAL;
-            if (combo_airDrops.SelectedIndex == 0) { Pres = Unit.Pressure.PASCAL; }
-            if (combo_airDrops.SelectedIndex == 1) { Pres = Unit.Pressure.mmWG; }
-            if (combo_airDrops.SelectedIndex == 2) { Pres = Unit.Pressure.inWG; }
+            Unit.Pressure Pres = Unit.Pressure.Pascal;
+            if (combo_airDrops.SelectedIndex == 0) { Pres = Unit.Pressure.Pascal; }
+            if (combo_airDrops.SelectedIndex == 1) { Pres = Unit.Pressure.MillimeterOfWaterColumn; }
+            if (combo_airDrops.SelectedIndex == 2) { Pres = Unit.Pressure.InchOfWaterColumn; }
             MySession.Current.UserSystem.AirPressureDrops = Pres;
 
             // Pres is not reset here. If the heads combo has no match, it inherits the value
             // chosen for air drops.
-            if (combo_airHeads.SelectedIndex == 0) { Pres = Unit.Pressure.PASCAL; }
-            if (combo_airHeads.SelectedIndex == 1) { Pres = Unit.Pressure.mmWG; }
-            if (combo_airHeads.SelectedIndex == 2) { Pres = Unit.Pressure.inWG; }
+            if (combo_airHeads.SelectedIndex == 0) { Pres = Unit.Pressure.Pascal; }
+            if (combo_airHeads.SelectedIndex == 1) { Pres = Unit.Pressure.MillimeterOfWaterColumn; }
+            if (combo_airHeads.SelectedIndex == 2) { Pres = Unit.Pressure.InchOfWaterColumn; }
             MySession.Current.UserSystem.AirEffectivePressure = Pres;
 
             MySession.Current.UserSystem.WaterPressureDrops      = (Unit.Pressure)combo_waterDrops.SelectedIndex + 1;
