@@ -2,7 +2,7 @@ using Aldenex.RalvaNo;
 using Aldenex.Configurator;
 using Aldenex.Configurator.Definitions;
 using Aldenex.Databases;
-using Aldenex.UnitsConversion;
+using UnitsConversion;
 using Aldenex.Utilities;
 using Newtonsoft.Json;
 using System;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Aldenex.UnitsConversion;
+using UnitsConversion;
 using Aldenex.Table;
 using Aldenex.ChillerSelector;
 using zentaVio;

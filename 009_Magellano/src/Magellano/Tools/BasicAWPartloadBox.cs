@@ -12,7 +12,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using UnitsConversion;
-using UnitsConversion.Utilities;
+using static UnitsConversion.Utilities;
 
 namespace Magellano.Tools
 {

@@ -237,8 +237,8 @@ namespace Magellano.Tools
 				// lengths.
 				Unit h = 10.0.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
 				val = h.Value;
-				minv = h.Convert(1.0, Unit.Length.Foot).Value;
-				maxv = h.Convert(99.0, Unit.Length.Foot).Value;
+				minv = h.Convert(1.0, (int)Unit.Length.Foot).Value;
+				maxv = h.Convert(99.0, (int)Unit.Length.Foot).Value;
 				BoxMethod.Setup(val, minv, maxv, h.UnitSymbol);
 			}
 

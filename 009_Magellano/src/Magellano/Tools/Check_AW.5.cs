@@ -37,8 +37,8 @@ namespace Magellano.Tools
                 // bounds are converted by the same quantity.
                 var q = zentaVio.Generic.ConvertTo( 10, Unit.Length.Meter, Unit.Length.Foot );
                 double u = q.Value;
-                double min = q.Convert(1, Unit.Length.Foot).Value;
-                double max = q.Convert(99, Unit.Length.Foot).Value;
+                double min = q.Convert(1, (int)Unit.Length.Foot).Value;
+                double max = q.Convert(99, (int)Unit.Length.Foot).Value;
                 BoxMethod.Setup( u, min, max, q.UnitSymbol );
             }
 

@@ -1094,8 +1094,8 @@ namespace Magellano.Tools
                 // Imperial setup converts the 10 m default, and the 1 and 99 bounds, to feet.
                 Unit U_Meter = Generic.ConvertTo(10, Unit.Length.Meter, Unit.Length.Foot);
                 MIN = U_Meter.Value;
-                MED = U_Meter.Convert(1.0, Unit.Length.Foot).Value;
-                MAX = U_Meter.Convert(99.0, Unit.Length.Foot).Value;
+                MED = U_Meter.Convert(1.0, (int)Unit.Length.Foot).Value;
+                MAX = U_Meter.Convert(99.0, (int)Unit.Length.Foot).Value;
                 BoxMethod.Setup(MIN, MED, MAX, U_Meter.UnitSymbol);
             }
             // temperatura esterna

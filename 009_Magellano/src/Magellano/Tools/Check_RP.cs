@@ -19,7 +19,7 @@ using PageDocument;
 using static PageDocument.Document;
 using PageDocument.Renderers;
 using UnitsConversion;
-using UnitsConversion.Unit;
+using static UnitsConversion.Unit;
 
 using valnoLio;
 

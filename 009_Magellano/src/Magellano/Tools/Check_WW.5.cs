@@ -42,8 +42,8 @@ public partial class Check_WW : BackPanel
 			// the box opens in the user's unit.
 			UnitsConversion.Unit unit = Generic.ConvertTo(10.0, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
 			double value = unit.Value;
-			double? num = unit.Convert(1.0, (int)UnitsConversion.Unit.Length.Foot);
-			double? num2 = unit.Convert(99.0, (int)UnitsConversion.Unit.Length.Foot);
+			double? num = unit.Convert(1.0, (int)UnitsConversion.Unit.Length.Foot).Value;
+			double? num2 = unit.Convert(99.0, (int)UnitsConversion.Unit.Length.Foot).Value;
 			BoxMethod.Setup(value, num.Value, num2.Value, unit.UnitSymbol);
 		}
 		Cooling.OuterWaterInTemperature.Setup(uCalc.COOLING_GEO_WATER_IN, uCalc.COOLING_GEO_WATER_IN_MIN, uCalc.COOLING_GEO_WATER_IN_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));

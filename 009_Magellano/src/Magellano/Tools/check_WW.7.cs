@@ -11,7 +11,7 @@ using Aldenex.Definitions.Performance;
 using Aldenex.ChillerSelector;
 using Definitions;
 using MetroFramework.Drawing;
-using UnitsConversion.UnitTypeCollection;
+using static UnitsConversion.Unit;
 using System.Windows.Forms.DataVisualization.Charting;
 using static Aldenex.ChillerSelector.Selection;
 using Aldenex.Selectors;
