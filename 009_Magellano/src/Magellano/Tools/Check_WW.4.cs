@@ -220,8 +220,8 @@ namespace Magellano.Tools
 					PercentageHeight = 70,
 					LegendDocking = PageDocument.Charting.Docking.Bottom,
 					LegendAlignment = StringAlignment.Center,
-					AxisXMajorGridInterval = (int)Generic.ConvertTo(5, UnitsConversion.Unit.TemperatureDiff.Kelvin, mSystem_converter.WaterTemperatureDiff),
-					AxisYMajorGridInterval = (int)Generic.ConvertTo(10, UnitsConversion.Unit.TemperatureDiff.Kelvin, mSystem_converter.WaterTemperatureDiff)
+					AxisXMajorGridInterval = (int)Generic.ConvertTo(5, UnitsConversion.Unit.TemperatureDiff.Kelvin, mSystem_converter.WaterTemperatureDiff).Value,
+					AxisYMajorGridInterval = (int)Generic.ConvertTo(10, UnitsConversion.Unit.TemperatureDiff.Kelvin, mSystem_converter.WaterTemperatureDiff).Value
 				};
 				// Ticks and labels follow the grid step, so labels fall on the same lines as the
 				// grid.
