@@ -9,7 +9,9 @@ namespace Aldenex.Utilities
 
         Fahrenheit,
 
-        Kelvin
+        Kelvin,
+
+        Celcius = Celsius, C = Celsius, F = Fahrenheit, K = Kelvin
     }
 
 
@@ -41,7 +43,9 @@ namespace Aldenex.Utilities
 
         Atmosphere,
 
-        MillimeterOfWater
+        MillimeterOfWater,
+
+        Pa = Pascal, kPa = KiloPascal, PSI = PoundsPerSquareInch, ftH2O = FeetWater
     }
 
 
@@ -78,7 +82,9 @@ namespace Aldenex.Utilities
         /// <summary>
         /// Thermal Unit (British Thermal Unit)
         /// </summary>
-        BritishThermalUnit
+        BritishThermalUnit,
+
+        W = Watt, kW = KiloWatt, MBH = MegaBTU, BTU = BritishThermalUnit
     }
 
 
@@ -93,7 +99,9 @@ namespace Aldenex.Utilities
 
         Inches,
 
-        Feets
+        Feets,
+
+        m = Meters, mm = Millimeters, inch = Inches
     }
 
 
@@ -120,6 +128,10 @@ namespace Aldenex.Utilities
 
         CubicFootPerMinute,
 
+        LitersHour = LitersPerHour, LitersSecond = LitersPerSecond, GphUS = GallonsPerHourUS, GpmUS = GallonsPerMinutesUS,
+        CubicMetersHour = CubicMetersPerHour, CubicFoot = CubicFootPerMinute, Cumh = CubicMetersPerHour, Ms = CubicMetersPerSecond,
+        // database codes: LH, LS, GPH, GPM, MCH, CFM
+        m3h = LitersPerHour, m3s = LitersPerSecond, GPH = GallonsPerHourUS, GPM = GallonsPerMinutesUS, ft3h = CubicMetersPerHour, CFM = CubicFootPerMinute
     }
 
 
@@ -131,7 +143,9 @@ namespace Aldenex.Utilities
         /// <summary>
         /// Decibel [dB]
         /// </summary>
-        Decibel
+        Decibel,
+
+        dB = Decibel, dB_A = Decibel
     }
 
 

@@ -17,7 +17,8 @@ namespace Aldenex.RalvaNo
     public enum EnvironmentType
     {
         Cool,
-        Heat
+        Heat,
+        Cooling = Cool, Heating = Heat, summer = Cool, winter = Heat
     }
 
     [Serializable]
@@ -26,21 +27,24 @@ namespace Aldenex.RalvaNo
         /// <summary>
         /// Ethylene is the only glycol type defined here.
         /// </summary>
-        Ethylene
+        Ethylene,
+        ethylene = Ethylene, Mono = Ethylene
     }
 
     [Serializable]
     public enum ProductRateType
     {
         Italy,
-        Foreign
+        Foreign,
+        Estero = Foreign
     }
 
     [Serializable]
     public enum UnitEngineType
     {
         Multispeed,
-        Inverter
+        Inverter,
+        Single = Multispeed, Dupley = Inverter, directExpansion = Multispeed
     }
 
     [Serializable]
@@ -53,7 +57,8 @@ namespace Aldenex.RalvaNo
         F6,
         Preloaded,
         NoFilter,
-        Washable
+        Washable,
+        Prefiled = Preloaded, none = NoFilter
     }
 
     [Serializable]
@@ -65,7 +70,8 @@ namespace Aldenex.RalvaNo
         FloorStanding,
         FloorCeiling,
         Cassette,
-        NotDucted
+        NotDucted,
+        NoDucted = NotDucted
     }
 
     [Serializable]
@@ -80,7 +86,11 @@ namespace Aldenex.RalvaNo
         V110_240Hz50_60,
         V110_240Hz60,
         V120Hz50_60,
-        V220Hz50_60
+        V220Hz50_60,
+        V400_III_50,
+        PS220V60Hz = V220Hz60, PS230V50Hz = V230Hz50, PS230V60Hz = V230Hz60, PS120V60Hz = V120Hz60, PS208_230V50_60Hz = V208_230Hz50_60,
+        PS220_230V60Hz = V220_230Hz60, PS110_240V50_60Hz = V110_240Hz50_60, PS110_240V60Hz = V110_240Hz60, PS120V50_60Hz = V120Hz50_60,
+        PS220V50_60Hz = V220Hz50_60, Supply_230_50_1 = V230Hz50
     }
 
     [Serializable]
@@ -89,6 +99,9 @@ namespace Aldenex.RalvaNo
         TwoPipe,
         TwoPipeResistance,
         FourPipe,
-        FourPipeResistance
+        FourPipeResistance,
+        // database codes 2T, 2T_RX, 4T, 4T_RX; RX: heating by the electric resistance
+        twoPipeSystem = TwoPipe, twoPipeSystemRX = TwoPipeResistance, fourPipeSystem = FourPipe, fourPipeSystemRX = FourPipeResistance,
+        TT = TwoPipe, _2PipesClosed = TwoPipe, twoPipesReversible = TwoPipeResistance, fourPipes = FourPipeResistance
     }
 }

@@ -254,8 +254,8 @@ namespace Aldenex.RalvaNo
 
         public static void CalculateOutletAir(double temperatureAirDB, double temperatureAirWB,
                                               double powerTotal, double powerSensible, double airFlow,
-                                              out double outletTemperatureAirDB, out double outletTemperatureAirWB, out double outletRelativeHumidity,
-                                               out bool outletCalculationResult)
+                                              ref double outletTemperatureAirDB, ref double outletTemperatureAirWB, ref double outletRelativeHumidity,
+                                               ref bool outletCalculationResult)
         {
             var outletCalculator = new RelativeHumidityCalculator();
             // Powers are divided by 1.163 to convert W to kcal/h (1 kcal/h = 1.163 W). Sensible
@@ -576,8 +576,8 @@ namespace Aldenex.RalvaNo
 
         /// <summary>
         /// Returns {power coefficient, RST coefficient}. Both are interpolated from the matrix on
-        /// four inputs: inlet water, |ΔT water|, wet bulb and dry bulb. The RST coefficient is
-        /// filled only for heating, so cooling always leaves index 1 at 0.
+        /// four inputs: inlet water, |ΔT water|, wet bulb and dry bulb. The RST (sensible to total)
+        /// coefficient is filled only for cooling, so heating leaves index 1 at 0.
         /// </summary>
         public static double[] CalculateCoefficientConversion(EnvironmentType etype, double[,] coefficientsMatrix, double tempWaterIn, double tempWaterOut, double tempAirWB, double tempAirDB)
         {
@@ -590,7 +590,7 @@ namespace Aldenex.RalvaNo
             ip.SetInputs(new double[] { tempWaterIn, Math.Abs(tempWaterIn - tempWaterOut), tempAirWB, tempAirDB });
             coefficients[0] = ip.Calculate();
 
-            if (etype == EnvironmentType.Heating)
+            if (etype == EnvironmentType.Cooling)
             {
                 // The RST samples reuse the four input columns but take column 5 as the output
                 // instead of column 4.

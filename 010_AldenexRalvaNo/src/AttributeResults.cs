@@ -50,7 +50,7 @@ namespace Aldenex.RalvaNo
         /// Starts at Good, so an empty array yields Good, and a value earlier than Good in the enum
         /// is never returned.
         /// </summary>
-        public static AttributeResult Worse(AttributeResult[] ar)
+        public static AttributeResult Worse(params AttributeResult[] ar)
         {
             AttributeResult aTemp = AttributeResult.Good;
 
