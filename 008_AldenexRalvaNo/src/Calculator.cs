@@ -910,8 +910,9 @@ namespace Aldenex.RalvaNo
             int numeroLinee = curvesAFP.GetLength(0);
             int numeroColonne = curvesAFP.GetLength(1);
 
-            // Flat table layout: [rows, columns, runsetValue], then for each row its index i + 1
-            // followed by that row's column values. The size is rows × columns + rows + 3.
+            // Flat table layout: [rows, columns, runsetValue], then for each row its place on the
+            // run set axis (1.4 for the first, i + 1 for the others, as in the other inverter
+            // methods) followed by that row's column values. The size is rows × columns + rows + 3.
             var tabellaRuns = new double[numeroLinee * numeroColonne + numeroLinee + 3];
             tabellaRuns[0] = numeroLinee;
             tabellaRuns[1] = numeroColonne;
@@ -919,7 +920,7 @@ namespace Aldenex.RalvaNo
 
             for (int i = 0; i < numeroLinee; i++)
             {
-                tabellaRuns[i * (numeroColonne + 1) + 3] = (i + 1);
+                tabellaRuns[i * (numeroColonne + 1) + 3] = (i == 0) ? 1.4 : (i + 1);
                 for (int j = 0; j < numeroColonne; j++)
                 {
                     tabellaRuns[j + i * (numeroColonne + 1) + 4] = curvesAFP[i, j];
