@@ -26,8 +26,6 @@ namespace MetroFramework
 
     public enum MetroCheckBoxSize { Small, Medium }
 
-    public enum MetroCheckBoxWeight { Regular = 1 }
-
     /// <summary>Segoe UI in pixels: sizes 12, 14, 18 for Small, Medium, Tall; weights Light, Regular, Bold.</summary>
     public static class MetroFonts
     {
@@ -46,7 +44,7 @@ namespace MetroFramework
         public static Font Label(MetroLabelSize size, MetroLabelWeight weight) => Get(size, weight);
         public static Font TextBox(MetroTextBoxSize size, MetroTextBoxWeight weight) => Get(size, weight);
         public static Font ComboBox(MetroComboBoxSize size, MetroComboBoxWeight weight) => Get(size, weight);
-        internal static Font CheckBox(MetroCheckBoxSize size, MetroCheckBoxWeight weight) => Get(size, weight);
+        internal static Font CheckBox(MetroCheckBoxSize size) => Get(size, MetroLabelWeight.Regular);
     }
 
     public static class MetroColors

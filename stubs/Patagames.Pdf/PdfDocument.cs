@@ -18,7 +18,7 @@ namespace Patagames.Pdf
 {
     public struct FS_RECTF
     {
-        public float left, top, right, bottom;
+        public float left, top;
     }
 }
 
@@ -38,7 +38,7 @@ namespace Patagames.Pdf.Net.EventArguments
 {
     public class FoundTextAddedEventArgs : EventArgs
     {
-        public PdfSearch.FoundText FoundText { get; set; }
+        public PdfSearch.FoundText FoundText { get; }
     }
 }
 
@@ -100,7 +100,7 @@ namespace Patagames.Pdf.Net
         public PdfPage CurrentPage => this[CurrentIndex];
     }
 
-    public class PdfDocument : IDisposable
+    public class PdfDocument
     {
         private readonly byte[] data;
 
@@ -140,16 +140,16 @@ namespace Patagames.Pdf.Net
             return sb.ToString();
         }
 
-        public static PdfDocument Load(string path, string password = null)
+        internal static PdfDocument Load(string path)
         {
             if (!File.Exists(path))
                 throw new FileNotFoundException("File not found or could not be opened.", path);
             return new PdfDocument(File.ReadAllBytes(path));
         }
 
-        public static PdfDocument Load(byte[] pdf, string password = null) => new PdfDocument(pdf);
+        internal static PdfDocument Load(byte[] pdf) => new PdfDocument(pdf);
 
-        public static PdfDocument Load(Stream stream, string password = null)
+        internal static PdfDocument Load(Stream stream)
         {
             var ms = new MemoryStream();
             stream.CopyTo(ms);
@@ -159,8 +159,6 @@ namespace Patagames.Pdf.Net
         public PdfPageCollection Pages { get; } = new PdfPageCollection();
 
         public void Save(string filename, SaveFlags flags, int version) => File.WriteAllBytes(filename, data);
-
-        public void Dispose() { }
     }
 
     /// <summary>Searches the text of a document; the stand-in has no text, so a search completes with nothing found.</summary>

@@ -69,7 +69,6 @@ namespace Patagames.Pdf.Net.Controls.WinForms
 
         public void CloseDocument()
         {
-            document?.Dispose();
             document = null;
             currentIndex = 0;
             UpdateLayout();
@@ -152,12 +151,24 @@ namespace Patagames.Pdf.Net.Controls.WinForms
         public void RemoveHighlightFromText() { }
         public void SelectText(int startPage, int startIndex, int endPage, int endIndex) { }
 
-        protected override void OnScroll(ScrollEventArgs se)
+        /// <summary>The page in the middle of the window becomes the current one.</summary>
+        private void UpdateCurrentIndex()
         {
-            base.OnScroll(se);
             int i = PointInPage(new Point(ClientSize.Width / 2, ClientSize.Height / 2));
             if (i >= 0)
                 CurrentIndex = i;
+        }
+
+        protected override void OnScroll(ScrollEventArgs se)
+        {
+            base.OnScroll(se);
+            UpdateCurrentIndex();
+        }
+
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            UpdateCurrentIndex();
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -174,6 +185,7 @@ namespace Patagames.Pdf.Net.Controls.WinForms
                 return;
             AutoScrollPosition = new Point(-AutoScrollPosition.X - (e.X - panStart.X), -AutoScrollPosition.Y - (e.Y - panStart.Y));
             panStart = e.Location;
+            UpdateCurrentIndex();
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -99,7 +99,7 @@ namespace TradeWright.UI.Forms
         {
             TabPage page = TabPages[e.Index];
             Rectangle r = e.Bounds;
-            e.Graphics.FillRectangle(SystemBrushes.Control, r);
+            e.Graphics.FillRectangle(e.Index == SelectedIndex ? SystemBrushes.ControlLightLight : SystemBrushes.Control, r);
             if (ImageList != null && (page.ImageIndex >= 0 || !string.IsNullOrEmpty(page.ImageKey)))
             {
                 Image image = page.ImageIndex >= 0 && page.ImageIndex < ImageList.Images.Count ? ImageList.Images[page.ImageIndex] : ImageList.Images[page.ImageKey];
