@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 
-namespace Evterix
+namespace Magellano
 {
 	public static class Logger
 	{

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace zentaVio
+{
+    /// <summary>
+    /// Shared types, units, texts and helpers of the selection programs. Split by purpose:
+    /// Generic.Units.cs, Generic.Text.cs, Generic.Calc.cs, Generic.Data.cs (database access).
+    /// </summary>
+    public static partial class Generic
+    {
+        public enum eCalcWhere { None, AHU_Cooling, AHU_Heating, AxR, AxW, COOLING, CPS_HighHeating, CPS_MediumHeating, Cooling, FreeCooling, GASCOOL, GroupRec, HEATING, HR, Heating, Hidden, MediumHeating, RECOVERY, Recovery, Script, Unknown, WATERCOOL, WST, cool, cooling, heat, heating, onBoosterAge, onCoolingAge, onRecoveryAge, recovery }
+        public enum eSelectionType { None, Adding, Advanced, AerBase, AutoSearch, Browsing, ByCapacity, ByUnit, CandidateChecking, Catalog, Checked, Checking, Combinations, Commercial, Comparison, Default, Design, Easy, Editing, Evolution, FindingNear, Free, FreeCooling, FreeSelection, Freeselecting, Full, Generic, Heat_Recovery, Installation, Linear, Lineup, List, Manual, Matches, Matching, Normal, Offline, OnlyCoolingHeatingCapacity, Ordinary, Performance, Precise, Printing, Product, Product_Selection, Proposal, Quick, Quotation, QuotationTable, RatingAHRI, Reporting, Search, Searching, Select, Selecting, Selection, SelectionByCapacity, SelectionPotential, Simple, SingleUnit, SizeSearch, Sizing, SizingStandard, Speed, Standard, Unit, Unknown, Upgrade, Validation, Verification, WhatIf, none, normal_catalog }
+        public enum ePolyType { ARI360AbsorbedPower, ARI540AbsorbedPower, ARI550AbsorbedPower, AbsorbedByESP, AbsorbedCurrent, AirFlowByESP, CapacityByESP, CapsuleAbsorbed_Booster, CapsuleAbsorbed_CoolingBooster, CapsuleAbsorbed_CoolingRecovery, CapsuleAbsorbed_Recovery, CapsuleCapacity_Booster, CapsuleCapacity_CoolingBooster, CapsuleCapacity_CoolingRecovery, CapsuleCapacity_Recovery, CompleteHeatingAbsorbed, CompleteHeatingCapacity, CompletePartialHeatingCapacity, CondensingAbsorbed, Cooling, CoolingAbsorbed, CoolingCapacity, CoolingDcpxFanAbsorbed, CoolingEER, CoolingPsuFanAbsorbed, EvaporatingAbsorbed, EvaporatingCapacity, ExhaustAirFlow, FanAirFlow, Flow, FreeCoolingAbsorbedByESP, FreeCoolingAbsorbed_ChillerMode, FreeCoolingCapacity_AboveWaterLimit, FreeCoolingCapacity_AirMode, FreeCoolingCapacity_ChillerMode, FreeCoolingCapacity_GlycolFree, FreeCoolingCapacity_WaterMode, FreshAirFlow, HeatRecoveryCapacity, HeatRecoveryCapacityECO, HeatRecoveryCapacityHT, HeatingAbsorbed, HeatingCOP, HeatingCapacity, HeatingDcpxFanAbsorbed, HeatingPsuFanAbsorbed, HotCapacity, CondensingCapacity, PartialCoolingAbsorbed, PartialCoolingCapacity, PartialCoolingCapacityLowNoise, PartialHeatingAbsorbed, PartialHeatingCOP, PartialHeatingCapacity, PartialRecoveryCapacity, PolivalentAbsorbed_AirModeRecovery, PolivalentAbsorbed_WaterModeRecovery, PolivalentCapacity_AirModeRecovery, PolivalentCapacity_WaterModeRecovery, Pressure, RecoveryAbsorbed, RecoveryCapacity, TotalRecoveryAbsorbed, TotalRecoveryCapacity, WaterExchangerCapacity, WaterExchangerDP, WaterRecoveryBothHeads, WaterRecoverySingleHead }
+        public enum eCalcMessages { None, AbsorbedPower, AbsorbedPowerPump, AbsorbedPower_Pump, AirFlow, AirFlowRates, B_FlwWt_BelowMinimumPermittedForExchanger, B_FlwWt_BelowMinimumPermittedForPump, B_FlwWt_IsOutOfTheRangeOfExchanger, B_FlwWt_IsOutOfTheRangeOfPump, B_TooFewChts, B_TooLowDeltaT, CannotHandleLowVoltages, Capacity, CapacityPower, Cascade, CheckConditions, CheckOperatingConditions, DataLoading, DefaultNoError, DeltaT, DewAlert, EffPressure, EffPressurePump, EffectivePressure, EffectivePressure_Pump, EvaporatorTooLowOutletTemperature, ExcessiveGlycol_Pump, ExcessiveGlycol_forPump, ExchangerTooHighFlow, ExchangerTooHighFlowOutSimulatedBoundaries, ExchangerTooHighPressureDrops, ExchangerTooHighPressureDropsOutSimulatedBoundaries, ExchangerTooLowFlow, ExchangerTooLowFlowLongContact, ExchangerTooLowFlowLongContactOutSimulatedBoundaries, ExchangerTooLowFlowOutSimulatedBoundaries, FansTooHot, FlowRate_InvalidForSelectedUnit, FlowRate_overmaximum, FlowRate_underminimum, FrostAlert, Generic, InMaxBoundariesFlow, InMinBoundariesFlow, MaxAirFlow, MaxWaterFlow_Condenser, MaxWaterFlow_Evaporator, MaxWaterFlow_Pump, MinAirFlow, MinWaterFlow_Condenser, MinWaterFlow_Evaporator, MinWaterFlow_Pump, NeedFlowControl, NozzleDropsTooHigh, OutMaxBoundariesFlow, OutMinBoundariesFlow, OutOfLimits, PartLoadLowTempCondenser, PartLoadLowTemperature_Condenser, PartLoadPointOutOfEnvelope, PressureDrops, PumpDataLoading, PumpMissedMatch, ReachedMaxFeeders, RecoveryMinimumTemperature, RelativeHumidity_InvalidForSelectedUnit, RipartAcqu, RoomTempGreaterThanPrimary, RoomTempLowerThanPrimary, RoomTemperatureGreaterThanPrimary, RoomTemperatureLowerThanPrimary, SoundPower, Temperature_InvalidForSelectedUnit, TooLessGlycol, TooLowInletTemp_Recovery, UsingMaxAllowedFeeder, WarmLab_CoolingMode, WaterFlow, WaterFlowOrTemperature, WaterFlowOutOfRange, WaterFlowTooHigh, WaterPressureDropTooHigh, calcMethodNotRespected, coolingExchangerMaxWater, coolingExchangerMinWater, cooling_outOfAHRIBoundaries, dataLoading, dataLoadingPump, evaporatorAirflowIncompatible, frostAlert, generic_outOfAHRIBoundaries, heatingExchangerMaxFlow, heatingExchangerMaxWater, heatingExchangerMinFlow, heatingExchangerMinWater, heating_outOfAHRIBoundaries, maxAirFlow, maxWatFlow, maxWatFlowPump, maxWatFlowRecovery, maxWatFlow_Condenser, maxWatFlow_Evaporator, minAirFlow, minWatFlow, minWatFlowPump, minWatFlowRecovery, minWatFlow_Condenser, minWatFlow_Evaporator, missingMatchPump, outOfAHRIBoundaries, rangeOut, reachedMaxFeeders, tooLessGlycol, usingMaxAllowedFeeder }
+        public enum eCalculationMode { None, AHRI365, CJARM, CalcNominal, Checking, Classic, DataDegradation, ESEER, Electronic, Extended, Fast, FastCalculation, FullLoad, JustWorkingModes, NoCalculation, NoLoad, NoPartLoad, Nominal, NominalOnly, Normal, ONLY_POWERSELECTION, OnlyFullLoad, OnlySelection, PartLoadOff, PartLoad_Disabled, PerformanceCalculator, QuickMode, QuickSelection, Simple, Simplified, SkipAllCalculations, Speed, Standard, StandardCalc, StandardOnly }
+        public enum eCalcMode { None, Calculation, Complete, DataOnly, EUROVENT, Eurovent, Fast, Nominal, Normal, OnlyNominal, OnlyOperatingPoint, OnlySelectionData, OperatingPoint, Standard, TopDown, none }
+        public enum MeasureSystems { International, Imperial, UserDefined, NotSet, ALDENEX_SYSTEM, Aemec, Aldenex, AldenexSystem, AldenexUnit, Custom, EngUS, IMPERIAL, INTERNATIONAL, IP, ISU, ImperialMixed, Internationa, International2, Load, MIPE, MKS, Met_Imp, Metric, Mixed, Personalized, Predefined, RUS, S, SI, SI_EU, SI_MIXED, US, USER_SYSTEM, User, UserStd, Users, imperial, international, international_ITpreview2015, myCompanySystem }
+        public enum ResourceManagers { AldenexClimaticData, AldenexGeneralData, Bookmarks, CALCULUS, CONFIGURATOR, CatalogData, Cloud, Common, Configurator, DefaultIT, Envelope, ExtendedResXRM, FanCoil, Form, GeneralData, Help, Home, LOCAL, Language, LocMag, LocMain, LocSel, LocSys, LocTools, Local, Localization, MagSettings, Magellano, MagellanoGlobalResources, Main, Messages, Options, Page, Point, Report_Offer, Selection, SelectionWiz, Side, System, TITLES, TOOLS, Text, Tip, Tools, UI, UM, UserInterface, VARIE4, ValnoLio, accessory_manager, calc_details, calc_form, chiller_manager, common_manager, config, configurator, constant, explainerTxt, fc_manager, generic_template, infotexts, keywords, location, magellano, magellano_desc, main, messages, prw_manager, resm_p_generic_4, selection, valnoLio, zentaVio }
+        public enum IndexNumbers { none, China, EGR, Euro, FOREIGN, I01, ITA, ITALY, Italia, ItalianList, Italy, NONE, PriceList, dollar, euro }
+        public enum ImageSource { CERTIFICATION, Certification, Certifications, DWG, Drawing, DrawingPath, Logos, MarkString, Model, PRODUCT, UnitPicture, wmf }
+        public enum eStandardRegulation { EN14511 }
+        public enum ePlumbingRegulation { NoPump, WithHigherPump, WithLowerPump }
+        public enum eSelectionMode { Standard, Manual, Nominal, Rough }
+        public enum eMinMaxValues { T_AIN, T_HLWT, T_LWTOUT }
+        public enum eESEER { Eurovent }
+        public enum eKcoefficient { Cooling }
+        public enum eCapacity { Standard }
+        public enum eCalculationModes { JustSelect, OnlyNominal, PerformanceVerification, SkipPartialLoads }
+        public enum eWorkingMode { OnlyMainDS }
+        public enum eUserMode { Selection }
+        public enum eUnitMode { Normal }
+        public enum eSelectionPerformed { OnlyChosenUnit }
+        public enum eSelectionCalculation { Design }
+        public enum ePLVspeedMode { QuickAHRI }
+        public enum eCoreCalcMethods { SimpleCalc }
+        public enum eCalcMethod { CalculationOnly }
+        public enum eAhriCalcMode { None }
+
+        /// <summary>A message of a calculation: what went wrong (or is worth a warning) and where.</summary>
+        [Serializable]
+        public class CalculationMessage
+        {
+            public eCalcWhere where;
+            public eCalcMessages message;
+            public bool Clearable = true;
+            public bool IsWarning;
+            public string AdditionalInfo;
+
+            public override bool Equals(object obj) => obj is CalculationMessage m && m.where == where && m.message == message && m.IsWarning == IsWarning && m.AdditionalInfo == AdditionalInfo;
+            public override int GetHashCode() => ((int)where * 397) ^ (int)message ^ (AdditionalInfo ?? "").GetHashCode();
+        }
+
+        /// <summary>A diagram read from the data (wLetturaCurva): its head and its curves.</summary>
+        public class ISDIAGRAMS
+        {
+            public HEAD Head = new HEAD();
+            public CURV Curv = new CURV();
+
+            public class HEAD { public double Pmax, Pmin, pmaxe, pmine; }
+            public class CURV
+            {
+                public double[,,] C = new double[0, 0, 0];
+                public double[] P = new double[0], XMax = new double[0], XMin = new double[0], YMax = new double[0], YMin = new double[0],
+                    XMaxE = new double[0], XMinE = new double[0], YMaxE = new double[0], YMinE = new double[0];
+            }
+        }
+    }
+}
