@@ -9,9 +9,9 @@ namespace zentaVio
         public static MySession Current { get; } = new MySession();
 
         /// <summary>The measure system of the program's screens and documents.</summary>
-        //U public Generic.MeasureSystem AppSystem = new Generic.MeasureSystem();
+        public Generic.MeasureSystem AppSystem = new Generic.MeasureSystem();
         /// <summary>The measure system the user customizes (Options).</summary>
-        //U public Generic.MeasureSystem UserSystem = new Generic.MeasureSystem();
+        public Generic.MeasureSystem UserSystem = new Generic.MeasureSystem();
         public SessionUser User = new SessionUser();
         public Generic.LanguageObject oLang = new Generic.LanguageObject();
 
