@@ -8,14 +8,11 @@ using System.Windows.Forms;
 
 using valnoLio.Service;
 
-using Aldenex.ChillerSelector.Exceptions;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
-using Aldenex.Extends;
-using UtilsExtension;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
 
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 
 
 

@@ -8,9 +8,7 @@ using System.Xml.Serialization;
 
 using System.Drawing;
 using System.Drawing.Imaging;
-using Aldenex.Structures;
 
-using Utilities = Aldenex.Structures.Utilities;
 using Aldenex.Configurator;
 
 namespace Aldenex.ChillerSelector

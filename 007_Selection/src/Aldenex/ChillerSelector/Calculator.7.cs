@@ -1,14 +1,7 @@
-using zentaVio.Generic;
-using zentaVio.Length;
-using zentaVio.Mass;
-using zentaVio.Speed;
-using zentaVio.Specific;
-using zentaVio.Volume;
-using zentaVio.VolumeFlow;
+using static zentaVio.Generic;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using Aldenex.Databases;
 using System.Windows.Forms;
 
 namespace Aldenex.ChillerSelector
@@ -32,6 +25,7 @@ namespace Aldenex.ChillerSelector
 			}
 		}
 
+#if false // older copy of AirToWaterResults: Calculator.6.cs holds the one callers use
 		public class AirToWaterResults
         {
             public class Data
@@ -120,5 +114,6 @@ namespace Aldenex.ChillerSelector
             }
 
         }
+#endif
     }
 }

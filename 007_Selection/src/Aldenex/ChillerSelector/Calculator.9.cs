@@ -1,5 +1,4 @@
 using Aldenex.Configurator;
-using zentaVio.Properties;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -9,7 +8,6 @@ using System.Data;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.EnergyData;
 using System.Linq;
-using static zentaVio.UnitsHeatExchangers.WARM.WarmExchanger;
 
 namespace Aldenex.ChillerSelector
 {

@@ -1,8 +1,6 @@
 using Aldenex.RalvaNo;
 using Aldenex.Configurator;
 using Aldenex.Configurator.Definitions;
-using Aldenex.Databases;
-using Aldenex.UnitsConversion;
 using Aldenex.Utilities;
 using Newtonsoft.Json;
 using System;
@@ -12,7 +10,7 @@ namespace Aldenex.ChillerSelector
 {
     public static partial class Calculator
     {
-        public class WaterToWaterResults
+        public partial class WaterToWaterResults
         {
             public class Data
             {

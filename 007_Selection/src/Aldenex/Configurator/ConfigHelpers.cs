@@ -578,7 +578,7 @@ namespace Aldenex.Configurator
         /// Strips the ".UE" and ".NA" suffixes so twin units share accessory definitions. Null or
         /// blank input gives "".
         /// </summary>
-        public static string RemoveTwinSuffix(string UnitCode)
+        public static string RemoveTwinSuffix(this string UnitCode)
         {
             // Check if the input string is null or consists only of white-space characters
             if (string.IsNullOrWhiteSpace(UnitCode)) return string.Empty;
