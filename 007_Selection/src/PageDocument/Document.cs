@@ -1,4 +1,4 @@
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -320,6 +320,8 @@ namespace PageDocument
         public enum TextFormat { Normal, Bold, Italic, LowerCase, UpperCase, Capitalize, NoWrap }
        
         public enum ColumnData { ColumnName, Width, Class, Alignment, Format, CellValue}
+
+        public enum TableRadioButtonState { Checked, UnChecked }
 
 
         public class Borders
@@ -704,6 +706,11 @@ namespace PageDocument
                 get { return _showAxisYTitle; }
                 set { _showAxisYTitle = value; }
             }
+
+            /// <summary>
+            /// Outputs that cannot draw the chart live (RTF) add a table of its values below it.
+            /// </summary>
+            public bool AppendValuesTable { get; set; }
 
             public float AxisFontSize
             {
@@ -2493,6 +2500,11 @@ namespace PageDocument
             public int IndexOf(TableRow row)
             {
                 return List.IndexOf(row);
+            }
+
+            public new IEnumerator<TableRow> GetEnumerator()
+            {
+                return List.Cast<TableRow>().GetEnumerator();
             }
 
             /// <summary>

@@ -375,7 +375,7 @@ namespace PageDocument.Renderers
             if (string.IsNullOrEmpty(formattedText.Text) || this.worksheet == null) { this.ParseSection(new PageDocument.Document.Section("Section " + (this.renderer.Workbook.Worksheets.Count + 1).ToString())); }
 			// None and NoWrap are written without merging or styling. All other formats merge
 			// across usableColumns + 1 columns and wrap.
-			if (formattedText.Format == PageDocument.Document.TextFormat.None || formattedText.Format == PageDocument.Document.TextFormat.NoWrap)
+			if (formattedText.Format == PageDocument.Document.TextFormat.Normal || formattedText.Format == PageDocument.Document.TextFormat.NoWrap)
 			{
 				this.worksheet.Cells[this.rowIndex, this.columnIndex].Value		= formattedText.Text;
 			}

@@ -1417,6 +1417,25 @@ namespace PageDocument.Renderers
         /// <summary>
         /// CSS Style for margin in em.
         /// </summary>
+        /// <summary>
+        /// The image as a PNG data URI, or an empty string when it cannot be saved.
+        /// </summary>
+        private string GetImageBase64(System.Drawing.Image image)
+        {
+            try
+            {
+                using (var memory = new MemoryStream())
+                {
+                    image.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+                    return "data:image/png;base64," + Convert.ToBase64String(memory.ToArray());
+                }
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
+
         private string FormatStyleMargin(System.Windows.Forms.Padding margin)
         {
             // Padding values are in tenths of an em, so Left 12 gives 1.2em. The invariant culture

@@ -1,13 +1,13 @@
 using HtmlAgilityPack;
 using zentaVio;
-using zentaVio.Controls;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.Filters;
-using PdfSharp.Pdf.IO;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.Filters;
+using PdfSharpCore.Pdf.IO;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -18,16 +18,16 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using SolvoZa.Rtf;
-using Color = MigraDoc.DocumentObjectModel.Color;
-using Column = MigraDoc.DocumentObjectModel.Tables.Column;
-using Font = MigraDoc.DocumentObjectModel.Font;
+using Color = MigraDocCore.DocumentObjectModel.Color;
+using Column = MigraDocCore.DocumentObjectModel.Tables.Column;
+using Font = MigraDocCore.DocumentObjectModel.Font;
 using Image = System.Drawing.Image;
-using PageSetup = MigraDoc.DocumentObjectModel.PageSetup;
-using Row = MigraDoc.DocumentObjectModel.Tables.Row;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Style = MigraDoc.DocumentObjectModel.Style;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
+using PageSetup = MigraDocCore.DocumentObjectModel.PageSetup;
+using Row = MigraDocCore.DocumentObjectModel.Tables.Row;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Style = MigraDocCore.DocumentObjectModel.Style;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
 
 namespace PageDocument.Renderers;
 
@@ -63,6 +63,8 @@ public class PdfRenderer
 
         DefaultFontSize = 10;
         _fontSize = DefaultFontSize;
+
+        ImageSource.ImageSourceImpl ??= new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
 
         DefineAvailablePageWidth();
     }
@@ -156,16 +158,24 @@ public class PdfRenderer
     }
 
     /// <summary>
-    /// RTF output goes through the same conversion as PDF. The temp folder is given to the RTF
-    /// renderer as its working directory for images.
+    /// RTF output goes through the project's own RTF renderer, with this renderer's page setup,
+    /// header, footer and font size.
     /// </summary>
     public void RenderRTF(Document page, string filePath)
     {
-        var renderer = new MigraDoc.RtfRendering.RtfDocumentRenderer();
+        var renderer = new RtfRenderer
+        {
+            PaperSize = PaperSize,
+            PaperMargins = PaperMargins,
+            Header = Header,
+            Footer = Footer,
+            DefaultFontSize = DefaultFontSize,
+            ShowDate = ShowDate,
+            ShowPageNumbers = ShowPageNumbers,
+            ShowHeaderAndFooter = ShowHeaderAndFooter
+        };
 
-        ConvertDocument(page);
-
-        renderer.Render(document, filePath, Path.GetTempPath());
+        renderer.Render(page, filePath);
     }
 
     /// <summary>
@@ -246,7 +256,7 @@ public class PdfRenderer
             return;
         }
 
-        document = new MigraDoc.DocumentObjectModel.Document();
+        document = new MigraDocCore.DocumentObjectModel.Document();
 
         document.Info.Title = Title;
         document.Info.Subject = Comments ?? string.Empty;
@@ -634,7 +644,7 @@ public class PdfRenderer
             }
 
             // NoWrap has no effect in this output and is rendered like Regular.
-            if ((paragraph.Format == Document.TextFormat.Regular) || (paragraph.Format == Document.TextFormat.NoWrap))
+            if ((paragraph.Format == Document.TextFormat.Normal) || (paragraph.Format == Document.TextFormat.NoWrap))
             {
                 ParseLinksAndTags(text, docPrg, null, TextFormat.NotBold);
             }
@@ -998,7 +1008,7 @@ public class PdfRenderer
                 // IndexOf counts hidden rows too, so the index refers to the full source list.
                 if (table.Rows.IndexOf(tableRow) == fixedSelectedIndex)
                 {
-                    row[columnIndex].Shading.Color = Color.FromRgb(223, 240, 216);
+                    row[columnIndex].Shading.Color = new Color(223, 240, 216);
                 }
 
                 switch (table.Columns[i].VerticalAlign)
@@ -1806,11 +1816,11 @@ public class PdfRenderer
     }
 
     /// <summary>
-    /// Writes the image to a uniquely named temp file, keeping its format, and returns the path,
-    /// because MigraDoc loads images from files. A format not listed gives an empty path. A null
-    /// image gives null. The files are not deleted.
+    /// Writes the image to a uniquely named temp file, keeping its format, and returns it as
+    /// MigraDoc's image source, because MigraDoc loads images from files. A format not listed
+    /// gives null, as does a null image. The files are not deleted.
     /// </summary>
-    private string SaveImage(Image image)
+    private ImageSource.IImageSource SaveImage(Image image)
     {
         string file = Path.GetTempPath() + Guid.NewGuid().ToString();
 
@@ -1852,20 +1862,20 @@ public class PdfRenderer
         }
         else
         {
-            file = string.Empty; // format not handled
+            return null; // format not handled
         }
 
-        return file;
+        return ImageSource.FromFile(file);
     }
 
     private Color TranslateColor(System.Drawing.Color color)
     {
-        return Color.FromArgb(color.A, color.R, color.G, color.B);
+        return new Color(color.A, color.R, color.G, color.B);
     }
     #endregion
 
     #region private fields
-    private MigraDoc.DocumentObjectModel.Document document;
+    private MigraDocCore.DocumentObjectModel.Document document;
     private int _availableWidth;
     private float _fontSize;
 

@@ -382,7 +382,7 @@ namespace PageDocument.Renderers
 
             // NoFormat and NoWrap append plain text with no font size, so the paragraph's own
             // formatting applies.
-            if (formattedText.Format == Document.TextFormat.NoFormat || formattedText.Format == Document.TextFormat.NoWrap)
+            if (formattedText.Format == Document.TextFormat.Normal || formattedText.Format == Document.TextFormat.NoWrap)
             {
                 paragraph.AppendText(formattedText.Text);
                 return;
@@ -531,7 +531,7 @@ namespace PageDocument.Renderers
                             ((RtfFormattedParagraph)rtfParagraph).Formatting.FirstLineIndent = TwipConverter.ToTwip(-2.5f, MetricUnit.Millimeter);
                         }
                     }
-                    if (paragraph.Format == Document.TextFormat.NoFormat || paragraph.Format == Document.TextFormat.NoWrap)
+                    if (paragraph.Format == Document.TextFormat.Normal || paragraph.Format == Document.TextFormat.NoWrap)
                     {
                         rtfParagraph.AppendText(itemText);
                     }
