@@ -144,6 +144,22 @@ namespace zentaVio
         }
 
         /// <summary>
+        /// Converts points of temperatures: x and y are "air" or "water" temperatures (else left as they are), from the
+        /// data's units to system, or back from system to the data's units (toAldenex).
+        /// </summary>
+        public static System.Drawing.PointF[] convertArray(System.Drawing.PointF[] points, string xConverter, string yConverter, MeasureSystem system, bool toAldenex = false)
+        {
+            Func<double, string, double> convert = (v, what) =>
+            {
+                if (what != "air" && what != "water") return v;
+                Unit.Temperature unit = what == "air" ? system.AirTemperature : system.WaterTemperature;
+                Unit.Temperature data = what == "air" ? AldenexSystem.AirTemperature : AldenexSystem.WaterTemperature;
+                return toAldenex ? ConvertTo(v, unit, data).FullValue : ConvertTo(v, data, unit).FullValue;
+            };
+            return points.Select(p => new System.Drawing.PointF((float)convert(p.X, xConverter), (float)convert(p.Y, yConverter))).ToArray();
+        }
+
+        /// <summary>
         /// Makes the unit tables, with the unit names in language (null: the application's language).
         /// The names are read once, so the first call settles them.
         /// </summary>

@@ -52,6 +52,30 @@ namespace zentaVio
             public override int GetHashCode() => ((int)where * 397) ^ (int)message ^ (AdditionalInfo ?? "").GetHashCode();
         }
 
+        /// <summary>A series of a report chart: its values (xValue numbers or texts, yValue numbers) and its look.</summary>
+        [Serializable]
+        public class ChartSerie
+        {
+            public string Name, Legend;
+            public Array xValue, yValue;
+            public PageDocument.Charting.SeriesChartType ChartType;
+            public System.Drawing.Color Color, BorderColor;
+            public PageDocument.Charting.DashStyleType BorderStyle;
+            public int BorderWidth = 1, MarkerSize = 5;
+            public PageDocument.Charting.MarkerStyle MarkerStyle, FixedMarkerStyle;
+            /// <summary>The point drawn with FixedMarkerStyle; negative: none.</summary>
+            public int FixedMarkerAt = -1;
+            public bool ShowToolTip = true, DisableLegendBehavior, FillLines;
+
+            public Type XValueType => xValue?.GetType().GetElementType();
+
+            public System.Drawing.PointF[] xyValues
+            {
+                get => Enumerable.Range(0, Math.Min(xValue?.Length ?? 0, yValue?.Length ?? 0)).Select(i => new System.Drawing.PointF(Convert.ToSingle(xValue.GetValue(i)), Convert.ToSingle(yValue.GetValue(i)))).ToArray();
+                set { xValue = value.Select(p => (double)p.X).ToArray(); yValue = value.Select(p => (double)p.Y).ToArray(); }
+            }
+        }
+
         /// <summary>A diagram read from the data (wLetturaCurva): its head and its curves.</summary>
         public class ISDIAGRAMS
         {
