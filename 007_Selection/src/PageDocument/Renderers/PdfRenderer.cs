@@ -193,7 +193,7 @@ public class PdfRenderer
         try
         {
             var doc = PdfReader.Open(filePath, PdfDocumentOpenMode.ReadOnly);
-            return Filtering.FlateDecode.DecodeToString(Convert.FromBase64String(((PdfString)((PdfDictionary)doc.Info).Elements["/mData"]).Value));
+            return Filtering.FlateDecode.DecodeToString(Convert.FromBase64String(((PdfString)((PdfDictionary)doc.Info).Elements["/mData"]).Value), new FilterParms(null));
         }
         catch
         {
