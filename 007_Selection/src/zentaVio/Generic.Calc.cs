@@ -8,6 +8,9 @@ namespace zentaVio
         /// <summary>Relative humidity of the air of the heating rating points (EN 14511: 7 °C dry bulb, 6 °C wet bulb).</summary>
         const double HEATING_AIR_RH = 87;
 
+        /// <summary>The AHRI standard the part loads (IPLV) of 50 Hz units follow: 551/591, the SI one, unless set otherwise.</summary>
+        public static FloatingDot.Certifications AHRI_RULE_FOR_50HZ = FloatingDot.Certifications.AHRI_551;
+
         /// <summary>The wet-bulb temperature of heating air at the given dry-bulb temperature.</summary>
         public static double CalculateWetAirTemperature(double dryBulb) => new Aldenex.Utilities.RelativeHumidityCalculator().CalculateTemperatureWB(dryBulb, HEATING_AIR_RH);
 

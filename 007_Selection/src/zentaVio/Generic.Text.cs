@@ -62,61 +62,61 @@ namespace zentaVio
         #endregion
 
         #region texts
-        static readonly Dictionary<ResourceManagers, ResourceManager> managers = new Dictionary<ResourceManagers, ResourceManager>();
+        static readonly Dictionary<ResourceManagers, ResourceManager> ownResources = new Dictionary<ResourceManagers, ResourceManager>();
 
         /// <summary>
         /// The text of key in the given resources, in language (null: the resource manager's own culture).
-        /// Null when the resources have no such key.
+        /// The resources are valnoLio's class that holds the keys read under that name; a key it lacks is looked for
+        /// in the resources of that name of the program (entry assembly) or of this assembly. Null when none has it.
         /// </summary>
         public static string GetLocalizedString(ResourceManagers resource, string key, string language = null)
         {
             if (string.IsNullOrEmpty(key)) return null;
-            ResourceManager rm = GetResourceManager(resource);
-            if (rm == null) return null;
-            try
-            {
-                return rm.GetString(key, string.IsNullOrEmpty(language) ? null : CultureInfo.GetCultureInfo(language));
-            }
-            catch (MissingManifestResourceException) { return null; }
-            catch (CultureNotFoundException) { return rm.GetString(key); }
+            CultureInfo culture = null;
+            try { if (!string.IsNullOrEmpty(language)) culture = CultureInfo.GetCultureInfo(language); }
+            catch (CultureNotFoundException) { }
+            return ValnoLioResources(resource)?.GetString(key, culture) ?? OwnResources(resource)?.GetString(key, culture);
         }
 
-        /// <summary>
-        /// The resource manager of a ResourceManagers value: valnoLio's resource classes, else the
-        /// resources of that name in the program (entry assembly) or in this assembly.
-        /// </summary>
-        static ResourceManager GetResourceManager(ResourceManagers resource)
-        {
-            lock (managers)
-            {
-                if (managers.TryGetValue(resource, out ResourceManager rm)) return rm;
-                string name = ValnoLioResources(resource) ?? resource.ToString();
-                var assemblies = new List<Assembly>();
-                try { assemblies.Add(Assembly.Load("valnoLio")); } catch (Exception) { }
-                if (Assembly.GetEntryAssembly() != null) assemblies.Add(Assembly.GetEntryAssembly());
-                assemblies.Add(typeof(Generic).Assembly);
-                foreach (Assembly asm in assemblies)
-                {
-                    string res = asm.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("." + name + ".resources", StringComparison.OrdinalIgnoreCase) || n.Equals(name + ".resources", StringComparison.OrdinalIgnoreCase));
-                    if (res != null) { rm = new ResourceManager(res.Substring(0, res.Length - ".resources".Length), asm); break; }
-                }
-                managers[resource] = rm;
-                return rm;
-            }
-        }
-
-        /// <summary>The valnoLio resource class that stands for a ResourceManagers value, or null.</summary>
-        static string ValnoLioResources(ResourceManagers resource)
+        /// <summary>The valnoLio resource class whose keys are read under a ResourceManagers name.</summary>
+        static ResourceManager ValnoLioResources(ResourceManagers resource)
         {
             switch (resource)
             {
-                case ResourceManagers.Selection: case ResourceManagers.selection: case ResourceManagers.LocSel: return "Selection";
-                case ResourceManagers.GeneralData: case ResourceManagers.AldenexGeneralData: return "GeneralData";
-                case ResourceManagers.LocMain: case ResourceManagers.ValnoLio: case ResourceManagers.valnoLio: return "LocMain";
-                case ResourceManagers.Configurator: case ResourceManagers.configurator: case ResourceManagers.CONFIGURATOR: return "Configurator";
-                case ResourceManagers.FanCoil: return "RalvaNo";
+                case ResourceManagers.Cloud: case ResourceManagers.common_manager: case ResourceManagers.DefaultIT: case ResourceManagers.Envelope:
+                case ResourceManagers.explainerTxt: case ResourceManagers.ExtendedResXRM: case ResourceManagers.generic_template: case ResourceManagers.Help:
+                case ResourceManagers.infotexts: case ResourceManagers.keywords: case ResourceManagers.Language: case ResourceManagers.LOCAL:
+                case ResourceManagers.Local: case ResourceManagers.Localization: case ResourceManagers.LocMag: case ResourceManagers.LocMain:
+                case ResourceManagers.LocSel: case ResourceManagers.LocTools: case ResourceManagers.magellano: case ResourceManagers.Main:
+                case ResourceManagers.main: case ResourceManagers.Messages: case ResourceManagers.UM: case ResourceManagers.ValnoLio: case ResourceManagers.zentaVio:
+                    return valnoLio.LocMain.ResourceManager;
+                case ResourceManagers.AldenexGeneralData: case ResourceManagers.calc_details: case ResourceManagers.chiller_manager: case ResourceManagers.constant:
+                case ResourceManagers.GeneralData: case ResourceManagers.Side: case ResourceManagers.Tip: case ResourceManagers.VARIE4:
+                    return valnoLio.GeneralData.ResourceManager;
+                case ResourceManagers.CONFIGURATOR: case ResourceManagers.Configurator: case ResourceManagers.configurator: case ResourceManagers.fc_manager:
+                case ResourceManagers.Form: case ResourceManagers.location: case ResourceManagers.magellano_desc: case ResourceManagers.TITLES:
+                    return valnoLio.Configurator.ResourceManager;
+                case ResourceManagers.accessory_manager:
+                    return valnoLio.RalvaNo.ResourceManager;
+                case ResourceManagers.MagSettings: case ResourceManagers.Text:
+                    return null;
             }
-            return null;
+            return valnoLio.Selection.ResourceManager;
+        }
+
+        /// <summary>The resources named as the ResourceManagers value in the program (entry assembly) or in this assembly.</summary>
+        static ResourceManager OwnResources(ResourceManagers resource)
+        {
+            lock (ownResources)
+            {
+                if (ownResources.TryGetValue(resource, out ResourceManager rm)) return rm;
+                foreach (Assembly asm in new[] { Assembly.GetEntryAssembly(), typeof(Generic).Assembly })
+                {
+                    string res = asm?.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("." + resource + ".resources", StringComparison.OrdinalIgnoreCase));
+                    if (res != null) { rm = new ResourceManager(res.Substring(0, res.Length - ".resources".Length), asm); break; }
+                }
+                return ownResources[resource] = rm;
+            }
         }
         #endregion
     }
