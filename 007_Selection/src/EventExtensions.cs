@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Resources;
 using System.Windows.Forms;
 
-using valnoLio.Service;
 
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.partLoad;

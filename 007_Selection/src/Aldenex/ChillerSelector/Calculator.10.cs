@@ -18,17 +18,9 @@ using System.Linq.Dynamic.Core;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ProgressBar;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ListView;
 using NCalc;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using PdfSharp.Pdf;
-using PdfSharp;
-using PdfSharp.Drawing;
-using MigraDoc.DocumentObjectModel.Shapes;
 using System.Data.Common;
 using System.Security.Policy;
 using System.Drawing.Drawing2D;
-using MigraDoc.RtfRendering;
 using System.Data.SqlClient;
 #pragma warning disable 0660, 0661, 0169, 0219, 8602, 8618, 8624, CS8321
 

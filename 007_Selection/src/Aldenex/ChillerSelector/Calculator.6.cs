@@ -1,14 +1,13 @@
 using Aldenex.RalvaNo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using static Aldenex.RalvaNo.Selection;
 using static zentaVio.Generic;
 
 namespace Aldenex.ChillerSelector

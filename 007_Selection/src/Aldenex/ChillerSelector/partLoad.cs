@@ -10,8 +10,8 @@ using System.Windows;
 using Aldenex.Configurator;
 using zentaVio;
 
-using static Calculator;
-using static glycolData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.glycolData;
 using static System.Convert;
 using static System.Math;
 using static zentaVio.FloatingDot;
