@@ -4,7 +4,6 @@ namespace zentaVio
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
-    using EntitySelector;
     using System.Text.RegularExpressions;
     using UnitsConversion;
     using System.Globalization;

@@ -16,7 +16,10 @@ namespace Aldenex.Configurator
             IncompatibleSize = 1,
             IncompatibleOption = 2,
             ParsingCodeError = 3,
-            Warning = 4
+            Warning = 4,
+            NOMATCH = IncompatibleSize,
+            NOREGENERATION = IncompatibleOption,
+            NOTAVAILABLE = Warning
         }
 
         public enum RatesMessageTypes : int

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Data.Common;
-using Calculator.CalcTypes;
-using Aldenex.Definitions;
 
 namespace Aldenex.RCDCSelector
 {

@@ -61,6 +61,7 @@ namespace Aldenex.RCDCSelector
             Double
         }
 
+        [Serializable]
         public class sRCDC
         {
             private string oldCommercialCode;

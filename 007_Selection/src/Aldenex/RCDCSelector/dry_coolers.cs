@@ -155,17 +155,17 @@ namespace Aldenex.RCDCSelector
                 // air inlet from 20 to 50 °C.
                 if (_unit.Fans.Diameter != 800 && _unit.Fans.Diameter != 1000)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.Generic });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.Generic });
                     return false;
                 }
                 if (_unit.Exchangers.FinsType != Calculator.FinsTypes.Painted)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.Generic });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.Generic });
                     return false;
                 }
                 if (_unit.Results.Fans.InletTemperature < 20 || _unit.Results.Fans.InletTemperature > 50)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return false;
                 }
             }
@@ -180,7 +180,7 @@ namespace Aldenex.RCDCSelector
             Common.CalculationAirFlow(ref _unit, out AirFlow, out Vel_Aria_front);
             if(!AdiabaticPanels.CheckAirflowForAdiabaticPanels(_unit.Fans.OxyVap_CustomData.FanNumber, _unit.Fans.OxyVap_CustomData.AirFlow,  AirFlow, _unit.Results.OxyVap.isOnBoard))
             {
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.MaxAirFlow});
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.MaxAirFlow});
                 return false;
             }
             alfa_alette_scambio = Common.CoeffScambioAlette(_unit.Exchangers.pipesSpacing, _unit.Exchangers.rowsSpacing, _unit.Exchangers.extDim, (int)_unit.Exchangers.FinsType, Vel_Aria_front);
@@ -289,8 +289,8 @@ namespace Aldenex.RCDCSelector
             _unit.Messages = _unit.Messages.RemoveDuplicates();
             // A zero, negative or NaN capacity is always turned into a blocking error.
             if (Capacity <= 0 || double.IsNaN(Capacity)) // JIRA #34772
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() 
-                    { message = Aldenex.zentaVio.Generic.eCalcMessages.CapacityPower, IsWarning=false });
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() 
+                    { message = zentaVio.Generic.eCalcMessages.CapacityPower, IsWarning=false });
             if (_unit.Messages.Any(o => o.IsWarning == false))
                 return false;
 
@@ -375,12 +375,12 @@ namespace Aldenex.RCDCSelector
             {
                 if (operatingDataUnit.Exchangers.FinsType != Calculator.FinsTypes.Painted)
                 {
-                    operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.Generic });
+                    operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.Generic });
                     return false;
                 }
                 if (operatingDataUnit.Results.Fans.InletTemperature < 20 || operatingDataUnit.Results.Fans.InletTemperature > 50)
                 {
-                    operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return false;
                 }
             }
@@ -428,7 +428,7 @@ namespace Aldenex.RCDCSelector
                 Sizing_Wusric = InletWaterTemperature - (installedCapacity / ((H2O_flow / 3600.0 / 1000.0) * density * thermalCap));
                 if (Sizing_Wusric < InletAirTemperature)
                 {
-                    operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.WaterFlowOrTemperature });
+                    operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.WaterFlowOrTemperature });
                     return false;
                 }
             }
@@ -439,7 +439,7 @@ namespace Aldenex.RCDCSelector
                 Sizing_Wusric = InletWaterTemperature + (installedCapacity / ((H2O_flow / 3600.0 / 1000.0) * density * thermalCap));
                 if (Sizing_Wusric > InletAirTemperature)
                 {
-                    operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.WaterFlowOrTemperature });
+                    operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.WaterFlowOrTemperature });
                     return false;
                 }
             }
@@ -447,17 +447,17 @@ namespace Aldenex.RCDCSelector
             // Implied outlet water above 62.5 °C is rejected before any catalogue data is loaded.
             if (Sizing_Wusric > 62.5)
             {
-                operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
             if (Sizing_Wusric > 62.5)
             {
-                operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
+                operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
                 return false;
             }
             else if(Sizing_Wusric > 78.5)
             {
-                operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
@@ -466,7 +466,7 @@ namespace Aldenex.RCDCSelector
             DataTable tuttiRaggruppamenti = Loaders.LoadFamilies(Calculator.FamilyTypes.DryCooler, restrictToFamily);
             if (tuttiRaggruppamenti == null || tuttiRaggruppamenti.Rows.Count == 0)
             {
-                operatingDataUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.DataLoading });
+                operatingDataUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.DataLoading });
                 return false;
             }
 
@@ -748,19 +748,19 @@ namespace Aldenex.RCDCSelector
 
             // Super users skip every operating-field check, including the glycol freeze limits and
             // the temperature ordering checks.
-            if (Aldenex.zentaVio.MySession.Current.SuperUser) 
+            if (zentaVio.MySession.Current.SuperUser) 
                 return true;
 
             // Air inlet must be within −40 to 70 °C, and water temperatures at most 95 °C.
             if (InletAirTemperature > 70 || InletAirTemperature < -40)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (InletWaterTemperature > 95 || OutletWaterTemperature > 95)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
@@ -772,7 +772,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -784,7 +784,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -796,7 +796,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -808,7 +808,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -820,7 +820,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -832,7 +832,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Ethylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -846,7 +846,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -858,7 +858,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -870,7 +870,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -882,7 +882,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -894,7 +894,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -906,7 +906,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -918,7 +918,7 @@ namespace Aldenex.RCDCSelector
                 {
                     if (glycolType == ChillerSelector.glycolData.GlycolType.Propylene)
                     {
-                        operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.TooLessGlycol });
+                        operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.TooLessGlycol });
                         return false;
                     }
                 }
@@ -930,19 +930,19 @@ namespace Aldenex.RCDCSelector
             // divide by these differences.
             if (InletAirTemperature == OutletWaterTemperature)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (InletAirTemperature == InletWaterTemperature)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (OutletWaterTemperature == InletWaterTemperature || InletWaterTemperature == OutletWaterTemperature)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
@@ -950,32 +950,32 @@ namespace Aldenex.RCDCSelector
             // may not move away from the air temperature. Either case is rejected.
             if (InletWaterTemperature > InletAirTemperature && InletAirTemperature > OutletWaterTemperature) //mancano non linearità intermedie
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (InletWaterTemperature < InletAirTemperature && InletAirTemperature < OutletWaterTemperature) //mancano non linearità intermedie
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (InletAirTemperature < InletWaterTemperature && OutletWaterTemperature > InletWaterTemperature) //mancano non linearità intermedie
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             if (InletAirTemperature > InletWaterTemperature && OutletWaterTemperature < InletWaterTemperature) //mancano non linearità intermedie
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                 return false;
             }
 
             // Air warmer than water below 0 °C only adds a frost warning. The check still passes.
             if (InletAirTemperature > InletWaterTemperature && InletWaterTemperature < 0)
             {
-                operatingUnit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.FrostAlert, IsWarning = true });
+                operatingUnit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FrostAlert, IsWarning = true });
             }
 
             return true;
@@ -1019,10 +1019,10 @@ namespace Aldenex.RCDCSelector
                 if (_unit.Results.Exchangers.Feeders > _temp)
                 {
                     _unit.Results.Exchangers.Feeders = _temp;
-                    if (_unit.Messages.Where(m => m.message == Aldenex.zentaVio.Generic.eCalcMessages.ReachedMaxFeeders).Count() == 0)
+                    if (_unit.Messages.Where(m => m.message == zentaVio.Generic.eCalcMessages.ReachedMaxFeeders).Count() == 0)
                     {
-                        _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.ReachedMaxFeeders, IsWarning = true });
-                        _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.UsingMaxAllowedFeeder, IsWarning = true });
+                        _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.ReachedMaxFeeders, IsWarning = true });
+                        _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.UsingMaxAllowedFeeder, IsWarning = true });
                     }
                 }
             }
@@ -1115,9 +1115,9 @@ namespace Aldenex.RCDCSelector
                 if (delta_Tin <= 0 || delta_Tout <= 0)
                 {
                     //siamo in zona di sottoraffreddamento
-                    if (!(Aldenex.zentaVio.MySession.Current.SuperUser))
+                    if (!(zentaVio.MySession.Current.SuperUser))
                     {
-                        _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.AirFlow });
+                        _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.AirFlow });
                         return;
                     }
                 } 
@@ -1170,21 +1170,21 @@ namespace Aldenex.RCDCSelector
 
             #region "Factor Check"
             // Hitting the step cap is only a warning, so the last iterate is still reported.
-            if (step >= 30000 && !(Aldenex.zentaVio.MySession.Current.SuperUser))
+            if (step >= 30000 && !(zentaVio.MySession.Current.SuperUser))
             {
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.CheckConditions, IsWarning = true });
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.CheckConditions, IsWarning = true });
             }
 
             OutletAirTemperature = System.Math.Round(Wout, 2);
             if (Wout > 62.5)
             {
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
             }
             else if (Wout > 78.5)  //la temperatura dell'aria uscita può essere collegata alla potenza minima del motore
             {
-                if (!(Aldenex.zentaVio.MySession.Current.SuperUser))
+                if (!(zentaVio.MySession.Current.SuperUser))
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits});
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits});
                     return;
                 }
             }
@@ -1248,8 +1248,8 @@ namespace Aldenex.RCDCSelector
                 if (_unit.Results.Exchangers.Feeders > _temp)
                 {
                     _unit.Results.Exchangers.Feeders = _temp;
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.ReachedMaxFeeders, IsWarning = true });
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.UsingMaxAllowedFeeder, IsWarning = true });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.ReachedMaxFeeders, IsWarning = true });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.UsingMaxAllowedFeeder, IsWarning = true });
                 }
             }
 
@@ -1380,7 +1380,7 @@ namespace Aldenex.RCDCSelector
                     else
                     {
                         // The same condition in heating mode stops with an AirFlow error.
-                        _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.AirFlow });
+                        _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.AirFlow });
                         return;
                     }
                 } 
@@ -1424,8 +1424,8 @@ namespace Aldenex.RCDCSelector
 
             #endregion
 
-            if (step > 50000 && !(Aldenex.zentaVio.MySession.Current.SuperUser))
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.CheckConditions, IsWarning = true });
+            if (step > 50000 && !(zentaVio.MySession.Current.SuperUser))
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.CheckConditions, IsWarning = true });
 
             OutletWaterTemperature = Math.Round(Wout, 2);
 
@@ -1436,32 +1436,32 @@ namespace Aldenex.RCDCSelector
             {
                 if (Wout < 0 && _unit.Results.Exchangers.Glycol == 0)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -3.6 && _unit.Results.Exchangers.Glycol == 10)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -6.1 && _unit.Results.Exchangers.Glycol == 15)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -8.9 && _unit.Results.Exchangers.Glycol == 20)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -12.1 && _unit.Results.Exchangers.Glycol == 25)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -15 && _unit.Results.Exchangers.Glycol > 26) // Maggiore di 26
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
             }
@@ -1469,37 +1469,37 @@ namespace Aldenex.RCDCSelector
             {
                 if (Wout < 0 && _unit.Results.Exchangers.Glycol == 0)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -3.4 && _unit.Results.Exchangers.Glycol == 10)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -5.3 && _unit.Results.Exchangers.Glycol == 15)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -7.4 && _unit.Results.Exchangers.Glycol == 20)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -10 && _unit.Results.Exchangers.Glycol == 25)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -13.1 && _unit.Results.Exchangers.Glycol == 30)
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
                 if (Wout < -15 && _unit.Results.Exchangers.Glycol > 31)     // Maggiore di 31
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits });
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits });
                     return;
                 }
             }
@@ -1508,13 +1508,13 @@ namespace Aldenex.RCDCSelector
             OutletAirTemperature = System.Math.Round(t_aria_step2, 2);
             if (t_aria_step2 > 62.5)
             {
-                _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
+                _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
             }
             else if (t_aria_step2 > 78.5)
             {
-                if (!(Aldenex.zentaVio.MySession.Current.SuperUser))
+                if (!(zentaVio.MySession.Current.SuperUser))
                 {
-                    _unit.Messages.Add(new Aldenex.zentaVio.Generic.CalculationMessage() { message = Aldenex.zentaVio.Generic.eCalcMessages.OutOfLimits});
+                    _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.OutOfLimits});
                     return;
                 }
             }

@@ -1,8 +1,6 @@
-using Calculator;
-using EntitySelector;
-using magDataLoader;
+using static Aldenex.RCDCSelector.Calculator;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using Selection.remote_condenser;
 using System;
 using System.Collections.Generic;
