@@ -10,6 +10,7 @@ namespace Aldenex.RalvaNo
     public enum AttributeResult
     {
         NotDefined = 0,
+        Default = NotDefined,
 
         Good = 1,
 

@@ -46,10 +46,10 @@ namespace zentaVio
             public eCalcMessages message;
             public bool Clearable = true;
             public bool IsWarning;
-            public string AdditionalInfo;
+            public string[] AdditionalInfo;
 
-            public override bool Equals(object obj) => obj is CalculationMessage m && m.where == where && m.message == message && m.IsWarning == IsWarning && m.AdditionalInfo == AdditionalInfo;
-            public override int GetHashCode() => ((int)where * 397) ^ (int)message ^ (AdditionalInfo ?? "").GetHashCode();
+            public override bool Equals(object obj) => obj is CalculationMessage m && m.where == where && m.message == message && m.IsWarning == IsWarning && (m.AdditionalInfo ?? new string[0]).SequenceEqual(AdditionalInfo ?? new string[0]);
+            public override int GetHashCode() => ((int)where * 397) ^ (int)message ^ string.Join("|", AdditionalInfo ?? new string[0]).GetHashCode();
         }
 
         /// <summary>A series of a report chart: its values (xValue numbers or texts, yValue numbers) and its look.</summary>

@@ -105,6 +105,10 @@ namespace Aldenex.ChillerSelector
             WaterToWater = 2,
         }
 
+        /// <summary>What a unit's exchanger serves (the IsCondenser column of Exchangers).</summary>
+        public enum ExchangerTypes { Cooling, Heating, Desuperheater, FreeCooling }
+        public enum SectionType { Water = ExchangerTypes.Cooling, Recovery = ExchangerTypes.Desuperheater, FreeCooling = ExchangerTypes.FreeCooling }
+
         public enum ExchangersAs
         {
             Evaporator = 0,

@@ -563,7 +563,7 @@ namespace Aldenex.ChillerSelector
 			/// These flags default to no restrictions. Each one has to be set explicitly to narrow
 			/// what the unit allows.
 			/// </summary>
-			public NotAllowedOperatingModes NotAllowedOperatingMode = NotAllowedOperatingModes.none;
+			public NotAllowedOperatingModes NotAllowedOperatingMode = NotAllowedOperatingModes.None;
             public bool IsGasReversible = false;
             public bool IsDucted = false;
 			public bool HasAirStaticPressure = false;

@@ -526,7 +526,7 @@ namespace Aldenex.ChillerSelector
                 if (recoveryCode != "°" && gData.RecoveryExchanger.Content == 0) gData.Weight_working = 0;
                 // A zero content counts as unknown only when an exchanger type other than the
                 // default is set. With the default type it simply adds nothing.
-                if (gData.WaterExchanger.Content == 0 && gData.WaterExchanger.Type != default(MachineHeatExchanger.MachineHeatExchangerType))
+                if (gData.WaterExchanger.Content == 0 && gData.WaterExchanger.Type != default(WaterExchangerType.ExchangerType))
                     gData.Weight_working = 0;
             }
 
@@ -649,9 +649,9 @@ namespace Aldenex.ChillerSelector
                 if (recoveryCode != "°" && gData.RecoveryExchanger.Content == 0) gData.Weight_working = 0;
                 // The inner and outer exchangers are each checked on their own, and either one can
                 // zero the working weight.
-                if (gData.InnerExchanger.Content == 0 && gData.InnerExchanger.Type != default(MachineHeatExchanger.MachineHeatExchangerType))
+                if (gData.InnerExchanger.Content == 0 && gData.InnerExchanger.Type != default(WaterExchangerType.ExchangerType))
                     gData.Weight_working = 0;
-                if (gData.OuterExchanger.Content == 0 && gData.OuterExchanger.Type != default(MachineHeatExchanger.MachineHeatExchangerType))
+                if (gData.OuterExchanger.Content == 0 && gData.OuterExchanger.Type != default(WaterExchangerType.ExchangerType))
                     gData.Weight_working = 0;
             }
 

@@ -1022,7 +1022,7 @@ namespace Aldenex.ChillerSelector
         /// <param name="_msg">Ricevitore a lista degli errori eventualmente riscontrati dall'algoritmo</param>
         public static bool Calculate_PlumbingKit(List<pumpData> pumpKit, out double availablePressure, out double inputCurrent, int waterFlow, double waterInTemp, glycolData.GlycolType glycolType, int glycolPercentage,
                 zentaVio.Generic.eCalcWhere calculation_where,
-                List<zentaVio.Generic.CalculationMessage> _msg, bool SkipPumpChangesByExcessiveGlycol = false)
+                List<zentaVio.Generic.CalculationMessage> _msg = null, bool SkipPumpChangesByExcessiveGlycol = false)
         {
             // Every pump is reset and recalculated with the same flow. The kit reports the lowest
             // available head and the sum of input currents.

@@ -31,6 +31,7 @@ namespace Aldenex.ChillerSelector
                 Process_HighTemp = 8,
                 Heating_LowTemp = 16,
                 Heating_MidTemp = 32,
+                CooledWater_low_temp = Comfort_LowTemp, CooledWater_high_temp = Comfort_HighTemp, CooledWater_medium_temp = Process_HighTemp,
             }
 
             /// <summary>

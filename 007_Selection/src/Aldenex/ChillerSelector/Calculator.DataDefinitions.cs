@@ -1,6 +1,5 @@
 using Aldenex.RalvaNo;
 using Aldenex.Configurator;
-using Aldenex.Configurator.Definitions;
 using UnitsConversion;
 using Aldenex.Utilities;
 using Newtonsoft.Json;
