@@ -13,14 +13,14 @@ namespace zentaVio
         #region formatting
         // Numbers with a fixed count of decimals; without a provider the invariant format is used,
         // so texts built from them (database passwords, keys) do not change with the culture.
-        public static string Fmt_0d(this double value, IFormatProvider provider = null) => value.ToString("0", provider ?? CultureInfo.InvariantCulture);
-        public static string Fmt_1d(this double value, IFormatProvider provider = null) => value.ToString("0.0", provider ?? CultureInfo.InvariantCulture);
-        public static string Fmt_2d(this double value, IFormatProvider provider = null) => value.ToString("0.00", provider ?? CultureInfo.InvariantCulture);
-        public static string Fmt_3d(this double value, IFormatProvider provider = null) => value.ToString("0.000", provider ?? CultureInfo.InvariantCulture);
-        public static string Fmt_0d() => Fmt_0d(-1);
-        public static string Fmt_1d() => Fmt_1d(-1);
-        public static string Fmt_2d() => Fmt_2d(-1);
-        public static string Fmt_3d() => Fmt_3d(-1);
+        public static string Fmt_0d(double value = -1, IFormatProvider provider = null) => value.ToString("0", provider ?? CultureInfo.InvariantCulture);
+        public static string Fmt_1d(double value = -1, IFormatProvider provider = null) => value.ToString("0.0", provider ?? CultureInfo.InvariantCulture);
+        public static string Fmt_2d(double value = -1, IFormatProvider provider = null) => value.ToString("0.00", provider ?? CultureInfo.InvariantCulture);
+        public static string Fmt_3d(double value = -1, IFormatProvider provider = null) => value.ToString("0.000", provider ?? CultureInfo.InvariantCulture);
+        public static string Fmt_0d(this double value) => Fmt_0d(value, null);
+        public static string Fmt_1d(this double value) => Fmt_1d(value, null);
+        public static string Fmt_2d(this double value) => Fmt_2d(value, null);
+        public static string Fmt_3d(this double value) => Fmt_3d(value, null);
 
         /// <summary>Writes the decimal separators of a number text ('.' or ',') as the current culture does.</summary>
         public static string SepAdjust(this string text)
