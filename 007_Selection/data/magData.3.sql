@@ -1,0 +1,27 @@
+-- magData.3.edb (ConfigHelpers.DB_CONFIG): the configurator.
+-- Config: "key|option:option ..." (options of a key have one length); a commercial code is Name + one option of each key.
+CREATE TABLE dbVersion(current TEXT);
+INSERT INTO dbVersion VALUES('1.0.0');
+CREATE TABLE ConfigDefinition(Code TEXT, Name TEXT, Selectable INTEGER, Config TEXT, Finders TEXT, Rate_Keys TEXT, OldSynth_Ref TEXT, NoD_Keys TEXT);
+INSERT INTO ConfigDefinition VALUES('NRGI_2002_CO','NRGI',1,'size|0800:1000 model|0 version|A:E fan_group|0:M plumbing|00:P1:P2 heat_recovery|°:D','','plumbing','',''),
+('NGW_2410_HP','NGW',1,'size|0150:0200 model|S pump_user|00:U1 pump_geo|00:G1 heat_recovery|°:D application|°:H','','pump_user pump_geo','','');
+-- Default: one option per key joined by '_', '#' stands for the size.
+CREATE TABLE ConfigSizes(Code TEXT, Size TEXT, Hide INTEGER, Selectable INTEGER, "Default" TEXT);
+INSERT INTO ConfigSizes VALUES('NRGI_2002_CO','0800',0,1,'#_0_A_0_00_°'),('NRGI_2002_CO','1000',0,1,'#_0_A_0_00_°'),
+('NGW_2410_HP','0150',0,1,'#_S_00_00_°_°'),('NGW_2410_HP','0200',0,1,'#_S_00_00_°_°');
+CREATE TABLE ConfigPairs(Code TEXT, Size TEXT, Pair TEXT, Type INTEGER, Message TEXT);
+INSERT INTO ConfigPairs VALUES('NRGI_2002_CO','%','fan_group=M&version=E',0,'Pair_NotAvailable');
+CREATE TABLE ConfigLabels(Lang TEXT, Code TEXT, Text TEXT);
+INSERT INTO ConfigLabels VALUES('en','version-A','High efficiency'),('en','version-E','Low noise, high efficiency'),('it','version-A','Alta efficienza'),('it','version-E','Silenziata alta efficienza');
+CREATE TABLE FeatureDefinition(Code TEXT, Feature TEXT, Value TEXT);
+CREATE TABLE FeatureLabels(Code TEXT, Lang TEXT, Text TEXT);
+INSERT INTO FeatureLabels VALUES('FCZ#','en','Fan coil'),('FCZ#','it','Ventilconvettore');
+CREATE TABLE FilterList(UnitMatch TEXT);
+CREATE TABLE FilterList_2Level(UnitMatch TEXT, SizeMatch TEXT, Show INTEGER);
+CREATE TABLE ConfigGenericModel(Code TEXT, GenericModel TEXT, Rules TEXT);
+CREATE TABLE AccexDefinition(accID TEXT, accName TEXT, UnitCode TEXT, ComCode TEXT, NI INTEGER, NIinstalled INTEGER, quantity INTEGER, required INTEGER,
+  family TEXT, radioTag TEXT, settable INTEGER, factoryInstalled INTEGER, multipack INTEGER, preassembled INTEGER);
+INSERT INTO AccexDefinition VALUES('AVX','AVX','NRGI_2002_CO','NRGI%',0,0,1,0,'antivibration','',1,0,0,0);
+CREATE TABLE AccexLabels(accID TEXT, lang TEXT, Description TEXT, SortBy INTEGER);
+INSERT INTO AccexLabels VALUES('AVX','en','Spring anti-vibration mounts',NULL),('AVX','it','Antivibranti a molla',NULL),('header_antivibration','en','Anti-vibration',1);
+CREATE TABLE AccexPairs(accName TEXT, ComCode TEXT, Pair TEXT, Rule TEXT);

@@ -1,0 +1,99 @@
+-- magData.4.edb (DB_CHILLER): chiller and heat pump data.
+-- Code/Size/Version rows are found by Generic.FindUnit: Version holds a LIKE pattern matched by the load pattern.
+CREATE TABLE dbVersion(current TEXT);
+INSERT INTO dbVersion VALUES('1.0.0');
+CREATE TABLE Performances(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Capacity REAL, Power REAL, Current REAL);
+INSERT INTO Performances VALUES('NRGI_2002_CO','0800','%','cooling',201.5,62.1,112.4),('NRGI_2002_CO','1000','%','cooling',243.8,76.9,138.2),
+('NGW_2410_HP','0150','%','cooling',41.2,8.6,16.1),('NGW_2410_HP','0150','%','heating',48.9,11.2,20.3),
+('NGW_2410_HP','0200','%','cooling',55.7,11.8,21.9),('NGW_2410_HP','0200','%','heating',65.4,15.1,27.2);
+-- Key 3: power supply (Value_0 volt, Value_1 Hz, Value_2 phases, Value_3 neutral, Value_4 protection);
+-- key 70: gas (sp 0) and oil (sp 1) charge per circuit; key 10: capsule performances by sp.
+CREATE TABLE Generic(Code TEXT, Size TEXT, Version TEXT, Key TEXT, sp TEXT, Value_0 REAL, Value_1 REAL, Value_2 REAL, Value_3 REAL,
+  Value_4 REAL, Value_5 REAL, Value_6 REAL, Value_7 REAL, Value_8 REAL, Value_9 REAL);
+INSERT INTO Generic VALUES('NRGI_2002_CO','0800','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_CO','1000','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_CO','0800','%','70','0',14.5,14.5,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_CO','1000','%','70','0',17.0,17.0,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_CO','0800','%','70','1',6.2,6.2,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_CO','1000','%','70','1',6.8,6.8,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_CO','0800','%','0','0',0.93,0.88,0.81,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_CO','1000','%','0','0',0.94,0.89,0.82,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NGW_2410_HP','0150','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL),('NGW_2410_HP','0200','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL),
+('NGW_2410_HP','0150','%','70','0',3.9,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NGW_2410_HP','0200','%','70','0',5.1,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+CREATE TABLE Fans(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Driver INTEGER, Type INTEGER, Number INTEGER, Flow REAL, Power REAL, PlatePower REAL, AvailablePressure REAL);
+INSERT INTO Fans VALUES('NRGI_2002_CO','0800','%','cooling',1,0,4,62000,1.9,2.2,0),('NRGI_2002_CO','1000','%','cooling',1,0,5,77500,1.9,2.2,0);
+CREATE TABLE Exchangers(Code TEXT, Size TEXT, Version TEXT, IsCondenser INTEGER, Type INTEGER, Number INTEGER, ConnectionsType INTEGER,
+  ConnectionsIn TEXT, ConnectionsOut TEXT, Content REAL, MinFlow REAL, MaxFlow REAL, Kcoefficient REAL, Kcoefficient2 REAL,
+  ExpansionNumber INTEGER, ExpansionCapacity REAL, TankNumber INTEGER, TankCapacity REAL);
+INSERT INTO Exchangers VALUES('NRGI_2002_CO','0800','%',0,0,1,1,'3"','3"',18.5,17300,57600,8.6,0,1,24,0,0),('NRGI_2002_CO','1000','%',0,0,1,1,'3"','3"',22.0,20900,69800,7.9,0,1,24,0,0),
+('NGW_2410_HP','0150','%',0,0,1,0,'1 1/2"','1 1/2"',3.1,3500,11900,21.3,24.1,0,0,0,0),('NGW_2410_HP','0150','%',1,0,1,0,'1 1/2"','1 1/2"',3.1,4200,14300,20.2,22.8,0,0,0,0),
+('NGW_2410_HP','0200','%',0,0,1,0,'2"','2"',4.2,4800,16000,18.4,20.9,0,0,0,0),('NGW_2410_HP','0200','%',1,0,1,0,'2"','2"',4.2,5700,19200,17.6,19.7,0,0,0,0);
+CREATE TABLE CoolingCircuits(Code TEXT, Size TEXT, Version TEXT, CompressorDriver INTEGER, CompressorType INTEGER, CompressorNumber INTEGER,
+  OnOffMaximumPower REAL, InverterMaximumPower REAL, CircuitNumber INTEGER, CompressorEfficiency REAL, GasType INTEGER);
+INSERT INTO CoolingCircuits VALUES('NRGI_2002_CO','0800','%',1,0,4,0,72.0,2,0.03,0),('NRGI_2002_CO','1000','%',1,0,4,0,88.0,2,0.03,0),
+('NGW_2410_HP','0150','%',0,0,1,13.5,0,1,0.03,0),('NGW_2410_HP','0200','%',0,0,2,9.2,0,1,0.03,0);
+CREATE TABLE Currents(Code TEXT, Size TEXT, Version TEXT, FLA REAL, LRA REAL, MCA REAL, MOP REAL, SCCR REAL);
+INSERT INTO Currents VALUES('NRGI_2002_CO','0800','%',148.0,148.0,166.0,200.0,10),('NRGI_2002_CO','1000','%',181.0,181.0,203.0,250.0,10),
+('NGW_2410_HP','0150','%',31.0,118.0,35.0,50.0,10),('NGW_2410_HP','0200','%',42.0,146.0,47.0,63.0,10);
+-- Wworking -1 marks the transport-kit dimensions.
+CREATE TABLE SizeWeights(Code TEXT, Size TEXT, Version TEXT, Wempty REAL, Wworking REAL, A INTEGER, A1 INTEGER, A2 INTEGER, B INTEGER, B1 INTEGER, B2 INTEGER,
+  C INTEGER, C1 INTEGER, C2 INTEGER, D INTEGER, E INTEGER, F INTEGER);
+INSERT INTO SizeWeights VALUES('NRGI_2002_CO','0800','%',1850,1890,2450,0,0,2200,0,0,4750,0,0,0,0,0),('NRGI_2002_CO','1000','%',2150,2195,2450,0,0,2200,0,0,5950,0,0,0,0,0),
+('NGW_2410_HP','0150','%',290,302,1400,0,0,800,0,0,1000,0,0,0,0,0),('NGW_2410_HP','0200','%',340,355,1400,0,0,800,0,0,1000,0,0,0,0,0);
+CREATE TABLE SecurityAreas(Code TEXT, Size TEXT, Version TEXT, D INTEGER, E INTEGER, F INTEGER, G INTEGER, H INTEGER, J INTEGER, K INTEGER, L INTEGER);
+INSERT INTO SecurityAreas VALUES('NRGI_2002_CO','0800','%',1500,1500,1500,1500,0,0,0,0),('NRGI_2002_CO','1000','%',1500,1500,1500,1500,0,0,0,0),
+('NGW_2410_HP','0150','%',600,600,600,600,0,0,0,0),('NGW_2410_HP','0200','%',600,600,600,600,0,0,0,0);
+CREATE TABLE SoundData(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Type TEXT, RefTemp1_IN REAL, RefTemp1_OUT REAL, RefTemp2_IN REAL, RefTemp2_OUT REAL,
+  SoundPower REAL, SoundPressure REAL, SoundSpectrum_63 REAL, SoundSpectrum_125 REAL, SoundSpectrum_250 REAL, SoundSpectrum_500 REAL,
+  SoundSpectrum_1000 REAL, SoundSpectrum_2000 REAL, SoundSpectrum_4000 REAL, SoundSpectrum_8000 REAL);
+INSERT INTO SoundData VALUES('NRGI_2002_CO','0800','%','cooling','',35,NULL,1200,700,89.5,57.5,91.2,88.0,86.3,85.1,83.0,78.4,72.1,65.0),
+('NRGI_2002_CO','1000','%','cooling','',35,NULL,1200,700,90.5,58.3,92.0,89.1,87.2,86.0,84.1,79.3,73.0,66.2),
+('NGW_2410_HP','0150','%','cooling','',1500,1000,3000,3500,68.0,52.0,70.1,68.3,66.0,64.2,61.3,57.1,51.4,45.2),
+('NGW_2410_HP','0200','%','cooling','',1500,1000,3000,3500,70.0,54.0,72.0,70.2,68.1,66.0,63.2,59.0,53.3,47.1);
+CREATE TABLE Weights(Code TEXT, ComCode TEXT, Weight REAL);
+INSERT INTO Weights VALUES('NRGI_2002_CO','NRGI____P1_',85),('NRGI_2002_CO','NRGI____P2_',110);
+CREATE TABLE EuroventExceptionData(CommercialCode TEXT, Field TEXT, Key TEXT, Value TEXT);
+INSERT INTO EuroventExceptionData VALUES('NRGI1000E%','size','C','6050');
+CREATE TABLE Energy(Code TEXT, ComCode TEXT, MODENE TEXT, ETAS REAL, PDESIGN REAL, LABEL TEXT, VariableFLOW INTEGER, SourceVariableFLOW INTEGER);
+INSERT INTO Energy VALUES('NRGI_2002_CO','NRGI%','F',198.0,201.5,'',0,0),('NGW_2410_HP','NGW%','MA',152.0,47.0,'A++',0,0),('NGW_2410_HP','NGW%','BA',185.0,50.1,'A+++',0,0);
+-- Bivariate cubic: value_0 + value_1 x + value_2 y + value_3 x^2 + value_4 xy + value_5 y^2 + value_6 x^3 + value_7 x^2 y + value_8 x y^2 + value_9 y^3,
+-- one row per unit, mode (cooling, heating, ...), type (capacity, absorbed) and step, valid where branch_min <= temperature <= branch_max.
+CREATE TABLE Polynomial(code TEXT, size TEXT, model TEXT, version TEXT, mode TEXT, type TEXT, step INTEGER, branch_min REAL, branch_max REAL,
+  value_0 REAL, value_1 REAL, value_2 REAL, value_3 REAL, value_4 REAL, value_5 REAL, value_6 REAL, value_7 REAL, value_8 REAL, value_9 REAL);
+INSERT INTO Polynomial VALUES('NRGI_2002_CO','0800','0','A','cooling','capacity',0,-20,30,1.10,0.030,-0.008,0,0,0,0,0,0,0),
+('NRGI_2002_CO','0800','0','A','cooling','capacity',0,30,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_CO','0800','0','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NRGI_2002_CO','0800','0','A','cooling','capacity',1,-20,52,0.61,0.015,-0.006,0,0,0,0,0,0,0),
+('NRGI_2002_CO','0800','0','A','cooling','absorbed',1,-20,52,0.19,-0.005,0.010,0,0,0,0,0,0,0),
+('NRGI_2002_CO','1000','0','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_CO','1000','0','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','cooling','capacity',0,-10,60,0.85,0.030,-0.004,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','cooling','absorbed',0,-10,60,0.63,-0.008,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','heating','capacity',0,-10,60,0.98,0.025,-0.002,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','heating','absorbed',0,-10,60,0.52,-0.006,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','cooling','capacity',0,-10,60,0.85,0.030,-0.004,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','cooling','absorbed',0,-10,60,0.63,-0.008,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','heating','capacity',0,-10,60,0.98,0.025,-0.002,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','heating','absorbed',0,-10,60,0.52,-0.006,0.011,0,0,0,0,0,0,0);
+-- Operating envelopes (Generic.LoadEnvelopes): Points is "x y, x y, ..." (air or source temperature, leaving water temperature);
+-- Type is Calculator.Envelope.EnvelopeType, Color an EnvelopeColor.
+CREATE TABLE Envelopes(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Type INTEGER, Tag TEXT, LocalizationTag TEXT, Description TEXT, Rules TEXT,
+  OrderBy INTEGER, Step REAL, Hide INTEGER, Fill INTEGER, Color INTEGER, Points TEXT);
+INSERT INTO Envelopes VALUES('NRGI_2002_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'-10 5, 46 5, 46 15, 35 18, -10 18'),
+('NRGI_2002_CO','%','%','cooling',1,'dcp','Envelope_LowTemperature','Low water temperature','',1,0,0,1,1,'-10 -8, 40 -8, 40 5, -10 5'),
+('NGW_2410_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'20 4, 50 4, 50 18, 20 18'),
+('NGW_2410_HP','%','%','heating',0,'std','Envelope_Standard','Standard','',0,0,0,1,4,'-5 25, 20 25, 20 60, 5 60, -5 50');
+-- Pumps a unit can have, by plumbing key (Generic.LoadPumpList); Pump is pump_data.simplifiedName.
+CREATE TABLE Pumps(Code TEXT, Size TEXT, Model TEXT, Version TEXT, Plumbing TEXT, Pump TEXT, FlowRate REAL, InModule INTEGER);
+INSERT INTO Pumps VALUES('NRGI_2002_CO','%','%','%','P1','P80L',1,1),('NRGI_2002_CO','%','%','%','P2','P80L',1,1),('NRGI_2002_CO','%','%','%','P2','P80L',1,1),
+('NGW_2410_HP','0150','%','%','U1','C25',1,1),('NGW_2410_HP','0200','%','%','U1','C32',1,1),('NGW_2410_HP','%','%','%','G1','C32',1,1);
+CREATE TABLE pump_data(simplifiedName TEXT, fullName TEXT, volt INTEGER, frequency INTEGER, phase INTEGER, poles INTEGER, efficiency REAL, motorName TEXT,
+  nominalPower REAL, minFlow INTEGER, maxFlow INTEGER, maxPower REAL, maxCurrent REAL, maxEthGlyRings INTEGER, maxPropGlyRings INTEGER,
+  maxEthGlyAllowed INTEGER, maxPropGlyAllowed INTEGER, isCirculator INTEGER, weight REAL,
+  head_0 REAL, head_1 REAL, head_2 REAL, head_3 REAL, head_4 REAL, head_5 REAL, head_6 REAL, head_7 REAL, head_8 REAL, head_9 REAL,
+  power_0 REAL, power_1 REAL, power_2 REAL, power_3 REAL, power_4 REAL, power_5 REAL, power_6 REAL, power_7 REAL, power_8 REAL, power_9 REAL);
+INSERT INTO pump_data VALUES('P80L','In-line pump 80 low head',400,50,3,4,0.72,'IE3 2.2 kW',2.2,15000,60000,2.6,4.9,30,30,50,50,0,48,
+  210,0.0005,-0.00000007,NULL,NULL,NULL,NULL,NULL,NULL,NULL,1500,0.012,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('C25','Circulator 25',230,50,1,2,0.45,NULL,0.25,2000,14000,0.3,1.4,30,30,40,40,1,6,
+  95,0.0008,-0.0000004,NULL,NULL,NULL,NULL,NULL,NULL,NULL,180,0.004,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('C32','Circulator 32',230,50,1,2,0.48,NULL,0.37,3000,20000,0.45,2.0,30,30,40,40,1,8,
+  110,0.0006,-0.0000002,NULL,NULL,NULL,NULL,NULL,NULL,NULL,260,0.005,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+CREATE TABLE PerformanceTables(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Type TEXT, x REAL, y REAL, z REAL, xStep REAL, yStep REAL, step INTEGER);
+-- Point curves (Generic.wLetturaCurva): curve Curve of a unit, point Point of line Line (1 x, 2 y).
+CREATE TABLE Curves(Code TEXT, Size TEXT, Version TEXT, Curve TEXT, Sub TEXT, Line INTEGER, Point INTEGER, X REAL, Y REAL);
