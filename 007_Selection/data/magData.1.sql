@@ -23,3 +23,6 @@ CREATE TABLE RALVANO_unit_accessory_constraints(family TEXT, size TEXT, version 
 CREATE TABLE RALVANO_unit_rate(item TEXT, rate_ita REAL, rate_est REAL);
 INSERT INTO RALVANO_unit_rate VALUES('FCZ200',412,433),('FCZ300',468,491);
 CREATE TABLE RALVANO_general_noise_rating(nr INTEGER, frequency INTEGER, db REAL);
+-- Items matched by ItemMatch (LIKE) are shown only to the users listed (Generic.FilterTableFromUserID; WhatHide 0: selection).
+CREATE TABLE FilterUsers(ItemMatch TEXT, WhatHide INTEGER, UserID INTEGER);
+INSERT INTO FilterUsers VALUES('FCZ3%',0,1001);

@@ -10,3 +10,8 @@ CREATE TABLE aipcs693_energy_data("T$ITEM" TEXT, "T$FAMI" TEXT, "T$MODENE" TEXT,
   "T$NSBA" REAL, "T$NSBC" REAL, "T$NSBW" REAL, "T$NSMA" REAL, "T$NSMC" REAL, "T$NSMW" REAL);
 CREATE TABLE coolingonly_energy_data("T$ITEM" TEXT, "T$FAMI" TEXT, "T$MODENE" TEXT, "T$ETAS" REAL, "T$PNOMIN" REAL);
 INSERT INTO coolingonly_energy_data VALUES('NRGI%','NRGI','F',198,201.5);
+-- Conto Termico (Generic.GetContoTermicoData): provinces and municipalities with their climatic zone.
+CREATE TABLE province(id_prov INTEGER, id_reg INTEGER, nome TEXT, sigla TEXT);
+INSERT INTO province VALUES(28,5,'Padova','PD'),(29,5,'Rovigo','RO'),(15,3,'Milano','MI');
+CREATE TABLE comuni(id_com INTEGER, id_prov INTEGER, nome TEXT, zona_cli TEXT, gradi_giorno INTEGER);
+INSERT INTO comuni VALUES(28060,28,'Padova','E',2383),(29041,29,'Rovigo','E',2466),(29004,29,'Bellombra','E',2460),(15146,15,'Milano','E',2404);

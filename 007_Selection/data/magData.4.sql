@@ -47,9 +47,9 @@ INSERT INTO SoundData VALUES('NRGI_2002_CO','0800','%','cooling','',35,NULL,1200
 ('NGW_2410_HP','0150','%','cooling','',1500,1000,3000,3500,68.0,52.0,70.1,68.3,66.0,64.2,61.3,57.1,51.4,45.2),
 ('NGW_2410_HP','0200','%','cooling','',1500,1000,3000,3500,70.0,54.0,72.0,70.2,68.1,66.0,63.2,59.0,53.3,47.1);
 CREATE TABLE Weights(Code TEXT, ComCode TEXT, Weight REAL);
-INSERT INTO Weights VALUES('NRGI_2002_CO','NRGI____P1_',85),('NRGI_2002_CO','NRGI____P2_',110);
+INSERT INTO Weights VALUES('NRGI_2002_CO','NRGI_______P1_',85),('NRGI_2002_CO','NRGI_______P2_',110);
 CREATE TABLE EuroventExceptionData(CommercialCode TEXT, Field TEXT, Key TEXT, Value TEXT);
-INSERT INTO EuroventExceptionData VALUES('NRGI1000E%','size','C','6050');
+INSERT INTO EuroventExceptionData VALUES('NRGI10000E%','size','C','6050');
 CREATE TABLE Energy(Code TEXT, ComCode TEXT, MODENE TEXT, ETAS REAL, PDESIGN REAL, LABEL TEXT, VariableFLOW INTEGER, SourceVariableFLOW INTEGER);
 INSERT INTO Energy VALUES('NRGI_2002_CO','NRGI%','F',198.0,201.5,'',0,0),('NGW_2410_HP','NGW%','MA',152.0,47.0,'A++',0,0),('NGW_2410_HP','NGW%','BA',185.0,50.1,'A+++',0,0);
 -- Bivariate cubic: value_0 + value_1 x + value_2 y + value_3 x^2 + value_4 xy + value_5 y^2 + value_6 x^3 + value_7 x^2 y + value_8 x y^2 + value_9 y^3,
@@ -95,5 +95,7 @@ INSERT INTO pump_data VALUES('P80L','In-line pump 80 low head',400,50,3,4,0.72,'
 ('C32','Circulator 32',230,50,1,2,0.48,NULL,0.37,3000,20000,0.45,2.0,30,30,40,40,1,8,
   110,0.0006,-0.0000002,NULL,NULL,NULL,NULL,NULL,NULL,NULL,260,0.005,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
 CREATE TABLE PerformanceTables(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Type TEXT, x REAL, y REAL, z REAL, xStep REAL, yStep REAL, step INTEGER);
--- Point curves (Generic.wLetturaCurva): curve Curve of a unit, point Point of line Line (1 x, 2 y).
-CREATE TABLE Curves(Code TEXT, Size TEXT, Version TEXT, Curve TEXT, Sub TEXT, Line INTEGER, Point INTEGER, X REAL, Y REAL);
+-- Diagrams (Generic.wLetturaCurva): diagram Curve (Sub) of a unit, made of lines Line (parameter P) of points Point (X, Y).
+CREATE TABLE Curves(Code TEXT, Size TEXT, Version TEXT, Curve TEXT, Sub TEXT, Line INTEGER, P REAL, Point INTEGER, X REAL, Y REAL);
+INSERT INTO Curves VALUES('NRGI_2002_CO','0800','%','2','',1,1,1,17300,68),('NRGI_2002_CO','0800','%','2','',1,1,2,34600,27),('NRGI_2002_CO','0800','%','2','',1,1,3,57600,8),
+('NRGI_2002_CO','1000','%','2','',1,1,1,20900,62),('NRGI_2002_CO','1000','%','2','',1,1,2,41800,25),('NRGI_2002_CO','1000','%','2','',1,1,3,69800,7);

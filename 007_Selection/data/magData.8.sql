@@ -4,7 +4,7 @@ INSERT INTO dbVersion VALUES('1.0.0');
 -- CommercialCode is a LIKE pattern; KeyTo empty is the base unit, otherwise the option it prices.
 CREATE TABLE rates(UnitCode TEXT, CommercialCode TEXT, KeyTo TEXT, Rate_Italy REAL, Rate_Export REAL, HideFromList INTEGER, Rate REAL);
 INSERT INTO rates VALUES('NRGI_2002_CO','NRGI0800%','',48200,50600,0,48200),('NRGI_2002_CO','NRGI1000%','',55900,58700,0,55900),
-('NRGI_2002_CO','NRGI______P1%','P1',2900,3050,0,2900),('NRGI_2002_CO','NRGI______P2%','P2',4700,4950,0,4700),
+('NRGI_2002_CO','NRGI_______P1%','P1',2900,3050,0,2900),('NRGI_2002_CO','NRGI_______P2%','P2',4700,4950,0,4700),
 ('NGW_2410_HP','NGW0150%','',11800,12400,0,11800),('NGW_2410_HP','NGW0200%','',14100,14800,0,14100),
 ('DRC','DRC%','',6100,6400,0,6100),('RCN','RCN%','',5400,5700,0,5400);
 CREATE TABLE old_rates(Code TEXT, Date TEXT, Rate_Italy REAL, Rate_Export REAL);

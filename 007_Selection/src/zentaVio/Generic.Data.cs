@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace zentaVio
+{
+    /// <summary>
+    /// The data of the program: connection strings of the databases (set by the program, 009 Common), and the readers
+    /// of the catalogue (magData.0), the chiller data (magData.4) and the documents (docTable).
+    /// </summary>
+    public static partial class Generic
+    {
+        public static string DB_DATA, DB_CATALOG, DB_FANCOIL, DB_ENERGY, DB_CHILLER, DB_OLDCHILLER, DB_TECHDOC, DB_GULLIVER, DB_DOCUMENTS, PRODUCT_DOCUMENTS;
+        /// <summary>Every database file: full path, attach name ("magData" + N) and password.</summary>
+        public static List<Tuple<string, string, string>> attach_DB = new List<Tuple<string, string, string>>();
+
+        public enum FilterListWhatHide { Selection }
+        public enum ContoTermico
+        {
+            Province, Comuni, ZonaClimatica,
+            checkProvince = Province, PROVINCE = Province, listCities = Comuni, COMUNI = Comuni,
+            findCity = ZonaClimatica, SIMULATOR = ZonaClimatica, Provincie = ZonaClimatica
+        }
+
+        #region queries
+        /// <summary>The connection string of an attached file by its name ("magData3"...).</summary>
+        static string AttachedConnection(string name)
+        {
+            var db = attach_DB.FirstOrDefault(a => a.Item2 == name);
+            return db == null ? null : "Data Source = " + db.Item1 + "; Password = " + db.Item3;
+        }
+
+        /// <summary>Runs a query with its parameters (name, value pairs) and returns its rows.</summary>
+        static DataTable Query(string connectionString, string sql, params object[] parameters)
+        {
+            var table = new DataTable();
+            using (var connection = new SQLiteConnection(connectionString))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                for (int i = 0; i + 1 < parameters.Length; i += 2)
+                    command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
+                connection.Open();
+                using (var adapter = new SQLiteDataAdapter(command)) adapter.Fill(table);
+            }
+            return table;
+        }
+
+        static object Scalar(string connectionString, string sql, params object[] parameters)
+        {
+            var table = Query(connectionString, sql, parameters);
+            return table.Rows.Count == 0 ? null : table.Rows[0][0];
+        }
+
+        /// <summary>The language suffix of the catalogue columns (FullName_en...): the current one, English if unknown.</summary>
+        static string Lang(string language = null)
+        {
+            language = language ?? MySession.Current.oLang.Application;
+            return language != null && Regex.IsMatch(language, "^[a-z]{2}$") ? language : "en";
+        }
+        #endregion
+
+        #region chiller data
+        /// <summary>
+        /// Joins the option keys of a configuration into the version pattern of the data, one word each
+        /// ("A", "0" give "A 0"); empty keys are left out.
+        /// </summary>
+        public static string BuildDbVersion(params string[] keys) => string.Join(" ", (keys ?? new string[0]).Where(k => !string.IsNullOrEmpty(k)));
+
+        /// <summary>
+        /// Opens a reader on the rows of a unit in a table of the open connection. The Version column holds a LIKE
+        /// pattern matched by the load pattern; an empty version, key or sp does not filter.
+        /// </summary>
+        public static SQLiteDataReader FindUnit(ref SQLiteConnection connection, string table, string unitCode, string unitSize, string loadPattern,
+            string key = null, string sp = null, string orderBy = null)
+        {
+            var command = connection.CreateCommand();
+            command.CommandText = "SELECT * FROM [" + table.Replace("]", "") + "] WHERE Code = @code AND Size = @size";
+            command.Parameters.AddWithValue("@code", unitCode);
+            command.Parameters.AddWithValue("@size", unitSize ?? string.Empty);
+            if (!string.IsNullOrEmpty(loadPattern)) { command.CommandText += " AND @version LIKE Version"; command.Parameters.AddWithValue("@version", loadPattern); }
+            if (!string.IsNullOrEmpty(key)) { command.CommandText += " AND Key = @key"; command.Parameters.AddWithValue("@key", key); }
+            if (!string.IsNullOrEmpty(sp)) { command.CommandText += " AND sp = @sp"; command.Parameters.AddWithValue("@sp", sp); }
+            if (!string.IsNullOrEmpty(orderBy))
+                command.CommandText += " ORDER BY " + string.Join(", ", orderBy.Split(',').Select(c => "CAST([" + c.Trim().Replace("]", "") + "] AS REAL)"));
+            return command.ExecuteReader();
+        }
+
+        /// <summary>A number of the current row rounded to the given decimals (-1: as stored); NULL or no such column gives 0.</summary>
+        public static void ReadUnitValue(ref SQLiteDataReader dr, out double value, string column, int decimals = 1)
+        {
+            value = 0;
+            int i = Ordinal(dr, column);
+            if (i < 0 || dr.IsDBNull(i) || !double.TryParse(Convert.ToString(dr.GetValue(i), CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return;
+            if (decimals >= 0) value = Math.Round(value, decimals);
+        }
+
+        public static void ReadUnitValue(ref SQLiteDataReader dr, out int value, string column)
+        {
+            ReadUnitValue(ref dr, out double d, column, 0);
+            value = (int)d;
+        }
+
+        public static void ReadUnitValue(ref SQLiteDataReader dr, out string value, string column)
+        {
+            int i = Ordinal(dr, column);
+            value = i < 0 || dr.IsDBNull(i) ? string.Empty : Convert.ToString(dr.GetValue(i), CultureInfo.InvariantCulture).Trim();
+        }
+
+        static int Ordinal(SQLiteDataReader dr, string column)
+        {
+            for (int i = 0; i < dr.FieldCount; i++)
+                if (string.Equals(dr.GetName(i), column, StringComparison.OrdinalIgnoreCase)) return i;
+            return -1;
+        }
+
+        /// <summary>
+        /// The sizes and versions of a unit whose nominal capacities lie in the asked ranges (kW, from-to; null or
+        /// (0, 0) does not filter), among the given versions (null: all), smallest first. Columns Size, Version.
+        /// </summary>
+        public static DataTable FindUnitRange(string unitCode, string[] versions, Tuple<int, int> coolingRange = null, Tuple<int, int> heatingRange = null, Tuple<int, int> freeCoolingRange = null)
+        {
+            var parameters = new List<object> { "@code", unitCode };
+            string sql = "SELECT p.Size, p.Version FROM Performances AS p WHERE p.Code = @code";
+            var ranges = new[] { Tuple.Create("cooling", coolingRange), Tuple.Create("heating", heatingRange), Tuple.Create("freecooling", freeCoolingRange) };
+            for (int i = 0; i < ranges.Length; i++)
+            {
+                var r = ranges[i].Item2;
+                if (r == null || (r.Item1 == 0 && r.Item2 == 0)) continue;
+                sql += $" AND EXISTS (SELECT 1 FROM Performances AS r WHERE r.Code = p.Code AND r.Size = p.Size AND r.Version = p.Version AND r.Mode = @m{i} AND r.Capacity BETWEEN @f{i} AND @t{i})";
+                parameters.AddRange(new object[] { "@m" + i, ranges[i].Item1, "@f" + i, r.Item1, "@t" + i, r.Item2 });
+            }
+            if (versions != null && versions.Length > 0)
+            {
+                // a version matches the pattern of a Version of the data, or is one of its words
+                sql += " AND (" + string.Join(" OR ", versions.Select((v, i) => $"@v{i} LIKE p.Version OR (' ' || p.Version || ' ') LIKE ('% ' || @v{i} || ' %')")) + ")";
+                for (int i = 0; i < versions.Length; i++) parameters.AddRange(new object[] { "@v" + i, versions[i] });
+            }
+            sql += " GROUP BY p.Size, p.Version ORDER BY MAX(p.Capacity), p.Size;";
+            return Query(DB_CHILLER, sql, parameters.ToArray());
+        }
+
+        /// <summary>Mode and type of the Polynomial rows of a polynomial type: CoolingCapacity is ("cooling", "capacity").</summary>
+        static Tuple<string, string> PolynomialKeys(ePolyType type)
+        {
+            if (type == ePolyType.Cooling) type = ePolyType.CoolingCapacity;
+            var m = Regex.Match(type.ToString(), "^(.*?)(Capacity|Absorbed)(.*)$");
+            return m.Success ? Tuple.Create((m.Groups[1].Value + m.Groups[3].Value).ToLowerInvariant(), m.Groups[2].Value.ToLowerInvariant())
+                             : Tuple.Create(type.ToString().ToLowerInvariant(), "value");
+        }
+
+        /// <summary>
+        /// The ten coefficients of a polynomial of a unit for a step, from the branch whose range holds the temperature
+        /// (widened by the tolerance; NaN: the first branch). Null when there is none.
+        /// </summary>
+        public static double[] LoadPolynomial(string unitCode, string unitSize, string unitModel, string unitVersion, ePolyType unitType,
+            int step = 0, double temperature = double.NaN, double tolerance = 0)
+        {
+            var keys = PolynomialKeys(unitType);
+            var rows = Query(DB_CHILLER, "SELECT * FROM Polynomial WHERE code = @code AND size = @size AND model = @model AND version = @version AND mode = @mode AND type = @type AND step = @step" +
+                (double.IsNaN(temperature) ? "" : " AND @t >= branch_min - @tol AND @t <= branch_max + @tol") + " ORDER BY branch_min;",
+                "@code", unitCode, "@size", unitSize ?? "", "@model", unitModel ?? "", "@version", unitVersion ?? "", "@mode", keys.Item1, "@type", keys.Item2,
+                "@step", step, "@t", temperature, "@tol", tolerance);
+            if (rows.Rows.Count == 0) return null;
+            return Enumerable.Range(0, 10).Select(i => rows.Rows[0]["value_" + i] is DBNull ? 0 : Convert.ToDouble(rows.Rows[0]["value_" + i])).ToArray();
+        }
+
+        /// <summary>The values (Value_0..Value_9) of a row of the Generic table of a unit: a diagram or a set of data.</summary>
+        public static double[] LoadGenericDiagram_NoCatch(string unitCode, string unitSize, string unitVersion, string mainTag, string subTag)
+        {
+            var connection = new SQLiteConnection(DB_CHILLER);
+            connection.Open();
+            try
+            {
+                using (var dr = FindUnit(ref connection, "Generic", unitCode, unitSize, unitVersion, mainTag, subTag))
+                {
+                    if (!dr.Read()) throw new Exception("No data " + mainTag + "/" + subTag + " for " + unitCode + " " + unitSize);
+                    var values = new double[10];
+                    var reader = dr;
+                    for (int i = 0; i < values.Length; i++) ReadUnitValue(ref reader, out values[i], "Value_" + i, -1);
+                    return values;
+                }
+            }
+            finally { connection.Close(); }
+        }
+
+        /// <summary>As LoadGenericDiagram_NoCatch; null when the data cannot be read.</summary>
+        public static double[] LoadGenericDiagram(string unitCode, string unitSize, string unitVersion, string mainTag, string subTag)
+        {
+            try { return LoadGenericDiagram_NoCatch(unitCode, unitSize, unitVersion, mainTag, subTag); }
+            catch { return null; }
+        }
+
+        /// <summary>A new, empty diagram: 10 lines of 10 points, counted from 1.</summary>
+        public static void StructureInit(ref ISDIAGRAMS diagram)
+        {
+            diagram = new ISDIAGRAMS();
+            var c = diagram.Curv;
+            c.C = new double[11, 3, 11];
+            c.P = new double[11]; c.XMax = new double[11]; c.XMin = new double[11]; c.YMax = new double[11]; c.YMin = new double[11];
+            c.XMaxE = new double[11]; c.XMinE = new double[11]; c.YMaxE = new double[11]; c.YMinE = new double[11];
+        }
+
+        public static void StructureInit(ref ISDIAGRAMS[] diagrams)
+        {
+            for (int i = 0; i < diagrams.Length; i++) StructureInit(ref diagrams[i]);
+        }
+
+        /// <summary>
+        /// Reads a diagram of a unit (Curves): the points of each line in Curv.C[line, 1 (x) or 2 (y), point], the line
+        /// parameters in Curv.P, the bounds of each line, and the bounds of the parameters in Head.
+        /// </summary>
+        public static void wLetturaCurva(string unitCode, string unitSize, string unitVersion, out ISDIAGRAMS diagram, string curve, string sub = "")
+        {
+            diagram = null;
+            StructureInit(ref diagram);
+            var rows = Query(DB_CHILLER, "SELECT * FROM Curves WHERE Code = @code AND Size = @size AND @version LIKE Version AND Curve = @curve AND Sub = @sub ORDER BY Line, Point;",
+                "@code", unitCode, "@size", unitSize ?? "", "@version", unitVersion ?? "", "@curve", curve, "@sub", sub ?? "");
+            var c = diagram.Curv;
+            foreach (var line in rows.Rows.Cast<DataRow>().GroupBy(r => Convert.ToInt32(r["Line"])))
+            {
+                int l = line.Key;
+                c.P[l] = Convert.ToDouble(line.First()["P"]);
+                foreach (var row in line)
+                {
+                    int k = Convert.ToInt32(row["Point"]);
+                    c.C[l, 1, k] = Convert.ToDouble(row["X"]);
+                    c.C[l, 2, k] = Convert.ToDouble(row["Y"]);
+                }
+                c.XMin[l] = line.Min(r => Convert.ToDouble(r["X"])); c.XMax[l] = line.Max(r => Convert.ToDouble(r["X"]));
+                c.YMin[l] = line.Min(r => Convert.ToDouble(r["Y"])); c.YMax[l] = line.Max(r => Convert.ToDouble(r["Y"]));
+                diagram.Head.Pmin = l == 1 ? c.P[l] : Math.Min(diagram.Head.Pmin, c.P[l]);
+                diagram.Head.Pmax = l == 1 ? c.P[l] : Math.Max(diagram.Head.Pmax, c.P[l]);
+            }
+        }
+
+        /// <summary>True when the unit has pumps to choose.</summary>
+        public static bool HasPumps(string unitCode) => Scalar(DB_CHILLER, "SELECT 1 FROM Pumps WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
+
+        /// <summary>True when the fans of the unit have an available static pressure (ductable fans).</summary>
+        public static bool HasFanDuctable(string unitCode) => Scalar(DB_CHILLER, "SELECT 1 FROM Fans WHERE Code = @code AND AvailablePressure > 0 LIMIT 1;", "@code", unitCode) != null;
+        #endregion
+
+        #region catalogue
+        /// <summary>
+        /// Lists of the catalogue: UNITLIST_NO-OOP / UNITLIST_WITH-OOP (units of a sub type in the current catalogue),
+        /// SELECTION_UNIT_LIST / DOCUMENTATION_UNIT_LIST (of a sub type, selectable or all), ALLSELECTABLEUNITS,
+        /// SEARCH_UNITS (the units a filter of the Units table gives), SUBTYPE, LABEL, SYMBOL,
+        /// SELECTION_FAMILY_LIST / DOCUMENTATION_FAMILY_LIST (families and their sub types).
+        /// </summary>
+        public static DataTable GetCatalogData(string what, string filter = null, string language = null)
+        {
+            string l = Lang(language);
+            string units = $"SELECT u.*, u.FullName_{l} AS FullName, u.ShortName_{l} AS ShortName FROM Units AS u WHERE u.isObsolete = 0" +
+                " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)";
+            string families = $"SELECT f.Family AS familyCode, f.Desc_{l} AS familyDesc, f.Color AS familyColor, s.SubType, s.Desc_{l} AS subtypeDesc" +
+                " FROM Families AS f JOIN SubTypes AS s ON s.Family = f.Family WHERE EXISTS (SELECT 1 FROM Units AS u WHERE u.SubType = s.SubType AND u.isObsolete = 0{0}" +
+                " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)) ORDER BY f.SortBy, s.SubType;";
+            string sql;
+            switch (what)
+            {
+                case "UNITLIST_NO-OOP": sql = units + " AND u.isOOP = 0 AND u.SubType = @filter ORDER BY u.Code;"; break;
+                case "UNITLIST_WITH-OOP": sql = units + " AND u.SubType = @filter ORDER BY u.Code;"; break;
+                case "SELECTION_UNIT_LIST": sql = units + " AND u.isSelectable = 1 AND u.SubType = @filter ORDER BY u.Code;"; break;
+                case "DOCUMENTATION_UNIT_LIST": sql = units + " AND u.SubType = @filter ORDER BY u.Code;"; break;
+                case "ALLSELECTABLEUNITS": sql = units + " AND u.isSelectable = 1 ORDER BY u.Code;"; break;
+                case "SEARCH_UNITS": sql = $"SELECT *, FullName_{l} AS FullName, ShortName_{l} AS ShortName FROM Units WHERE " + filter + " ORDER BY Code;"; break;
+                case "SUBTYPE": sql = $"SELECT SubType, Family, Desc_{l} AS Description FROM SubTypes WHERE SubType = @filter;"; break;
+                case "LABEL": sql = "SELECT Code, Description FROM Labels WHERE Lang = @lang;"; break;
+                case "SYMBOL": sql = "SELECT Code, Description FROM Symbols WHERE Lang = @lang;"; break;
+                case "SELECTION_FAMILY_LIST": sql = string.Format(families, " AND u.isSelectable = 1"); break;
+                case "DOCUMENTATION_FAMILY_LIST": sql = string.Format(families, ""); break;
+                default: return null;
+            }
+            var table = Query(DB_CATALOG, sql, "@catalog", CountryInfo.Catalog, "@filter", filter ?? "", "@lang", l);
+            return table.Rows.Count == 0 && what == "SUBTYPE" ? null : table;
+        }
+
+        static DataRow UnitRow(string unitCode) =>
+            unitCode == null ? null : Query(DB_CATALOG, "SELECT * FROM Units WHERE Code = @code;", "@code", unitCode).Rows.Cast<DataRow>().FirstOrDefault();
+
+        static string UnitText(string unitCode, string column)
+        {
+            var row = UnitRow(unitCode);
+            if (row == null) return unitCode;
+            string text = row.Table.Columns.Contains(column + "_" + Lang()) ? row[column + "_" + Lang()].ToString() : "";
+            return text.Length > 0 ? text : row[column + "_en"].ToString();
+        }
+
+        public static string GetUnitFullName(string unitCode) => UnitText(unitCode, "FullName");
+
+        public static string GetUnitShortName(this string unitCode) => UnitText(unitCode, "ShortName");
+
+        public static void GetUnitNames(string unitCode, out string shortName, out string fullName)
+        {
+            shortName = GetUnitShortName(unitCode);
+            fullName = GetUnitFullName(unitCode);
+        }
+
+        /// <summary>The sub type of a unit (air_chiller, water_heatpump...); empty when it is not in the catalogue.</summary>
+        public static string GetSubType(this string unitCode) => UnitRow(unitCode)?["SubType"].ToString() ?? string.Empty;
+
+        /// <summary>The description of a family of the catalogue (chiller_air, chiller_water, air_handling, other).</summary>
+        public static string GetFamily(string family) => Scalar(DB_CATALOG, $"SELECT Desc_{Lang()} FROM Families WHERE Family = @family;", "@family", family)?.ToString() ?? family;
+
+        public static bool IsSelectable(this string unitCode)
+        {
+            var row = UnitRow(unitCode);
+            return row != null && ParseSqlBool(row["isSelectable"]) && !ParseSqlBool(row["isObsolete"]);
+        }
+
+        /// <summary>True when the unit is selectable and of the given sub type.</summary>
+        public static bool IsSelectable(string subType, string unitCode) => IsSelectable(unitCode) && GetSubType(unitCode) == subType;
+
+        /// <summary>True when the unit is out of production.</summary>
+        public static bool IsOOP(this string unitCode)
+        {
+            var row = UnitRow(unitCode);
+            return row != null && ParseSqlBool(row["isOOP"]);
+        }
+
+        /// <summary>True when the text begins with the name of a configurable unit and goes on with its options.</summary>
+        public static bool IsCommercialCode(string text) =>
+            !string.IsNullOrWhiteSpace(text) && Scalar(AttachedConnection("magData3"), "SELECT 1 FROM ConfigDefinition WHERE @text LIKE (Name || '_%') LIMIT 1;", "@text", text.Trim()) != null;
+
+        /// <summary>True when the configurator knows the unit.</summary>
+        public static bool HasConfiguration(string unitCode) => Scalar(AttachedConnection("magData3"), "SELECT 1 FROM ConfigDefinition WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
+
+        public static string[] GetUnitCertifications(string unitCode) =>
+            (UnitRow(unitCode)?["Certifications"].ToString() ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(c => c.Trim()).ToArray();
+
+        public static bool CheckCertification(string[] certifications, string certification) => certifications != null && certifications.Contains(certification);
+
+        public static bool CheckCertification(string unitCode, string certification) => CheckCertification(GetUnitCertifications(unitCode), certification);
+
+        public static string[] AddCertification(string[] certifications, string certification) =>
+            CheckCertification(certifications, certification) ? certifications : (certifications ?? new string[0]).Concat(new[] { certification }).ToArray();
+
+        public static string[] RemoveCertification(string[] certifications, string certification) => (certifications ?? new string[0]).Where(c => c != certification).ToArray();
+
+        /// <summary>True when the unit has an AHRI certification.</summary>
+        public static bool isAHRI(string unitCode) => GetUnitCertifications(unitCode).Any(c => c.StartsWith("AHRI"));
+
+        /// <summary>
+        /// The SQL text (spliced into a query of the table by the callers) that selects the column of the rows the
+        /// current user may see: rows matched by FilterUsers are shown only to the users listed there.
+        /// </summary>
+        public static string FilterTableFromUserID(string selectColumn, string matchColumn, string table, FilterListWhatHide what)
+        {
+            string match = $"t.[{matchColumn}]", hide = ((int)what).ToString(CultureInfo.InvariantCulture);
+            return $"SELECT t.[{selectColumn}] FROM [{table}] AS t WHERE (NOT EXISTS (SELECT 1 FROM FilterUsers AS f WHERE {match} LIKE f.ItemMatch AND f.WhatHide = {hide})" +
+                   $" OR EXISTS (SELECT 1 FROM FilterUsers AS f WHERE {match} LIKE f.ItemMatch AND f.WhatHide = {hide} AND f.UserID = {MySession.Current.User.ID.ToString(CultureInfo.InvariantCulture)}))";
+        }
+
+        /// <summary>Italian provinces (id_prov, nome), the municipalities of a province (id_com, nome, zona_cli), or one municipality with its climatic zone.</summary>
+        public static DataTable GetContoTermicoData(ContoTermico what = ContoTermico.Province, int id_regione = -1, int id_provincia = -1, int id_comune = -1)
+        {
+            switch (what)
+            {
+                case ContoTermico.Province:
+                    return Query(DB_ENERGY, "SELECT id_prov, nome FROM province WHERE @reg < 0 OR id_reg = @reg ORDER BY nome;", "@reg", id_regione);
+                case ContoTermico.Comuni:
+                    return Query(DB_ENERGY, "SELECT id_com, id_prov, nome, zona_cli FROM comuni WHERE id_prov = @prov ORDER BY nome;", "@prov", id_provincia);
+                default:
+                    return Query(DB_ENERGY, "SELECT id_com, id_prov, nome, zona_cli, gradi_giorno FROM comuni WHERE id_prov = @prov AND id_com = @com;", "@prov", id_provincia, "@com", id_comune);
+            }
+        }
+        #endregion
+
+        #region documents and images
+        /// <summary>
+        /// The documents of a unit (folder, filename, typeDesc, description, tooltip, isObsolete, id, childOf):
+        /// SHEETS_ONLY, DOCS (sheets and the other documents), ACCS (accessories), BIM, DWG; null when there is none.
+        /// </summary>
+        public static DataTable GetDocuments(string what, string unitCode, string language = null)
+        {
+            string kinds = what == "SHEETS_ONLY" ? "'SHEET'" : what == "DOCS" ? "'SHEET', 'DOC'" : what == "ACCS" ? "'ACC'" : what == "BIM" ? "'BIM'" : what == "DWG" ? "'DWG'" : null;
+            if (kinds == null) return null;
+            var table = Query(DB_DOCUMENTS, $"SELECT * FROM documents WHERE Code = @code AND Kind IN ({kinds}) AND (Lang = '' OR Lang = @lang) ORDER BY folder, id;",
+                "@code", unitCode, "@lang", language ?? MySession.Current.oLang.Documentation);
+            return table.Rows.Count == 0 ? null : table;
+        }
+
+        /// <summary>The documents of a kind whose configuration pattern matches the chosen options joined by '_'.</summary>
+        static DataRow[] ConfigDocuments(string unitCode, string kind, string[] options) =>
+            Query(DB_DOCUMENTS, "SELECT folder, filename FROM documents WHERE Code = @code AND Kind = @kind AND @config LIKE Config ORDER BY id;",
+                "@code", unitCode, "@kind", kind, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>().ToArray();
+
+        /// <summary>The BIM or DWG file (folder, file name in the documentation folder) of a configuration; null when there is none.</summary>
+        public static Tuple<string, string> GetCadDocument(string unitCode, string kind, string[] options)
+        {
+            var row = ConfigDocuments(unitCode, kind, options).FirstOrDefault();
+            return row == null ? null : Tuple.Create(row["folder"].ToString(), row["filename"].ToString());
+        }
+
+        /// <summary>The wiring diagrams (paths in the documentation folder) of a configuration; false when there is none.</summary>
+        public static bool GetWiringDiagrams(string unitCode, string[] options, ref string[] wiringDiagrams)
+        {
+            wiringDiagrams = ConfigDocuments(unitCode, "WIRING", options).Select(r => Path.Combine(r["folder"].ToString(), r["filename"].ToString())).ToArray();
+            return wiringDiagrams.Length > 0;
+        }
+
+        /// <summary>
+        /// An image of the documentation folder (images/logos, models, certifications, drawings), by file name with or
+        /// without extension (a unit code for the models); a blank placeholder when it is missing.
+        /// </summary>
+        public static Image GetImage(ImageSource source, string name)
+        {
+            string folder;
+            switch (source)
+            {
+                case ImageSource.Logos: case ImageSource.wmf: folder = "logos"; break;
+                case ImageSource.Model: case ImageSource.UnitPicture: case ImageSource.PRODUCT:
+                    folder = "models";
+                    name = UnitRow(name)?["Image"].ToString() is string image && image.Length > 0 ? image : name;
+                    break;
+                case ImageSource.CERTIFICATION: case ImageSource.Certification: case ImageSource.Certifications: case ImageSource.MarkString: folder = "certifications"; break;
+                default: folder = "drawings"; break;
+            }
+            string dir = Path.Combine(PRODUCT_DOCUMENTS ?? "", "images", folder);
+            string file = Directory.Exists(dir) && !string.IsNullOrEmpty(name)
+                ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileName(f).Equals(name, StringComparison.OrdinalIgnoreCase) || Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase))
+                : null;
+            if (file != null)
+                using (var stream = new MemoryStream(File.ReadAllBytes(file))) return new Bitmap(Image.FromStream(stream));
+            return new Bitmap(1, 1);
+        }
+
+        /// <summary>The image redrawn at the given size.</summary>
+        public static Image ScaleImage(Image image, int width, int height)
+        {
+            var result = new Bitmap(width, height);
+            using (var g = Graphics.FromImage(result))
+            {
+                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                g.DrawImage(image, 0, 0, width, height);
+            }
+            return result;
+        }
+        #endregion
+    }
+}

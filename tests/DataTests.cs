@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Xunit;
+using zentaVio;
+
+/// <summary>The databases the build makes (bin/DBdata, bin/docs), read through Generic as the program sets it up (009 Common).</summary>
+public class DataTests
+{
+    static DataTests()
+    {
+        string bin = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(DataTests).Assembly.CodeBase).LocalPath), "..", "..", "bin"));
+        Generic.DB_DATA = Path.Combine(bin, "DBdata");
+        string Db(int n) => "Data Source = " + Path.Combine(Generic.DB_DATA, "magData." + n + ".edb") + "; Password = " + Generic.Fmt_3d(n);
+        Generic.DB_CATALOG = Db(0); Generic.DB_FANCOIL = Db(1); Generic.DB_ENERGY = Db(2); Generic.DB_CHILLER = Db(4);
+        Generic.DB_OLDCHILLER = Db(5); Generic.DB_TECHDOC = Db(6); Generic.DB_GULLIVER = Db(7);
+        Generic.attach_DB = Enumerable.Range(0, 9).Select(n => Tuple.Create(Path.Combine(Generic.DB_DATA, "magData." + n + ".edb"), "magData" + n, Generic.Fmt_3d(n))).ToList();
+        Generic.PRODUCT_DOCUMENTS = Path.Combine(bin, "docs");
+        Generic.DB_DOCUMENTS = "Data Source = " + Path.Combine(Generic.PRODUCT_DOCUMENTS, "docTable.edb") + "; Password = " + Generic.Fmt_3d(0.5);
+    }
+
+    [Fact]
+    public void UnitFoundInCatalogue()
+    {
+        Assert.Equal("air_chiller", "NRGI_2002_CO".GetSubType());
+        Assert.True("NRGI_2002_CO".IsSelectable());
+        Assert.True(Generic.IsSelectable("water_heatpump", "NGW_2410_HP"));
+        Assert.False(Generic.IsSelectable("air_chiller", "NGW_2410_HP"));
+        Assert.Equal("NRGI - inverter air-cooled chiller", Generic.GetUnitFullName("NRGI_2002_CO"));
+        Assert.True(Generic.CheckCertification("NRGI_2002_CO", "EUROVENT"));
+        Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
+        Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
+        Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
+    }
+
+    [Fact]
+    public void CodeNotInCatalogue()
+    {
+        Assert.Equal("", "XYZ_0000_CO".GetSubType());
+        Assert.False("XYZ_0000_CO".IsSelectable());
+        Assert.False("XYZ_0000_CO".IsOOP());
+        Assert.Empty(Generic.GetUnitCertifications("XYZ_0000_CO"));
+        Assert.Equal("XYZ_0000_CO", Generic.GetUnitFullName("XYZ_0000_CO"));
+        Assert.False(Generic.IsCommercialCode("XYZ0800"));
+        // an obsolete, out of production unit is known but not listed nor selectable
+        Assert.True("NRL_OLD_CO".IsOOP());
+        Assert.False("NRL_OLD_CO".IsSelectable());
+        Assert.Null(Generic.GetDocuments("DWG", "XYZ_0000_CO"));
+    }
+
+    [Fact]
+    public void UnitRowsReadByPatternAndRounded()
+    {
+        var connection = new SQLiteConnection(Generic.DB_CHILLER);
+        connection.Open();
+        var dr = Generic.FindUnit(ref connection, "Generic", "NRGI_2002_CO", "0800", Generic.BuildDbVersion("A", "0"), "70", "1");
+        Assert.True(dr.Read());
+        Generic.ReadUnitValue(ref dr, out double oil, "Value_0", 0);
+        Generic.ReadUnitValue(ref dr, out int missing, "Value_3");
+        Assert.Equal(6, oil);
+        Assert.Equal(0, missing);
+        dr.Close();
+        dr = Generic.FindUnit(ref connection, "Performances", "NGW_2410_HP", "0150", "", orderBy: "Capacity");
+        Assert.True(dr.Read());
+        Generic.ReadUnitValue(ref dr, out string mode, "Mode");
+        Generic.ReadUnitValue(ref dr, out double current, "Current", -1);
+        Assert.Equal(("cooling", 16.1), (mode, current));
+        connection.Close();
+        Assert.Equal(new double[] { 0.93, 0.88, 0.81, 0, 0, 0, 0, 0, 0, 0 }, Generic.LoadGenericDiagram("NRGI_2002_CO", "0800", "A", "0", "0"));
+        Assert.Null(Generic.LoadGenericDiagram("NRGI_2002_CO", "0800", "A", "99", "0"));
+    }
+
+    [Fact]
+    public void PolynomialOfTheBranchHoldingTheTemperature()
+    {
+        Assert.Equal(1.21, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 35)[0]);
+        Assert.Equal(1.10, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 20)[0]);
+        Assert.Equal(-0.006, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 1, 35)[2]);
+        Assert.Equal(0.52, Generic.LoadPolynomial("NGW_2410_HP", "0150", "S", "", Generic.ePolyType.HeatingAbsorbed, 0, 10)[0]);
+        Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 60));
+        Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.HeatingCapacity, 0, 35));
+    }
+
+    [Fact]
+    public void UnitRangeSearchedByCapacity()
+    {
+        var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190, 250)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
+        Assert.Equal(new[] { "0800", "1000" }, sizes);
+        Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(220, 260)).Rows);
+        // both asked capacities must be met
+        Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40, 60), Tuple.Create(60, 70)).Rows);
+        Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300, 400)).Rows);
+    }
+}
