@@ -426,9 +426,17 @@ namespace zentaVio
             string file = Directory.Exists(dir) && !string.IsNullOrEmpty(name)
                 ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileName(f).Equals(name, StringComparison.OrdinalIgnoreCase) || Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase))
                 : null;
+            // The copy and the placeholder get a resolution: Mono gives new bitmaps none, and EPPlus cannot place those.
+            var bitmap = new Bitmap(1, 1);
+            bitmap.SetResolution(96, 96);
             if (file != null)
-                using (var stream = new MemoryStream(File.ReadAllBytes(file))) return new Bitmap(Image.FromStream(stream));
-            return new Bitmap(1, 1);
+                using (var stream = new MemoryStream(File.ReadAllBytes(file)))
+                using (var image = Image.FromStream(stream))
+                {
+                    bitmap = new Bitmap(image);
+                    bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                }
+            return bitmap;
         }
 
         /// <summary>The image redrawn at the given size.</summary>
