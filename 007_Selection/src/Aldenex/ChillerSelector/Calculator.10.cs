@@ -11,7 +11,6 @@ using System.Xml.XPath;
 using System.Runtime.Remoting.Messaging;
 using Utilities;
 using static zentaVio.Generic;
-using static zentaVio.PrintLib;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
@@ -19,18 +18,9 @@ using System.Linq.Dynamic.Core;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ProgressBar;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ListView;
 using NCalc;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using PdfSharp.Pdf;
-using PdfSharp;
-using PdfSharp.Drawing;
-using MigraDoc.DocumentObjectModel.Shapes;
-using Aldenex.Environment;
 using System.Data.Common;
 using System.Security.Policy;
 using System.Drawing.Drawing2D;
-using MigraDoc.RtfRendering;
 using System.Data.SqlClient;
 #pragma warning disable 0660, 0661, 0169, 0219, 8602, 8618, 8624, CS8321
 
@@ -573,7 +563,7 @@ namespace Aldenex.ChillerSelector
 			/// These flags default to no restrictions. Each one has to be set explicitly to narrow
 			/// what the unit allows.
 			/// </summary>
-			public NotAllowedOperatingModes NotAllowedOperatingMode = NotAllowedOperatingModes.none;
+			public NotAllowedOperatingModes NotAllowedOperatingMode = NotAllowedOperatingModes.None;
             public bool IsGasReversible = false;
             public bool IsDucted = false;
 			public bool HasAirStaticPressure = false;

@@ -1,5 +1,4 @@
 using Aldenex.Configurator;
-using zentaVio.Properties;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -9,7 +8,6 @@ using System.Data;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.EnergyData;
 using System.Linq;
-using static zentaVio.UnitsHeatExchangers.WARM.WarmExchanger;
 
 namespace Aldenex.ChillerSelector
 {
@@ -33,6 +31,7 @@ namespace Aldenex.ChillerSelector
                 Process_HighTemp = 8,
                 Heating_LowTemp = 16,
                 Heating_MidTemp = 32,
+                CooledWater_low_temp = Comfort_LowTemp, CooledWater_high_temp = Comfort_HighTemp, CooledWater_medium_temp = Process_HighTemp,
             }
 
             /// <summary>
