@@ -269,10 +269,12 @@ namespace Aldenex.ChillerSelector
                 cap *= new glycolData { Glycol = glycolData.GlycolType.Ethylene, GlycolPercentage = (int)glycolFreeSidePercentage }.GetCapacityCoefficient();
             if (IsVBlock && cool != null && cap > 0)
                 cap *= CalcFreeCoolingVBlock(cool.Capacity, (int)cap, HighPerformanceFan);
-            cap = Math.Max(0, cap * new glycolData { Glycol = w.GlycolType, GlycolPercentage = w.Glycol }.GetCapacityCoefficient());
+            cap = Math.Max(0, cap);
+            d.Capacity_no_glycol = (int)Math.Round(cap);
+            cap *= new glycolData { Glycol = w.GlycolType, GlycolPercentage = w.Glycol }.GetCapacityCoefficient();
             int flow = ke.Results.Cooling.WaterExchanger.Flow > 0 ? ke.Results.Cooling.WaterExchanger.Flow
                      : CalcQx((int)cap, cool != null ? cool.DT : 5, AverageWaterTemperature(tin, cool != null ? cool.DT : 5, ExchangersAs.Evaporator, false));
-            d.Capacity = d.Capacity_no_glycol = (int)Math.Round(cap);
+            d.Capacity = (int)Math.Round(cap);
             w.Flow = w.Flow_no_glycol = flow;
             w.ThermalStep = flow > 0 ? Math.Round(cap * 0.86 / flow, 2) : 0;
             w.OutletTemperature = tin - w.ThermalStep;
@@ -333,21 +335,27 @@ namespace Aldenex.ChillerSelector
         }
 
         /// <summary>
-        /// Free cooling over the air temperatures from 20 °C down to -10 °C: the coil capacity
-        /// (times factor), the fan power and the share of the cooling load it covers.
+        /// Free cooling over the air temperatures from 20 °C down to -10 °C, at the cooling load
+        /// (times loadFactor): the share the coil covers (Load), the rest by the compressors at
+        /// that air temperature, and the power of fans and compressors together.
         /// </summary>
-        public void Calculate_FreeCooling_EnergyAnalysis(ref sAWchiller ke, string unitCode, string unitModel, string unitVersion, double nominalDT, double factor, UnitInfo free, UnitInfo cool, int nominalVolt, int unitVolt)
+        public void Calculate_FreeCooling_EnergyAnalysis(ref sAWchiller ke, string unitCode, string unitModel, string unitVersion, double nominalDT, double loadFactor, UnitInfo free, UnitInfo cool, int nominalVolt, int unitVolt)
         {
-            if (free == null || cool == null) return;
+            if (free == null || cool == null || cool.Capacity <= 0) return;
             var rows = new List<partLoad.AirToWaterGridRow>();
             var d = ke.Results.FreeCooling;
+            double demand = (ke.Results.Cooling.Capacity > 0 ? ke.Results.Cooling.Capacity : cool.Capacity) * loadFactor;
             for (double air = 20; air >= -10; air -= 5)
             {
                 var row = Row(d, 100, air, ke.Results.HeightASL);
                 row.WaterIn = d.WaterExchanger.InletTemperature;
-                row.Capacity = (int)(free.Capacity * factor * CalculatePolynomial(free.Air_temperature, free.WaterOut_temperature, air, row.WaterIn, free.coeff_capacity) * CalculateAltitudeFactorFreeCooling(row.HeightASL));
-                row.Load = cool.Capacity > 0 ? (int)Math.Min(100, Math.Round(100.0 * row.Capacity / cool.Capacity)) : 0;
-                row.Power = free.Power;
+                row.WaterDT = nominalDT;
+                double byCoil = Math.Min(demand, Math.Max(0, free.Capacity * CalculatePolynomial(free.Air_temperature, free.WaterOut_temperature, air, row.WaterIn, free.coeff_capacity) * CalculateAltitudeFactorFreeCooling(row.HeightASL)));
+                double mech = cool.Capacity * CalculatePolynomial(cool.WaterOut_temperature, cool.Air_temperature, row.WaterOut, air, cool.coeff_capacity);
+                double compressors = mech > 0 ? cool.Power * (cool.coeff_power == null ? 1 : CalculatePolynomial(cool.WaterOut_temperature, cool.Air_temperature, row.WaterOut, air, cool.coeff_power)) * (demand - byCoil) / mech : 0;
+                row.Load = demand > 0 ? (int)Math.Round(100 * byCoil / demand) : 0;
+                row.Capacity = (int)Math.Round(demand);
+                row.Power = (int)Math.Round(free.Power + compressors);
                 row.EER = row.Power > 0 ? (double)row.Capacity / row.Power : 0;
                 rows.Add(row);
             }
