@@ -76,6 +76,50 @@ namespace zentaVio
             }
         }
 
+        /// <summary>A chilled beam: its data and the results of its cooling and heating calculation.</summary>
+        [Serializable]
+        public class sChilledBeam
+        {
+            public string UnitCode, CommercialCode, UnitSize;
+            public List<CalculationMessage> Messages = new List<CalculationMessage>();
+            public double rateItaly, rateForeign;
+            public int Weight_empty;
+            public DimensionData Dimensions = new DimensionData();
+            public UnitResults Results = new UnitResults();
+
+            [Serializable]
+            public class DimensionData { public int A, B, C; public string DrawingName; }
+
+            [Serializable]
+            public class UnitResults
+            {
+                public Data Cooling = new Data(), Heating = new Data();
+
+                /// <summary>The operating point of one mode (inputs) and what the calculation gives for it.</summary>
+                [Serializable]
+                public class Data
+                {
+                    public enum CalcWith { ThermalStep, MassFlow }
+                    public CalcWith CalcMethod;
+                    public bool ToDo, Status;
+                    public double RoomTemperature, RoomHumidity, FreshAirTemperature, WaterInletTemperature, WaterOutletTemperature, DewTemperature,
+                        ThermalStep, MassFlow, NominalLength, ActiveLength, InductionRatio, PressureDrops;
+                    public int FreshAirFlow, NozzleSpacing, PlenumPressure, CapacityAir, CapacityWater, SoundPower;
+                    public string NozzleRodType;
+                }
+            }
+
+            /// <summary>Forgets the messages, the rates, the dimensions and the results of the unit.</summary>
+            public void ClearData()
+            {
+                Messages.Clear();
+                rateItaly = rateForeign = 0;
+                Weight_empty = 0;
+                Dimensions = new DimensionData();
+                Results = new UnitResults();
+            }
+        }
+
         /// <summary>A diagram read from the data (wLetturaCurva): its head and its curves.</summary>
         public class ISDIAGRAMS
         {
