@@ -11,6 +11,7 @@ namespace Aldenex.RalvaNo
     {
         NotDefined = 0,
         Default = NotDefined,
+        Compliant = InTolerance,
 
         Good = 1,
 

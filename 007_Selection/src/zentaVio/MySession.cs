@@ -19,7 +19,7 @@ namespace zentaVio
         public bool showOOP;
         public bool forceHTML;
         /// <summary>The EN 14511 edition the data are declared to.</summary>
-        //U public int whichEN14511
+        public Aldenex.ChillerSelector.Calculator.CalculationRules whichEN14511 = Aldenex.ChillerSelector.Calculator.CalculationRules.EN14511_2022;
 
         public string DecimalSeparator => CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public string ThousandSeparator => CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;

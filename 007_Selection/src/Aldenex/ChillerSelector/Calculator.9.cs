@@ -276,7 +276,7 @@ namespace Aldenex.ChillerSelector
                 // Energy-label data is not loaded for 60 Hz unit codes; EnergyData then keeps
                 // whatever it held before.
                 if (!UnitCode.Contains("_60HZ_")) {
-                    EnergyData.LoadValues(CommercialCode, GetSubType(UnitCode), UnitCode);
+                    EnergyData.LoadValues(CommercialCode, UnitCode.GetSubType(), UnitCode);
                 }
 
                 try
@@ -338,7 +338,7 @@ namespace Aldenex.ChillerSelector
 
                 // Unlike LoadValues, this runs even for 60 Hz codes. It runs outside the try, so
                 // an exception here reaches the caller.
-                EnergyData.LoadValues(CommercialCode, GetSubType(UnitCode), unitCode);
+                EnergyData.LoadValues(CommercialCode, UnitCode.GetSubType(), unitCode);
 
                 try {
                     db_conn.Open();
