@@ -154,7 +154,7 @@ namespace Aldenex.ChillerSelector
             var fan = d.AirExchanger.FanUnit;
             fan.EffectivePressure = esp;
             fan.Flow = (int)(u.AirFlow * (u.coeff_airflow == null ? 1 : CalculatePolynomial(esp, 0, u.coeff_airflow)));
-            fan.Power = (int)(u.FanPower * (IsDCPactive ? coeffDCPX(u.coeff_dcpx, air) : 1) * coeffPSU(u.coeff_psu, esp));
+            fan.Power = (int)(u.FanPower * coeffDCPX(u.coeff_dcpx, air) * coeffPSU(u.coeff_psu, esp));
 
             double cap = u.Capacity * fc * fouling.Item1 * altitude.Item1;
             double pow = u.Power > 0 ? (u.Power - u.FanPower) * fp * fouling.Item2 * altitude.Item2 : beside?.Power_no_pumps ?? 0;
@@ -385,7 +385,10 @@ namespace Aldenex.ChillerSelector
             if (u == null) return false;
             if (rows[0].WaterDT <= 0) rows[0].WaterDT = nominalDT;
             var pl = new partLoad { hasOptionalXP10 = HasOptionalXP10, CalculationMode = partLoad.CalculationModes.WaterFlow };
-            return pl.Calculate(unitCode, ke.UnitSize, unitModel, unitVersion, rows, u.Capacity, u.Power, nominalDT, u.Kcoefficient, Zfactor, pumps.DeepCopy(), mode, rule);
+            var fan = mode == partLoad.OperatingMode.Cooling ? ke.Results.Cooling.AirExchanger.FanUnit : ke.Results.Heating.AirExchanger.FanUnit;
+            var nominal = mode == partLoad.OperatingMode.Cooling ? ke.GeneralData.Cooling : ke.GeneralData.Heating;
+            return pl.Calculate(unitCode, ke.UnitSize, unitModel, unitVersion, rows, u.Capacity, u.Power, nominalDT, u.Kcoefficient, Zfactor, pumps.DeepCopy(), mode, rule,
+                u.FanPower, u.AirFlow, fan.EffectivePressure, nominal.AirExchanger.Efficiency);
         }
     }
 }

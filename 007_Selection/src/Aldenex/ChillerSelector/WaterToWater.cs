@@ -179,6 +179,7 @@ namespace Aldenex.ChillerSelector
             var rows = new List<partLoad.WaterToWaterGridRow> { Row(d, 100, d.OuterExchanger.InletTemperature) };
             bool outerMinError;
             var pl = new partLoad { hasOptionalXP10 = HasOptionalXP10 };
+            partLoad.hasReversedPolynomial = cooling.hasReversedPolinomial;
             if (!pl.CalculateWithTargetCapacity((int)Math.Round(100.0 * d.Capacity_Asked / d.Capacity), d.Capacity_Asked, DS.UnitCode, DS.UnitSize, unitModel, unitVersion, rows,
                 cooling.Capacity, cooling.Power, cooling.outer_exchanger.DT, cooling.inner_exchanger.DT, outerMinTemp, out outerMinError,
                 cooling.outer_exchanger.Kcoefficient, cooling.inner_exchanger.Kcoefficient, 1, Zfactor, d.OuterPumps, d.InnerPumps, IsWaterReversible, partLoad.OperatingMode.Cooling, rule)) return;
@@ -217,6 +218,7 @@ namespace Aldenex.ChillerSelector
             if (rows[0].OuterWaterDt <= 0) rows[0].OuterWaterDt = outerDT;
             bool outerMinError;
             var pl = new partLoad { hasOptionalXP10 = HasOptionalXP10, CalculationMode = partLoad.CalculationModes.WaterFlow };
+            partLoad.hasReversedPolynomial = u.hasReversedPolinomial;
             bool done = pl.Calculate(unitCode, DS.UnitSize, unitModel, unitVersion, rows, u.Capacity, u.Power, outerDT, innerDT, outerMinTemp, out outerMinError,
                 u.outer_exchanger.Kcoefficient, u.inner_exchanger.Kcoefficient, 1, Zfactor,
                 withPumps ? d.OuterPumps.DeepCopy() : new List<pumpData>(), withPumps ? d.InnerPumps.DeepCopy() : new List<pumpData>(), IsWaterReversible, mode, rule);
