@@ -11,10 +11,8 @@ namespace Aldenex.ChillerSelector
     /// <summary>
     /// Rates a water-to-water unit at the operating points held in the results of its record:
     /// capacity, absorbed power, current, flows and pressure drops of the inner (plant) and outer
-    /// (source) exchangers, pumps and the EN 14511 figures. In cooling the inner exchanger is the
-    /// evaporator; in heating it is the condenser, unless the unit reverses on the water side
-    /// (IsWaterReversible), where the outer exchanger serves the plant. Limits passed are
-    /// reported in Messages.
+    /// (source) exchangers, pumps and the EN 14511 figures. The inner exchanger serves the plant:
+    /// it is cooled in cooling and heated in heating. Limits passed are reported in Messages.
     /// </summary>
     public class WaterToWater
     {
@@ -114,18 +112,19 @@ namespace Aldenex.ChillerSelector
             if (u == null || !d.ToDo || u.Capacity <= 0) return false;
             int before = Messages.Count;
             bool cool = mode == OperatingMode.Cooling;
-            bool plantOuter = !cool && IsWaterReversible && beside == null;
-            var plant = plantOuter ? d.OuterExchanger : d.InnerExchanger;
-            var source = plantOuter ? d.InnerExchanger : d.OuterExchanger;
-            var plantInfo = plantOuter ? u.outer_exchanger : u.inner_exchanger;
-            var sourceInfo = plantOuter ? u.inner_exchanger : u.outer_exchanger;
+            var plant = d.InnerExchanger;
+            var source = beside != null ? beside.OuterExchanger : d.OuterExchanger;
+            UnitInfo.Exchanger plantInfo = u.inner_exchanger, sourceInfo = u.outer_exchanger;
             bool condenser = !double.IsNaN(u.Condensing_temperature);
-            if (beside != null) source = beside.OuterExchanger;
 
+            // Envelopes take (inner, outer) in cooling and (outer, inner) in heating; the
+            // polynomials too, but as in cooling for water-reversible units, whose refrigerant
+            // circuit does not reverse, and the other way round when hasReversedPolinomial.
             double tSource = condenser ? source.CondensingTemperature : source.OutletTemperature;
             double nSource = condenser ? u.Condensing_temperature : sourceInfo.WaterOut_temperature;
+            double ex = cool ? plant.OutletTemperature : tSource, ey = cool ? tSource : plant.OutletTemperature;
             double x = plant.OutletTemperature, y = tSource, nx = plantInfo.WaterOut_temperature, ny = nSource;
-            if (cool == u.hasReversedPolinomial) { x = tSource; y = plant.OutletTemperature; nx = nSource; ny = plantInfo.WaterOut_temperature; }
+            if ((cool || IsWaterReversible) == u.hasReversedPolinomial) { x = tSource; y = plant.OutletTemperature; nx = nSource; ny = plantInfo.WaterOut_temperature; }
 
             var fouling = cool ? CalculateEvaporatorFoulingFactor(plant.Fouling) : CalculateCondenserFoulingFactor(plant.Fouling);
             double cap = u.Capacity * CalculatePolynomial(nx, ny, x, y, u.coeff_capacity) * fouling.Item1;
@@ -158,7 +157,7 @@ namespace Aldenex.ChillerSelector
                 + innerCurrent + outerCurrent;
 
             d.Envelopes = u.envelopes ?? new List<Envelope>();
-            if (AirToWater.Envelopes(x, y, d.Envelopes) < 0) Messages.Add(new CalculationMessage { where = where, message = eCalcMessages.OutOfLimits });
+            if (AirToWater.Envelopes(ex, ey, d.Envelopes) < 0) Messages.Add(new CalculationMessage { where = where, message = eCalcMessages.OutOfLimits });
             // The evaporator outlet must not freeze with the glycol it has.
             var evaporator = cool ? plant : source;
             if (!(condenser && !cool) && beside == null && evaporator.Glycol < glycolData.GetMinimumGlycolByWater(evaporator.OutletTemperature, evaporator.GlycolType))
