@@ -25,3 +25,15 @@ INSERT INTO AccexDefinition VALUES('AVX','AVX','NRGI_2002_CO','NRGI%',0,0,1,0,'a
 CREATE TABLE AccexLabels(accID TEXT, lang TEXT, Description TEXT, SortBy INTEGER);
 INSERT INTO AccexLabels VALUES('AVX','en','Spring anti-vibration mounts',NULL),('AVX','it','Antivibranti a molla',NULL),('header_antivibration','en','Anti-vibration',1);
 CREATE TABLE AccexPairs(accName TEXT, ComCode TEXT, Pair TEXT, Rule TEXT);
+-- part-config: columns the configurator reads (labels by key and option, OnlyIF; the user of a size filter), pair rules
+-- written as the engine parses them ("key:value" conditions, "+"/"-" required/forbidden parts), and the chilled beam.
+ALTER TABLE ConfigLabels ADD COLUMN Item TEXT;
+ALTER TABLE ConfigLabels ADD COLUMN Option TEXT;
+ALTER TABLE ConfigLabels ADD COLUMN OnlyIF TEXT;
+ALTER TABLE FilterList_2Level ADD COLUMN WhichUser TEXT;
+UPDATE ConfigPairs SET Pair = 'fan_group:M -version:E' WHERE Pair = 'fan_group=M&version=E';
+INSERT INTO ConfigDefinition VALUES('EHT_2003','EHT',1,'size|20 length|09:12:15:18:21:24:27:30 rod_size|A:B:C:D:E','','','','');
+INSERT INTO ConfigSizes VALUES('EHT_2003','20',0,1,'#_12_A');
+INSERT INTO ConfigPairs VALUES('EHT_2003','20','length:09 -rod_size:D',0,'');
+INSERT INTO ConfigLabels(Lang, Code, Item, Option, OnlyIF, Text) VALUES('en','EHT_2003','length','12','','1.2 m'),('en','EHT_2003','rod_size','D','','10 + 5 mm');
+INSERT INTO ConfigGenericModel VALUES('EHT_2003','EHT_LONG','length >= 21'),('EHT_2003','EHT_SHORT',NULL);

@@ -15,3 +15,7 @@ CREATE TABLE multipliers(key TEXT, value REAL);
 INSERT INTO multipliers VALUES('EGRmain',0.02),('EGRvisit',0.005),('EGRextra',0.01);
 CREATE TABLE accex_rates(accID TEXT, Rate_Italy REAL, Rate_Export REAL);
 INSERT INTO accex_rates VALUES('AVX',380,400);
+-- part-config: KeyTo is the 1-based position in the commercial code of the option a row prices (the size for the unit).
+UPDATE rates SET KeyTo = '5' WHERE KeyTo = '' AND UnitCode IN ('NRGI_2002_CO','NGW_2410_HP');
+UPDATE rates SET KeyTo = '12' WHERE KeyTo IN ('P1','P2');
+INSERT INTO rates VALUES('EHT_2003','EHT20%','4',1000,1100,0,1000),('EHT_2003','EHT20__A%','8',150,160,0,150);

@@ -33,7 +33,7 @@ namespace zentaVio
 
             public int IndexByISOcode(string language, WhichArea area) => Array.IndexOf(supported[(int)area], language);
             public int GetCurrentIndex(WhichArea area) => IndexByISOcode(current[(int)area], area);
-            public object[] ToArray(WhichArea area) => supported[(int)area].Cast<object>().ToArray();
+            public string[] ToArray(WhichArea area) => supported[(int)area].ToArray();
             public string[] ToEnglishNameArray(WhichArea area) => supported[(int)area].Select(l => CultureInfo.GetCultureInfo(l).EnglishName).ToArray();
 
             /// <summary>The ISO language code of a Windows LCID written in hexadecimal ("410" gives "it"); "en" when unknown.</summary>
