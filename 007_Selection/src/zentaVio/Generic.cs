@@ -120,6 +120,70 @@ namespace zentaVio
             }
         }
 
+        /// <summary>An air heat recovery unit: both air sides, the optional water plenum and the results.</summary>
+        [Serializable]
+        public class sAirRecovery
+        {
+            public string UnitCode, CommercialCode, UnitSize, Description;
+            public string[] Certifications;
+            public List<CalculationMessage> Messages = new List<CalculationMessage>();
+            public bool Status;
+            public int ExchangerHeight, Efficiency, Capacity, AbsorbedPower;
+            public double Moisture;
+            /// <summary>RoomSide: the exhaust air from the room; AmbientSide: the fresh air from outside.</summary>
+            public AirSide RoomSide = new AirSide(), AmbientSide = new AirSide();
+            public WaterPlenum Plenum = new WaterPlenum();
+
+            [Serializable]
+            public class FanData { public int FanSpeed, AirFlow; public double EffectivePressure, SoundPower; }
+
+            [Serializable]
+            public class AirSide
+            {
+                public int Flow;
+                public double DryTemperature, RelativeHumidity, EffectivePressure, OutletDryTemperature, OutletRelativeHumidity;
+                /// <summary>The fan speeds that deliver the flow, fastest first.</summary>
+                public List<FanData> OutletFanData = new List<FanData>();
+
+                public void AddFanData(int fanSpeed, int airFlow, double effectivePressure, double soundPower) =>
+                    OutletFanData.Add(new FanData { FanSpeed = fanSpeed, AirFlow = airFlow, EffectivePressure = effectivePressure, SoundPower = soundPower });
+
+                /// <summary>Forgets what was calculated, keeping the asked conditions.</summary>
+                public void ResetButConditions()
+                {
+                    OutletDryTemperature = OutletRelativeHumidity = 0;
+                    OutletFanData.Clear();
+                }
+
+                public void ResetAll()
+                {
+                    ResetButConditions();
+                    Flow = 0;
+                    DryTemperature = RelativeHumidity = EffectivePressure = 0;
+                }
+            }
+
+            /// <summary>The water coil after the unit on the fresh air: its room, its selection and its fan-coil results.</summary>
+            [Serializable]
+            public class WaterPlenum
+            {
+                public bool HasPlenum;
+                public double DTplenum;
+                public Aldenex.RalvaNo.EnvironmentSet room = new Aldenex.RalvaNo.EnvironmentSet();
+                public Aldenex.RalvaNo.UnitSelection selection = new Aldenex.RalvaNo.UnitSelection();
+                public Aldenex.RalvaNo.PerformanceResults results = new Aldenex.RalvaNo.PerformanceResults();
+
+                public void ResetAll()
+                {
+                    HasPlenum = false;
+                    DTplenum = 0;
+                    room = new Aldenex.RalvaNo.EnvironmentSet();
+                    selection = new Aldenex.RalvaNo.UnitSelection();
+                    results = new Aldenex.RalvaNo.PerformanceResults();
+                }
+            }
+        }
+
         /// <summary>A diagram read from the data (wLetturaCurva): its head and its curves.</summary>
         public class ISDIAGRAMS
         {
