@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Evterix
+namespace Magellano
 {
     /// <summary>
     /// Describes one sort key: which column, which direction, and how cell text is turned into a

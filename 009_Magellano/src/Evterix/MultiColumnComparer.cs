@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace Evterix
+namespace Magellano
 {
     public class MultiColumnComparer : IComparer
     {

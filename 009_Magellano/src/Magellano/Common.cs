@@ -17,11 +17,10 @@ using PageDocument.Renderers;
 using UnitsConversion;
 using Aldenex.Configurator;
 
-using Settings;
 
 namespace Magellano
 {
-    public class Common
+    public static class Common
     {
         #region ApplicationInfo
 
@@ -517,6 +516,25 @@ namespace Magellano
             // Useless - just to have letter 'n', 'h' & 's' available for IntelliSense
             n, h, s
         };
+        // Other names the screens use for members of ForceUnits (indexes into Usymb).
+        public enum Usymbol { meter = ForceUnits.m, footus = ForceUnits.foot, Percentage = ForceUnits.Percentage, dBA = ForceUnits.dBA, Frequency = ForceUnits.Hz, Ampere = ForceUnits.A }
+        public enum USymbols { meter = ForceUnits.m, feet = ForceUnits.foot, percent = ForceUnits.Percentage, decibA = ForceUnits.dBA, ratio = ForceUnits.W_W }
+        public enum eUsymb { dB = ForceUnits.dB, kw = ForceUnits.kW, watts = ForceUnits.W, temperature_DT = ForceUnits.Celsius }
+        public enum measure { dBunits = ForceUnits.dB, LRunits = ForceUnits.Celsius, Cu = ForceUnits.kW, Vu = ForceUnits.W }
+
+        // Resource sets under the names some screens use.
+        public const Generic.ResourceManagers ToolsResources = Generic.ResourceManagers.LocMain;
+        public const Generic.ResourceManagers CatalogResources = Generic.ResourceManagers.LocMain;
+        public static class ResM
+        {
+            public const Generic.ResourceManagers Defs = Generic.ResourceManagers.GeneralData;
+            public const Generic.ResourceManagers Lang = Generic.ResourceManagers.LocMain;
+        }
+
+        /// <summary>
+        /// Reply of a running copy to WM_UPDATER_REQUEST_STATUS while its updater works.
+        /// </summary>
+        public enum AppStatus { ApplyingUpdate = 2 }
 
         /// <summary>
         /// loads from Resources the units symbols and inserts them in an array
@@ -1092,7 +1110,7 @@ namespace Magellano
         /// <summary>
         /// resize combobox' dropdownlist width to fit the longest language
         /// </summary>
-        public static void SetDropDownListWidth(System.Windows.Forms.ComboBox combobox)
+        public static void SetDropDownListWidth(this System.Windows.Forms.ComboBox combobox)
         {
             // loop through the collection of items finding the max width
             int maxWidth = combobox.DropDownWidth;
@@ -1108,7 +1126,7 @@ namespace Magellano
             }
             combobox.DropDownWidth = maxWidth;
         }
-        public static void SetDropDownListWidth(MetroFramework.Controls.MetroComboBox combobox)
+        public static void SetDropDownListWidth(this MetroFramework.Controls.MetroComboBox combobox)
         {
             // loop through the collection of items finding the max width
             int maxWidth = combobox.DropDownWidth;

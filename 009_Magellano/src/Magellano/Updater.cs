@@ -52,10 +52,16 @@ namespace Magellano
         private static int docPercentage; //Percentage of documents downloaded
         public enum UpdaterOperations
         {
+            None = 0,
             Check = 1,
             Application = 2,
             Documentation = 4,
+            Everything = Check | Application | Documentation,
         }
+        /// <summary>
+        /// Reply of a running copy to WM_UPDATER_REQUEST_STATUS (see MainForm.WndProc).
+        /// </summary>
+        public enum UpdaterStatus { Inactive = 0 }
         public enum AvailableUpdateStates
         {
             Error = -1,

@@ -28,9 +28,6 @@ namespace Magellano
             }
         }
 
-        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SendMessage")]
-        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wp, IntPtr lp);
-
         /// <summary>
         /// Mostra la schermata di inizio per le casistiche previste (unit o remote cond o drycooler)
         /// </summary>

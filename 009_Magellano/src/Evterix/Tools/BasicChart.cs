@@ -15,7 +15,7 @@ using Document = PageDocument.Document;
 using SeriesChartType = PageDocument.Charting.SeriesChartType;
 using TextRenderingHint = System.Drawing.Text.TextRenderingHint;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
 	public class BasicChart : Chart
 	{

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
-namespace Evterix.Tools {
+namespace Magellano.Tools {
     public class BasicComboRow : UserControl {
         public EventHandler<SelectedItem> ItemChanged;
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public class BasicFolderBrowseRow : UserControl
     {

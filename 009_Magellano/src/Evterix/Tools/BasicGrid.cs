@@ -10,7 +10,7 @@ using System.Windows.Forms.Layout;
 using DataGridViewRow = System.Windows.Forms.DataGridViewRow;
 using Image = PageDocument.Document.Image;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
 	class BasicGrid : DataGridView
 	{

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public class BasicPriceRow : UserControl
     {

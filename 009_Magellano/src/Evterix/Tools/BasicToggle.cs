@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     [ToolboxBitmap(typeof(CheckBox))]
     class BasicToggle : CheckBox

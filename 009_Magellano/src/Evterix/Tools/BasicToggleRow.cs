@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     /// <summary>
     /// Settings row with a caption above an on/off switch; listeners get the new state through

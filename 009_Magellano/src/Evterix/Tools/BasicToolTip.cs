@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public class BasicToolTip : ToolTip
     {

@@ -6,7 +6,7 @@ using System.Drawing.Text;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
 	public class BookButton: Button
 	{

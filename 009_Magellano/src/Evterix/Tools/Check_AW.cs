@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public partial class Check_AW : BackPanel
     {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using WixToolset.Dtf.WindowsInstaller;
 
 
-namespace Evterix.Tools {
+namespace Magellano.Tools {
     public partial class Options : Form {
 
         /// <summary>

@@ -1,4 +1,4 @@
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     partial class PdfViewer
     {
@@ -88,7 +88,7 @@ namespace Evterix.Tools
             // btnSave
             // 
             this.btnSave.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnSave.Image = global::Evterix.Properties.Resources.PdfViewer_save_off;
+            this.btnSave.Image = global::Magellano.Properties.Resources.PdfViewer_save_off;
             this.btnSave.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnSave.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnSave.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -99,7 +99,7 @@ namespace Evterix.Tools
             // btnSendMail
             // 
             this.btnSendMail.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnSendMail.Image = global::Evterix.Properties.Resources.PdfViewer_send_mail_off;
+            this.btnSendMail.Image = global::Magellano.Properties.Resources.PdfViewer_send_mail_off;
             this.btnSendMail.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnSendMail.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnSendMail.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -110,7 +110,7 @@ namespace Evterix.Tools
             // btnPrint
             // 
             this.btnPrint.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnPrint.Image = global::Evterix.Properties.Resources.PdfViewer_print_off;
+            this.btnPrint.Image = global::Magellano.Properties.Resources.PdfViewer_print_off;
             this.btnPrint.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnPrint.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnPrint.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -121,7 +121,7 @@ namespace Evterix.Tools
             // btnSearch
             // 
             this.btnSearch.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnSearch.Image = global::Evterix.Properties.Resources.PdfViewer_search_off;
+            this.btnSearch.Image = global::Magellano.Properties.Resources.PdfViewer_search_off;
             this.btnSearch.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnSearch.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnSearch.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -138,7 +138,7 @@ namespace Evterix.Tools
             // btnSelect
             // 
             this.btnSelect.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnSelect.Image = global::Evterix.Properties.Resources.PdfViewer_cursor_select_off;
+            this.btnSelect.Image = global::Magellano.Properties.Resources.PdfViewer_cursor_select_off;
             this.btnSelect.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnSelect.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnSelect.Margin = new System.Windows.Forms.Padding(2, 8, 2, 8);
@@ -149,7 +149,7 @@ namespace Evterix.Tools
             // btnPan
             // 
             this.btnPan.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnPan.Image = global::Evterix.Properties.Resources.PdfViewer_cursor_hand_off;
+            this.btnPan.Image = global::Magellano.Properties.Resources.PdfViewer_cursor_hand_off;
             this.btnPan.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnPan.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnPan.Margin = new System.Windows.Forms.Padding(2, 8, 2, 8);
@@ -166,7 +166,7 @@ namespace Evterix.Tools
             // btnPrevPage
             // 
             this.btnPrevPage.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnPrevPage.Image = global::Evterix.Properties.Resources.PdfViewer_move_prev_off;
+            this.btnPrevPage.Image = global::Magellano.Properties.Resources.PdfViewer_move_prev_off;
             this.btnPrevPage.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnPrevPage.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnPrevPage.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -177,7 +177,7 @@ namespace Evterix.Tools
             // btnNextpage
             // 
             this.btnNextpage.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnNextpage.Image = global::Evterix.Properties.Resources.PdfViewer_move_next_off;
+            this.btnNextpage.Image = global::Magellano.Properties.Resources.PdfViewer_move_next_off;
             this.btnNextpage.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnNextpage.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnNextpage.Margin = new System.Windows.Forms.Padding(4, 8, 8, 8);
@@ -210,7 +210,7 @@ namespace Evterix.Tools
             // btnZoomOut
             // 
             this.btnZoomOut.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnZoomOut.Image = global::Evterix.Properties.Resources.PdfViewer_zoom_out_off;
+            this.btnZoomOut.Image = global::Magellano.Properties.Resources.PdfViewer_zoom_out_off;
             this.btnZoomOut.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnZoomOut.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnZoomOut.Margin = new System.Windows.Forms.Padding(4, 8, 2, 8);
@@ -221,7 +221,7 @@ namespace Evterix.Tools
             // btnZoomIn
             // 
             this.btnZoomIn.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnZoomIn.Image = global::Evterix.Properties.Resources.PdfViewer_zoom_in_off;
+            this.btnZoomIn.Image = global::Magellano.Properties.Resources.PdfViewer_zoom_in_off;
             this.btnZoomIn.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnZoomIn.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnZoomIn.Margin = new System.Windows.Forms.Padding(2, 8, 4, 8);
@@ -238,7 +238,7 @@ namespace Evterix.Tools
             // btnFitWidth
             // 
             this.btnFitWidth.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnFitWidth.Image = global::Evterix.Properties.Resources.PdfViewer_fit_width_off;
+            this.btnFitWidth.Image = global::Magellano.Properties.Resources.PdfViewer_fit_width_off;
             this.btnFitWidth.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnFitWidth.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnFitWidth.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -249,7 +249,7 @@ namespace Evterix.Tools
             // btnFitPage
             // 
             this.btnFitPage.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnFitPage.Image = global::Evterix.Properties.Resources.PdfViewer_fit_page_off;
+            this.btnFitPage.Image = global::Magellano.Properties.Resources.PdfViewer_fit_page_off;
             this.btnFitPage.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnFitPage.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnFitPage.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -265,7 +265,7 @@ namespace Evterix.Tools
             // btnVerticalScroll
             // 
             this.btnVerticalScroll.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnVerticalScroll.Image = global::Evterix.Properties.Resources.PdfViewer_viewmode_vscroll_off;
+            this.btnVerticalScroll.Image = global::Magellano.Properties.Resources.PdfViewer_viewmode_vscroll_off;
             this.btnVerticalScroll.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnVerticalScroll.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnVerticalScroll.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -276,7 +276,7 @@ namespace Evterix.Tools
             // btnHorizontalScroll
             // 
             this.btnHorizontalScroll.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnHorizontalScroll.Image = global::Evterix.Properties.Resources.PdfViewer_viewmode_hscroll_off;
+            this.btnHorizontalScroll.Image = global::Magellano.Properties.Resources.PdfViewer_viewmode_hscroll_off;
             this.btnHorizontalScroll.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnHorizontalScroll.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnHorizontalScroll.Margin = new System.Windows.Forms.Padding(0, 8, 8, 8);
@@ -287,7 +287,7 @@ namespace Evterix.Tools
             // btnVerticalTiles
             // 
             this.btnVerticalTiles.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnVerticalTiles.Image = global::Evterix.Properties.Resources.PdfViewer_viewmode_vtiles_off;
+            this.btnVerticalTiles.Image = global::Magellano.Properties.Resources.PdfViewer_viewmode_vtiles_off;
             this.btnVerticalTiles.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnVerticalTiles.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnVerticalTiles.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);
@@ -298,7 +298,7 @@ namespace Evterix.Tools
             // btnSnapShot
             // 
             this.btnSnapShot.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.btnSnapShot.Image = global::Evterix.Properties.Resources.PdfViewer_snapshot_off;
+            this.btnSnapShot.Image = global::Magellano.Properties.Resources.PdfViewer_snapshot_off;
             this.btnSnapShot.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.btnSnapShot.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.btnSnapShot.Margin = new System.Windows.Forms.Padding(4, 8, 4, 8);

@@ -1,4 +1,4 @@
-using Evterix.Properties;
+using Magellano.Properties;
 using Patagames.Pdf.Enums;
 using Patagames.Pdf.Net;
 using Patagames.Pdf.Net.Controls.WinForms;
@@ -9,10 +9,10 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
-using static Evterix.Tools.InputBoxDialog;
+using Magellano.Tools.InputBoxDialog;
 using static System.Windows.Forms.MouseEventArgs;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public partial class PdfViewer : UserControl
     {

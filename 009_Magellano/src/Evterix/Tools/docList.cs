@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using TradeWright.UI.Forms;
 
-namespace Evterix.Tools
+namespace Magellano.Tools
 {
     public class docList : Form
     {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Magellano.Properties;
-using Common = Magellano.Tools.AlertBox_Common;
+using Common = Magellano.Common;
 
 namespace Magellano.Tools
 {

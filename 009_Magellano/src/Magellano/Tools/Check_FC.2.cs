@@ -13,7 +13,6 @@ using valnoLio;
 using Definitions;
 using PerformanceCalculator;
 using UnitsConversion;
-using Settings = zentaVio.MySession.Settings;
 
 namespace Magellano.Tools {
 	public  partial class Check_FC: BackPanel {

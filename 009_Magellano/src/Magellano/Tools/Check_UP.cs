@@ -347,7 +347,7 @@ namespace Magellano.Tools
             Booster.BringToFront();
 
             UnitPriceGrid.ShowPrices = MySession.Current.User.ShowIndexes && !zentaVio.Generic.IsOOP(unit_code);
-            UnitPriceGrid.Setup(Aldenex.ChillerSelector.Settings.Prices.Multiplier, Aldenex.ChillerSelector.Settings.Prices.PercentOff_AW, Aldenex.ChillerSelector.Settings.Prices.Currency);
+            UnitPriceGrid.Setup(Settings.Prices.Multiplier, Settings.Prices.PercentOff_AW, Settings.Prices.Currency);
 
             // base.OnLoad runs before the saved options are applied, so the button states set
             // below are not reset by the base panel.
@@ -406,11 +406,11 @@ namespace Magellano.Tools
             {
                 // Imperial mixed is the fallback when the setting is neither metric nor SI.
                 mSystem = zentaVio.Generic.MeasureSystems.ImperialMixed;
-                if (Aldenex.ChillerSelector.Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Metric)
+                if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Metric)
                 {
                     mSystem = zentaVio.Generic.MeasureSystems.Metric;
                 }
-                if (Aldenex.ChillerSelector.Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.SI)
+                if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.SI)
                 {
                     mSystem = zentaVio.Generic.MeasureSystems.SI;
                 }
@@ -517,7 +517,7 @@ namespace Magellano.Tools
             UnitPriceGrid.IsPartial = config.UnitRatePartial;
             // The price is taken from the unit rate slot selected by the price setting, with
             // quantity one and no discount.
-            UnitPriceGrid.Row("unit", config.CommercialCode, 1, 1, false, false, config.UnitRates[(int)Aldenex.ChillerSelector.Settings.Prices.Which], 0.0, config.UnitRatePartial);
+            UnitPriceGrid.Row("unit", config.CommercialCode, 1, 1, false, false, config.UnitRates[(int)Settings.Prices.Which], 0.0, config.UnitRatePartial);
             // Rows that no longer match the current configuration are removed after the unit row
             // is written.
             UnitPriceGrid.CleanOrphans();
