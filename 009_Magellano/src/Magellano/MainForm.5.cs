@@ -15,7 +15,6 @@ using Aldenex.Configurator;
 using Newtonsoft.Json;
 using Patagames.Pdf.Net.Controls.WinForms;
 using TradeWright.UI.Forms;
-using Settings = Magellano.Properties.Settings;
 
 using zentaVio;
 using valnoLio;

@@ -34,6 +34,7 @@ namespace Magellano
         [DllImport("user32.dll")]
         public static extern void mouse_event(int dwFlags, int dx, int dy, int cButtons, int dwExtraInfo);
         public const int WM_CLOSE = 0x0010;
+        public enum Msg { WM_CLOSE = 0x0010 }
         private const int WM_USER = 0X400;
         /// <summary>
         /// Custom messages are placed above WM_USER so they cannot clash with system messages.

@@ -97,12 +97,12 @@ namespace MapiWrapper {
 				// All entries sit back to back in one block. For example, three recipients with a
 				// 24-byte struct take 72 bytes, and entry i starts at handle + i * 24.
 				this._handle = Marshal.AllocHGlobal(((int)(this._count * size)));
-				int currentHandle = ((int)(this._handle));
+				IntPtr currentHandle = this._handle;
 				foreach (Recipient recipient in outer) 
 				{
 					// The new memory holds no earlier structure, so nothing is freed before
 					// writing.
-					Marshal.StructureToPtr(recipient.GetInteropRepresentation(), ((IntPtr)(currentHandle)), false);
+					Marshal.StructureToPtr(recipient.GetInteropRepresentation(), currentHandle, false);
 					currentHandle = currentHandle + size;
 				}
 			}
@@ -127,8 +127,7 @@ namespace MapiWrapper {
 						// This frees the strings StructureToPtr allocated for each entry, before
 						// the block itself is freed.
 						Marshal.DestroyStructure(((IntPtr)(currentHandle)), recipientType);
-						currentHandle = ((IntPtr)((((int)(currentHandle)) 
-									+ size)));
+						currentHandle = currentHandle + size;
 					}
 					Marshal.FreeHGlobal(this._handle);
 					// Clearing the handle and count makes a second Dispose on this same value do

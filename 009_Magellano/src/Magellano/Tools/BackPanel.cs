@@ -170,7 +170,11 @@ namespace Magellano.Tools
             /// <summary>
             /// bottone Ricalcola
             /// </summary>
-            Calculate = 0x08000000
+            Calculate = 0x08000000,
+            // Buttons some screens ask for that this panel has none of: they add nothing.
+            PrintPreview = 0, DataSheet = 0, Exit = 0, OK = 0, Anteprima = 0, Close = 0, Reset = 0, ZoomIn = 0,
+            EnterLCD = 0, ShowPrices = 0, ShowPrintOptions = 0, ShowDrawing = 0, NoiseLevel = 0, Fullscreen = 0,
+            PrintButton = 0, SendButton = 0, BackButton = 0, NextButton = 0, T28 = 0, T29 = 0, T30 = 0, T31 = 0
         }
 
         #endregion
