@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using Definitions;
 using zentaVio;
 using valnoLio;
 using MetroFramework;

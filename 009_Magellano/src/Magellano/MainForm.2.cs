@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using zentaVio;
-using zentaVio.Items;
 using Magellano.Tools;
 using System.Runtime.InteropServices;
 using zentaVio.Generic;
@@ -14,12 +13,7 @@ using valnoLio;
 using System.Data.SQLite;
 using TradeWright.UI.Forms;
 using System.Diagnostics;
-using Magellano.Calculations;
-using Magellano.Sheet;
 using Patagames.Pdf.Net;
-using zentaVio.Sheet;
-using Magellano.Search;
-using zentaVio.Search;
 using System.Threading;
 using System.Drawing;
 using MetroFramework.Controls;
@@ -30,8 +24,6 @@ using System.Drawing.Drawing2D;
 using System.Net;
 using zentaVio.Generic.Localization;
 using System.Data.Common;
-using Magellano._PlugIn;
-using Magellano.NewListino;
 using MetroFramework.Forms;
 
 namespace Magellano

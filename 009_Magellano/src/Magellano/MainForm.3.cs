@@ -13,9 +13,7 @@ using System.Windows.Forms.DataVisualization.Charting;
 using Newtonsoft.Json;
 
 using Aldenex.Configurator;
-using Aldenex.Updater;
 using Aldenex.Utilities;
-using Aldenex.Defaults;
 
 using Magellano.Tools.InputBoxDialog;
 

@@ -10,9 +10,6 @@ using System.ComponentModel;
 
 using zentaVio;
 using valnoLio;
-using valnoLio.forms;
-using valnoLio.web;
-using Integration;
 
 using Patagames.Pdf.Net.Controls.WinForms;
 using WixToolset.Dtf.WindowsInstaller;

@@ -20,7 +20,6 @@ using MetroFramework.Components;
 
 using zentaVio;
 using valnoLio;
-using valnoLio.Models;
 using Magellano.Tools;
 
 namespace Magellano

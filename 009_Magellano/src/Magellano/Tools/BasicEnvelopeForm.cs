@@ -1,4 +1,3 @@
-using Magellano.Generic;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +6,6 @@ using System.Windows.Forms;
 using zentaVio;
 using static zentaVio.Generic;
 using PageDocument.Document;
-using Magellano.Aldenex.ChillerSelector.Calculator;
 
 namespace Magellano.Tools
 {

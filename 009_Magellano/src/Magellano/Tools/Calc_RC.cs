@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using valnoLio;
-using zentaVio.DataAccess;
 using zentaVio.Generic;
 using zentaVio;
 using UnitsConversion;

@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Aldenex.ChillerSelector.Startup;
 using static zentaVio.Generic;
 
 namespace Magellano.Tools

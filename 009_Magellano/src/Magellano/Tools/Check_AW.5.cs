@@ -1,15 +1,10 @@
-using Magellano.IO;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using Magellano.Tools.PageDocument;
 using Base = Magellano.Selection.air_to_water._Base;
-using Magellano.Tools.PageDocument.Renderers;
 using static zentaVio.Generic;
-using Magellano.PageText.CheckResume;
 using UnitsConversion;
-using Magellano.Selection.air_to_water;
 
 namespace Magellano.Tools
 {

@@ -15,7 +15,6 @@ using PageDocument;
 using static Aldenex.RCDCSelector.Calculator;
 using Aldenex.ChillerSelector;
 using Magellano.CloudingService;
-using magellano;
 using zentaVio;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -10,7 +10,6 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using zentaVio;
 using valnoLio;
-using Definitions;
 using PerformanceCalculator;
 using UnitsConversion;
 

@@ -17,12 +17,9 @@ using Newtonsoft.Json.Linq;
 using zentaVio;
 using valnoLio;
 
-using Aldenex.UCManager;
-using Aldenex.UCManager.Extensions;
 
 
 using PageDocument;
-using Aldenex.ProgOffline.Language;
 using NHyphenator;
 using TradeWright.UI.Forms;
 

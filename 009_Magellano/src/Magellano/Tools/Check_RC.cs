@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 using Selection.remote_condenser;
 using System.IO;
-using zentaVio.Localizzazioni;
 using static zentaVio.Generic;
 using zentaVio;
 using static Aldenex.RCDCSelector.Calculator;

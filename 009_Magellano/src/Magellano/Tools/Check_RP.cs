@@ -14,7 +14,6 @@ using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
-using zentaVio.Lib;
 using PageDocument;
 using static PageDocument.Document;
 using PageDocument.Renderers;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using MetroFramework.Forms;
-using MagellanoDB;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static Aldenex.Configurator.ConfigHelpers;

@@ -1,6 +1,5 @@
 using Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator.ConfigHelpers;
-using EntitySelector;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;

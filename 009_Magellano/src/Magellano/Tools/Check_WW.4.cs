@@ -3,8 +3,6 @@ using Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;
-using Magellano.Check_CommonScripts;
-using Magellano.Check_CommonScripts.Text;
 using magPOS = zentaVio.Points_of_Selection;
 using PageDocument;
 using System;

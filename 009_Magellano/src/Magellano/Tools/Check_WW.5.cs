@@ -1,16 +1,11 @@
 using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Definitions;
-using Aldenex.ChillerSelector.General;
 using zentaVio;
-using zentaVio.Definitions;
 using static zentaVio.Generic;
-using valnoLio.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TradeWright.UI.Forms;
 using UnitsConversion;
-using UserControls;
 
 namespace Magellano.Tools
 {

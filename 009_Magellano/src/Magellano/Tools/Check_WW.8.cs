@@ -9,14 +9,8 @@ using MetroFramework;
 
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.db4;
-using Aldenex.ChillerSelector.Hx;
-using Aldenex.ChillerSelector.Fan;
-using Aldenex.ChillerSelector.pump;
 using Aldenex.ChillerSelector.partLoad;
 using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Accessories;
-using Aldenex.ChillerSelector.CodeGenerator;
-using Aldenex.ChillerSelector.Validation;
 
 namespace Magellano.Tools
 {

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 
 using static Aldenex.ChillerSelector.Calculator;
-using ModelsConfigurator;
 using Aldenex.Configurator;
 using static Aldenex.Configurator.ConfigHelpers;
 using PageDocument.Renderers;
@@ -19,8 +18,6 @@ using Selection;
 using zentaVio;
 using System.Reflection;
 using MetroFramework;
-using Definitions;
-using Metro.Communication;
 
 namespace Magellano.Tools {
     public partial class Check_WW : BackPanel {

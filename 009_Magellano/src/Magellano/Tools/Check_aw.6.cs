@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.hydraulicCircuit;
 using Aldenex.ChillerSelector.partLoad;
 using Common;
 using zentaVio.Generic;

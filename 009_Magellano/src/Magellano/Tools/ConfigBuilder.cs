@@ -1,4 +1,3 @@
-using Aldenex.ZentaVio;
 using MetroFramework;
 using MetroFramework.Controls;
 using System;

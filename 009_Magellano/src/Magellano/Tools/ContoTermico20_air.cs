@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector.glycolData;
-using Magellano.UserControlsDefinitions;
 using Selection.air_to_water;
 
 namespace Magellano.Tools

@@ -1,6 +1,5 @@
 #region Using directives
 
-using Magellano.Forms;
 using zentaVio;
 using valnoLio;
 using PageDocument;

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.Calculator;
-using Magellano.Client.Components;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using zentaVio;
 using zentaVio.Generic;
-using zentaVio.Tools;
 using valnoLio;
 using MetroFramework.Controls;
 using UnitsConversion;

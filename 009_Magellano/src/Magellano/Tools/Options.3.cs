@@ -7,7 +7,6 @@ using System.Xml;
 
 using zentaVio;
 using valnoLio;
-using MySettings;
 using Utilities;
 using UnitsConversion;
 

@@ -1,6 +1,3 @@
-using Magellano.Modules.MS;
-using Magellano.Types;
-using Magellano.Utilities;
 using MetroFramework.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Definitions;
-using EntitySelector;
 using zentaVio;
 using Newtonsoft.Json;
 using SettingsManager;

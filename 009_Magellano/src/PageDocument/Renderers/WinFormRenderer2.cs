@@ -12,13 +12,9 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Resources;
 using NHyphenator.Language;
-using zentaVio.Resources;
-using Magellano.Native.ValueExtractors;
-using Magellano.XML;
 using zentaVio.Generic;
 using zentaVio.Generic.Entities;
 using Magellano;
-using Magellano.Charting;
 
 namespace PageDocument.Renderers
 {
