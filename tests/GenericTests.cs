@@ -8,6 +8,8 @@ using static zentaVio.Generic;
 
 public class GenericTests
 {
+    static GenericTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DataTests).TypeHandle);
+
     // A temperature, a flow and a capacity from the International to the Imperial system and back.
     [Fact]
     public void ConvertsBetweenInternationalAndImperial()
@@ -70,5 +72,13 @@ public class GenericTests
         copy[0].AdditionalInfo[0] = "y";
         Assert.Equal("x", original[0].AdditionalInfo[0]);
         Assert.Equal(new CalculationMessage { message = eCalcMessages.DataLoading, AdditionalInfo = new[] { "x" } }, original[0]);
+    }
+
+    [Fact]
+    public void CataloguesAndTheirDescriptions()
+    {
+        Assert.True(CountryInfo.IsNordAmericanCatalog("CAT_60HZ_NA") && CountryInfo.Is60HzCatalog("CAT_60HZ_SA") && CountryInfo.IsEuropeanCatalog("CAT_50HZ_UE"));
+        Assert.False(CountryInfo.Is60HzCatalog("CAT_50HZ") || CountryInfo.SetCatalog("CAT_XX"));
+        Assert.Equal("European Union", CountryInfo.GetCatalogDescriptionByValue("CAT_50HZ_UE"));
     }
 }

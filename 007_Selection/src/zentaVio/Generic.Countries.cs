@@ -83,6 +83,7 @@ namespace zentaVio
                 }
                 catch (ArgumentException) { CountryIsoCode = RegionInfo.CurrentRegion.TwoLetterISORegionName; }
                 Continent = isEuropeanUnion ? "EU" : new[] { "US", "CA", "MX" }.Contains(CountryIsoCode) ? "NA" : "";
+                CatalogTable = BuildTable();
             }
 
             public static void UpdateLocalization() => CatalogTable = BuildTable();
@@ -100,7 +101,19 @@ namespace zentaVio
 
             public static string GetCatalogValueByIndex(int index) => catalogs[index];
             public static int GetCatalogIndexByValue(string catalog) => Array.IndexOf(catalogs, catalog);
-            public static string GetCatalogDescriptionByValue(string catalog) => GetLocalizedString(ResourceManagers.GeneralData, catalog) ?? catalog;
+            /// <summary>The description of a catalogue in the application's language (Catalogs of the catalogue data); its code while the data are not set.</summary>
+            public static string GetCatalogDescriptionByValue(string catalog)
+            {
+                if (string.IsNullOrEmpty(DB_CATALOG)) return catalog;
+                using (var connection = new System.Data.SQLite.SQLiteConnection(DB_CATALOG))
+                using (var command = new System.Data.SQLite.SQLiteCommand("SELECT Description FROM Catalogs WHERE Catalog = @catalog AND Language = @language;", connection))
+                {
+                    connection.Open();
+                    command.Parameters.AddWithValue("@catalog", catalog);
+                    command.Parameters.AddWithValue("@language", MySession.Current.oLang.Application);
+                    return command.ExecuteScalar() as string ?? catalog;
+                }
+            }
 
             static DataTable BuildTable()
             {
