@@ -296,6 +296,9 @@ namespace zentaVio
 
         public static string GetUnitShortName(this string unitCode) => UnitText(unitCode, "ShortName");
 
+        // The object forms serve the calls by simple name (using static does not import extension methods as names).
+        public static string GetUnitShortName(object unitCode) => GetUnitShortName(unitCode?.ToString());
+
         public static void GetUnitNames(string unitCode, out string shortName, out string fullName)
         {
             shortName = GetUnitShortName(unitCode);
@@ -304,6 +307,8 @@ namespace zentaVio
 
         /// <summary>The sub type of a unit (air_chiller, water_heatpump...); empty when it is not in the catalogue.</summary>
         public static string GetSubType(this string unitCode) => UnitRow(unitCode)?["SubType"].ToString() ?? string.Empty;
+
+        public static string GetSubType(object unitCode) => GetSubType(unitCode?.ToString());
 
         /// <summary>The description of a family of the catalogue (chiller_air, chiller_water, air_handling, other).</summary>
         public static string GetFamily(string family) => Scalar(DB_CATALOG, $"SELECT Desc_{Lang()} FROM Families WHERE Family = @family;", "@family", family)?.ToString() ?? family;
@@ -314,6 +319,8 @@ namespace zentaVio
             return row != null && ParseSqlBool(row["isSelectable"]) && !ParseSqlBool(row["isObsolete"]);
         }
 
+        public static bool IsSelectable(object unitCode) => IsSelectable(unitCode?.ToString());
+
         /// <summary>True when the unit is selectable and of the given sub type.</summary>
         public static bool IsSelectable(string subType, string unitCode) => IsSelectable(unitCode) && GetSubType(unitCode) == subType;
 
@@ -323,6 +330,8 @@ namespace zentaVio
             var row = UnitRow(unitCode);
             return row != null && ParseSqlBool(row["isOOP"]);
         }
+
+        public static bool IsOOP(object unitCode) => IsOOP(unitCode?.ToString());
 
         /// <summary>True when the text begins with the name of a configurable unit and goes on with its options.</summary>
         public static bool IsCommercialCode(string text) =>
@@ -428,7 +437,9 @@ namespace zentaVio
                 : null;
             if (file != null)
                 using (var stream = new MemoryStream(File.ReadAllBytes(file))) return new Bitmap(Image.FromStream(stream));
-            return new Bitmap(1, 1);
+            var blank = new Bitmap(64, 64);
+            blank.SetResolution(96, 96);
+            return blank;
         }
 
         /// <summary>The image redrawn at the given size.</summary>
