@@ -148,12 +148,12 @@ namespace zentaVio
                 {
                     // Only the first DEFINITION row is used. An empty table throws here and is
                     // reported through ConfigurationError.
-                    DataTable reader = zentaVio.Generic.GetConfiguratorTable("DEFINITION", UnitCode);
+                    DataTable reader = Aldenex.Configurator.ConfigHelpers.GetConfiguratorTable("DEFINITION", UnitCode);
                     LoadConfigString(reader.Rows[0]["Config"].ToString());
                     Finders = reader.Rows[0]["Finders"].ToString();
                     OldSynth_Ref = reader.Rows[0]["OldSynth_Ref"].ToString();
 
-                    reader = zentaVio.Generic.GetConfiguratorTable("SIZES", UnitCode);
+                    reader = Aldenex.Configurator.ConfigHelpers.GetConfiguratorTable("SIZES", UnitCode);
                     foreach (DataRow dr in reader.Rows)
                     {
                         // Hidden sizes are skipped entirely unless requested. When shown they are
@@ -167,7 +167,7 @@ namespace zentaVio
                         SizeDefault.Add(dr["Default"].ToString());
                     }
 
-                    reader = zentaVio.Generic.GetConfiguratorTable("PAIRS", UnitCode);
+                    reader = Aldenex.Configurator.ConfigHelpers.GetConfiguratorTable("PAIRS", UnitCode);
                     foreach (string size in UnitSizes)
                     {
                         List<Tuple<string, int, string>> tempPair = new List<Tuple<string, int, string>>();
@@ -404,7 +404,7 @@ namespace zentaVio
             ConfigData.UnitCode = unit_code;
             ConfigData.UnitName = unit_name;
 
-            dvTxt.Table = zentaVio.Generic.GetConfiguratorTable("LABEL", null); // Cargamos las etiquetas asociadas al idioma
+            dvTxt.Table = Aldenex.Configurator.ConfigHelpers.GetConfiguratorTable("LABEL", null); // Cargamos las etiquetas asociadas al idioma
             if (dvTxt.Table == null)
             {
                 this.loadingError = "Error: localization table is null for the given language.";
