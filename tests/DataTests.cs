@@ -93,4 +93,40 @@ public class DataTests
         Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40, 60), Tuple.Create(60, 70)).Rows);
         Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300, 400)).Rows);
     }
+
+    [Fact]
+    public void DocumentsOfAUnitAndOfAConfiguration()
+    {
+        Assert.Equal(new[] { "NRGI_2002_IM_en.pdf", "NRGI_2002_en.pdf" }, Generic.GetDocuments("DOCS", "NRGI_2002_CO", "en").Rows.Cast<System.Data.DataRow>().Select(r => r["filename"]));
+        Assert.Equal(Tuple.Create("dwg", "NRGI0800.dwg"), Generic.GetCadDocument("NRGI_2002_CO", "DWG", new[] { "0800", "0", "A", "0", "00", "°" }));
+        Assert.Null(Generic.GetCadDocument("NRGI_2002_CO", "DWG", new[] { "1000", "0", "A", "0", "00", "°" }));
+        string[] wiring = null;
+        Assert.True(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0150", "S", "U1", "00", "°", "°" }, ref wiring));
+        Assert.Equal(new[] { "NGW_0150_SE", "", "", "", "", "NGW_0150_PU" }, wiring);
+        Assert.False(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0200", "S", "00", "00", "°", "°" }, ref wiring));
+    }
+
+    [Fact]
+    public void FanCoilsHiddenFromOtherUsers()
+    {
+        string Visible()
+        {
+            using (var connection = new SQLiteConnection(Generic.DB_FANCOIL))
+            {
+                connection.Open();
+                var sql = "SELECT item FROM RALVANO_unit WHERE item IN (" + Generic.FilterTableFromUserID("item", "item", "RALVANO_unit", Generic.FilterListWhatHide.Selection) + ") ORDER BY item;";
+                using (var reader = new SQLiteCommand(sql, connection).ExecuteReader())
+                    return string.Join(",", reader.Cast<System.Data.IDataRecord>().Select(r => r.GetString(0)).ToList());
+            }
+        }
+        int user = MySession.Current.User.ID;
+        try
+        {
+            MySession.Current.User.ID = 7;
+            Assert.Equal("FCZ200", Visible());
+            MySession.Current.User.ID = 1001;
+            Assert.Equal("FCZ200,FCZ300", Visible());
+        }
+        finally { MySession.Current.User.ID = user; }
+    }
 }

@@ -407,11 +407,17 @@ namespace zentaVio
             return row == null ? null : Tuple.Create(row["folder"].ToString(), row["filename"].ToString());
         }
 
-        /// <summary>The wiring diagrams (paths in the documentation folder) of a configuration; false when there is none.</summary>
+        /// <summary>
+        /// The wiring diagrams of a configuration, as the document list shows them: one entry a category (base,
+        /// electric board, thermostatic valve, heat recovery, fans, hydronic kit) holding the '+'-joined names of its
+        /// files (in the folder wdiag, without ".pdf"); false when there is none.
+        /// </summary>
         public static bool GetWiringDiagrams(string unitCode, string[] options, ref string[] wiringDiagrams)
         {
-            wiringDiagrams = ConfigDocuments(unitCode, "WIRING", options).Select(r => Path.Combine(r["folder"].ToString(), r["filename"].ToString())).ToArray();
-            return wiringDiagrams.Length > 0;
+            var rows = Query(DB_DOCUMENTS, "SELECT Category, filename FROM documents WHERE Code = @code AND Kind = 'WIRING' AND @config LIKE Config ORDER BY id;",
+                "@code", unitCode, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>();
+            wiringDiagrams = Enumerable.Range(0, 6).Select(c => string.Join("+", rows.Where(r => Convert.ToInt32(r["Category"]) == c).Select(r => Path.GetFileNameWithoutExtension(r["filename"].ToString())))).ToArray();
+            return rows.Any();
         }
 
         /// <summary>
