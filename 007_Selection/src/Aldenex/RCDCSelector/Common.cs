@@ -1861,7 +1861,7 @@ namespace Aldenex.RCDCSelector
         /// constant. It then sizes the water flow and the number of spray systems for the given
         /// airflow.
         /// </summary>
-        public static SpraySystem calcSpraySystem(double tempAriaDrybulb, double umidAriaPrimaSpray, double portataAriaMacchinaConSpray)
+        public static SpraySystem calcSpraySystem(double tempAriaDrybulb, double umidAriaPrimaSpray, double portataAriaMacchinaConSpray = 0)
         {
             SpraySystem results;
             results = new SpraySystem();

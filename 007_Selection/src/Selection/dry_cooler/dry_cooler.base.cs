@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using Selection.OptionItems;
-using Aldenex.RCDCSelector.Calculator;
+using static Aldenex.RCDCSelector.Calculator;
 using System;
-using PageDocument.Document;
+using static PageDocument.Document;
 using zentaVio;
 using static zentaVio.Generic;
 

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Aldenex.RCDCSelector.Calculator;
-using Selection.OptionItems;
+using static Aldenex.RCDCSelector.Calculator;
 using Aldenex.RCDCSelector;
-using zentaVio.Controls;
-using Definitions;
 using static zentaVio.Generic;
 using UnitsConversion;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 
 namespace Selection.dry_cooler

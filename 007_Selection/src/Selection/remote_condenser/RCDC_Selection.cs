@@ -1,5 +1,4 @@
-using PageDocument.Document;
-using PageDocument.Document.HtmlParsing.HtmlNodes;
+using static PageDocument.Document;
 using Selection.remote_condenser;
 
 namespace Selection.remote_condenser {

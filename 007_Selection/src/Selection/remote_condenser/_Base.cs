@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using zentaVio;
-using Type = PageDocument.Document.Type;
-using PageDocument.Document;
-using zentaVio.Packaging;
-using zentaVio.Generic;
-using zentaVio.AldenexModels;
-using zentaVio.Controls;
-using zentaVio.Selection;
+using static PageDocument.Document;
+using static zentaVio.Generic;
 using Newtonsoft.Json.Linq;
 
 
