@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using Aldenex.Configurator;
+using Aldenex.RCDCSelector;
+using Calculator = Aldenex.RCDCSelector.Calculator;
 using Aldenex.RalvaNo;
 using Xunit;
 using zentaVio;
@@ -13,7 +16,7 @@ public class ConfigTests
     {
         string db = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigTests).Assembly.CodeBase).LocalPath), "..", "..", "bin", "DBdata"));
         string Db(int n) => "Data Source = " + Path.Combine(db, "magData." + n + ".edb") + "; Password = " + Generic.Fmt_3d(n);
-        Generic.DB_FANCOIL = Db(1); Generic.DB_GULLIVER = Db(7); ConfigHelpers.DB_CONFIG = Db(3); ConfigHelpers.DB_RATES = Db(8);
+        Generic.DB_CATALOG = Db(0); Generic.DB_FANCOIL = Db(1); Generic.DB_GULLIVER = Db(7); ConfigHelpers.DB_CONFIG = Db(3); ConfigHelpers.DB_RATES = Db(8);
     }
 
     [Fact]
@@ -51,6 +54,46 @@ public class ConfigTests
         Assert.Equal(UnitPowerSupply.PS230V50Hz, perf.powerSupply);
         Assert.Equal(476, perf.unitSet.rateItaly);                  // FCZ200 412 + VCZ 64
         Assert.Empty(new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "", "", "", "", true));
+    }
+
+    static Calculator.sRCDC Operating(double air, double waterIn, double waterOut)
+    {
+        var op = new Calculator.sRCDC();
+        op.Results.Fans.InletTemperature = air; op.Results.Fans.Humidity = 50;
+        op.Results.Exchangers.InletTemperature = waterIn; op.Results.Exchangers.OutletTemperature = waterOut;
+        return op;
+    }
+
+    [Fact]
+    public void DryCoolerSizedForCapacity()
+    {
+        List<Calculator.sRCDC> units = null;
+        var sizing = new dry_coolers(ref units);
+        Assert.True(sizing.sizeUnit(Operating(35, 45, 40), 100000, 1, 0, 100, 1, 0, 0, 100, 10000, 10000, 10000));
+        var unit = Assert.Single(units);                           // WDR0821 falls short of 90 kW
+        Assert.Equal("WDR0831", unit.CommercialCode);
+        Assert.InRange(unit.Results.Capacity, 90000, 115000);
+        Assert.Equal(13200, unit.Rate);
+        var hot = Operating(45, 42, 38);                            // air between the water temperatures
+        Assert.False(sizing.sizeUnit(hot, 100000, 1, 0, 100, 1, 0, 0, 100, 10000, 10000, 10000));
+        Assert.Equal(Generic.eCalcMessages.OutOfLimits, hot.Messages[0].message);
+    }
+
+    [Fact]
+    public void RemoteCondenserChecked()
+    {
+        var unit = new Calculator.sRCDC { UnitFamily = "CDR", Refrigerant = Calculator.RefrigerantTypes.R410A };
+        unit.Fans.FanCode = "AX800"; unit.Fans.Diameter = 800; unit.Fans.Number = 2; unit.Exchangers.CoilRows = 3;
+        Assert.True(unit.LoadValues());
+        Assert.Equal("CDR0821", unit.CommercialCode);
+        unit.Results.Fans.InletTemperature = 35; unit.Results.Exchangers.CondensingTemperature = 50;
+        var model = (Selection.remote_condenser._Base)typeof(Selection.remote_condenser._Base).Assembly.CreateInstance("Selection.remote_condenser.CDR");
+        Assert.True(model.VerifyUnit(ref unit));
+        Assert.InRange(unit.Results.Capacity, 100000, 140000);
+        Assert.Equal(26000, unit.Results.Fans.Flow);
+        unit.Results.Exchangers.CondensingTemperature = 40;         // less than 8 K above the air
+        Assert.False(model.VerifyUnit(ref unit));
+        Assert.Equal(Generic.eCalcMessages.OutOfLimits, unit.Messages[0].message);
     }
 
     class Root : IGoalSeekAlgorithm

@@ -24,3 +24,39 @@ CREATE TABLE rates(UnitCode TEXT, keyTo TEXT, Rate REAL, HideFromList INTEGER);
 INSERT INTO rates VALUES('DRC0631','',6100,0),('DRC0632','',9800,0),('RCN0631','',5400,0),('RCN0632','',8700,0),('DRC0631','OXY',900,0);
 CREATE TABLE accex_localizations(Lang TEXT, code TEXT, description TEXT);
 INSERT INTO accex_localizations VALUES('en','OXY','Adiabatic pre-cooling'),('it','OXY','Pre-raffreddamento adiabatico');
+-- part-config: the tables again with the columns and types the RCDCSelector loaders read (integers where the code
+-- casts to long), for families named as their model classes (Selection.dry_cooler.WDR, Selection.remote_condenser.CDR);
+-- refrigerant codes as Calculator.ConvertGasType writes them ('°' water and others, 'X' R410A).
+DROP TABLE unit_definitions;
+CREATE TABLE unit_definitions(UnitCode TEXT, UnitFamily TEXT, FanFamily TEXT, FanSize INTEGER, FanNumber INTEGER, CoilRows INTEGER, Refrigerant TEXT,
+  installation INTEGER, isDry INTEGER, k_air REAL, energyLabel TEXT, height_H INTEGER, width_H INTEGER, length_H INTEGER, height_V INTEGER,
+  width_V INTEGER, length_V INTEGER, weight INTEGER);
+INSERT INTO unit_definitions VALUES('WDR0821','WDR','AX800',800,2,4,'°',0,1,1.0,'B',1350,1250,4100,1600,1250,4100,480),
+('WDR0831','WDR','AX800',800,3,4,'°',0,1,1.0,'B',1350,1250,5950,1600,1250,5950,690),
+('CDR0821','CDR','AX800',800,2,3,'X',0,0,1.0,'B',1350,1250,4100,1600,1250,4100,430),
+('CDR0831','CDR','AX800',800,3,3,'X',0,0,1.0,'B',1350,1250,5950,1600,1250,5950,620);
+DROP TABLE fan_electricals;
+CREATE TABLE fan_electricals(FanCode TEXT, Size INTEGER, volt INTEGER, hertz INTEGER, phases INTEGER, Neutral INTEGER, soundSafeCoefficient REAL,
+  nominalAbsorbedPower REAL, nominalCurrent REAL, AP_0 REAL, AP_1 REAL, AP_2 REAL, AP_3 REAL, CU_0 REAL, CU_1 REAL, CU_2 REAL, CU_3 REAL,
+  SP_0 REAL, SP_1 REAL, SP_2 REAL, SP_3 REAL);
+INSERT INTO fan_electricals VALUES('AX800',800,400,50,3,0,1.0,1900,3.4,0,0,0,1850,0,0,0,3.3,0,0,0.02,62);
+-- polynomial0..3: fan pressure (Pa) against air flow per fan (m3/h), highest power first.
+DROP TABLE fan_performances;
+CREATE TABLE fan_performances(FanCode TEXT, Size INTEGER, Speed INTEGER, polynomial0 REAL, polynomial1 REAL, polynomial2 REAL, polynomial3 REAL);
+INSERT INTO fan_performances VALUES('AX800',800,900,0,-0.0000006,0,150);
+DROP TABLE coil_matches;
+CREATE TABLE coil_matches(UnitCode TEXT, FanNumber INTEGER, FanSize INTEGER, PaintedCoil INTEGER, CoilRows INTEGER, coilCode TEXT);
+INSERT INTO coil_matches VALUES('WDR',2,800,0,4,'W4R2'),('WDR',3,800,0,4,'W4R3'),('CDR',2,800,0,3,'C3R2'),('CDR',3,800,0,3,'C3R3');
+-- Lengths in mm; polynomial0..3: coil air pressure drop (Pa) against face velocity (m/s), highest power first.
+DROP TABLE coil_performances;
+CREATE TABLE coil_performances(coilCode TEXT, coilDescription TEXT, connectionType INTEGER, N_coil INTEGER, H_coil REAL, unitSizeSound INTEGER,
+  pipesSpacing INTEGER, rowsSpacing REAL, extDim REAL, intDim REAL, pipesThickness REAL, finsSpacing REAL, pipesLength INTEGER, internalVolume REAL,
+  polynomial0 REAL, polynomial1 REAL, polynomial2 REAL, polynomial3 REAL);
+INSERT INTO coil_performances VALUES('W4R2','4 rows, fins {0}/10 mm, {1} feeders',0,1,1250,1500,25,21.65,10,9.2,0.4,2.1,3700,38.5,0,25,0,0),
+('W4R3','4 rows, fins {0}/10 mm, {1} feeders',0,1,1250,1500,25,21.65,10,9.2,0.4,2.1,5550,57.8,0,25,0,0),
+('C3R2','3 rows, fins {0}/10 mm, {1} feeders',0,1,1250,1500,25,21.65,10,9.2,0.4,2.1,3700,28.9,0,20,0,0),
+('C3R3','3 rows, fins {0}/10 mm, {1} feeders',0,1,1250,1500,25,21.65,10,9.2,0.4,2.1,5550,43.3,0,20,0,0);
+DROP TABLE oxyvap;
+CREATE TABLE oxyvap(UnitFamily TEXT, FanNumber INTEGER, checkAirFlow INTEGER, area REAL);
+INSERT INTO oxyvap VALUES('WDR',2,26000,4.6),('WDR',3,39000,6.9);
+INSERT INTO rates VALUES('WDR0821','',9800,0),('WDR0831','',13200,0),('CDR0821','',8900,0),('CDR0831','',12100,0),('WDR0821','PC',650,0),('WDR0821','OM',0,1);
