@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Aldenex.Configurator;
 using Aldenex.RCDCSelector;
 using Calculator = Aldenex.RCDCSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.RalvaNo;
 using Xunit;
 using zentaVio;
