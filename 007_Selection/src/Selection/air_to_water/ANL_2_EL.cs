@@ -1,7 +1,7 @@
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio.Templates.TechnicalPageDocument;
 using PageDocument.Document;
 using System.Collections.Generic;

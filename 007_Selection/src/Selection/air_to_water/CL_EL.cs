@@ -3,7 +3,7 @@ using Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using System;
 using System.Collections.Generic;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 
 namespace Selection.air_to_water
 {

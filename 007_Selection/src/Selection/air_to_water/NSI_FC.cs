@@ -6,7 +6,7 @@ using Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector.AirToWater;
 
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using Aldenex.Configurator;
 
 namespace Selection.air_to_water

@@ -6,7 +6,7 @@ using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector.WaterToWater;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 
 namespace Selection.water_to_water
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Aldenex.ChillerSelector.Calculator;

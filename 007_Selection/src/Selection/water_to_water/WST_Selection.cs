@@ -1,7 +1,7 @@
 using Aldenex;
 using Aldenex.ChillerSelector;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using PageDocument.Document;
 using Selection.water_to_water;
 using System;

@@ -3,7 +3,7 @@ using Aldenex.ChillerSelector.glycolData;
 using Aldenex.ChillerSelector.partLoad;
 using Magellano.Properties;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Drawing;
 using UnitsConversion;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using MetroFramework.Controls;
 using Magellano.Properties;
 using valnoLio;

@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using valnoLio;
 using zentaVio.DataAccess;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using zentaVio;
 using UnitsConversion;
 
