@@ -33,6 +33,7 @@ public class DataTests
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
+        Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));
     }
 
     [Fact]
@@ -48,6 +49,7 @@ public class DataTests
         Assert.True("NRL_OLD_CO".IsOOP());
         Assert.False("NRL_OLD_CO".IsSelectable());
         Assert.Null(Generic.GetDocuments("DWG", "XYZ_0000_CO"));
+        Assert.False(Generic.hasTechnicalDocument("XYZ_0000_CO"));
     }
 
     [Fact]

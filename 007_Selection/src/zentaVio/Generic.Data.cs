@@ -400,6 +400,9 @@ namespace zentaVio
             Query(DB_DOCUMENTS, "SELECT folder, filename FROM documents WHERE Code = @code AND Kind = @kind AND @config LIKE Config ORDER BY id;",
                 "@code", unitCode, "@kind", kind, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>().ToArray();
 
+        /// <summary>True when the technical description of the unit is in the data (magData.6).</summary>
+        public static bool hasTechnicalDocument(string unitCode) => Scalar(DB_TECHDOC, "SELECT 1 FROM TechDoc WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
+
         /// <summary>The BIM or DWG file (folder, file name in the documentation folder) of a configuration; null when there is none.</summary>
         public static Tuple<string, string> GetCadDocument(string unitCode, string kind, string[] options)
         {
