@@ -109,6 +109,16 @@ public class DataTests
     }
 
     [Fact]
+    public void TechnicalDocumentOfItsOptionsAndValues()
+    {
+        string Text(bool xp10) => string.Join("|", Generic.GetTechnicalDocument("en", "NRGI_2002_CO", "model", false, false, xp10, 201.54, 35.0, 12.0, 7.0)
+            .Select(p => string.Join("", p.Value.Cast<object>())));
+        Assert.Equal("Inverter air-cooled chiller with axial fans.|Cooling capacity 201.5 kW with air at 35.0 °C and water 12.0/7.0 °C.", Text(false));
+        Assert.EndsWith("|Compressor sound enclosure (XP10).", Text(true));
+        Assert.Empty(Generic.GetTechnicalDocument(language: "en", unitConfig: "XYZ_0000_CO", modelKey: "model", capacity: 10.0));
+    }
+
+    [Fact]
     public void FanCoilsHiddenFromOtherUsers()
     {
         string Visible()

@@ -400,6 +400,82 @@ namespace zentaVio
             Query(DB_DOCUMENTS, "SELECT folder, filename FROM documents WHERE Code = @code AND Kind = @kind AND @config LIKE Config ORDER BY id;",
                 "@code", unitCode, "@kind", kind, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>().ToArray();
 
+        /// <summary>
+        /// The technical description of a unit (magData.6, TechDoc): its texts in the language, for the option the
+        /// configuration has on the given key (Option is a LIKE pattern), in Section order. A text with a Flag shows
+        /// only when the argument of that name (or position, 0 = language) is true, not empty and not zero; {name} or
+        /// {position} in a text stands for that argument. The configuration is a configurator engine or a unit code.
+        /// One signature takes every argument its callers pass, by position or by name.
+        /// </summary>
+        public static PageDocument.Document.Paragraph[] GetTechnicalDocument(
+            string language = null, object unitConfig = null, object modelKey = null, object v3 = null, object v4 = null, object v5 = null,
+            object v6 = null, object v7 = null, object v8 = null, object v9 = null, object v10 = null, object v11 = null, object v12 = null,
+            object v13 = null, object hasFanSpeedControl = null, object hasDCPX = null, object hasEEV = null, object capacity = null, object
+            tamb = null, object twi = null, object two = null, object IWRUinside = null, object option_RU01 = null, object option_RL04 =
+            null, object hasDedicatedPump = null, object hasOptionalXP10 = null, object main_capacity = null, object temp_coil_air = null,
+            object temp_coil_water_in = null, object uConfig = null, object switchKey = null, object hasFans = null, object DCXPau = null,
+            object SEPAR = null, object cool_capacity = null, object cool_temp_amb = null, object cool_temp_in = null, object cool_temp_out
+            = null, object unitEngine = null, object coolingCAP = null, object coolingDBT = null, object coolingEWT = null, object
+            coolingLWT = null, object newConfig = null, object modelFlag = null, object showElectricalData = null, object showSpringMount =
+            null, object showPressureDrop = null, object coolingCapacity = null, object airETemperature = null, object waterInTemperature =
+            null, object compressors = null, object unitModelKey = null, object hasOptionSoundDiffusers = null, object hasSoundReduction =
+            null, object hasOptionalC = null, object Capacity = null, object OutTemperature = null, object TRef_In = null, object
+            showCommCode = null, object outputAsInternational = null, object outputAsMetric = null, object optionKey = null, object
+            nightlyMode = null, object in_temp = null, object w_in = null, object w_out = null, object IsDCPXavailable = null, object
+            IsDCPXincluded = null, object IsIPLVincluded = null, object cDrybulb = null, object cTwIn = null, object internalModelKey =
+            null, object hasEC = null, object hasInverter = null, object hasXP10 = null, object coolingAmbientTemperature = null, object
+            coolingEntering = null, object cooling_capacity = null, object cooling_AirT = null, object cooling_WaterT_IN = null, object
+            cooling_WaterT_OUT = null, object key = null, object showGlycol = null, object showVariableFlow = null, object showRecovery =
+            null, object isInverter = null, object hasFreeCooling = null, object omitThermalRecovery = null, object dryBulb = null, object
+            water_in = null, object productKey = null, object fan2600rpm = null, object dcpx = null, object xp10 = null, object DryBulb =
+            null, object WaterIN = null, object capRef = null, object airRef = null, object waterInRef = null, object waterOutRef = null,
+            object fcCapRef = null, object dtlSearch = null, object condensingTemp = null, object userInDe = null, object userOutDe = null,
+            object circuits = null, object config = null, object typeTag = null, object isPsc = null, object coolingOuterWin = null, object
+            coolingOuterWout = null, object coolingInnerWin = null, object Language = null, object engine = null, object keyModel = null,
+            object doft = null, object group_number = null, object capacity_min = null, object capacity_max = null, object power_min = null,
+            object power_max = null, object max_capacity = null, object ewi_design = null, object attributeID = null, object is_heatrecovery
+            = null, object recirculation_installed = null, object oil_temp_C = null, object recovery_water_min_temp_C = null, object
+            recovery_water_max_temp_C = null, object recovery_water_nom_temp_C = null, object outerWaterIn = null, object configEngine =
+            null, object familyKey = null, object isECO = null, object tons = null, object minAmbient = null, object maxAmbient = null,
+            object inEWTemp = null, object outEWTemp = null, object cooling = null, object outWaterTemp = null)
+        {
+            object[] values = {
+                language, unitConfig, modelKey, v3, v4, v5, v6, v7, v8, v9, v10, v11, v12, v13, hasFanSpeedControl, hasDCPX, hasEEV,
+                capacity, tamb, twi, two, IWRUinside, option_RU01, option_RL04, hasDedicatedPump, hasOptionalXP10, main_capacity,
+                temp_coil_air, temp_coil_water_in, uConfig, switchKey, hasFans, DCXPau, SEPAR, cool_capacity, cool_temp_amb, cool_temp_in,
+                cool_temp_out, unitEngine, coolingCAP, coolingDBT, coolingEWT, coolingLWT, newConfig, modelFlag, showElectricalData,
+                showSpringMount, showPressureDrop, coolingCapacity, airETemperature, waterInTemperature, compressors, unitModelKey,
+                hasOptionSoundDiffusers, hasSoundReduction, hasOptionalC, Capacity, OutTemperature, TRef_In, showCommCode,
+                outputAsInternational, outputAsMetric, optionKey, nightlyMode, in_temp, w_in, w_out, IsDCPXavailable, IsDCPXincluded,
+                IsIPLVincluded, cDrybulb, cTwIn, internalModelKey, hasEC, hasInverter, hasXP10, coolingAmbientTemperature, coolingEntering,
+                cooling_capacity, cooling_AirT, cooling_WaterT_IN, cooling_WaterT_OUT, key, showGlycol, showVariableFlow, showRecovery,
+                isInverter, hasFreeCooling, omitThermalRecovery, dryBulb, water_in, productKey, fan2600rpm, dcpx, xp10, DryBulb, WaterIN,
+                capRef, airRef, waterInRef, waterOutRef, fcCapRef, dtlSearch, condensingTemp, userInDe, userOutDe, circuits, config,
+                typeTag, isPsc, coolingOuterWin, coolingOuterWout, coolingInnerWin, Language, engine, keyModel, doft, group_number,
+                capacity_min, capacity_max, power_min, power_max, max_capacity, ewi_design, attributeID, is_heatrecovery,
+                recirculation_installed, oil_temp_C, recovery_water_min_temp_C, recovery_water_max_temp_C, recovery_water_nom_temp_C,
+                outerWaterIn, configEngine, familyKey, isECO, tons, minAmbient, maxAmbient, inEWTemp, outEWTemp, cooling, outWaterTemp };
+            var names = System.Reflection.MethodBase.GetCurrentMethod().GetParameters().Select(p => p.Name).ToArray();
+            object Value(string name) => int.TryParse(name, out int i) ? (i < values.Length ? values[i] : null) : Array.IndexOf(names, name) is int j && j >= 0 ? values[j] : null;
+            object engineOrCode = unitConfig ?? uConfig ?? unitEngine ?? newConfig ?? config ?? engine ?? configEngine;
+            string keyName = (modelKey ?? modelFlag ?? unitModelKey ?? switchKey ?? optionKey ?? internalModelKey ?? key ?? productKey ?? typeTag ?? keyModel ?? attributeID ?? familyKey) as string;
+            string code = engineOrCode as string ?? engineOrCode?.GetType().GetProperty("UnitCode")?.GetValue(engineOrCode) as string;
+            string option = engineOrCode is string || keyName == null ? "" : engineOrCode?.GetType().GetMethod("GetKey", new[] { typeof(string) })?.Invoke(engineOrCode, new object[] { keyName }) as string;
+            var rows = Query(DB_TECHDOC, "SELECT Flag, Text FROM TechDoc WHERE Code = @code AND (Lang = @lang OR Lang = '') AND @option LIKE Option ORDER BY Section;",
+                "@code", code ?? "", "@lang", language ?? Language as string ?? MySession.Current.oLang.Documentation, "@option", option ?? "");
+            var paragraphs = new List<PageDocument.Document.Paragraph>();
+            foreach (DataRow row in rows.Rows)
+            {
+                string flag = row["Flag"].ToString();
+                object f = flag.Length == 0 ? true : Value(flag);
+                if (f == null || f is bool b && !b || f is string t && t.Length == 0 || (f is double || f is int) && Convert.ToDouble(f) == 0) continue;
+                var paragraph = new PageDocument.Document.Paragraph();
+                paragraph.Value.Add(Regex.Replace(row["Text"].ToString(), @"\{(\w+)\}", m => Value(m.Groups[1].Value) is double d ? Fmt_1d(d) : Convert.ToString(Value(m.Groups[1].Value), CultureInfo.InvariantCulture)));
+                paragraphs.Add(paragraph);
+            }
+            return paragraphs.ToArray();
+        }
+
         /// <summary>True when the technical description of the unit is in the data (magData.6).</summary>
         public static bool hasTechnicalDocument(string unitCode) => Scalar(DB_TECHDOC, "SELECT 1 FROM TechDoc WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
 
