@@ -33,7 +33,7 @@ namespace zentaVio
 
             public int IndexByISOcode(string language, WhichArea area) => Array.IndexOf(supported[(int)area], language);
             public int GetCurrentIndex(WhichArea area) => IndexByISOcode(current[(int)area], area);
-            public object[] ToArray(WhichArea area) => supported[(int)area].Cast<object>().ToArray();
+            public string[] ToArray(WhichArea area) => supported[(int)area].ToArray();
             public string[] ToEnglishNameArray(WhichArea area) => supported[(int)area].Select(l => CultureInfo.GetCultureInfo(l).EnglishName).ToArray();
 
             /// <summary>The ISO language code of a Windows LCID written in hexadecimal ("410" gives "it"); "en" when unknown.</summary>
@@ -83,6 +83,7 @@ namespace zentaVio
                 }
                 catch (ArgumentException) { CountryIsoCode = RegionInfo.CurrentRegion.TwoLetterISORegionName; }
                 Continent = isEuropeanUnion ? "EU" : new[] { "US", "CA", "MX" }.Contains(CountryIsoCode) ? "NA" : "";
+                CatalogTable = BuildTable();
             }
 
             public static void UpdateLocalization() => CatalogTable = BuildTable();
@@ -100,7 +101,19 @@ namespace zentaVio
 
             public static string GetCatalogValueByIndex(int index) => catalogs[index];
             public static int GetCatalogIndexByValue(string catalog) => Array.IndexOf(catalogs, catalog);
-            public static string GetCatalogDescriptionByValue(string catalog) => GetLocalizedString(ResourceManagers.GeneralData, catalog) ?? catalog;
+            /// <summary>The description of a catalogue in the application's language (Catalogs of the catalogue data); its code while the data are not set.</summary>
+            public static string GetCatalogDescriptionByValue(string catalog)
+            {
+                if (string.IsNullOrEmpty(DB_CATALOG)) return catalog;
+                using (var connection = new System.Data.SQLite.SQLiteConnection(DB_CATALOG))
+                using (var command = new System.Data.SQLite.SQLiteCommand("SELECT Description FROM Catalogs WHERE Catalog = @catalog AND Language = @language;", connection))
+                {
+                    connection.Open();
+                    command.Parameters.AddWithValue("@catalog", catalog);
+                    command.Parameters.AddWithValue("@language", MySession.Current.oLang.Application);
+                    return command.ExecuteScalar() as string ?? catalog;
+                }
+            }
 
             static DataTable BuildTable()
             {
