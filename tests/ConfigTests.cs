@@ -48,6 +48,17 @@ public class ConfigTests
     }
 
     [Fact]
+    public void OlderConfiguratorDecodesItsCodes()
+    {
+        var cfg = new zentaVio.ConfigEngine("ANL_1_CO", "ANL") { CommercialCode = "ANL025°D°°M°" };
+        Assert.Equal(new[] { "025", "°", "D", "°", "°", "M", "°" }, cfg.GetChosenOptions());
+        Assert.False(cfg.SetKey("plumbing", "Q"));                  // "heat_recovery:D -plumbing:Q"
+        Assert.True(cfg.SetKey("plumbing", "N"));
+        cfg.CommercialCode = "ANL030°D°°M°";                        // no such size: ignored
+        Assert.Equal("ANL025°D°NM°", cfg.CommercialCode);
+    }
+
+    [Fact]
     public void FanCoilPerformancesRead()
     {
         var perf = new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "VCZ", "", "", "", false)[0];

@@ -37,3 +37,7 @@ INSERT INTO ConfigSizes VALUES('EHT_2003','20',0,1,'#_12_A');
 INSERT INTO ConfigPairs VALUES('EHT_2003','20','length:09 -rod_size:D',0,'');
 INSERT INTO ConfigLabels(Lang, Code, Item, Option, OnlyIF, Text) VALUES('en','EHT_2003','length','12','','1.2 m'),('en','EHT_2003','rod_size','D','','10 + 5 mm');
 INSERT INTO ConfigGenericModel VALUES('EHT_2003','EHT_LONG','length >= 21'),('EHT_2003','EHT_SHORT',NULL);
+-- The older configurator (zentaVio.ConfigEngine): sizes apart from Config, one default character per key, Finders given.
+INSERT INTO ConfigDefinition VALUES('ANL_1_CO','ANL',1,'model|°:L heat_recovery|°:D application|°:Y:Z plumbing|°:N:Q power_supply|°:M version|°:P','# # # # # #','','','');
+INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO','025',0,1,'°°°°°°');
+INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
