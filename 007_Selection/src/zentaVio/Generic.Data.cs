@@ -296,6 +296,9 @@ namespace zentaVio
 
         public static string GetUnitShortName(this string unitCode) => UnitText(unitCode, "ShortName");
 
+        // The object forms serve the calls by simple name (using static does not import extension methods as names).
+        public static string GetUnitShortName(object unitCode) => GetUnitShortName(unitCode?.ToString());
+
         public static void GetUnitNames(string unitCode, out string shortName, out string fullName)
         {
             shortName = GetUnitShortName(unitCode);
@@ -304,6 +307,8 @@ namespace zentaVio
 
         /// <summary>The sub type of a unit (air_chiller, water_heatpump...); empty when it is not in the catalogue.</summary>
         public static string GetSubType(this string unitCode) => UnitRow(unitCode)?["SubType"].ToString() ?? string.Empty;
+
+        public static string GetSubType(object unitCode) => GetSubType(unitCode?.ToString());
 
         /// <summary>The description of a family of the catalogue (chiller_air, chiller_water, air_handling, other).</summary>
         public static string GetFamily(string family) => Scalar(DB_CATALOG, $"SELECT Desc_{Lang()} FROM Families WHERE Family = @family;", "@family", family)?.ToString() ?? family;
@@ -314,6 +319,8 @@ namespace zentaVio
             return row != null && ParseSqlBool(row["isSelectable"]) && !ParseSqlBool(row["isObsolete"]);
         }
 
+        public static bool IsSelectable(object unitCode) => IsSelectable(unitCode?.ToString());
+
         /// <summary>True when the unit is selectable and of the given sub type.</summary>
         public static bool IsSelectable(string subType, string unitCode) => IsSelectable(unitCode) && GetSubType(unitCode) == subType;
 
@@ -323,6 +330,8 @@ namespace zentaVio
             var row = UnitRow(unitCode);
             return row != null && ParseSqlBool(row["isOOP"]);
         }
+
+        public static bool IsOOP(object unitCode) => IsOOP(unitCode?.ToString());
 
         /// <summary>True when the text begins with the name of a configurable unit and goes on with its options.</summary>
         public static bool IsCommercialCode(string text) =>
@@ -398,11 +407,17 @@ namespace zentaVio
             return row == null ? null : Tuple.Create(row["folder"].ToString(), row["filename"].ToString());
         }
 
-        /// <summary>The wiring diagrams (paths in the documentation folder) of a configuration; false when there is none.</summary>
+        /// <summary>
+        /// The wiring diagrams of a configuration, as the document list shows them: one entry a category (base,
+        /// electric board, thermostatic valve, heat recovery, fans, hydronic kit) holding the '+'-joined names of its
+        /// files (in the folder wdiag, without ".pdf"); false when there is none.
+        /// </summary>
         public static bool GetWiringDiagrams(string unitCode, string[] options, ref string[] wiringDiagrams)
         {
-            wiringDiagrams = ConfigDocuments(unitCode, "WIRING", options).Select(r => Path.Combine(r["folder"].ToString(), r["filename"].ToString())).ToArray();
-            return wiringDiagrams.Length > 0;
+            var rows = Query(DB_DOCUMENTS, "SELECT Category, filename FROM documents WHERE Code = @code AND Kind = 'WIRING' AND @config LIKE Config ORDER BY id;",
+                "@code", unitCode, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>();
+            wiringDiagrams = Enumerable.Range(0, 6).Select(c => string.Join("+", rows.Where(r => Convert.ToInt32(r["Category"]) == c).Select(r => Path.GetFileNameWithoutExtension(r["filename"].ToString())))).ToArray();
+            return rows.Any();
         }
 
         /// <summary>
@@ -427,7 +442,7 @@ namespace zentaVio
                 ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileName(f).Equals(name, StringComparison.OrdinalIgnoreCase) || Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase))
                 : null;
             // The copy and the placeholder get a resolution: Mono gives new bitmaps none, and EPPlus cannot place those.
-            var bitmap = new Bitmap(1, 1);
+            var bitmap = new Bitmap(64, 64);
             bitmap.SetResolution(96, 96);
             if (file != null)
                 using (var stream = new MemoryStream(File.ReadAllBytes(file)))

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.partLoad;
 using Common;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using MetroFramework;
 using Selection.air_to_water;
 using valnoLio;
