@@ -33,6 +33,7 @@ public class DataTests
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
+        Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));
     }
 
     [Fact]
@@ -48,6 +49,7 @@ public class DataTests
         Assert.True("NRL_OLD_CO".IsOOP());
         Assert.False("NRL_OLD_CO".IsSelectable());
         Assert.Null(Generic.GetDocuments("DWG", "XYZ_0000_CO"));
+        Assert.False(Generic.hasTechnicalDocument("XYZ_0000_CO"));
     }
 
     [Fact]
@@ -104,6 +106,16 @@ public class DataTests
         Assert.True(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0150", "S", "U1", "00", "°", "°" }, ref wiring));
         Assert.Equal(new[] { "NGW_0150_SE", "", "", "", "", "NGW_0150_PU" }, wiring);
         Assert.False(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0200", "S", "00", "00", "°", "°" }, ref wiring));
+    }
+
+    [Fact]
+    public void TechnicalDocumentOfItsOptionsAndValues()
+    {
+        string Text(bool xp10) => string.Join("|", Generic.GetTechnicalDocument("en", "NRGI_2002_CO", "model", false, false, xp10, 201.54, 35.0, 12.0, 7.0)
+            .Select(p => string.Join("", p.Value.Cast<object>())));
+        Assert.Equal("Inverter air-cooled chiller with axial fans.|Cooling capacity 201.5 kW with air at 35.0 °C and water 12.0/7.0 °C.", Text(false));
+        Assert.EndsWith("|Compressor sound enclosure (XP10).", Text(true));
+        Assert.Empty(Generic.GetTechnicalDocument(language: "en", unitConfig: "XYZ_0000_CO", modelKey: "model", capacity: 10.0));
     }
 
     [Fact]
