@@ -45,6 +45,7 @@ namespace zentaVio
             {
                 if (system == MeasureSystems.Imperial) SetImperialSystem();
                 else if (system == MeasureSystems.Aldenex) SetAldenexSystem();
+                else if (system == MeasureSystems.UserDefined) SetDefaultUserSystem();
                 else SetInternationalSystem();
             }
 

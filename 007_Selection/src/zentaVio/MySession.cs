@@ -11,7 +11,7 @@ namespace zentaVio
         /// <summary>The measure system of the program's screens and documents.</summary>
         public Generic.MeasureSystem AppSystem = new Generic.MeasureSystem();
         /// <summary>The measure system the user customizes (Options).</summary>
-        public Generic.MeasureSystem UserSystem = new Generic.MeasureSystem();
+        public Generic.MeasureSystem UserSystem = new Generic.MeasureSystem(Generic.MeasureSystems.UserDefined);
         public SessionUser User = new SessionUser();
         public Generic.LanguageObject oLang = new Generic.LanguageObject();
 
