@@ -34,10 +34,10 @@ namespace zentaVio
         /// <summary>The text encrypted with the pass phrase key, as the services that receive it read it.</summary>
         public static string EncryptString(string text, string key) => Aldenex.Utilities.StringCipher.Encrypt(text, key);
 
-        /// <summary>Quantities of the unit symbols of the program (Common.Usymb).</summary>
+        /// <summary>Quantities of the unit symbols of the program: their indexes in Common.Usymb (the order of Common.ForceUnits).</summary>
         public static class Units
         {
-            public enum Type { Adimensional, Frequency, SoundLevel, Distance, Distance_FT, Distance_mm, RelativeHumidity, ConnectionDiameter, Volume, Area }
+            public enum Type { Frequency = 27, Distance_mm = 28, Distance = 30, Distance_FT = 32, Area = 36, Volume = 37, SoundLevel = 39, RelativeHumidity = 42, ConnectionDiameter = 43, Adimensional = 44 }
         }
     }
 }
