@@ -8,7 +8,7 @@ using zentaVio;
 using zentaVio.Items;
 using Magellano.Tools;
 using System.Runtime.InteropServices;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using System.Reflection;
 using valnoLio;
 using System.Data.SQLite;

@@ -3,7 +3,7 @@ using Aldenex.ChillerSelector.glycolData;
 using Aldenex.ChillerSelector.partLoad;
 using Magellano.Properties;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

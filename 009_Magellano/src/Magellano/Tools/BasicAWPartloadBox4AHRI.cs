@@ -2,7 +2,7 @@ using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.glycolData;
 using Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using MetroFramework.Controls;
 using System;

@@ -1,6 +1,6 @@
 using Aldenex.ChillerSelector.glycolData;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Linq;

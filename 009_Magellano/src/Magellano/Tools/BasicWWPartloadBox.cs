@@ -1,6 +1,6 @@
 using Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

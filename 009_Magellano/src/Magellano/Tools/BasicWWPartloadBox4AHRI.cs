@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Drawing;
 using UnitsConversion;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using MetroFramework.Controls;
 using Magellano.Properties;
 using valnoLio;

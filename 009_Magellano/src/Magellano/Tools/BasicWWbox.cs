@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 
 namespace Magellano.Tools
 {

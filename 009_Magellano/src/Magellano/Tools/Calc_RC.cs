@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using valnoLio;
 using zentaVio.DataAccess;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using zentaVio;
 using UnitsConversion;
 

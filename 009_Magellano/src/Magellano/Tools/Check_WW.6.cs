@@ -1,6 +1,6 @@
 using Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using SettingsManager;
 using System.Collections.Generic;

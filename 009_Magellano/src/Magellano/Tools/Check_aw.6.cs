@@ -5,7 +5,7 @@ using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.hydraulicCircuit;
 using Aldenex.ChillerSelector.partLoad;
 using Common;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using MetroFramework;
 using Selection.air_to_water;
 using valnoLio;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using zentaVio.Tools;
 using valnoLio;
 using MetroFramework.Controls;

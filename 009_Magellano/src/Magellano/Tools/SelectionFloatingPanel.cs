@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using MetroFramework;
 using MetroFramework.Controls;

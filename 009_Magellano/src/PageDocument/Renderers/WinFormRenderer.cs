@@ -1,6 +1,6 @@
 using MetroFramework;
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using zentaVio.Generic.Entities;
 using zentaVio.Resources;
 using valnoLio;

@@ -15,7 +15,7 @@ using NHyphenator.Language;
 using zentaVio.Resources;
 using Magellano.Native.ValueExtractors;
 using Magellano.XML;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using zentaVio.Generic.Entities;
 using Magellano;
 using Magellano.Charting;
