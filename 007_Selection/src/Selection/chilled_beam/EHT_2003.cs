@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using UnitsConversion;
 using zentaVio.TridentGoalSeek;
 
@@ -79,7 +78,7 @@ namespace Selection.chilled_beam {
             // calcolo delle temperature di mandata
             calcWorkingModes();
 
-            DS.Dimensions = new Aldenex.ChillerSelector.Calculator.Dimensions();
+            DS.Dimensions = new zentaVio.Generic.sChilledBeam.DimensionData();
             DS.Dimensions.A = (int) dimensionData[0];
             DS.Dimensions.B = (int) dimensionData[1];
             DS.Dimensions.C = (int) dimensionData[2];

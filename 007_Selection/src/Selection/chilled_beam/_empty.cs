@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using MigraDoc.DocumentObjectModel;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 namespace Selection.chilled_beam {
     /// <summary>

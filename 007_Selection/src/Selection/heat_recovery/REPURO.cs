@@ -1,9 +1,10 @@
 using Aldenex.RalvaNo;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Utilities;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -270,7 +271,7 @@ namespace Selection.heat_recovery
             else data = "UL16P;;;;";
 
             splitted = data.Split(';');
-            unitPerformances = dbManager.GetUnitPerformance(splitted[0], splitted[1], splitted[2], splitted[3], splitted[4]);
+            unitPerformances = dbManager.GetUnitPerformance(splitted[0], splitted[1], splitted[2], splitted[3], splitted[4], false);
 
             if (unitPerformances.Count == 0)
             {
@@ -2173,6 +2174,8 @@ namespace Selection.heat_recovery
             double Yj1;
             double X_Yj2;
             double X_Yj1;
+            double Y_Xj2;
+            double Y_Xj1;
 
             // Imposto le variabili di base
             funEnr = 0;

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using Aldenex.ChillerSelector.Calculator;
-using Selection.OptionItems;
+using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 
 

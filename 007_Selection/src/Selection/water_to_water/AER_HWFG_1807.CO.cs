@@ -4,11 +4,12 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using System.Windows.Forms;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.water_to_water
 {

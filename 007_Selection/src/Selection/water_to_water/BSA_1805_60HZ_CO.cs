@@ -1,5 +1,3 @@
-using Aldenex.Calculator;
-using Aldenex.Classes;
 using Aldenex.Configurator;
 using Newtonsoft.Json.Linq;
 using System;
@@ -8,9 +6,8 @@ using System.Data;
 using System.Linq;
 using MyDocument = PageDocument.Document;
 using unitsConv = UnitsConversion;
-using magSelection = Selection.Manager;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 namespace Selection.water_to_water
 {

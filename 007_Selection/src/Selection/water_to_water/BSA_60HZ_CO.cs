@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using zentaVio;
 using MigraDoc = PageDocument;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.WaterToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.WaterToWater;
 
 
 namespace Selection.water_to_water

@@ -4,11 +4,12 @@ using System.Linq;
 using System.Data;
 using System.Drawing;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using zentaVio;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System.Windows.Forms;
 
 namespace Selection.water_to_water
@@ -567,7 +568,7 @@ namespace Selection.water_to_water
             }
 
             // performance calculation
-            WWengine = new WaterToWater(cInfo, hInfo: hInfo, rInfo: rInfo, nominal_volt: nominalVolt, unitVoltage: unitVolt, calculationRule: DS.CalculationRule);
+            WWengine = new WaterToWater(cInfo, heating: hInfo, recovery: rInfo, nominalVolt: nominalVolt, unitVolt: unitVolt, calculationRule: DS.CalculationRule);
             // Set before Run and also passed to part-load, so both see the unit as
             // water-reversible.
             WWengine.IsWaterReversible = true;

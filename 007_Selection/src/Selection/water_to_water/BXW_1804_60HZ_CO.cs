@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Model;
+using static Aldenex.ChillerSelector.Calculator;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using zentaVio;
 using static zentaVio.Generic;
 
@@ -181,7 +180,7 @@ namespace Selection.water_to_water
                 }
 
                 // loads base data also for SL configurations
-                if (!DS.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("pump_geo"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"), string.Empty, unitConfig.GetKey("power_supply"), unitConfig.GetKey("version"), BuildDbVersion(new string[4] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("pump_geo") })))
+                if (!DS.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("pump_geo"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"), string.Empty, unitConfig.GetKey("power_supply"), unitConfig.GetKey("version"), BuildDbVersion(new string[4] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("pump_geo") }), string.Empty))
                     return false;
 
                 // The "_SP" suffix selects the drawing variant used when the technical space is

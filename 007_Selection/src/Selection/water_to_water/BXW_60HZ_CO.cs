@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using PageDocument;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.WaterToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.WaterToWater;
 using zentaVio;
 using static zentaVio.Generic;
 

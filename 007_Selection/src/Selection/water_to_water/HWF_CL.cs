@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static PageDocument.Document;
 
 namespace Selection.water_to_water
 {

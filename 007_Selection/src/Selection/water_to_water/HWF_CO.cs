@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using zentaVio;
-using PageDocument.Document;
+using PageDocument;
+using static PageDocument.Document;
 using System.Runtime.CompilerServices;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 using static Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
@@ -444,9 +446,9 @@ namespace Selection.water_to_water
             // The nominal voltage is passed as the supply voltage, with the real unit voltage
             // given separately. Heating and recovery descriptions are always passed, even when
             // those modes were not requested and so remain empty.
-            var cw = new WaterToWater(unitDescriptionCooling, unitDescriptionHeating: unitDescriptionHeating,
-                                                    unitDescriptionRecovery: unitDescriptionRecovery,
-                                                    supplyVoltage: nominalVolt, unitVolt: unitVolt, calcRule: DS.CalculationRule);
+            var cw = new WaterToWater(unitDescriptionCooling, heating: unitDescriptionHeating,
+                                                    recovery: unitDescriptionRecovery,
+                                                    nominalVolt: nominalVolt, unitVolt: unitVolt, calculationRule: DS.CalculationRule);
 
             cw.IsWaterReversible = true;
             cw.HasOptionalXP10 = hasOptionalXP10;

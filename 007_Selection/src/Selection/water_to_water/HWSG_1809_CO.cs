@@ -1,5 +1,4 @@
-using PageDocument.Document;
-using PageDocument.Document.Tags;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

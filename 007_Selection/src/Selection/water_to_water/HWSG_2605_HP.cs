@@ -1,11 +1,12 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.water_to_water
 {
@@ -444,7 +445,7 @@ namespace Selection.water_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), Keys.Item1, Keys.Item2, unitType, cond: cond);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), Keys.Item1, Keys.Item2, unitType, temperature: cond);
         }
 
         private List<Envelope> loadEnvelopes(Generic.eCalcWhere operationMode)

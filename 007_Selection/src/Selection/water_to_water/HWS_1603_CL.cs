@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using PageDocument.Charting;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using Aldenex.Utilities;
-using EntitySelector;
 using zentaVio;
 using static zentaVio.Generic;
 
@@ -149,7 +149,7 @@ namespace Selection.water_to_water
                 if (!DS.LoadValues(unitConfig.GetKey("version"),
                     String.Empty,
                     unitConfig.GetKey("version"),
-                    (unitConfig.IsValue("heat_recovery", dbGlobals.cNotAvailable) ? unitConfig.GetKey("version") : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"))),
+                    (unitConfig.IsValue("heat_recovery", "°") ? unitConfig.GetKey("version") : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"))),
                     unitConfig.GetKey("heat_recovery"),
                     unitConfig.GetKey("version"), unitConfig.GetKey("version"),
                     unitConfig.GetKey("version"),
@@ -173,7 +173,7 @@ namespace Selection.water_to_water
             if (DS.GeneralData.Weight_empty > 0 && DS.GeneralData.InnerExchanger.Content > 0)
             {
                 DS.GeneralData.Weight_working = DS.GeneralData.Weight_empty + (int)DS.GeneralData.OuterExchanger.Content + (int)DS.GeneralData.InnerExchanger.Content;
-                if (!unitConfig.IsValue("heat_recovery", dbGlobals.cNotAvailable))
+                if (!unitConfig.IsValue("heat_recovery", "°"))
                     DS.GeneralData.Weight_working = 0;
             }
 
@@ -263,7 +263,7 @@ namespace Selection.water_to_water
             var val = Math.Round(tbox.value, 5);
             // Applies the valve's first slicer as the lower bound when the application key matches
             // dbGlobals.NA.
-            if (unitConfig.IsValue("application", dbGlobals.NA))
+            if (unitConfig.IsValue("application", "°"))
                 _min = tValves.Find(unitConfig.GetKey("application")).Slicers[0];
 
             // Out-of-range input is reset to the default 7, not clamped to the nearest limit.
@@ -339,7 +339,7 @@ namespace Selection.water_to_water
                                                  unitType == ePolyType.CondensingAbsorbed ||
                                                  unitType == ePolyType.PartialRecoveryCapacity) ?
                                                  (double)DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, outWaterCondensingTemperature: outWaterCondensingTemperature);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, temperature: outWaterCondensingTemperature);
         }
 
         private List<Envelope> loadEnvelopes(double outletTemperature)

@@ -1,7 +1,6 @@
 using Aldenex.Configurator;
-using Aldenex.Options;
-using Aldenex.UnitConversion;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

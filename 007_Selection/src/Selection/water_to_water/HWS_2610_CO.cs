@@ -4,8 +4,11 @@ using System.Data;
 using System.Linq;
 
 using Aldenex.Configurator;
+
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
-using PageDocument.Document;
+using PageDocument;
+using static PageDocument.Document;
 
 namespace Selection.water_to_water
 {

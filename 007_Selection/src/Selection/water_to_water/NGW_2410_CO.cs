@@ -5,8 +5,9 @@ namespace Selection.water_to_water
     using global::System.Data;
     using global::System.Linq;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
+    using ConfigEngine = Aldenex.Configurator.ConfigEngine;
     using zentaVio;
     using PageDocument;
 

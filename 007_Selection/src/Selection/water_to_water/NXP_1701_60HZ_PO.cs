@@ -1,14 +1,13 @@
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using zentaVio;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Bmalibs;
-using Aldenex.ChillerSelector.EcodesignV2;
 
 namespace Selection.water_to_water
 {

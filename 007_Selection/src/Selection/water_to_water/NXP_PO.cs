@@ -9,7 +9,6 @@ using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static zentaVio.Generic;
 using PageDocument;
-using static zentaVio.translateLib;
 
 #endregion
 

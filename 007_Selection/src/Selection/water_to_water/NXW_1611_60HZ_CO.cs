@@ -2,13 +2,15 @@ namespace Selection.water_to_water
 {
 	using Aldenex;
 	using Aldenex.Configurator;
+	using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 	using Aldenex.ChillerSelector;
-	using Aldenex.ChillerSelector.Calculator;
-	using Aldenex.ChillerSelector.Calculator.UnitInfos;
+	using static Aldenex.ChillerSelector.Calculator;
+	using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 	using zentaVio;
 	using static zentaVio.Generic;
 	using PageDocument.Charting;
-	using PageDocument.Document;
+	using PageDocument;
+	using static PageDocument.Document;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

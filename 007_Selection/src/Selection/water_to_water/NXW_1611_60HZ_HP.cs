@@ -9,9 +9,10 @@ using zentaVio;
 using PageDocument;
 using System.Drawing;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.WaterToWater;
 
 #endregion

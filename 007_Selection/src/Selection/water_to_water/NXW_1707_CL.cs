@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using PageDocument.Charting;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 
 namespace Selection.water_to_water
 {
@@ -186,7 +187,7 @@ namespace Selection.water_to_water
             return false;
         }
 
-        public override Tuple<string, string> PolynomialSearchKeys(OperatingMode mode, string commercialCode)
+        public override Tuple<string, string> PolynomialSearchKeys(partLoad.OperatingMode mode, string commercialCode)
         {
             // Before Init there is no engine, so empty keys are returned.
             if (unitCode == null || unitConfig == null)
@@ -387,7 +388,7 @@ namespace Selection.water_to_water
         private double[] loadPolyData(Generic.ePolyType unitType)
         {
             double userTemp;
-            var keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
+            var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             if (unitType == Generic.ePolyType.CondensingCapacity || unitType == Generic.ePolyType.CondensingAbsorbed || unitType == Generic.ePolyType.PartialRecoveryCapacity)
             {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using zentaVio;
 using PageDocument;
 using static zentaVio.Generic;
@@ -134,7 +134,7 @@ namespace Selection.water_to_water
                     string.Empty,
                     string.Empty,
                     unitConfig.GetKey("version"),
-                    BuildDbVersion(new[] { unitConfig.GetKey("version"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("pump_geo") })
+                    BuildDbVersion(new[] { unitConfig.GetKey("version"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("pump_geo") }), string.Empty
                     )) { return false; }
 
                 // ESEER is taken from index 0 of the generic diagram.

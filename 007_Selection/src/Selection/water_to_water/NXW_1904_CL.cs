@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Aldenex.Chart;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using PageDocument.Charting;
-using PageDocument.Document;
-using zentaVio.DE.NrgDataEntryAlfa.General;
+using PageDocument;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 
 namespace Selection.water_to_water
@@ -136,7 +135,7 @@ namespace Selection.water_to_water
                 }
 
                 // Search unit 
-                if (!DS.LoadValues(string.Empty, string.Empty, string.Empty, (unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery")), unitConfig.GetKey("heat_recovery"), string.Empty, string.Empty, unitConfig.GetKey("version"), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("pump_user"))))
+                if (!DS.LoadValues(string.Empty, string.Empty, string.Empty, (unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery")), unitConfig.GetKey("heat_recovery"), string.Empty, string.Empty, unitConfig.GetKey("version"), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("pump_user")), string.Empty))
                     return false;
 
                 //General Data

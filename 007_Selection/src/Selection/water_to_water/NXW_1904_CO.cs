@@ -1,6 +1,4 @@
-using Aldenex.Extensions;
 using zentaVio;
-using zentaVio.Units;
 using NCalc;
 using System;
 using System.Collections.Generic;

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using System.Data;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.water_to_water
 {

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using static zentaVio.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Aldenex.ChillerSelector.Calculator;
+using Aldenex.ChillerSelector;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System.Net.NetworkInformation;
 using System.Collections.Concurrent;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PELMEZO.eTK.Log;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using System.Data.SqlTypes;
 
 namespace Selection.water_to_water

@@ -5,7 +5,6 @@ using System.Linq;
 using Aldenex.ChillerSelector;
 using zentaVio;
 using PageDocument;
-using Selection.Calculus;
 
 namespace Selection.water_to_water
 {
@@ -240,7 +239,7 @@ namespace Selection.water_to_water
             WaterToWater calcolo = new WaterToWater(informazioni,
                                                     nominalVolt: nominalVolt,
                                                     unitVolt: unitVolt,
-                                                    roundType: DS.CalculationRule);
+                                                    calculationRule: DS.CalculationRule);
             calcolo.GasType = DS.GeneralData.CoolingCircuit.GasType;
             calcolo.EvaporatorType = DS.GeneralData.InnerExchanger.Type;
             calcolo.SkipStatusOnErrors = SkipStatusOnErrors;
@@ -344,9 +343,9 @@ namespace Selection.water_to_water
                                           keys.Item1, 
                                           keys.Item2, 
                                           unitType, 
-                                          typeLoad: 0,
-                                          WCondensing: condensing, 
-                                          condensingPumpSL: 0);
+                                          step: 0,
+                                          temperature: condensing, 
+                                          tolerance: 0);
         }
 
         private List<Calculator.Envelope> loadEnvelopes()

@@ -1,6 +1,6 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -360,7 +360,7 @@ namespace Selection.water_to_water
                     f.SetLocalization(language);
                     f.ParseCertifications(DS.Certifications);
 
-                    PageDocument.Document.Table tblPartLoad = new PageDocument.Document.Table(zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.PartLoad_Title, language));
+                    PageDocument.Document.Table tblPartLoad = new PageDocument.Document.Table(zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "PartLoad_Title", language));
                     tblPartLoad.Margin = new Padding(0, 0, 0, 25);
                     tblPartLoad.BorderedRows = true;
                     tblPartLoad.ShowHeaderText = true;
@@ -368,17 +368,17 @@ namespace Selection.water_to_water
                     tblPartLoad.Columns.Add(new PageDocument.Document.TableTextColumn("air", 25, StringAlignment.Center));
                     tblPartLoad.Columns.Add(new PageDocument.Document.TableTextColumn("weight", 25, StringAlignment.Center));
                     tblPartLoad.Columns.Add(new PageDocument.Document.TableTextColumn("eer", 25, StringAlignment.Center));
-                    tblPartLoad.Columns[0].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.PartLoad_LoadSteps, language);
-                    tblPartLoad.Columns[0].HeaderUnit = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.MSU_Percentage, language);
+                    tblPartLoad.Columns[0].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "PartLoad_LoadSteps", language);
+                    tblPartLoad.Columns[0].HeaderUnit = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "MSU_Percentage", language);
                     // A conversion is run on a dummy value only to obtain the unit symbol for the
                     // column header.
                     f.Convert(1, zentaVio.FloatingDot.Units.AirTemperature);
-                    tblPartLoad.Columns[1].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.tempAir, language);
+                    tblPartLoad.Columns[1].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "tempAir", language);
                     tblPartLoad.Columns[1].HeaderUnit = f.Symbol;
-                    tblPartLoad.Columns[2].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.PartLoad_WeightCoeff, language);
-                    tblPartLoad.Columns[2].HeaderUnit = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.MSU_Percentage, language);
+                    tblPartLoad.Columns[2].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "PartLoad_WeightCoeff", language);
+                    tblPartLoad.Columns[2].HeaderUnit = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "MSU_Percentage", language);
                     f.Convert(1, zentaVio.FloatingDot.Units.CoolingCOP_chiller);
-                    tblPartLoad.Columns[3].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, _Strings.EER, language);
+                    tblPartLoad.Columns[3].HeaderText = zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection, "EER", language);
                     tblPartLoad.Columns[3].HeaderUnit = f.Symbol;
 
                     //99 (100)		35 (35)		1.00	3.824

@@ -1,5 +1,6 @@
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using valnoLio;
 using PageDocument;
@@ -541,11 +542,11 @@ namespace Selection.water_to_water {
             Tuple<string, string> kind = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             if (DS.Results.Cooling.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling)) {
-                unit.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode, kind.Item1, kind.Item2, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, 1, isATNsoundRequested: true);
+                unit.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode, kind.Item1, kind.Item2, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, 1, true);
             }
 
             if (DS.Results.Heating.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, Aldenex.ChillerSelector.partLoad.OperatingMode.Heating)) {
-                unit.Calculate_Heating_EnergyAnalysis(ref DS, unitCode, kind.Item1, kind.Item2, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, 1, isATNsoundRequested: true);
+                unit.Calculate_Heating_EnergyAnalysis(ref DS, unitCode, kind.Item1, kind.Item2, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, 1, true);
             }
 
             // Row 0 takes the water conditions from the full-load run. When its load is 100%, its
@@ -633,7 +634,7 @@ namespace Selection.water_to_water {
                     break;
             }
 
-            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, unitType, outLeavingTemp: ecoo);
+            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, unitType, temperature: ecoo);
         }
 
         // loads the evelope with the engineEx settings

@@ -1,7 +1,8 @@
 using Aldenex;
+using Configurator = Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
 using PageDocument;
 using System;
@@ -100,7 +101,7 @@ namespace Selection.water_to_water
                 // it is only rewritten when this class owns it.
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
-                if (unitConfig.Message.result == Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
                 DS.ClearData();
@@ -169,7 +170,7 @@ namespace Selection.water_to_water
         /// <summary>
         /// The model key is the only polynomial lookup key. The second key is always empty.
         /// </summary>
-        public override Tuple<string, string> PolynomialSearchKeys(OperatingMode mode, string commercialCode)
+        public override Tuple<string, string> PolynomialSearchKeys(partLoad.OperatingMode mode, string commercialCode)
         {
             // Before Init has run, empty keys are returned instead of a parse.
             if (unitCode == null || unitConfig == null) return new Tuple<string, string>("", "");
@@ -177,7 +178,7 @@ namespace Selection.water_to_water
             if (!isEngineLinked)
             {
                 unitConfig.CommercialCode = commercialCode;
-                if (unitConfig.Message.result == Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                     return new Tuple<string, string>("", "");
             }
 
@@ -312,7 +313,7 @@ namespace Selection.water_to_water
         {
             // This call may set the commercial code on an unlinked engine. Passing the code the
             // engine already has keeps its state.
-            var keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
+            var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             var par3 = double.NaN;
 
             switch (unitType)

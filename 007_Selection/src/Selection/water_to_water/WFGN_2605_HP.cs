@@ -1,5 +1,5 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System;
 using System.Collections.Generic;
@@ -435,7 +435,7 @@ namespace Selection.water_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitSize: unitConfig.GetKey("size"), PolyModelKey: PolyKeys.Item1, PolyOptionKey: PolyKeys.Item2, unitType: unitType, padding: 0, paddingTemp: myTemp);
+            return Generic.LoadPolynomial(unitCode, unitSize: unitConfig.GetKey("size"), unitModel: PolyKeys.Item1, unitVersion: PolyKeys.Item2, unitType: unitType, step: 0, temperature: myTemp);
         }
 
         private List<Envelope> loadEnvelopes(Generic.eCalcWhere operationMode)

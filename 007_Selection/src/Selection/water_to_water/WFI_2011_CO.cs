@@ -6,10 +6,10 @@ using System.Linq.Expressions;
 using zentaVio;
 using static zentaVio.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using Selection.pumps;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using Funct = zentaVio.Generic;
 
 namespace Selection.water_to_water

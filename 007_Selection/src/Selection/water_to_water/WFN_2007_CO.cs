@@ -1,10 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.EnergyData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.EnergyData;
 using zentaVio;
 using static zentaVio.Generic;
-using PerformanceCalculator;
-using Resources;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -162,7 +160,7 @@ namespace Selection.water_to_water {
 					Generic.BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("application"), this.unitConfig.GetKey("refrigerant")),
 					Generic.BuildDbVersion(this.unitConfig.GetKey("power_supply"), this.unitConfig.GetKey("refrigerant")),
 					this.unitConfig.GetKey("setup"),
-					Generic.BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("setup"), this.unitConfig.GetKey("heat_recovery"))
+					Generic.BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("setup"), this.unitConfig.GetKey("heat_recovery")), string.Empty
 					) == false) {
 					return false;
 				}
@@ -581,14 +579,14 @@ namespace Selection.water_to_water {
 				wtw.Calculate_Cooling_EnergyAnalysis(
 					ref this.DS
 					, this.unitCode, unitKeys.Item1, unitKeys.Item2
-					, this.COOLING_GEO_WATER_DT, this.COOLING_USR_WATER_DT, this.COOLING_GEO_WATER_OUT_MIN, unitVersion: 1.0, CalculateCOP: true);
+					, this.COOLING_GEO_WATER_DT, this.COOLING_USR_WATER_DT, this.COOLING_GEO_WATER_OUT_MIN, 1.0, true);
 			}
 
 			if (this.DS.Results.Heating.Status && Aldenex.ChillerSelector.partLoad.CanPartload(this.unitCode, this.unitConfig.GetKey("size"), unitKeys.Item1, unitKeys.Item2, partLoad.OperatingMode.Heating)) {
 				wtw.Calculate_Heating_EnergyAnalysis(
 					ref this.DS
 					, this.unitCode, unitKeys.Item1, unitKeys.Item2
-					, this.HEATING_GEO_WATER_DT, this.HEATING_USR_WATER_DT, this.HEATING_GEO_WATER_OUT_MIN, unitVersion: 1.0, CalculateCOP: true);
+					, this.HEATING_GEO_WATER_DT, this.HEATING_USR_WATER_DT, this.HEATING_GEO_WATER_OUT_MIN, 1.0, true);
 			}
 
 			// Row 0 is given the full-load water conditions before Calculate, so the part-load
@@ -611,9 +609,9 @@ namespace Selection.water_to_water {
 					this.DS.GeneralData.OuterExchanger.Kcoefficient,
 					this.DS.GeneralData.InnerExchanger.Kcoefficient,
 					this.DS.GeneralData.CoolingCircuit.ThermalDispersion,
-					unitVersion: 1.0,
-					outerPumps: null, innerPumps: null,
-					niceValues: true,
+					1.0,
+					null, null,
+					true,
 					mode: partLoad.OperatingMode.Cooling, rule: this.DS.CalculationRule
 				);
 
@@ -651,9 +649,9 @@ namespace Selection.water_to_water {
 					this.DS.GeneralData.OuterExchanger.Kcoefficient,
 					this.DS.GeneralData.InnerExchanger.Kcoefficient,
 					this.DS.GeneralData.CoolingCircuit.ThermalDispersion,
-					unitVersion: 1.0,
-					outerPumps: null, innerPumps: null,
-					niceValues: true,
+					1.0,
+					null, null,
+					true,
 					mode: partLoad.OperatingMode.Heating, rule: this.DS.CalculationRule
 				);
 
@@ -678,8 +676,8 @@ namespace Selection.water_to_water {
 				this.COOLING_GEO_WATER_DT, this.COOLING_USR_WATER_DT,
 				this.DS.GeneralData.OuterExchanger.Kcoefficient, this.DS.GeneralData.InnerExchanger.Kcoefficient,
 				this.DS.GeneralData.CoolingCircuit.ThermalDispersion,
-				outerPumps: this.DS.Results.Cooling.OuterPumps.DeepCopy(), innerPumps: this.DS.Results.Cooling.InnerPumps.DeepCopy(),
-				niceValues: true, rule: Generic.AHRI_RULE_FOR_50HZ);
+				this.DS.Results.Cooling.OuterPumps.DeepCopy(), this.DS.Results.Cooling.InnerPumps.DeepCopy(),
+				true, Generic.AHRI_RULE_FOR_50HZ);
 			#endregion
 		}
 

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
-using PageDocument.Document;
-using PageDocument.Helpers;
-using Selection.UserControls;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using PageDocument;
+using static PageDocument.Document;
 using zentaVio;
-using zentaVio.Membership;
 using static Aldenex.ChillerSelector.partLoad;
 using static zentaVio.MySession;
 using static zentaVio.Generic;
@@ -233,7 +232,7 @@ namespace Selection.water_to_water
             return (!DS.Messages.HasErrors());
         }
 
-        public override Tuple<string, string> PolynomialSearchKeys(OperatingMode mode, string commercialCode)
+        public override Tuple<string, string> PolynomialSearchKeys(partLoad.OperatingMode mode, string commercialCode)
         {
             // Empty keys come back when the unit was not initialised or the commercial code does
             // not parse, and polynomial lookups with them find nothing.
@@ -485,13 +484,13 @@ namespace Selection.water_to_water
 
             // Cooling mode keys are also used for heating, since PolynomialSearchKeys does not
             // depend on the mode.
-            var polySearchKeys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
+            var polySearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
-            if (DS.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polySearchKeys.Item1, polySearchKeys.Item2, OperatingMode.Cooling))
+            if (DS.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polySearchKeys.Item1, polySearchKeys.Item2, partLoad.OperatingMode.Cooling))
             {
                 unit.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode, polySearchKeys.Item1, polySearchKeys.Item2, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN);
             }
-            if (DS.Results.Heating.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polySearchKeys.Item1, polySearchKeys.Item2, OperatingMode.Heating))
+            if (DS.Results.Heating.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polySearchKeys.Item1, polySearchKeys.Item2, partLoad.OperatingMode.Heating))
             {
                 unit.Calculate_Heating_EnergyAnalysis(ref DS, unitCode, polySearchKeys.Item1, polySearchKeys.Item2, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN);
             }
@@ -519,7 +518,7 @@ namespace Selection.water_to_water
                                 DS.GeneralData.CoolingCircuit.ThermalDispersion, thermalLossPercentage,
                                 null, null,
                                 true,
-                                OperatingMode.Cooling, DS.CalculationRule);
+                                partLoad.OperatingMode.Cooling, DS.CalculationRule);
                 // When row 0 is at 100 % load its figures are replaced with the full-load results,
                 // so the table matches the main result exactly.
                 if (DS.Results.Cooling.PartLoadData[0].Load == 100)
@@ -553,7 +552,7 @@ namespace Selection.water_to_water
                         DS.GeneralData.CoolingCircuit.ThermalDispersion, thermalLossPercentage,
                         null, null,
                         true,
-                        OperatingMode.Heating, DS.CalculationRule);
+                        partLoad.OperatingMode.Heating, DS.CalculationRule);
                 if (DS.Results.Heating.PartLoadData[0].Load == 100)
                 {
                     DS.Results.Heating.PartLoadData[0].Capacity = DS.Results.Heating.Capacity;
@@ -582,7 +581,7 @@ namespace Selection.water_to_water
         {
             double coolingEvapTemp;
 
-            var polySearchKeys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
+            var polySearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             switch (unitType)
             {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using zentaVio;
 using MigraDoc = PageDocument;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.WaterToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.WaterToWater;
 namespace Selection.water_to_water
 {
 	class WF_CL : _Base

@@ -1,9 +1,11 @@
 #region Using directives
 
 using Aldenex.Configurator;
+
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -451,7 +453,7 @@ namespace Selection.water_to_water
                 if (partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, partLoad.OperatingMode.Cooling))
                 {
                     wWater.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT,
-                                                            COOLING_GEO_WATER_OUT_MIN, fouling: 1, true);
+                                                            COOLING_GEO_WATER_OUT_MIN, 1, true);
                 }
             }
 
@@ -484,7 +486,7 @@ namespace Selection.water_to_water
                                         COOLING_GEO_WATER_OUT_MIN, out LowTemperature,
                                         DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient,
                                         DS.GeneralData.CoolingCircuit.ThermalDispersion,
-                                        ESEER_exponent: capacity_exponent, null, null, polyChargingCC: true, partLoad.OperatingMode.Cooling,
+                                        capacity_exponent, null, null, true, partLoad.OperatingMode.Cooling,
                                         DS.CalculationRule);
                 }
                 else
@@ -498,7 +500,7 @@ namespace Selection.water_to_water
                                         COOLING_GEO_WATER_OUT_MIN, out LowTemperature,
                                         DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient,
                                         DS.GeneralData.CoolingCircuit.ThermalDispersion,
-                                        ESEER_exponent: capacity_exponent, null, null, polyChargingCC: true, partLoad.OperatingMode.Cooling,
+                                        capacity_exponent, null, null, true, partLoad.OperatingMode.Cooling,
                                         DS.CalculationRule);
                 }
 

@@ -1,9 +1,11 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
+using static zentaVio.Generic;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using PageDocument.Charting;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 
 using Aldenex.Configurator;
+
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
 
 using zentaVio;

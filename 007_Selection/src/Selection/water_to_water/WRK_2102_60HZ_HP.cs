@@ -1,13 +1,12 @@
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
 using System.Linq;
-using PageDocument.Document;
-using Calculator;
+using static PageDocument.Document;
 using System.Collections.Generic;
 using System;
-using PerformanceCalculator;
 
 namespace Selection.water_to_water
 {

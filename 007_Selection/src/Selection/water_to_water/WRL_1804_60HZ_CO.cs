@@ -4,10 +4,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using NCalc;
 using System.Windows.Forms;
 
@@ -146,7 +146,7 @@ namespace Selection.water_to_water
                 DS.ClearData();
                 // Power supply "6" selects 230 V and "8" selects 575 V. Any other value, including
                 // an empty key, falls back to 460 V.
-                switch (unitConfig.GetKey(ConfiguratorKeys.power_supply.ToString()))
+                switch (unitConfig.GetKey("power_supply"))
                 {
                     case "6":
                         unitVolt = 230;
@@ -162,15 +162,15 @@ namespace Selection.water_to_water
                         break;
                 }
                 if (!DS.LoadValues(
-                    unitConfig.GetKey(ConfiguratorKeys.power_supply.ToString()), // apesupply 
-                     unitConfig.GetKey(ConfiguratorKeys.pump_geo.ToString()), // opt1
-                     unitConfig.GetKey(ConfiguratorKeys.pump_user.ToString()), // opt2
+                    unitConfig.GetKey("power_supply"), // apesupply 
+                     unitConfig.GetKey("pump_geo"), // opt1
+                     unitConfig.GetKey("pump_user"), // opt2
                      string.Empty, // unitOpt3 riservato
                      string.Empty, // unitOpt4 riservato
                      string.Empty, // unitOpt5 riservato
-                     unitConfig.GetKey(ConfiguratorKeys.power_supply.ToString()), // electric
+                     unitConfig.GetKey("power_supply"), // electric
                      string.Empty, // unitType
-                     Generic.BuildDbVersion(unitConfig.GetKey(ConfiguratorKeys.heat_recovery.ToString()), unitConfig.GetKey(ConfiguratorKeys.pump_user.ToString()), unitConfig.GetKey(ConfiguratorKeys.pump_geo.ToString())), // unitVersion
+                     Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("pump_user"), unitConfig.GetKey("pump_geo")), // unitVersion
                      string.Empty, // unitControl
                      false))
                     return false;
@@ -187,7 +187,7 @@ namespace Selection.water_to_water
             }
             if (CalculateToo)
             {
-                if (unitConfig.IsValue(ConfiguratorKeys.heat_recovery.ToString(), "D"))
+                if (unitConfig.IsValue("heat_recovery", "D"))
                 {
                     if (unitConfig.IsValue("application", "Y") || unitConfig.IsValue("application", "Z"))
                     {
@@ -235,7 +235,7 @@ namespace Selection.water_to_water
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                     return Tuple.Create(string.Empty, string.Empty);
             }
-            string vers = unitConfig.GetKey(ConfiguratorKeys.model.ToString());
+            string vers = unitConfig.GetKey("model");
             string cont = string.Empty;
             return Tuple.Create(vers, cont);
         }
@@ -280,9 +280,9 @@ namespace Selection.water_to_water
                 // The size is written to slot 0 of the chosen options, so the configurator's
                 // option list is expected to begin with size.
                 configuration[0] = size;
-                foreach (string soft_start in unitConfig.GetKeyOptionList(ConfiguratorKeys.soft_start.ToString()))
+                foreach (string soft_start in unitConfig.GetKeyOptionList("soft_start"))
                 {
-                    configuration[unitConfig.GetKeyIndex(ConfiguratorKeys.soft_start.ToString())] = soft_start;
+                    configuration[unitConfig.GetKeyIndex("soft_start")] = soft_start;
                     // Only the first application that passes both envelope checks is listed for
                     // each size and soft-start combination.
                     isAdded = false;
@@ -335,16 +335,16 @@ namespace Selection.water_to_water
             if (DS == null || unitConfig == null)
                 return null;
 
-            return Generic.GetTechnicalDocument(language, unitConfig, ConfiguratorKeys.model.ToString(), false,
+            return Generic.GetTechnicalDocument(language, unitConfig, "model", false,
                  DS.Results.Cooling.Capacity, DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature,
                  DS.Results.Cooling.InnerExchanger.InletTemperature, DS.Results.Cooling.InnerExchanger.OutletTemperature,
                  DS.Results.Heating.Capacity, DS.Results.Heating.InnerExchanger.InletTemperature, DS.Results.Heating.InnerExchanger.OutletTemperature,
                  DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature,
                  DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber,
                  DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(),
-                 unitConfig.IsValue("pump_geo", "°") ? null : ConfiguratorKeys.pump_geo.ToString(), DS.Results.Cooling.OuterPumps.Count, DS.GeneralData.OuterExchanger.HydroKit.ExpansionNumber, DS.GeneralData.OuterExchanger.HydroKit.ExpansionCapacity,
+                 unitConfig.IsValue("pump_geo", "°") ? null : "pump_geo", DS.Results.Cooling.OuterPumps.Count, DS.GeneralData.OuterExchanger.HydroKit.ExpansionNumber, DS.GeneralData.OuterExchanger.HydroKit.ExpansionCapacity,
                  0, 0,
-                 unitConfig.IsValue("pump_user", "°") ? null : ConfiguratorKeys.pump_user.ToString(), DS.Results.Cooling.InnerPumps.Count, DS.GeneralData.InnerExchanger.HydroKit.ExpansionNumber, DS.GeneralData.InnerExchanger.HydroKit.ExpansionCapacity,
+                 unitConfig.IsValue("pump_user", "°") ? null : "pump_user", DS.Results.Cooling.InnerPumps.Count, DS.GeneralData.InnerExchanger.HydroKit.ExpansionNumber, DS.GeneralData.InnerExchanger.HydroKit.ExpansionCapacity,
                  0, 0, this.mSystem_converter);
         }
 
@@ -662,8 +662,8 @@ namespace Selection.water_to_water
             if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", "°"))
                 return;
 
-            DS.Results.Cooling.InnerPumps = Generic.LoadPumpList(unitCode, null, null, null, unitConfig.GetKey(ConfiguratorKeys.pump_user.ToString()), unitVolt);
-            DS.Results.Cooling.OuterPumps = Generic.LoadPumpList(unitCode, null, null, null, unitConfig.GetKey(ConfiguratorKeys.pump_geo.ToString()), unitVolt);
+            DS.Results.Cooling.InnerPumps = Generic.LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("pump_user"), unitVolt);
+            DS.Results.Cooling.OuterPumps = Generic.LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("pump_geo"), unitVolt);
             // The heating pump lists are deep copies, so later changes to the cooling pumps do not
             // affect them.
             DS.Results.Heating.InnerPumps = DS.Results.Cooling.InnerPumps.DeepCopy();
@@ -694,7 +694,7 @@ namespace Selection.water_to_water
 
         private List<Envelope> loadEnvelopes(Generic.eCalcWhere operationMode, double outletTemperature)
         {
-            return loadEnvelopes(unitConfig.GetKey("size"), string.Empty, unitConfig.GetKey(ConfiguratorKeys.application.ToString()), operationMode, outletTemperature);
+            return loadEnvelopes(unitConfig.GetKey("size"), string.Empty, unitConfig.GetKey("application"), operationMode, outletTemperature);
         }
 
         private List<Envelope> loadEnvelopes(string unitSize, string unitVersion, string unitApplication, Generic.eCalcWhere operationMode, double outletTemperature)

@@ -280,7 +280,7 @@ namespace Selection.water_to_water
             }
 
             List<string> options = this.unitConfig.GetChosenOptions();
-            List<string> unitSizes = this.unitConfig.ReadSizeList();
+            string[] unitSizes = this.unitConfig.ReadSizeList();
             List<Aldenex.ChillerSelector.Calculator.Envelope> envC;
             bool done = false;
 

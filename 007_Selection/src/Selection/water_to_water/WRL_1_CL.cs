@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.Definitions.Collections;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
 using static Aldenex.ChillerSelector.WaterToWater;
-using Aldenex.Definitions;
-using Aldenex.Curves;
 
 namespace Selection.water_to_water
 {
@@ -478,7 +475,7 @@ namespace Selection.water_to_water
             // skipped.
             if (unitConfig.IsValue("pump_user", "°")) return; //no pumps in this configuration
 
-            DS.Results.Cooling.InnerPumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), set: unitConfig.GetKey("pump_user"), voltage: unitVolt);
+            DS.Results.Cooling.InnerPumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), plumbing: unitConfig.GetKey("pump_user"), unitVoltage: unitVolt);
             foreach (var pump in DS.Results.Cooling.InnerPumps)
             {
                 // Pump current is added only to ratings already above zero, so a zero FLA or LRA

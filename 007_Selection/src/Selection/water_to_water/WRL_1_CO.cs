@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using zentaVio;
-using PageDocument = Aldenex.DocumentLibrary;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.water_to_water
 {
@@ -667,7 +667,7 @@ namespace Selection.water_to_water
         private void loadPlumbingData()
         {
             // preliminary check
-            if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", "°", "V")) return;
+            if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", new[] { "°", "V" })) return;
 
             DS.Results.Cooling.InnerPumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("pump_user"), unitVolt);
             DS.Results.Cooling.OuterPumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("pump_geo"), unitVolt);

@@ -1,5 +1,6 @@
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using static zentaVio.Generic;
 using System;
@@ -150,7 +151,7 @@ namespace Selection.water_to_water
         }
         // No null DataTables are passed, so the stored values are always read by unit code,
         // version and heat recovery option.
-        if (!this.DS.LoadOldValues(this.unitCode, this.unitVersion, this.unitConfig.GetKey("heat_recovery"), (DataTable) null, (DataTable) null))
+        if (!this.DS.LoadOldValues(this.unitCode, this.unitVersion, this.unitConfig.GetKey("heat_recovery"), null, null))
         {
           this.DS.Messages.Add(new Generic.CalculationMessage()
           {
@@ -1369,7 +1370,7 @@ namespace Selection.water_to_water
     /// </summary>
     private void loadPlumbingData()
     {
-      if (this.unitConfig.IsValue("pump_user", "°") && this.unitConfig.IsValue("pump_geo", "°", "V") && this.unitConfig.IsValue("pump_rec", "°"))
+      if (this.unitConfig.IsValue("pump_user", "°") && this.unitConfig.IsValue("pump_geo", new[] { "°", "V" }) && this.unitConfig.IsValue("pump_rec", "°"))
         return;
       this.DS.Results.Cooling.InnerPumps = Generic.LoadPumpList(this.unitCode, this.unitConfig.GetKey("size"), (string) null, (string) null, this.unitConfig.GetKey("pump_user"), this.unitVolt);
       this.DS.Results.Cooling.OuterPumps = Generic.LoadPumpList(this.unitCode, this.unitConfig.GetKey("size"), (string) null, (string) null, this.unitConfig.GetKey("pump_geo"), this.unitVolt);

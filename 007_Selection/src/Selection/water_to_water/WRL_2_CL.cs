@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using PageDocument.Charting;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static PageDocument.Document;
 using PageDocument;
 using static zentaVio.Generic;
 
@@ -359,7 +359,7 @@ namespace Selection.water_to_water
             if (DS.Results.Recovery.ToDo)
             {
                 partialInfo.coeff_capacity = loadPolyData(ePolyType.PartialRecoveryCapacity);
-                partialInfo.Power = -1d;
+                partialInfo.Power = -1;
                 partialInfo.Capacity = DS.GeneralData.Recovery.Capacity;
                 partialInfo.hasReversedPolinomial = false;
                 partialInfo.inner_exchanger.WaterOut_temperature = RECOVERY_WATER_OUT;
@@ -372,12 +372,12 @@ namespace Selection.water_to_water
             }
 
             wtw = new WaterToWater(unitInfo,
-                                   uInfo_inDesuperHeater: null,
-                                   uInfo_outDesuperHeater: null,
-                                   uInfo_neutralPart: partialInfo,
-                                   uInfo_adiabatic: null,
-                                   ratedVoltage: nominalVolt,
-                                   mainVoltage: unitVolt,
+                                   jolly: null,
+                                   heating: null,
+                                   recovery: partialInfo,
+                                   waterStation: null,
+                                   nominalVolt: nominalVolt,
+                                   unitVolt: unitVolt,
                                    calculationRule: DS.CalculationRule);
             // This must be set before Run so the calculator follows the selection's error
             // handling.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Selection.water_to_water
 {
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using zentaVio;
     using static zentaVio.Generic;
 
@@ -555,7 +555,7 @@ namespace Selection.water_to_water
         {
             // No pumps are loaded when the user pump is "°" and the geo side is "°" or the valve
             // "V"; the high-head flags then keep their last values.
-            if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", "°", "V")) return;
+            if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", new[] { "°", "V" })) return;
 
             DS.Results.Cooling.InnerPumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), "°", null, unitConfig.GetKey("pump_user"), unitVolt);
             DS.Results.Cooling.OuterPumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), "°", null, unitConfig.GetKey("pump_geo"), unitVolt);

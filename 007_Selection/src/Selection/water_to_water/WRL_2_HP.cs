@@ -580,7 +580,7 @@ namespace Selection.water_to_water
 		{
 			// No user pump, and either no geo pump or a modulating valve, means no pump lists are
 			// loaded.
-			if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", "°", "V"))
+			if (unitConfig.IsValue("pump_user", "°") && unitConfig.IsValue("pump_geo", new[] { "°", "V" }))
 				// non c'è raffrescamento, nè riscaldamento. Non vanno aggiunte pompe.
 				return;
 

@@ -8,7 +8,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using PageDocument.Charting;
 
 namespace Selection.water_to_water

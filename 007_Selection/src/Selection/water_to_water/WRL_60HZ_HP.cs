@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnitsConversion;
-using Aldenex.Table;
 using Aldenex.ChillerSelector;
 using zentaVio;
 using Selection;
-using Selection.PageDocument;
 
 namespace Selection.water_to_water
 {

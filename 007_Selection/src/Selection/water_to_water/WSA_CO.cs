@@ -3,11 +3,12 @@ namespace Selection.water_to_water
   using System;
   using System.Collections.Generic;
   using Aldenex.Configurator;
+  using ConfigEngine = Aldenex.Configurator.ConfigEngine;
   using Aldenex.ChillerSelector;
-  using Aldenex.ChillerSelector.Calculator;
+  using static Aldenex.ChillerSelector.Calculator;
   using zentaVio;
   using PageDocument.Charting;
-  using PageDocument.Document;
+  using static PageDocument.Document;
 
   /// <summary>
   /// Classe specifica per la gestione del chiller WSA

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static PageDocument.Document;
 using PageDocument.Charting;
 using zentaVio;
 

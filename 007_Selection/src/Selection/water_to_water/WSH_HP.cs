@@ -1,11 +1,12 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using static zentaVio.Generic;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -2,7 +2,7 @@ using Aldenex;
 using Aldenex.ChillerSelector;
 using zentaVio;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Selection.water_to_water;
 using System;
 using System.Collections.Generic;

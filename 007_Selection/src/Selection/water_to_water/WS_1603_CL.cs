@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using Aldenex.Utilities;
-using EntitySelector;
 using zentaVio;
 using static zentaVio.Generic;
 
@@ -161,7 +161,7 @@ namespace Selection.water_to_water
                 if (!DS.LoadValues(String.Empty,
                     String.Empty,
                     String.Empty,
-                    (unitConfig.IsValue("heat_recovery", dbGlobals.cNotAvailable) ? "" : unitConfig.GetKey("heat_recovery")),
+                    (unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery")),
                     unitConfig.GetKey("heat_recovery"),
                     String.Empty, String.Empty,
                     unitConfig.GetKey("version"),
@@ -194,7 +194,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Weight_working = DS.GeneralData.Weight_empty + (int)DS.GeneralData.OuterExchanger.Content + (int)DS.GeneralData.InnerExchanger.Content;
                 // Any heat recovery option other than "not available" clears the working weight to
                 // 0.
-                if (!unitConfig.IsValue("heat_recovery", dbGlobals.cNotAvailable))
+                if (!unitConfig.IsValue("heat_recovery", "°"))
                     DS.GeneralData.Weight_working = 0;
             }
 
@@ -329,7 +329,7 @@ namespace Selection.water_to_water
                                                  unitType == ePolyType.CondensingAbsorbed ||
                                                  unitType == ePolyType.PartialRecoveryCapacity) ?
                                                  (double)DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, outWaterCondensingTemperature: outWaterCondensingTemperature);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, temperature: outWaterCondensingTemperature);
         }
 
         private List<Envelope> loadEnvelopes()

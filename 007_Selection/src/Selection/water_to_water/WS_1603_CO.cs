@@ -1,6 +1,7 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using System;
 using System.Collections.Generic;
@@ -749,7 +750,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power,
                     COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT,
                     DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient,
-                    DS.GeneralData.CoolingCircuit.ThermalDispersion, FP,
+                    DS.GeneralData.CoolingCircuit.ThermalDispersion,
                     DS.Results.Cooling.OuterPumps.DeepCopy(), DS.Results.Cooling.InnerPumps.DeepCopy(),
                     true,
                     Generic.AHRI_RULE_FOR_50HZ);

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.WaterToWater;
 using Generic = zentaVio.Generic;
 using SessionManager = zentaVio.MySession;
@@ -102,7 +102,7 @@ namespace Selection.water_to_water
                 // A code that will not parse stops the load here, before ClearData, leaving
                 // oldComCode set to the bad code; a second call with that code then goes through
                 // the cached branch.
-                DS.UnitSize = unitConfig.GetKey(ConfigEngine.configOption.size);
+                DS.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
                 DS.ClearData();
@@ -117,16 +117,16 @@ namespace Selection.water_to_water
                 // Every lookup key comes from the model, exchanger and version options of the
                 // configured code; a failed load returns false with DS already cleared.
                 if (!DS.LoadValues(
-                    Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.exchanger)),
-                    Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.exchanger)),
-                    Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.exchanger)),
+                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("exchanger")),
+                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("exchanger")),
+                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("exchanger")),
                     string.Empty,
                     string.Empty,
-                    unitConfig.GetKey(ConfigEngine.configOption.model),
-                    unitConfig.GetKey(ConfigEngine.configOption.model),
-                    Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.version)),
-                    Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.exchanger), unitConfig.GetKey(ConfigEngine.configOption.version)),
-                    unitConfig.GetKey(ConfigEngine.configOption.model)))
+                    unitConfig.GetKey("model"),
+                    unitConfig.GetKey("model"),
+                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
+                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("exchanger"), unitConfig.GetKey("version")),
+                    unitConfig.GetKey("model")))
                 {
                     return false;
                 }
@@ -176,7 +176,7 @@ namespace Selection.water_to_water
 
             // The power key is always "°", so polynomial data is chosen by model alone.
             string power = "°";
-            string model = unitConfig.GetKey(ConfigEngine.configOption.model);
+            string model = unitConfig.GetKey("model");
 
             return Tuple.Create<string, string>(power, model);
         }
@@ -207,7 +207,7 @@ namespace Selection.water_to_water
         public override PageDocument.Document.Paragraph[] TechnicalDocument(string language = null)
         {
             if (DS == null || unitConfig == null) return null;
-            return Generic.GetTechnicalDocument(language, unitConfig, Aldenex.Configurator.ConfigEngine.configOption.model,
+            return Generic.GetTechnicalDocument(language, unitConfig, "model",
                 false, DS.Results.Cooling.Capacity,
                 DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature,
                 DS.Results.Cooling.InnerExchanger.InletTemperature, DS.Results.Cooling.InnerExchanger.OutletTemperature,
@@ -287,7 +287,7 @@ namespace Selection.water_to_water
             // Fan speed is fixed at 1, so calculator code shared with fan units runs at full
             // speed.
             wtw_machine.Calculate_TargetCapacity(selType, DS,
-                "°", unitConfig.GetKey(ConfigEngine.configOption.model), COOLING_GEO_WATER_OUT_MIN, fanSpeedPerc);
+                "°", unitConfig.GetKey("model"), COOLING_GEO_WATER_OUT_MIN, fanSpeedPerc);
             DS.Messages.AddRange(wtw_machine.Messages);
 
             Tuple<string, string> keyTuple = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
@@ -296,7 +296,7 @@ namespace Selection.water_to_water
             if (CalculationMode == Generic.eCalculationMode.Standard) return;
             // The energy analysis runs only for a valid point with no target capacity and when
             // part-load data exists for this size and keys.
-            if (DS.Results.Cooling.Status && DS.Results.Cooling.Capacity_Asked == 0 && partLoad.CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size), keyTuple.Item1, keyTuple.Item2, partLoad.OperatingMode.Cooling))
+            if (DS.Results.Cooling.Status && DS.Results.Cooling.Capacity_Asked == 0 && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keyTuple.Item1, keyTuple.Item2, partLoad.OperatingMode.Cooling))
                 wtw_machine.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode,
                     keyTuple.Item1, keyTuple.Item2,
                     COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, 1, true);
@@ -318,7 +318,7 @@ namespace Selection.water_to_water
                 // A zero asked capacity gives the standard part-load ladder; otherwise the ladder
                 // is fitted to the target capacity within its tolerance.
                 if (DS.Results.Cooling.Capacity_Asked == 0)
-                    part_load.Calculate(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size),
+                    part_load.Calculate(unitCode, unitConfig.GetKey("size"),
                         keyTuple.Item1, keyTuple.Item2, DS.Results.Cooling.PartLoadData,
                         DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power,
                         COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, out warning_Condenser,
@@ -328,7 +328,7 @@ namespace Selection.water_to_water
                         partLoad.OperatingMode.Cooling, DS.CalculationRule);
                 else
                     part_load.CalculateWithTargetCapacity(DS.Results.Cooling.Capacity_Asked_Tolerance, DS.Results.Cooling.Capacity,
-                        unitCode, unitConfig.GetKey(ConfigEngine.configOption.size),
+                        unitCode, unitConfig.GetKey("size"),
                         keyTuple.Item1, keyTuple.Item2, DS.Results.Cooling.PartLoadData,
                         DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power,
                         COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN,
@@ -365,7 +365,7 @@ namespace Selection.water_to_water
 
             // IPLV runs even when Status is false or there are no part-load rows. Pump lists are
             // deep-copied so that calculation cannot change the result pumps.
-            DS.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size),
+            DS.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey("size"),
                 keyTuple.Item1, keyTuple.Item2, DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power,
                 COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT,
                 DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient,
@@ -382,7 +382,7 @@ namespace Selection.water_to_water
             // Works out the outlet-water value at which the polynomial is read from the current
             // outer exchanger temperatures and the default DT.
             double value_real = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, COOLING_GEO_WATER_DT, DS.Results.Cooling.OuterExchanger.ThermalStep, OperatingMode.Cooling);
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size), keyTuple.Item1, keyTuple.Item2, unitType, 0, value_real, 0);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keyTuple.Item1, keyTuple.Item2, unitType, 0, value_real, 0);
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace Selection.water_to_water
         /// </summary>
         private partLoad.WaterToWaterGridRow checkPartLoadEnvelopes()
         {
-            List<Envelope> ens = Generic.LoadEnvelopes(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size), unitConfig.GetKey(ConfigEngine.configOption.model), Generic.eCalcWhere.Cooling);
+            List<Envelope> ens = Generic.LoadEnvelopes(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), Generic.eCalcWhere.Cooling);
             for (int i = 0; i < DS.Results.Cooling.PartLoadData.Count; i++)
             {
                 var row = DS.Results.Cooling.PartLoadData[i];
@@ -442,7 +442,7 @@ namespace Selection.water_to_water
 
             var colors = new Color[] { Envelope.GetSystemColor(Envelope.EnvelopeColor.Cooling), Color.DarkKhaki, Color.LightPink, Color.RosyBrown, Color.Thistle };
             var style = new PageDocument.Charting.MarkerStyle[] { PageDocument.Charting.MarkerStyle.Triangle, PageDocument.Charting.MarkerStyle.Star4, PageDocument.Charting.MarkerStyle.Star5, PageDocument.Charting.MarkerStyle.Star6, PageDocument.Charting.MarkerStyle.Star10 };
-            var fullEnvelopes = Generic.LoadEnvelopes(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size), unitConfig.GetKey(ConfigEngine.configOption.model), Generic.eCalcWhere.Cooling);
+            var fullEnvelopes = Generic.LoadEnvelopes(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), Generic.eCalcWhere.Cooling);
             if (Double.IsNaN(waterOutletTemperature))
             {
                 // With no outlet temperature, envelopes with OrderBy below 10 are the main ones
@@ -495,7 +495,7 @@ namespace Selection.water_to_water
 
         private double GetEfficiencyRatio(int type)
         {
-            return Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey(ConfigEngine.configOption.size), Generic.BuildDbVersion(unitConfig.GetKey(ConfigEngine.configOption.model), unitConfig.GetKey(ConfigEngine.configOption.exchanger)), "0", "0")[type];
+            return Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("exchanger")), "0", "0")[type];
         }
 
         #endregion

@@ -1,11 +1,11 @@
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.UC;
-using Selection.Ext;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument.Charting;
-using PageDocument.Document;
+using PageDocument;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 using System;
 using System.Collections.Generic;
@@ -383,8 +383,8 @@ namespace Selection.water_to_water
 					string[] str = new string[]
 						{
 							partLoadFiltered.Load + "%",
-							partLoadFiltered.OuterWaterIn.ConvertTo(AldenexSystem.WaterTemperature, MySession.Current.AppSystem.WaterTemperature).ToString(false),
-							partLoadFiltered.InnerWaterOut.ConvertTo(AldenexSystem.WaterTemperature, MySession.Current.AppSystem.WaterTemperature).ToString(false)
+							ConvertTo(partLoadFiltered.OuterWaterIn, AldenexSystem.WaterTemperature, MySession.Current.AppSystem.WaterTemperature).ToString(false),
+							ConvertTo(partLoadFiltered.InnerWaterOut, AldenexSystem.WaterTemperature, MySession.Current.AppSystem.WaterTemperature).ToString(false)
 						};
 					DS.Messages.Add(new CalculationMessage
 					{

@@ -1,6 +1,7 @@
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
 using static zentaVio.Generic;
 using System;
@@ -103,7 +104,7 @@ namespace Selection.water_to_water
                                     String.Empty, String.Empty,
                                     unitConfig.GetKey("power_supply"),
                                     String.Empty, String.Empty,
-                                    string.Empty, justReplace: true)) return false;
+                                    string.Empty, swap_exchangers: true)) return false;
                 // e.g. panel key P gives WWB_P.jpg, or WWB_P_SP.jpg when the technical space is
                 // not empty.
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WWB_{0}{1}.jpg",
@@ -262,7 +263,7 @@ namespace Selection.water_to_water
             opInfo.envelopes = loadEnvelopes(eCalcWhere.Heating, DS.Results.Heating.InnerExchanger.CalcMethod == WaterExchangerResultsData.CalcWith.WaterFlow ? Double.NaN : DS.Results.Heating.InnerExchanger.ThermalStep);
 
             //CALCOLO
-            newUnit = new WaterToWater(unitInfo: null, lastRound: null, opInfo, engineInfo: null, userNoteList: null, nominalVolt, unitVolt, DS.CalculationRule) { SkipStatusOnErrors = SkipStatusOnErrors};
+            newUnit = new WaterToWater(null, null, opInfo, null, null, nominalVolt, unitVolt, DS.CalculationRule) { SkipStatusOnErrors = SkipStatusOnErrors};
             newUnit.Run(DS);
             DS.Messages.AddRange(newUnit.Messages);
 
@@ -331,8 +332,8 @@ namespace Selection.water_to_water
                 case ePolyType.HeatingAbsorbed:
                     // Both heating polynomials take their setpoint from the outer water. Other
                     // types get NaN.
-                    setpoint = WaterToWater.CalculatePolynomialOutletWater(inlet: DS.Results.Heating.OuterExchanger.InletTemperature, outlet: DS.Results.Heating.OuterExchanger.OutletTemperature,
-                                                                           planned: HEATING_GEO_WATER_DT, calculated: DS.Results.Heating.OuterExchanger.ThermalStep, mode: OperatingMode.Heating);
+                    setpoint = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature,
+                                                                           HEATING_GEO_WATER_DT, DS.Results.Heating.OuterExchanger.ThermalStep, OperatingMode.Heating);
                     break;
                 default:
                     setpoint = Double.NaN;

@@ -330,7 +330,7 @@ namespace Selection.water_to_water
 
                 int status = CheckEnvelope((float)DS.Results.Heating.OuterExchanger.OutletTemperature, (float)DS.Results.Heating.InnerExchanger.OutletTemperature, DS.Results.Heating.Envelopes);
 
-                if (status == (int)SelectionStatus.OUT_OF_RANGE)
+                if (status == -1)
                 {
                     DS.Messages.Add(new CalculationMessage()
                     {
@@ -358,8 +358,8 @@ namespace Selection.water_to_water
                                                         HEATING_GEO_WATER_DT,
                                                         HEATING_USR_WATER_DT,
                                                         HEATING_GEO_WATER_OUT_MIN,
-                                                        pumps_unload_factor: pumps_unload_factor,
-                                                        ModeIsChange: false);
+                                                        pumps_unload_factor,
+                                                        false);
             }
             
             //////////////////////////////////////////////////////////////

@@ -4,12 +4,11 @@ using System.Linq;
 using PageDocument;
 using Aldenex.Utilities;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using ChillerSelector = Aldenex.ChillerSelector;
-using zentaVio.Calculators;
 using zentaVio;
-using zentaVio.ReportGenerators;
 using static zentaVio.Generic;
 
 namespace Selection.water_to_water
@@ -113,7 +112,7 @@ namespace Selection.water_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
 
-                if (unitConfig.Message.status == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
                 // Clearing happens only after a successful parse.
@@ -151,7 +150,7 @@ namespace Selection.water_to_water
             if (!isEngineLinked)
             {
                 unitConfig.CommercialCode = commercialCode;
-                if (unitConfig.Message.status == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                     return new Tuple<string, string>(string.Empty, string.Empty);
             }
 

@@ -1,6 +1,7 @@
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -270,7 +271,7 @@ namespace Selection.water_to_water
                                            (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
             }
 
-            DataTable dt = Generic.FindUnitRange(unitCode, capC: capC, capH: capH);
+            DataTable dt = Generic.FindUnitRange(unitCode, null, capC, capH);
             if (dt == null || dt.Rows.Count == 0)
             {
                 return units;

@@ -1,8 +1,9 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -152,7 +153,7 @@ namespace Selection.water_to_water
                         break;
                 }
                 if (!DS.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("hydro_kit"), unitConfig.GetKey("hydro_kit"), string.Empty, string.Empty, string.Empty, unitConfig.GetKey("power_supply"), string.Empty,
-                    Generic.BuildDbVersion(unitConfig.GetKey("power_connection"))))
+                    Generic.BuildDbVersion(unitConfig.GetKey("power_connection")), string.Empty))
                 {
                     return false;
                 }

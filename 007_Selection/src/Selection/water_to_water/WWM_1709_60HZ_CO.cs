@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using zentaVio;
-using Aldenex.WaterChillers.SQLite.DataSet;
 using PageDocument;
 using Utilities;
-using PdfSharp.Drawing;
-using EntitySelector.Definitions;
 using UnitsConversion;
-using Selection.Data;
 using System.Drawing;
 
 namespace Selection.water_to_water

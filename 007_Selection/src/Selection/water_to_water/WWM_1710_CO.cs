@@ -1,12 +1,12 @@
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Tools.Unit;
 
 namespace Selection.water_to_water
 {
@@ -436,7 +436,7 @@ namespace Selection.water_to_water
             // that this calculation cannot change the pumps stored in the results.
             DS.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT
                 , DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion
-                , DS.Results.Cooling.OuterPumps.DeepCopy(), DS.Results.Cooling.InnerPumps.DeepCopy(), addFirstSV: true, AHRI_RULE_FOR_50HZ);
+                , DS.Results.Cooling.OuterPumps.DeepCopy(), DS.Results.Cooling.InnerPumps.DeepCopy(), true, AHRI_RULE_FOR_50HZ);
             #endregion
         }
 
