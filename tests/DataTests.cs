@@ -86,6 +86,35 @@ public class DataTests
     }
 
     [Fact]
+    public void EnvelopesOfAMode()
+    {
+        var envelopes = Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Cooling);
+        Assert.Equal(new[] { "std", "dcp" }, envelopes.Select(e => e.Tag));
+        Assert.Equal(6, envelopes[0].Points.Count);
+        Assert.True(envelopes[0].Contains(new System.Drawing.PointF(35, 7)));
+        Assert.False(envelopes[0].Contains(new System.Drawing.PointF(35, -5)));
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.LowTemperature, envelopes[1].Type);
+        Assert.Empty(Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Heating));
+        // shown for heating, the standard envelope takes the heating colour
+        var heating = Generic.LoadEnvelopes("NGW_2410_HP", "0150", "", Generic.eCalcWhere.Cooling, Generic.eCalcWhere.Heating)[0];
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.GetSystemColor(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeColor.Heating), heating.FillColor);
+    }
+
+    [Fact]
+    public void PumpsOfAPlumbing()
+    {
+        var pumps = Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P2", 400);
+        Assert.Equal(2, pumps.Count);
+        Assert.All(pumps, p => Assert.Equal(("P80L", 2200, 400, Generic.eCalcMessages.None), (p.SimplifiedName, p.NominalPower, p.UnitVoltage, p.ErrorType)));
+        Assert.Single(Generic.LoadPumpList("NGW_2410_HP", "0150", "S", null, "U1", 400));
+        Assert.Equal("C32", Generic.LoadPumpList("NGW_2410_HP", "0200", "S", null, "U1", 400)[0].SimplifiedName);
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "00", 400));
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P1", 230));
+        Assert.True(Generic.HasPumps("NGW_2410_HP"));
+        Assert.False(Generic.HasPumps("XYZ_0000_CO"));
+    }
+
+    [Fact]
     public void UnitRangeSearchedByCapacity()
     {
         var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190, 250)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
