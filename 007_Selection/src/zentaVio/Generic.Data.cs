@@ -310,7 +310,8 @@ namespace zentaVio
         /// Lists of the catalogue: UNITLIST_NO-OOP / UNITLIST_WITH-OOP (units of a sub type in the current catalogue),
         /// SELECTION_UNIT_LIST / DOCUMENTATION_UNIT_LIST (of a sub type, selectable or all), ALLSELECTABLEUNITS,
         /// SEARCH_UNITS (the units a filter of the Units table gives), SUBTYPE, LABEL, SYMBOL,
-        /// SELECTION_FAMILY_LIST / DOCUMENTATION_FAMILY_LIST (families and their sub types).
+        /// SELECTION_FAMILY_LIST / DOCUMENTATION_FAMILY_LIST (families and their sub types, those beginning with the filter:
+        /// "air", "water", "fan"...).
         /// </summary>
         public static DataTable GetCatalogData(string what, string filter = null, string language = null)
         {
@@ -318,7 +319,7 @@ namespace zentaVio
             string units = $"SELECT u.*, u.FullName_{l} AS FullName, u.ShortName_{l} AS ShortName FROM Units AS u WHERE u.isObsolete = 0" +
                 " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)";
             string families = $"SELECT f.Family AS familyCode, f.Desc_{l} AS familyDesc, f.Color AS familyColor, s.SubType, s.Desc_{l} AS subtypeDesc" +
-                " FROM Families AS f JOIN SubTypes AS s ON s.Family = f.Family WHERE EXISTS (SELECT 1 FROM Units AS u WHERE u.SubType = s.SubType AND u.isObsolete = 0{0}" +
+                " FROM Families AS f JOIN SubTypes AS s ON s.Family = f.Family WHERE s.SubType LIKE @filter || '%' AND EXISTS (SELECT 1 FROM Units AS u WHERE u.SubType = s.SubType AND u.isObsolete = 0{0}" +
                 " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)) ORDER BY f.SortBy, s.SubType;";
             string sql;
             switch (what)
