@@ -66,6 +66,7 @@ public class ConfigTests
         Assert.Equal(UnitPowerSupply.PS230V50Hz, perf.powerSupply);
         Assert.Equal(476, perf.unitSet.rateItaly);                  // FCZ200 412 + VCZ 64
         Assert.Empty(new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "", "", "", "", true));
+        Assert.Equal(UnitPowerSupply.PS230V50Hz, Assert.Single(Aldenex.Utilities.UnitVersion.GetPowerSupplies("FCZ")).Item2);
     }
 
     static Calculator.sRCDC Operating(double air, double waterIn, double waterOut)
