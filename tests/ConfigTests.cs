@@ -18,6 +18,7 @@ public class ConfigTests
         string db = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigTests).Assembly.CodeBase).LocalPath), "..", "..", "bin", "DBdata"));
         string Db(int n) => "Data Source = " + Path.Combine(db, "magData." + n + ".edb") + "; Password = " + Generic.Fmt_3d(n);
         Generic.DB_CATALOG = Db(0); Generic.DB_FANCOIL = Db(1); Generic.DB_GULLIVER = Db(7); ConfigHelpers.DB_CONFIG = Db(3); ConfigHelpers.DB_RATES = Db(8);
+        ConfigHelpers.DB_ATTACHED_RATES = Tuple.Create(Path.Combine(db, "magData.8.edb"), Generic.Fmt_3d(8));
     }
 
     [Fact]
@@ -32,6 +33,15 @@ public class ConfigTests
         Assert.Equal("EHT2024B", cfg.CommercialCode);
         Assert.Equal(1000, cfg.UnitRateIta);
         Assert.Equal("EHT_LONG", cfg.GenericModel);                 // rule "length >= 21"
+    }
+
+    [Fact]
+    public void AccessoriesAndMultipliersRead()
+    {
+        var accessory = Assert.Single(ConfigHelpers.Accessory.LoadAccessories("NRGI_2002_CO", "NRGI08000A000°", "it"));
+        Assert.Equal("Antivibranti a molla", accessory.Description);
+        Assert.Equal(new[] { 0.02, 0.005, 0.01 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRvisit));
+        Assert.Equal(new[] { 0.021, 0.35, 0 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRunit, "NRGI_2002_CO"));
     }
 
     [Fact]
