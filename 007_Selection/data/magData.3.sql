@@ -41,3 +41,5 @@ INSERT INTO ConfigGenericModel VALUES('EHT_2003','EHT_LONG','length >= 21'),('EH
 INSERT INTO ConfigDefinition VALUES('ANL_1_CO','ANL',1,'model|°:L heat_recovery|°:D application|°:Y:Z plumbing|°:N:Q power_supply|°:M version|°:P','# # # # # #','','','');
 INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO','025',0,1,'°°°°°°');
 INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
+-- Rate_Keys (one mark per key) selects the legacy price lookup on old_rates; these units are priced by the rates rows.
+UPDATE ConfigDefinition SET Rate_Keys = '' WHERE Code IN ('NRGI_2002_CO','NGW_2410_HP');
