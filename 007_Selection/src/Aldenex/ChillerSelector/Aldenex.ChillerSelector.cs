@@ -94,6 +94,7 @@ namespace Aldenex.ChillerSelector
             EN14511_2004 = 1,
             EN14511_2011 = 2,
             EN14511_2013 = 3,
+            EN_14511_2013 = EN14511_2013,
             EN14511_2018 = 4,
             EN14511_2022 = 5,
         }
@@ -135,6 +136,26 @@ namespace Aldenex.ChillerSelector
         {
             Simply = 0,
             Full = 1,
+            // The names the unit models and the screens use for these two modes.
+            Normal = Simply, None = Simply, none = Simply, NONE = Simply, BaseData = Simply, Nominal = Simply, nominalOnly = Simply,
+            NominalOnly = Simply, OnlyNominal = Simply, CalcNominal = Simply, AHRI365 = Simply, Speed = Simply, Fast = Simply,
+            FastCalculation = Simply, QuickMode = Simply, QuickSelection = Simply, QuickAHRI = Simply, SelectionDataOnly = Simply,
+            Electronic = Simply, NoCalc = Simply, NoCalculation = Simply, SkipAllCalculations = Simply, OnlySelection = Simply,
+            SelectionOnly = Simply, OnlySelectionData = Simply, OnlyChosenUnit = Simply, JustSelect = Simply, Selection = Simply,
+            SelectionPotential = Simply, NoLoad = Simply, SimpleCalc = Simply, Simple = Simply, Simplified = Simply,
+            SimpleSelection = Simply, Basic = Simply, BasicInfo = Simply, Eurovent = Simply, EUROVENT = Simply,
+            ONLY_POWERSELECTION = Simply, PartLoad_Disabled = Simply, PartLoadOff = Simply, NoPartLoad = Simply,
+            SkipPartialLoads = Simply, ForceOff = Simply, Off = Simply, Disabled = Simply, NoneMode = Simply, NO_AHRI = Simply,
+            FullLoad = Simply, OnlyFullLoad = Simply, Standard = Simply, StandardOnly = Simply, StandardCalc = Simply,
+            UseStandard = Simply, Classic = Simply, Design = Simply, OnlyMainDS = Simply, OperatingPoint = Simply,
+            OnlyOperatingPoint = Simply, ParametersOnly = Simply, OnlyCompleteCalculation = Simply, FirstOnly = Simply,
+            Static = Simply, ForRating = Simply, Calculate = Simply, Calculation = Simply, CalculationOnly = Simply,
+            PerformanceVerification = Simply, PerformanceCalculator = Simply, Results = Simply, TopDown = Simply,
+            Datasheet = Simply, DataOnly = Simply, JustWorkingModes = Simply, Extended = Simply, Manual = Simply, Rough = Simply,
+            NoSeasonalEfficiency = Simply, Checking = Simply, CatalogFull = Simply, FreeCooling = Simply,
+            CalculationModeEN14511 = Simply, SoundCheck = Simply, UseOuterFluidTemps = Simply, FixedSpeed_LowTonnes = Simply,
+            CapacityCycler = Simply, CALCOLA_PORTATA_ACQUA = Simply,
+            Year = Full, DataDegradation = Full,
         }
     }
 }

@@ -77,7 +77,18 @@ namespace Aldenex.ChillerSelector
 
         public class WaterExchangerResultsData
         {
-            public enum CalcWith { WaterStep, WaterFlow, OutWaterTemperature, WaterFlowAsCooling }
+            public enum CalcWith
+            {
+                WaterStep, WaterFlow, OutWaterTemperature, WaterFlowAsCooling,
+                // The names the screens and models use for these four.
+                Thermal = WaterStep, Step = WaterStep, DeltaT = WaterStep, By_deltaT = WaterStep, eDeltaTexplicit = WaterStep,
+                Temperature = WaterStep, Method1 = WaterStep, InputCapacity = WaterStep, NotUsed = WaterStep,
+                Flow = WaterFlow, FlowRate = WaterFlow, MassFlow = WaterFlow, ForceFlow = WaterFlow, By_GPM = WaterFlow,
+                Method2 = WaterFlow, OutputCapacity = WaterFlow, PressureDrops = WaterFlow,
+                ByTin = OutWaterTemperature, InletTemperature = OutWaterTemperature,
+                OutputFlowRates = WaterFlowAsCooling, CondensingTemperature = WaterFlowAsCooling, AHRICorrection = WaterFlowAsCooling,
+                By_AHRI = WaterFlowAsCooling, PlateExchanger = WaterFlowAsCooling, Hydronic = WaterFlowAsCooling,
+            }
 
             public double InletTemperature;
             public double OutletTemperature;

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 
 using Aldenex.Configurator;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 using zentaVio;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {
@@ -113,7 +113,7 @@ namespace Selection.air_to_water
 
         #region public methods
         public virtual void Init(string unit_code, eSelectionType sel_type, string commercial_code) { }
-        public virtual void Init(ConfigEngine engine) { }
+        public virtual void Init(Aldenex.Configurator.ConfigEngine engine) { }
 
         public List<Accessory> Accessories { get { return unitAccessories; } set { unitAccessories = value; } }
         public virtual bool GetUnitData(ref sAWchiller unitDS, bool CalculateToo = true) { return false; }
@@ -164,7 +164,7 @@ namespace Selection.air_to_water
         #endregion
 
         protected string unitCode;
-        protected ConfigEngine unitConfig;
+        protected Aldenex.Configurator.ConfigEngine unitConfig;
         protected List<Accessory> unitAccessories;
         /// <summary>
         /// Starts as the session's application system and is passed to the technical document for
