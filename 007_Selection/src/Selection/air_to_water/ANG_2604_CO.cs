@@ -5,11 +5,9 @@ using System.Windows.Forms;
 using System.Data;
 
 using zentaVio;
-using Definitions;
 using PageDocument;
-using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 
 namespace Selection.air_to_water

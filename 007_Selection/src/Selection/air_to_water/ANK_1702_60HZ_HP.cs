@@ -1,10 +1,9 @@
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using Aldenex.ChillerSelector.partLoad;
-using Aldenex.ChillerSelector.PolyReader;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.partLoad;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

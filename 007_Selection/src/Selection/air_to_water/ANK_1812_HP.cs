@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using FormattedText = PageDocument.Document.FormattedText;
 
 namespace Selection.air_to_water

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Aldenex.Calculator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 
 namespace Selection.air_to_water

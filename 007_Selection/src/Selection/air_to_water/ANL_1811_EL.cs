@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using Aldenex.Dynamic;
 using PageDocument;
 using static zentaVio.Generic;
 

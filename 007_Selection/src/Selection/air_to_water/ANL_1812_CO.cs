@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data; 
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
 using Show = PageDocument.Document;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using zentaVio;
-using Definitions;
 using PageDocument;
-using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 
 namespace Selection.air_to_water

@@ -1,9 +1,9 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

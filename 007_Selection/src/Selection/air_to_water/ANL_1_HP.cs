@@ -1,7 +1,6 @@
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;
-using PerformanceCalculator;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,4 +1,3 @@
-using Selection.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

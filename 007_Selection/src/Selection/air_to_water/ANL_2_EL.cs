@@ -1,9 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
-using valnoLio.Templates.TechnicalPageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System.Collections.Generic;
 
 namespace Selection.air_to_water {

@@ -1,9 +1,6 @@
-using Acme.ChillerSelector;
-using Acme.ChillerSelector.Calculator;
-using Acme.Configurator;
 using zentaVio;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using Aldenex.Configurator;
 using Aldenex.Utilities;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design.Serialization;

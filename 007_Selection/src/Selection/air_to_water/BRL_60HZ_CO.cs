@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using PageDocument.Charting;
 
 namespace Selection.air_to_water

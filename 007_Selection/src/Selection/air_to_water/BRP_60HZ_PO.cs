@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.Localization;
 using zentaVio;
 using static zentaVio.Generic;
 

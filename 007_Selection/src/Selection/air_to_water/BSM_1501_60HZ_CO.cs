@@ -16,7 +16,7 @@ using Newtonsoft.Json;
 using zentaVio;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 using Aldenex.Configurator;
 

@@ -10,13 +10,12 @@ using System.Collections.Generic;
 using zentaVio;
 using static zentaVio.Generic;
 
-using PageDocument.Document;
+using static PageDocument.Document;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
-using PerformanceCalculator;
 
 namespace Selection.air_to_water
 {

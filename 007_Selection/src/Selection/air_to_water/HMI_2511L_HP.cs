@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using zentaVio;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

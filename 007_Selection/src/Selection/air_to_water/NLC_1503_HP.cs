@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using PECVCNRDB;
 using UnitsConversion;
 
 using static PageDocument.Collections;

@@ -1,6 +1,6 @@
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

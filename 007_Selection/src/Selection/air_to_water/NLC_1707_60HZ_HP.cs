@@ -14,9 +14,7 @@ using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static zentaVio.Generic;
 using static Selection.UserControls.doLibrary;
-using ControlLibrary;
 using PageDocument.Charting;
-using UnitsManager;
 
 namespace Selection.air_to_water
 {

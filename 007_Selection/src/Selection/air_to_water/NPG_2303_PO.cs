@@ -1,7 +1,6 @@
-using Aldenex.Calculator;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.partLoad;
 using Aldenex.Configurator;
 using zentaVio;

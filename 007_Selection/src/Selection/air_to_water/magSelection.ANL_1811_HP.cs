@@ -1,5 +1,5 @@
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {
