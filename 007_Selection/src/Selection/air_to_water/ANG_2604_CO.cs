@@ -14,6 +14,7 @@ namespace Selection.air_to_water
 {
     using static Aldenex.ChillerSelector.Calculator.UnitInfos;
     using static Aldenex.ChillerSelector.AirToWater;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     class ANG_2604_CO : _Base
     {
@@ -396,7 +397,7 @@ namespace Selection.air_to_water
 
             // With no AHRI mode, part-load and IPLV are not computed and earlier values stay on
             // the sheet.
-            if (this.CalculationMode == Generic.eAhriCalcMode.None)
+            if (this.CalculationMode == SelectionCalculationMode.None)
                 return;
 
             var poly = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

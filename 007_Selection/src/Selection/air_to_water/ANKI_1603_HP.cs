@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -506,7 +507,7 @@ namespace Selection.air_to_water
 
             // In BaseData mode, only full-load results are produced. Part-load, IPLV and energy
             // analysis are skipped.
-            if (this.CalculationMode == eResult.BaseData)
+            if (this.CalculationMode == SelectionCalculationMode.BaseData)
             {
                 return;
             }

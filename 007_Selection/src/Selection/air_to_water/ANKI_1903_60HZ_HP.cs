@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -401,7 +402,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Nominal mode stops here and skips the part-load calculations.
-            if (CalculationMode == zentaVio.Calc_Modes.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
                 return;
             #region Part load and AHRI
             Tuple<string, string> cool_keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 
 namespace Selection.air_to_water
 {
@@ -382,7 +383,7 @@ namespace Selection.air_to_water
             // The efficiency ratio is read from the first element of the generic diagram. The
             // AHRI365 mode stops after this point and skips the part-load tables.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
-            if (this.CalculationMode == eCalculationMode.AHRI365) return;
+            if (this.CalculationMode == SelectionCalculationMode.AHRI365) return;
             var polyData4Partload = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
             var coolingPolynomialSearch = polyData4Partload.Item1;
             if (ke.Results.Cooling.PartLoadData.Count > 0)

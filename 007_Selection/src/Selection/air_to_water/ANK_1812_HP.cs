@@ -8,6 +8,7 @@ using System;
 using Aldenex.Configurator;
 using static PageDocument.Document;
 using FormattedText = PageDocument.Document.FormattedText;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -292,7 +293,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
             // Speed mode stops after the full-load run. Part-load data and IPLV keep their
             // previous values.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Speed) { return; }
+            if (CalculationMode == SelectionCalculationMode.Speed) { return; }
             Tuple<string, string> cool_key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> heat_key = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0 && ke.Results.Cooling.Status)

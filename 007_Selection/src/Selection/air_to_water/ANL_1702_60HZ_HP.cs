@@ -7,8 +7,8 @@ using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
 using PageDocument;
-using static zentaVio.FormApplication;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -378,7 +378,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             // Fast mode skips the part-load iterations.
-            if (CalculationMode == eCalculationMode.Fast)
+            if (CalculationMode == SelectionCalculationMode.Fast)
             { return; } //no needed to follow for iteration
 
             var cool_poly = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

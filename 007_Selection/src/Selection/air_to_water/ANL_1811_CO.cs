@@ -5,6 +5,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
+using PageDocument;
 using static PageDocument.Document;
 using static zentaVio.Generic;
 

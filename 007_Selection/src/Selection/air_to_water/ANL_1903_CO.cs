@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -523,7 +524,7 @@ namespace Selection.air_to_water
 
             // Nominal mode stops after the rated calculation, so part load and IPLV are left
             // unchanged.
-            if (CalculationMode == Generic.eCalculationMode.Nominal) return;
+            if (CalculationMode == SelectionCalculationMode.Nominal) return;
 
             // ------------------------
             // Part load calculation

@@ -12,6 +12,7 @@ namespace Selection.air_to_water
 {
     using static Aldenex.ChillerSelector.Calculator.UnitInfos;
     using static Aldenex.ChillerSelector.AirToWater;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     /// <summary>
     /// L'unità in oggetto è una unità PARTIALLY e si avvicina più alle accoppiabili. Va gestita a parte rispetto alle standard e glicolate da molti punti di vista.

@@ -424,7 +424,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             //IF THIS IS A RAW DATA SELECTION I SKIP PART LOAD CALCULATIONS
-            if (CalculationMode == eModes.SelectionDataOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionDataOnly)
                 return;
 
             Tuple<string, string> polyC = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

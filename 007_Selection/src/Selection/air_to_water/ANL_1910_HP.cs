@@ -11,6 +11,8 @@ using System.Linq;
 using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator.Envelope;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 
 namespace Selection.air_to_water
 {

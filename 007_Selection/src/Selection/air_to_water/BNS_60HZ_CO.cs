@@ -1,8 +1,12 @@
+using Aldenex.ChillerSelector;
+using static Aldenex.ChillerSelector.Calculator;
+using Aldenex.Configurator;
 using zentaVio;
 using PageDocument.Charting;
 using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -18,7 +22,7 @@ namespace Selection.air_to_water
         int nominalVolt;
         Generic.eSelectionType selType;
         CoolingCircuitType.GasTypes standardGasType;
-        Acme.ChillerSelector.Calculator.ThermostaticValveCollection tValves = new Acme.ChillerSelector.Calculator.ThermostaticValveCollection();
+        Aldenex.ChillerSelector.Calculator.ThermostaticValveCollection tValves = new Aldenex.ChillerSelector.Calculator.ThermostaticValveCollection();
         bool showValveChange = false;
 
         public override void Init(string unit_code, Generic.eSelectionType sel_type, string commercial_code)
@@ -392,7 +396,7 @@ namespace Selection.air_to_water
             // The DCP setpoint is linear in the water outlet temperature, from 30 at 4 °C to 20 at
             // 5 °C. For example, 4.5 °C gives 25. These are the same corner points (4,30) and
             // (5,20) that bound the envelopes.
-            mainUnit.DCPsetpoint = Acme.ChillerSelector.Calculator.InterpolazioneLineare(new double[2] { 4, 5 }, new double[2] { 30, 20 }, ke.Results.Cooling.WaterExchanger.OutletTemperature);
+            mainUnit.DCPsetpoint = Aldenex.ChillerSelector.Calculator.InterpolazioneLineare(new double[2] { 4, 5 }, new double[2] { 30, 20 }, ke.Results.Cooling.WaterExchanger.OutletTemperature);
             mainUnit.envelopes = loadEnvelopes(Generic.eCalcWhere.Cooling);
 
             //LOADING RECOVERY DATA

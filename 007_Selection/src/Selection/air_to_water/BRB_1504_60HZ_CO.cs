@@ -735,7 +735,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
             // IPLV is always stored; the part-load steps below run only when part load is
             // considered.
-            if (CalculationMode == PartLoadConsideration.None) return;
+            if (CalculationMode == SelectionCalculationMode.None) return;
 
             var key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -653,7 +653,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Part load calculation
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Electronic) { return; }
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Electronic) { return; }
 
             Tuple<string, string> cool_polydata = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> heat_polydata = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, unitConfig.CommercialCode);

@@ -12,6 +12,7 @@ namespace Selection.air_to_water
     using System.Linq;
     using System.Windows.Forms;
     using static zentaVio.FloatingDot;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     internal class BSG_2012_60HZ_CO : _Base
     {
@@ -666,7 +667,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(eng.Messages);
 
             // In NoCalc mode the IPLV and the part-load figures are not updated.
-            if (this.CalculationMode == eSCT.NoCalc)
+            if (this.CalculationMode == SelectionCalculationMode.NoCalc)
                 return;
 
             Tuple<string, string> polySearch = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

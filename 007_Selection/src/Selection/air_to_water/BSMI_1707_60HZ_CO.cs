@@ -9,6 +9,7 @@ using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
 using static PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 // *****************************************************
 //

@@ -12,6 +12,7 @@ using static PageDocument.Document;
 using DataTable = System.Data.DataTable;
 using Generic_ = zentaVio.Generic;
 using Tuple = System.Tuple;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -632,7 +633,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(awUnit.Messages);
 
             // if the calc mode is set to unitcalculation_none then stop unit calculation with the amost consistent data
-            if (CalculationMode == eCalcMode.none)
+            if (CalculationMode == SelectionCalculationMode.none)
                 return;
 
             var keStd = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

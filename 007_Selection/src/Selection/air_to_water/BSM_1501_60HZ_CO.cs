@@ -19,6 +19,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 
 using Aldenex.Configurator;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -654,7 +655,7 @@ namespace Selection.air_to_water
             DCPXon = _results.IsDCPactive;
             ke.Messages.AddRange(_results.Messages);
             // A calculation run only for selection skips IPLV and part load.
-            if (CalculationMode == Generic.eCalculationMode.OnlySelection) return;
+            if (CalculationMode == SelectionCalculationMode.OnlySelection) return;
 
             //part load
             Tuple<string, string> searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

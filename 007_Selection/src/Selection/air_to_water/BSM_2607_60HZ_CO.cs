@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -453,7 +454,7 @@ namespace Selection.air_to_water
 
             // In selection-only mode the part-load calculation is skipped, so PartLoadData keeps
             // whatever the run left in it.
-            if (CalculationMode == eCalculationType.SelectionOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionOnly)
             {
                 //non proseguo oltre
                 return;

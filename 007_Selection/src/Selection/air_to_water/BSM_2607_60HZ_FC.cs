@@ -15,6 +15,7 @@ using static PageDocument.Document;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 
 namespace Selection.air_to_water
@@ -451,7 +452,7 @@ namespace Selection.air_to_water
 
 			#region ##### Part-Load calculation #####
 			// With no part-load mode the method stops after the nominal results and IPLV.
-			if (CalculationMode == Calculation_MODE.None) return;
+			if (CalculationMode == SelectionCalculationMode.None) return;
 
 			Tuple<string, string> searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 			part_load.hasOptionalXP10 = hasOptionalXP10;

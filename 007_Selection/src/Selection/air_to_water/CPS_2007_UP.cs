@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using static Aldenex.ChillerSelector.Calculator.Envelope;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {

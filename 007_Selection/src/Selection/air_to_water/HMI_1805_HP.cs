@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 
 namespace Selection.air_to_water
@@ -226,7 +227,7 @@ namespace Selection.air_to_water
 
             // In fast mode the part-load and reduced-condition calculations below are skipped, so
             // part-load data keeps whatever the engine left in it.
-            if (CalculationMode == eCalculationMode.Fast)
+            if (CalculationMode == SelectionCalculationMode.Fast)
                 return;
 
             //NOTA:Ulteriori calcoli per determinare i dati effettivi di funzionamento in mancanza di condizioni nominali e per calcolare i dati in part-load

@@ -8,6 +8,7 @@ using Aldenex.Configurator;
 using zentaVio;
 using PageDocument;
 using static PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {

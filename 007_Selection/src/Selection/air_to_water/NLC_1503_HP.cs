@@ -8,10 +8,6 @@ using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
 using UnitsConversion;
 
-using static PageDocument.Collections;
-using static PageDocument.Collections.ExtensionMethods;
-using static PageDocument.Function;
-using static PageDocument.Function.Geometry;
 using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
 
@@ -393,7 +389,7 @@ namespace Selection.air_to_water
 
             // Nominal mode skips the energy analysis, part load and IPLV; only the rated point is
             // calculated.
-            if (CalculationMode == eCalcMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }

@@ -567,7 +567,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(ex.Messages);
 
 			// In NoLoad mode the part-load data and IPLV are not computed.
-			if (CalculationMode == eCalculationMode.NoLoad)
+			if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoLoad)
 			{
 				return;
 			}

@@ -638,7 +638,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Simple calculation skips the part-load (AHRI) computation.
-            if (CalculationMode == zentaVio.Generic.eCoreCalcMethods.SimpleCalc) { return; }
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.SimpleCalc) { return; }
 
             var poly = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -13,8 +13,9 @@ using zentaVio;
 using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static zentaVio.Generic;
-using static Selection.UserControls.doLibrary;
 using PageDocument.Charting;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 
 namespace Selection.air_to_water
 {
@@ -831,7 +832,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Calcolo prestazioni ai carichi parziali
-            if (CalculationMode != eCalcMode.Eurovent)
+            if (CalculationMode != SelectionCalculationMode.Eurovent)
             {
                 var ccx_model = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
                 var ccx_versio = PolynomialSearchKeys(OperatingMode.Heating, unitConfig.CommercialCode);

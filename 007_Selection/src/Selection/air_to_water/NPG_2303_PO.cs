@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 namespace Selection.air_to_water
 {
     class NPG_2303_PO : _Base
@@ -513,7 +514,7 @@ namespace Selection.air_to_water
 
             // With no calculation mode, only the full-load figures are produced. Part-load and
             // IPLV are skipped.
-            if (CalculationMode == partLoad.OperatingMode.None)
+            if (CalculationMode == SelectionCalculationMode.None)
                 return;
 
             //Partialization

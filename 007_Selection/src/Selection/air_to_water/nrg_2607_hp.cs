@@ -6,6 +6,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static zentaVio.Generic;
+using PageDocument;
 using static PageDocument.Document;
 
 namespace Selection.air_to_water
@@ -559,7 +560,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unit.Messages);
 
             // Stops calculation here if Calc mode is Standard
-            if (CalculationMode == eCalcMode.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
             // POLYNOMIAL SEARCH KEYS
