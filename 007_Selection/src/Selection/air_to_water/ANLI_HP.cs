@@ -1,13 +1,14 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {

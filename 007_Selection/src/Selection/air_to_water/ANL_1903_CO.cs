@@ -1,14 +1,15 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -523,7 +524,7 @@ namespace Selection.air_to_water
 
             // Nominal mode stops after the rated calculation, so part load and IPLV are left
             // unchanged.
-            if (CalculationMode == Generic.eCalculationMode.Nominal) return;
+            if (CalculationMode == SelectionCalculationMode.Nominal) return;
 
             // ------------------------
             // Part load calculation

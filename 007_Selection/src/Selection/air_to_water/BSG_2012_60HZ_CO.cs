@@ -1,17 +1,18 @@
 namespace Selection.air_to_water
 {
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
-    using Aldenex.ChillerSelector.Calculator.UnitInfos;
+    using static Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator.UnitInfos;
     using Aldenex.Configurator;
     using zentaVio;
-    using PageDocument.Document;
+    using static PageDocument.Document;
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
     using System.Windows.Forms;
     using static zentaVio.FloatingDot;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     internal class BSG_2012_60HZ_CO : _Base
     {
@@ -666,7 +667,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(eng.Messages);
 
             // In NoCalc mode the IPLV and the part-load figures are not updated.
-            if (this.CalculationMode == eSCT.NoCalc)
+            if (this.CalculationMode == SelectionCalculationMode.NoCalc)
                 return;
 
             Tuple<string, string> polySearch = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -5,13 +5,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using DataTable = System.Data.DataTable;
 using Generic_ = zentaVio.Generic;
 using Tuple = System.Tuple;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -632,7 +633,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(awUnit.Messages);
 
             // if the calc mode is set to unitcalculation_none then stop unit calculation with the amost consistent data
-            if (CalculationMode == eCalcMode.none)
+            if (CalculationMode == SelectionCalculationMode.none)
                 return;
 
             var keStd = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

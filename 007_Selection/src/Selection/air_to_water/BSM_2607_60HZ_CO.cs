@@ -1,13 +1,14 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -453,7 +454,7 @@ namespace Selection.air_to_water
 
             // In selection-only mode the part-load calculation is skipped, so PartLoadData keeps
             // whatever the run left in it.
-            if (CalculationMode == eCalculationType.SelectionOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionOnly)
             {
                 //non proseguo oltre
                 return;

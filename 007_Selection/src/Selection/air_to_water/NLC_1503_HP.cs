@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using PECVCNRDB;
 using UnitsConversion;
 
-using static PageDocument.Collections;
-using static PageDocument.Collections.ExtensionMethods;
-using static PageDocument.Function;
-using static PageDocument.Function.Geometry;
 using static Aldenex.ChillerSelector.Calculator;
 using static zentaVio.Generic;
 
@@ -394,7 +389,7 @@ namespace Selection.air_to_water
 
             // Nominal mode skips the energy analysis, part load and IPLV; only the rated point is
             // calculated.
-            if (CalculationMode == eCalcMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }
