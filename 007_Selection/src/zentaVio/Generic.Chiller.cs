@@ -32,15 +32,6 @@ namespace zentaVio
             return capacity <= asked * (1 + tolerance / 100.0) ? AttributeResult.Good : AttributeResult.Oversized;
         }
 
-        /// <summary>A security distance of the current row: a number with the text before it (e.g. "&gt;") and after it.</summary>
-        public static void ReadUnitValue(ref SQLiteDataReader dr, out SecurityAreas.Values value, string column)
-        {
-            ReadUnitValue(ref dr, out string text, column);
-            var m = System.Text.RegularExpressions.Regex.Match(text, @"^(\D*?)(-?\d+)(.*)$");
-            value = m.Success ? new SecurityAreas.Values { prefix = m.Groups[1].Value.Trim(), value = int.Parse(m.Groups[2].Value), suffix = m.Groups[3].Value.Trim() }
-                : new SecurityAreas.Values { prefix = text };
-        }
-
         /// <summary>
         /// Completes the general data read from the older database (nominal performances only) for the unit as it is
         /// sold: the weights of its commercial code, from the current chiller data.
