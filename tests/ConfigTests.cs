@@ -18,6 +18,7 @@ public class ConfigTests
         string db = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigTests).Assembly.CodeBase).LocalPath), "..", "..", "bin", "DBdata"));
         string Db(int n) => "Data Source = " + Path.Combine(db, "magData." + n + ".edb") + "; Password = " + Generic.Fmt_3d(n);
         Generic.DB_CATALOG = Db(0); Generic.DB_FANCOIL = Db(1); Generic.DB_GULLIVER = Db(7); ConfigHelpers.DB_CONFIG = Db(3); ConfigHelpers.DB_RATES = Db(8);
+        ConfigHelpers.DB_ATTACHED_RATES = Tuple.Create(Path.Combine(db, "magData.8.edb"), Generic.Fmt_3d(8));
     }
 
     [Fact]
@@ -35,6 +36,15 @@ public class ConfigTests
     }
 
     [Fact]
+    public void AccessoriesAndMultipliersRead()
+    {
+        var accessory = Assert.Single(ConfigHelpers.Accessory.LoadAccessories("NRGI_2002_CO", "NRGI08000A000°", "it"));
+        Assert.Equal("Antivibranti a molla", accessory.Description);
+        Assert.Equal(new[] { 0.02, 0.005, 0.01 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRvisit));
+        Assert.Equal(new[] { 0.021, 0.35, 0 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRunit, "NRGI_2002_CO"));
+    }
+
+    [Fact]
     public void InvalidCodeAndForbiddenOptionRefused()
     {
         var cfg = new ConfigEngine("EHT_2003") { CommercialCode = "EHT2009A" };
@@ -48,6 +58,17 @@ public class ConfigTests
     }
 
     [Fact]
+    public void OlderConfiguratorDecodesItsCodes()
+    {
+        var cfg = new zentaVio.ConfigEngine("ANL_1_CO", "ANL") { CommercialCode = "ANL025°D°°M°" };
+        Assert.Equal(new[] { "025", "°", "D", "°", "°", "M", "°" }, cfg.GetChosenOptions());
+        Assert.False(cfg.SetKey("plumbing", "Q"));                  // "heat_recovery:D -plumbing:Q"
+        Assert.True(cfg.SetKey("plumbing", "N"));
+        cfg.CommercialCode = "ANL030°D°°M°";                        // no such size: ignored
+        Assert.Equal("ANL025°D°NM°", cfg.CommercialCode);
+    }
+
+    [Fact]
     public void FanCoilPerformancesRead()
     {
         var perf = new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "VCZ", "", "", "", false)[0];
@@ -55,6 +76,7 @@ public class ConfigTests
         Assert.Equal(UnitPowerSupply.PS230V50Hz, perf.powerSupply);
         Assert.Equal(476, perf.unitSet.rateItaly);                  // FCZ200 412 + VCZ 64
         Assert.Empty(new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "", "", "", "", true));
+        Assert.Equal(UnitPowerSupply.PS230V50Hz, Assert.Single(Aldenex.Utilities.UnitVersion.GetPowerSupplies("FCZ")).Item2);
     }
 
     static Calculator.sRCDC Operating(double air, double waterIn, double waterOut)
