@@ -247,7 +247,7 @@ namespace Magellano
                 webClient = new WebClient();
                 webClient.Proxy = Proxy;
                 webClient.Headers.Add(HttpRequestHeader.CacheControl, "no-cache");
-                Stream s = webClient.OpenRead("https://www.updates.example/getmagellano/foo.asp?ask=" + base64_encode(string.Join("|", remoteCommand)) + "&q=" + DateTime.Now.ToString("HHmmssff"));
+                Stream s = webClient.OpenRead(Properties.Settings.Default.Magellano_Updater + "foo.asp?ask=" + base64_encode(string.Join("|", remoteCommand)) + "&q=" + DateTime.Now.ToString("HHmmssff"));
                 using (StreamReader reader = new StreamReader(s))
                 {
                     //After splitting String[] remoteCommand members have the following meaning:
@@ -533,7 +533,7 @@ namespace Magellano
                 {
                     webClient.Proxy = Proxy;
                     BuildRemoteCommand("app");
-                    Stream s = webClient.OpenRead("https://www.updates.example/getmagellano/foo.asp?ask=" + base64_encode(string.Join("|", remoteCommand)) + "&r=" + DateTime.Now.Ticks.ToString());
+                    Stream s = webClient.OpenRead(Properties.Settings.Default.Magellano_Updater + "foo.asp?ask=" + base64_encode(string.Join("|", remoteCommand)) + "&r=" + DateTime.Now.Ticks.ToString());
                     using (StreamReader reader = new StreamReader(s))
                     {
                         //After splitting string[] remoteCommand members have the following meaning:
@@ -784,7 +784,7 @@ namespace Magellano
             try
             {
                 webClient.Proxy = Proxy;
-                Stream s = webClient.OpenRead("https://www.updates.example/getmagellano/dbVersions.json?r=" + DateTime.Now.Ticks.ToString());
+                Stream s = webClient.OpenRead(Properties.Settings.Default.Magellano_Updater + "dbVersions.json?r=" + DateTime.Now.Ticks.ToString());
                 using (StreamReader reader = new StreamReader(s))
                 {
                     jdbs = JObject.Parse(reader.ReadToEnd());

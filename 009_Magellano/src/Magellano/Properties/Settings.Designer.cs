@@ -22,5 +22,13 @@ namespace Magellano.Properties {
                 return ((string)(this["Magellano_CloudingService_magCloud"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.updates.example/getmagellano/")]
+        public string Magellano_Updater {
+            get {
+                return ((string)(this["Magellano_Updater"]));
+            }
+        }
     }
 }
