@@ -26,10 +26,9 @@ static class CloudHost
             var c = listener.GetContext();
             var output = new MemoryStream();
             var utf8 = new XmlWriterSettings { Encoding = new UTF8Encoding(false) };
-            using (var w = XmlWriter.Create(output, utf8))
+            try
             {
-                try
-                {
+                using (var w = XmlWriter.Create(output, utf8))
                     if (c.Request.HttpMethod == "GET")
                     {
                         var wsdl = new ServiceDescriptionReflector();
@@ -38,16 +37,22 @@ static class CloudHost
                     }
                     else
                         Call(service, c.Request.InputStream, w);
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.InnerException?.Message ?? ex.Message);
-                    c.Response.StatusCode = 500;
-                    output.SetLength(0);
-                    using (var f = XmlWriter.Create(output, utf8))
-                        Envelope(f, () => { f.WriteStartElement("soap", "Fault", Soap); f.WriteElementString("faultcode", "soap:Server");
-                            f.WriteElementString("faultstring", ex.InnerException?.Message ?? ex.Message); f.WriteElementString("detail", ""); f.WriteEndElement(); });
-                }
+            }
+            catch (Exception ex)
+            {
+                string message = ex.InnerException?.Message ?? ex.Message;
+                Console.WriteLine(message);
+                c.Response.StatusCode = 500;
+                output = new MemoryStream();
+                using (var f = XmlWriter.Create(output, utf8))
+                    Envelope(f, () =>
+                    {
+                        f.WriteStartElement("soap", "Fault", Soap);
+                        f.WriteElementString("faultcode", "soap:Server");
+                        f.WriteElementString("faultstring", message);
+                        f.WriteElementString("detail", "");
+                        f.WriteEndElement();
+                    });
             }
             c.Response.ContentType = "text/xml; charset=utf-8";
             c.Response.ContentLength64 = output.Length;

@@ -51,9 +51,11 @@ static class UpdateServer
         }
         else if (path == "dbVersions.json")
         {
-            var names = Directory.Exists(Path.Combine(root, "db")) ? Directory.GetFiles(Path.Combine(root, "db"), "*.zip", SearchOption.AllDirectories).Select(Path.GetFileName).Distinct() : Enumerable.Empty<string>();
-            var json = new JObject { ["folder"] = site + "db/", ["databases"] = new JArray(names.Select(n =>
-                new JObject { ["name"] = n, ["version"] = Path.GetFileName(Latest("db", d => File.Exists(Path.Combine(d, n)))) })) };
+            string db = Path.Combine(root, "db");
+            var names = Directory.Exists(db) ? Directory.GetDirectories(db).SelectMany(d => Directory.GetFiles(d, "*.zip")).Select(Path.GetFileName).Distinct() : Enumerable.Empty<string>();
+            var latest = names.Select(n => (name: n, folder: Latest("db", d => File.Exists(Path.Combine(d, n))))).Where(x => x.folder != null);
+            var json = new JObject { ["folder"] = site + "db/", ["databases"] = new JArray(latest.Select(x =>
+                new JObject { ["name"] = x.name, ["version"] = Path.GetFileName(x.folder) })) };
             Send(c, Encoding.UTF8.GetBytes(json.ToString()));
         }
         else if (path == "docs.xml")
