@@ -10,10 +10,8 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using zentaVio;
 using valnoLio;
-using Definitions;
 using PerformanceCalculator;
 using UnitsConversion;
-using Settings = zentaVio.MySession.Settings;
 
 namespace Magellano.Tools {
 	public  partial class Check_FC: BackPanel {
