@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Magellano;
 using Magellano.CloudingService;
+using Newtonsoft.Json.Linq;
 using SettingsManager;
 using Xunit;
 
@@ -74,10 +75,8 @@ public class ServerTests
         {
             var cloud = new magCloud { Url = url + "service.asmx" };
             int id = cloud.AddSelection("user@example.org", "key", "1.0.0.0", "chiller_air", "NRK", "EU", "NRK0100", "Office", "{\"unit\":\"NRK0100\"}");
-            cloud.AddSelection("user@example.org", "key", "1.0.0.0", "chiller_water", "WRK", "EU", "WRK0100", "Plant", "{}");
 
-            Assert.Contains(cloud.GetAvailableSelections("user@example.org", "key", "chiller_air"), s => s.ID == id && s.Description == "Office");
-            Assert.Single(cloud.GetAvailableSelections("user@example.org", "key", "chiller_air"));
+            Assert.Contains(JArray.Parse(cloud.GetAvailableSelections("user@example.org", "key")), s => (int)s["ID"] == id && (string)s["Description"] == "Office");
             Assert.Equal("{\"unit\":\"NRK0100\"}", cloud.GetSelection("user@example.org", "key", id));
         }
         finally { server.Kill(); }
