@@ -155,6 +155,7 @@ namespace Aldenex.ChillerSelector
             NoSeasonalEfficiency = Simply, Checking = Simply, CatalogFull = Simply, FreeCooling = Simply,
             CalculationModeEN14511 = Simply, SoundCheck = Simply, UseOuterFluidTemps = Simply, FixedSpeed_LowTonnes = Simply,
             CapacityCycler = Simply, CALCOLA_PORTATA_ACQUA = Simply,
+            Complete = Simply, // a water-to-water name
             Year = Full, DataDegradation = Full,
         }
     }

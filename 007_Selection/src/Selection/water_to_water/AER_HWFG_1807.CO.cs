@@ -312,7 +312,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(wdata.Messages);
 
             // Esco senza eseguire i calcoli di variazione
-            if (this.CalculationMode == Generic.eCalcMode.Standard) return;
+            if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard) return;
 
 
             // Calcolo energetico

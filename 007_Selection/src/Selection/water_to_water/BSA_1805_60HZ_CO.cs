@@ -697,7 +697,7 @@ namespace Selection.water_to_water
 
 
             //If unit selection is not "Complete" no calculation is performed
-            if (this.CalculationMode == zentaVio.Generic.eSelectionPerformed.OnlyChosenUnit)
+            if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.OnlyChosenUnit)
                 return;
 
 

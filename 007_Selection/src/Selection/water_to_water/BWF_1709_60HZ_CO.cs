@@ -578,7 +578,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(WWengine.Messages);
             // Standard mode stops after the main run. Part-load steps are computed only in the
             // other modes.
-            if (CalculationMode == eCalcMode.Standard)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard)
                 return;
 
             // load steps

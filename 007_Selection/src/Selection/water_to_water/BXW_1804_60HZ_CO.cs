@@ -615,7 +615,7 @@ namespace Selection.water_to_water
             Unit.Run(DS);
             DS.Messages.AddRange(Unit.Messages);
             // Datasheet mode stops after the main run, so no part-load data is computed.
-            if (CalculationMode == eCalcSelectionMode.Datasheet) return; // +++++ EXIT POINT +++++
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Datasheet) return; // +++++ EXIT POINT +++++
 
             // The search keys are computed once and used for both modes. The version key is always
             // empty.

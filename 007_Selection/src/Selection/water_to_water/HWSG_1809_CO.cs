@@ -433,7 +433,7 @@ namespace Selection.water_to_water
             _calc.Run(DS);
             DS.Messages.AddRange(_calc.Messages);
 
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.JustWorkingModes)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.JustWorkingModes)
                 return;
 
             Tuple<string, string> polyKeys = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

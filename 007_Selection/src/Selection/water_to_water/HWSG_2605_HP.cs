@@ -360,7 +360,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(chiller.Messages);
 
             // Design-only calculation stops here, and no part-load data is produced.
-            if (this.CalculationMode == zentaVio.Generic.eSelectionCalculation.Design) return;
+            if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Design) return;
 
             Tuple<string, string> tuple = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
 

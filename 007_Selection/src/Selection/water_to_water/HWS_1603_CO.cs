@@ -629,7 +629,7 @@ namespace Selection.water_to_water
 
             // Standard mode stops after the full-load run. Energy analysis, part load and IPLV are
             // calculated only in other modes.
-            if (CalculationMode == eCalcMode.Standard)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard)
                 return;
 
 

@@ -562,7 +562,7 @@ namespace Selection.water_to_water
 
 			//---
 			// PART LOAD
-			if (CalculationMode == Generic.eCalcMode.Normal)
+			if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Normal)
 			{
 				return;
 			}

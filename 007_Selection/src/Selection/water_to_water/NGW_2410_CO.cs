@@ -454,7 +454,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(calcController.Messages);
             // A standard calculation stops here, and the part-load, template and IPLV steps below
             // are skipped.
-            if (CalculationMode == Generic.eCalculationMode.StandardCalc) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.StandardCalc) return;
 
             // The cooling keys are used for both modes, which works because PolynomialSearchKeys
             // ignores the mode.

@@ -530,7 +530,7 @@ namespace Selection.water_to_water
 
       // JustSelect stops after the full-load selection, so part load and IPLV are left as they
       // are.
-      if (CalculationMode == Generic.eCalculationModes.JustSelect)
+      if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.JustSelect)
       {
         return;
       }

@@ -727,7 +727,7 @@ namespace Selection.water_to_water
 			DS.Messages.AddRange(unitObj.Messages);
 
 			// Extended mode stops here, so part-load data is not recalculated.
-			if (CalculationMode == eCalculationMode.Extended) { return; }
+			if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Extended) { return; }
 
 			Tuple<string, string> search_keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 			if (DS.Results.Cooling.PartLoadData.Count > 0)

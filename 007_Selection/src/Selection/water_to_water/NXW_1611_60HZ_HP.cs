@@ -625,7 +625,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(c.Messages);
 
             // Part Load calculc***
-            if (CalculationMode == CalculationModes.Complete) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Complete) return;
 
             var cPoly = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             var hPoly = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, unitConfig.CommercialCode);

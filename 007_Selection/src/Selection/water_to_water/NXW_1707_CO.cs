@@ -513,7 +513,7 @@ namespace Selection.water_to_water
             wt2.ApplyCalculationRules(DS);
             DS.Messages.AddRange(wt2.Messages);
 
-            if (CalculationMode == DLLMethods.CalculationMode.NoCalculation)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoCalculation)
                 return;
 
             Tuple<string, string> polies = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

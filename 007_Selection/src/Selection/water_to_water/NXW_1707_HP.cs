@@ -383,7 +383,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(unit.Messages);
             // Without advanced calculation, only the full-load results are produced. Energy
             // analysis, part-load and IPLV are skipped.
-            if (CalculationMode == eAdvancedCalculation.NONE) { return; }
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NONE) { return; }
 
             #region === ENERGY ANALYSIS IN MIDDLE CONDITION
             var coolingKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -679,7 +679,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(nxw.Messages);
 
             // Manual mode skips the energy, part-load and IPLV analyses.
-            if (CalculationMode == Generic.eSelectionMode.Manual)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Manual)
             {
                 return;
             }

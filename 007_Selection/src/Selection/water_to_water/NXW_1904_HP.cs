@@ -615,7 +615,7 @@ namespace Selection.water_to_water
 
             // Rough mode stops after full-load results, with no energy analysis, part load or
             // IPLV.
-            if (CalculationMode == Generic.eSelectionMode.Rough)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Rough)
             {
                 return;
             }

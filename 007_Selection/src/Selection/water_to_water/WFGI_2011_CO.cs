@@ -656,7 +656,7 @@ namespace Selection.water_to_water
       }
       // Standard mode stops here, so part load, the 100 % row and IPLV are computed only in other
       // modes.
-      if (CalculationMode == eCalculationMode.Standard) return;
+      if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard) return;
 
       // The same model key serves both cooling and heating part load.
       var unitSearchKey = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

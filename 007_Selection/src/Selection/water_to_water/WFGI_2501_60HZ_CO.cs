@@ -684,7 +684,7 @@ namespace Selection.water_to_water
             DS.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             //se non sono richieste le part load data, usciamo subito
-            if (CalculationMode == _Base.eCalculationMode.StandardOnly) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.StandardOnly) return;
 
             System.Tuple<string, string> searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -535,7 +535,7 @@ namespace Selection.water_to_water {
 
             // Nominal mode stops before any seasonal or part-load work. The IPLV is left unchanged
             // in that case.
-            if (CalculationMode == Aldenex.ChillerSelector.CalculationModes.Nominal) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Nominal) return;
 
             /* At this point begins the calculation of seasonal efficiencies. 
              * In order to do this, we beed to include the unit polynomial and the part load matrix */

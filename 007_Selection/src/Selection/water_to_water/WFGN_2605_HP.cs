@@ -347,7 +347,7 @@ namespace Selection.water_to_water
 
             // calcolo i carichi parziali
             // se "ToolsHandler.CalculationMode" è diverso da "Fast" (dalla barra sotto il disegno)
-            if (CalculationMode == Generic.eCalcMode.Fast) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Fast) return;
 
             var pKeys = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
             // Energy analysis runs only when full-load heating passed and the part-load data

@@ -397,7 +397,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(machine.Messages);
 
             // Nominal-only calculation stops here, so part-load data and IPLV are left unchanged.
-            if (CalculationMode == Generic.eCalculationMode.CalcNominal) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.CalcNominal) return;
 
             //
             // Calculate PartLoad

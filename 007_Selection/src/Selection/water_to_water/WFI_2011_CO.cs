@@ -787,7 +787,7 @@ namespace Selection.water_to_water
             }
 
             // Check if calculation without PartLoad is needed
-            if (CalculationMode == eCalcMode.OnlyOperatingPoint) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.OnlyOperatingPoint) return;
 
             // The same keys are used for heating and cooling.
             var key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

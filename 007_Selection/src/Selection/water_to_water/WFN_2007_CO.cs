@@ -566,7 +566,7 @@ namespace Selection.water_to_water {
 			}
 
 			// In this mode the method stops before any part-load, energy analysis or IPLV work.
-			if (this.CalculationMode == CalculationModes.NoSeasonalEfficiency) {
+			if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoSeasonalEfficiency) {
 				return;
 			}
 			#endregion

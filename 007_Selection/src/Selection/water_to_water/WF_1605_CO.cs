@@ -479,7 +479,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(unit.Messages);
             // In checking mode only the operating point is computed; part load, energy analysis
             // and IPLV are skipped.
-            if (CalculationMode == eCalculationMode.Checking)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Checking)
                 return;
 
             // Cooling mode keys are also used for heating, since PolynomialSearchKeys does not

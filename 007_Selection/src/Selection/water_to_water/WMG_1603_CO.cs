@@ -442,7 +442,7 @@ namespace Selection.water_to_water
             Tuple<string, string> polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             //  skip partload calc only if DesignMode explictly requests to
-            if (CalculationMode == eDesignMode.NoPartLoad)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoPartLoad)
                 return;
 
             // The energy analysis runs only for a valid full-load result with no target capacity,

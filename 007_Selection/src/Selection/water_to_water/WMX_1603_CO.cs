@@ -330,7 +330,7 @@ namespace Selection.water_to_water
             WMX1603.Calculate_TargetCapacity(selType, DS, polyKeys.Item1, polyKeys.Item2, COOLING_GEO_WATER_OUT_MIN, precision);
 
             // In standard mode the energy analysis, part-load checks and IPLV are all skipped.
-            if (CalculationMode == eAdvancedCalcMode.UseStandard)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.UseStandard)
                 return;
 
             // The energy analysis runs only for a valid result with no asked capacity, and only

@@ -477,7 +477,7 @@ namespace Selection.water_to_water
 
             // With part-load turned off, calculation stops after the full-load results, and no
             // SEER, SCOP or IPLV is produced.
-            if (CalculationMode == partLoad.CalcMode.None)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.None)
                 return;
 
             // Both key sets are built from the model key only. The operating mode does not change

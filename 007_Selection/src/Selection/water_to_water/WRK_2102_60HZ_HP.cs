@@ -404,7 +404,7 @@ namespace Selection.water_to_water
                 }
             }
 
-            if (CalculationMode == eSelectionType.SelectionPotential)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.SelectionPotential)
             {
                 return;
             }

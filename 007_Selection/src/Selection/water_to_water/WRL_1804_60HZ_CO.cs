@@ -587,7 +587,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(chiller.Messages);
 
             // In normal mode the AHRI part-load block is skipped entirely.
-            if (CalculationMode == eWWCalculationModes.Normal)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Normal)
                 return;
 
             #region AHRI CERTIFICATION

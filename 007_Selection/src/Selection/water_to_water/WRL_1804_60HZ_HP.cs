@@ -664,7 +664,7 @@ namespace Selection.water_to_water
             this.DS.Messages.AddRange(calc.Messages);
 
             // EXIT IF DATA ONLY IS TO CALCULATE...
-            if (this.CalculationMode == zentaVio.Generic.eCalcMode.DataOnly)
+            if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.DataOnly)
             {
                 return;
             }

@@ -420,7 +420,7 @@ namespace Selection.water_to_water {
 			DS.Messages.AddRange(partLoadCooling.Messages);
 			// Messages from the full-load run are kept even when the remaining calculations are
 			// skipped.
-			if (CalculationMode == zentaVio.Generic.eCalculationMode.SkipAllCalculations) return;
+			if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.SkipAllCalculations) return;
 
 			var keys = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -639,7 +639,7 @@ namespace Selection.water_to_water
 
             DS.Messages.AddRange(cycle.Messages);
 
-            if (CalculationMode == eCalculationMode.DataDegradation)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.DataDegradation)
             {
                 #region Energy Analysis calculations
                 // Energy analysis and part load use the cooling polynomial keys for both modes.

@@ -583,7 +583,7 @@ namespace Selection.water_to_water
 
             // Aggiungo calcolo EER ecc.....
 
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Simple)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Simple)
                 return;
 
             // One set of polynomial keys serves both cooling and heating, because the keys do not

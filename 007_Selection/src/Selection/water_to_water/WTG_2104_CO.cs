@@ -323,7 +323,7 @@ namespace Selection.water_to_water
 
             var khSearch = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             // Simple mode stops here and skips the part-load figures and IPLV.
-            if (CalculationMode == eCalculationMode.Simple)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Simple)
             {
                 return;
             }

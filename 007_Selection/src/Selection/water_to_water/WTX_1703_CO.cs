@@ -293,7 +293,7 @@ namespace Selection.water_to_water
             Tuple<string, string> keyTuple = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             /// PART LOAD
-            if (CalculationMode == Generic.eCalculationMode.Standard) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard) return;
             // The energy analysis runs only for a valid point with no target capacity and when
             // part-load data exists for this size and keys.
             if (DS.Results.Cooling.Status && DS.Results.Cooling.Capacity_Asked == 0 && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keyTuple.Item1, keyTuple.Item2, partLoad.OperatingMode.Cooling))

@@ -359,7 +359,7 @@ namespace Selection.water_to_water
 			DS.Messages.AddRange(wwc.Messages);
 			// With no calculation mode, only the full-load point is computed, and no part-load
 			// check is made.
-			if (CalculationMode == eCalcMode.None)
+			if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.None)
 				return;
 			Tuple<string, string> keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 			if (DS.Results.Cooling.PartLoadData.Count > 0)

@@ -282,7 +282,7 @@ namespace Selection.water_to_water
                 }
             }
             //PART-LOAD, if flag enabled and unit status not errored
-            if (CalculationMode == eCalculationMode.NoPartLoad) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoPartLoad) return;
 
             var polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
             // Part load runs only if the full-load status is good and part-load data exist for

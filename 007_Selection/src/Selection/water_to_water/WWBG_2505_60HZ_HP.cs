@@ -323,7 +323,7 @@ namespace Selection.water_to_water
                     DS.Messages.Add(new CalculationMessage { where = eCalcWhere.Heating, message = eCalcMessages.OutOfLimits, AdditionalInfo = new[] { "WaterCircuit_systemSide" } });
             }
 
-            if (CalculationMode == eCalculationMethods.CatalogFull)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.CatalogFull)
                 return;
 
             var keys = PolynomialSearchKeys(ChillerSelector.partLoad.OperatingMode.Heating, unitConfig.CommercialCode);

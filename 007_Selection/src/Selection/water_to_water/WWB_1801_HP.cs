@@ -343,7 +343,7 @@ namespace Selection.water_to_water
 
             // Standard mode stops after full load; everything below is the part-load energy
             // analysis.
-            if (CalculationMode == CalculationMode.Standard) return; // we can stop here
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard) return; // we can stop here
 
             //////////////////////////////////////////////////////////////
 

@@ -293,7 +293,7 @@ namespace Selection.water_to_water
                     DS.Messages.Add(new CalculationMessage { where = eCalcWhere.Heating, message = eCalcMessages.OutOfLimits });
             }
 
-            if (CalculationMode == eCalculationMethods.CatalogFull)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.CatalogFull)
                 return;
 
             // invoke partial load calculation for unit heating

@@ -529,7 +529,7 @@ namespace Selection.water_to_water
             // Set before the early return, so the IPLV is filled in Standard mode too.
             DS.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == OperationMode.Standard)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard)
             {
                 return;
             }

@@ -500,7 +500,7 @@ namespace Selection.water_to_water
             DS.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // When part-load calculation is off, the step results stay as Run left them.
-            if (CalculationMode == partLoad.CalculationMode.Off) {
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Off) {
                 return;
             }
             var cool_keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

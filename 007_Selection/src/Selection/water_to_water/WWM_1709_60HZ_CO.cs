@@ -494,7 +494,7 @@ namespace Selection.water_to_water
             DS.Messages.AddRange(selection.Messages);
 
             // Free cooling does not produce part-load tables.
-            if (CalculationMode == Aldenex.ChillerSelector.Calculator.CalculationModes.FreeCooling) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.FreeCooling) return;
 
             var searchKey = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (DS.Results.Cooling.PartLoadData.Count > 0)

@@ -346,7 +346,7 @@ namespace Selection.water_to_water
 
             // In NoCalculation mode only the base run happens. Part-load analysis, the part-load
             // tables and IPLV are all skipped.
-            if (CalculationMode == eCalculationMode.NoCalculation)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.NoCalculation)
                 return;
 
             // PolynomialSearchKeys does not use the mode argument, so the same keys serve both
