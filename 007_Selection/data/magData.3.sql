@@ -43,3 +43,6 @@ INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO',
 INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
 -- Rate_Keys (one mark per key) selects the legacy price lookup on old_rates; these units are priced by the rates rows.
 UPDATE ConfigDefinition SET Rate_Keys = '' WHERE Code IN ('NRGI_2002_CO','NGW_2410_HP');
+-- A 60 Hz water-to-water family (WWM_1709_60HZ_CO), two sizes: rated without the energy table.
+INSERT INTO ConfigDefinition VALUES('WWM_1709_60HZ_CO','WWM',1,'size|0050:0060 model|1:2 power_supply|°:6 hydro_kit|°:P power_connection|°:S','','','','');
+INSERT INTO ConfigSizes VALUES('WWM_1709_60HZ_CO','0050',0,1,'#_1_°_°_°'),('WWM_1709_60HZ_CO','0060',0,1,'#_1_°_°_°');

@@ -99,3 +99,23 @@ CREATE TABLE PerformanceTables(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Ty
 CREATE TABLE Curves(Code TEXT, Size TEXT, Version TEXT, Curve TEXT, Sub TEXT, Line INTEGER, P REAL, Point INTEGER, X REAL, Y REAL);
 INSERT INTO Curves VALUES('NRGI_2002_CO','0800','%','2','',1,1,1,17300,68),('NRGI_2002_CO','0800','%','2','',1,1,2,34600,27),('NRGI_2002_CO','0800','%','2','',1,1,3,57600,8),
 ('NRGI_2002_CO','1000','%','2','',1,1,1,20900,62),('NRGI_2002_CO','1000','%','2','',1,1,2,41800,25),('NRGI_2002_CO','1000','%','2','',1,1,3,69800,7);
+-- Water-to-water models (NGW_2410_HP) rate with capacities and powers in W, as the engines read them.
+UPDATE Performances SET Capacity = Capacity * 1000, Power = Power * 1000 WHERE Code = 'NGW_2410_HP';
+-- Their cooling envelope as the checks read it: x the user (inner) outlet, y the source (outer) outlet.
+UPDATE Envelopes SET Points = '4 20, 18 20, 18 50, 4 50' WHERE Code = 'NGW_2410_HP' AND Mode = 'cooling';
+-- WWM_1709_60HZ_CO (water-to-water, 60 Hz), sizes 0050 and 0060.
+INSERT INTO Performances VALUES('WWM_1709_60HZ_CO','0050','%','cooling',50300,11200,24.0),('WWM_1709_60HZ_CO','0060','%','cooling',61000,13500,29.0);
+INSERT INTO Generic VALUES('WWM_1709_60HZ_CO','0050','%','0','0',5.1,0,0,0,0,NULL,NULL,NULL,NULL,NULL),('WWM_1709_60HZ_CO','0060','%','0','0',5.2,0,0,0,0,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Exchangers VALUES('WWM_1709_60HZ_CO','0050','%',0,0,1,0,'2"','2"',4.0,4300,14500,19.0,21.0,0,0,0,0),('WWM_1709_60HZ_CO','0050','%',1,0,1,0,'2"','2"',4.0,5200,17500,18.0,20.0,0,0,0,0),
+('WWM_1709_60HZ_CO','0060','%',0,0,1,0,'2"','2"',4.6,5200,17500,17.0,19.0,0,0,0,0),('WWM_1709_60HZ_CO','0060','%',1,0,1,0,'2"','2"',4.6,6300,21000,16.0,18.0,0,0,0,0);
+INSERT INTO CoolingCircuits VALUES('WWM_1709_60HZ_CO','0050','%',0,0,2,12.0,0,1,0.03,0),('WWM_1709_60HZ_CO','0060','%',0,0,2,14.5,0,1,0.03,0);
+INSERT INTO Currents VALUES('WWM_1709_60HZ_CO','0050','%',26.0,98.0,30.0,45.0,5),('WWM_1709_60HZ_CO','0060','%',31.0,118.0,36.0,50.0,5);
+INSERT INTO SizeWeights VALUES('WWM_1709_60HZ_CO','0050','%',330,345,1400,0,0,800,0,0,1000,0,0,0,0,0),('WWM_1709_60HZ_CO','0060','%',360,378,1400,0,0,800,0,0,1000,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('WWM_1709_60HZ_CO','0050','%',600,600,600,600,0,0,0,0),('WWM_1709_60HZ_CO','0060','%',600,600,600,600,0,0,0,0);
+INSERT INTO Polynomial VALUES('WWM_1709_60HZ_CO','0050','°','1','cooling','capacity',0,-20,80,0.85,0.030,-0.004,0,0,0,0,0,0,0),
+('WWM_1709_60HZ_CO','0050','°','1','cooling','absorbed',0,-20,80,0.63,-0.008,0.011,0,0,0,0,0,0,0),
+('WWM_1709_60HZ_CO','0060','°','1','cooling','capacity',0,-20,80,0.85,0.030,-0.004,0,0,0,0,0,0,0),
+('WWM_1709_60HZ_CO','0060','°','1','cooling','absorbed',0,-20,80,0.63,-0.008,0.011,0,0,0,0,0,0,0);
+INSERT INTO Envelopes VALUES('WWM_1709_60HZ_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'4 25, 18 25, 18 55, 4 55');
+-- its sizes by model (Version '1'), as the search by capacity lists them (Generic.FindUnitRange)
+INSERT INTO Performances VALUES('WWM_1709_60HZ_CO','0050','1','cooling',50300,11200,24.0),('WWM_1709_60HZ_CO','0060','1','cooling',61000,13500,29.0);

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Aldenex.Configurator;
+using Xunit;
+using zentaVio;
+using static Aldenex.ChillerSelector.Calculator;
+
+/// <summary>Water-to-water, heat recovery, chilled beam and dry cooler models, created by name as the program does, on the built databases.</summary>
+public class WaterToWaterModelTests
+{
+    static WaterToWaterModelTests()
+    {
+        string db = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(WaterToWaterModelTests).Assembly.CodeBase).LocalPath), "..", "..", "bin", "DBdata"));
+        string Db(int n) => "Data Source = " + Path.Combine(db, "magData." + n + ".edb") + "; Password = " + Generic.Fmt_3d(n);
+        Generic.DB_CATALOG = Db(0); Generic.DB_FANCOIL = Db(1); Generic.DB_ENERGY = Db(2); Generic.DB_CHILLER = Db(4);
+        Generic.DB_GULLIVER = Db(7); ConfigHelpers.DB_CONFIG = Db(3); ConfigHelpers.DB_RATES = Db(8);
+    }
+
+    static T Model<T>(string family, string code) => (T)typeof(Generic).Assembly.CreateInstance("Selection." + family + "." + code);
+
+    [Fact]
+    public void WaterToWaterRatedAndListedForCapacity()
+    {
+        // a 60 Hz family: the energy data of the others is read with SQL the SQLite here lacks (window functions)
+        var unit = Model<Selection.water_to_water._Base>("water_to_water", "WWM_1709_60HZ_CO");
+        unit.Init("WWM_1709_60HZ_CO", Generic.eSelectionType.Checking, "WWM00501°°°");
+        var DS = new sWWchiller { UnitCode = "WWM_1709_60HZ_CO", CommercialCode = "WWM00501°°°" };
+        DS.Results.Cooling.ToDo = true;
+        DS.Results.Cooling.InnerExchanger.OutletTemperature = 6.67;
+        DS.Results.Cooling.OuterExchanger.OutletTemperature = 34.61;
+        Assert.True(unit.GetUnitData(ref DS));
+        var c = DS.Results.Cooling;
+        Assert.Equal(50300, c.Capacity);                                     // the rated point
+        var warm = new sWWchiller { UnitCode = "WWM_1709_60HZ_CO", CommercialCode = "WWM00501°°°" };
+        warm.Results.Cooling.ToDo = true;
+        warm.Results.Cooling.InnerExchanger.OutletTemperature = 12;
+        warm.Results.Cooling.OuterExchanger.OutletTemperature = 30;
+        Assert.True(unit.GetUnitData(ref warm));
+        Assert.InRange(warm.Results.Cooling.Capacity, 50301, 70000);          // warmer user water, cooler source: more
+        var asked = new sWWchiller();
+        asked.Results.Cooling.Capacity_Asked = 61000; asked.Results.Cooling.Capacity_Asked_Tolerance = 10;
+        Assert.Equal(new[] { "WWM00601°°°" }, unit.GetAvailableUnits(new List<string> { "water_chiller", "version-standard" }, asked).Select(u => u.Item2));
+    }
+}
