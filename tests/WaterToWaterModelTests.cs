@@ -43,4 +43,28 @@ public class WaterToWaterModelTests
         asked.Results.Cooling.Capacity_Asked = 61000; asked.Results.Cooling.Capacity_Asked_Tolerance = 10;
         Assert.Equal(new[] { "WWM00601°°°" }, unit.GetAvailableUnits(new List<string> { "water_chiller", "version-standard" }, asked).Select(u => u.Item2));
     }
+
+    [Fact]
+    public void ChilledBeamWaterStepSoughtForAMassFlow()
+    {
+        var beam = Model<Selection.chilled_beam._Base>("chilled_beam", "EHT_2003");
+        beam.Init("EHT_2003", Generic.eSelectionType.Checking, "EHT2012A");
+        Generic.sChilledBeam DS = null;
+        Generic.sChilledBeam.UnitResults.Data Cool(Generic.sChilledBeam.UnitResults.Data.CalcWith how, double step, double mass)
+        {
+            DS = new Generic.sChilledBeam { UnitCode = "EHT_2003", CommercialCode = "EHT2012A" };
+            var d = DS.Results.Cooling;
+            d.ToDo = true; d.CalcMethod = how; d.RoomTemperature = 26; d.RoomHumidity = 50; d.FreshAirTemperature = 16; d.FreshAirFlow = 10;
+            d.WaterInletTemperature = 16; d.ThermalStep = step; d.MassFlow = mass;
+            Assert.True(beam.CalculateUnit(ref DS), string.Join(",", DS.Messages.Select(m => m.message)));
+            return DS.Results.Cooling;
+        }
+        var byMass = Cool(Generic.sChilledBeam.UnitResults.Data.CalcWith.MassFlow, 0, 0.04);
+        Assert.InRange(byMass.ThermalStep, 0.1, 10);
+        Assert.Equal(16 + byMass.ThermalStep, byMass.WaterOutletTemperature, 6);
+        Assert.Equal(1200, DS.Dimensions.A);
+        var byStep = Cool(Generic.sChilledBeam.UnitResults.Data.CalcWith.ThermalStep, byMass.ThermalStep, 0);   // the same point the other way
+        Assert.InRange(byStep.CapacityWater, byMass.CapacityWater - 2, byMass.CapacityWater + 2);
+        Assert.Equal(0.04, byStep.MassFlow, 3);
+    }
 }

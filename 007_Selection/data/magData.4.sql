@@ -119,3 +119,5 @@ INSERT INTO Polynomial VALUES('WWM_1709_60HZ_CO','0050','°','1','cooling','capa
 INSERT INTO Envelopes VALUES('WWM_1709_60HZ_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'4 25, 18 25, 18 55, 4 55');
 -- its sizes by model (Version '1'), as the search by capacity lists them (Generic.FindUnitRange)
 INSERT INTO Performances VALUES('WWM_1709_60HZ_CO','0050','1','cooling',50300,11200,24.0),('WWM_1709_60HZ_CO','0060','1','cooling',61000,13500,29.0);
+-- EHT_2003 (chilled beam) EHT2012A: key 0 dimensions A, B, C and weight; key 1 nominal data.
+INSERT INTO Generic VALUES('EHT_2003','2012A','%','0','0',1200,593,210,24,NULL,NULL,NULL,NULL,NULL,NULL),('EHT_2003','2012A','%','1','0',16,4.5,0.04,NULL,NULL,NULL,NULL,NULL,NULL,NULL);

@@ -125,14 +125,13 @@ namespace zentaVio
                 }
             }
 
-            /// <summary>Forgets the messages, the rates, the dimensions and the results of the unit.</summary>
+            /// <summary>Forgets the messages, the rates and the dimensions; the operating points stay (the model reads them next).</summary>
             public void ClearData()
             {
                 Messages.Clear();
                 rateItaly = rateForeign = 0;
                 Weight_empty = 0;
                 Dimensions = new DimensionData();
-                Results = new UnitResults();
             }
         }
 
