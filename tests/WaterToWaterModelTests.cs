@@ -67,4 +67,21 @@ public class WaterToWaterModelTests
         Assert.InRange(byStep.CapacityWater, byMass.CapacityWater - 2, byMass.CapacityWater + 2);
         Assert.Equal(0.04, byStep.MassFlow, 3);
     }
+
+    [Fact]
+    public void DryCoolerVerifiedByItsFamily()
+    {
+        var unit = new Aldenex.RCDCSelector.Calculator.sRCDC { UnitFamily = "WDR" };
+        unit.Fans.FanCode = "AX800"; unit.Fans.Diameter = 800; unit.Fans.Number = 3; unit.Exchangers.CoilRows = 4;
+        Assert.True(unit.LoadValues());
+        unit.Results.Fans.InletTemperature = 35; unit.Results.Fans.Humidity = 50;
+        unit.Results.Exchangers.InletTemperature = 45; unit.Results.Exchangers.OutletTemperature = 40;
+        var model = Model<Selection.dry_cooler._Base>("dry_cooler", unit.UnitFamily);
+        Assert.True(model.VerifyUnit(ref unit), string.Join(",", unit.Messages.Select(m => m.message)));
+        Assert.Equal("WDR0831", unit.CommercialCode);
+        Assert.InRange(unit.Results.Capacity, 90000, 130000);
+        Assert.True(unit.Results.Exchangers.Flow > 0);                  // solved for the outlet asked
+        unit.Results.OxyVap.isOnBoard = true;                             // WMV has no adiabatic option
+        Assert.False(Model<Selection.dry_cooler._Base>("dry_cooler", "WMV").VerifyUnit(ref unit));
+    }
 }
