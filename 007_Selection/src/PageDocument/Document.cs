@@ -1755,6 +1755,8 @@ namespace PageDocument
 
             public TableTextColumn() : this(null, -1, StringAlignment.Near, TextFormat.Normal) { }
 
+            public TableTextColumn(string columnName, int percentageWidth) : this(columnName, percentageWidth, StringAlignment.Near, TextFormat.Normal) { }
+
             public TableTextColumn(string columnName, int percentageWidth, StringAlignment align)
                 : this(columnName, percentageWidth, align, TextFormat.Normal) { }
 

@@ -145,7 +145,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                 // still gets the raw key.
                 if (!ke.LoadValues(string.Empty, string.Empty, this.unitConfig.GetKey("plumbing"),
                     this.unitConfig.IsValue("heat_recovery", "°") ? "" : this.unitConfig.GetKey("heat_recovery"),
-                    this.unitConfig.GetKey("heat_recovery")))
+                    this.unitConfig.GetKey("heat_recovery"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty))
                     return false;
 
 
@@ -247,7 +247,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                                  (int)((referenceDS.Results.Cooling.Capacity_Asked) * (1d - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d))),
                                  (int)((referenceDS.Results.Cooling.Capacity_Asked) * (1d + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d))));
 
-            var sizeList = Generic.FindUnitRange(unitCode, null, powerRange: capacities);
+            var sizeList = Generic.FindUnitRange(unitCode, null, coolingRange: capacities);
 
             if (sizeList == null || sizeList.Rows.Count == 0)
                 return output;

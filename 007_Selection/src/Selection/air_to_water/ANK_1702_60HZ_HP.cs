@@ -128,9 +128,9 @@ namespace Selection.air_to_water
 
                 // All three fiscal codes take the plumbing option, so the loaded data depend only
                 // on the size and the plumbing choice.
-                if (!ke.LoadValues(fiscalCode3: unitConfig.GetKey("plumbing"),
-                                   fiscalCode7: unitConfig.GetKey("plumbing"),
-                                   fiscalCode9: unitConfig.GetKey("plumbing")))
+                if (!ke.LoadValues(string.Empty, string.Empty, unitConfig.GetKey("plumbing"), string.Empty, string.Empty, string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty))
                 {
                     return false;
                 }

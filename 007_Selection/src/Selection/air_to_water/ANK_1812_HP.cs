@@ -174,7 +174,7 @@ namespace Selection.air_to_water
             // 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0) { Crange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))); }
             if (referenceDS.Results.Heating.Capacity_Asked > 0) { Hrange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))); }
-            FilteredUnits = Generic.FindUnitRange(unitCode, cool_tmax: Crange, heat_tmax: Hrange);
+            FilteredUnits = Generic.FindUnitRange(unitCode, null, Crange, Hrange);
             if (FilteredUnits == null || FilteredUnits.Rows.Count == 0) { return units; }
 
             List<string> unitOptions = unitConfig.GetChosenOptions();
@@ -344,7 +344,7 @@ namespace Selection.air_to_water
             // Plumbing "°" means no pumps: the pump lists are left as they are and no mismatch
             // message is raised.
             if (unitConfig.IsValue("plumbing", "°")) { return; }
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), voltage: unitVolt);
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets a deep copy, so calculating one mode does not alter the other's pumps.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
             foreach (pumpData item in ke.Results.Cooling.Pumps)

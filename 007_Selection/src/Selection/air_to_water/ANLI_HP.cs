@@ -1378,7 +1378,7 @@ namespace Selection.air_to_water
                 return;
             }
 
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), cmbStandardPump: null, cmbHydroPump: null, cmbPlumbing: unitConfig.GetKey("plumbing"), UnitVoltage: unitVolt);
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets its own deep copy, so changes to one mode's pumps do not alter the
             // other's.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();

@@ -137,7 +137,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("soft_start")),
                                    unitConfig.GetKey("version"),
-                                   Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"))))
+                                   Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
                     return false;
                 #endregion
 

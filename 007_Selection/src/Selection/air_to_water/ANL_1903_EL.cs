@@ -150,7 +150,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 
                 if (!ke.LoadValues(this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
-                    this.unitConfig.GetKey("power_supply")))
+                    this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty))
                     return false;
 
 

@@ -178,7 +178,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("soft_start")),
                                    unitConfig.GetKey("version"),
-                                   BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"))))
+                                   BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
                     return false;
 
                 // setup working point

@@ -474,11 +474,11 @@ namespace Selection.air_to_water
         /// </summary>
         public override bool hasFanSpeedControl()
         {
-            return unitConfig.IsValue(key: "fan_group", value: "J") ||
-                unitConfig.IsValue(key: "heat_recovery", value: "D") ||
-                unitConfig.IsValue(key: "version", value: "L") ||
-                unitConfig.IsValue(key: "version", value: "E") ||
-                unitConfig.IsValue(key: "version", value: "N");
+            return unitConfig.IsValue("fan_group", "J") ||
+                unitConfig.IsValue("heat_recovery", "D") ||
+                unitConfig.IsValue("version", "L") ||
+                unitConfig.IsValue("version", "E") ||
+                unitConfig.IsValue("version", "N");
         }
 
         /// <summary>
@@ -665,14 +665,14 @@ namespace Selection.air_to_water
                 ke.Results.Cooling.PartLoadData[0].Power = ke.GeneralData.Cooling.Power;
 
                 part_load.Calculate4AHRI(
-                    unitCode: unitCode,
-                    unitSize: unitConfig.GetKey("size"),
-                    polyname: cool_polydata.Item1,
-                    version: cool_polydata.Item2,
-                    p_part_load: ke.Results.Cooling.PartLoadData,
-                    kcoefficient: ke.GeneralData.WaterExchanger.Kcoefficient,
-                    pumpData: ke.Results.Cooling.Pumps.DeepCopy(),
-                    operatingMode: Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling
+                    unitCode,
+                    unitConfig.GetKey("size"),
+                    cool_polydata.Item1,
+                    cool_polydata.Item2,
+                    ke.Results.Cooling.PartLoadData,
+                    ke.GeneralData.WaterExchanger.Kcoefficient,
+                    ke.Results.Cooling.Pumps.DeepCopy(),
+                    Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling
                 );
             }
 
@@ -682,15 +682,15 @@ namespace Selection.air_to_water
                 ke.Results.Heating.PartLoadData[0].Power = ke.GeneralData.Heating.Power;
 
                 part_load.Calculate4AHRI(
-                    unitCode: unitCode,
-                    unitSize: unitConfig.GetKey("size"),
-                    polyname: heat_polydata.Item1,
-                    version: heat_polydata.Item2,
-                    p_part_load: ke.Results.Heating.PartLoadData,
-                    kcoefficient: ke.GeneralData.WaterExchanger.Kcoefficient2,
-                    pumpData: ke.Results.Heating.Pumps.DeepCopy(),
+                    unitCode,
+                    unitConfig.GetKey("size"),
+                    heat_polydata.Item1,
+                    heat_polydata.Item2,
+                    ke.Results.Heating.PartLoadData,
+                    ke.GeneralData.WaterExchanger.Kcoefficient2,
+                    ke.Results.Heating.Pumps.DeepCopy(),
 
-                    operatingMode: Aldenex.ChillerSelector.partLoad.OperatingMode.Heating
+                    Aldenex.ChillerSelector.partLoad.OperatingMode.Heating
                 );
             }
         }
@@ -789,7 +789,7 @@ namespace Selection.air_to_water
             // With heat recovery D the "dcp" envelope is merged into the standard one and removed,
             // so callers see a single wider envelope. Both must exist; otherwise the list is left
             // as loaded.
-            if (unitConfig.IsValue(key: "heat_recovery", value: "D"))
+            if (unitConfig.IsValue("heat_recovery", "D"))
             {
                 dcpEnvelope = envs.Find(env => env.Tag == "dcp");
                 stdEnvelope = envs.Find(env => env.Type == Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.Standard);
@@ -819,19 +819,19 @@ namespace Selection.air_to_water
             // The pump is on with DCPX active or with recovery D or versions L, E or N, but never
             // with fan group J. It is supplied only when DCPX alone causes it.
             bool isPumpOn = (DCPXon ||
-                unitConfig.IsValue(key: "heat_recovery", value: "D") ||
-                unitConfig.IsValue(key: "version", value: "L") ||
-                unitConfig.IsValue(key: "version", value: "E") ||
-                unitConfig.IsValue(key: "version", value: "N")
+                unitConfig.IsValue("heat_recovery", "D") ||
+                unitConfig.IsValue("version", "L") ||
+                unitConfig.IsValue("version", "E") ||
+                unitConfig.IsValue("version", "N")
             ) &&
-                unitConfig.IsValue(key: "fan_group", value: "J") == false;
+                unitConfig.IsValue("fan_group", "J") == false;
 
             bool isPumpSupplied = DCPXon &&
-                unitConfig.IsValue(key: "fan_group", value: "J") == false &&
-                unitConfig.IsValue(key: "heat_recovery", value: "D") == false &&
-                unitConfig.IsValue(key: "version", value: "L") == false &&
-                unitConfig.IsValue(key: "version", value: "E") == false &&
-                unitConfig.IsValue(key: "version", value: "N") == false;
+                unitConfig.IsValue("fan_group", "J") == false &&
+                unitConfig.IsValue("heat_recovery", "D") == false &&
+                unitConfig.IsValue("version", "L") == false &&
+                unitConfig.IsValue("version", "E") == false &&
+                unitConfig.IsValue("version", "N") == false;
 
             return zentaVio.Generic.GetTechnicalDocument(
                language, unitConfig, "model",
@@ -876,7 +876,7 @@ namespace Selection.air_to_water
 
             if (warningOnly)
             {
-                if (unitConfig.IsValue(key: "heat_recovery", value: "D"))
+                if (unitConfig.IsValue("heat_recovery", "D"))
                 {
                     if (ke.Results.Recovery.ToDo == false)
                     {
@@ -897,7 +897,7 @@ namespace Selection.air_to_water
             }
             else
             {
-                if (unitConfig.IsValue(key: "plumbing", value: "00"))
+                if (unitConfig.IsValue("plumbing", "00"))
                 {
                     notes.Add(new FormattedText(String.Format(
                         zentaVio.Generic.GetLocalizedString(zentaVio.Generic.ResourceManagers.Selection,
@@ -924,10 +924,10 @@ namespace Selection.air_to_water
                     ahri.Margin = new Padding(0, 0, 0, 25);
                     ahri.BorderedRows = true;
                     ahri.ShowHeaderText = true;
-                    ahri.Columns.Add(new TableTextColumn(name: "step", width: 25, alignment: StringAlignment.Center));
-                    ahri.Columns.Add(new TableTextColumn(name: "air", width: 25, alignment: StringAlignment.Center));
-                    ahri.Columns.Add(new TableTextColumn(name: "weight", width: 25, alignment: StringAlignment.Center));
-                    ahri.Columns.Add(new TableTextColumn(name: "eer", width: 25, alignment: StringAlignment.Center));
+                    ahri.Columns.Add(new TableTextColumn("step", 25, StringAlignment.Center));
+                    ahri.Columns.Add(new TableTextColumn("air", 25, StringAlignment.Center));
+                    ahri.Columns.Add(new TableTextColumn("weight", 25, StringAlignment.Center));
+                    ahri.Columns.Add(new TableTextColumn("eer", 25, StringAlignment.Center));
                     ahri.Columns[0].HeaderText = zentaVio.Generic.GetLocalizedString(
                                                     zentaVio.Generic.ResourceManagers.Selection, "PartLoad_LoadSteps", language);
                     ahri.Columns[0].HeaderUnit = zentaVio.Generic.GetLocalizedString(

@@ -333,7 +333,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                           , (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
                       );
 
-            choosen = Generic.FindUnitRange(this.unitCode, version: versions.ToArray(), capacity_range: capacity);
+            choosen = Generic.FindUnitRange(this.unitCode, versions.ToArray(), capacity);
 
             if (choosen == null || choosen.Rows.Count == 0)
                 return retval;
@@ -725,9 +725,9 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode: this.unitCode, unitSize: this.unitConfig.GetKey("size")
-                , modelKey: polySearch.Item1, versionKey: polySearch.Item2
-                , polyType: unitType, Uresource: 0, T: T, Tin: 0);
+            return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size")
+                , polySearch.Item1, polySearch.Item2
+                , unitType, 0, T, 0);
         }
 
         /// <summary>
@@ -737,7 +737,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
         {
             if (unitConfig.IsValue("plumbing", "00")) return;
 
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode: this.unitCode, parameter: null, modelKey: this.unitConfig.GetKey("model"), typeKey: null, optionKey: this.unitConfig.GetKey("plumbing"), voltage: this.unitVolt);
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(this.unitCode, null, this.unitConfig.GetKey("model"), null, this.unitConfig.GetKey("plumbing"), this.unitVolt);
 
             // add pump assorbiment to unit's data
             foreach (var pd in ke.Results.Cooling.Pumps)
@@ -801,7 +801,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
         /// </summary>
         private double[] GetEfficiencyData(string curve_type, string sp_type)
         {
-            return Generic.LoadGenericDiagram(unitCode: this.unitCode, unitSize: this.unitConfig.GetKey("size"), unitVersion: this.unitConfig.GetKey("version"), curveKey: curve_type, spKey: sp_type);
+            return Generic.LoadGenericDiagram(this.unitCode, this.unitConfig.GetKey("size"), this.unitConfig.GetKey("version"), curve_type, sp_type);
         }
         #endregion
         #endregion

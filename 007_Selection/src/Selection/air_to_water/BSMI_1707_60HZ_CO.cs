@@ -614,7 +614,7 @@ namespace Selection.air_to_water
                     keys = new Tuple<string, string>(string.Empty, string.Empty);
                     break;
             }
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, curveIndex: 0, temperature: temperature, order: 0);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, 0, temperature, 0);
         }
 
         /// <summary>Initializes Pumps' lists</summary>

@@ -168,16 +168,16 @@ namespace Selection.air_to_water
 
                 // serch for main chiller data
                 if (!ke.LoadValues(
-                    unit_model: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                    air_exchanger: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
-                    water_exchanger: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                    recovery_exchanger: unitConfig.IsValue("heat_recovery", "°") ? "" : Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
-                    heat_recovery: unitConfig.GetKey("heat_recovery"),
-                    unit_compressor: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
-                    hydraulic_circuit: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                    compressor: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
-                    plumbing: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                    cooling_mode: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                    unitConfig.IsValue("heat_recovery", "°") ? "" : Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
+                    unitConfig.GetKey("heat_recovery"),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
                     return false;
 
                 #region set default data
@@ -689,11 +689,11 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = Generic_.LoadPumpList(
                 unitCode,
-                material: null,
-                model: unitConfig.GetKey("model"),
-                article: null,
-                plumbing: unitConfig.GetKey("plumbing"),
-                volt: unitVolt);
+                null,
+                unitConfig.GetKey("model"),
+                null,
+                unitConfig.GetKey("plumbing"),
+                unitVolt);
 
             // The free-cooling pumps are copied before the loop; the FLA and LRA are raised by
             // each pump's maximum current only when the base value is already above 0.

@@ -150,9 +150,9 @@ namespace Selection.air_to_water
                 // Each catalogue table is keyed by version combined with a configuration key. key4
                 // stays empty when there is no heat recovery ("°"), so no recovery data is looked
                 // up.
-                if (!ke.LoadValues(key1: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), key2: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), key3: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                                   key4:   (unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"))), key5: unitConfig.GetKey("heat_recovery"), key6: unitConfig.GetKey("version"),
-                                   key7: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), key8: unitConfig.GetKey("version"), key9: Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), key10: unitConfig.GetKey("version"))) return false;
+                if (!ke.LoadValues(Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                                   (unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"))), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"),
+                                   Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), unitConfig.GetKey("version"), Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"))) return false;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet temperature is the outlet plus the design delta T. With the

@@ -461,14 +461,14 @@ namespace Selection.air_to_water
 				// Update nominal values as a first step (VBlock)
 				ke.Results.Cooling.PartLoadData[0].Capacity = ke.GeneralData.Cooling.Capacity;
 				ke.Results.Cooling.PartLoadData[0].Power = ke.GeneralData.Cooling.Power;
-				part_load.Calculate4AHRI(unitCode: unitCode,
-										 unitSize: unitConfig.GetKey("size"),
-										 model: searchKeys.Item1,
-										 version: searchKeys.Item2,
-										 partLoadData: ke.Results.Cooling.PartLoadData,
-										 flowRate: ke.GeneralData.WaterExchanger.Kcoefficient,
-										 pumpData: ke.Results.Cooling.Pumps.DeepCopy(),
-										 operatingMode: partLoad.OperatingMode.Cooling);
+				part_load.Calculate4AHRI(unitCode,
+										 unitConfig.GetKey("size"),
+										 searchKeys.Item1,
+										 searchKeys.Item2,
+										 ke.Results.Cooling.PartLoadData,
+										 ke.GeneralData.WaterExchanger.Kcoefficient,
+										 ke.Results.Cooling.Pumps.DeepCopy(),
+										 partLoad.OperatingMode.Cooling);
 			}
 
 			// The free-cooling energy analysis runs only when the free-cooling status came out
@@ -515,7 +515,7 @@ namespace Selection.air_to_water
 					break;
 			}
 
-			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, dryTemp: dryTemp);
+			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, temperature: dryTemp);
 		}
 
 		private List<Envelope> loadEnvelopes(eCalcWhere operationMode)

@@ -461,7 +461,7 @@ namespace Selection.air_to_water
 
             // Operation index "2" selects the curve used for the pump K coefficient. It is a
             // different read from the ESEER one in GetUnitData.
-            zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curves, operation_indx: "2");
+            zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curves, "2");
 
             Cooling_Output.WaterOut_temperature = COOLING_WATER_OUT;
             Cooling_Output.DT = COOLING_WATER_DT;

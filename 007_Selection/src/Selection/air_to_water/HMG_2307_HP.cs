@@ -395,7 +395,7 @@ namespace Selection.air_to_water
         private void loadPlumbingData()
         {
             // Pumps are loaded once for cooling at the unit voltage.
-            ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, unitVolt: unitVolt);
+            ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, unitVoltage: unitVolt);
 
             // Heating gets a deep copy, so changes to one mode's pumps do not alter the other's.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();

@@ -410,7 +410,7 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
-            ke.Results.Cooling.Pumps = LoadPumpList(unitCode: unitCode, null, null, null, null, units_volt: unitVolt);
+            ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, null, null, null, unitVolt);
             // Heating gets its own deep copy of the pump list so that results written for one mode
             // do not change the other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();

@@ -618,7 +618,7 @@ namespace Selection.air_to_water
 			ke.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2,
 				ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
 				ke.GeneralData.WaterExchanger.Kcoefficient, ke.Results.Cooling.Pumps.DeepCopy(),
-				ruleFor50Hz: AHRI_RULE_FOR_50HZ,
+				AHRI_RULE_FOR_50HZ,
 				ke.GeneralData.Cooling.AirExchanger.Power,
 				ke.GeneralData.Cooling.AirExchanger.AirFlow,
 				ke.Results.FanRequestedAvailablePressure,

@@ -148,7 +148,7 @@ namespace Selection.air_to_water
 							unitConfig.GetKey("version"),
 							unitConfig.IsValue("plumbing", "00") && unitConfig.IsValue("rec_plumbing", "00") ?
 								Generic.BuildDbVersion(unitConfig.GetKey("version"), "00", "00") :
-								Generic.BuildDbVersion(unitConfig.GetKey("version"), "__", "__")))
+								Generic.BuildDbVersion(unitConfig.GetKey("version"), "__", "__"), string.Empty))
                     return false;
 
                 // Thermal dispersion of 0.95 is the share of compressor power subtracted when the
@@ -504,7 +504,7 @@ namespace Selection.air_to_water
 			}
 
             coatCalc = new AirToWater(ui_cooling, ui_freecooling, ui_heating, ui_recovery,
-                nominalVolt: nominalVolt, suppliedVolt: unitVolt, calcRule: ke.CalculationRule);
+                nominalVolt, unitVolt, ke.CalculationRule);
             coatCalc.IsPolyvalent = true;
             coatCalc.IsVBlock = true;
             coatCalc.SkipStatusOnErrors = SkipStatusOnErrors;
@@ -802,7 +802,7 @@ namespace Selection.air_to_water
 			// Aggiungo i dati sugli accessori idraulici
 			if (!unitConfig.IsValue("plumbing", "00"))
 			{
-				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("plumbing"), volt: unitVolt);
+				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("plumbing"), unitVoltage: unitVolt);
 				ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
 				standby_pumps = 0;
@@ -831,7 +831,7 @@ namespace Selection.air_to_water
 
 			if (!unitConfig.IsValue("rec_plumbing", "00"))
 			{
-				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("rec_plumbing"), volt: unitVolt);
+				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("rec_plumbing"), unitVoltage: unitVolt);
 
 				rec_standby_pumps = 0;
 				// For recovery plumbing the standby marker is a code starting with "S".
