@@ -6,6 +6,7 @@ using System.Data;
 
 using zentaVio;
 using PageDocument;
+using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
@@ -292,27 +293,27 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
             if (this.ke == null || this.unitConfig == null)
                 return null;
 
-            return Generic.GetTechnicalDocument(language: language,
-                                  newConfig: this.unitConfig,
-                                  modelFlag: "model",
-                                  showElectricalData: true,
-                                  showSpringMount: true,
-                                  showPressureDrop: false,
-                                  coolingCapacity: ke.Results.Cooling.Capacity,
-                                  airETemperature: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                  waterInTemperature: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                                  waterOutTemperature: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                                  circuits: this.ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                  compressors: this.ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                  fans: this.ke.GeneralData.Cooling.AirExchanger.Number,
-                                  connections: this.ke.GeneralData.WaterExchanger.Connections(),
-                                  plumbingFlag: this.unitConfig.IsValue("plumbing", "°") ? null : "plumbing",
-                                  pumps: this.ke.Results.Cooling.Pumps.Count,
-                                  expansionNumber: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                                  expansionCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                                  tankNumber: this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                                  tankCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                                  converter: this.mSystem_converter);
+            return Generic.GetTechnicalDocument(language,
+                                  this.unitConfig,
+                                  "model",
+                                  true,
+                                  true,
+                                  false,
+                                  ke.Results.Cooling.Capacity,
+                                  ke.Results.Cooling.AirExchanger.DryTemperature,
+                                  ke.Results.Cooling.WaterExchanger.InletTemperature,
+                                  ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                                  this.ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                  this.ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                  this.ke.GeneralData.Cooling.AirExchanger.Number,
+                                  this.ke.GeneralData.WaterExchanger.Connections(),
+                                  this.unitConfig.IsValue("plumbing", "°") ? null : "plumbing",
+                                  this.ke.Results.Cooling.Pumps.Count,
+                                  this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                                  this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                                  this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                                  this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                                  this.mSystem_converter);
         }
 
         public override List<Document.baseElement> GetNotes(bool warningOnly, string language = null)

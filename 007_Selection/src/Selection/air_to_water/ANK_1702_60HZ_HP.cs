@@ -1,3 +1,4 @@
+using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;

@@ -360,7 +360,7 @@ namespace Selection.air_to_water
             var opts = unitConfig.ReadSizeList();
             foreach (var opt in opts)
             {
-                curCode[(int)ConfigCode.ConfigCodePosition.UNIT_SIZE] = opt;
+                curCode[unitConfig.GetKeyIndex("size")] = opt;
                 var lstPlumbing = unitConfig.GetKeyOptionList("plumbing");
                 foreach (var plum in lstPlumbing)
                 {

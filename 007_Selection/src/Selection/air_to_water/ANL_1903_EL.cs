@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using zentaVio;
 using PageDocument;
+using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
@@ -263,20 +264,20 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
             // Electrical data and spring mounts are shown only while DCPX is active. The air
             // temperature column takes the evaporating temperature.
-            return Generic.GetTechnicalDocument(language: language,
-                                  newConfig: this.unitConfig,
-                                  modelFlag: "model",
-                                  showElectricalData: this.DCPXon,
-                                  showSpringMount: this.DCPXon,
-                                  showPressureDrop: false,
-                                  coolingCapacity: ke.Results.Cooling.Capacity,
-                                  airETemperature: ke.Results.Cooling.AirExchanger.EvaporatingTemperature,
-                                  waterInTemperature: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                  circuits: this.ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                  compressors: this.ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                  fans: this.ke.GeneralData.Cooling.AirExchanger.Number,
-                                  connections: this.ke.GeneralData.WaterExchanger.Connections(),
-                                  converter: this.mSystem_converter);
+            return Generic.GetTechnicalDocument(language,
+                                  this.unitConfig,
+                                  "model",
+                                  this.DCPXon,
+                                  this.DCPXon,
+                                  false,
+                                  ke.Results.Cooling.Capacity,
+                                  ke.Results.Cooling.AirExchanger.EvaporatingTemperature,
+                                  ke.Results.Cooling.AirExchanger.DryTemperature,
+                                  this.ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                  this.ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                  this.ke.GeneralData.Cooling.AirExchanger.Number,
+                                  this.ke.GeneralData.WaterExchanger.Connections(),
+                                  this.mSystem_converter);
         }
 
         public override List<Document.baseElement> GetNotes(bool warningOnly, string language = null)

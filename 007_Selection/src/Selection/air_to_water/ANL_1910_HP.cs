@@ -518,26 +518,26 @@ namespace Selection.air_to_water
             // Report text is built from the last calculated results in ke, so GetUnitData must
             // have run with calculation first. The pump text is omitted for plumbing 00.
             return zentaVio.Generic.GetTechnicalDocument(language, this.unitConfig, "model", DCPXon, DCPXon, false,
-                cooling_capacity: ke.Results.Cooling.Capacity,
-                cooling_AirT: ke.Results.Cooling.AirExchanger.DryTemperature,
-                cooling_WaterT_IN: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                cooling_WaterT_OUT: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                heating_capacity: ke.Results.Heating.Capacity,
-                heating_AirT: ke.Results.Heating.AirExchanger.DryTemperature,
-                heating_AirT_Wet: ke.Results.Heating.AirExchanger.WetTemperature,
-                heating_WaterT_IN: ke.Results.Heating.WaterExchanger.InletTemperature,
-                heating_WaterT_OUT: ke.Results.Heating.WaterExchanger.OutletTemperature,
-                circuit_num: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                comp_num: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                fan_num: ke.GeneralData.Cooling.AirExchanger.Number,
-                connections: ke.GeneralData.WaterExchanger.Connections(),
-                pumpString: (unitConfig.IsValue("plumbing", "00") ? null : "plumbing"),
-                pump_num: ke.Results.Cooling.Pumps.Count,
-                exp_num: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                exp_capacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                tank_num: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                tank_capacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                converter: mSystem_converter);
+                ke.Results.Cooling.Capacity,
+                ke.Results.Cooling.AirExchanger.DryTemperature,
+                ke.Results.Cooling.WaterExchanger.InletTemperature,
+                ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                ke.Results.Heating.Capacity,
+                ke.Results.Heating.AirExchanger.DryTemperature,
+                ke.Results.Heating.AirExchanger.WetTemperature,
+                ke.Results.Heating.WaterExchanger.InletTemperature,
+                ke.Results.Heating.WaterExchanger.OutletTemperature,
+                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                ke.GeneralData.Cooling.AirExchanger.Number,
+                ke.GeneralData.WaterExchanger.Connections(),
+                (unitConfig.IsValue("plumbing", "00") ? null : "plumbing"),
+                ke.Results.Cooling.Pumps.Count,
+                ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                mSystem_converter);
         }
 
         //! @brief Overridden to treat specific notes
@@ -790,7 +790,7 @@ namespace Selection.air_to_water
             if (operationMode == eCalcWhere.Cooling &&
                 this.unitConfig.IsValue("application", "X") &&
                 (sliceTemp < 4))
-                res.ForEach(env => env.SplitFromXvalue(4, OperatingMode.Cooling));
+                res.ForEach(env => env.SplitFromXvalue(4, (int)OperatingMode.Cooling));
 
             // With application X in cooling and a slice below 4 °C, every envelope is split at 4
             // °C on X. A NaN slice never triggers this because NaN < 4 is false.

@@ -118,7 +118,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 //CHECKING PARSING ERRORS
-                if (unitConfig.Message.type == ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
                 //SEARCHING FOR DATABASE VERSION

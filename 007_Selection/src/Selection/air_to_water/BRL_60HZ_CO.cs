@@ -127,7 +127,7 @@ namespace Selection.air_to_water
                         break;
                 }
 
-                if (!ke.LoadOldValues(this.unitCode, this.unitVersion))
+                if (!ke.LoadOldValues(this.unitCode, this.unitVersion, string.Empty))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;

@@ -412,16 +412,16 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                                     && (!this.unitConfig.IsValue("fan_group", "J")
                                         && !unitConfig.IsValue("version", "L") && !unitConfig.IsValue("version", "E") && !unitConfig.IsValue("version", "N"));
 
-            return Generic.GetTechnicalDocument(language, this.unitConfig, productKey: "model", fan2600rpm: hasFantAccessory, dcpx: hasDCPXAccessory, xp10: this.hasOptionalXP10
-                , Capacity: this.ke.Results.Cooling.Capacity
-                , DryBulb: this.ke.Results.Cooling.AirExchanger.DryTemperature
-                , WaterIN: this.ke.Results.Cooling.WaterExchanger.InletTemperature
-                , WaterOUT: this.ke.Results.Cooling.WaterExchanger.OutletTemperature
-                , circuit_num: this.ke.GeneralData.CoolingCircuit.CircuitNumber, comp_num: this.ke.GeneralData.CoolingCircuit.CompressorNumber, fan_num: this.ke.GeneralData.Cooling.AirExchanger.Number
-                , connections: this.ke.GeneralData.WaterExchanger.Connections(), plumbing: this.unitConfig.IsValue("plumbing", "00") ? null : "plumbing", circ_num: this.ke.Results.Cooling.Pumps.Count
-                , expTankNum: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, expTankCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity
-                , tankNum: this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber, tankCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity
-                , sys_converter: mSystem_converter
+            return Generic.GetTechnicalDocument(language, this.unitConfig, "model", hasFantAccessory, hasDCPXAccessory, this.hasOptionalXP10
+                , this.ke.Results.Cooling.Capacity
+                , this.ke.Results.Cooling.AirExchanger.DryTemperature
+                , this.ke.Results.Cooling.WaterExchanger.InletTemperature
+                , this.ke.Results.Cooling.WaterExchanger.OutletTemperature
+                , this.ke.GeneralData.CoolingCircuit.CircuitNumber, this.ke.GeneralData.CoolingCircuit.CompressorNumber, this.ke.GeneralData.Cooling.AirExchanger.Number
+                , this.ke.GeneralData.WaterExchanger.Connections(), this.unitConfig.IsValue("plumbing", "00") ? null : "plumbing", this.ke.Results.Cooling.Pumps.Count
+                , this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity
+                , this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber, this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity
+                , mSystem_converter
             );
         }
 

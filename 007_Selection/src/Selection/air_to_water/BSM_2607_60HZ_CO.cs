@@ -287,7 +287,7 @@ namespace Selection.air_to_water
             // opposite of hasFanSpeedControl.
             bool FS = !unitConfig.IsValue("fan_group", "J");
             bool BP = false;
-            return Generic.GetTechnicalDocument(language, unitConfig, "model", FS, BP, hasOptionalXP10, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature, ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), mSystem_converter: mSystem_converter);
+            return Generic.GetTechnicalDocument(language, unitConfig, "model", FS, BP, hasOptionalXP10, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature, ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)

@@ -262,18 +262,18 @@ namespace Selection.air_to_water
 			bool hasDedicatedPump = false;
 
 			return GetTechnicalDocument(language, unitConfig, "model",
-										hasFanSpeedControl: isFixSpeed,
-										hasDedicatedPump: hasDedicatedPump,
-										hasOptionalXP10: hasOptionalXP10,
-										main_capacity: ke.Results.Cooling.Capacity,
-										temp_coil_air: ke.Results.Cooling.AirExchanger.DryTemperature,
-										temp_coil_water_in: ke.Results.Cooling.WaterExchanger.InletTemperature,
-										temp_coil_water_out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-										circuitNumber: ke.GeneralData.CoolingCircuit.CircuitNumber,
-										compressorNumber: ke.GeneralData.CoolingCircuit.CompressorNumber,
-										coilNumber: ke.GeneralData.Cooling.AirExchanger.Number,
-										water_connections: ke.GeneralData.WaterExchanger.Connections(),
-										system_converter: mSystem_converter);
+										isFixSpeed,
+										hasDedicatedPump,
+										hasOptionalXP10,
+										ke.Results.Cooling.Capacity,
+										ke.Results.Cooling.AirExchanger.DryTemperature,
+										ke.Results.Cooling.WaterExchanger.InletTemperature,
+										ke.Results.Cooling.WaterExchanger.OutletTemperature,
+										ke.GeneralData.CoolingCircuit.CircuitNumber,
+										ke.GeneralData.CoolingCircuit.CompressorNumber,
+										ke.GeneralData.Cooling.AirExchanger.Number,
+										ke.GeneralData.WaterExchanger.Connections(),
+										mSystem_converter);
 		}
 		#endregion
 

@@ -128,7 +128,7 @@ namespace Selection.air_to_water
                         break;
                 }
 
-                if (ke.LoadOldValues(this.unitCode, this.unitVersion) == false)
+                if (ke.LoadOldValues(this.unitCode, this.unitVersion, string.Empty) == false)
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;
@@ -288,7 +288,7 @@ namespace Selection.air_to_water
                 return null;
             }
 
-            return Generic.GetTechnicalDocument(language, unitConfig, "model", DCPXon, DCPXon, false, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.EvaporatingTemperature, ke.Results.Cooling.AirExchanger.DryTemperature,
+            return zentaVio.Generic.GetTechnicalDocument(language, unitConfig, "model", DCPXon, DCPXon, false, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.EvaporatingTemperature, ke.Results.Cooling.AirExchanger.DryTemperature,
                 ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), this.mSystem_converter);
         }
 
@@ -589,15 +589,16 @@ namespace Selection.air_to_water
             // Points are (evaporating °C, air °C). The polygon reaches 18 °C evaporating, beyond
             // the COOLING_EVAPORATING_MAX of 15, and 46 °C air only between 4 and 9 °C
             // evaporating.
-            var envelope = new Envelope()
+            var envelope = new Envelope();
+            envelope.AddRange(new[]
             {
-                { -6, -10 },
-                { -6, 40 },
-                { 4, 46 },
-                { 9, 46 },
-                { 18, 40 },
-                { 18, -10 },
-            };
+                new System.Drawing.PointF(-6, -10),
+                new System.Drawing.PointF(-6, 40),
+                new System.Drawing.PointF(4, 46),
+                new System.Drawing.PointF(9, 46),
+                new System.Drawing.PointF(18, 40),
+                new System.Drawing.PointF(18, -10),
+            });
             // "std" is the localization key for the envelope's label.
             envelope.LocalizationTag = "std";
             envelope.Type = Envelope.EnvelopeType.Standard;

@@ -254,7 +254,7 @@ namespace Selection.air_to_water
         /// </summary>
         public override Paragraph[] TechnicalDocument(string language = null) =>
             ke == null || unitConfig == null ? null : GetTechnicalDocument(language, unitConfig, "model",
-                IWRUinside: false, option_RU01: false, option_RL04: false,
+                false, false, false,
                 ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature,
                 ke.Results.Heating.Capacity, ke.Results.Heating.AirExchanger.DryTemperature, ke.Results.Heating.AirExchanger.WetTemperature, ke.Results.Heating.WaterExchanger.InletTemperature, ke.Results.Heating.WaterExchanger.OutletTemperature,
                 ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), null,

@@ -111,7 +111,7 @@ namespace Selection.air_to_water
 					unitConfig.CommercialCode = ke.CommercialCode;
 				}
 				ke.UnitSize = unitConfig.GetKey("size");
-				Tuple<string, string, ConfigEngine.MessageTypes> messages = unitConfig.Message;
+				Tuple<List<string>, string, ConfigEngine.MessageTypes> messages = unitConfig.Message;
 				// A code that cannot be parsed returns before ke is cleared, so the previous data
 				// stays in place.
 				if (messages.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
@@ -346,10 +346,10 @@ namespace Selection.air_to_water
 
 			return zentaVio.Generic.GetTechnicalDocument(language,
 													unitConfig,
-													key: "model",
-													showGlycol: false,
-													showVariableFlow: false,
-													showRecovery: false,
+													"model",
+													false,
+													false,
+													false,
 													ke.Results.Cooling.Capacity,
 													ke.Results.Cooling.AirExchanger.DryTemperature,
 													ke.Results.Cooling.WaterExchanger.InletTemperature,
@@ -358,8 +358,8 @@ namespace Selection.air_to_water
 													ke.GeneralData.CoolingCircuit.CompressorNumber,
 													ke.GeneralData.Cooling.AirExchanger.Number,
 													ke.GeneralData.WaterExchanger.Connections(),
-													plumbingKey: unitConfig.IsValue("plumbing", "00") ? null : "plumbing", //434741 - Std version plumbing detail returns another value compared to other versions
-													usedPumps: ke.Results.Cooling.Pumps.Count + standby_pumps,
+													unitConfig.IsValue("plumbing", "00") ? null : "plumbing", //434741 - Std version plumbing detail returns another value compared to other versions
+													ke.Results.Cooling.Pumps.Count + standby_pumps,
 													ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
 													ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
 													ke.GeneralData.WaterExchanger.HydroKit.TankNumber,

@@ -13,6 +13,7 @@ namespace Selection.air_to_water
 {
     class NRG_2607_HP : _Base
     {
+        enum enumCoolInputNames { CoolTBS, CoolTWout, HeatTWout }
         // -------------------------------------------------------------------------------
         // Private fields
 
