@@ -37,3 +37,7 @@ CREATE TABLE Symbols(Code TEXT, Lang TEXT, Description TEXT);
 INSERT INTO Symbols VALUES('R32','en','Refrigerant R32'),('R32','it','Refrigerante R32'),('R410A','en','Refrigerant R410A'),('R410A','it','Refrigerante R410A');
 CREATE TABLE SymbolsXRef(unitCode TEXT, symbolCode TEXT);
 INSERT INTO SymbolsXRef VALUES('NRGI_2002_CO','R32'),('NRGI_2002_CO','inverter'),('NGW_2410_HP','R410A'),('NGW_2410_HP','heatpump');
+-- part-models-a1: BSM_1501_60HZ_CO, an air-cooled chiller of the 60 Hz catalogue, two sizes.
+INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
+  ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('BSM_1501_60HZ_CO','air_chiller',0,1,0,'AHRI','BSM.jpg',35,60,NULL,NULL,'BSM','BSM','BSM - air-cooled chiller','BSM - refrigeratore condensato ad aria');
+INSERT INTO CatalogsUnits VALUES('BSM_1501_60HZ_CO','CAT_60HZ_NA');

@@ -43,3 +43,6 @@ INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO',
 INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
 -- Rate_Keys (one mark per key) selects the legacy price lookup on old_rates; these units are priced by the rates rows.
 UPDATE ConfigDefinition SET Rate_Keys = '' WHERE Code IN ('NRGI_2002_CO','NGW_2410_HP');
+-- part-models-a1: BSM_1501_60HZ_CO (sizes 150 and 200).
+INSERT INTO ConfigDefinition VALUES('BSM_1501_60HZ_CO','BSM',1,'size|150:200 model|0 version|A fan_group|°:J plumbing|00:P1 heat_recovery|°:D application|°:Y','','','','');
+INSERT INTO ConfigSizes VALUES('BSM_1501_60HZ_CO','150',0,1,'#_0_A_°_00_°_°'),('BSM_1501_60HZ_CO','200',0,1,'#_0_A_°_00_°_°');

@@ -99,3 +99,21 @@ CREATE TABLE PerformanceTables(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Ty
 CREATE TABLE Curves(Code TEXT, Size TEXT, Version TEXT, Curve TEXT, Sub TEXT, Line INTEGER, P REAL, Point INTEGER, X REAL, Y REAL);
 INSERT INTO Curves VALUES('NRGI_2002_CO','0800','%','2','',1,1,1,17300,68),('NRGI_2002_CO','0800','%','2','',1,1,2,34600,27),('NRGI_2002_CO','0800','%','2','',1,1,3,57600,8),
 ('NRGI_2002_CO','1000','%','2','',1,1,1,20900,62),('NRGI_2002_CO','1000','%','2','',1,1,2,41800,25),('NRGI_2002_CO','1000','%','2','',1,1,3,69800,7);
+-- part-models-a1: BSM_1501_60HZ_CO, sizes 150 and 200 of version A (capacities and powers in W).
+INSERT INTO Performances VALUES('BSM_1501_60HZ_CO','150','A','cooling',41500,13800,25.1),('BSM_1501_60HZ_CO','200','A','cooling',52300,17600,31.7);
+INSERT INTO Generic VALUES('BSM_1501_60HZ_CO','150','%','0','0',14.1,10.2,12.9,15.3,16.0,NULL,NULL,NULL,NULL,NULL),('BSM_1501_60HZ_CO','200','%','0','0',14.3,10.1,13.2,15.6,16.4,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('BSM_1501_60HZ_CO','150','%','cooling',1,0,2,12800,900,1100,0),('BSM_1501_60HZ_CO','200','%','cooling',1,0,2,16500,1100,1300,0);
+INSERT INTO Exchangers VALUES('BSM_1501_60HZ_CO','150','%',0,0,1,0,'1 1/2"','1 1/2"',2.9,4300,11900,21.0,0,0,0,0,0),('BSM_1501_60HZ_CO','200','%',0,0,1,0,'1 1/2"','1 1/2"',3.6,5400,15000,17.5,0,0,0,0,0);
+INSERT INTO CoolingCircuits VALUES('BSM_1501_60HZ_CO','150','%',1,2,2,8100,0,1,0.03,3),('BSM_1501_60HZ_CO','200','%',1,2,2,10300,0,1,0.03,3);
+INSERT INTO Currents VALUES('BSM_1501_60HZ_CO','150','%',31.0,98.0,35.0,50.0,10),('BSM_1501_60HZ_CO','200','%',38.0,121.0,43.0,63.0,10);
+INSERT INTO SizeWeights VALUES('BSM_1501_60HZ_CO','150','%',410,420,1150,0,0,1150,0,0,2100,0,0,0,0,0),('BSM_1501_60HZ_CO','200','%',480,492,1150,0,0,1150,0,0,2400,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('BSM_1501_60HZ_CO','150','%',800,800,800,800,0,0,0,0),('BSM_1501_60HZ_CO','200','%',800,800,800,800,0,0,0,0);
+INSERT INTO SoundData VALUES('BSM_1501_60HZ_CO','150','%','cooling','',35,NULL,1200,700,78.0,46.0,80.1,77.3,75.2,74.0,72.1,67.4,61.0,54.2),
+('BSM_1501_60HZ_CO','200','%','cooling','',35,NULL,1200,700,79.0,47.0,81.0,78.2,76.1,75.0,73.0,68.3,62.1,55.0);
+-- capacity 1 + 0.03 (tw - 7) - 0.01 (ta - 35), power 1 - 0.01 (tw - 7) + 0.015 (ta - 35)
+INSERT INTO Polynomial VALUES('BSM_1501_60HZ_CO','150','0','A','cooling','capacity',0,-20,52,1.14,0.03,-0.01,0,0,0,0,0,0,0),
+('BSM_1501_60HZ_CO','150','0','A','cooling','absorbed',0,-20,52,0.545,-0.01,0.015,0,0,0,0,0,0,0),
+('BSM_1501_60HZ_CO','200','0','A','cooling','capacity',0,-20,52,1.14,0.03,-0.01,0,0,0,0,0,0,0),
+('BSM_1501_60HZ_CO','200','0','A','cooling','absorbed',0,-20,52,0.545,-0.01,0.015,0,0,0,0,0,0,0);
+-- cooling envelope as the engine checks it (leaving water, air); the model cuts it where the valve of the application works
+INSERT INTO Envelopes VALUES('BSM_1501_60HZ_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'-10 -20, 18 -20, 18 50, -10 50');

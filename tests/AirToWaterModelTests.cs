@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Xunit;
+using zentaVio;
+using static Aldenex.ChillerSelector.Calculator;
+
+/// <summary>An air-to-water model (BSM_1501_60HZ_CO, two sizes in the sample data) created by name as the program does.</summary>
+public class AirToWaterModelTests
+{
+    static AirToWaterModelTests()
+    {
+        RuntimeHelpers.RunClassConstructor(typeof(DataTests).TypeHandle);
+        RuntimeHelpers.RunClassConstructor(typeof(ConfigTests).TypeHandle);
+    }
+
+    const string Code = "BSM1500A°00°°";
+
+    static Selection.air_to_water._Base Model()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.BSM_1501_60HZ_CO");
+        model.Init("BSM_1501_60HZ_CO", Generic.eSelectionType.Checking, Code);
+        return model;
+    }
+
+    static sAWchiller Point(double air, double waterOut, int asked = 0)
+    {
+        var ds = new sAWchiller { UnitCode = "BSM_1501_60HZ_CO", CommercialCode = Code };
+        var c = ds.Results.Cooling;
+        c.ToDo = true;
+        c.AirExchanger.DryTemperature = air;
+        c.WaterExchanger.OutletTemperature = waterOut;
+        c.Capacity_Asked = asked;
+        c.Capacity_Asked_Tolerance = 10;
+        return ds;
+    }
+
+    [Fact]
+    public void RatedAtOperatingPoints()
+    {
+        var model = Model();
+        var ds = Point(35, 7);
+        Assert.True(model.GetUnitData(ref ds));
+        Assert.Equal(41500, ds.Results.Cooling.Capacity);                   // the size 150 of the data at its rating point
+        Assert.Equal(13800, ds.Results.Cooling.Power);
+        Assert.Equal(12, ds.Results.Cooling.WaterExchanger.InletTemperature, 3);
+
+        ds = Point(43, 12);                                                  // 1 + 0.03 * 5 - 0.01 * 8, 1 - 0.01 * 5 + 0.015 * 8
+        Assert.True(model.GetUnitData(ref ds));
+        Assert.Equal(44405, ds.Results.Cooling.Capacity);
+        Assert.Equal(14766, ds.Results.Cooling.Power);
+
+        ds = Point(35, 16);                                                  // beyond 15 °C, where the valve of application ° cuts the envelope
+        Assert.False(model.GetUnitData(ref ds));
+        Assert.Contains(ds.Messages, m => m.message == Generic.eCalcMessages.OutOfLimits);
+    }
+
+    [Fact]
+    public void UnitsListedEnvelopesAndOptions()
+    {
+        var model = Model();
+        var keys = new List<string> { "air_chiller", "version-highefficiency" };
+        Assert.Equal(new[] { "BSM1500A°00°°", "BSM1500AJ00°°", "BSM2000A°00°°", "BSM2000AJ00°°" }, model.GetAvailableUnits(keys, Point(35, 7)).Select(u => u.Item2));
+        Assert.Equal(new[] { "BSM2000A°00°°", "BSM2000AJ00°°" }, model.GetAvailableUnits(keys, Point(35, 7, 52300)).Select(u => u.Item2));
+        Assert.Empty(model.GetAvailableUnits(new List<string> { "air_heatpump", "version-highefficiency" }, Point(35, 7)));
+
+        var envelope = Assert.Single(model.GetEnvelopes(Code, Generic.eCalcWhere.Cooling));
+        Assert.Equal(new double[] { 4, 15, -20, 50 }, new double[] { envelope.MinX(), envelope.MaxX(), envelope.MinY(), envelope.MaxY() });
+
+        var ctrls = new List<control_item> { new control_item { value = 60 }, new control_item { value = 7 } };
+        model.UpdateOptions(Code, ctrls);
+        Assert.Equal(new double?[] { 35, -20, 50, 7, 4, 15 }, ctrls.SelectMany(c => new double?[] { c.value, c.minimum_value, c.maximum_value }));
+    }
+}
