@@ -1,3 +1,4 @@
+using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
@@ -128,9 +129,9 @@ namespace Selection.air_to_water
 
                 // All three fiscal codes take the plumbing option, so the loaded data depend only
                 // on the size and the plumbing choice.
-                if (!ke.LoadValues(fiscalCode3: unitConfig.GetKey("plumbing"),
-                                   fiscalCode7: unitConfig.GetKey("plumbing"),
-                                   fiscalCode9: unitConfig.GetKey("plumbing")))
+                if (!ke.LoadValues(string.Empty, string.Empty, unitConfig.GetKey("plumbing"), string.Empty, string.Empty, string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty))
                 {
                     return false;
                 }
