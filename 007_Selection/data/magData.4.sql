@@ -117,10 +117,6 @@ INSERT INTO Polynomial VALUES('BSM_1501_60HZ_CO','150','0','A','cooling','capaci
 ('BSM_1501_60HZ_CO','200','0','A','cooling','absorbed',0,-20,52,0.545,-0.01,0.015,0,0,0,0,0,0,0);
 -- cooling envelope as the engine checks it (leaving water, air); the model cuts it where the valve of the application works
 INSERT INTO Envelopes VALUES('BSM_1501_60HZ_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'-10 -20, 18 -20, 18 50, -10 50');
--- Water-to-water models (NGW_2410_HP) rate with capacities and powers in W, as the engines read them.
-UPDATE Performances SET Capacity = Capacity * 1000, Power = Power * 1000 WHERE Code = 'NGW_2410_HP';
--- Their cooling envelope as the checks read it: x the user (inner) outlet, y the source (outer) outlet.
-UPDATE Envelopes SET Points = '4 20, 18 20, 18 50, 4 50' WHERE Code = 'NGW_2410_HP' AND Mode = 'cooling';
 -- WWM_1709_60HZ_CO (water-to-water, 60 Hz), sizes 0050 and 0060.
 INSERT INTO Performances VALUES('WWM_1709_60HZ_CO','0050','%','cooling',50300,11200,24.0),('WWM_1709_60HZ_CO','0060','%','cooling',61000,13500,29.0);
 INSERT INTO Generic VALUES('WWM_1709_60HZ_CO','0050','%','0','0',5.1,0,0,0,0,NULL,NULL,NULL,NULL,NULL),('WWM_1709_60HZ_CO','0060','%','0','0',5.2,0,0,0,0,NULL,NULL,NULL,NULL,NULL);
