@@ -84,4 +84,24 @@ public class WaterToWaterModelTests
         unit.Results.OxyVap.isOnBoard = true;                             // WMV has no adiabatic option
         Assert.False(Model<Selection.dry_cooler._Base>("dry_cooler", "WMV").VerifyUnit(ref unit));
     }
+
+    [Fact]
+    public void HeatRecoveredBetweenExhaustAndFreshAir()
+    {
+        var unit = Model<Selection.heat_recovery._Base>("heat_recovery", "REPURO");
+        unit.Init("REPURO", Generic.eSelectionType.Heat_Recovery, "REP100");
+        unit.FreshSideFilter = "G4";
+        var DS = new Generic.sAirRecovery { UnitCode = "REPURO", CommercialCode = "REP100" };
+        DS.RoomSide.Flow = 600; DS.RoomSide.DryTemperature = 20; DS.RoomSide.RelativeHumidity = 50;
+        DS.AmbientSide.Flow = 600; DS.AmbientSide.DryTemperature = 0; DS.AmbientSide.RelativeHumidity = 80;
+        Assert.True(unit.CalculateUnit(DS), string.Join(",", DS.Messages.Select(m => m.message)));
+        Assert.InRange(DS.AmbientSide.OutletDryTemperature, 10, 15);          // the fresh air warmed by the exhaust
+        Assert.InRange(DS.RoomSide.OutletDryTemperature, 5, 10);
+        Assert.InRange(DS.Capacity, 600 / 3600.0 * 1.2 * 1005 * 12.5, 600 / 3600.0 * 1.2 * 1005 * 13);
+        Assert.Equal(new[] { 20, 19, 18 }, DS.RoomSide.OutletFanData.Take(3).Select(f => f.FanSpeed));   // fastest first
+        Assert.Equal(225.2, DS.RoomSide.OutletFanData[0].EffectivePressure);   // the curve at 600 m3/h
+        DS.RoomSide.Flow = 1500;                                                // beyond the fan curve
+        Assert.False(unit.CalculateUnit(DS));
+        Assert.Contains(DS.Messages, m => m.message == Generic.eCalcMessages.AirFlow);
+    }
 }

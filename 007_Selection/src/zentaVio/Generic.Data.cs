@@ -272,9 +272,9 @@ namespace zentaVio
 
         /// <summary>
         /// Reads a diagram of a unit (Curves): the points of each line in Curv.C[line, 1 (x) or 2 (y), point], the line
-        /// parameters in Curv.P, the bounds of each line, and the bounds of the parameters in Head.
+        /// parameters in Curv.P, the bounds of each line, and the bounds of the parameters in Head. True when it has points.
         /// </summary>
-        public static void wLetturaCurva(string unitCode, string unitSize, string unitVersion, out ISDIAGRAMS diagram, string curve, string sub = "")
+        public static bool wLetturaCurva(string unitCode, string unitSize, string unitVersion, out ISDIAGRAMS diagram, string curve, string sub = "")
         {
             diagram = null;
             StructureInit(ref diagram);
@@ -296,6 +296,7 @@ namespace zentaVio
                 diagram.Head.Pmin = l == 1 ? c.P[l] : Math.Min(diagram.Head.Pmin, c.P[l]);
                 diagram.Head.Pmax = l == 1 ? c.P[l] : Math.Max(diagram.Head.Pmax, c.P[l]);
             }
+            return rows.Rows.Count > 0;
         }
 
         /// <summary>True when the unit has pumps to choose.</summary>
