@@ -1,4 +1,4 @@
-using Selection.PageDocument;
+using PageDocument;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,16 +7,12 @@ using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
-using static Selection.Simulation;
 
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using sAWchiller = Aldenex.ChillerSelector.Calculator.sAWchiller;
-using AHRI_EnergyAnalysis = Aldenex.ChillerSelector.AHRI_EnergyAnalysis;
-using Aldenex.ChillerSelector._Parameters;
-using static Selection.PsyCalc.Transformations;
-using static Selection.PageDocument.Document;
-using Selection.PageDocument.ProductGeneric;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

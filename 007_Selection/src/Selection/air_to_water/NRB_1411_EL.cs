@@ -1,6 +1,7 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using zentaVio;
 using System;
 using System.Collections.Generic;

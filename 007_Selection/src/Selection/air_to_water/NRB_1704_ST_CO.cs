@@ -1,10 +1,11 @@
 namespace Selection.air_to_water
 {
 	using Aldenex.ChillerSelector;
-	using Aldenex.ChillerSelector.Calculator;
+	using static Aldenex.ChillerSelector.Calculator;
 	using Aldenex.Configurator;
 	using zentaVio;
-	using PageDocument.Document;
+	using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+	using static PageDocument.Document;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

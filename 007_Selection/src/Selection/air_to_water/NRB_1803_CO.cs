@@ -1,5 +1,5 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument;
 using System;
@@ -512,7 +512,7 @@ namespace Selection.air_to_water
                 recoveryInfo.Qmax = ke.GeneralData.RecoveryExchanger.MaximumFlow;
             }
 
-            var newRef = new AirToWater(coolingInfo, recoveryinfo: recoveryInfo, nominal_volt: nominalVolt, unit_volt: unitVolt, rule: ke.CalculationRule);
+            var newRef = new AirToWater(coolingInfo, null, null, recoveryInfo, nominalVolt, unitVolt, ke.CalculationRule);
             newRef.SkipStatusOnErrors = SkipStatusOnErrors;
             // Run fills ke; DCPXon and its messages must be read after it.
             newRef.Run(ke);

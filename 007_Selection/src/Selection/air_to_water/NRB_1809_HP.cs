@@ -5,12 +5,13 @@ using System.Data;
 using System.Windows.Forms;
 
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
-using zentaVio.Query;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using PageDocument;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

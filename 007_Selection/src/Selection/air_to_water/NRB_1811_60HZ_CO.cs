@@ -5,12 +5,13 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Newtonsoft.Json;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex.ChillerSelector;
 
 namespace Selection.air_to_water

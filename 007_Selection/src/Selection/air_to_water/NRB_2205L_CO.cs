@@ -1,9 +1,9 @@
 namespace Selection.air_to_water
 {
 	using Aldenex.ChillerSelector;
-	using Aldenex.ChillerSelector.Calculator;
+	using static Aldenex.ChillerSelector.Calculator;
 	using zentaVio;
-	using PageDocument.Document;
+	using static PageDocument.Document;
 	using static zentaVio.Generic;
 	using System;
 	using System.Collections.Generic;

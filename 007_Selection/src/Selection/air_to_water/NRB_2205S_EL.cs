@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Metodi = Selection.zentaVio.Generic;
+using Metodi = zentaVio.Generic;
 using CalcEngine0 = Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water

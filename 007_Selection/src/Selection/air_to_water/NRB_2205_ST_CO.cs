@@ -5,11 +5,11 @@ namespace Selection.air_to_water
 	using System.Data;
 	using System.Linq;
 
-	using Aldenex.Calculator;
 	using Aldenex.Configurator;
 	using Aldenex.ChillerSelector;
-	using Aldenex.ChillerSelector.Calculator;
+	using static Aldenex.ChillerSelector.Calculator;
 	using zentaVio;
+	using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 	using PageDocument;
 
 	class NRB_2205_ST_CO : _Base

@@ -1,12 +1,12 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 
 namespace Selection.air_to_water
@@ -519,7 +519,7 @@ namespace Selection.air_to_water
             }
 
             // Recovery info is passed even when empty, meaning no recovery was requested.
-            calcSW = new ChillerSelector.AirToWater(unitAirInfo, heatRecovery: unitRecInfo, unitNominalVolt: nominalVolt, unitVolt: unitVolt, calculationRule: ke.CalculationRule);
+            calcSW = new ChillerSelector.AirToWater(unitAirInfo, null, null, unitRecInfo, nominalVolt, unitVolt, ke.CalculationRule);
             calcSW.SkipStatusOnErrors = SkipStatusOnErrors;
             calcSW.Run(ke);
             // Must be read after Run. GetNotes and TechnicalDocument depend on it.

@@ -1,7 +1,7 @@
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using static zentaVio.Generic;

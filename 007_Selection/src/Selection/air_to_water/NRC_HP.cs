@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Aldenex.ChillerSelector.Compressors;
-using Aldenex.ChillerSelector.Exchangers;
-using Aldenex.ChillerSelector.Fans;
-using Aldenex.ChillerSelector.WaterPumps;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using zentaVio;
@@ -12,7 +8,7 @@ using zentaVio;
 
 
 
-using PageDocument.Document;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 
 namespace Selection.air_to_water

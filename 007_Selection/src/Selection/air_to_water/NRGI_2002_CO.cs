@@ -1,12 +1,11 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.ObjectExtensions;
 using static zentaVio.Generic;
 using ChillerCalculator = Aldenex.ChillerSelector.AirToWater;
 

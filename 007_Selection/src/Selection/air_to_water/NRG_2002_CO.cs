@@ -7,8 +7,9 @@ namespace Selection.air_to_water
 {
     using static zentaVio.Generic;
     using static Aldenex.ChillerSelector.partLoad;
+    using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
 
     internal class NRG_2002_CO: _Base

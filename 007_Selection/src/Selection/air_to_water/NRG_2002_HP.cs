@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PageDocument.Document;
-using Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {

@@ -4,9 +4,10 @@ using System.Data;
 using System.Linq;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
 using PageDocument;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 
 

@@ -7,8 +7,9 @@ using Aldenex.ChillerSelector;
 using System.Runtime.CompilerServices;
 using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using static Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water

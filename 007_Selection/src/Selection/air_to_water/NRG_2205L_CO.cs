@@ -3,7 +3,7 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.AirToWater;
 using static Aldenex.ChillerSelector.Calculator;
 using Newtonsoft.Json.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

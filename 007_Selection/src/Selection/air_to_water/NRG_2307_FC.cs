@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.ChillerSelector;
 using ChillerSelector = Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 
 namespace Selection.air_to_water

@@ -1,6 +1,5 @@
-using Aldenex.Calculator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using Newtonsoft.Json.Linq;
 using PageDocument;
@@ -10,9 +9,8 @@ using System.Data;
 using System.Linq;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static Aldenex.ChillerSelector.partLoad;
-using static Aldenex.IDP.EnergyAnalysis;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static zentaVio.Generic;
-using static zentaVio.magSoft;
 
 namespace Selection.air_to_water
 {

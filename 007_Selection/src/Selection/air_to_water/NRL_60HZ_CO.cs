@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Aldenex;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

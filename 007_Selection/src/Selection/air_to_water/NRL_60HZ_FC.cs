@@ -5,9 +5,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using PageDocument.Charting;
 
 namespace Selection.air_to_water

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 
 namespace Selection.air_to_water

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static zentaVio.Generic;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.Configurator;
 
 

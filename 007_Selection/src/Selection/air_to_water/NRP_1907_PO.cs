@@ -1,10 +1,7 @@
 using Aldenex.Configurator;
 using zentaVio;
-using zentaVio.Classes;
-using zentaVio.Database.Connectors;
-using zentaVio.Errors;
-using zentaVio.Phrases;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,5 +1,5 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using System;
 using System.Collections.Generic;
 using System.Linq;

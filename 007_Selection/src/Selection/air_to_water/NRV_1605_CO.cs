@@ -1,13 +1,12 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static PageDocument.Document;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System;
-using Aldenex.CustomClasses;
 
 namespace Selection.air_to_water
 {

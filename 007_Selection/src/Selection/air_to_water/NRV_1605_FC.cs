@@ -6,7 +6,6 @@ using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
 using PageDocument;
 using static zentaVio.Generic;
-using static Utilities.ListExtensions;
 
 namespace Selection.air_to_water
 {

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.AirToWater;
 
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Aldenex.Configurator;
 
@@ -278,7 +279,7 @@ namespace Selection.air_to_water
                     freeCooling.envelopes = loadEnvelopes(eCalcWhere.FreeCooling);
                 }
                 // The last two null arguments fill model slots this unit does not use.
-                CANAwaterModel engine = new CANAwaterModel(cooling, freeCooling, null, null, nominalVolt, unitVolt, ke.CalculationRule);
+                AirToWater engine = new AirToWater(cooling, freeCooling, null, null, nominalVolt, unitVolt, ke.CalculationRule);
                 engine.SkipStatusOnErrors = SkipStatusOnErrors;
                 // Run writes its results into ke. Its messages are appended to any already there,
                 // such as the pump mismatch.

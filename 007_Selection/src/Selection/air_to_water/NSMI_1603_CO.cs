@@ -6,9 +6,11 @@ using static Aldenex.Configurator.ConfigEngine;
 using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
 using static Aldenex.ChillerSelector.partLoad;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static zentaVio.Generic;
 using PageDocument;
+using static PageDocument.Document;
 using Aldenex.ChillerSelector;
 
 namespace Selection.air_to_water

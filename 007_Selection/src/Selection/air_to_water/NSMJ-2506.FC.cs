@@ -3,12 +3,12 @@ using System.Linq;
 using System;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using Newtonsoft.Json;
 using System.Data;
-using valnoLio.Utilities;
 
 namespace Selection.air_to_water
 {

@@ -1,4 +1,4 @@
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System;
 using System.Collections.Generic;

@@ -2,15 +2,16 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using S = Selection.F_Strings;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using PageDocument;
 using Aldenex.Configurator;
 using static Aldenex.ChillerSelector.partLoad;
-using Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
+using static Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
 using System.Linq;
 
 namespace Selection.air_to_water

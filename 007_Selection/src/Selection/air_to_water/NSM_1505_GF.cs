@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Aldenex;
 using Aldenex.ChillerSelector;
-using Aldenex.Generic;
 using zentaVio;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using valnoLio;
 
 namespace Selection.air_to_water

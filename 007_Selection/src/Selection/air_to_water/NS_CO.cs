@@ -1,8 +1,7 @@
-using Aldenex.Collections;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using PageDocument.Charting;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using static zentaVio.Generic;

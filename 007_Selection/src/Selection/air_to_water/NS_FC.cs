@@ -1,16 +1,14 @@
 namespace Selection.air_to_water
 {
     using Aldenex.Configurator;
-    using Definitions;
     using PageDocument.Charting;
-    using PageDocument.Document;
+    using static PageDocument.Document;
     using System;
     using System.Collections.Generic;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
-    using System.ObjectExtensions;
+    using static Aldenex.ChillerSelector.Calculator;
     using zentaVio;
-    using static Definitions.UnitsConversionUI.LimitMessagesBox;
+    using ConfigEngine = Aldenex.Configurator.ConfigEngine;
     using static zentaVio.Generic;
 
     class NS_FC : _Base

@@ -1,4 +1,5 @@
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Aldenex;
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
@@ -6,9 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Linq;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using Aldenex.ChillerSelector.Matches;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
 namespace Selection.air_to_water
 {

@@ -1,13 +1,13 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using static System.ObjectExtensions;
 
 namespace Selection.air_to_water
 {
@@ -587,12 +587,12 @@ namespace Selection.air_to_water
 
             // Setup the calculator
             aWaterCalculator = new AirToWater(
-                unitInfo: cooling,
-                heat: heating,
-                heat_alternative: null,
-                recovery: recovery,
-                si_power: 0,
-                estimatedPressure: ke.Results.FanRequestedAvailablePressure, nominalVolt, unitVolt, ke.CalculationRule
+                cooling,
+                heating,
+                null,
+                recovery,
+                0,
+                ke.Results.FanRequestedAvailablePressure, nominalVolt, unitVolt, ke.CalculationRule
             );
 
             // Fan group "M" is treated as an axial ducted fan.

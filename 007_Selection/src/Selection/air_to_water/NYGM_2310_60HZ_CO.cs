@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 // namespace -> root = cartella Codice.C#, nome = nome della cartella della serie(ARIA ACQUA, ARIA ARIA, MULTI...)
 

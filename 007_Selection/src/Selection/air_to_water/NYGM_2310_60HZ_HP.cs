@@ -4,10 +4,12 @@ namespace Selection.air_to_water
     using System.Collections.Generic;
     using System.Linq;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
     using zentaVio;
-    using PageDocument.Document;
+    using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+    using PageDocument;
+    using static PageDocument.Document;
 
     class NYGM_2310_60HZ_HP : _Base
     {

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 
 
 namespace Selection.air_to_water

@@ -1,16 +1,18 @@
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.partLoad;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static Aldenex.ChillerSelector.Calculator.Envelope;
 using System.Windows.Forms;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {

@@ -4,13 +4,13 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Aldenex.Chiller.Calculator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
 namespace Selection.air_to_water

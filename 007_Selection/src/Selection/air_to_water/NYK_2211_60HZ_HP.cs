@@ -1,16 +1,14 @@
-using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
 using zentaVio;
-using netCALCULATOR;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
 using Calc = Aldenex.ChillerSelector.Calculator;
-using EXT = Aldenex.Extensions.ExtensionMethods;
 using Generic = zentaVio.Generic;
 
 namespace Selection.air_to_water
@@ -18,7 +16,7 @@ namespace Selection.air_to_water
     using Join = Tuple<DataTable, DataColumn, DataColumn>;
     using CalcPoint = Tuple<double, double, double?>;
     using static zentaVio.Generic;
-    using Aldenex.ChillerSelector.Calculator.UnitInfos;
+    using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
     internal class NYK_2211_60HZ_HP : _Base
     {

@@ -5,10 +5,11 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using PageDocument;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Utilities;
 
 namespace Selection.air_to_water

@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-using PageDocument.Document;
-using Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using MechRequestEngine;
 
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
-using static zentaVio.Generic.DataReduction;
 using System.Windows.Forms;
 using static Aldenex.Configurator.ConfigEngine;
 

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Newtonsoft.Json;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {
@@ -515,7 +516,7 @@ namespace Selection.air_to_water
                 ke.Results.Recovery.ToDo = ke.Results.Cooling.AirExchanger.DryTemperature >= 20;
             }
 
-            pdcCalc = new AirToWater(cool_unit: cool, other_unit: null, heat_unit: heat, recovery_unit: recovery, nominalVoltage: nominalVolt, unitVoltage: unitVolt, rule: ke.CalculationRule);
+            pdcCalc = new AirToWater(cool, null, heat, recovery, nominalVolt, unitVolt, ke.CalculationRule);
             pdcCalc.SkipStatusOnErrors = SkipStatusOnErrors;
             pdcCalc.Run(ke);
             DCPXon = pdcCalc.IsDCPactive;

@@ -3,15 +3,15 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator.Corrector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using PageDocument;
+using static PageDocument.Document;
 using static zentaVio.Generic;
 using static Aldenex.ChillerSelector.Calculator.EnergyData;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using static zentaVio.DB_Menager;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
 namespace Selection.air_to_water
 {

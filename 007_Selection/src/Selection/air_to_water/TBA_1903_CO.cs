@@ -8,7 +8,7 @@ using zentaVio;
 using Utilities;
 using Aldenex;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using NCalc;
 
 namespace Selection.air_to_water

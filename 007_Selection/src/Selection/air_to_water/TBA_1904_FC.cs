@@ -1,13 +1,12 @@
 using zentaVio;
-using zentaVio.Interfaces;
 using System;
 using System.Collections.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 using System.Data;
 using System.Linq;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 namespace Selection.air_to_water
 {
 	class TBA_1904_FC : _Base
@@ -449,10 +448,10 @@ namespace Selection.air_to_water
 			mUnit = new AirToWater(
 				cooling: coolingModeData,
 				freecooling: freecoolingModeData,
-				freecoolingFromCooling: null,
+				heating: null,
 				recovery: recoveryModeData,
-				nominalVoltage: nominalVolt,
-				workingVoltage: unitVolt,
+				nominalVolt: nominalVolt,
+				unitVolt: unitVolt,
 				calculationRule: ke.CalculationRule);
 
 			mUnit.IsVBlock = true;

@@ -1,8 +1,9 @@
 using Aldenex.ChillerSelector;
-using PageDocument.Document;
-using Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using NCalc;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
-using Aldenex.Catalogs.Reports;
-using Aldenex.Catalogs.Reports.Control;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,9 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Extensions;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using NCalc;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

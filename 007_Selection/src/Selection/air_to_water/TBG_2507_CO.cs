@@ -5,10 +5,11 @@ namespace Selection.air_to_water
     using System.Data;
     using System.Linq;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
     using zentaVio;
-    using PageDocument.Document;
+    using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+    using static PageDocument.Document;
 
     /// <summary>
     /// The class that represents the air to water selection product 'TBG-2 507/CO' that inherits from the abstract _Base class.

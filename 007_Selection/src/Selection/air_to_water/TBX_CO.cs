@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

@@ -1,6 +1,6 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;

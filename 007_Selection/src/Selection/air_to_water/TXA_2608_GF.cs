@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {

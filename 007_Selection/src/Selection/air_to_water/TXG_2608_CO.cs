@@ -4,9 +4,10 @@ using System.Data;
 using System.Linq;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -360,7 +361,7 @@ namespace Selection.air_to_water
                 envelopes = loadEnvelopes(Generic.eCalcWhere.Cooling)
             };
             // The two null arguments leave the calculator with cooling data only.
-            ch100 = new AirToWater(uinfo, null, null, null, unit_volt: nominalVolt, machine_volt: unitVolt, calculation_rule: ke.CalculationRule);
+            ch100 = new AirToWater(uinfo, null, null, null, nominalVolt, unitVolt, ke.CalculationRule);
 
             ch100.IsVBlock = true;
             ch100.HighPerformanceFan = true;

@@ -4,10 +4,11 @@ using System;
 using System.Data;
 using System.Linq;
 using static System.Math;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
-using PageDocument.Document;
+using static PageDocument.Document;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 namespace Selection.air_to_water
 {
     internal class TXG_2608_GF : _Base
