@@ -447,7 +447,7 @@ namespace Selection
 				ke.Messages.AddRange(aw.Messages);
 
 				// Normal mode ends here, so part-load data and IPLV are left as they are.
-				if (CalculationMode == zentaVio.Generic.eCalcMode.Normal) return;
+				if (CalculationMode == Calculator.SelectionCalculationMode.Normal) return;
 
 				var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 				///////////// PartLoad

@@ -644,7 +644,7 @@ namespace Selection.air_to_water
 
             // Basic mode stops after the full-load run, so part-load data and IPLV are not
             // updated.
-            if (this.CalculationMode == Simulation.eSimCalcMode.Basic) { return; }//se calcolo base
+            if (this.CalculationMode == SelectionCalculationMode.Basic) { return; }//se calcolo base
 
             //2) se disponibile e se scelto calcolo effettua il calcolo raffrescamento
 

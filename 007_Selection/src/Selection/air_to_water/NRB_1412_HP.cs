@@ -588,7 +588,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             // In power-only selection the part-load, energy analysis and IPLV steps are skipped.
-            if (CalculationMode == Generic.eCalculationMode.ONLY_POWERSELECTION)
+            if (CalculationMode == SelectionCalculationMode.ONLY_POWERSELECTION)
             {
                 return;
             }
@@ -745,7 +745,7 @@ namespace Selection.air_to_water
             // error.
             if (!ke.Results.hasPumps())
             {
-                ke.Messages.Add(new CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
+                ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
             }
         }
 

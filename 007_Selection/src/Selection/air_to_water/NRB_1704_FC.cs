@@ -334,7 +334,7 @@ namespace Selection.air_to_water
                 pIDs[unitConfig.GetKeyIndex("model")] = versionPair[0];
                 pIDs[unitConfig.GetKeyIndex("version")] = versionPair[1];
 
-                List<string> fgs= unitConfig.GetKeyOptionList("fan_group");
+                List<string> fgs= unitConfig.GetKeyOptionList("fan_group").ToList();
                 foreach (string fg in fgs)
                 {
                     // Fan group "M" is skipped in the search.
@@ -347,7 +347,7 @@ namespace Selection.air_to_water
                     continueTest = false;
 
                     pIDs[unitConfig.GetKeyIndex("fan_group")] = fg;
-                    List<string> applications = unitConfig.GetKeyOptionList("application");
+                    List<string> applications = unitConfig.GetKeyOptionList("application").ToList();
                     foreach (string app in applications)
                     {
                         if (continueTest)
@@ -559,7 +559,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(AWbasedCalculator.Messages);
 
             // EnergyAnalysis: COOLING
-            if (CalculationMode == Aldenex.ChillerSelector.Calculator.CalculationMode.BasicInfo)
+            if (CalculationMode == SelectionCalculationMode.BasicInfo)
                 return;
 
             Tuple<string, string> pKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -574,7 +574,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(calculator.Messages);
 
 			//Se è Already Multiplied lascio calcolare solo Absorbed Power, EER (e TWout Recovery).
-			if (CalculationMode == Generic.eCalculationMode.PartLoad_Disabled) return;
+			if (CalculationMode == SelectionCalculationMode.PartLoad_Disabled) return;
 
 			//---Part Load
 			var key = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

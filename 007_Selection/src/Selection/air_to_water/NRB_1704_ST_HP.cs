@@ -496,7 +496,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(_airToWater.Messages);
 
             // Skipping partial loads leaves PartLoadData and IPLV untouched.
-            if (CalculationMode == Calculator.eCalculationModes.SkipPartialLoads) return;
+            if (CalculationMode == SelectionCalculationMode.SkipPartialLoads) return;
 
             // Partial loads
             Tuple<string, string> _polySearchKeysCool = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -563,12 +563,12 @@ namespace Selection.air_to_water
 
             #region PARTIAL LOAD
             // ForceOff skips part load and IPLV, so both keep whatever values they held before.
-            if (CalculationMode == ePartializationMode.ForceOff)
+            if (CalculationMode == SelectionCalculationMode.ForceOff)
                 return;
 
             Tuple<string, string> poly_keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
 
-            if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey("size"), poly_keys.Item1, poly_keys.Item2, OperatingMode.Cooling))
+            if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), poly_keys.Item1, poly_keys.Item2, OperatingMode.Cooling))
                 unitCalc.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode, poly_keys.Item1, poly_keys.Item2, COOLING_WATER_DT, 1d, ke.Results.Cooling.WaterExchanger.InletTemperature);
 
             if (ke.Results.FreeCooling.Status)

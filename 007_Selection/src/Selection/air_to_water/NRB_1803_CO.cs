@@ -114,7 +114,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
-                                   unitConfig.GetKey("version")))
+                                   unitConfig.GetKey("version"), string.Empty))
                     return false;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -522,7 +522,7 @@ namespace Selection.air_to_water
 
             // Fast mode stops after the full-load run, so part-load data and IPLV are left as they
             // were.
-            if (CalculationMode == Generic.eCalculationMode.Fast)
+            if (CalculationMode == SelectionCalculationMode.Fast)
                 return;
 
             // cooling part load conditions
@@ -545,7 +545,7 @@ namespace Selection.air_to_water
                                      fake_wu,
                                      ke.Results.Cooling.Pumps.DeepCopy(),
                                      partLoad.OperatingMode.Cooling,
-                                     Rule: ke.CalculationRule);
+                                     ke.CalculationRule);
 
                 // Data relative to perf limits: we want cooling EER at full load
                 if (ke.Results.Cooling.PartLoadData[0].Load == 100)

@@ -610,7 +610,7 @@ namespace Selection.air_to_water
 
             // With calculation mode None, the call stops after the full load run: no part load,
             // energy analysis or IPLV.
-            if (CalculationMode == eCalculationMode.None)
+            if (CalculationMode == SelectionCalculationMode.None)
                 return;
 
             Tuple<string, string> polyCoolConfs = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -612,7 +612,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             // In full-load mode part-load data is not computed.
-            if (CalculationMode == eCalculationMode.FullLoad) return;
+            if (CalculationMode == SelectionCalculationMode.FullLoad) return;
 
             var partLoadKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0)

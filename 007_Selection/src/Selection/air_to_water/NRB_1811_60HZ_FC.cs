@@ -728,7 +728,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             //analisi energetiche...
-            if (CalculationMode == CalculationModes.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
             // search keys for polynomial!!

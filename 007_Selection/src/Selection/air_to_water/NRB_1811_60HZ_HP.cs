@@ -18,6 +18,7 @@ using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static zentaVio.FloatingDot;
 using static zentaVio.Generic;
 using static PageDocument.Document;
+using Units = zentaVio.FloatingDot.Units;
 
 namespace Selection.air_to_water
 {
@@ -822,7 +823,7 @@ namespace Selection.air_to_water
             // IPLV is taken from the generic diagram, index 0, even in full-load mode.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
-            if (CalculationMode == eCalculationMode.FullLoad)
+            if (CalculationMode == SelectionCalculationMode.FullLoad)
             {
                 return;
             }

@@ -806,7 +806,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(calculatedUnitData.Messages);
 
 			// Standard Calculation
-			if (CalculationMode == CalculationModes.Design)
+			if (CalculationMode == SelectionCalculationMode.Design)
 			{
 				// Design mode stops here: no part-load data and IPLV left untouched.
 				return;

@@ -529,7 +529,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(perfomer.Messages);
 
             // In main-data-only mode, part-load figures and IPLV are skipped.
-            if (CalculationMode == zentaVio.Generic.eWorkingMode.OnlyMainDS)
+            if (CalculationMode == SelectionCalculationMode.OnlyMainDS)
                 return;
 
             #region Calcolo dei consumi in partlaod
@@ -548,8 +548,8 @@ namespace Selection.air_to_water
 
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2,
                                     ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
-                                    ke.GeneralData.WaterExchanger.Kcoefficient, pumps: ke.Results.Cooling.Pumps.DeepCopy(),
-                                    mode: partLoad.OperatingMode.Cooling, calcRule: ke.CalculationRule);
+                                    ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Cooling.Pumps.DeepCopy(),
+                                    partLoad.OperatingMode.Cooling, ke.CalculationRule);
 
                 // Aggiustamenti se richiesto carico al 100%
                 if (ke.Results.Cooling.PartLoadData[0].Load == 100)
@@ -565,7 +565,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2,
                                                         ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
                                                         ke.GeneralData.WaterExchanger.Kcoefficient,
-                                                        pumps: ke.Results.Cooling.Pumps.DeepCopy(), calcRule: zentaVio.Generic.AHRI_RULE_FOR_50HZ);
+                                                        ke.Results.Cooling.Pumps.DeepCopy(), zentaVio.Generic.AHRI_RULE_FOR_50HZ);
         }
 
         private double[] loadPolyData(zentaVio.Generic.ePolyType unitType)

@@ -567,7 +567,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(calc.Messages);
 
 			// Classic mode stops here, so part-load data and IPLV are left as they are.
-			if (CalculationMode == Generic.eCalculationMode.Classic) return;
+			if (CalculationMode == SelectionCalculationMode.Classic) return;
 
 			Tuple<string, string> usedKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

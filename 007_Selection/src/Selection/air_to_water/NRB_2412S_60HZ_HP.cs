@@ -538,7 +538,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(mCalculator.Messages);
 
             // An operating-point calculation stops here with no part-load and no IPLV.
-            if (CalculationMode == Generic.eCalcMode.OperatingPoint) { return; }
+            if (CalculationMode == SelectionCalculationMode.OperatingPoint) { return; }
 
             var coolSearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             var heatSearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
@@ -635,7 +635,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), codes.Item1, codes.Item2, unitType, fouling, tSaturated, 0);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), codes.Item1, codes.Item2, unitType, (int)fouling, tSaturated, 0);
         }
         private void loadPlumbingData()
         {

@@ -152,16 +152,16 @@ namespace Selection.air_to_water
                         return false;
                 }
 
-                if (!ke.LoadValues(power_supply: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                                    unit_version: unitConfig.GetKey("version"),
-                                    plumbing: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                                    heat_rec: unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
-                                    hr_version: unitConfig.GetKey("heat_recovery"),
-                                    fans: unitConfig.GetKey("version"),
-                                    op_range: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                                    wnt: unitConfig.GetKey("version"),
-                                    elconlc: unitConfig.GetKey("version"),
-                                    acc: string.Empty))
+                if (!ke.LoadValues(Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                                    unitConfig.GetKey("version"),
+                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                                    unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
+                                    unitConfig.GetKey("heat_recovery"),
+                                    unitConfig.GetKey("version"),
+                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                                    unitConfig.GetKey("version"),
+                                    unitConfig.GetKey("version"),
+                                    string.Empty))
                     return false;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -289,7 +289,7 @@ namespace Selection.air_to_water
                 capacityRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (capacity_tolerance / 100.0))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (capacity_tolerance / 100.0))));
             }
 
-            foundVariants = Generic.FindUnitRange(this.unitCode, unitVersions: acceptedSizes.ToArray(), capacityRange: capacityRange, chillerBool: null, pumpBool: null);
+            foundVariants = Generic.FindUnitRange(this.unitCode, acceptedSizes.ToArray(), capacityRange, null, null);
             if (foundVariants == null || foundVariants.Rows.Count == 0) return ret;
 
             configuration = unitConfig.GetChosenOptions();
@@ -526,7 +526,7 @@ namespace Selection.air_to_water
             DCPXon = calcSW.IsDCPactive;
             ke.Messages.AddRange(calcSW.Messages);
             // In parameters-only mode, part-load and IPLV are skipped.
-            if (this.CalculationMode == eUnit_CalculationModes.ParametersOnly) return;
+            if (this.CalculationMode == SelectionCalculationMode.ParametersOnly) return;
 
             // Now try to calculate Part Load data
             var keys = PolynomialSearchKeys(ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
@@ -546,7 +546,7 @@ namespace Selection.air_to_water
                 }
 
                 // Pumps are deep-copied so the part-load work leaves the selected pumps untouched.
-                part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ki: ke.Results.Cooling.Pumps.DeepCopy(), pl_working_mode: ChillerSelector.partLoad.OperatingMode.Cooling, calculationRule: ke.CalculationRule);
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ke.Results.Cooling.Pumps.DeepCopy(), ChillerSelector.partLoad.OperatingMode.Cooling, ke.CalculationRule);
 
                 // The 100 % point is overwritten with the full-load results so both agree exactly.
                 if (ke.Results.Cooling.PartLoadData[0].Load == 100)

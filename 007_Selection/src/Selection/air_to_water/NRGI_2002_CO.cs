@@ -8,6 +8,7 @@ using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
 using ChillerCalculator = Aldenex.ChillerSelector.AirToWater;
+using Generic = zentaVio.Generic;
 
 namespace Selection.air_to_water
 {

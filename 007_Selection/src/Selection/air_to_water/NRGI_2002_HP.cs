@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using static Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water
 {
@@ -579,7 +580,7 @@ namespace Selection.air_to_water
 
             // With part load off, only full-load results and messages are produced, and IPLV is
             // not updated.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.PartLoadOff)
+            if (CalculationMode == SelectionCalculationMode.PartLoadOff)
             {
                 return;
             }

@@ -418,7 +418,7 @@ namespace Selection.air_to_water
 
             // This mode stops after the full-load run, so part-load data and IPLV are left as they
             // were.
-            if (CalculationMode == CalculationModes.OnlyCompleteCalculation)
+            if (CalculationMode == SelectionCalculationMode.OnlyCompleteCalculation)
                 return;
 
             var polyMatches = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -292,7 +292,7 @@ namespace Selection.air_to_water
                                                     (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
-            foundUnits = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capacityRange, null, unitVolt: (int?)null);
+            foundUnits = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capacityRange, null, null);
 
             if (foundUnits == null || foundUnits.Rows.Count == 0) return retVal;
 
@@ -526,7 +526,7 @@ namespace Selection.air_to_water
 
 
             // FirstOnly mode stops after full load, so part-load data and IPLV are not refreshed.
-            if (CalculationMode == CalcMode.FirstOnly) { return; }
+            if (CalculationMode == SelectionCalculationMode.FirstOnly) { return; }
 
             var keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), keys.Item1, keys.Item2, OperatingMode.Cooling))

@@ -235,7 +235,7 @@ namespace Selection.air_to_water
 					// any calculation is run.
 					if(ke.Results.Recovery.WaterExchanger.InletTemperature < 35)
 					{
-						unitDS.Messages.Add(new CalculationMessage() { where = Generic.eCalcWhere.Recovery, message = Generic.eCalcMessages.TooLowInletTemp_Recovery });
+						unitDS.Messages.Add(new Generic.CalculationMessage() { where = Generic.eCalcWhere.Recovery, message = Generic.eCalcMessages.TooLowInletTemp_Recovery });
 						return false;
 					}
 
@@ -639,7 +639,7 @@ namespace Selection.air_to_water
 
 			ke.Messages.AddRange(hpCalc.Messages);
 
-			if (CalculationMode == PerformanceCalculator.WaterToAirCalculationModes.OnlySelection)//only selection
+			if (CalculationMode == SelectionCalculationMode.OnlySelection)//only selection
 			{
 				return;
 			}
@@ -779,7 +779,7 @@ namespace Selection.air_to_water
 
 			//se problema pompe
 			if (ke.Results.hasPumps() == false)
-			{ ke.Messages.Add(new CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false }); }
+			{ ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false }); }
 		}
 
 		private List<Envelope> loadEnvelopes(Generic.eCalcWhere operationMode)

@@ -108,16 +108,16 @@ namespace Selection.air_to_water
                 unitVolt = 400;
                 nominalVolt = 400;
                 if (!ke.LoadValues(
-                    DevVersion: unitConfig.GetKey("version"),
-                    Volume: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
-                    Plumbing: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                    Recovery: unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")), 
-                    Power_Supply: unitConfig.GetKey("heat_recovery"),
-                    Noise: unitConfig.GetKey("version"),
-                    Bands: unitConfig.GetKey("version"),
-                    Generic_Option_1: unitConfig.GetKey("version"),
-                    Generic_Option_2: unitConfig.GetKey("version"),
-                    Generic_Option_3: unitConfig.GetKey("version")))
+                    unitConfig.GetKey("version"),
+                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
+                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                    unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")), 
+                    unitConfig.GetKey("heat_recovery"),
+                    unitConfig.GetKey("version"),
+                    unitConfig.GetKey("version"),
+                    unitConfig.GetKey("version"),
+                    unitConfig.GetKey("version"),
+                    unitConfig.GetKey("version")))
                     return false;
 
                 // Parametri di selezione
@@ -289,13 +289,13 @@ namespace Selection.air_to_water
 
             return Generic.GetTechnicalDocument(language, unitConfig,
                 "model",
-                hasFanSpeedControl: fan_speed_control, hasDCPX: dcp_xon, hasEEV: false,
-                capacity: ke.Results.Cooling.Capacity, tamb: ke.Results.Cooling.AirExchanger.DryTemperature, twi: ke.Results.Cooling.WaterExchanger.InletTemperature, two: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                capacity_fc: ke.Results.FreeCooling.Capacity, tamb_fc: ke.Results.FreeCooling.AirExchanger.DryTemperature, twi_fc: ke.Results.FreeCooling.WaterExchanger.InletTemperature,
-                circuits: ke.GeneralData.CoolingCircuit.CircuitNumber, compressors: ke.GeneralData.CoolingCircuit.CompressorNumber, fans: ke.GeneralData.Cooling.AirExchanger.Number, evappCpnn: ke.GeneralData.WaterExchanger.Connections(),
-                pumpsIfIncluded: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                pumpNumber: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                expansionNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, expansionCapacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity, tankNumber: ke.GeneralData.WaterExchanger.HydroKit.TankNumber, tankCapacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity, si: mSystem_converter);
+                fan_speed_control, dcp_xon, false,
+                ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                ke.Results.FreeCooling.Capacity, ke.Results.FreeCooling.AirExchanger.DryTemperature, ke.Results.FreeCooling.WaterExchanger.InletTemperature,
+                ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(),
+                unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                ke.Results.Cooling.Pumps.Count + standby_pumps,
+                ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity, ke.GeneralData.WaterExchanger.HydroKit.TankNumber, ke.GeneralData.WaterExchanger.HydroKit.TankCapacity, mSystem_converter);
         }
 
         public override List<Document.baseElement> GetNotes(bool warningOnly, string language = null)
@@ -423,7 +423,7 @@ namespace Selection.air_to_water
 
             #region ENERGY ANALYSIS + PARTLOAD
             // Static mode stops after the nominal run: no energy analysis, part-load or IPLV.
-            if (CalculationMode == CalculationType.Static)
+            if (CalculationMode == SelectionCalculationMode.Static)
                 return;
 
 

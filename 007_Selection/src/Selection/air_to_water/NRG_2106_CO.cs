@@ -544,7 +544,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(cap_calc.Messages);
 
 			// Avoid unnecessary calculations if WORKING MODES ARE NOT REQUESTED
-			if (CalculationMode == AHRI_STANDARD_CALCULATIONS.NONE) return;	
+			if (CalculationMode == SelectionCalculationMode.NONE) return;	
 
 			// PARTLOAD DATA CALCULATIONS 
 			//////////////////////////////////////////////////////////////////////
@@ -617,7 +617,7 @@ namespace Selection.air_to_water
 					break;
 			}
 
-			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), keyPair.Item1, keyPair.Item2, unitType, airVal: 0, waterVal: waterVal);
+			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), keyPair.Item1, keyPair.Item2, unitType, 0, waterVal);
 		}
 
 		private void loadPlumbingData ()

@@ -526,7 +526,7 @@ namespace Selection.air_to_water
 
             // Nominal mode stops here, so part-load data and IPLV keep whatever values they held
             // before.
-            if (CalculationMode == eSelectionMode.Nominal) return;
+            if (CalculationMode == SelectionCalculationMode.Nominal) return;
 
             Tuple<string, string> cool_key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> heat_key = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);

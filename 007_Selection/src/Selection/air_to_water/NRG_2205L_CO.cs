@@ -605,7 +605,7 @@ namespace Selection.air_to_water
             DCPXon = uCalc.IsDCPactive;
             ke.Messages.AddRange(uCalc.Messages);
 
-            if (CalculationMode == eCalcCondition.ForRating)
+            if (CalculationMode == SelectionCalculationMode.ForRating)
                 return;
 
             System.Tuple<string, string> polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
@@ -629,9 +629,9 @@ namespace Selection.air_to_water
                     ke.GeneralData.Cooling.Capacity,
                     ke.GeneralData.Cooling.Power,
                     COOLING_WATER_DT,
-                    ke.GeneralData.WaterExchanger.Kcoefficient,
-                    pumps: ke.Results.Cooling.Pumps.DeepCopy(),
-                    ahri_rule: ke.CalculationRule);
+                    ke.GeneralData.WaterExchanger.Kcoefficient, 1,
+                    ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling,
+                    ke.CalculationRule);
 
                 // The 100 % point is overwritten with the full-load results, so it matches the
                 // main calculation exactly.
@@ -653,8 +653,8 @@ namespace Selection.air_to_water
                 ke.GeneralData.Cooling.Power,
                 COOLING_WATER_DT,
                 ke.GeneralData.WaterExchanger.Kcoefficient,
-                pumps: ke.Results.Cooling.Pumps.DeepCopy(),
-                ahri_rule: AHRI_RULE_FOR_50HZ);
+                ke.Results.Cooling.Pumps.DeepCopy(),
+                AHRI_RULE_FOR_50HZ);
         }
 
         private double[] loadPolyData(ePolyType unitType)
@@ -685,7 +685,7 @@ namespace Selection.air_to_water
                     polyKeys = System.Tuple.Create<string, string>(string.Empty, string.Empty);
                     break;
             }
-            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, fixedTemperature: waterOut);
+            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, temperature: waterOut);
         }
 
         private void loadPlumbingData()

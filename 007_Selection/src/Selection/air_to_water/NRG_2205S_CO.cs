@@ -577,7 +577,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             // A nominal calculation stops here, leaving part-load data and IPLV as they were.
-            if (CalculationMode == eCalculationMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }

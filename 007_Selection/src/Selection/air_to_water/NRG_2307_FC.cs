@@ -116,7 +116,7 @@ namespace Selection.air_to_water
                 #region Imposta i dati del modello
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before any data is cleared or loaded.
-                if (unitConfig.Message.exitcode == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -200,7 +200,7 @@ namespace Selection.air_to_water
             if (!isEngineLinked)
             {
                 unitConfig.CommercialCode = commercialCode;
-                if (unitConfig.Message.exitcode == ConfigEngine.MessageTypes.ParsingCodeError) { return Tuple.Create(string.Empty, string.Empty); }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return Tuple.Create(string.Empty, string.Empty); }
             }
 
             string model = unitConfig.GetKey("model");
@@ -490,7 +490,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unit.Messages);
 
             // Quick mode skips the energy analysis, the part-load figures and the IPLV.
-            if (this.CalculationMode == eCalculationMode.QuickMode) { return; }
+            if (this.CalculationMode == Calculator.SelectionCalculationMode.QuickMode) { return; }
 
             Tuple<string, string> searchkeys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), searchkeys.Item1, searchkeys.Item2, partLoad.OperatingMode.Cooling))

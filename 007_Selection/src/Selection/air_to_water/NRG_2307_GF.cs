@@ -613,7 +613,7 @@ namespace Selection.air_to_water
 
             // With no calculation flags, the energy analysis, part-load and IPLV steps are
             // skipped.
-            if(this.CalculationMode == eSelectionCalcFlags.NONE)
+            if(this.CalculationMode == SelectionCalculationMode.NONE)
             {
                 return;
             }

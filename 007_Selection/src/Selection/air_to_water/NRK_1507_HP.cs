@@ -402,7 +402,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(aec.Messages);
             // Simple mode stops after the main run, so part-load, energy analysis and IPLV are
             // skipped and keep earlier values.
-            if (CalculationMode == Generic.eCalculationMode.Simple)
+            if (CalculationMode == SelectionCalculationMode.Simple)
             {
                 return;
             }
@@ -483,7 +483,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), load_keys.Item1, load_keys.Item2, unitType, rEWT: rT);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), load_keys.Item1, load_keys.Item2, unitType, temperature: rT);
         }
 
         void loadPlumbingData()

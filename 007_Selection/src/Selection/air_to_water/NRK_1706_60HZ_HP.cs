@@ -577,7 +577,7 @@ namespace Selection.air_to_water
 
             // In Calculate mode part-load tables are skipped. Their first row would not be
             // refreshed then.
-            if (CalculationMode == ePerformanceMode.Calculate)
+            if (CalculationMode == SelectionCalculationMode.Calculate)
                 return;
 
             // partial loads

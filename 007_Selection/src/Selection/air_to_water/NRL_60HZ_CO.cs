@@ -8,6 +8,8 @@ using Aldenex.Configurator;
 using zentaVio;
 using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static PageDocument.Document;
+using Aldenex.ChillerSelector;
+using static Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water
 {

@@ -445,7 +445,7 @@ namespace Selection.air_to_water
             // With pumps, the hydraulic coefficient comes from the cooling pump curve read into
             // DVC[1]; without pumps, the water exchanger value is used.
             if (ke.Results.Cooling.Pumps.Count > 0)
-                coolUnit.Kcoefficient = UnitInfo.CalcKcoeff((int)DVC[1].Curv.C[1, 1, 1], DVC[1].Curv.C[1, 2, 1]);
+                coolUnit.Kcoefficient = Calculator.CalcKcoeff((int)DVC[1].Curv.C[1, 1, 1], DVC[1].Curv.C[1, 2, 1]);
             else
                 coolUnit.Kcoefficient = ke.GeneralData.WaterExchanger.Kcoefficient;
             coolUnit.Qmin = ke.GeneralData.WaterExchanger.MinimumFlow;
@@ -458,11 +458,11 @@ namespace Selection.air_to_water
             coolUnit.Air_temperature = COOLING_AIR;
             coolUnit.DCPsetpoint = 10;
             coolUnit.envelopes = loadEnvelopes(Generic.eCalcWhere.Cooling);
-            ke.CalculationRule = UnitInfo.CalculationRules.none;
+            ke.CalculationRule = Calculator.CalculationRules.none;
 
             // The free-cooling side uses the second pump curve, DVC[2], in the same way.
             if (ke.Results.FreeCooling.Pumps.Count > 0)
-                freeUnit.Kcoefficient = UnitInfo.CalcKcoeff((int)DVC[2].Curv.C[1, 1, 1], DVC[2].Curv.C[1, 2, 1]);
+                freeUnit.Kcoefficient = Calculator.CalcKcoeff((int)DVC[2].Curv.C[1, 1, 1], DVC[2].Curv.C[1, 2, 1]);
             else
                 freeUnit.Kcoefficient = ke.GeneralData.FreeCoolingExchanger.Kcoefficient;
             freeUnit.Capacity = ke.GeneralData.FreeCooling.Capacity;

@@ -117,7 +117,7 @@ namespace Selection.air_to_water
 
 
                 // couldn't get old version
-                if (!ke.LoadOldValues(unitCode, unitVersion))
+                if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     // This message is not clearable, so later recalculation with the same code
                     // keeps reporting the load failure through the cached messages.

@@ -183,7 +183,7 @@ namespace Selection.air_to_water
 
             // DCPXon is cleared here and is set again only by a calculation run.
             this.DCPXon = false;
-            this.unitDS = this.ke;
+            unitDS = this.ke;
 
             return !this.ke.Messages.HasErrors();
         }
@@ -491,7 +491,7 @@ namespace Selection.air_to_water
             this.ke.Messages.AddRange(cw.Messages);
 
             // In full-load-only mode, part-load data and IPLV are left as the run produced them.
-            if (this.CalculationMode == eCalculationMode.OnlyFullLoad) return;
+            if (this.CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.OnlyFullLoad) return;
 
             var cooling_poly_keys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
             var heating_poly_keys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, this.unitConfig.CommercialCode);
@@ -526,9 +526,9 @@ namespace Selection.air_to_water
                     (
                     this.unitCode, this.unitConfig.GetKey("size"), cooling_poly_keys.Item1, cooling_poly_keys.Item2,
                     this.ke.Results.Cooling.PartLoadData, this.ke.GeneralData.Cooling.Capacity, this.ke.GeneralData.Cooling.Power, this.COOLING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient,
-                    ps_kco: this.ke.Results.Cooling.Pumps.DeepCopy(),
-                    mode: Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling,
-                    rule: this.ke.CalculationRule
+                    1, this.ke.Results.Cooling.Pumps.DeepCopy(),
+                    Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling,
+                    this.ke.CalculationRule
                     );
 
                 // A 100% first row is overwritten with the full-load results, so the table matches
@@ -552,9 +552,9 @@ namespace Selection.air_to_water
                     (
                     this.unitCode, this.unitConfig.GetKey("size"), heating_poly_keys.Item1, heating_poly_keys.Item2,
                     this.ke.Results.FreeCooling.PartLoadData, this.ke.GeneralData.FreeCooling.Capacity, this.ke.GeneralData.FreeCooling.Power, this.HEATING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient2,
-                    ps_kco: this.ke.Results.FreeCooling.Pumps.DeepCopy(),
-                    mode: Aldenex.ChillerSelector.partLoad.OperatingMode.Heating,
-                    rule: this.ke.CalculationRule
+                    1, this.ke.Results.FreeCooling.Pumps.DeepCopy(),
+                    Aldenex.ChillerSelector.partLoad.OperatingMode.Heating,
+                    this.ke.CalculationRule
                     );
 
                 if (this.ke.Results.FreeCooling.PartLoadData[0].Load == 100)
@@ -576,9 +576,9 @@ namespace Selection.air_to_water
                     (
                     this.unitCode, this.unitConfig.GetKey("size"), heating_poly_keys.Item1, heating_poly_keys.Item2,
                     this.ke.Results.Heating.PartLoadData, this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, this.RECOVERY_WATER_DT, this.ke.GeneralData.RecoveryExchanger.Kcoefficient2,
-                    ps_kco: this.ke.Results.Heating.Pumps.DeepCopy(),
-                    mode: Aldenex.ChillerSelector.partLoad.OperatingMode.Air_Recovery,
-                    rule: this.ke.CalculationRule
+                    1, this.ke.Results.Heating.Pumps.DeepCopy(),
+                    Aldenex.ChillerSelector.partLoad.OperatingMode.Air_Recovery,
+                    this.ke.CalculationRule
                     );
 
                 if (this.ke.Results.Heating.PartLoadData[0].Load == 100)
@@ -637,12 +637,12 @@ namespace Selection.air_to_water
                     (
                         this.unitCode, this.unitConfig.GetKey("size"), heating_poly_keys.Item1, heating_poly_keys.Item2,
                         pLDataW_out, this.ke.GeneralData.Recovery.Capacity, this.ke.GeneralData.Recovery.Power, this.COOLING_WATER_DT, this.RECOVERY_WATER_DT, this.RECOVERY_WATER_OUT_MIN, out isOutOfLimits,
-                        kco_1: this.ke.GeneralData.WaterExchanger.Kcoefficient, kco_2: this.ke.GeneralData.RecoveryExchanger.Kcoefficient2,
-                        thermalDisp: this.ke.GeneralData.CoolingCircuit.ThermalDispersion,
-                        ps_kco: this.ke.Results.Cooling.Pumps.DeepCopy(),
-                        qs_kco: this.ke.Results.Recovery.Pumps.DeepCopy(),
-                        mode: Aldenex.ChillerSelector.partLoad.OperatingMode.Water_Recovery,
-                        rule: Aldenex.ChillerSelector.Calculator.CalculationRules.none
+                        this.ke.GeneralData.WaterExchanger.Kcoefficient, this.ke.GeneralData.RecoveryExchanger.Kcoefficient2,
+                        this.ke.GeneralData.CoolingCircuit.ThermalDispersion, 1,
+                        this.ke.Results.Cooling.Pumps.DeepCopy(),
+                        this.ke.Results.Recovery.Pumps.DeepCopy(), false,
+                        Aldenex.ChillerSelector.partLoad.OperatingMode.Water_Recovery,
+                        Aldenex.ChillerSelector.Calculator.CalculationRules.none
                     );
 
                 this.part_load.Calculate
@@ -651,12 +651,12 @@ namespace Selection.air_to_water
                         this.unitConfig.GetKey("size"),
                         heating_poly_keys.Item1, heating_poly_keys.Item2,
                         partialLoadsWater, this.ke.GeneralData.Recovery.Capacity, this.ke.GeneralData.Recovery.Power, this.COOLING_WATER_DT, this.RECOVERY_WATER_DT, this.RECOVERY_WATER_OUT_MIN, out isOutOfLimits,
-                        kco_1: this.ke.GeneralData.WaterExchanger.Kcoefficient, kco_2: this.ke.GeneralData.RecoveryExchanger.Kcoefficient2,
-                        thermalDisp: this.ke.GeneralData.CoolingCircuit.ThermalDispersion,
-                        ps_kco: this.ke.Results.Cooling.Pumps.DeepCopy(),
-                        qs_kco: this.ke.Results.Recovery.Pumps.DeepCopy(),
-                        mode: Aldenex.ChillerSelector.partLoad.OperatingMode.Water_Recovery,
-                        rule: this.ke.CalculationRule
+                        this.ke.GeneralData.WaterExchanger.Kcoefficient, this.ke.GeneralData.RecoveryExchanger.Kcoefficient2,
+                        this.ke.GeneralData.CoolingCircuit.ThermalDispersion, 1,
+                        this.ke.Results.Cooling.Pumps.DeepCopy(),
+                        this.ke.Results.Recovery.Pumps.DeepCopy(), false,
+                        Aldenex.ChillerSelector.partLoad.OperatingMode.Water_Recovery,
+                        this.ke.CalculationRule
                     );
 
                 if (isOutOfLimits) this.ke.Messages.Add(new CalculationMessage() { @where = eCalcWhere.Heating, message = eCalcMessages.OutOfLimits });
@@ -739,7 +739,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, airTemperature: exch_temp);
+            return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, temperature: exch_temp);
         }
         private void loadPlumbingData()
         {

@@ -365,7 +365,7 @@ namespace Selection.air_to_water
 
             // Normal mode stops here, so part-load data and IPLV are only computed in the other
             // calculation modes.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Normal) { return; }
+            if (CalculationMode == SelectionCalculationMode.Normal) { return; }
 
             // raffr data on nominalVolt only
             Tuple<string, string> keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

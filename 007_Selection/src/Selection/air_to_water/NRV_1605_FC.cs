@@ -470,7 +470,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             //! At this point, if at least one of the conditions below are not satisfied the calculation should stop, except for checking selections
-            if (CalculationMode == eCalcWhat.Year)
+            if (CalculationMode == Calculator.SelectionCalculationMode.Year)
             {
                 // Keys are the model and version of the current code.
                 var polynomial = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -244,7 +244,7 @@ namespace Selection.air_to_water
                 // 0 holds the size.
                 cVars[0] = dr["Size"].ToString();
                 cVars[unitConfig.GetKeyIndex("version")] = dr["Version"].ToString();
-                List<string> keysFan = unitConfig.GetKeyOptionList("fan_group");
+                List<string> keysFan = unitConfig.GetKeyOptionList("fan_group").ToList();
                 foreach (string K1 in keysFan)
                 {
                     // The flag is reset for each fan group. The result is at most one application
@@ -252,7 +252,7 @@ namespace Selection.air_to_water
                     // cooling envelope covers the requested outlet water temperature.
                     FoundComCode = false;
                     cVars[unitConfig.GetKeyIndex("fan_group")] = K1;
-                    List<string> keysApplication = unitConfig.GetKeyOptionList("application");
+                    List<string> keysApplication = unitConfig.GetKeyOptionList("application").ToList();
                     foreach (string K2 in keysApplication)
                     {
                         if (FoundComCode) { continue; }
@@ -384,7 +384,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(wMode.Messages);
             // Full load stops here, so part-load data and IPLV keep whatever values they had
             // before.
-            if (CalculationMode == ePartLoadType.FullLoad) { return; }
+            if (CalculationMode == SelectionCalculationMode.FullLoad) { return; }
 
             Tuple<string, string> PolySrcKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             // pre-calcolo percentuali di carico a target per calcolo punto nominale output pompa

@@ -652,7 +652,7 @@ namespace Selection.air_to_water
 
             // In nominal-only mode part-load and IPLV are skipped, so the previous IPLV value
             // stays.
-            if (CalculationMode == Generic.eCalculationMode.NominalOnly)
+            if (CalculationMode == SelectionCalculationMode.NominalOnly)
                 return;
 
             var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -510,7 +510,7 @@ namespace Selection.air_to_water
 			// having run.
 			DCPXon = airToWater.IsDCPactive;
 			ke.Messages.AddRange(airToWater.Messages);
-			if (CalculationMode == Generic.eCalculationMode.None)
+			if (CalculationMode == SelectionCalculationMode.None)
 			{
 				return;
 			}

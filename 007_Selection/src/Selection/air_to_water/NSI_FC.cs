@@ -119,7 +119,7 @@ namespace Selection.air_to_water
                 nominalVolt = 400;
                 // Without stored rated data nothing can be calculated, so a non-clearable
                 // DataLoading message is returned.
-                if (!ke.LoadOldValues(unitCode, unitVersion))
+                if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;
@@ -211,7 +211,7 @@ namespace Selection.air_to_water
             // present.
             ISDIAGRAMS curva;
             {
-                wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curva);
+                wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curva, "2");
 
                 UnitInfo cooling = new UnitInfo();
                 UnitInfo freeCooling = new UnitInfo();
@@ -234,11 +234,11 @@ namespace Selection.air_to_water
                         {
                             // In the curve table the third index picks the pump set: 1 and 2 for
                             // cooling (single, double), 3 and 4 for free cooling (single, double).
-                            cooling.Kcoefficient = Calculator.CalcKcoeff(curva.Curv.C[1, 1, 2], curva.Curv.C[1, 2, 2]);
+                            cooling.Kcoefficient = Calculator.CalcKcoeff((int)curva.Curv.C[1, 1, 2], curva.Curv.C[1, 2, 2]);
                         }
                         else
                         {
-                            cooling.Kcoefficient = Calculator.CalcKcoeff(curva.Curv.C[1, 1, 1], curva.Curv.C[1, 2, 1]);
+                            cooling.Kcoefficient = Calculator.CalcKcoeff((int)curva.Curv.C[1, 1, 1], curva.Curv.C[1, 2, 1]);
                         }
                     }
                     else
@@ -264,11 +264,11 @@ namespace Selection.air_to_water
                     {
                         if (doublePump)
                         {
-                            freeCooling.Kcoefficient = Calculator.CalcKcoeff(curva.Curv.C[1, 1, 4], curva.Curv.C[1, 2, 4]);
+                            freeCooling.Kcoefficient = Calculator.CalcKcoeff((int)curva.Curv.C[1, 1, 4], curva.Curv.C[1, 2, 4]);
                         }
                         else
                         {
-                            freeCooling.Kcoefficient = Calculator.CalcKcoeff(curva.Curv.C[1, 1, 3], curva.Curv.C[1, 2, 3]);
+                            freeCooling.Kcoefficient = Calculator.CalcKcoeff((int)curva.Curv.C[1, 1, 3], curva.Curv.C[1, 2, 3]);
                         }
                     }
                     else

@@ -136,8 +136,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),// _G:weight_label
                     unitConfig.GetKey("version"),// _H:option_label
                     unitConfig.GetKey("version"),// _I:electrical_version
-                    BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }), // _L:extra_labels
-                    unitConfig.GetKey("version")//_M:compressor_label
+                    BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }) // _L:extra_labels
                     ))
                     return false;
 
@@ -360,24 +359,24 @@ namespace Selection.air_to_water
             return GetTechnicalDocument(
                             language,
                             unitConfig,
-                            optionKey: "model",
-                            nightlyMode: !unitConfig.IsValue("fan_group", "J"),
+                            "model",
+                            !unitConfig.IsValue("fan_group", "J"),
                             isWaterFloWcontinous,
                             hasOptionalXP10,
-                            capacity: ke.Results.Cooling.Capacity,
-                            in_temp: ke.Results.Cooling.AirExchanger.DryTemperature,
-                            w_in: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                            w_out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                            circuits: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                            compressors: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                            fans: ke.GeneralData.Cooling.AirExchanger.Number,
-                            hydrokit_connections: ke.GeneralData.WaterExchanger.Connections(),
-                            hydrokit_code: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                            pump: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                            expansion_tank_n: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                            expansion_tank_capacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                            heat_exchanger: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                            heat_exchanger_capacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                            ke.Results.Cooling.Capacity,
+                            ke.Results.Cooling.AirExchanger.DryTemperature,
+                            ke.Results.Cooling.WaterExchanger.InletTemperature,
+                            ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                            ke.GeneralData.CoolingCircuit.CircuitNumber,
+                            ke.GeneralData.CoolingCircuit.CompressorNumber,
+                            ke.GeneralData.Cooling.AirExchanger.Number,
+                            ke.GeneralData.WaterExchanger.Connections(),
+                            unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                            ke.Results.Cooling.Pumps.Count + standby_pumps,
+                            ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                            ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                            ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                            ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
                             mSystem_converter
                             );
         }
@@ -536,14 +535,14 @@ namespace Selection.air_to_water
 
             ke.Messages.AddRange(aw_chiller.Messages);
 
-            if (CalculationMode == MeanCalculationMode.Standard) // Solo standard
+            if (CalculationMode == SelectionCalculationMode.Standard) // Solo standard
                 return;
 
             var keys =  PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
 
             // Part-load runs only after a successful full-load calculation and when part-load data
             // exist for the key.
-            if(ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, OperatingMode.Cooling))
+            if(ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, OperatingMode.Cooling))
             {
                 aw_chiller.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode,
                 keys.Item1, keys.Item2,
@@ -604,7 +603,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, texDB: tex);
+            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, temperature: tex);
         }
 
         private void loadPlumbingData()
@@ -645,7 +644,7 @@ namespace Selection.air_to_water
         private double GetEfficiencyRatio(int type)
         {
             // Index 0 of the generic diagram is used as the ESEER.
-            return LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("version"))[type];
+            return LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("version"), "0", "0")[type];
         }
     }
 }

@@ -442,7 +442,7 @@ namespace Selection.air_to_water {
 
             // Fast calculation skips the energy analysis, part load and IPLV. Those results stay
             // as they were left.
-            if (CalculationMode == Generic.eCalculationMode.FastCalculation) return;
+            if (CalculationMode == SelectionCalculationMode.FastCalculation) return;
 
             var polyKeys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -335,29 +335,29 @@ namespace Selection.air_to_water
                  hasOptionalC = false;
 
             return Generic.GetTechnicalDocument(language,
-                                                unitConfig: unitConfig,
-                                                unitModelKey: "model",
-                                                hasOptionSoundDiffusers: hasOptionalXP7,
-                                                hasSoundReduction: hasOptionalC,
-                                                hasOptionalC: hasOptionalXP10,
-                                                Capacity: ke.Results.Cooling.Capacity,
-                                                OutTemperature: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                                TRef_In: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                                                TRef_Out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                                                Capacity_Fc: ke.Results.FreeCooling.Capacity,
-                                                OutTemperature_Fc: ke.Results.FreeCooling.AirExchanger.DryTemperature,
-                                                TRef_In_Fc: ke.Results.FreeCooling.WaterExchanger.InletTemperature,
-                                                CircuitNumber: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                                CompressorNumber: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                                FanNumber: ke.GeneralData.Cooling.AirExchanger.Number,
-                                                COLDconnectionSize: ke.GeneralData.WaterExchanger.Connections(),
-                                                PlumbType: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                                                PumpNumber: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                                                ExpansionNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                                                ExpansionCap: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                                                TankNumber: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                                                TankCap: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                                                UNIT_converter: mSystem_converter);
+                                                unitConfig,
+                                                "model",
+                                                hasOptionalXP7,
+                                                hasOptionalC,
+                                                hasOptionalXP10,
+                                                ke.Results.Cooling.Capacity,
+                                                ke.Results.Cooling.AirExchanger.DryTemperature,
+                                                ke.Results.Cooling.WaterExchanger.InletTemperature,
+                                                ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                                                ke.Results.FreeCooling.Capacity,
+                                                ke.Results.FreeCooling.AirExchanger.DryTemperature,
+                                                ke.Results.FreeCooling.WaterExchanger.InletTemperature,
+                                                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                                ke.GeneralData.Cooling.AirExchanger.Number,
+                                                ke.GeneralData.WaterExchanger.Connections(),
+                                                unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                                                ke.Results.Cooling.Pumps.Count + standby_pumps,
+                                                ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                                                ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                                                ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                                                ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                                                mSystem_converter);
         }
 
         public override List<Document.baseElement> GetNotes(bool warningOnly, string language = null)
@@ -507,7 +507,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(wp.Messages);
             // In Normal mode only the full-load point is computed; part load, energy analysis and
             // IPLV are skipped.
-            if (CalculationMode == Generic.eUnitMode.Normal)
+            if (CalculationMode == SelectionCalculationMode.Normal)
             {
                 return;
             }
@@ -576,7 +576,7 @@ namespace Selection.air_to_water
                     break;
             }
             return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), poly_keys.Item1, poly_keys.Item2,
-                                          unitType, eeSEER.None, airTemperature, 0);
+                                          unitType, 0, airTemperature, 0);
         }
         private void loadPlumbingData()
         {

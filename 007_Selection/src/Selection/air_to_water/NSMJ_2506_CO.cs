@@ -368,7 +368,7 @@ namespace Selection.air_to_water
 
             // Standard mode stops after the full-load run, so part-load data and IPLV are not
             // computed.
-            if (CalculationMode == Generic.eCalculationMode.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
 

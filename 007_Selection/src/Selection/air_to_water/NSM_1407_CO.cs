@@ -656,7 +656,7 @@ namespace Selection.air_to_water
 
             // Speed mode stops after the main calculation. Energy analysis, part load and IPLV are
             // skipped.
-            if (CalculationMode == eSelCalculationMode.Speed) { return; }
+            if (CalculationMode == SelectionCalculationMode.Speed) { return; }
 
             Tuple<string, string> polynomialKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

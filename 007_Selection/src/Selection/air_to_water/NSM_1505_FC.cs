@@ -673,13 +673,13 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(ke_cooling.Messages);
 
             // Interrompe il ciclo di calcolo delle prestazioni ai carichi parziali, in caso di sola ricerca prestazioni
-            if (CalculationMode == eCalcAction.Simple) { return; }
+            if (CalculationMode == SelectionCalculationMode.Simple) { return; }
 
             // Nel caso di unità che non viaggino a delta fisso, in caso di valore in diagramma nullo su Cooling, non effettua i calcoli ai carichi parziali sul Cooling.
             Tuple<string, string> polyKeys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
 
             // COOLING - CALCOLI ai CARICHI PARZIALI ====================================================================================================================================================================================
-                if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, OperatingMode.Cooling))
+                if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, OperatingMode.Cooling))
             {
                 ke_cooling.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_WATER_DT, partLoadFactor, ke.Results.Cooling.WaterExchanger.InletTemperature);
             }

@@ -678,7 +678,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(nswC.Messages);
 
             // Performance verification stops here, so part-load data and IPLV are not updated.
-            if (CalculationMode == Generic.eCalculationModes.PerformanceVerification)
+            if (CalculationMode == SelectionCalculationMode.PerformanceVerification)
             {
                 return;
             }
@@ -862,7 +862,7 @@ namespace Selection.air_to_water
             {
                 // Each envelope is split at the valve slicers of the application, so the allowed
                 // outlet range depends on the valve.
-                e.SplitFromXvalue(valveValues.Slicers, envelopeIndex: valveValues.EnvelopeIndex);
+                e.SplitFromXvalue(valveValues.Slicers, valveValues.EnvelopeIndex);
             }
 
             //splice only for partial recovery mode

@@ -609,7 +609,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unitCalculator.Messages);
             // Quick selection stops before part-load and IPLV, so those values keep whatever they
             // held before.
-            if (CalculationMode == Generic.eCalculationMode.QuickSelection)
+            if (CalculationMode == SelectionCalculationMode.QuickSelection)
             {
                 return;
             }

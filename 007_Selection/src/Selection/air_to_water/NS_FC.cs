@@ -471,9 +471,9 @@ namespace Selection.air_to_water
             // DCP setpoint is interpolated from the cooling outlet: 30 at 4 degrees and 20 at 5,
             // so an outlet of 4.5 gives 25.
             ChillerMode.DCPsetpoint = Aldenex.ChillerSelector.Calculator.InterpolazioneLineare(
-                xvalues: new double[] { 4, 5 },
-                yvalues: new double[] { 30, 20 },
-                where: ke.Results.Cooling.WaterExchanger.OutletTemperature);
+                new double[] { 4, 5 },
+                new double[] { 30, 20 },
+                ke.Results.Cooling.WaterExchanger.OutletTemperature);
             // Building the envelopes here also refreshes showValveChange from the current cooling
             // outlet.
             ChillerMode.envelopes = loadEnvelopes(eCalcWhere.Cooling);

@@ -117,7 +117,7 @@ namespace Selection.air_to_water
                 // GetKey parses the code, so the parse error can only be checked after it.
                 ke.UnitSize = unitConfig.GetKey("size");
 
-                if (unitConfig.Message.type == ConfigEngine.MessageTypes.ParsingCodeError)
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
                 unitVersion = unitConfig.ReadDbSearchVersion();

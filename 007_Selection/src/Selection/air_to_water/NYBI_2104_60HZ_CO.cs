@@ -511,7 +511,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // With no calculation target, part-load results are skipped.
-            if (CalculationMode == Generic.eCalcWhere.None)
+            if (CalculationMode == SelectionCalculationMode.None)
                 return;
 
             // part load calc

@@ -594,7 +594,7 @@ namespace Selection.air_to_water
 
             // EN14511 mode stops here, so the AHRI part-load and free-cooling energy analysis are
             // skipped.
-            if (CalculationMode == Calculator.Calculations.CalculationModeEN14511)
+            if (CalculationMode == SelectionCalculationMode.CalculationModeEN14511)
             {
                 return;
             }

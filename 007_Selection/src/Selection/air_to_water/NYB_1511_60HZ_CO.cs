@@ -295,11 +295,11 @@ namespace Selection.air_to_water
                 );
 
             dts = Generic.FindUnitRange(
-                unitCode: this.unitCode,
-                versions: versions2Search.ToArray(),
-                capacityRange: capRange,
-                dt: null,
-                coil: null
+                this.unitCode,
+                versions2Search.ToArray(),
+                capRange,
+                null,
+                null
             );
 
             if (dts == null || dts.Rows.Count == 0) return _availableUnits;
@@ -368,12 +368,12 @@ namespace Selection.air_to_water
                 language, unitConfig, "model",
                 DCP_Capable, DCP_Only, false,
                 ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                compressors: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                stages: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                steps: ke.GeneralData.Cooling.AirExchanger.Number,
-                connections: ke.GeneralData.WaterExchanger.Connections(),
-                fan_type: null,
-                Fans: 0, Fan_SFP: 0, Fan_Flow: 0.0, Fan_Speed: 0, Fan_Power: 0, mSystem_converter
+                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                ke.GeneralData.Cooling.AirExchanger.Number,
+                ke.GeneralData.WaterExchanger.Connections(),
+                null,
+                0, 0, 0.0, 0, 0, mSystem_converter
             );
         }
 
@@ -619,7 +619,7 @@ namespace Selection.air_to_water
             // check below.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == partLoad.OperatingMode.Disabled) return;
+            if (CalculationMode == SelectionCalculationMode.Disabled) return;
 
             Tuple<string, string> polySearch_unitSize = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
@@ -713,11 +713,11 @@ namespace Selection.air_to_water
         private double[] GetEfficiencyData(string curve_type, string sp_type)
         {
             return Generic.LoadGenericDiagram(
-                unit_code: this.unitCode,
-                unit_size: unitConfig.GetKey("size"),
-                version: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
-                type: curve_type,
-                sp_type: sp_type
+                this.unitCode,
+                unitConfig.GetKey("size"),
+                Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
+                curve_type,
+                sp_type
             );
         }
     }

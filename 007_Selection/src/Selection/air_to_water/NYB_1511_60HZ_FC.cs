@@ -578,7 +578,7 @@ namespace Selection.air_to_water
 
             // Fast mode stops after the IPLV figure and skips the part-load and free-cooling
             // energy analysis.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Fast)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Fast)
                 return;
 
             var keys = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

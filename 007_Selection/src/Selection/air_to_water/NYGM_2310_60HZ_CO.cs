@@ -501,7 +501,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Part Load
-            if (CalculationMode == Generic.eCalcWhere.None) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.None) return;
 
             var keys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0)

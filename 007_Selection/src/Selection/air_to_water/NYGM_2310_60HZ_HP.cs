@@ -159,16 +159,16 @@ namespace Selection.air_to_water
                 }
 
                 if (!this.ke.LoadValues(
-                    unitModel: Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("power_supply")),
-                    fanModel: Generic.BuildDbVersion(this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("power_supply")),
-                    circuitAndPower: Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("plant_type")),
-                    recoveryCapacity: this.unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("heat_recovery")),
-                    recoveryModel: this.unitConfig.GetKey("heat_recovery"),
-                    versionModel: this.unitConfig.GetKey("model"),
-                    versionFanModel: Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("power_supply")),
-                    iPLVCoeff: string.Empty,
-                    externalFanModel: this.unitConfig.GetKey("fan_group"),
-                    controllerType: string.Empty))
+                    Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("power_supply")),
+                    Generic.BuildDbVersion(this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("power_supply")),
+                    Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("plant_type")),
+                    this.unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("heat_recovery")),
+                    this.unitConfig.GetKey("heat_recovery"),
+                    this.unitConfig.GetKey("model"),
+                    Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("power_supply")),
+                    string.Empty,
+                    this.unitConfig.GetKey("fan_group"),
+                    string.Empty))
                         return false;
 
                 this.ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -615,7 +615,7 @@ namespace Selection.air_to_water
             this.ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Quick AHRI mode stops after IPLV and leaves the part-load tables unfilled.
-            if (this.CalculationMode == Generic.ePLVspeedMode.QuickAHRI)
+            if (this.CalculationMode == SelectionCalculationMode.QuickAHRI)
                 return;
 
             var keys110 = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.AirToWater;
 
 
 namespace Selection.air_to_water
@@ -490,7 +491,7 @@ namespace Selection.air_to_water
 
             // In selection mode the work stops here. Part-load and free-cooling energy analysis
             // run only when checking.
-            if (CalculationMode == zentaVio.Generic.eUserMode.Selection)
+            if (CalculationMode == SelectionCalculationMode.Selection)
                 return; // next operations are valid in checking mode only.
 
             Tuple<string, string> Key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using static zentaVio.Generic;
+using FloatingDot = zentaVio.FloatingDot;
 
 namespace Selection.air_to_water
 {
@@ -649,7 +650,7 @@ namespace Selection.air_to_water
             // in Eurovent mode.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == eCalcMode.EUROVENT)
+            if (CalculationMode == SelectionCalculationMode.EUROVENT)
             {
                 return;
             }

@@ -535,7 +535,7 @@ namespace Selection.air_to_water
 			ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
 			//RICALCOLO CON PL COMPONENTI
-			if (CalculationMode == AHRI_calc.NO_AHRI)
+			if (CalculationMode == SelectionCalculationMode.NO_AHRI)
 				return;
 
 			Tuple<string, string> keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);

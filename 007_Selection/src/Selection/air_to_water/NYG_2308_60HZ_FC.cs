@@ -493,7 +493,7 @@ namespace Selection.air_to_water
 
 			// In nominal-only mode the IPLV is still written, but part-load and free-cooling
 			// energy analysis are skipped.
-			if (CalculationMode == Calculator.CalculationModes.nominalOnly) return;
+			if (CalculationMode == SelectionCalculationMode.nominalOnly) return;
 
 			Tuple<string, string> keys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
 			if (ke.Results.Cooling.PartLoadData.Count > 0)

@@ -618,13 +618,13 @@ namespace Selection.air_to_water
             #endregion
 
             activeSelection = new Aldenex.ChillerSelector.AirToWater(
-                cooling: activeInfo_cooling,
-                defrost: null,
-                heating: activeInfo_heating,
-                recover: activeInfo_recover,
-                nominalVolt: nominalVolt,
-                unitVolt: unitVolt,
-                calculationRule: ke.CalculationRule);
+                activeInfo_cooling,
+                null,
+                activeInfo_heating,
+                activeInfo_recover,
+                nominalVolt,
+                unitVolt,
+                ke.CalculationRule);
 
             // The error-skip setting must be copied before Run, because Run produces the messages
             // it governs.
@@ -637,7 +637,7 @@ namespace Selection.air_to_water
             // coefficients are not calculated.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == Mode.Basic) return; // does not calculate the coefficients
+            if (CalculationMode == Calculator.SelectionCalculationMode.Basic) return; // does not calculate the coefficients
 
             Tuple<string, string> search_keys_cool = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> search_keys_heat = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
@@ -717,7 +717,7 @@ namespace Selection.air_to_water
                 search_keys.Item2,
                 unitType,
                 0,
-                outletWater: airTemperature
+                airTemperature
             );
         }
 

@@ -594,7 +594,7 @@ namespace Selection.air_to_water
 			// chosen.
 			ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-			if (CalculationMode == partLoad.OperatingMode.None)
+			if (CalculationMode == SelectionCalculationMode.None)
 			{
 				return;
 			}

@@ -477,7 +477,7 @@ namespace Selection.air_to_water
 
 			// With no rating period selected, the energy and part-load figures below are skipped.
 			// Only the full-load results are produced.
-			if (CalculationMode == eAhriPeriodRange.NONE)
+			if (CalculationMode == SelectionCalculationMode.NONE)
 				return; // no calcoli energetici
 
 			var polyKeysForCooling = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

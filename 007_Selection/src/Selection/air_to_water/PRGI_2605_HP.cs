@@ -356,31 +356,31 @@ namespace Selection.air_to_water
             }
             // The fans section is always included, because hasFanSpeedControl returns true.
             var hasFans = DCPXon || hasFanSpeedControl();
-            return GetTechnicalDocument(language: language,
-                                        uConfig: unitConfig,
-                                        switchKey: "model",
-                                        hasFans: hasFans,
-                                        DCXPau: DCPXon,
-                                        SEPAR: false,
-                                        cool_capacity: ke.Results.Cooling.Capacity,
-                                        cool_temp_amb: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                        cool_temp_in: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                                        cool_temp_out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                                        heat_capacity: ke.Results.Heating.Capacity,
-                                        heat_temp_db: ke.Results.Heating.AirExchanger.DryTemperature,
-                                        heat_temp_wb: ke.Results.Heating.AirExchanger.WetTemperature,
-                                        heat_temp_in: ke.Results.Heating.WaterExchanger.InletTemperature,
-                                        heat_temp_out: ke.Results.Heating.WaterExchanger.OutletTemperature,
-                                        circuit_nr: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                        compressor_nr: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                        fan_nr: ke.GeneralData.Cooling.AirExchanger.Number,
-                                        plA: ke.GeneralData.WaterExchanger.Connections(),
-                                        sPlumbing: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                                        pNum: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                                        exp_nr: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                                        exp_cap: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                                        tank_nr: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                                        tank_cap: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+            return GetTechnicalDocument(language,
+                                        unitConfig,
+                                        "model",
+                                        hasFans,
+                                        DCPXon,
+                                        false,
+                                        ke.Results.Cooling.Capacity,
+                                        ke.Results.Cooling.AirExchanger.DryTemperature,
+                                        ke.Results.Cooling.WaterExchanger.InletTemperature,
+                                        ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                                        ke.Results.Heating.Capacity,
+                                        ke.Results.Heating.AirExchanger.DryTemperature,
+                                        ke.Results.Heating.AirExchanger.WetTemperature,
+                                        ke.Results.Heating.WaterExchanger.InletTemperature,
+                                        ke.Results.Heating.WaterExchanger.OutletTemperature,
+                                        ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                        ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                        ke.GeneralData.Cooling.AirExchanger.Number,
+                                        ke.GeneralData.WaterExchanger.Connections(),
+                                        unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                                        ke.Results.Cooling.Pumps.Count + standby_pumps,
+                                        ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                                        ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                                        ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                                        ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
                                         mSystem_converter);
         }
 
@@ -524,7 +524,7 @@ namespace Selection.air_to_water
 
             // Simple mode stops after the full-load run and skips the energy, part-load and IPLV
             // analysis.
-            if (CalculationMode == eSelectionType.Simple)
+            if (CalculationMode == SelectionCalculationMode.Simple)
             {
                 return;
             }

@@ -566,7 +566,7 @@ namespace Selection.air_to_water
 
             // Standard mode stops here. Part-load, energy analysis and IPLV are produced only in
             // other modes.
-            if (CalculationMode == ChillerSelector.eCalculationMode.Standard)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.Standard)
             {
                 return;
             }

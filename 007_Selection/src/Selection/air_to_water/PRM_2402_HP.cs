@@ -162,14 +162,14 @@ namespace Selection.air_to_water
                         // are kept, and the main entry is swapped for an extra when it fails that
                         // test.
                         ke.EnergyData.Extras.RemoveAll(m => !m.PlantVariableFlow && m.MODENE != "_A");
-                        if (!ke.EnergyData.PlantVariableFlow && ke.EnergyData.MODENE != "_A") ke.EnergyData.MoveFromExtra();
+                        if (!ke.EnergyData.PlantVariableFlow && ke.EnergyData.MODENE != "_A") ke.EnergyData.MoveFromExtra(0);
                     }
                     else
                     {
                         // Every other plumbing option drops variable-flow extras and swaps the
                         // main entry out when it is variable-flow.
                         ke.EnergyData.Extras.RemoveAll(m => m.PlantVariableFlow);
-                        if (ke.EnergyData.PlantVariableFlow) ke.EnergyData.MoveFromExtra();
+                        if (ke.EnergyData.PlantVariableFlow) ke.EnergyData.MoveFromExtra(0);
                     }
                 }
             }
@@ -477,7 +477,7 @@ namespace Selection.air_to_water
                 ke.Messages.AddRange(ac.Messages);
                 // In nominal-only mode the part-load runs and the IPLV are skipped, so earlier
                 // part-load data stays as it was.
-                if (this.CalculationMode == eCalculationModes.OnlyNominal) return;
+                if (this.CalculationMode == SelectionCalculationMode.OnlyNominal) return;
                 var cool_rules = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
                 var heat_rules = PolynomialSearchKeys(partLoad.OperatingMode.Heating, this.unitConfig.CommercialCode);
                 if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), cool_rules.Item1, cool_rules.Item2, partLoad.OperatingMode.Cooling))

@@ -134,7 +134,7 @@ namespace Selection.air_to_water
 
                 // Without stored unit data nothing can be rated; the message is not clearable so
                 // it survives later clears.
-                if (!ke.LoadOldValues(unitCode, unitVersion))
+                if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;

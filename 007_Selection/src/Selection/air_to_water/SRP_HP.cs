@@ -120,7 +120,7 @@ namespace Selection.air_to_water
                     nominalVolt = 400;
                 }
 
-                if (!ke.LoadOldValues(unitCode, unitVersion))
+                if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;

@@ -494,7 +494,7 @@ namespace Selection.air_to_water
 
             // With no calculation mode set, only the single-point result is produced; keys, part
             // load and IPLV are left untouched.
-            if (this.CalculationMode == Aldenex.ChillerSelector.partLoad.OperatingMode.NoneMode)
+            if (this.CalculationMode == SelectionCalculationMode.NoneMode)
             {
                 return;
             }

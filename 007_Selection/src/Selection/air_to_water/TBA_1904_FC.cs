@@ -309,13 +309,13 @@ namespace Selection.air_to_water
 				return null;
 
 			return Generic.GetTechnicalDocument(language, unitConfig, "model", false, false, false,
-				capRef: ke.Results.Cooling.Capacity, airRef: ke.Results.Cooling.AirExchanger.DryTemperature, waterInRef: ke.Results.Cooling.WaterExchanger.InletTemperature, waterOutRef: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-				fcCapRef: ke.Results.FreeCooling.Capacity, fcAirRef: ke.Results.FreeCooling.AirExchanger.DryTemperature, fcWaterRef: ke.Results.FreeCooling.WaterExchanger.InletTemperature,
-				circuits: ke.GeneralData.CoolingCircuit.CircuitNumber, compressors: ke.GeneralData.CoolingCircuit.CompressorNumber, fans: ke.GeneralData.Cooling.AirExchanger.Number,
-				connections: ke.GeneralData.WaterExchanger.Connections(),
-				plumbingKey: unitConfig.IsValue("plumbing", "00") ? null : "plumbing", pump: ke.Results.Cooling.Pumps.Count + standby_pumps,
-				expansionsNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, expansionsVolume: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-				bufferTankNumber: ke.GeneralData.WaterExchanger.HydroKit.TankNumber, bufferTankVolume: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity, converter: mSystem_converter);
+				ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature,
+				ke.Results.FreeCooling.Capacity, ke.Results.FreeCooling.AirExchanger.DryTemperature, ke.Results.FreeCooling.WaterExchanger.InletTemperature,
+				ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number,
+				ke.GeneralData.WaterExchanger.Connections(),
+				unitConfig.IsValue("plumbing", "00") ? null : "plumbing", ke.Results.Cooling.Pumps.Count + standby_pumps,
+				ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+				ke.GeneralData.WaterExchanger.HydroKit.TankNumber, ke.GeneralData.WaterExchanger.HydroKit.TankCapacity, mSystem_converter);
 		}
 
 		public override List<baseElement> GetNotes(bool warningOnly, string language = null)
@@ -463,7 +463,7 @@ namespace Selection.air_to_water
 
 			// In Results mode the run stops after the base calculation, skipping the slower energy
 			// analysis.
-			if (CalculationMode == eCalcWhat.Results)
+			if (CalculationMode == SelectionCalculationMode.Results)
 				return;
 
 			#endregion

@@ -95,7 +95,7 @@ namespace Selection.air_to_water
 
             // Part-load data is worked out only outside standard mode, and only when the full-load
             // run succeeded and produced part-load steps.
-            if (CalculationMode == Generic.eSelectionMode.Standard) return;
+            if (CalculationMode == SelectionCalculationMode.Standard) return;
             Tuple<string, string> search_key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             if (ke.Results.Cooling.PartLoadData.Count > 0 && ke.Results.Cooling.Status)

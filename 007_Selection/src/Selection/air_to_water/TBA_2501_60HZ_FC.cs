@@ -502,7 +502,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
             // Nominal mode stops after the main run and IPLV; part load and the energy analysis
             // are done only in full selections.
-            if (CalculationMode == eSelectionMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }

@@ -472,7 +472,7 @@ namespace Selection.air_to_water
             }
 
             // For selection-only runs, part-load and IPLV figures are not computed.
-            if (CalculationMode == Generic.eCalcMode.OnlySelectionData) return;
+            if (CalculationMode == SelectionCalculationMode.OnlySelectionData) return;
 
             var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, partLoad.OperatingMode.Cooling))

@@ -482,7 +482,7 @@ namespace Selection.air_to_water
 
             // Simplified mode stops after the main run, so no part-load data, energy analysis or
             // IPLV is produced.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Simplified)
+            if (CalculationMode == Calculator.SelectionCalculationMode.Simplified)
             {
                 return;
             }

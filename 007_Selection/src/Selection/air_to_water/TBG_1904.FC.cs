@@ -460,7 +460,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calculator.Messages);
 
             // In nominal-only mode, the IPLV and the part-load and energy analyses are skipped.
-            if (CalculationMode == eCalcMode.OnlyNominal)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.OnlyNominal)
                 return;
 
             var polyKeys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

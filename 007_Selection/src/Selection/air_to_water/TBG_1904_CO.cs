@@ -111,16 +111,16 @@ namespace Selection.air_to_water
                 nominalVolt = 400;
 
                 if (!ke.LoadValues(
-                            hot_DB_version: unitConfig.GetKey("version"),
-                            hot_POL_version: unitConfig.GetKey("version"),
-                            hot_PUMP_version: BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                            hot_FAN_version: unitConfig.IsValue("heat_recovery", "°") ? "" : BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
-                            hot_RECOVERY: unitConfig.GetKey("heat_recovery"),
-                            hot_COMPRESSOR_version: unitConfig.GetKey("version"),
-                            hot_EXCHANGER_version: unitConfig.GetKey("version"),
-                            hot_CONTROLLER_version: unitConfig.GetKey("version"),
-                            hot_DIMENSION_version: BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                            hot_MANTAINANCE_version: unitConfig.GetKey("version")))
+                            unitConfig.GetKey("version"),
+                            unitConfig.GetKey("version"),
+                            BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                            unitConfig.IsValue("heat_recovery", "°") ? "" : BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
+                            unitConfig.GetKey("heat_recovery"),
+                            unitConfig.GetKey("version"),
+                            unitConfig.GetKey("version"),
+                            unitConfig.GetKey("version"),
+                            BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                            unitConfig.GetKey("version")))
                 {
                     return false;
                 }
@@ -296,27 +296,27 @@ namespace Selection.air_to_water
                 return null;
 
             return GetTechnicalDocument(
-                        language: language,
-                        unitConfig: unitConfig,
-                        modelKey: "model",
-                        isInverter: false,
-                        hasFreeCooling: false,
-                        omitThermalRecovery: false,
-                        capacity: ke.Results.Cooling.Capacity,
-                        dryBulb: ke.Results.Cooling.AirExchanger.DryTemperature,
-                        water_in: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                        water_out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                        circuitNumber: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                        compressorNumber: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                        fanNumber: ke.GeneralData.Cooling.AirExchanger.Number,
-                        waterConnections: ke.GeneralData.WaterExchanger.Connections(),
-                        plumbingKey: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                        pumpNumber: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                        tankNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                        tankCapacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                        storageTankNumber: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                        storageTankCapacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                        mSystem_converter: mSystem_converter);
+                        language,
+                        unitConfig,
+                        "model",
+                        false,
+                        false,
+                        false,
+                        ke.Results.Cooling.Capacity,
+                        ke.Results.Cooling.AirExchanger.DryTemperature,
+                        ke.Results.Cooling.WaterExchanger.InletTemperature,
+                        ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                        ke.GeneralData.CoolingCircuit.CircuitNumber,
+                        ke.GeneralData.CoolingCircuit.CompressorNumber,
+                        ke.GeneralData.Cooling.AirExchanger.Number,
+                        ke.GeneralData.WaterExchanger.Connections(),
+                        unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                        ke.Results.Cooling.Pumps.Count + standby_pumps,
+                        ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                        ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                        ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                        ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                        mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
@@ -447,7 +447,7 @@ namespace Selection.air_to_water
 
             // Selection-only mode stops after the full-load run, leaving part-load data and IPLV
             // as they were.
-            if (CalculationMode == eCalcKind.SelectionOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionOnly)
             { return; }
 
             Tuple<string, string> KEYS = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -569,7 +569,7 @@ namespace Selection.air_to_water
             this.ke.Messages.AddRange(ac.Messages);
 
             // In plain calculation mode the part-load analysis and IPLV are skipped.
-            if (this.CalculationMode == Generic.eCalcMode.Calculation)
+            if (this.CalculationMode == SelectionCalculationMode.Calculation)
             {
                 return;
             }
@@ -695,7 +695,7 @@ namespace Selection.air_to_water
             // Check for pressure mismatch
             if (!this.ke.Results.hasPumps())
             {
-                this.ke.Messages.Add(new CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
+                this.ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
             }
         }
 

@@ -497,7 +497,7 @@ namespace Selection.air_to_water
             //
             ke.Messages.AddRange(UI.Messages);
             //
-            if (CalculationMode == eCalcMode.TopDown) { return; }   //it goes further only when not in TopDown mode
+            if (CalculationMode == SelectionCalculationMode.TopDown) { return; }   //it goes further only when not in TopDown mode
 
             var partlKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             // Part-load analysis runs only for a valid cooling result and when the part-load data

@@ -124,7 +124,7 @@ namespace Selection.air_to_water
                     nominalVolt = 380;
                 }
                 // file unit
-                if (!ke.LoadValues(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("power_supply") }.BuildDbVersion(), new[] { unitConfig.GetKey("version"), unitConfig.GetKey("fan_group") }.BuildDbVersion(), unitConfig.GetKey("version"), "", "", unitConfig.GetKey("version"), new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("power_supply") }.BuildDbVersion(), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version")))
+                if (!ke.LoadValues(BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), unitConfig.GetKey("version"), "", "", unitConfig.GetKey("version"), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version")))
                 {
                     return false;
                 }

@@ -386,7 +386,7 @@ namespace Selection.air_to_water
 
 
             // eseguo il bny solo nel caso di selezione
-            if (CalculationMode == eCalculationMode.PerformanceCalculator) return;
+            if (CalculationMode == SelectionCalculationMode.PerformanceCalculator) return;
 
             // ----------- inizio parti calcolate solo lato selexc, non viene calcolato da perfcalc !!!! -------- 
 

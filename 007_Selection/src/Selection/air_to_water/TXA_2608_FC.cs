@@ -407,7 +407,7 @@ namespace Selection.air_to_water
 
             // When no calculation mode is requested, the energy, part-load and IPLV steps are
             // skipped.
-            if (CalculationMode == g.eCalcWhere.None) return;
+            if (CalculationMode == SelectionCalculationMode.None) return;
 
             // ENERGY CLASS ANALYSIS
             if (ke.Results.Cooling.Status && ke.Results.Cooling.Capacity_Asked == 0 && pl.CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, pl.OperatingMode.Cooling))

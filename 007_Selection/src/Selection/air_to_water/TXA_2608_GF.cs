@@ -513,7 +513,7 @@ namespace Selection.air_to_water
 
             // With the default calculation mode only the basic rating is produced, and part load,
             // energy analysis and IPLV are skipped.
-            if (this.CalculationMode == default(AWcalcMode))
+            if (this.CalculationMode == default(SelectionCalculationMode))
             {
                 return;
             }

@@ -377,7 +377,7 @@ namespace Selection.air_to_water
             // even in normal mode.
             ch100.Calculate_TargetCapacity(this.selType, ke, keys.Item1, keys.Item2, 1);
 
-            if (CalculationMode == eCalculationMode.Normal) return;
+            if (CalculationMode == SelectionCalculationMode.Normal) return;
 
             // Energy analysis runs only on a successful run with no asked capacity and only when
             // part-load data exists for this size, model and version.
@@ -386,8 +386,8 @@ namespace Selection.air_to_water
                 switch (CalculationMode)
                 {
                     // Every mode currently takes the same analysis path.
-                    case eCalculationMode.ESEER:
-                    case eCalculationMode.CJARM:
+                    case SelectionCalculationMode.ESEER:
+                    case SelectionCalculationMode.CJARM:
                     default:
                         ch100.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode,
                             keys.Item1,

@@ -251,27 +251,27 @@ namespace Selection.air_to_water
         {
             if (ke == null || unitConfig == null) { return null; }
 
-            return Generic.GetTechnicalDocument(language: language,
-                                            unitEngine: unitConfig,
-                                            modelKey: "model",
-                                            coolingCAP: ke.Results.Cooling.Capacity,
-                                            coolingDBT: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                            coolingEWT: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                                            coolingLWT: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                                            freeCoolingCAP: ke.Results.FreeCooling.Capacity,
-                                            freeCoolingDBT: ke.Results.FreeCooling.AirExchanger.DryTemperature,
-                                            freeCoolingEWT: ke.Results.FreeCooling.WaterExchanger.InletTemperature,
-                                            cooling_circuit_count: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                            cooling_compressor_count: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                            coolingExchangerCount: ke.GeneralData.Cooling.AirExchanger.Number,
-                                            waterExchangerCount: ke.GeneralData.WaterExchanger.Connections(),
-                                            plumbingKey: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                                            pump_count: ke.Results.Cooling.Pumps.Count + standby_pumps,
-                                            hydraulicCO: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                                            hydraulicCOcap: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                                            hydraulicVO: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                                            hydraulicVOcap: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                                            unitsConverter: mSystem_converter);
+            return Generic.GetTechnicalDocument(language,
+                                            unitConfig,
+                                            "model",
+                                            ke.Results.Cooling.Capacity,
+                                            ke.Results.Cooling.AirExchanger.DryTemperature,
+                                            ke.Results.Cooling.WaterExchanger.InletTemperature,
+                                            ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                                            ke.Results.FreeCooling.Capacity,
+                                            ke.Results.FreeCooling.AirExchanger.DryTemperature,
+                                            ke.Results.FreeCooling.WaterExchanger.InletTemperature,
+                                            ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                            ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                            ke.GeneralData.Cooling.AirExchanger.Number,
+                                            ke.GeneralData.WaterExchanger.Connections(),
+                                            unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                                            ke.Results.Cooling.Pumps.Count + standby_pumps,
+                                            ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                                            ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                                            ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                                            ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                                            mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
@@ -391,7 +391,7 @@ namespace Selection.air_to_water
 
             // With calculation mode None, the part-load, energy and IPLV steps are skipped, so the
             // IPLV keeps whatever value it already had.
-            if (CalculationMode == CalculationModes.None) { return; }
+            if (CalculationMode == SelectionCalculationMode.None) { return; }
             #region PartLoadCalcs
             // The energy analyses only run for a plain selection with no asked capacity and a
             // valid full-load status; for cooling, part-load data must also exist for these keys.
@@ -402,7 +402,7 @@ namespace Selection.air_to_water
 
             if (ke.Results.FreeCooling.Status && ke.Results.Cooling.Capacity_Asked == 0)
             {
-                aw.Calculate_FreeCooling_EnergyAnalysis(ref ke, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_WATER_DT, freeCooingProp: freeCooling, coolingProp: cooling, Volt: nominalVolt, actualVolt: unitVolt);
+                aw.Calculate_FreeCooling_EnergyAnalysis(ref ke, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_WATER_DT, 1, freeCooling, cooling, nominalVolt, unitVolt);
             }
 
             if (ke.Results.Cooling.PartLoadData.Count > 0 && ke.Results.Cooling.Status)

@@ -333,7 +333,7 @@ namespace Selection.air_to_water
                                                  ke.Results.HeightASL);
             }
             // CalculationOnly stops here, so no energy analysis, part-load or IPLV is produced.
-            if (CalculationMode == Generic.eCalcMethod.CalculationOnly) { return; }
+            if (CalculationMode == SelectionCalculationMode.CalculationOnly) { return; }
 
             // Energy analyses run only for free selections with no asked capacity, and only when
             // the calculation succeeded. The cooling analysis also needs part-load data for this
