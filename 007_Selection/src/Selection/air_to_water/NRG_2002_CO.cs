@@ -529,7 +529,7 @@ namespace Selection.air_to_water
             if (CalculationMode == SelectionCalculationMode.FirstOnly) { return; }
 
             var keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
-            if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), keys.Item1, keys.Item2, OperatingMode.Cooling))
+            if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), keys.Item1, keys.Item2, OperatingMode.Cooling))
             {
                 chiller.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode, keys.Item1, keys.Item2, COOLING_WATER_DT, 1, double.NaN);
             }
