@@ -31,6 +31,7 @@ public class DataTests
         Assert.Equal("NRGI - inverter air-cooled chiller", Generic.GetUnitFullName("NRGI_2002_CO"));
         Assert.True(Generic.CheckCertification("NRGI_2002_CO", "EUROVENT"));
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
+        Assert.Equal(new[] { "air_chiller" }, Generic.GetCatalogData("SELECTION_FAMILY_LIST", "air").Rows.Cast<System.Data.DataRow>().Select(r => r["SubType"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
         Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));
@@ -83,6 +84,35 @@ public class DataTests
         Assert.Equal(0.52, Generic.LoadPolynomial("NGW_2410_HP", "0150", "S", "", Generic.ePolyType.HeatingAbsorbed, 0, 10)[0]);
         Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 60));
         Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.HeatingCapacity, 0, 35));
+    }
+
+    [Fact]
+    public void EnvelopesOfAMode()
+    {
+        var envelopes = Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Cooling);
+        Assert.Equal(new[] { "std", "dcp" }, envelopes.Select(e => e.Tag));
+        Assert.Equal(6, envelopes[0].Points.Count);
+        Assert.True(envelopes[0].Contains(new System.Drawing.PointF(35, 7)));
+        Assert.False(envelopes[0].Contains(new System.Drawing.PointF(35, -5)));
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.LowTemperature, envelopes[1].Type);
+        Assert.Empty(Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Heating));
+        // shown for heating, the standard envelope takes the heating colour
+        var heating = Generic.LoadEnvelopes("NGW_2410_HP", "0150", "", Generic.eCalcWhere.Cooling, Generic.eCalcWhere.Heating)[0];
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.GetSystemColor(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeColor.Heating), heating.FillColor);
+    }
+
+    [Fact]
+    public void PumpsOfAPlumbing()
+    {
+        var pumps = Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P2", 400);
+        Assert.Equal(2, pumps.Count);
+        Assert.All(pumps, p => Assert.Equal(("P80L", 2200, 400, Generic.eCalcMessages.None), (p.SimplifiedName, p.NominalPower, p.UnitVoltage, p.ErrorType)));
+        Assert.Single(Generic.LoadPumpList("NGW_2410_HP", "0150", "S", null, "U1", 400));
+        Assert.Equal("C32", Generic.LoadPumpList("NGW_2410_HP", "0200", "S", null, "U1", 400)[0].SimplifiedName);
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "00", 400));
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P1", 230));
+        Assert.True(Generic.HasPumps("NGW_2410_HP"));
+        Assert.False(Generic.HasPumps("XYZ_0000_CO"));
     }
 
     [Fact]

@@ -1,15 +1,16 @@
-using Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using Aldenex.ChillerSelector.partLoad;
-using Aldenex.ChillerSelector.PolyReader;
+using Aldenex.ChillerSelector;
+using static Aldenex.ChillerSelector.AirToWater;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.partLoad;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 
 namespace Selection.air_to_water
 {
@@ -128,9 +129,9 @@ namespace Selection.air_to_water
 
                 // All three fiscal codes take the plumbing option, so the loaded data depend only
                 // on the size and the plumbing choice.
-                if (!ke.LoadValues(fiscalCode3: unitConfig.GetKey("plumbing"),
-                                   fiscalCode7: unitConfig.GetKey("plumbing"),
-                                   fiscalCode9: unitConfig.GetKey("plumbing")))
+                if (!ke.LoadValues(string.Empty, string.Empty, unitConfig.GetKey("plumbing"), string.Empty, string.Empty, string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty,
+                                   unitConfig.GetKey("plumbing"), string.Empty))
                 {
                     return false;
                 }
@@ -383,7 +384,7 @@ namespace Selection.air_to_water
             // The efficiency ratio is read from the first element of the generic diagram. The
             // AHRI365 mode stops after this point and skips the part-load tables.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
-            if (this.CalculationMode == eCalculationMode.AHRI365) return;
+            if (this.CalculationMode == SelectionCalculationMode.AHRI365) return;
             var polyData4Partload = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
             var coolingPolynomialSearch = polyData4Partload.Item1;
             if (ke.Results.Cooling.PartLoadData.Count > 0)

@@ -2,12 +2,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using FormattedText = PageDocument.Document.FormattedText;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -173,7 +174,7 @@ namespace Selection.air_to_water
             // 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0) { Crange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))); }
             if (referenceDS.Results.Heating.Capacity_Asked > 0) { Hrange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))); }
-            FilteredUnits = Generic.FindUnitRange(unitCode, cool_tmax: Crange, heat_tmax: Hrange);
+            FilteredUnits = Generic.FindUnitRange(unitCode, null, Crange, Hrange);
             if (FilteredUnits == null || FilteredUnits.Rows.Count == 0) { return units; }
 
             List<string> unitOptions = unitConfig.GetChosenOptions();
@@ -292,7 +293,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
             // Speed mode stops after the full-load run. Part-load data and IPLV keep their
             // previous values.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Speed) { return; }
+            if (CalculationMode == SelectionCalculationMode.Speed) { return; }
             Tuple<string, string> cool_key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> heat_key = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0 && ke.Results.Cooling.Status)
@@ -343,7 +344,7 @@ namespace Selection.air_to_water
             // Plumbing "°" means no pumps: the pump lists are left as they are and no mismatch
             // message is raised.
             if (unitConfig.IsValue("plumbing", "°")) { return; }
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), voltage: unitVolt);
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets a deep copy, so calculating one mode does not alter the other's pumps.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
             foreach (pumpData item in ke.Results.Cooling.Pumps)

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using Aldenex.Dynamic;
 using zentaVio;
 using PageDocument;
-using static zentaVio.FormApplication;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -379,7 +378,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             // Fast mode skips the part-load iterations.
-            if (CalculationMode == eCalculationMode.Fast)
+            if (CalculationMode == SelectionCalculationMode.Fast)
             { return; } //no needed to follow for iteration
 
             var cool_poly = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -1,8 +1,8 @@
 using Aldenex;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -137,7 +137,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("soft_start")),
                                    unitConfig.GetKey("version"),
-                                   Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"))))
+                                   Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
                     return false;
                 #endregion
 

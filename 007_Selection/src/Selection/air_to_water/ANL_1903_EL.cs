@@ -3,17 +3,17 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using zentaVio;
-using Definitions;
 using PageDocument;
 using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 
 namespace Selection.air_to_water
 {
     using static Aldenex.ChillerSelector.Calculator.UnitInfos;
     using static Aldenex.ChillerSelector.AirToWater;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     /// <summary>
     /// L'unità in oggetto è una unità PARTIALLY e si avvicina più alle accoppiabili. Va gestita a parte rispetto alle standard e glicolate da molti punti di vista.
@@ -151,7 +151,7 @@ namespace Selection.air_to_water
 
 
                 if (!ke.LoadValues(this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
-                    this.unitConfig.GetKey("power_supply")))
+                    this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty))
                     return false;
 
 
@@ -264,20 +264,20 @@ namespace Selection.air_to_water
 
             // Electrical data and spring mounts are shown only while DCPX is active. The air
             // temperature column takes the evaporating temperature.
-            return Generic.GetTechnicalDocument(language: language,
-                                  newConfig: this.unitConfig,
-                                  modelFlag: "model",
-                                  showElectricalData: this.DCPXon,
-                                  showSpringMount: this.DCPXon,
-                                  showPressureDrop: false,
-                                  coolingCapacity: ke.Results.Cooling.Capacity,
-                                  airETemperature: ke.Results.Cooling.AirExchanger.EvaporatingTemperature,
-                                  waterInTemperature: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                  circuits: this.ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                  compressors: this.ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                  fans: this.ke.GeneralData.Cooling.AirExchanger.Number,
-                                  connections: this.ke.GeneralData.WaterExchanger.Connections(),
-                                  converter: this.mSystem_converter);
+            return Generic.GetTechnicalDocument(language,
+                                  this.unitConfig,
+                                  "model",
+                                  this.DCPXon,
+                                  this.DCPXon,
+                                  false,
+                                  ke.Results.Cooling.Capacity,
+                                  ke.Results.Cooling.AirExchanger.EvaporatingTemperature,
+                                  ke.Results.Cooling.AirExchanger.DryTemperature,
+                                  this.ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                  this.ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                  this.ke.GeneralData.Cooling.AirExchanger.Number,
+                                  this.ke.GeneralData.WaterExchanger.Connections(),
+                                  this.mSystem_converter);
         }
 
         public override List<Document.baseElement> GetNotes(bool warningOnly, string language = null)

@@ -1,8 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using Newtonsoft.Json;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -424,7 +424,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             //IF THIS IS A RAW DATA SELECTION I SKIP PART LOAD CALCULATIONS
-            if (CalculationMode == eModes.SelectionDataOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionDataOnly)
                 return;
 
             Tuple<string, string> polyC = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -1,7 +1,7 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -735,7 +735,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
             // IPLV is always stored; the part-load steps below run only when part load is
             // considered.
-            if (CalculationMode == PartLoadConsideration.None) return;
+            if (CalculationMode == SelectionCalculationMode.None) return;
 
             var key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

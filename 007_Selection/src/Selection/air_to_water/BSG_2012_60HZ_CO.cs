@@ -1,17 +1,18 @@
 namespace Selection.air_to_water
 {
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
-    using Aldenex.ChillerSelector.Calculator.UnitInfos;
+    using static Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator.UnitInfos;
     using Aldenex.Configurator;
     using zentaVio;
-    using PageDocument.Document;
+    using static PageDocument.Document;
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
     using System.Windows.Forms;
     using static zentaVio.FloatingDot;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
     internal class BSG_2012_60HZ_CO : _Base
     {
@@ -332,7 +333,7 @@ namespace Selection.air_to_water
                           , (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
                       );
 
-            choosen = Generic.FindUnitRange(this.unitCode, version: versions.ToArray(), capacity_range: capacity);
+            choosen = Generic.FindUnitRange(this.unitCode, versions.ToArray(), capacity);
 
             if (choosen == null || choosen.Rows.Count == 0)
                 return retval;
@@ -411,16 +412,16 @@ namespace Selection.air_to_water
                                     && (!this.unitConfig.IsValue("fan_group", "J")
                                         && !unitConfig.IsValue("version", "L") && !unitConfig.IsValue("version", "E") && !unitConfig.IsValue("version", "N"));
 
-            return Generic.GetTechnicalDocument(language, this.unitConfig, productKey: "model", fan2600rpm: hasFantAccessory, dcpx: hasDCPXAccessory, xp10: this.hasOptionalXP10
-                , Capacity: this.ke.Results.Cooling.Capacity
-                , DryBulb: this.ke.Results.Cooling.AirExchanger.DryTemperature
-                , WaterIN: this.ke.Results.Cooling.WaterExchanger.InletTemperature
-                , WaterOUT: this.ke.Results.Cooling.WaterExchanger.OutletTemperature
-                , circuit_num: this.ke.GeneralData.CoolingCircuit.CircuitNumber, comp_num: this.ke.GeneralData.CoolingCircuit.CompressorNumber, fan_num: this.ke.GeneralData.Cooling.AirExchanger.Number
-                , connections: this.ke.GeneralData.WaterExchanger.Connections(), plumbing: this.unitConfig.IsValue("plumbing", "00") ? null : "plumbing", circ_num: this.ke.Results.Cooling.Pumps.Count
-                , expTankNum: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, expTankCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity
-                , tankNum: this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber, tankCapacity: this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity
-                , sys_converter: mSystem_converter
+            return Generic.GetTechnicalDocument(language, this.unitConfig, "model", hasFantAccessory, hasDCPXAccessory, this.hasOptionalXP10
+                , this.ke.Results.Cooling.Capacity
+                , this.ke.Results.Cooling.AirExchanger.DryTemperature
+                , this.ke.Results.Cooling.WaterExchanger.InletTemperature
+                , this.ke.Results.Cooling.WaterExchanger.OutletTemperature
+                , this.ke.GeneralData.CoolingCircuit.CircuitNumber, this.ke.GeneralData.CoolingCircuit.CompressorNumber, this.ke.GeneralData.Cooling.AirExchanger.Number
+                , this.ke.GeneralData.WaterExchanger.Connections(), this.unitConfig.IsValue("plumbing", "00") ? null : "plumbing", this.ke.Results.Cooling.Pumps.Count
+                , this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber, this.ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity
+                , this.ke.GeneralData.WaterExchanger.HydroKit.TankNumber, this.ke.GeneralData.WaterExchanger.HydroKit.TankCapacity
+                , mSystem_converter
             );
         }
 
@@ -666,7 +667,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(eng.Messages);
 
             // In NoCalc mode the IPLV and the part-load figures are not updated.
-            if (this.CalculationMode == eSCT.NoCalc)
+            if (this.CalculationMode == SelectionCalculationMode.NoCalc)
                 return;
 
             Tuple<string, string> polySearch = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
@@ -724,9 +725,9 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode: this.unitCode, unitSize: this.unitConfig.GetKey("size")
-                , modelKey: polySearch.Item1, versionKey: polySearch.Item2
-                , polyType: unitType, Uresource: 0, T: T, Tin: 0);
+            return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size")
+                , polySearch.Item1, polySearch.Item2
+                , unitType, 0, T, 0);
         }
 
         /// <summary>
@@ -736,7 +737,7 @@ namespace Selection.air_to_water
         {
             if (unitConfig.IsValue("plumbing", "00")) return;
 
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode: this.unitCode, parameter: null, modelKey: this.unitConfig.GetKey("model"), typeKey: null, optionKey: this.unitConfig.GetKey("plumbing"), voltage: this.unitVolt);
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(this.unitCode, null, this.unitConfig.GetKey("model"), null, this.unitConfig.GetKey("plumbing"), this.unitVolt);
 
             // add pump assorbiment to unit's data
             foreach (var pd in ke.Results.Cooling.Pumps)
@@ -800,7 +801,7 @@ namespace Selection.air_to_water
         /// </summary>
         private double[] GetEfficiencyData(string curve_type, string sp_type)
         {
-            return Generic.LoadGenericDiagram(unitCode: this.unitCode, unitSize: this.unitConfig.GetKey("size"), unitVersion: this.unitConfig.GetKey("version"), curveKey: curve_type, spKey: sp_type);
+            return Generic.LoadGenericDiagram(this.unitCode, this.unitConfig.GetKey("size"), this.unitConfig.GetKey("version"), curve_type, sp_type);
         }
         #endregion
         #endregion

@@ -4,12 +4,12 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Aldenex.Certifications;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 // *****************************************************
 //
@@ -614,7 +614,7 @@ namespace Selection.air_to_water
                     keys = new Tuple<string, string>(string.Empty, string.Empty);
                     break;
             }
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, curveIndex: 0, temperature: temperature, order: 0);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, unitType, 0, temperature, 0);
         }
 
         /// <summary>Initializes Pumps' lists</summary>

@@ -5,13 +5,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using DataTable = System.Data.DataTable;
 using Generic_ = zentaVio.Generic;
 using Tuple = System.Tuple;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -167,16 +168,16 @@ namespace Selection.air_to_water
 
                 // serch for main chiller data
                 if (!ke.LoadValues(
-                    unit_model: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                    air_exchanger: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
-                    water_exchanger: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                    recovery_exchanger: unitConfig.IsValue("heat_recovery", "°") ? "" : Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
-                    heat_recovery: unitConfig.GetKey("heat_recovery"),
-                    unit_compressor: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
-                    hydraulic_circuit: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
-                    compressor: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
-                    plumbing: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
-                    cooling_mode: Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                    unitConfig.IsValue("heat_recovery", "°") ? "" : Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
+                    unitConfig.GetKey("heat_recovery"),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
+                    Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
                     return false;
 
                 #region set default data
@@ -405,28 +406,28 @@ namespace Selection.air_to_water
             return Generic_.GetTechnicalDocument(
                 language,
                 unitConfig,
-                internalModelKey: "model",
-                hasEC: hasEC,
-                hasInverter: hasInverter,
-                hasXP10: hasOptionalXP10,
-                coolingCapacity: ke.Results.Cooling.Capacity,
-                coolingAmbientTemperature: ke.Results.Cooling.AirExchanger.DryTemperature,
-                coolingEntering: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                coolingLeaving: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                freecoolingCapacity: ke.Results.FreeCooling.Capacity,
-                freecoolingAmbientTemperature: ke.Results.FreeCooling.AirExchanger.DryTemperature,
-                freecoolingEntering: ke.Results.FreeCooling.WaterExchanger.InletTemperature,
-                circuitNumber: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                CompressorNumber: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                fanNumber: ke.GeneralData.Cooling.AirExchanger.Number,
-                exchangerConnections: ke.GeneralData.WaterExchanger.Connections(),
-                hydronicPackage: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                pumpsCount: ke.Results.Cooling.Pumps.Count,
-                expVesselNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                expVesselCapacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                accumulatorTankVolume: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                accumulatorTankCapacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
-                unitSystem: mSystem_converter);
+                "model",
+                hasEC,
+                hasInverter,
+                hasOptionalXP10,
+                ke.Results.Cooling.Capacity,
+                ke.Results.Cooling.AirExchanger.DryTemperature,
+                ke.Results.Cooling.WaterExchanger.InletTemperature,
+                ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                ke.Results.FreeCooling.Capacity,
+                ke.Results.FreeCooling.AirExchanger.DryTemperature,
+                ke.Results.FreeCooling.WaterExchanger.InletTemperature,
+                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                ke.GeneralData.Cooling.AirExchanger.Number,
+                ke.GeneralData.WaterExchanger.Connections(),
+                unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                ke.Results.Cooling.Pumps.Count,
+                ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
@@ -632,7 +633,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(awUnit.Messages);
 
             // if the calc mode is set to unitcalculation_none then stop unit calculation with the amost consistent data
-            if (CalculationMode == eCalcMode.none)
+            if (CalculationMode == SelectionCalculationMode.none)
                 return;
 
             var keStd = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
@@ -688,11 +689,11 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = Generic_.LoadPumpList(
                 unitCode,
-                material: null,
-                model: unitConfig.GetKey("model"),
-                article: null,
-                plumbing: unitConfig.GetKey("plumbing"),
-                volt: unitVolt);
+                null,
+                unitConfig.GetKey("model"),
+                null,
+                unitConfig.GetKey("plumbing"),
+                unitVolt);
 
             // The free-cooling pumps are copied before the loop; the FLA and LRA are raised by
             // each pump's maximum current only when the base value is already above 0.

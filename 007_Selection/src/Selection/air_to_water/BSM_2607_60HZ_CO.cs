@@ -1,13 +1,14 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -286,7 +287,7 @@ namespace Selection.air_to_water
             // opposite of hasFanSpeedControl.
             bool FS = !unitConfig.IsValue("fan_group", "J");
             bool BP = false;
-            return Generic.GetTechnicalDocument(language, unitConfig, "model", FS, BP, hasOptionalXP10, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature, ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), mSystem_converter: mSystem_converter);
+            return Generic.GetTechnicalDocument(language, unitConfig, "model", FS, BP, hasOptionalXP10, ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature, ke.GeneralData.CoolingCircuit.CircuitNumber, ke.GeneralData.CoolingCircuit.CompressorNumber, ke.GeneralData.Cooling.AirExchanger.Number, ke.GeneralData.WaterExchanger.Connections(), mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
@@ -453,7 +454,7 @@ namespace Selection.air_to_water
 
             // In selection-only mode the part-load calculation is skipped, so PartLoadData keeps
             // whatever the run left in it.
-            if (CalculationMode == eCalculationType.SelectionOnly)
+            if (CalculationMode == SelectionCalculationMode.SelectionOnly)
             {
                 //non proseguo oltre
                 return;

@@ -10,13 +10,13 @@ using System.Collections.Generic;
 using zentaVio;
 using static zentaVio.Generic;
 
-using PageDocument.Document;
+using static PageDocument.Document;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
-using PerformanceCalculator;
 
 namespace Selection.air_to_water
 {
@@ -262,18 +262,18 @@ namespace Selection.air_to_water
 			bool hasDedicatedPump = false;
 
 			return GetTechnicalDocument(language, unitConfig, "model",
-										hasFanSpeedControl: isFixSpeed,
-										hasDedicatedPump: hasDedicatedPump,
-										hasOptionalXP10: hasOptionalXP10,
-										main_capacity: ke.Results.Cooling.Capacity,
-										temp_coil_air: ke.Results.Cooling.AirExchanger.DryTemperature,
-										temp_coil_water_in: ke.Results.Cooling.WaterExchanger.InletTemperature,
-										temp_coil_water_out: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-										circuitNumber: ke.GeneralData.CoolingCircuit.CircuitNumber,
-										compressorNumber: ke.GeneralData.CoolingCircuit.CompressorNumber,
-										coilNumber: ke.GeneralData.Cooling.AirExchanger.Number,
-										water_connections: ke.GeneralData.WaterExchanger.Connections(),
-										system_converter: mSystem_converter);
+										isFixSpeed,
+										hasDedicatedPump,
+										hasOptionalXP10,
+										ke.Results.Cooling.Capacity,
+										ke.Results.Cooling.AirExchanger.DryTemperature,
+										ke.Results.Cooling.WaterExchanger.InletTemperature,
+										ke.Results.Cooling.WaterExchanger.OutletTemperature,
+										ke.GeneralData.CoolingCircuit.CircuitNumber,
+										ke.GeneralData.CoolingCircuit.CompressorNumber,
+										ke.GeneralData.Cooling.AirExchanger.Number,
+										ke.GeneralData.WaterExchanger.Connections(),
+										mSystem_converter);
 		}
 		#endregion
 
@@ -452,7 +452,7 @@ namespace Selection.air_to_water
 
 			#region ##### Part-Load calculation #####
 			// With no part-load mode the method stops after the nominal results and IPLV.
-			if (CalculationMode == Calculation_MODE.None) return;
+			if (CalculationMode == SelectionCalculationMode.None) return;
 
 			Tuple<string, string> searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 			part_load.hasOptionalXP10 = hasOptionalXP10;
@@ -461,14 +461,14 @@ namespace Selection.air_to_water
 				// Update nominal values as a first step (VBlock)
 				ke.Results.Cooling.PartLoadData[0].Capacity = ke.GeneralData.Cooling.Capacity;
 				ke.Results.Cooling.PartLoadData[0].Power = ke.GeneralData.Cooling.Power;
-				part_load.Calculate4AHRI(unitCode: unitCode,
-										 unitSize: unitConfig.GetKey("size"),
-										 model: searchKeys.Item1,
-										 version: searchKeys.Item2,
-										 partLoadData: ke.Results.Cooling.PartLoadData,
-										 flowRate: ke.GeneralData.WaterExchanger.Kcoefficient,
-										 pumpData: ke.Results.Cooling.Pumps.DeepCopy(),
-										 operatingMode: partLoad.OperatingMode.Cooling);
+				part_load.Calculate4AHRI(unitCode,
+										 unitConfig.GetKey("size"),
+										 searchKeys.Item1,
+										 searchKeys.Item2,
+										 ke.Results.Cooling.PartLoadData,
+										 ke.GeneralData.WaterExchanger.Kcoefficient,
+										 ke.Results.Cooling.Pumps.DeepCopy(),
+										 partLoad.OperatingMode.Cooling);
 			}
 
 			// The free-cooling energy analysis runs only when the free-cooling status came out
@@ -515,7 +515,7 @@ namespace Selection.air_to_water
 					break;
 			}
 
-			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, dryTemp: dryTemp);
+			return LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, temperature: dryTemp);
 		}
 
 		private List<Envelope> loadEnvelopes(eCalcWhere operationMode)

@@ -1,7 +1,7 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -395,7 +395,7 @@ namespace Selection.air_to_water
         private void loadPlumbingData()
         {
             // Pumps are loaded once for cooling at the unit voltage.
-            ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, unitVolt: unitVolt);
+            ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, unitVoltage: unitVolt);
 
             // Heating gets a deep copy, so changes to one mode's pumps do not alter the other's.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();

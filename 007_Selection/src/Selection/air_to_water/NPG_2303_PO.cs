@@ -1,7 +1,6 @@
-using Aldenex.Calculator;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.AirToWater;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using static Aldenex.ChillerSelector.partLoad;
 using Aldenex.Configurator;
 using zentaVio;
@@ -9,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 namespace Selection.air_to_water
 {
     class NPG_2303_PO : _Base
@@ -148,7 +148,7 @@ namespace Selection.air_to_water
 							unitConfig.GetKey("version"),
 							unitConfig.IsValue("plumbing", "00") && unitConfig.IsValue("rec_plumbing", "00") ?
 								Generic.BuildDbVersion(unitConfig.GetKey("version"), "00", "00") :
-								Generic.BuildDbVersion(unitConfig.GetKey("version"), "__", "__")))
+								Generic.BuildDbVersion(unitConfig.GetKey("version"), "__", "__"), string.Empty))
                     return false;
 
                 // Thermal dispersion of 0.95 is the share of compressor power subtracted when the
@@ -504,7 +504,7 @@ namespace Selection.air_to_water
 			}
 
             coatCalc = new AirToWater(ui_cooling, ui_freecooling, ui_heating, ui_recovery,
-                nominalVolt: nominalVolt, suppliedVolt: unitVolt, calcRule: ke.CalculationRule);
+                nominalVolt, unitVolt, ke.CalculationRule);
             coatCalc.IsPolyvalent = true;
             coatCalc.IsVBlock = true;
             coatCalc.SkipStatusOnErrors = SkipStatusOnErrors;
@@ -514,7 +514,7 @@ namespace Selection.air_to_water
 
             // With no calculation mode, only the full-load figures are produced. Part-load and
             // IPLV are skipped.
-            if (CalculationMode == partLoad.OperatingMode.None)
+            if (CalculationMode == SelectionCalculationMode.None)
                 return;
 
             //Partialization
@@ -802,7 +802,7 @@ namespace Selection.air_to_water
 			// Aggiungo i dati sugli accessori idraulici
 			if (!unitConfig.IsValue("plumbing", "00"))
 			{
-				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("plumbing"), volt: unitVolt);
+				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("plumbing"), unitVoltage: unitVolt);
 				ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
 				standby_pumps = 0;
@@ -831,7 +831,7 @@ namespace Selection.air_to_water
 
 			if (!unitConfig.IsValue("rec_plumbing", "00"))
 			{
-				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("rec_plumbing"), volt: unitVolt);
+				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("rec_plumbing"), unitVoltage: unitVolt);
 
 				rec_standby_pumps = 0;
 				// For recovery plumbing the standby marker is a code starting with "S".

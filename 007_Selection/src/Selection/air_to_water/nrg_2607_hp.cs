@@ -6,12 +6,14 @@ using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using PageDocument;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {
     class NRG_2607_HP : _Base
     {
+        enum enumCoolInputNames { CoolTBS, CoolTWout, HeatTWout }
         // -------------------------------------------------------------------------------
         // Private fields
 
@@ -559,7 +561,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unit.Messages);
 
             // Stops calculation here if Calc mode is Standard
-            if (CalculationMode == eCalcMode.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
             // POLYNOMIAL SEARCH KEYS
