@@ -179,7 +179,7 @@ namespace Magellano.Tools
         {
             // initialize multilanguage form
             Common.FindControl<TabPage>(this).Text = Title;
-            Generic.GetUnitNames(unit_code, ref unit_shortName, ref unit_fullName);
+            Generic.GetUnitNames(unit_code, out unit_shortName, out unit_fullName);
             current_language = null;
             mSystem = Generic.MeasureSystems.International;
             if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial)

@@ -151,7 +151,7 @@ namespace Magellano.Tools
             Common.FindControl<TabPage>(this).Text = this.Title;
 
             // Names
-            zentaVio.Generic.GetUnitNames(this.unit_code, ref this.unit_shortName, ref this.unit_fullName);
+            zentaVio.Generic.GetUnitNames(this.unit_code, out this.unit_shortName, out this.unit_fullName);
 
             // set current language to application default
             this.current_language = null;

@@ -183,7 +183,7 @@ namespace Magellano.Tools
         private void Setup()
         {
             Common.FindControl<TabPage>(this).Text = Title;
-            zentaVio.Generic.GetUnitNames(unit_code, ref unit_shortName, ref unit_fullName);
+            zentaVio.Generic.GetUnitNames(unit_code, out unit_shortName, out unit_fullName);
 
             Cooling.Preset = BasicAWbox.Presets.Cooling;
             Cooling.HeightASL.Visible = false;
