@@ -501,7 +501,7 @@ namespace Selection.air_to_water
             #region ************** ENERGY ANALYSIS - PART LOAD TABLE
 
             // Energy analysis runs only in complete mode and only after a successful cooling run.
-            if (CalculationMode == SelectionCalculationMode.Complete)
+            if (CalculationMode == SelectionCalculationMode.Full)
             {
                 Tuple<string, string> kCM = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
                 if (ke.Results.Cooling.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), kCM.Item1, kCM.Item2, Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling))
