@@ -309,6 +309,9 @@ namespace Aldenex.ChillerSelector
         /// </summary>
         public class ThermostaticValve
         {
+            /// <summary>Indexes in Slicers of the temperatures where a valve opens and closes.</summary>
+            public enum GearNames { Open, Close }
+
             public string Name;
 
             public double[] Slicers;

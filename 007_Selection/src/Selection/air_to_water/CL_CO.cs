@@ -15,6 +15,10 @@ namespace Selection.air_to_water
     /// </summary>
     internal class CL_CO : _Base
     {
+        // the names of the configuration key, the unit type and the model key this class reads
+        enum CommercialItem { coil }
+        enum UnitTypes { air_chiller }
+        enum nominal { model }
         private string oldComCode = string.Empty;
         private ThermostaticValveCollection tValves = new ThermostaticValveCollection();
 
