@@ -1,8 +1,9 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -587,7 +588,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             // In power-only selection the part-load, energy analysis and IPLV steps are skipped.
-            if (CalculationMode == Generic.eCalculationMode.ONLY_POWERSELECTION)
+            if (CalculationMode == SelectionCalculationMode.ONLY_POWERSELECTION)
             {
                 return;
             }
@@ -744,7 +745,7 @@ namespace Selection.air_to_water
             // error.
             if (!ke.Results.hasPumps())
             {
-                ke.Messages.Add(new CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
+                ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
             }
         }
 

@@ -1,8 +1,9 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -495,7 +496,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(_airToWater.Messages);
 
             // Skipping partial loads leaves PartLoadData and IPLV untouched.
-            if (CalculationMode == Calculator.eCalculationModes.SkipPartialLoads) return;
+            if (CalculationMode == SelectionCalculationMode.SkipPartialLoads) return;
 
             // Partial loads
             Tuple<string, string> _polySearchKeysCool = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -1,5 +1,5 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using PageDocument;
 using System;
@@ -114,7 +114,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
-                                   unitConfig.GetKey("version")))
+                                   unitConfig.GetKey("version"), string.Empty))
                     return false;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -512,7 +512,7 @@ namespace Selection.air_to_water
                 recoveryInfo.Qmax = ke.GeneralData.RecoveryExchanger.MaximumFlow;
             }
 
-            var newRef = new AirToWater(coolingInfo, recoveryinfo: recoveryInfo, nominal_volt: nominalVolt, unit_volt: unitVolt, rule: ke.CalculationRule);
+            var newRef = new AirToWater(coolingInfo, null, null, recoveryInfo, nominalVolt, unitVolt, ke.CalculationRule);
             newRef.SkipStatusOnErrors = SkipStatusOnErrors;
             // Run fills ke; DCPXon and its messages must be read after it.
             newRef.Run(ke);
@@ -522,7 +522,7 @@ namespace Selection.air_to_water
 
             // Fast mode stops after the full-load run, so part-load data and IPLV are left as they
             // were.
-            if (CalculationMode == Generic.eCalculationMode.Fast)
+            if (CalculationMode == SelectionCalculationMode.Fast)
                 return;
 
             // cooling part load conditions
@@ -545,7 +545,7 @@ namespace Selection.air_to_water
                                      fake_wu,
                                      ke.Results.Cooling.Pumps.DeepCopy(),
                                      partLoad.OperatingMode.Cooling,
-                                     Rule: ke.CalculationRule);
+                                     ke.CalculationRule);
 
                 // Data relative to perf limits: we want cooling EER at full load
                 if (ke.Results.Cooling.PartLoadData[0].Load == 100)

@@ -5,12 +5,13 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Newtonsoft.Json;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Selection.air_to_water
 {
@@ -611,7 +612,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             // In full-load mode part-load data is not computed.
-            if (CalculationMode == eCalculationMode.FullLoad) return;
+            if (CalculationMode == SelectionCalculationMode.FullLoad) return;
 
             var partLoadKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0)

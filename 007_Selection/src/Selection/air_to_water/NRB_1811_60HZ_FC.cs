@@ -1,8 +1,9 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -727,7 +728,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
             //analisi energetiche...
-            if (CalculationMode == CalculationModes.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
             // search keys for polynomial!!

@@ -5,17 +5,20 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using static Aldenex.ChillerSelector.AirToWater.UnitInfo;
 using static Aldenex.ChillerSelector.Calculator.Envelope;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static Aldenex.ChillerSelector.partLoad;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static zentaVio.FloatingDot;
 using static zentaVio.Generic;
 using static PageDocument.Document;
+using Units = zentaVio.FloatingDot.Units;
 
 namespace Selection.air_to_water
 {
@@ -820,7 +823,7 @@ namespace Selection.air_to_water
             // IPLV is taken from the generic diagram, index 0, even in full-load mode.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio(0);
 
-            if (CalculationMode == eCalculationMode.FullLoad)
+            if (CalculationMode == SelectionCalculationMode.FullLoad)
             {
                 return;
             }

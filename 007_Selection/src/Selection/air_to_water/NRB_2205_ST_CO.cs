@@ -5,11 +5,11 @@ namespace Selection.air_to_water
 	using System.Data;
 	using System.Linq;
 
-	using Aldenex.Calculator;
 	using Aldenex.Configurator;
 	using Aldenex.ChillerSelector;
-	using Aldenex.ChillerSelector.Calculator;
+	using static Aldenex.ChillerSelector.Calculator;
 	using zentaVio;
+	using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 	using PageDocument;
 
 	class NRB_2205_ST_CO : _Base
@@ -567,7 +567,7 @@ namespace Selection.air_to_water
 			ke.Messages.AddRange(calc.Messages);
 
 			// Classic mode stops here, so part-load data and IPLV are left as they are.
-			if (CalculationMode == Generic.eCalculationMode.Classic) return;
+			if (CalculationMode == SelectionCalculationMode.Classic) return;
 
 			Tuple<string, string> usedKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

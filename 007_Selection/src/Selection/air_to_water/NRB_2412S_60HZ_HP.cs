@@ -1,8 +1,10 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using PageDocument;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -536,7 +538,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(mCalculator.Messages);
 
             // An operating-point calculation stops here with no part-load and no IPLV.
-            if (CalculationMode == Generic.eCalcMode.OperatingPoint) { return; }
+            if (CalculationMode == SelectionCalculationMode.OperatingPoint) { return; }
 
             var coolSearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             var heatSearchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
@@ -633,7 +635,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), codes.Item1, codes.Item2, unitType, fouling, tSaturated, 0);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), codes.Item1, codes.Item2, unitType, (int)fouling, tSaturated, 0);
         }
         private void loadPlumbingData()
         {

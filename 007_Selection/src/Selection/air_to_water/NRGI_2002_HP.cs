@@ -1,11 +1,12 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using PageDocument;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using static Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water
 {
@@ -579,7 +580,7 @@ namespace Selection.air_to_water
 
             // With part load off, only full-load results and messages are produced, and IPLV is
             // not updated.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.PartLoadOff)
+            if (CalculationMode == SelectionCalculationMode.PartLoadOff)
             {
                 return;
             }

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
-using Polimorfo;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using Tuple = System.Tuple;
 
 namespace Selection.air_to_water
@@ -418,7 +418,7 @@ namespace Selection.air_to_water
 
             // This mode stops after the full-load run, so part-load data and IPLV are left as they
             // were.
-            if (CalculationMode == CalculationModes.OnlyCompleteCalculation)
+            if (CalculationMode == SelectionCalculationMode.OnlyCompleteCalculation)
                 return;
 
             var polyMatches = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

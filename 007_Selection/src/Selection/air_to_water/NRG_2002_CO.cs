@@ -7,8 +7,9 @@ namespace Selection.air_to_water
 {
     using static zentaVio.Generic;
     using static Aldenex.ChillerSelector.partLoad;
+    using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
 
     internal class NRG_2002_CO: _Base
@@ -291,7 +292,7 @@ namespace Selection.air_to_water
                                                     (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
-            foundUnits = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capacityRange, null, unitVolt: (int?)null);
+            foundUnits = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capacityRange, null, null);
 
             if (foundUnits == null || foundUnits.Rows.Count == 0) return retVal;
 
@@ -525,10 +526,10 @@ namespace Selection.air_to_water
 
 
             // FirstOnly mode stops after full load, so part-load data and IPLV are not refreshed.
-            if (CalculationMode == CalcMode.FirstOnly) { return; }
+            if (CalculationMode == SelectionCalculationMode.FirstOnly) { return; }
 
             var keys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
-            if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), keys.Item1, keys.Item2, OperatingMode.Cooling))
+            if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), keys.Item1, keys.Item2, OperatingMode.Cooling))
             {
                 chiller.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode, keys.Item1, keys.Item2, COOLING_WATER_DT, 1, double.NaN);
             }

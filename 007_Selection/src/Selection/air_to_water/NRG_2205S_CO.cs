@@ -1,7 +1,7 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -577,7 +577,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calc.Messages);
 
             // A nominal calculation stops here, leaving part-load data and IPLV as they were.
-            if (CalculationMode == eCalculationMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }

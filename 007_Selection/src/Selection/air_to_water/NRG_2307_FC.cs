@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PageDocument.Document;
+using static PageDocument.Document;
 using Aldenex.ChillerSelector;
 using ChillerSelector = Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 
 namespace Selection.air_to_water
@@ -115,7 +116,7 @@ namespace Selection.air_to_water
                 #region Imposta i dati del modello
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before any data is cleared or loaded.
-                if (unitConfig.Message.exitcode == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -199,7 +200,7 @@ namespace Selection.air_to_water
             if (!isEngineLinked)
             {
                 unitConfig.CommercialCode = commercialCode;
-                if (unitConfig.Message.exitcode == ConfigEngine.MessageTypes.ParsingCodeError) { return Tuple.Create(string.Empty, string.Empty); }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return Tuple.Create(string.Empty, string.Empty); }
             }
 
             string model = unitConfig.GetKey("model");
@@ -489,7 +490,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unit.Messages);
 
             // Quick mode skips the energy analysis, the part-load figures and the IPLV.
-            if (this.CalculationMode == eCalculationMode.QuickMode) { return; }
+            if (this.CalculationMode == Calculator.SelectionCalculationMode.QuickMode) { return; }
 
             Tuple<string, string> searchkeys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), searchkeys.Item1, searchkeys.Item2, partLoad.OperatingMode.Cooling))

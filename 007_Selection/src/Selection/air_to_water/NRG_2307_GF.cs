@@ -1,9 +1,9 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
-using PageDocument.Document.Tables;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -613,7 +613,7 @@ namespace Selection.air_to_water
 
             // With no calculation flags, the energy analysis, part-load and IPLV steps are
             // skipped.
-            if(this.CalculationMode == eSelectionCalcFlags.NONE)
+            if(this.CalculationMode == SelectionCalculationMode.NONE)
             {
                 return;
             }

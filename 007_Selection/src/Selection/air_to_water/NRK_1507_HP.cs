@@ -1,6 +1,5 @@
-using Aldenex.Calculator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using Newtonsoft.Json.Linq;
 using PageDocument;
@@ -10,9 +9,8 @@ using System.Data;
 using System.Linq;
 using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using static Aldenex.ChillerSelector.partLoad;
-using static Aldenex.IDP.EnergyAnalysis;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
 using static zentaVio.Generic;
-using static zentaVio.magSoft;
 
 namespace Selection.air_to_water
 {
@@ -404,7 +402,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(aec.Messages);
             // Simple mode stops after the main run, so part-load, energy analysis and IPLV are
             // skipped and keep earlier values.
-            if (CalculationMode == Generic.eCalculationMode.Simple)
+            if (CalculationMode == SelectionCalculationMode.Simple)
             {
                 return;
             }
@@ -485,7 +483,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), load_keys.Item1, load_keys.Item2, unitType, rEWT: rT);
+            return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), load_keys.Item1, load_keys.Item2, unitType, temperature: rT);
         }
 
         void loadPlumbingData()

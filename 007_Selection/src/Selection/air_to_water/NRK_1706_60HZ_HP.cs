@@ -1,8 +1,9 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -576,7 +577,7 @@ namespace Selection.air_to_water
 
             // In Calculate mode part-load tables are skipped. Their first row would not be
             // refreshed then.
-            if (CalculationMode == ePerformanceMode.Calculate)
+            if (CalculationMode == SelectionCalculationMode.Calculate)
                 return;
 
             // partial loads

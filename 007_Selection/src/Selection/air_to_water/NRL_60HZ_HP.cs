@@ -1,10 +1,11 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -408,34 +409,34 @@ namespace Selection.air_to_water
             bool DCPon = !unitConfig.IsValue("fan_group", "I") && (DCPXon == true || unitConfig.IsValue("heat_recovery", "D") || unitConfig.IsValue("version", "E"));
             bool DCPoff = DCPXon == true && (!unitConfig.IsValue("fan_group", "I") && !unitConfig.IsValue("heat_recovery", "D") && !unitConfig.IsValue("version", "E"));
 
-            return Generic.GetTechnicalDocument(language: language,
-                                                unitConfig: unitConfig,
-                                                unitModelKey: "model",
-                                                IsDCPXavailable: DCPon,
-                                                IsDCPXincluded: DCPoff,
-                                                IsIPLVincluded: false,
+            return Generic.GetTechnicalDocument(language,
+                                                unitConfig,
+                                                "model",
+                                                DCPon,
+                                                DCPoff,
+                                                false,
 
-                                                capacity: ke.Results.Cooling.Capacity,
-                                                cDrybulb: ke.Results.Cooling.AirExchanger.DryTemperature,
-                                                cTwIn: ke.Results.Cooling.WaterExchanger.InletTemperature,
-                                                cTwOut: ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                                                heating: ke.Results.Heating.Capacity,
-                                                hDrybulb: ke.Results.Heating.AirExchanger.DryTemperature,
-                                                hWetbulb: ke.Results.Heating.AirExchanger.WetTemperature,
-                                                hTwIn: ke.Results.Heating.WaterExchanger.InletTemperature,
-                                                hTwOut: ke.Results.Heating.WaterExchanger.OutletTemperature,
-                                                circuits: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                                                compressors: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                                                fans: ke.GeneralData.Cooling.AirExchanger.Number,
-                                                endConnections: ke.GeneralData.WaterExchanger.Connections(),
-                                                singlePump: unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
-                                                doublePump: ke.Results.Cooling.Pumps.Count,
-                                                expansionNumber: ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
-                                                expansionCapacity: ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
-                                                tankNumber: ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
-                                                tankCapacity: ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
+                                                ke.Results.Cooling.Capacity,
+                                                ke.Results.Cooling.AirExchanger.DryTemperature,
+                                                ke.Results.Cooling.WaterExchanger.InletTemperature,
+                                                ke.Results.Cooling.WaterExchanger.OutletTemperature,
+                                                ke.Results.Heating.Capacity,
+                                                ke.Results.Heating.AirExchanger.DryTemperature,
+                                                ke.Results.Heating.AirExchanger.WetTemperature,
+                                                ke.Results.Heating.WaterExchanger.InletTemperature,
+                                                ke.Results.Heating.WaterExchanger.OutletTemperature,
+                                                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                                                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                                                ke.GeneralData.Cooling.AirExchanger.Number,
+                                                ke.GeneralData.WaterExchanger.Connections(),
+                                                unitConfig.IsValue("plumbing", "00") ? null : "plumbing",
+                                                ke.Results.Cooling.Pumps.Count,
+                                                ke.GeneralData.WaterExchanger.HydroKit.ExpansionNumber,
+                                                ke.GeneralData.WaterExchanger.HydroKit.ExpansionCapacity,
+                                                ke.GeneralData.WaterExchanger.HydroKit.TankNumber,
+                                                ke.GeneralData.WaterExchanger.HydroKit.TankCapacity,
 
-                                                converter: mSystem_converter);
+                                                mSystem_converter);
         }
 
         /// <summary>

@@ -1,13 +1,12 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static PageDocument.Document;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System;
-using Aldenex.CustomClasses;
 
 namespace Selection.air_to_water
 {
@@ -366,7 +365,7 @@ namespace Selection.air_to_water
 
             // Normal mode stops here, so part-load data and IPLV are only computed in the other
             // calculation modes.
-            if (CalculationMode == zentaVio.Generic.eCalculationMode.Normal) { return; }
+            if (CalculationMode == SelectionCalculationMode.Normal) { return; }
 
             // raffr data on nominalVolt only
             Tuple<string, string> keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -1,7 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using System;
 using System.Collections.Generic;
@@ -651,7 +652,7 @@ namespace Selection.air_to_water
 
             // In nominal-only mode part-load and IPLV are skipped, so the previous IPLV value
             // stays.
-            if (CalculationMode == Generic.eCalculationMode.NominalOnly)
+            if (CalculationMode == SelectionCalculationMode.NominalOnly)
                 return;
 
             var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

@@ -1,7 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using System;
 using System.Collections.Generic;
@@ -509,7 +510,7 @@ namespace Selection.air_to_water
 			// having run.
 			DCPXon = airToWater.IsDCPactive;
 			ke.Messages.AddRange(airToWater.Messages);
-			if (CalculationMode == Generic.eCalculationMode.None)
+			if (CalculationMode == SelectionCalculationMode.None)
 			{
 				return;
 			}

@@ -1,11 +1,10 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using PageDocument;
-using Db;
-using Db.Definitions;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using System;
 using System.Collections.Generic;
@@ -443,7 +442,7 @@ namespace Selection.air_to_water {
 
             // Fast calculation skips the energy analysis, part load and IPLV. Those results stay
             // as they were left.
-            if (CalculationMode == Generic.eCalculationMode.FastCalculation) return;
+            if (CalculationMode == SelectionCalculationMode.FastCalculation) return;
 
             var polyKeys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 

@@ -1,4 +1,4 @@
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using System;
 using System.Collections.Generic;
@@ -368,7 +368,7 @@ namespace Selection.air_to_water
 
             // Standard mode stops after the full-load run, so part-load data and IPLV are not
             // computed.
-            if (CalculationMode == Generic.eCalculationMode.Standard)
+            if (CalculationMode == SelectionCalculationMode.Standard)
                 return;
 
 

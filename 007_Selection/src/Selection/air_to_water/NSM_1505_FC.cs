@@ -2,15 +2,16 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
-using S = Selection.F_Strings;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using PageDocument;
 using Aldenex.Configurator;
 using static Aldenex.ChillerSelector.partLoad;
-using Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
+using static Aldenex.ChillerSelector.Calculator.CoolingCircuitType;
 using System.Linq;
 
 namespace Selection.air_to_water
@@ -672,13 +673,13 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(ke_cooling.Messages);
 
             // Interrompe il ciclo di calcolo delle prestazioni ai carichi parziali, in caso di sola ricerca prestazioni
-            if (CalculationMode == eCalcAction.Simple) { return; }
+            if (CalculationMode == SelectionCalculationMode.Simple) { return; }
 
             // Nel caso di unità che non viaggino a delta fisso, in caso di valore in diagramma nullo su Cooling, non effettua i calcoli ai carichi parziali sul Cooling.
             Tuple<string, string> polyKeys = PolynomialSearchKeys(OperatingMode.Cooling, unitConfig.CommercialCode);
 
             // COOLING - CALCOLI ai CARICHI PARZIALI ====================================================================================================================================================================================
-                if (ke.Results.Cooling.Status && CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, OperatingMode.Cooling))
+                if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, OperatingMode.Cooling))
             {
                 ke_cooling.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_WATER_DT, partLoadFactor, ke.Results.Cooling.WaterExchanger.InletTemperature);
             }

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Aldenex;
 using Aldenex.ChillerSelector;
-using Aldenex.Generic;
 using zentaVio;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using valnoLio;
 
 namespace Selection.air_to_water
@@ -502,7 +501,7 @@ namespace Selection.air_to_water
             #region ************** ENERGY ANALYSIS - PART LOAD TABLE
 
             // Energy analysis runs only in complete mode and only after a successful cooling run.
-            if (CalculationMode == Generic.eCalcMode.Complete)
+            if (CalculationMode == SelectionCalculationMode.Full)
             {
                 Tuple<string, string> kCM = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
                 if (ke.Results.Cooling.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), kCM.Item1, kCM.Item2, Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling))

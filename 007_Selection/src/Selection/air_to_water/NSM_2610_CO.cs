@@ -1,7 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using System;
 using System.Collections.Generic;
@@ -608,7 +609,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(unitCalculator.Messages);
             // Quick selection stops before part-load and IPLV, so those values keep whatever they
             // held before.
-            if (CalculationMode == Generic.eCalculationMode.QuickSelection)
+            if (CalculationMode == SelectionCalculationMode.QuickSelection)
             {
                 return;
             }

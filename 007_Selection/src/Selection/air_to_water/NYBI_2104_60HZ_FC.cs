@@ -1,11 +1,10 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
-using Selection.sArticle;
-using Selection.sArticle.PopertyGrid;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -595,7 +594,7 @@ namespace Selection.air_to_water
 
             // EN14511 mode stops here, so the AHRI part-load and free-cooling energy analysis are
             // skipped.
-            if (CalculationMode == Calculator.Calculations.CalculationModeEN14511)
+            if (CalculationMode == SelectionCalculationMode.CalculationModeEN14511)
             {
                 return;
             }

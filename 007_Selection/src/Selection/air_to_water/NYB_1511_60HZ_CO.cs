@@ -1,13 +1,13 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using static System.ObjectExtensions;
 
 namespace Selection.air_to_water
 {
@@ -295,11 +295,11 @@ namespace Selection.air_to_water
                 );
 
             dts = Generic.FindUnitRange(
-                unitCode: this.unitCode,
-                versions: versions2Search.ToArray(),
-                capacityRange: capRange,
-                dt: null,
-                coil: null
+                this.unitCode,
+                versions2Search.ToArray(),
+                capRange,
+                null,
+                null
             );
 
             if (dts == null || dts.Rows.Count == 0) return _availableUnits;
@@ -368,12 +368,12 @@ namespace Selection.air_to_water
                 language, unitConfig, "model",
                 DCP_Capable, DCP_Only, false,
                 ke.Results.Cooling.Capacity, ke.Results.Cooling.AirExchanger.DryTemperature, ke.Results.Cooling.WaterExchanger.InletTemperature, ke.Results.Cooling.WaterExchanger.OutletTemperature,
-                compressors: ke.GeneralData.CoolingCircuit.CircuitNumber,
-                stages: ke.GeneralData.CoolingCircuit.CompressorNumber,
-                steps: ke.GeneralData.Cooling.AirExchanger.Number,
-                connections: ke.GeneralData.WaterExchanger.Connections(),
-                fan_type: null,
-                Fans: 0, Fan_SFP: 0, Fan_Flow: 0.0, Fan_Speed: 0, Fan_Power: 0, mSystem_converter
+                ke.GeneralData.CoolingCircuit.CircuitNumber,
+                ke.GeneralData.CoolingCircuit.CompressorNumber,
+                ke.GeneralData.Cooling.AirExchanger.Number,
+                ke.GeneralData.WaterExchanger.Connections(),
+                null,
+                0, 0, 0.0, 0, 0, mSystem_converter
             );
         }
 
@@ -587,12 +587,12 @@ namespace Selection.air_to_water
 
             // Setup the calculator
             aWaterCalculator = new AirToWater(
-                unitInfo: cooling,
-                heat: heating,
-                heat_alternative: null,
-                recovery: recovery,
-                si_power: 0,
-                estimatedPressure: ke.Results.FanRequestedAvailablePressure, nominalVolt, unitVolt, ke.CalculationRule
+                cooling,
+                heating,
+                null,
+                recovery,
+                0,
+                ke.Results.FanRequestedAvailablePressure, nominalVolt, unitVolt, ke.CalculationRule
             );
 
             // Fan group "M" is treated as an axial ducted fan.
@@ -619,7 +619,7 @@ namespace Selection.air_to_water
             // check below.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == partLoad.OperatingMode.Disabled) return;
+            if (CalculationMode == SelectionCalculationMode.Disabled) return;
 
             Tuple<string, string> polySearch_unitSize = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
@@ -713,11 +713,11 @@ namespace Selection.air_to_water
         private double[] GetEfficiencyData(string curve_type, string sp_type)
         {
             return Generic.LoadGenericDiagram(
-                unit_code: this.unitCode,
-                unit_size: unitConfig.GetKey("size"),
-                version: Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
-                type: curve_type,
-                sp_type: sp_type
+                this.unitCode,
+                unitConfig.GetKey("size"),
+                Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
+                curve_type,
+                sp_type
             );
         }
     }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using zentaVio;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 // namespace -> root = cartella Codice.C#, nome = nome della cartella della serie(ARIA ACQUA, ARIA ARIA, MULTI...)
 
@@ -501,7 +501,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
             // Part Load
-            if (CalculationMode == Generic.eCalcWhere.None) return;
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.None) return;
 
             var keys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.PartLoadData.Count > 0)

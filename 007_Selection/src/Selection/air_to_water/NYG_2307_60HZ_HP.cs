@@ -1,9 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using Aldenex.Configurator;
-using MigraDoc.DocumentObjectModel;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,6 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using static zentaVio.Generic;
+using FloatingDot = zentaVio.FloatingDot;
 
 namespace Selection.air_to_water
 {
@@ -650,7 +650,7 @@ namespace Selection.air_to_water
             // in Eurovent mode.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == eCalcMode.EUROVENT)
+            if (CalculationMode == SelectionCalculationMode.EUROVENT)
             {
                 return;
             }

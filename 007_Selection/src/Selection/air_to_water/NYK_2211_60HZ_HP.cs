@@ -1,16 +1,14 @@
-using Aldenex.Extensions;
 using Aldenex.ChillerSelector;
 using Aldenex.Configurator;
 using zentaVio;
-using netCALCULATOR;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
 using Calc = Aldenex.ChillerSelector.Calculator;
-using EXT = Aldenex.Extensions.ExtensionMethods;
 using Generic = zentaVio.Generic;
 
 namespace Selection.air_to_water
@@ -18,7 +16,7 @@ namespace Selection.air_to_water
     using Join = Tuple<DataTable, DataColumn, DataColumn>;
     using CalcPoint = Tuple<double, double, double?>;
     using static zentaVio.Generic;
-    using Aldenex.ChillerSelector.Calculator.UnitInfos;
+    using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 
     internal class NYK_2211_60HZ_HP : _Base
     {
@@ -620,13 +618,13 @@ namespace Selection.air_to_water
             #endregion
 
             activeSelection = new Aldenex.ChillerSelector.AirToWater(
-                cooling: activeInfo_cooling,
-                defrost: null,
-                heating: activeInfo_heating,
-                recover: activeInfo_recover,
-                nominalVolt: nominalVolt,
-                unitVolt: unitVolt,
-                calculationRule: ke.CalculationRule);
+                activeInfo_cooling,
+                null,
+                activeInfo_heating,
+                activeInfo_recover,
+                nominalVolt,
+                unitVolt,
+                ke.CalculationRule);
 
             // The error-skip setting must be copied before Run, because Run produces the messages
             // it governs.
@@ -639,7 +637,7 @@ namespace Selection.air_to_water
             // coefficients are not calculated.
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-            if (CalculationMode == Mode.Basic) return; // does not calculate the coefficients
+            if (CalculationMode == Calculator.SelectionCalculationMode.Basic) return; // does not calculate the coefficients
 
             Tuple<string, string> search_keys_cool = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             Tuple<string, string> search_keys_heat = PolynomialSearchKeys(partLoad.OperatingMode.Heating, unitConfig.CommercialCode);
@@ -719,7 +717,7 @@ namespace Selection.air_to_water
                 search_keys.Item2,
                 unitType,
                 0,
-                outletWater: airTemperature
+                airTemperature
             );
         }
 

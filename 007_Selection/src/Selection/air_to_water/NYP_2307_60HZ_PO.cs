@@ -5,10 +5,11 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using PageDocument;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using Utilities;
 
 namespace Selection.air_to_water
@@ -593,7 +594,7 @@ namespace Selection.air_to_water
 			// chosen.
 			ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
 
-			if (CalculationMode == partLoad.OperatingMode.None)
+			if (CalculationMode == SelectionCalculationMode.None)
 			{
 				return;
 			}

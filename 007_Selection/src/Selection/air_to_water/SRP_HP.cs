@@ -1,7 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using Selection.air_to_water;
 using System.Collections.Generic;
@@ -119,7 +120,7 @@ namespace Selection.air_to_water
                     nominalVolt = 400;
                 }
 
-                if (!ke.LoadOldValues(unitCode, unitVersion))
+                if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;

@@ -1,8 +1,9 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
-using PageDocument.Document;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,7 +95,7 @@ namespace Selection.air_to_water
 
             // Part-load data is worked out only outside standard mode, and only when the full-load
             // run succeeded and produced part-load steps.
-            if (CalculationMode == Generic.eSelectionMode.Standard) return;
+            if (CalculationMode == SelectionCalculationMode.Standard) return;
             Tuple<string, string> search_key = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             if (ke.Results.Cooling.PartLoadData.Count > 0 && ke.Results.Cooling.Status)

@@ -1,8 +1,9 @@
 using Aldenex.ChillerSelector;
-using PageDocument.Document;
-using Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using NCalc;
 using System;
 using System.Collections.Generic;
@@ -501,7 +502,7 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = GetEfficiencyRatio();
             // Nominal mode stops after the main run and IPLV; part load and the energy analysis
             // are done only in full selections.
-            if (CalculationMode == eSelectionMode.Nominal)
+            if (CalculationMode == SelectionCalculationMode.Nominal)
             {
                 return;
             }

@@ -1,7 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using PageDocument;
 using System;
 using System.Collections.Generic;
@@ -471,7 +472,7 @@ namespace Selection.air_to_water
             }
 
             // For selection-only runs, part-load and IPLV figures are not computed.
-            if (CalculationMode == Generic.eCalcMode.OnlySelectionData) return;
+            if (CalculationMode == SelectionCalculationMode.OnlySelectionData) return;
 
             var keys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             if (ke.Results.Cooling.Status && partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, partLoad.OperatingMode.Cooling))

@@ -1,7 +1,5 @@
-using Aldenex.Catalogs.Reports;
-using Aldenex.Catalogs.Reports.Control;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -462,7 +460,7 @@ namespace Selection.air_to_water
             ke.Messages.AddRange(calculator.Messages);
 
             // In nominal-only mode, the IPLV and the part-load and energy analyses are skipped.
-            if (CalculationMode == eCalcMode.OnlyNominal)
+            if (CalculationMode == Aldenex.ChillerSelector.Calculator.SelectionCalculationMode.OnlyNominal)
                 return;
 
             var polyKeys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);

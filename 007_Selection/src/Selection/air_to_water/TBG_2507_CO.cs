@@ -5,10 +5,11 @@ namespace Selection.air_to_water
     using System.Data;
     using System.Linq;
     using Aldenex.ChillerSelector;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
     using zentaVio;
-    using PageDocument.Document;
+    using ConfigEngine = Aldenex.Configurator.ConfigEngine;
+    using static PageDocument.Document;
 
     /// <summary>
     /// The class that represents the air to water selection product 'TBG-2 507/CO' that inherits from the abstract _Base class.
@@ -568,7 +569,7 @@ namespace Selection.air_to_water
             this.ke.Messages.AddRange(ac.Messages);
 
             // In plain calculation mode the part-load analysis and IPLV are skipped.
-            if (this.CalculationMode == Generic.eCalcMode.Calculation)
+            if (this.CalculationMode == SelectionCalculationMode.Calculation)
             {
                 return;
             }
@@ -694,7 +695,7 @@ namespace Selection.air_to_water
             // Check for pressure mismatch
             if (!this.ke.Results.hasPumps())
             {
-                this.ke.Messages.Add(new CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
+                this.ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
             }
         }
 

@@ -1,11 +1,12 @@
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.UnitInfos;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.UnitInfos;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 using static zentaVio.Generic;
 using NCalc;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -496,7 +497,7 @@ namespace Selection.air_to_water
             //
             ke.Messages.AddRange(UI.Messages);
             //
-            if (CalculationMode == eCalcMode.TopDown) { return; }   //it goes further only when not in TopDown mode
+            if (CalculationMode == SelectionCalculationMode.TopDown) { return; }   //it goes further only when not in TopDown mode
 
             var partlKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             // Part-load analysis runs only for a valid cooling result and when the part-load data

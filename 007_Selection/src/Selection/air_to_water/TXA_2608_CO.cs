@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Aldenex.Configurator;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Generic = zentaVio.Generic;
 using Document = PageDocument.Document;
 
@@ -386,7 +386,7 @@ namespace Selection.air_to_water
 
 
             // eseguo il bny solo nel caso di selezione
-            if (CalculationMode == eCalculationMode.PerformanceCalculator) return;
+            if (CalculationMode == SelectionCalculationMode.PerformanceCalculator) return;
 
             // ----------- inizio parti calcolate solo lato selexc, non viene calcolato da perfcalc !!!! -------- 
 

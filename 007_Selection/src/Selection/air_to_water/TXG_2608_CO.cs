@@ -4,9 +4,10 @@ using System.Data;
 using System.Linq;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using PageDocument.Document;
+using static Aldenex.ChillerSelector.Calculator;
+using static PageDocument.Document;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Selection.air_to_water
 {
@@ -360,7 +361,7 @@ namespace Selection.air_to_water
                 envelopes = loadEnvelopes(Generic.eCalcWhere.Cooling)
             };
             // The two null arguments leave the calculator with cooling data only.
-            ch100 = new AirToWater(uinfo, null, null, null, unit_volt: nominalVolt, machine_volt: unitVolt, calculation_rule: ke.CalculationRule);
+            ch100 = new AirToWater(uinfo, null, null, null, nominalVolt, unitVolt, ke.CalculationRule);
 
             ch100.IsVBlock = true;
             ch100.HighPerformanceFan = true;
@@ -376,7 +377,7 @@ namespace Selection.air_to_water
             // even in normal mode.
             ch100.Calculate_TargetCapacity(this.selType, ke, keys.Item1, keys.Item2, 1);
 
-            if (CalculationMode == eCalculationMode.Normal) return;
+            if (CalculationMode == SelectionCalculationMode.Normal) return;
 
             // Energy analysis runs only on a successful run with no asked capacity and only when
             // part-load data exists for this size, model and version.
@@ -385,8 +386,8 @@ namespace Selection.air_to_water
                 switch (CalculationMode)
                 {
                     // Every mode currently takes the same analysis path.
-                    case eCalculationMode.ESEER:
-                    case eCalculationMode.CJARM:
+                    case SelectionCalculationMode.ESEER:
+                    case SelectionCalculationMode.CJARM:
                     default:
                         ch100.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode,
                             keys.Item1,

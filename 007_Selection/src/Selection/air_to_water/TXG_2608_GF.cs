@@ -4,10 +4,11 @@ using System;
 using System.Data;
 using System.Linq;
 using static System.Math;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector;
-using PageDocument.Document;
+using static PageDocument.Document;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 namespace Selection.air_to_water
 {
     internal class TXG_2608_GF : _Base
@@ -332,7 +333,7 @@ namespace Selection.air_to_water
                                                  ke.Results.HeightASL);
             }
             // CalculationOnly stops here, so no energy analysis, part-load or IPLV is produced.
-            if (CalculationMode == Generic.eCalcMethod.CalculationOnly) { return; }
+            if (CalculationMode == SelectionCalculationMode.CalculationOnly) { return; }
 
             // Energy analyses run only for free selections with no asked capacity, and only when
             // the calculation succeeded. The cooling analysis also needs part-load data for this
