@@ -189,7 +189,7 @@ namespace Selection.water_to_water
             if (DS == null || unitConfig == null) { return null; }
             return Generic.GetTechnicalDocument(language, unitConfig, "model", hasOptionalXP10, DS.Results.Cooling.Capacity, DS.Results.Cooling.OuterExchanger.CondensingTemperature,
                                         DS.Results.Cooling.InnerExchanger.InletTemperature, DS.Results.Cooling.InnerExchanger.OutletTemperature, DS.GeneralData.CoolingCircuit.CircuitNumber, 
-                                        DS.GeneralData.CoolingCircuit.CompressorNumber, DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(), measure_converter: mSystem_converter);
+                                        DS.GeneralData.CoolingCircuit.CompressorNumber, DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(), mSystem_converter);
         }
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
         {

@@ -222,21 +222,21 @@ namespace Selection.water_to_water
             // This returns null when no unit data or engine is loaded.
             if (DS == null || unitConfig == null) return null;
 
-            return Generic.GetTechnicalDocument(Language: language, engine: unitConfig, keyModel: "model", doft: false, group_number: 0,
-                                             capacity_min: double.NaN, capacity_max: double.NaN,
-                                             power_min: double.NaN, power_max: double.NaN,
-                                             max_capacity: DS.Results.Heating.Capacity,
-                                             ewi_design: DS.Results.Heating.OuterExchanger.InletTemperature,
-                                             ewo_design: DS.Results.Heating.OuterExchanger.OutletTemperature,
-                                             uwi_design: DS.Results.Heating.InnerExchanger.InletTemperature,
-                                             uwo_design: DS.Results.Heating.InnerExchanger.OutletTemperature,
-                                             circuit_number: DS.GeneralData.CoolingCircuit.CircuitNumber,
-                                             compressor_number: DS.GeneralData.CoolingCircuit.CompressorNumber,
-                                             ew_connection: DS.GeneralData.OuterExchanger.Connections(),
-                                             uw_connection: DS.GeneralData.InnerExchanger.Connections(),
-                                             ph1Type: null, ph1Num: 0, ph1Step: 0, ph1Content: 0, ph1_R: 0, ph1ContentOff: 0,
-                                             ph2Type: null, ph2Num: 0, ph2Step: 0, ph2Content: 0, ph2_R: 0, ph2ContentOff: 0,
-                                             converter: mSystem_converter);
+            return Generic.GetTechnicalDocument(language, unitConfig, "model", false, 0,
+                                             double.NaN, double.NaN,
+                                             double.NaN, double.NaN,
+                                             DS.Results.Heating.Capacity,
+                                             DS.Results.Heating.OuterExchanger.InletTemperature,
+                                             DS.Results.Heating.OuterExchanger.OutletTemperature,
+                                             DS.Results.Heating.InnerExchanger.InletTemperature,
+                                             DS.Results.Heating.InnerExchanger.OutletTemperature,
+                                             DS.GeneralData.CoolingCircuit.CircuitNumber,
+                                             DS.GeneralData.CoolingCircuit.CompressorNumber,
+                                             DS.GeneralData.OuterExchanger.Connections(),
+                                             DS.GeneralData.InnerExchanger.Connections(),
+                                             null, 0, 0, 0, 0, 0,
+                                             null, 0, 0, 0, 0, 0,
+                                             mSystem_converter);
         }
         #endregion
         #endregion

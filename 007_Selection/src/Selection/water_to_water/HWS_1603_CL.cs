@@ -235,7 +235,7 @@ namespace Selection.water_to_water
                                                 DS.Results.Cooling.InnerExchanger.InletTemperature, DS.Results.Cooling.InnerExchanger.OutletTemperature,
                                                 DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber, String.Empty,
                                                 DS.GeneralData.InnerExchanger.Connections(),
-                                                mSystem_converter: mSystem_converter);
+                                                mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)

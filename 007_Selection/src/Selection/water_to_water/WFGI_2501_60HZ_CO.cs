@@ -335,7 +335,7 @@ namespace Selection.water_to_water
                 DS.Results.Heating.Capacity, DS.Results.Heating.InnerExchanger.InletTemperature, DS.Results.Heating.InnerExchanger.OutletTemperature,
                 DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature,
                 DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber,
-                DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(), conversionRates: mSystem_converter);
+                DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(), mSystem_converter);
         }
 
         public override List<PageDocument.Document.baseElement> GetNotes(bool warningOnly, string language = null)

@@ -188,24 +188,24 @@ namespace Selection.water_to_water
         {
             if (DS == null || unitConfig == null) return null;
 
-            return Generic.GetTechnicalDocument(language: language
-                    , configEngine: unitConfig
-                    , familyKey: "model"
-                    , isECO: false
-                    , tons: 0
-                    , minAmbient: double.NaN
-                    , maxAmbient: double.NaN
-                    , inEWTemp: double.NaN
-                    , outEWTemp: double.NaN
-                    , cooling: DS.Results.Heating.Capacity
-                    , outWaterTemp: DS.Results.Heating.OuterExchanger.InletTemperature 
-                    , outWaterTemp_Out: DS.Results.Heating.OuterExchanger.OutletTemperature 
-                    , inWaterTemp: DS.Results.Heating.InnerExchanger.InletTemperature 
-                    , inWaterTemp_Out: DS.Results.Heating.InnerExchanger.OutletTemperature  
+            return Generic.GetTechnicalDocument(language
+                    , unitConfig
+                    , "model"
+                    , false
+                    , 0
+                    , double.NaN
+                    , double.NaN
+                    , double.NaN
+                    , double.NaN
+                    , DS.Results.Heating.Capacity
+                    , DS.Results.Heating.OuterExchanger.InletTemperature 
+                    , DS.Results.Heating.OuterExchanger.OutletTemperature 
+                    , DS.Results.Heating.InnerExchanger.InletTemperature 
+                    , DS.Results.Heating.InnerExchanger.OutletTemperature  
                     , DS.GeneralData.CoolingCircuit.CircuitNumber
                     , DS.GeneralData.CoolingCircuit.CompressorNumber, DS.GeneralData.OuterExchanger.Connections()
                     , DS.GeneralData.InnerExchanger.Connections()
-                    , mSystem_converter: mSystem_converter);
+                    , mSystem_converter);
         }
 
         private void UpdateEvaporatorTwout(control_item tbox_win, control_item tbox_wout)

@@ -328,7 +328,7 @@ namespace Selection.water_to_water
 
             return Generic.GetTechnicalDocument(language, unitConfig,
                 "model",
-                dtlSearch: false,
+                false,
                 DS.Results.Cooling.Capacity,
                 DS.Results.Cooling.OuterExchanger.InletTemperature,
                 DS.Results.Cooling.OuterExchanger.OutletTemperature,
@@ -338,7 +338,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.CoolingCircuit.CompressorNumber,
                 DS.GeneralData.OuterExchanger.Connections(),
                 DS.GeneralData.InnerExchanger.Connections(),
-                mSystem_converter: mSystem_converter);
+                mSystem_converter);
         }
 
         /// <summary>

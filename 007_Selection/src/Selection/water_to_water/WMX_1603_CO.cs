@@ -259,7 +259,7 @@ namespace Selection.water_to_water
             return Generic.GetTechnicalDocument(language, unitConfig, "model", false,
                 DS.Results.Cooling.Capacity, DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, DS.Results.Cooling.InnerExchanger.InletTemperature, DS.Results.Cooling.InnerExchanger.OutletTemperature,
                 DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber, DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(),
-                convSystem: mSystem_converter);
+                mSystem_converter);
         }
 
 

@@ -243,19 +243,19 @@ namespace Selection.water_to_water
                                                         , unitConfig
                                                         , "model"
                                                         , false
-                                                        , coolingCapacity: DS.Results.Cooling.Capacity
-                                                        , condensingTemp: DS.Results.Cooling.OuterExchanger.CondensingTemperature
-                                                        , userInDe: DS.Results.Cooling.InnerExchanger.InletTemperature
-                                                        , userOutDe: DS.Results.Cooling.InnerExchanger.OutletTemperature
-                                                        , circuits: DS.GeneralData.CoolingCircuit.CircuitNumber
-                                                        , compTxC: DS.GeneralData.CoolingCircuit.CompressorNumber
-                                                        , outDe: DS.GeneralData.OuterExchanger.Connections()
-                                                        , inDe: DS.GeneralData.InnerExchanger.Connections()
-                                                        , pump_user: unitConfig.IsValue("pump_user", "°") ? null : "pump_user"
-                                                        , user_pumps: DS.Results.Cooling.InnerPumps.Count
-                                                        , tkNumber: DS.GeneralData.InnerExchanger.HydroKit.ExpansionNumber
-                                                        , tkCapacity: DS.GeneralData.InnerExchanger.HydroKit.ExpansionCapacity
-                                                        , converter: mSystem_converter
+                                                        , DS.Results.Cooling.Capacity
+                                                        , DS.Results.Cooling.OuterExchanger.CondensingTemperature
+                                                        , DS.Results.Cooling.InnerExchanger.InletTemperature
+                                                        , DS.Results.Cooling.InnerExchanger.OutletTemperature
+                                                        , DS.GeneralData.CoolingCircuit.CircuitNumber
+                                                        , DS.GeneralData.CoolingCircuit.CompressorNumber
+                                                        , DS.GeneralData.OuterExchanger.Connections()
+                                                        , DS.GeneralData.InnerExchanger.Connections()
+                                                        , unitConfig.IsValue("pump_user", "°") ? null : "pump_user"
+                                                        , DS.Results.Cooling.InnerPumps.Count
+                                                        , DS.GeneralData.InnerExchanger.HydroKit.ExpansionNumber
+                                                        , DS.GeneralData.InnerExchanger.HydroKit.ExpansionCapacity
+                                                        , mSystem_converter
                                                         );
         } 
         /// <summary>

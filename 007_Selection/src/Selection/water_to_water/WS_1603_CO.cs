@@ -484,7 +484,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.CoolingCircuit.CompressorNumber,
                 DS.GeneralData.OuterExchanger.Connections(),
                 DS.GeneralData.InnerExchanger.Connections(),
-                mSystem_converter: mSystem_converter
+                mSystem_converter
                 );
         }
         public override List<PageDocument.Document.baseElement> GetNotes(bool warningOnly, string language = null)

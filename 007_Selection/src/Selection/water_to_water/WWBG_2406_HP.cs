@@ -176,19 +176,19 @@ namespace Selection.water_to_water
             // No datasheet before unit data are loaded.
             if (DS == null || unitConfig == null) return null;
             // Heating only: recovery and storage tank arguments are NaN, zero or null.
-            return Generic.GetTechnicalDocument(language, unitConfig, attributeID: "model",
-                                                is_heatrecovery: false, recirculation_installed: 0, oil_temp_C: double.NaN,
-                                                recovery_water_min_temp_C: double.NaN, recovery_water_max_temp_C: double.NaN,
-                                                recovery_water_nom_temp_C: double.NaN,
-                                                capacity: DS.Results.Heating.Capacity,
-                                                outerWaterIn: DS.Results.Heating.OuterExchanger.InletTemperature, outerWaterOut: DS.Results.Heating.OuterExchanger.OutletTemperature,
-                                                innerWaterIn: DS.Results.Heating.InnerExchanger.InletTemperature, innerWaterOut: DS.Results.Heating.InnerExchanger.OutletTemperature,
-                                                circuits: DS.GeneralData.CoolingCircuit.CircuitNumber, compressors: DS.GeneralData.CoolingCircuit.CompressorNumber,
-                                                connections_outer: DS.GeneralData.OuterExchanger.Connections(),
-                                                connections_inner: DS.GeneralData.InnerExchanger.Connections(),
-                                                storage_tank_name: null, storage_tank_volume_minimum_l: 0, storage_tank_volume_maximum_l: 0, storage_tank_volume_unit_l: 0, storage_tanks_number: 0, storage_tank_tmax_C: 0.0,
-                                                auxiliary_storage_tank_name: null, auxiliary_storage_tank_volume_minimum_l: 0, auxiliary_storage_tank_volume_maximum_l: 0, auxiliary_storage_tank_volume_unit_l: 0, auxiliary_storage_tanks_number: 0, auxiliary_storage_tank_tmax_C: 0.0,
-                                                converter: mSystem_converter);
+            return Generic.GetTechnicalDocument(language, unitConfig, "model",
+                                                false, 0, double.NaN,
+                                                double.NaN, double.NaN,
+                                                double.NaN,
+                                                DS.Results.Heating.Capacity,
+                                                DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature,
+                                                DS.Results.Heating.InnerExchanger.InletTemperature, DS.Results.Heating.InnerExchanger.OutletTemperature,
+                                                DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber,
+                                                DS.GeneralData.OuterExchanger.Connections(),
+                                                DS.GeneralData.InnerExchanger.Connections(),
+                                                null, 0, 0, 0, 0, 0.0,
+                                                null, 0, 0, 0, 0, 0.0,
+                                                mSystem_converter);
         }
 
         #region CUSTOM

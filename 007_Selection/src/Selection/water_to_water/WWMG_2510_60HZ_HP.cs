@@ -292,7 +292,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.CoolingCircuit.CircuitNumber, DS.GeneralData.CoolingCircuit.CompressorNumber,
                     DS.GeneralData.OuterExchanger.Connections(), DS.GeneralData.InnerExchanger.Connections(),
                     
-                    systemConverter: mSystem_converter);
+                    mSystem_converter);
         }
 
         public override List<baseElement> GetNotes(bool warningOnly, string language = null)
