@@ -15,7 +15,7 @@ using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.glycolData;
 using Aldenex.ChillerSelector.Calculator;
 using Aldenex.ChillerSelector.partLoad;
-using PerformanceCalculator;
+using static Aldenex.RalvaNo.PerformanceCalculator;
 
 
 namespace Magellano.Tools

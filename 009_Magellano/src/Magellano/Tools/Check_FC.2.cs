@@ -10,7 +10,7 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using zentaVio;
 using valnoLio;
-using PerformanceCalculator;
+using static Aldenex.RalvaNo.PerformanceCalculator;
 using UnitsConversion;
 
 namespace Magellano.Tools {

@@ -15,8 +15,7 @@ using Aldenex.Utilities;
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.Calculator.SoundData;
 using Aldenex.ChillerSelector.Calculator.SoundEnergyCorrections;
-using PageDocument = Aldenex.RalvaNo.PageDocument;
-using static Aldenex.RalvaNo.PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Magellano.Tools {
     public partial class Check_FC : BackPanel {

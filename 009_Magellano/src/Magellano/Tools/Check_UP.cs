@@ -55,15 +55,6 @@ namespace Magellano.Tools
         private PageDocument.Renderers.WinFormRenderer2 winRender;
         private string jsonFormOptions;
 
-        private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.Panel panel_configurator;
-        private BasicInputRow BoxMethod;
-        private BasicComboRow Glycol;
-        private System.Windows.Forms.Panel Description_box;
-        private System.Windows.Forms.Label Description_Caption;
-        private System.Windows.Forms.Panel Description_innerBox;
-        private System.Windows.Forms.TextBox Description_Text;
-        private BasicPriceGrid UnitPriceGrid;
         #endregion
 
         public Check_UP(string unitCode)

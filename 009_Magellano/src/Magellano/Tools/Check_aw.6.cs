@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.partLoad;
-using Common;
+using static Magellano.Common;
 using zentaVio.Generic;
 using MetroFramework;
 using Selection.air_to_water;

@@ -30,15 +30,8 @@ using Newtonsoft.Json;
 
 namespace Magellano.Tools
 {
-    public class Check_WW : BackPanel
+    public partial class Check_WW : BackPanel
     {
-        public string CommercialCode { get; set; }
-        private ConfigBuilder config;
-        private Selection.water_to_water._Base uCalc;
-
-        private bool isCondenserLess, isPolyvalent, hasPartialRecovery, syncGlycols;
-        private BasicComboRow Glycol;
-        public BasicWWbox Cooling, Heating, CondenserLess;
 
         /// <summary>
         /// Raises each glycol percentage to at least the minimum required by the matching outlet
