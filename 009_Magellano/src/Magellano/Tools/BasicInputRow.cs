@@ -994,7 +994,12 @@ namespace Magellano.Tools
             None,
             MinimumValue,
             MaximumValue,
-            WrongValue
+            WrongValue,
+            DeltaTemperatureOutOfRange,
+            // the other names the screens use for the same errors
+            NoError = None, OK = None, InputError = WrongValue,
+            ActualError = DeltaTemperatureOutOfRange, Deltatemp = DeltaTemperatureOutOfRange, LargerThanMinimum = DeltaTemperatureOutOfRange,
+            OutOfRange = DeltaTemperatureOutOfRange, OutOfTheRange = DeltaTemperatureOutOfRange
         }
     }
 }
