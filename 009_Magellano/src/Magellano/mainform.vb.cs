@@ -173,6 +173,16 @@ namespace Magellano
                     return;
                 }
 
+                openSelectionFromData(mainForm, theFileContent);
+            }
+        }
+
+        /// <summary>
+        /// Opens a saved selection (from a PDF or from the cloud) in the check page of its product.
+        /// </summary>
+        public void openSelectionFromData(IWin32Window mainForm, string theFileContent)
+        {
+            {
                 // try to restore the calculations with this formaat
                 try
                 {
