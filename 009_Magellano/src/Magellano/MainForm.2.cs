@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using zentaVio;
 using Magellano.Tools;
 using System.Runtime.InteropServices;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using System.Reflection;
 using valnoLio;
 using System.Data.SQLite;

@@ -1,5 +1,5 @@
 using MetroFramework.Controls;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

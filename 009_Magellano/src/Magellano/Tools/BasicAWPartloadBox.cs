@@ -1,9 +1,9 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.glycolData;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.partLoad;
 using Magellano.Properties;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,8 @@
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.glycolData;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using MetroFramework.Controls;
 using System;
@@ -12,7 +12,9 @@ using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 using UnitsConversion;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
+using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {

@@ -1,6 +1,6 @@
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Linq;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using zentaVio;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Magellano.Tools
 {

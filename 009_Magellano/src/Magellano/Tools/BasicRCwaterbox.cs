@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using valnoLio;
 
 namespace Magellano.Tools

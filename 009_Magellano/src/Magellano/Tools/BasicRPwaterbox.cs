@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using Magellano.Tools;
 
 namespace Magellano.Tools

@@ -1,6 +1,6 @@
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

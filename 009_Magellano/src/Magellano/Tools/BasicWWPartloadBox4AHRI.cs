@@ -6,16 +6,18 @@ using System.Globalization;
 using System.Drawing;
 using UnitsConversion;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using MetroFramework.Controls;
 using Magellano.Properties;
 using valnoLio;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.glycolData;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
 using static Aldenex.RalvaNo.PerformanceCalculator;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
+using Message = System.Windows.Forms.Message;
 
 
 namespace Magellano.Tools

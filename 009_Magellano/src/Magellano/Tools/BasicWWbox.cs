@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 
 namespace Magellano.Tools
 {

@@ -20,6 +20,7 @@ using ResManagers = zentaVio.Generic.ResourceManagers;
 namespace Magellano.Tools
 {
 	using Selection = valnoLio.Selection;
+	using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 	public class CalcByPump_AW : BackPanel
 	{

@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Aldenex.RalvaNo;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using zentaVio;
 using valnoLio;
@@ -19,6 +19,7 @@ using static zentaVio.Generic;
 namespace Magellano.Tools
 {
     using static Common;
+    using MeasureSystem = zentaVio.Generic.MeasureSystem;
 
     public class CalcByUnit_AW : BackPanel
     {

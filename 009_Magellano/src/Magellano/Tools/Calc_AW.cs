@@ -10,10 +10,12 @@ using System.Windows.Forms;
 using Aldenex.RalvaNo;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.glycolData;
 
 using MetroFramework.Controls;
+using GlycolType = Aldenex.ChillerSelector.glycolData.GlycolType;
+using Calculator = Aldenex.ChillerSelector.Calculator;
 
 namespace Magellano.Tools
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using valnoLio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using zentaVio;
 using UnitsConversion;
 

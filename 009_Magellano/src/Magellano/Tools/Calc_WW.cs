@@ -9,9 +9,10 @@ namespace Magellano.Tools {
     using System.Reflection;
     using System.Windows.Forms;
     using Aldenex.RalvaNo;
-    using Aldenex.ChillerSelector.Calculator;
+    using static Aldenex.ChillerSelector.Calculator;
     using Aldenex.Configurator;
     using static Aldenex.ChillerSelector.glycolData;
+    using GlycolType = Aldenex.ChillerSelector.glycolData.GlycolType;
 
     public class Calc_WW : BackPanel {
 		private Selection.water_to_water._Base uCalc;

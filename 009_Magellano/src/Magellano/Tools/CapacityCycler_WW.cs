@@ -1,6 +1,6 @@
 using Aldenex;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.glycolData;
 using Aldenex.Configurator;
 using zentaVio;
 using PageDocument;
@@ -15,6 +15,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using static zentaVio.Generic;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Magellano.Tools
 {

@@ -6,7 +6,7 @@ using System.Resources;
 using Aldenex;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
 using valnoLio;
 using Patagames.Pdf.Net;

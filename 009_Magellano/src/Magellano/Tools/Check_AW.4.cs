@@ -9,7 +9,7 @@ using System.Web.Services;
 using System.Windows.Forms;
 using System.Xml;
 using Aldenex.ChillerSelector;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using zentaVio;
 using MetroFramework.Controls;
 using Newtonsoft.Json;

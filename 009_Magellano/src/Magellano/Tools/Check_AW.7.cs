@@ -1,11 +1,12 @@
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
 using static zentaVio.Generic;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using OperatingMode = Aldenex.ChillerSelector.Calculator.OperatingMode;
 
 // Clase per verifica i prodotti air water
 namespace Magellano.Tools

@@ -12,6 +12,7 @@ using zentaVio;
 using valnoLio;
 using static Aldenex.RalvaNo.PerformanceCalculator;
 using UnitsConversion;
+using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools {
 	public  partial class Check_FC: BackPanel {

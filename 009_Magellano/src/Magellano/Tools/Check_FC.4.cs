@@ -3,10 +3,10 @@ using System.Windows.Forms;
 using System.Drawing;
 using zentaVio;
 using Aldenex.RalvaNo;
-using Aldenex.RalvaNo.Extensions;
+using static Aldenex.RalvaNo.Extensions;
 using MetroFramework.Controls;
 using Aldenex.Utilities;
-using Aldenex.Utilities.UnitVersion;
+using static Aldenex.Utilities.UnitVersion;
 using valnoLio;
 using Aldenex.ChillerSelector;
 #pragma warning disable CS0219 // Variabile assegnata ma il suo valore non viene mai usato

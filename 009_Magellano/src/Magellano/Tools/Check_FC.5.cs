@@ -10,10 +10,10 @@ using zentaVio;
 using static zentaVio.Generic;
 using Aldenex;
 using Aldenex.RalvaNo;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator.SoundData;
+using static Aldenex.ChillerSelector.Calculator.SoundData;
 using Aldenex.ChillerSelector.Calculator.SoundEnergyCorrections;
 using static PageDocument.Document;
 

@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Windows.Forms;
 using System.Web;
 using Aldenex.RalvaNo;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -14,6 +14,7 @@ using valnoLio;
 using PageDocument;
 using TradeWright.UI.Forms;
 using UnitsConversion;
+using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools
 {

@@ -11,7 +11,7 @@ using System.Xml;
 
 using Aldenex.RalvaNo;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
 using PageDocument;
@@ -24,6 +24,7 @@ using valnoLio;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using MeasureSystem = zentaVio.Generic.MeasureSystem;
 
 namespace Magellano.Tools
 {

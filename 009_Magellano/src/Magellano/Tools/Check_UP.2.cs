@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using zentaVio;
 using System.Drawing.Printing;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;

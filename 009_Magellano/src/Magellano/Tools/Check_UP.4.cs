@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using zentaVio;
 using valnoLio;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using UnitsConversion;
 using Unit =  UnitsConversion.Unit;
 

@@ -7,7 +7,7 @@ using MetroFramework.Forms;
 using static Aldenex.ChillerSelector.Calculator;
 using Aldenex.Configurator;
 using static Aldenex.Configurator.ConfigHelpers;
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
 using Utilities;
 

@@ -1,5 +1,5 @@
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.Configurator.ConfigHelpers;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;
@@ -15,6 +15,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {

@@ -9,8 +9,8 @@ using MetroFramework;
 
 using Aldenex.ChillerSelector;
 using Aldenex.ChillerSelector.db4;
-using Aldenex.ChillerSelector.partLoad;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.Calculator;
 
 namespace Magellano.Tools
 {

@@ -9,12 +9,13 @@ using System.Text;
 using System.Windows.Forms;
 using Aldenex.Configurator;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.Calculator.SoundData;
-using Aldenex.ChillerSelector.Calculator.EnergyData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator.SoundData;
+using static Aldenex.ChillerSelector.Calculator.EnergyData;
 using Selection;
 using Selection.water_to_water;
 using zentaVio;
+using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
 namespace Magellano.Tools
 {

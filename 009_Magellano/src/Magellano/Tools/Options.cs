@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using MetroFramework.Drawing;
 using System.Drawing.Drawing2D;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using SettingsManager;
 using TradeWright.UI.Forms;

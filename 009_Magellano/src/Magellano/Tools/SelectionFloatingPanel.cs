@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using MetroFramework;
 using MetroFramework.Controls;

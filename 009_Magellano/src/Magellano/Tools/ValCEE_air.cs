@@ -15,7 +15,7 @@ using System.Linq;
 using System.Text;
 using zentaVio;
 using static zentaVio.Generic;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using System.Drawing;
 using Selection;
 

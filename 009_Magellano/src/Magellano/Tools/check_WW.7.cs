@@ -14,7 +14,7 @@ using static Aldenex.ChillerSelector.Selection;
 using System.Data.SqlTypes;
 using NHyphenator;
 using System.Runtime.ExceptionServices;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using Patagames.Pdf;
 using Magellano.Tools;
 using Patagames.Pdf.Net;

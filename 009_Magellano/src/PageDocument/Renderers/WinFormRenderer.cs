@@ -1,6 +1,6 @@
 using MetroFramework;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using zentaVio.Generic.Entities;
 using valnoLio;
 using Magellano;
