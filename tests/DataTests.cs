@@ -33,6 +33,7 @@ public class DataTests
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
+        Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));
     }
 
     [Fact]
@@ -48,6 +49,7 @@ public class DataTests
         Assert.True("NRL_OLD_CO".IsOOP());
         Assert.False("NRL_OLD_CO".IsSelectable());
         Assert.Null(Generic.GetDocuments("DWG", "XYZ_0000_CO"));
+        Assert.False(Generic.hasTechnicalDocument("XYZ_0000_CO"));
     }
 
     [Fact]
@@ -84,6 +86,35 @@ public class DataTests
     }
 
     [Fact]
+    public void EnvelopesOfAMode()
+    {
+        var envelopes = Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Cooling);
+        Assert.Equal(new[] { "std", "dcp" }, envelopes.Select(e => e.Tag));
+        Assert.Equal(6, envelopes[0].Points.Count);
+        Assert.True(envelopes[0].Contains(new System.Drawing.PointF(35, 7)));
+        Assert.False(envelopes[0].Contains(new System.Drawing.PointF(35, -5)));
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.LowTemperature, envelopes[1].Type);
+        Assert.Empty(Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Heating));
+        // shown for heating, the standard envelope takes the heating colour
+        var heating = Generic.LoadEnvelopes("NGW_2410_HP", "0150", "", Generic.eCalcWhere.Cooling, Generic.eCalcWhere.Heating)[0];
+        Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.GetSystemColor(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeColor.Heating), heating.FillColor);
+    }
+
+    [Fact]
+    public void PumpsOfAPlumbing()
+    {
+        var pumps = Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P2", 400);
+        Assert.Equal(2, pumps.Count);
+        Assert.All(pumps, p => Assert.Equal(("P80L", 2200, 400, Generic.eCalcMessages.None), (p.SimplifiedName, p.NominalPower, p.UnitVoltage, p.ErrorType)));
+        Assert.Single(Generic.LoadPumpList("NGW_2410_HP", "0150", "S", null, "U1", 400));
+        Assert.Equal("C32", Generic.LoadPumpList("NGW_2410_HP", "0200", "S", null, "U1", 400)[0].SimplifiedName);
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "00", 400));
+        Assert.Empty(Generic.LoadPumpList("NRGI_2002_CO", "0800", "0", null, "P1", 230));
+        Assert.True(Generic.HasPumps("NGW_2410_HP"));
+        Assert.False(Generic.HasPumps("XYZ_0000_CO"));
+    }
+
+    [Fact]
     public void UnitRangeSearchedByCapacity()
     {
         var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190, 250)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
@@ -92,5 +123,51 @@ public class DataTests
         // both asked capacities must be met
         Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40, 60), Tuple.Create(60, 70)).Rows);
         Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300, 400)).Rows);
+    }
+
+    [Fact]
+    public void DocumentsOfAUnitAndOfAConfiguration()
+    {
+        Assert.Equal(new[] { "NRGI_2002_IM_en.pdf", "NRGI_2002_en.pdf" }, Generic.GetDocuments("DOCS", "NRGI_2002_CO", "en").Rows.Cast<System.Data.DataRow>().Select(r => r["filename"]));
+        Assert.Equal(Tuple.Create("dwg", "NRGI0800.dwg"), Generic.GetCadDocument("NRGI_2002_CO", "DWG", new[] { "0800", "0", "A", "0", "00", "°" }));
+        Assert.Null(Generic.GetCadDocument("NRGI_2002_CO", "DWG", new[] { "1000", "0", "A", "0", "00", "°" }));
+        string[] wiring = null;
+        Assert.True(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0150", "S", "U1", "00", "°", "°" }, ref wiring));
+        Assert.Equal(new[] { "NGW_0150_SE", "", "", "", "", "NGW_0150_PU" }, wiring);
+        Assert.False(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0200", "S", "00", "00", "°", "°" }, ref wiring));
+    }
+
+    [Fact]
+    public void TechnicalDocumentOfItsOptionsAndValues()
+    {
+        string Text(bool xp10) => string.Join("|", Generic.GetTechnicalDocument("en", "NRGI_2002_CO", "model", false, false, xp10, 201.54, 35.0, 12.0, 7.0)
+            .Select(p => string.Join("", p.Value.Cast<object>())));
+        Assert.Equal("Inverter air-cooled chiller with axial fans.|Cooling capacity 201.5 kW with air at 35.0 °C and water 12.0/7.0 °C.", Text(false));
+        Assert.EndsWith("|Compressor sound enclosure (XP10).", Text(true));
+        Assert.Empty(Generic.GetTechnicalDocument(language: "en", unitConfig: "XYZ_0000_CO", modelKey: "model", capacity: 10.0));
+    }
+
+    [Fact]
+    public void FanCoilsHiddenFromOtherUsers()
+    {
+        string Visible()
+        {
+            using (var connection = new SQLiteConnection(Generic.DB_FANCOIL))
+            {
+                connection.Open();
+                var sql = "SELECT item FROM RALVANO_unit WHERE item IN (" + Generic.FilterTableFromUserID("item", "item", "RALVANO_unit", Generic.FilterListWhatHide.Selection) + ") ORDER BY item;";
+                using (var reader = new SQLiteCommand(sql, connection).ExecuteReader())
+                    return string.Join(",", reader.Cast<System.Data.IDataRecord>().Select(r => r.GetString(0)).ToList());
+            }
+        }
+        int user = MySession.Current.User.ID;
+        try
+        {
+            MySession.Current.User.ID = 7;
+            Assert.Equal("FCZ200", Visible());
+            MySession.Current.User.ID = 1001;
+            Assert.Equal("FCZ200,FCZ300", Visible());
+        }
+        finally { MySession.Current.User.ID = user; }
     }
 }
