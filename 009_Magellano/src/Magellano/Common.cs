@@ -19,6 +19,7 @@ using Aldenex.Configurator;
 
 namespace Magellano
 {
+    using Selection = valnoLio.Selection;
     public static class Common
     {
         #region ApplicationInfo

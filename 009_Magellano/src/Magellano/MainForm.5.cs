@@ -25,7 +25,7 @@ using MetroFramework.Controls;
 
 using NHyphenator;
 
-using static Common;
+using static Magellano.Common;
 
 #endregion
 

@@ -18,6 +18,7 @@ using TradeWright.UI.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     /// <summary>
     /// fornisce un container per controlli messo nel frame principale dell'applicazione con animazioni
     /// e uno stack di pannelli

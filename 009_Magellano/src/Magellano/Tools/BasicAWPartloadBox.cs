@@ -16,6 +16,7 @@ using static UnitsConversion.Utilities;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicAWPartloadBox : UserControl
     {
         private Unit partload_converter;

@@ -18,6 +18,7 @@ using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public class BasicAWPartloadBox4AHRI : UserControl
     {
         #region Fields

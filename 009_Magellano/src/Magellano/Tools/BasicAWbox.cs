@@ -8,6 +8,7 @@ using System.Windows.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicAWbox : UserControl
     {
         public enum Presets

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using zentaVio;
 using static zentaVio.Generic;
 using static PageDocument.Document;
+using Envelope = Aldenex.ChillerSelector.Calculator.Envelope;
 
 namespace Magellano.Tools
 {

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public class BasicPriceGrid : UserControl
     {
         #region Public Properties

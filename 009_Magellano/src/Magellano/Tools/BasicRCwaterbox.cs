@@ -5,6 +5,7 @@ using valnoLio;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicRCwaterbox : UserControl
     {
         public BasicRCwaterbox()

@@ -13,6 +13,7 @@ using UnitsConversion;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicWWPartloadBox : UserControl
     {
         public class ValidatingRows : EventArgs

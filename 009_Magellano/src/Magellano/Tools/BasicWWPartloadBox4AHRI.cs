@@ -22,6 +22,7 @@ using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     /// <summary>
     /// Part-load grid for water-to-water units. Temperatures are shown in the session's unit system
     /// and returned in the internal one.

@@ -18,13 +18,14 @@ using static zentaVio.Generic;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     using static Common;
     using MeasureSystem = zentaVio.Generic.MeasureSystem;
 
     public class CalcByUnit_AW : BackPanel
     {
         #region "Declarations"
-        private Selection.air_to_water._Base uCalc;
+        private global::Selection.air_to_water._Base uCalc;
         private ConfigBuilder config;
         private BasicInputRow[] updateOnChange;
         private MeasureSystems mSystem;
@@ -146,7 +147,7 @@ namespace Magellano.Tools
 
             // An empty calculator supplies default limits until a real unit code is chosen.
             var returnedUnit = typeof(Generic).Assembly;
-            uCalc = (Selection.air_to_water._Base)returnedUnit.CreateInstance("Selection.air_to_water._Empty");
+            uCalc = (global::Selection.air_to_water._Base)returnedUnit.CreateInstance("Selection.air_to_water._Empty");
 
             // The handlers are attached before the model combo is filled, so the initial selection
             // can cascade to the code list and the configurator.
@@ -325,7 +326,7 @@ namespace Magellano.Tools
             // The calculator type is looked up by name in the assembly that holds Generic, with
             // the twin suffix removed. CreateInstance returns null when no such type exists, and
             // the Init call that follows would then throw.
-            uCalc = (Selection.air_to_water._Base)returnedUnit.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(unitCode)}");
+            uCalc = (global::Selection.air_to_water._Base)returnedUnit.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(unitCode)}");
             uCalc.Init(unitCode, eSelectionType.ByCapacity, config.CommercialCode);
 
             // Brine-to-brine units hide the glycol type choice.
@@ -983,7 +984,7 @@ namespace Magellano.Tools
             string unitCode = string.Empty;
             string energyWhat = string.Empty;
             sAWchiller tempDS = new sAWchiller();
-            Selection.air_to_water._Base returnedUnit;
+            global::Selection.air_to_water._Base returnedUnit;
             Assembly returnedAssembly;
             returnedAssembly = typeof(Generic).Assembly;
             UnitList.Clear();
@@ -1060,7 +1061,7 @@ namespace Magellano.Tools
                     // commercial code. Init receives the first commercial code that is tried.
                     if (tmpUnitDS.UnitCode != tmpModel)
                     {
-                        returnedUnit = (Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
+                        returnedUnit = (global::Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
                         returnedUnit.Init(tmpUnitDS.UnitCode, eSelectionType.ByUnit, tmpUnitDS.CommercialCode);
                         returnedUnit.CalculationMode = SelectionCalculationMode.SoundCheck;
                         tmpModel = tmpUnitDS.UnitCode;
@@ -1218,7 +1219,7 @@ namespace Magellano.Tools
 
                         if (tmpUnitDS.UnitCode != tmpModel)
                         {
-                            returnedUnit = (Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
+                            returnedUnit = (global::Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
                             returnedUnit.Init(tmpUnitDS.UnitCode, eSelectionType.ByUnit, tmpUnitDS.CommercialCode);
                             returnedUnit.CalculationMode = SelectionCalculationMode.SoundCheck;
                             tmpModel = tmpUnitDS.UnitCode;
@@ -1305,7 +1306,7 @@ namespace Magellano.Tools
 
                         if (tmpUnitDS.UnitCode != tmpModel)
                         {
-                            returnedUnit = (Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
+                            returnedUnit = (global::Selection.air_to_water._Base)returnedAssembly.CreateInstance($"Selection.air_to_water.{ConfigHelpers.RemoveTwinSuffix(tmpUnitDS.UnitCode)}");
                             returnedUnit.Init(tmpUnitDS.UnitCode, eSelectionType.ByUnit, tmpUnitDS.CommercialCode);
                             returnedUnit.CalculationMode = SelectionCalculationMode.SoundCheck;
                             tmpModel = tmpUnitDS.UnitCode;

@@ -15,6 +15,7 @@ using UnitsConversion;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public class Calc_FC : BackPanel
     {
         #region UI Variables

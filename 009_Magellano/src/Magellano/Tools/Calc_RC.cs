@@ -13,6 +13,7 @@ using UnitsConversion;
 
 namespace Magellano.Tools
 {
+	using Selection = valnoLio.Selection;
 	public class Calc_RC : BackPanel
 	{
 		private Aldenex.RCDCSelector.Calculator.sRCDC UnitData;
@@ -47,7 +48,7 @@ namespace Magellano.Tools
 		private System.Windows.Forms.Label DimLimiters_Note;
 		private System.Windows.Forms.Label DimLimiters_Caption;
 
-		Selection.remote_condenser._Empty uCalc = new Selection.remote_condenser._Empty();
+		global::Selection.remote_condenser._Empty uCalc = new global::Selection.remote_condenser._Empty();
 
 		remoteCalculations remoteCalculation = new remoteCalculations();
 		/// <summary>

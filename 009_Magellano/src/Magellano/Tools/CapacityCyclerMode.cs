@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Linq;
 
 namespace Magellano.Tools {
+    using Selection = valnoLio.Selection;
     public partial class CapacityCyclerMode : UserControl {
 
         [Browsable(false)]

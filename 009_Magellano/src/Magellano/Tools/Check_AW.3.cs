@@ -15,6 +15,7 @@ using static Aldenex.ChillerSelector.Calculator;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_AW : BackPanel
     {
         /// <summary>
@@ -23,7 +24,7 @@ namespace Magellano.Tools
         /// accessory/price refresh and the grid rebuild, so a recalculation keeps the rows the user
         /// already entered.
         /// </summary>
-        private void config_Changed(object sender, Aldenex.ConfigBuilder.OptionArgs e)
+        private void config_Changed(object sender, ConfigBuilder.OptionArgs e)
         {
             bool b4AHRI = false;
             // Two copies of the chosen options. wd_conf1 goes to the anti-vibration kit lookup and

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using Base = Magellano.Selection.air_to_water._Base;
+using PageDocument.Renderers;
 using static zentaVio.Generic;
 using UnitsConversion;
 

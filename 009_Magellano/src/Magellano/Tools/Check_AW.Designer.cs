@@ -18,18 +18,18 @@ namespace Magellano.Tools {
 		/// the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent() {
-			this.RequiredPressure = new Magellano.BasicInputRow();
+			this.RequiredPressure = new Magellano.Tools.BasicInputRow();
 			this.panel_configurator = new System.Windows.Forms.Panel();
-			this.BoxMethod = new Magellano.BasicInputRow();
-			this.Glycol = new Magellano.BasicComboRow();
+			this.BoxMethod = new Magellano.Tools.BasicInputRow();
+			this.Glycol = new Magellano.Tools.BasicComboRow();
 			this.Description_box = new System.Windows.Forms.Panel();
 			this.Description_innerBox = new System.Windows.Forms.Panel();
 			this.Description_Text = new System.Windows.Forms.TextBox();
 			this.Description_Caption = new System.Windows.Forms.Label();
-			this.operationMode = new Magellano.BasicComboRow();
-			this.optionalGasChoose = new Magellano.BasicComboRow();
-			this.UnitPriceGrid = new Magellano.BasicPriceGrid();
-			this.EGR = new Magellano.BasicComboRow();
+			this.operationMode = new Magellano.Tools.BasicComboRow();
+			this.optionalGasChoose = new Magellano.Tools.BasicComboRow();
+			this.UnitPriceGrid = new Magellano.Tools.BasicPriceGrid();
+			this.EGR = new Magellano.Tools.BasicComboRow();
 			this.control_container.SuspendLayout();
 			this.data_container.SuspendLayout();
 			this.Description_box.SuspendLayout();

@@ -15,6 +15,7 @@ using UnitsConversion;
 using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools {
+	using Selection = valnoLio.Selection;
 	public  partial class Check_FC: BackPanel {
 
 		private void LoadPlantTypes() {

@@ -18,6 +18,7 @@ using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_FC : BackPanel
     {
         // Config and basic data

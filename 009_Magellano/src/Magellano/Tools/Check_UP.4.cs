@@ -10,6 +10,7 @@ using Unit =  UnitsConversion.Unit;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_UP : BackPanel
     {
         #region Misc

@@ -30,13 +30,13 @@ namespace Magellano.Tools
         private void InitializeComponent()
         {
             this.panel_configurator = new System.Windows.Forms.Panel();
-            this.BoxMethod = new Magellano.BasicInputRow();
-            this.Glycol = new Magellano.BasicComboRow();
+            this.BoxMethod = new Magellano.Tools.BasicInputRow();
+            this.Glycol = new Magellano.Tools.BasicComboRow();
             this.Description_box = new System.Windows.Forms.Panel();
             this.Description_innerBox = new System.Windows.Forms.Panel();
             this.Description_Text = new System.Windows.Forms.TextBox();
             this.Description_Caption = new System.Windows.Forms.Label();
-            this.UnitPriceGrid = new Magellano.BasicPriceGrid();
+            this.UnitPriceGrid = new Magellano.Tools.BasicPriceGrid();
             this.control_container.SuspendLayout();
             this.data_container.SuspendLayout();
             this.Description_box.SuspendLayout();

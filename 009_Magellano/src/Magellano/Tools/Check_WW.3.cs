@@ -19,6 +19,7 @@ using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_WW : BackPanel
     {
         #region property

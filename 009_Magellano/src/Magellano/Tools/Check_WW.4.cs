@@ -3,7 +3,6 @@ using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;
-using magPOS = zentaVio.Points_of_Selection;
 using PageDocument;
 using System;
 using System.Collections.Generic;
@@ -15,8 +14,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using TradeWright.UI.Forms;
 using UnitsConversion;
-using La = Magellano.Check_CommonScripts.UI.Localize;
-using OP = Magellano.OutPut;
 using Configuration = Aldenex.ChillerSelector.Calculator.Configuration;
 
 namespace Magellano.Tools

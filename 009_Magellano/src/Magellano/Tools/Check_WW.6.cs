@@ -6,10 +6,6 @@ using SettingsManager;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using static Magellano.Manage.Load;
-using static Magellano.Selection.Logic.Delegates;
-using static Magellano.Selection.water_to_water;
-using static Methods;
 
 namespace Magellano.Tools
 {

@@ -8,7 +8,6 @@ using MetroFramework.Controls;
 using MetroFramework;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.db4;
 using static Aldenex.ChillerSelector.partLoad;
 using static Aldenex.ChillerSelector.Calculator;
 

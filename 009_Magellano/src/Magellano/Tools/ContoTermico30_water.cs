@@ -83,7 +83,7 @@ namespace Magellano.Tools
 		/// Generic.IsSelectable accepts. Only the chiller list is sorted, by ShortName. If the
 		/// catalogue returns no table, the code list keeps its previous contents.
 		/// </summary>
-		void UpdateModel(object sender, Generic_Row_Components.BasicComboRow.SelectedItem e)
+		void UpdateModel(object sender, BasicComboRow.SelectedItem e)
 		{
 			string family = calc_UnitModel.SelectedValue.ToString();
 			List<string> _itemList = new List<string>();
@@ -164,7 +164,7 @@ namespace Magellano.Tools
 		/// configurator is unhooked before it is disposed, so its events cannot reach this panel
 		/// afterwards.
 		/// </summary>
-		void UpdateCode(object sender, Generic_Row_Components.BasicComboRow.SelectedItem e)
+		void UpdateCode(object sender, BasicComboRow.SelectedItem e)
 		{
 			string gamma = calc_UnitCode.SelectedValue.ToString();
 
@@ -719,17 +719,17 @@ namespace Magellano.Tools
 
 		private void InitializeComponent()
 		{
-			this.calc_UnitCode = new Generic_Row_Components.BasicComboRow();
+			this.calc_UnitCode = new BasicComboRow();
 			this.panel_configurator = new System.Windows.Forms.Panel();
 			this.DescLabel = new System.Windows.Forms.Label();
-			this.calc_UnitModel = new Generic_Row_Components.BasicComboRow();
+			this.calc_UnitModel = new BasicComboRow();
 			this.panel_simulator = new System.Windows.Forms.Panel();
 			this.combo_comuni = new System.Windows.Forms.ComboBox();
 			this.caption_comuni = new System.Windows.Forms.Label();
 			this.combo_province = new System.Windows.Forms.ComboBox();
 			this.caption_province = new System.Windows.Forms.Label();
-			this.toggle_simulator = new Generic_Row_Components.BasicToggleRow();
-			this.cbo_UseFor = new Generic_Row_Components.BasicComboRow();
+			this.toggle_simulator = new BasicToggleRow();
+			this.cbo_UseFor = new BasicComboRow();
 			this.control_container.SuspendLayout();
 			this.data_container.SuspendLayout();
 			this.panel_simulator.SuspendLayout();
@@ -919,17 +919,17 @@ namespace Magellano.Tools
 
 		}
 
-		private Generic_Row_Components.BasicComboRow calc_UnitCode;
+		private BasicComboRow calc_UnitCode;
 		private System.Windows.Forms.Panel panel_configurator;
 		private System.Windows.Forms.Label DescLabel;
-		private Generic_Row_Components.BasicComboRow calc_UnitModel;
+		private BasicComboRow calc_UnitModel;
 		private System.Windows.Forms.Panel panel_simulator;
-		private Generic_Row_Components.BasicToggleRow toggle_simulator;
+		private BasicToggleRow toggle_simulator;
 		private System.Windows.Forms.ComboBox combo_comuni;
 		private System.Windows.Forms.Label caption_comuni;
 		private System.Windows.Forms.ComboBox combo_province;
 		private System.Windows.Forms.Label caption_province;
-		private Generic_Row_Components.BasicComboRow cbo_UseFor;
+		private BasicComboRow cbo_UseFor;
 
 		#endregion
 	}

@@ -17,7 +17,7 @@ namespace Magellano.Tools
 
         private void InitializeComponent()
         {
-            calc_UnitCode = new Magellano.Client.Components.BasicComboRow();
+            calc_UnitCode = new Magellano.Tools.BasicComboRow();
             panel_configurator = new System.Windows.Forms.Panel();
             DescLabel = new System.Windows.Forms.Label();
             control_container.SuspendLayout();
@@ -92,7 +92,7 @@ namespace Magellano.Tools
 
         #endregion
 
-        private Magellano.Client.Components.BasicComboRow calc_UnitCode;
+        private Magellano.Tools.BasicComboRow calc_UnitCode;
         private System.Windows.Forms.Panel panel_configurator;
         private System.Windows.Forms.Label DescLabel;
     }

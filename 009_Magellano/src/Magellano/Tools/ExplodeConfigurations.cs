@@ -13,6 +13,7 @@ using valnoLio;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class ExplodeConfigurations : BackPanel
     {
 

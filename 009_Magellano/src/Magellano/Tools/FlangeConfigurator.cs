@@ -10,6 +10,7 @@ using valnoLio;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class FlangeConfigurator : UserControl
     {
         #region Main fields

@@ -7,7 +7,6 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using static EntitySelector.Parameter;
 using System.Xml.Linq;
 using MetroFramework.Drawing;
 using System.Drawing.Drawing2D;
@@ -17,7 +16,6 @@ using valnoLio;
 using SettingsManager;
 using TradeWright.UI.Forms;
 
-using perfCalc = PerformanceCalculator.Performance;
 #endregion
 
 namespace Magellano.Tools

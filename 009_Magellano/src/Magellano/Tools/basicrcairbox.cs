@@ -4,6 +4,7 @@ using valnoLio;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicRCairbox : UserControl
     {
         #region Properties

@@ -10,7 +10,6 @@ using Aldenex.ChillerSelector;
 using MetroFramework.Drawing;
 using static UnitsConversion.Unit;
 using System.Windows.Forms.DataVisualization.Charting;
-using static Aldenex.ChillerSelector.Selection;
 using System.Data.SqlTypes;
 using NHyphenator;
 using System.Runtime.ExceptionServices;
@@ -24,7 +23,6 @@ using static Aldenex.ChillerSelector.glycolData.GlycolConstants;
 using SettingsManager;
 using System.Data.SQLite;
 using System.Diagnostics.Eventing.Reader;
-using static Aldenex.ChillerSelector.SelectorsConstants;
 using MetroFramework;
 using Newtonsoft.Json;
 
