@@ -202,7 +202,7 @@ namespace Magellano.Tools {
 			string vers=item.codes[3];
 			// Defaults are reloaded every time so overrides from a previously chosen unit do not
 			// persist.
-			nominal_data.loadDefaults();
+			nominal_data = NominalDatas.Default;
 			if (item.WithoutHousing) {
 				unitDrawing="Ducted.jpg";
 			} else {

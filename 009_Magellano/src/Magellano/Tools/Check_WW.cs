@@ -35,6 +35,8 @@ namespace Magellano.Tools {
         private Generic.MeasureSystems mSystem;
         private Generic.MeasureSystem mSystem_converter;
         private string current_language;
+        // the items of operationMode, in the order Check_WW.5 gives them
+        private enum OperationModesIndex { Cooling, Heating, Both }
 
         // unit data
         private string unit_code;
