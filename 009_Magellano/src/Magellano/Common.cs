@@ -1275,6 +1275,11 @@ namespace Magellano
         }
 
         /// <summary>
+        /// true when the text is one of the values
+        /// </summary>
+        public static bool IsWithin(this string text, params string[] values) => Array.IndexOf(values, text) >= 0;
+
+        /// <summary>
         /// wrap function to get the window form containing the calling control
         /// </summary>
         public static T FindControl<T>(object obj) where T : Control

@@ -428,7 +428,7 @@ namespace Magellano
 
             switch(family)
             {
-                case OtherFloatingPanel.SelectionFamily.AirCooledDryCooler:
+                case OtherFloatingPanel.SelectionFamily.DryCoolers:
                     switch(operation)
                     {
                         case OtherFloatingPanel.SelectionOperation.Check:

@@ -57,7 +57,7 @@ namespace Magellano.Tools
                 var missing = (string[])(Settings.Prices.Which == zentaVio.Generic.IndexNumbers.ITA ? config.engine.UnitMissingItaRates.Clone() : config.engine.UnitMissingExpRates.Clone());
                 if (missing.Any(o => o != null))
                 {
-                    diveIn = Common.ResX(Common.ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
+                    diveIn = Common.ResX(ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
                     var count = 0;
                     foreach (var text in missing)
                     {

@@ -251,7 +251,7 @@ namespace Magellano.Tools
             // show techinical doc for unit
             else if (e.FiredButton == BottomButtons.ShowDocumentation)
             {
-                e.Data = new object[] { unit_code, this.FindControl<TabPage>().Text };
+                e.Data = new object[] { unit_code, Common.FindControl<TabPage>(this).Text };
             }
 
             // print directly
