@@ -154,14 +154,14 @@ namespace Magellano.Tools {
             tCombo.ResumeLayout();
         }
 
-        public void Setup(string[] items, int selected_index) {
+        public void Setup(string[] items, int selected_index = 0) {
             string[] sa = items;
             // Each label doubles as its own value, so SelectedValue returns the label text.
             object[] oa = items;
             Setup(sa, oa, selected_index);
         }
 
-        public void Setup(string[] items, object[] values, int selected_index) {
+        public void Setup(string[] items, object[] values, int selected_index = 0) {
             Setup(items, values, null, selected_index);
         }
 
@@ -187,7 +187,7 @@ namespace Magellano.Tools {
             updateCombo(selected_index);
         }
 
-        public void Setup(string caption, string[] items, int selected_index) {
+        public void Setup(string caption, string[] items, int selected_index = 0) {
             string s = caption;
             string[] sa = items;
             object[] oa = items;

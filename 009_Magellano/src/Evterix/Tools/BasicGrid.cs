@@ -355,39 +355,39 @@ namespace Magellano.Tools
 		{
 			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, Color.White, Color.Black, false);
 		}
-		public void AddTextColumn(string name, string caption, string unit, bool sortable)
+		public void AddTextColumn(string name, string caption, string unit, bool enableSort)
 		{
-			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, Color.White, Color.Black, sortable);
+			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, Color.White, Color.Black, enableSort);
 		}
 		public void AddTextColumn(string name, string caption, string unit, StringAlignment align)
 		{
 			AddTextColumn(name, caption, unit, -1, align, Color.White, Color.Black, false);
 		}
-		public void AddTextColumn(string name, string caption, string unit, StringAlignment align, bool sortable)
+		public void AddTextColumn(string name, string caption, string unit, StringAlignment align, bool enableSort)
 		{
-			AddTextColumn(name, caption, unit, -1, align, Color.White, Color.Black, sortable);
+			AddTextColumn(name, caption, unit, -1, align, Color.White, Color.Black, enableSort);
 		}
 		public void AddTextColumn(string name, string caption, string unit, Color headerBackColor, Color headerForeColor)
 		{
 			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, headerBackColor, headerForeColor, false);
 		}
-		public void AddTextColumn(string name, string caption, string unit, Color headerBackColor, Color headerForeColor, bool sortable)
+		public void AddTextColumn(string name, string caption, string unit, Color headerBackColor, Color headerForeColor, bool enableSort)
 		{
-			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, headerBackColor, headerForeColor, sortable);
+			AddTextColumn(name, caption, unit, -1, StringAlignment.Center, headerBackColor, headerForeColor, enableSort);
 		}
 		public void AddTextColumn(string name, string caption, string unit, StringAlignment align, Color headerBackColor, Color headerForeColor)
 		{
 			AddTextColumn(name, caption, unit, -1, align, headerBackColor, headerForeColor, false);
 		}
-		public void AddTextColumn(string name, string caption, string unit, StringAlignment align, Color headerBackColor, Color headerForeColor, bool sortable)
+		public void AddTextColumn(string name, string caption, string unit, StringAlignment align, Color headerBackColor, Color headerForeColor, bool enableSort)
 		{
-			AddTextColumn(name, caption, unit, -1, align, headerBackColor, headerForeColor, sortable);
+			AddTextColumn(name, caption, unit, -1, align, headerBackColor, headerForeColor, enableSort);
 		}
 		public void AddTextColumn(string name, string caption, string unit, int width, StringAlignment align, Color headerBackColor, Color headerForeColor)
 		{
 			AddTextColumn(name, caption, unit, width, align, headerBackColor, headerForeColor, false);
 		}
-		public void AddTextColumn(string name, string caption, string unit, int width, StringAlignment align, Color headerBackColor, Color headerForeColor, bool sortable)
+		public void AddTextColumn(string name, string caption, string unit, int width, StringAlignment align, Color headerBackColor, Color headerForeColor, bool enableSort)
 		{
 			DataGridViewContentAlignment dgvAlign;
 			DataGridViewContentAlignment dgvAlignHeader;
@@ -437,7 +437,7 @@ namespace Magellano.Tools
 			Column.HeaderCell.Style.ForeColor = headerForeColor;
 			Column.HeaderCell.Style.Alignment = dgvAlignHeader;
 			Column.HeaderCell.Style.Padding = new Padding(5);
-			if (sortable)
+			if (enableSort)
 				Column.SortMode = DataGridViewColumnSortMode.Automatic;
 			else
 				Column.SortMode = DataGridViewColumnSortMode.NotSortable;

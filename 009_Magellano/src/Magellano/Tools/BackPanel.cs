@@ -1116,7 +1116,7 @@ namespace Magellano.Tools
         /// <summary>
         /// Aggiungi un bottone di link al menu
         /// </summary>
-        public void MenuAdd(string name, string text, EventHandler handler, bool radioButtonBehavior, string tooltip = null)
+        public void MenuAdd(string name, string text, EventHandler handler, bool radioButtonBehavior = false, string tooltip = null)
         {
             LinkButton newButton = new LinkButton(radioButtonBehavior)
             {

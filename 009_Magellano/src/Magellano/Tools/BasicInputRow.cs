@@ -373,7 +373,7 @@ namespace Magellano.Tools
                 measure_system);
         }
 
-        public void Setup(double? value, double? minimum_value, double? maximum_value)
+        public void Setup(double? value, double? minimum_value = null, double? maximum_value = null)
         {
             if (measure_system_table == null) throw new Exception("Undefined measure system!");
 

@@ -191,6 +191,9 @@ namespace Magellano.Tools
             UpdateGrandTotal();
         }
 
+        // with no list every row but the unit ones is an orphan
+        public void CleanOrphans() => CleanOrphans( new string[0] );
+
         public void CleanOrphans( string[] legit )
         {
             if( legit == null || grid.Rows.Count == 0 )
@@ -249,7 +252,7 @@ namespace Magellano.Tools
             UpdateGrandTotal();
         }
 
-        public void Row( string code, string item, int quantity, int defaultQuantity, bool notSettable, bool lockedQuantity, double NI, double NImount, bool MissingNI, string tooltip = null )
+        public void Row( string code, string item, int quantity, int defaultQuantity, bool notSettable, bool lockedQuantity, double NI, double NImount = 0, bool MissingNI = false, string tooltip = null )
         {
             if( code == null || item == null ) 
                 return;

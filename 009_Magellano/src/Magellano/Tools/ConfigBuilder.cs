@@ -534,12 +534,12 @@ namespace Magellano.Tools
             return engine.SetKey(configKey, optionIndex);
         }
 
-        public bool SizePrevious(bool loopToFirst)
+        public bool SizePrevious(bool loopToFirst = false)
         {
             return engine.SizePrevious(loopToFirst);
         }
 
-        public bool SizeNext(bool loopToLast)
+        public bool SizeNext(bool loopToLast = false)
         {
             return engine.SizeNext(loopToLast);
         }

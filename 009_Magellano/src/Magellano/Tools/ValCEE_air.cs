@@ -174,7 +174,7 @@ namespace Magellano.Tools
 				// Print leaves e.handled unset and passes the PDF stream in e.Data. The stream is
 				// only set there when SavePDF succeeds.
 				MemoryStream memoryStream = new MemoryStream();
-				if (Common.SavePDF(memoryStream, legacy: false, config.CommercialCode, result_document))
+				if (Common.SavePDF(memoryStream, closeStream: false, config.CommercialCode, result_document))
 				{
 					e.Data = memoryStream;
 				}
