@@ -819,7 +819,7 @@ namespace Magellano.Tools
             }
         }
         // Load document from stream
-        public void OpenDocument(Stream stream, string fileTitle)
+        public void OpenDocument(Stream stream, string fileTitle = null)
         {
             try
             {
