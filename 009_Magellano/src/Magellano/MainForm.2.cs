@@ -22,7 +22,6 @@ using Image = System.Drawing.Image;
 using System.Web;
 using System.Drawing.Drawing2D;
 using System.Net;
-using zentaVio.Generic.Localization;
 using System.Data.Common;
 using MetroFramework.Forms;
 

@@ -1,7 +1,6 @@
 using MetroFramework;
 using zentaVio;
 using static zentaVio.Generic;
-using zentaVio.Generic.Entities;
 using valnoLio;
 using Magellano;
 using Magellano.Tools;

@@ -13,7 +13,6 @@ using System.IO;
 using System.Resources;
 using NHyphenator.Language;
 using static zentaVio.Generic;
-using zentaVio.Generic.Entities;
 using Magellano;
 
 namespace PageDocument.Renderers
