@@ -710,7 +710,7 @@ namespace Magellano
                 }));
             appPending = false;
         }
-        public static void ApplyPendingUpdate(bool onClose)
+        public static void ApplyPendingUpdate(bool onClose = false)
         {
             if (!File.Exists(msi_path) || form == null)
             {
