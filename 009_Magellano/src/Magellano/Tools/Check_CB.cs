@@ -76,7 +76,9 @@ namespace Magellano.Tools
         {
             string[] captions = { valnoLio.Selection.GroupRoomAirSide + " " + valnoLio.Selection.tempAir, valnoLio.Selection.relHumidity, valnoLio.Selection.GroupFreshAirSide + " " + valnoLio.Selection.AirFlow,
                 valnoLio.Selection.GroupFreshAirSide + " " + valnoLio.Selection.tempAir, valnoLio.Selection.tempWaterIn, valnoLio.Selection.DeltaT };
-            return captions.Select((c, i) => { var row = new BasicInputRow { Dock = DockStyle.Top }; row.Setup(c, v[3 * i], v[3 * i + 1], v[3 * i + 2], string.Empty); return row; }).ToArray();
+            string[] units = { Common.GetMemberName(() => AldenexSystem.AirTemperature), "%", Common.GetMemberName(() => AldenexSystem.AirFlow), Common.GetMemberName(() => AldenexSystem.AirTemperature),
+                Common.GetMemberName(() => AldenexSystem.WaterTemperature), Common.GetMemberName(() => AldenexSystem.WaterTemperatureDiff) };
+            return captions.Select((c, i) => { var row = new BasicInputRow { Dock = DockStyle.Top }; row.Setup(c, v[3 * i], v[3 * i + 1], v[3 * i + 2], units[i]); return row; }).ToArray();
         }
 
         private void SetInputs(eCalcWhere mode, sChilledBeam.UnitResults.Data d)
