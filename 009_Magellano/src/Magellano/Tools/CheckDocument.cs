@@ -40,7 +40,7 @@ namespace Magellano.Tools
             if (superUser && messages.Any(m => !m.IsWarning))
                 document.Add(Box(Document.Box.Presets.danger, Common.GetErrorText(messages, language, false)));
             var warnings = Box(Document.Box.Presets.warning, Common.GetErrorText(messages, language, true));
-            foreach (var note in notes)
+            foreach (var note in notes.OfType<Document.FormattedText>())
                 warnings.Value.Add(note);
             if (warnings.Value.Count > 0)
                 document.Add(warnings);
@@ -83,13 +83,14 @@ namespace Magellano.Tools
         internal static void Notes(Document document, IEnumerable<Document.baseElement> notes, Document.Paragraph[] technical)
         {
             var paragraph = new Document.Paragraph { Margin = new Padding(0, 0, 0, Gap) };
-            foreach (var note in notes)
+            foreach (var note in notes.OfType<Document.FormattedText>())
             {
                 paragraph.Value.Add(note);
                 paragraph.Value.Add(new Document.NewLine());
             }
             if (paragraph.Value.Count > 0)
                 document.Add(paragraph);
+            document.AddRange(notes.Where(n => !(n is Document.FormattedText)).ToList());
             foreach (var p in technical ?? new Document.Paragraph[0])
                 document.Add(p);
         }
