@@ -19,6 +19,7 @@ using Aldenex.Configurator;
 
 namespace Magellano
 {
+    using Selection = valnoLio.Selection;
     public static class Common
     {
         #region ApplicationInfo
@@ -1272,6 +1273,11 @@ namespace Magellano
             }
             return returned;
         }
+
+        /// <summary>
+        /// true when the text is one of the values
+        /// </summary>
+        public static bool IsWithin(this string text, params string[] values) => Array.IndexOf(values, text) >= 0;
 
         /// <summary>
         /// wrap function to get the window form containing the calling control

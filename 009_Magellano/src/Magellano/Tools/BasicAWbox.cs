@@ -1,6 +1,6 @@
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Linq;
@@ -8,6 +8,7 @@ using System.Windows.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicAWbox : UserControl
     {
         public enum Presets

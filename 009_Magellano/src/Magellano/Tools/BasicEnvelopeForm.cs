@@ -5,7 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using zentaVio;
 using static zentaVio.Generic;
-using PageDocument.Document;
+using static PageDocument.Document;
+using Envelope = Aldenex.ChillerSelector.Calculator.Envelope;
 
 namespace Magellano.Tools
 {

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public class BasicPriceGrid : UserControl
     {
         #region Public Properties
@@ -190,6 +191,9 @@ namespace Magellano.Tools
             UpdateGrandTotal();
         }
 
+        // with no list every row but the unit ones is an orphan
+        public void CleanOrphans() => CleanOrphans( new string[0] );
+
         public void CleanOrphans( string[] legit )
         {
             if( legit == null || grid.Rows.Count == 0 )
@@ -248,7 +252,7 @@ namespace Magellano.Tools
             UpdateGrandTotal();
         }
 
-        public void Row( string code, string item, int quantity, int defaultQuantity, bool notSettable, bool lockedQuantity, double NI, double NImount, bool MissingNI, string tooltip = null )
+        public void Row( string code, string item, int quantity, int defaultQuantity, bool notSettable, bool lockedQuantity, double NI, double NImount = 0, bool MissingNI = false, string tooltip = null )
         {
             if( code == null || item == null ) 
                 return;

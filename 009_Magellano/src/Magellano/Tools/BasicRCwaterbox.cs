@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Forms;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using valnoLio;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicRCwaterbox : UserControl
     {
         public BasicRCwaterbox()

@@ -1,6 +1,6 @@
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ using UnitsConversion;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class BasicWWPartloadBox : UserControl
     {
         public class ValidatingRows : EventArgs

@@ -6,20 +6,23 @@ using System.Globalization;
 using System.Drawing;
 using UnitsConversion;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using MetroFramework.Controls;
 using Magellano.Properties;
 using valnoLio;
 
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.glycolData;
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.ChillerSelector.partLoad;
-using PerformanceCalculator;
+using static Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.partLoad;
+using static Aldenex.RalvaNo.PerformanceCalculator;
+using OperatingMode = Aldenex.ChillerSelector.partLoad.OperatingMode;
+using Message = System.Windows.Forms.Message;
 
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     /// <summary>
     /// Part-load grid for water-to-water units. Temperatures are shown in the session's unit system
     /// and returned in the internal one.

@@ -1,5 +1,5 @@
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;
@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Linq;
 
 namespace Magellano.Tools {
+    using Selection = valnoLio.Selection;
     public partial class CapacityCyclerMode : UserControl {
 
         [Browsable(false)]

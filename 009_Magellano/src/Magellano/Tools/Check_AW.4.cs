@@ -9,15 +9,13 @@ using System.Web.Services;
 using System.Windows.Forms;
 using System.Xml;
 using Aldenex.ChillerSelector;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using zentaVio;
 using MetroFramework.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NHyphenator;
-using static Aldenex.Users.SuperUser;
-using static Magellano.Functions;
-using static zentaVio.Common;
+using static Magellano.Common;
 using static zentaVio.Generic;
 using static zentaVio.MySession;
 using static System.Environment;
@@ -59,7 +57,7 @@ namespace Magellano.Tools
                 var missing = (string[])(Settings.Prices.Which == zentaVio.Generic.IndexNumbers.ITA ? config.engine.UnitMissingItaRates.Clone() : config.engine.UnitMissingExpRates.Clone());
                 if (missing.Any(o => o != null))
                 {
-                    diveIn = Common.ResX(Common.ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
+                    diveIn = Common.ResX(ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
                     var count = 0;
                     foreach (var text in missing)
                     {

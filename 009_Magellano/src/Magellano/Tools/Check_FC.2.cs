@@ -10,10 +10,12 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using zentaVio;
 using valnoLio;
-using PerformanceCalculator;
+using static Aldenex.RalvaNo.PerformanceCalculator;
 using UnitsConversion;
+using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools {
+	using Selection = valnoLio.Selection;
 	public  partial class Check_FC: BackPanel {
 
 		private void LoadPlantTypes() {
@@ -200,7 +202,7 @@ namespace Magellano.Tools {
 			string vers=item.codes[3];
 			// Defaults are reloaded every time so overrides from a previously chosen unit do not
 			// persist.
-			nominal_data.loadDefaults();
+			nominal_data = NominalDatas.Default;
 			if (item.WithoutHousing) {
 				unitDrawing="Ducted.jpg";
 			} else {

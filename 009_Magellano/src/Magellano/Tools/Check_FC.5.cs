@@ -10,13 +10,12 @@ using zentaVio;
 using static zentaVio.Generic;
 using Aldenex;
 using Aldenex.RalvaNo;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator.SoundData;
+using static Aldenex.ChillerSelector.Calculator.SoundData;
 using Aldenex.ChillerSelector.Calculator.SoundEnergyCorrections;
-using PageDocument = Aldenex.RalvaNo.PageDocument;
-using static Aldenex.RalvaNo.PageDocument.Document;
+using static PageDocument.Document;
 
 namespace Magellano.Tools {
     public partial class Check_FC : BackPanel {

@@ -4,12 +4,13 @@ using System.Windows.Forms;
 using zentaVio;
 using valnoLio;
 using Aldenex.ChillerSelector;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using UnitsConversion;
 using Unit =  UnitsConversion.Unit;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_UP : BackPanel
     {
         #region Misc

@@ -1,5 +1,5 @@
-using Aldenex.ChillerSelector.Calculator;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.ChillerSelector.Calculator;
+using static Aldenex.Configurator.ConfigHelpers;
 using zentaVio;
 using static zentaVio.Generic;
 using valnoLio;
@@ -15,9 +15,11 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Message = System.Windows.Forms.Message;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     public partial class Check_WW : BackPanel
     {
         #region property
@@ -249,7 +251,7 @@ namespace Magellano.Tools
             // show techinical doc for unit
             else if (e.FiredButton == BottomButtons.ShowDocumentation)
             {
-                e.Data = new object[] { unit_code, this.FindControl<TabPage>().Text };
+                e.Data = new object[] { unit_code, Common.FindControl<TabPage>(this).Text };
             }
 
             // print directly

@@ -1,15 +1,11 @@
-using Aldenex.ChillerSelector.partLoad;
+using static Aldenex.ChillerSelector.partLoad;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using SettingsManager;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using static Magellano.Manage.Load;
-using static Magellano.Selection.Logic.Delegates;
-using static Magellano.Selection.water_to_water;
-using static Methods;
 
 namespace Magellano.Tools
 {

@@ -10,11 +10,10 @@ using Aldenex.ChillerSelector;
 using MetroFramework.Drawing;
 using static UnitsConversion.Unit;
 using System.Windows.Forms.DataVisualization.Charting;
-using static Aldenex.ChillerSelector.Selection;
 using System.Data.SqlTypes;
 using NHyphenator;
 using System.Runtime.ExceptionServices;
-using Aldenex.ChillerSelector.glycolData;
+using static Aldenex.ChillerSelector.glycolData;
 using Patagames.Pdf;
 using Magellano.Tools;
 using Patagames.Pdf.Net;
@@ -24,21 +23,13 @@ using static Aldenex.ChillerSelector.glycolData.GlycolConstants;
 using SettingsManager;
 using System.Data.SQLite;
 using System.Diagnostics.Eventing.Reader;
-using static Aldenex.ChillerSelector.SelectorsConstants;
 using MetroFramework;
 using Newtonsoft.Json;
 
 namespace Magellano.Tools
 {
-    public class Check_WW : BackPanel
+    public partial class Check_WW : BackPanel
     {
-        public string CommercialCode { get; set; }
-        private ConfigBuilder config;
-        private Selection.water_to_water._Base uCalc;
-
-        private bool isCondenserLess, isPolyvalent, hasPartialRecovery, syncGlycols;
-        private BasicComboRow Glycol;
-        public BasicWWbox Cooling, Heating, CondenserLess;
 
         /// <summary>
         /// Raises each glycol percentage to at least the minimum required by the matching outlet

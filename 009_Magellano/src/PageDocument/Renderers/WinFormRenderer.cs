@@ -1,7 +1,6 @@
 using MetroFramework;
 using zentaVio;
-using zentaVio.Generic;
-using zentaVio.Generic.Entities;
+using static zentaVio.Generic;
 using valnoLio;
 using Magellano;
 using Magellano.Tools;
