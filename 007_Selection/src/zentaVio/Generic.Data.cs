@@ -559,6 +559,28 @@ namespace zentaVio
         }
 
         /// <summary>
+        /// The wiring diagrams filed for a job or serial number (the documents table's WIRING rows under that code):
+        /// the number and its rows as the document list shows them (file name without ".pdf", description).
+        /// </summary>
+        public static Tuple<string, string[,]> GetWiringDiagramsFromAPI(string number)
+        {
+            var rows = Query(DB_DOCUMENTS, "SELECT filename, description FROM documents WHERE Code = @code AND Kind = 'WIRING' ORDER BY id;", "@code", number.Trim()).Rows;
+            var table = new string[rows.Count, 2];
+            for (int i = 0; i < rows.Count; i++) { table[i, 0] = Path.GetFileNameWithoutExtension(rows[i][0].ToString()); table[i, 1] = rows[i][1].ToString(); }
+            return Tuple.Create(number, table);
+        }
+
+        /// <summary>The units of the current catalogue whose code or name holds the text, or whose code a commercial code begins with.</summary>
+        public static DataTable GetSearchDB(string text)
+        {
+            string l = Lang();
+            return Query(DB_CATALOG, $"SELECT u.*, u.FullName_{l} AS FullName, u.ShortName_{l} AS ShortName FROM Units AS u WHERE u.isObsolete = 0" +
+                " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)" +
+                $" AND (u.Code LIKE @like OR u.FullName_{l} LIKE @like OR u.ShortName_{l} LIKE @like OR @text LIKE (u.Code || '%')) ORDER BY u.Code;",
+                "@catalog", CountryInfo.Catalog, "@like", "%" + text.Trim() + "%", "@text", text.Trim());
+        }
+
+        /// <summary>
         /// An image of the documentation folder (images/logos, models, certifications, drawings), by file name with or
         /// without extension (a unit code for the models); a blank placeholder when it is missing.
         /// </summary>

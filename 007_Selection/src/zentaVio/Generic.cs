@@ -214,5 +214,34 @@ namespace zentaVio
                     XMaxE = new double[0], XMinE = new double[0], YMaxE = new double[0], YMinE = new double[0];
             }
         }
+
+        /// <summary>
+        /// The configuration key a report carries (Document.sidCode, the PDF's comments): version, user, catalogue,
+        /// codes, flanges, prices and messages. Encode gives it as one line of text, Decode reads such a line back.
+        /// ShiftText moves each character of a text by a number of places (+n written, -n read back).
+        /// </summary>
+        public class sidKey
+        {
+            public int sidVersion = 1, UserId;
+            public string AppVersion, Catalog, UnitCode, CommercialCode, GenericModel;
+            public DateTime DateTime = DateTime.Now;
+            public int[] FlangeConfigurations = new int[0];
+            public List<Tuple<string, string, double, int, int, double>> Prices = new List<Tuple<string, string, double, int, int, double>>();
+            public List<string> Messages = new List<string>();
+
+            public string Encode() => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ShiftText(Newtonsoft.Json.JsonConvert.SerializeObject(this), 9, out _)));
+
+            public bool Decode(string text)
+            {
+                try { Newtonsoft.Json.JsonConvert.PopulateObject(ShiftText(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text.Trim())), -9, out _), this); return true; }
+                catch { return false; }
+            }
+
+            public static string ShiftText(string text, int shift, out bool success)
+            {
+                success = text != null;
+                return success ? new string(text.Select(c => (char)(c + shift)).ToArray()) : string.Empty;
+            }
+        }
     }
 }

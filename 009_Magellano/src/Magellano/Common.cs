@@ -1219,16 +1219,16 @@ namespace Magellano
             switch (result)
             {
                 case Aldenex.RalvaNo.AttributeResult.Bad:
-                    returned = Selection.results_color_bad;
+                    returned = valnoLio.Selection.results_color_bad;
                     break;
                 case Aldenex.RalvaNo.AttributeResult.Good:
-                    returned = Selection.results_color_good;
+                    returned = valnoLio.Selection.results_color_good;
                     break;
                 case Aldenex.RalvaNo.AttributeResult.Compliant:
-                    returned = Selection.results_color_compliant;
+                    returned = valnoLio.Selection.results_color_compliant;
                     break;
                 case Aldenex.RalvaNo.AttributeResult.Oversized:
-                    returned = Selection.results_color_oversized;
+                    returned = valnoLio.Selection.results_color_oversized;
                     break;
                 default:
                     returned = string.Empty;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using zentaVio;
 using Magellano.Tools;
 using System.Runtime.InteropServices;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using System.Reflection;
 using valnoLio;
 using System.Data.SQLite;
@@ -22,7 +22,6 @@ using Image = System.Drawing.Image;
 using System.Web;
 using System.Drawing.Drawing2D;
 using System.Net;
-using zentaVio.Generic.Localization;
 using System.Data.Common;
 using MetroFramework.Forms;
 

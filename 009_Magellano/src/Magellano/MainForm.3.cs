@@ -113,7 +113,7 @@ namespace Magellano
 
                                     case "--none":
 
-                                        zentaVio.MySession.Current.whichEN14511 = Aldenex.ChillerSelector.Calculator.CalculationRules.None;
+                                        zentaVio.MySession.Current.whichEN14511 = Aldenex.ChillerSelector.Calculator.CalculationRules.none;
 
                                         break;
 
@@ -847,7 +847,7 @@ namespace Magellano
             {
                 Updater.Run(this, Updater.UpdaterOperations.Documentation, true, false);
                 ApplicationUpdatePendingOnClose = false;
-                Updater.ApplyPendingUpdate();
+                Updater.ApplyPendingUpdate(false);
                 return;
             }
 
@@ -866,7 +866,7 @@ namespace Magellano
             if (ApplicationUpdatePendingOnClose)
             {
                 ApplicationUpdatePendingOnClose = false;
-                Updater.ApplyPendingUpdate();
+                Updater.ApplyPendingUpdate(false);
                 return;
             }
             Updater.Run(this, Updater.UpdaterOperations.Application, false, false);

@@ -554,7 +554,7 @@ namespace Magellano
                                 lbl.Location = new Point(0, 0);
                                 lbl.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, FontStyle.Regular);
                                 lbl.BackColor = Color.Moccasin;
-                                lbl.Text = Common.ResX(valnoLio.UnitBox.drawLabel_BIM + " / " + valnoLio.UnitBox.drawLabel_DWG + ":" + Environment.NewLine + LocMain.TechnicalDrawings_alert);
+                                lbl.Text = Common.ResX(Common.ResX(Generic.ResourceManagers.LocMain, "drawLabel_BIM", language) + " / " + Common.ResX(Generic.ResourceManagers.LocMain, "drawLabel_DWG", language) + ":" + Environment.NewLine + LocMain.TechnicalDrawings_alert);
                                 docElements.Add(lbl);
                             }
                             else

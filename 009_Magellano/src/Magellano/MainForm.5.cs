@@ -25,7 +25,7 @@ using MetroFramework.Controls;
 
 using NHyphenator;
 
-using static Common;
+using static Magellano.Common;
 
 #endregion
 
@@ -428,7 +428,7 @@ namespace Magellano
 
             switch(family)
             {
-                case OtherFloatingPanel.SelectionFamily.AirCooledDryCooler:
+                case OtherFloatingPanel.SelectionFamily.DryCoolers:
                     switch(operation)
                     {
                         case OtherFloatingPanel.SelectionOperation.Check:

@@ -327,16 +327,16 @@ namespace Magellano.Tools
 				Series[j].IsVisibleInLegend = !string.IsNullOrEmpty(chartSerie.Legend);
 				Series[j].ChartType = convertChartType(chartSerie.ChartType);
 				Series[j].Color = chartSerie.Color;
-				Series[j].BorderDashStyle = chartSerie.BorderStyle;
+				Series[j].BorderDashStyle = (ChartDashStyle)chartSerie.BorderStyle;
 				Series[j].BorderWidth = chartSerie.BorderWidth;
 				Series[j].BorderColor = chartSerie.BorderColor;
 				Series[j].MarkerSize = chartSerie.MarkerSize;
-				Series[j].MarkerStyle = chartSerie.MarkerStyle;
+				Series[j].MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)chartSerie.MarkerStyle;
 				// A negative FixedMarkerAt, or one past the last point, means no fixed marker.
 				if (collection[j].FixedMarkerAt >= 0 && collection[j].FixedMarkerAt < Series[j].Points.Count)
 				{
 					Series[j].Points[collection[j].FixedMarkerAt].MarkerSize = collection[j].MarkerSize;
-					Series[j].Points[collection[j].FixedMarkerAt].MarkerStyle = collection[j].FixedMarkerStyle;
+					Series[j].Points[collection[j].FixedMarkerAt].MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)collection[j].FixedMarkerStyle;
 				}
 			}
 		}
@@ -347,7 +347,7 @@ namespace Magellano.Tools
 			{
 				case SeriesChartType.Area:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Area;
-				case SeriesChartType.Column:
+				case SeriesChartType.Bar:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Column;
 				case SeriesChartType.Bubble:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Bubble;
@@ -359,7 +359,7 @@ namespace Magellano.Tools
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Pie;
 				case SeriesChartType.Point:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Point;
-				case SeriesChartType.Polar:
+				case SeriesChartType.PolarArea:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Polar;
 				case SeriesChartType.Radar:
 					return System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Radar;
@@ -474,11 +474,11 @@ namespace Magellano.Tools
 		private void chart1_MouseMove(object sender, MouseEventArgs e)
 		{
 			Point point = new Point(e.X, e.Y);
-			if (cursors == Document.GridCursors.XCursor || cursors == Document.GridCursors.XYCursors)
+			if (cursors == Document.GridCursors.Vertical || cursors == Document.GridCursors.Both)
 			{
 				ChartAreas[0].CursorX.SetCursorPixelPosition(point, true);
 			}
-			if (cursors == Document.GridCursors.YCursor || cursors == Document.GridCursors.XYCursors)
+			if (cursors == Document.GridCursors.Horizontal || cursors == Document.GridCursors.Both)
 			{
 				ChartAreas[0].CursorY.SetCursorPixelPosition(point, true);
 			}
@@ -586,7 +586,7 @@ namespace Magellano.Tools
 					if (collection[i].FixedMarkerAt >= 0 && collection[i].FixedMarkerAt < Series[i].Points.Count)
 					{
 						Series[i].Points[collection[i].FixedMarkerAt].MarkerSize = collection[i].MarkerSize;
-						Series[i].Points[collection[i].FixedMarkerAt].MarkerStyle = collection[i].FixedMarkerStyle;
+						Series[i].Points[collection[i].FixedMarkerAt].MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)collection[i].FixedMarkerStyle;
 					}
 				}
 			}
@@ -657,7 +657,7 @@ namespace Magellano.Tools
 							list.Add(string.Format("  " + text2 + ": {0:F2}", ((IEnumerable<double>)dataPoint.YValues).First()));
 						}
 						dataPoint.MarkerSize = collection[l].MarkerSize;
-						dataPoint.MarkerStyle = collection[l].MarkerStyle;
+						dataPoint.MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)collection[l].MarkerStyle;
 					}
 				}
 			}

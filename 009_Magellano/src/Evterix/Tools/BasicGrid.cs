@@ -1,5 +1,5 @@
 using MetroFramework.Controls;
-using PageDocument.Document;
+using static PageDocument.Document;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -205,7 +205,7 @@ namespace Magellano.Tools
 			{
 				DataGridViewColumn column = this.Columns[c];
 				string caption = column.HeaderText;
-				TextFormat align = TextFormat.None;
+				TextFormat align = TextFormat.Normal;
 				StringAlignment sa = StringAlignment.Center;
 				switch (column.InheritedStyle.Alignment)
 				{
@@ -251,7 +251,7 @@ namespace Magellano.Tools
 				TableRow newRow = table.NewRow();
 				// The format is set once per row and only gains flags, so once a cell is italic or
 				// bold, every later cell in that row is marked the same.
-				TextFormat align = TextFormat.None;
+				TextFormat align = TextFormat.Normal;
 				for (int c = 1; c < this.Columns.Count; c++)
 				{
 					if (row.Cells[c].InheritedStyle.Font.Italic) align |= TextFormat.Italic;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Aldenex.Configurator;
-using Aldenex.Configurator.ConfigHelpers;
+using static Aldenex.Configurator.ConfigHelpers;
 using valnoLio;
 
 namespace Magellano.Tools

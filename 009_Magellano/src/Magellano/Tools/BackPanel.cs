@@ -424,7 +424,7 @@ namespace Magellano.Tools
             ShowPagination = false;
 
             // aggiungi tutti i pulsanti in fondo a sinistra
-            bbCalculate.Text = Selection.Calculate;
+            bbCalculate.Text = valnoLio.Selection.Calculate;
             basicToolTip1.SetToolTip(bbCalculate, valnoLio.LocMain.BackPanel_Calculate + "  (CTRL + E)");
             bbCalculate.Tag = BottomButtons.Calculate; 
             bbCalculate.Click += this.BottomButton_Click;
@@ -625,7 +625,7 @@ namespace Magellano.Tools
                 case BottomButtons.SoundPower:
                     _newElement = new CheckBox
                     {
-                        Text = Selection.SoundPower,
+                        Text = valnoLio.Selection.SoundPower,
                         Image = Resources.backpanel_graph
                     };
 
@@ -636,7 +636,7 @@ namespace Magellano.Tools
                 case BottomButtons.SoundPressure:
                     _newElement = new CheckBox
                     {
-                        Text = Selection.SoundPressure,
+                        Text = valnoLio.Selection.SoundPressure,
                         Image = Resources.backpanel_graph
                     };
 
@@ -2470,7 +2470,7 @@ namespace Magellano.Tools
                                     try
                                     {
                                         PdfViewer pdfViewer = new PdfViewer();
-                                        pdfViewer.OpenDocument(_args.Data as MemoryStream);
+                                        pdfViewer.OpenDocument(_args.Data as MemoryStream, null);
                                         pdfViewer.Print();
                                     }
                                     catch (Exception exc) { Logger.WriteLine("Error printing pdf: " + exc.Message, true); }

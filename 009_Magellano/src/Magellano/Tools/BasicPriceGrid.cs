@@ -74,10 +74,10 @@ namespace Magellano.Tools
                 grid.Columns[(int)Columns.NIndex].ValueType = typeof( double );
                 grid.Columns[(int)Columns.NIndex].ValueType = typeof( double );
 
-                grid.Columns[(int)Columns.PercentOff].HeaderText = LocMain.PricePercentOff + " [" + Common.Usymb[zentaVio.UnitsConversion.Quantity.Percentage] + "]";
+                grid.Columns[(int)Columns.PercentOff].HeaderText = LocMain.PricePercentOff + " [" + Common.Usymb[(int)Common.ForceUnits.Percentage] + "]";
                 grid.Columns[(int)Columns.PercentOff].ValueType = typeof( int );
 
-                grid.Columns[(int)Columns.Quantity].HeaderText = Selection.Quantity + " [" + Common.Usymb[zentaVio.UnitsConversion.Quantity.Count] + "]";
+                grid.Columns[(int)Columns.Quantity].HeaderText = valnoLio.Selection.Quantity + " [" + Common.Usymb[(int)Common.ForceUnits.n] + "]";
                 grid.Columns[(int)Columns.Quantity].ValueType = typeof( int );
 
                 grid.Columns[(int) Columns.DefaultQuantity].ValueType = typeof( int );
@@ -94,7 +94,7 @@ namespace Magellano.Tools
             GrandTotalLabel.Text = LocMain.PriceGrandTotal + " [" + Currency + "]";
 
             cb_PrintPrices.Text = LocMain.PriceDescription;
-            PriceAlert.Text = Selection.alert_PartialRateIndex;
+            PriceAlert.Text = valnoLio.Selection.alert_PartialRateIndex;
             cb_PrintPrices.Checked = Settings.Prices.Show;
 
             ShowPricesOnPrintOutput = Settings.Prices.Show;
@@ -400,7 +400,7 @@ namespace Magellano.Tools
                 if( percentage < 0 || percentage > 100 )
                 {
                     e.Cancel = true;
-                    grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = Selection.PartLoad_BadValues;
+                    grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = valnoLio.Selection.PartLoad_BadValues;
                     return;
                 }
 
@@ -421,7 +421,7 @@ namespace Magellano.Tools
                 if( quantity < 0 || quantity > 999 || (k == e.RowIndex && quantity == 0) )
                 {
                     e.Cancel = true;
-                    grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = Selection.PartLoad_BadValues;
+                    grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = valnoLio.Selection.PartLoad_BadValues;
                     return;
                 }
 

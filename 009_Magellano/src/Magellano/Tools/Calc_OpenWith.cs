@@ -3,7 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Aldenex.ChillerSelector.Calculator;
+using static Aldenex.ChillerSelector.Calculator;
 using zentaVio;
 using valnoLio;
 using MetroFramework.Controls;

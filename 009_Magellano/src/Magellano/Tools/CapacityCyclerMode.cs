@@ -1,5 +1,5 @@
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;

@@ -208,7 +208,7 @@ namespace Magellano.Tools
 
             if (foundUnits.Count == 0)
             {
-                MessageBox.Show(this, Selection.noSelection, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(this, valnoLio.Selection.noSelection, valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 

@@ -68,7 +68,7 @@ namespace Magellano.Tools
         private void Preset_ei_Click(object sender, EventArgs e)
         {
 
-            this.Multiplier = ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EI);
+            this.Multiplier = (double)ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EuroInstallatore);
             this.Currency = "€";
 
             this.MultiplierValue.Text = this.Multiplier.ToString("0.00");
@@ -78,7 +78,7 @@ namespace Magellano.Tools
 
         private void Preset_ep_Click(object sender, EventArgs e)
         {
-            this.Multiplier = ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EP);
+            this.Multiplier = (double)ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EuroPubblico);
             this.Currency = "€";
 
             this.MultiplierValue.Text = this.Multiplier.ToString("0.00");

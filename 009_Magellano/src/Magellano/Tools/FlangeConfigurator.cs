@@ -881,8 +881,8 @@ namespace Magellano.Tools
         private string FormatFlangeDescription(int flangeSize)
         {
             // Metric systems show millimetres. Otherwise the diameter is converted to inches.
-            if (zentaVio.MySession.Current.AppSystem.IsMetricLength()) return flangeSize.ToString() + " " + Selection.MSU_mm;
-            else return (zentaVio.Generic.ConvertTo(flangeSize, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Inch).Value.ToString() + " " + Selection.MSU_inch);
+            if (zentaVio.MySession.Current.AppSystem.IsMetricLength()) return flangeSize.ToString() + " " + valnoLio.Selection.MSU_mm;
+            else return (zentaVio.Generic.ConvertTo(flangeSize, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Inch).Value.ToString() + " " + valnoLio.Selection.MSU_inch);
         }
 
         /// <summary>

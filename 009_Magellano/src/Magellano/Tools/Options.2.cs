@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using MetroFramework.Controls;
 using UnitsConversion;

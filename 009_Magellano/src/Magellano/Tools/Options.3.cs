@@ -437,7 +437,7 @@ namespace Magellano.Tools
 
                     // The key decodes with a shift of -9, the inverse of the +9 used in
                     // clientsGrid_Save. It holds "price;documentation;label" in that order.
-                    string[] K = Generic.sidKey.ShiftText(L.Attributes["key"].Value, -9, ref E).Split(';');
+                    string[] K = Generic.sidKey.ShiftText(L.Attributes["key"].Value, -9, out E).Split(';');
                     if (L.Attributes["id"].Value == "default") 
                     { 
                         clientsGrid.Rows[R].Cells[0].Value = "default";
@@ -461,7 +461,7 @@ namespace Magellano.Tools
 
                     if (L.Attributes["extra"] != null)
                     {
-                        clientsGrid.Rows[R].Tag = Generic.sidKey.ShiftText(L.Attributes["extra"].Value, -9, ref E);
+                        clientsGrid.Rows[R].Tag = Generic.sidKey.ShiftText(L.Attributes["extra"].Value, -9, out E);
                     }
                 }
                 // A file without a "default" client still gets one, inserted at the top without
@@ -544,13 +544,13 @@ namespace Magellano.Tools
                 // FormattedValue of the checkbox cells gives the text that bool.Parse reads back
                 // on load. The text is shifted +9 to pair with the -9 in clientsGrid_Load.
                 newAttribute.Value = Generic.sidKey.ShiftText(string.Join(";", 
-                        zap.Cells[1].FormattedValue, zap.Cells[2].FormattedValue, zap.Cells[3].FormattedValue), 9, ref E2);
+                        zap.Cells[1].FormattedValue, zap.Cells[2].FormattedValue, zap.Cells[3].FormattedValue), 9, out E2);
 
                 subNode.Attributes.Append(newAttribute);
 
                 newAttribute = writeToDoc.CreateAttribute("extra");
                 // Rows with no Tag are written with an empty extra attribute.
-                newAttribute.Value = zap.Tag == null ? string.Empty : Generic.sidKey.ShiftText(zap.Tag.ToString(), 9, ref E2);
+                newAttribute.Value = zap.Tag == null ? string.Empty : Generic.sidKey.ShiftText(zap.Tag.ToString(), 9, out E2);
 
                 subNode.Attributes.Append(newAttribute);
 

@@ -7,17 +7,15 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using static EntitySelector.Parameter;
 using System.Xml.Linq;
 using MetroFramework.Drawing;
 using System.Drawing.Drawing2D;
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using SettingsManager;
 using TradeWright.UI.Forms;
 
-using perfCalc = PerformanceCalculator.Performance;
 #endregion
 
 namespace Magellano.Tools

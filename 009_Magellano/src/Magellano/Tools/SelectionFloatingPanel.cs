@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 
 using zentaVio;
-using zentaVio.Generic;
+using static zentaVio.Generic;
 using valnoLio;
 using MetroFramework;
 using MetroFramework.Controls;
@@ -363,7 +363,7 @@ namespace Magellano.Tools
             this.mainPanel.Controls.Add(this.secondRow_Panel);
             this.mainPanel.Controls.Add(this.thirdRow_Label);
             this.mainPanel.Controls.Add(this.thirdRow_Panel);
-            this.mainPanel.FlowDirection = FlowDirection.TopDown;
+            this.mainPanel.FlowDirection = System.Windows.Forms.FlowDirection.TopDown;
             this.mainPanel.Location = new Point(0, 0);
             this.mainPanel.Margin = new Padding(3, 0, 3, 0);
             this.mainPanel.Name = "mainPanel";

@@ -1,7 +1,6 @@
 using MetroFramework;
 using zentaVio;
-using zentaVio.Generic;
-using zentaVio.Generic.Entities;
+using static zentaVio.Generic;
 using valnoLio;
 using Magellano;
 using Magellano.Tools;
@@ -494,7 +493,7 @@ namespace PageDocument.Renderers
                     // (ProperCase) wins.
                     if (column.HeaderFormat.HasFlag(Document.TextFormat.LowerCase)) { headerText = column.HeaderText.ToLower(); }
                     if (column.HeaderFormat.HasFlag(Document.TextFormat.UpperCase)) { headerText = column.HeaderText.ToUpper(); }
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.ProperCase)) { headerText = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(column.HeaderText.ToLower()); }
+                    if (column.HeaderFormat.HasFlag(Document.TextFormat.Capitalize)) { headerText = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(column.HeaderText.ToLower()); }
                     if (column.HeaderFormat.HasFlag(Document.TextFormat.Italic)) { fs = fs | FontStyle.Italic; }
                     if (column.HeaderFormat.HasFlag(Document.TextFormat.Bold)) { fs = fs | FontStyle.Bold; }
 
@@ -607,7 +606,7 @@ namespace PageDocument.Renderers
                                     // case flag is applied.
                                     if (cell.Format.HasFlag(Document.TextFormat.LowerCase)) { text += ((string)o).ToLower(); }
                                     else if (cell.Format.HasFlag(Document.TextFormat.UpperCase)) { text += ((string)o).ToUpper(); }
-                                    else if (cell.Format.HasFlag(Document.TextFormat.ProperCase)) { text += CultureInfo.CurrentCulture.TextInfo.ToTitleCase(((string)o).ToLower()); }
+                                    else if (cell.Format.HasFlag(Document.TextFormat.Capitalize)) { text += CultureInfo.CurrentCulture.TextInfo.ToTitleCase(((string)o).ToLower()); }
                                     else { text += (string)o; }
                                 }
 

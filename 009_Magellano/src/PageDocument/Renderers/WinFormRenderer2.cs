@@ -12,8 +12,7 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Resources;
 using NHyphenator.Language;
-using zentaVio.Generic;
-using zentaVio.Generic.Entities;
+using static zentaVio.Generic;
 using Magellano;
 
 namespace PageDocument.Renderers
