@@ -1,5 +1,5 @@
 using zentaVio;
-using static zentaVio.Generic;
+using zentaVio.Generic;
 using valnoLio;
 using System;
 using System.Collections.Generic;
