@@ -570,14 +570,18 @@ namespace zentaVio
             return Tuple.Create(number, table);
         }
 
-        /// <summary>The units of the current catalogue whose code or name holds the text, or whose code a commercial code begins with.</summary>
+        /// <summary>
+        /// The units of the current catalogue whose code or name holds the text, and, for a commercial code, the units
+        /// whose configurator name begins it.
+        /// </summary>
         public static DataTable GetSearchDB(string text)
         {
-            string l = Lang();
+            string l = Lang(), t = text.Trim();
+            var configured = IsCommercialCode(t) ? Query(AttachedConnection("magData3"), "SELECT Code FROM ConfigDefinition WHERE @text LIKE (Name || '_%');", "@text", t).Rows.Cast<DataRow>().Select(r => r[0]) : new object[0];
             return Query(DB_CATALOG, $"SELECT u.*, u.FullName_{l} AS FullName, u.ShortName_{l} AS ShortName FROM Units AS u WHERE u.isObsolete = 0" +
                 " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)" +
-                $" AND (u.Code LIKE @like OR u.FullName_{l} LIKE @like OR u.ShortName_{l} LIKE @like OR @text LIKE (u.Code || '%')) ORDER BY u.Code;",
-                "@catalog", CountryInfo.Catalog, "@like", "%" + text.Trim() + "%", "@text", text.Trim());
+                $" AND (u.Code LIKE @like OR u.FullName_{l} LIKE @like OR u.ShortName_{l} LIKE @like OR instr(@codes, ';' || u.Code || ';') > 0) ORDER BY u.Code;",
+                "@catalog", CountryInfo.Catalog, "@like", "%" + t + "%", "@codes", ";" + string.Join(";", configured) + ";");
         }
 
         /// <summary>
