@@ -13,6 +13,7 @@ CREATE TABLE EGRbyUnit(UnitCode TEXT, multiplier REAL, parts REAL, years INTEGER
 INSERT INTO EGRbyUnit VALUES('NRGI_2002_CO',0.021,0.35,5);
 CREATE TABLE multipliers(key TEXT, value REAL);
 INSERT INTO multipliers VALUES('EGRmain',0.02),('EGRvisit',0.005),('EGRextra',0.01);
+INSERT INTO multipliers VALUES('EuroInstallatore',0.62),('EuroPubblico',1.05);
 CREATE TABLE accex_rates(accID TEXT, Rate_Italy REAL, Rate_Export REAL);
 INSERT INTO accex_rates VALUES('AVX',380,400);
 -- part-config: KeyTo is the 1-based position in the commercial code of the option a row prices (the size for the unit).
