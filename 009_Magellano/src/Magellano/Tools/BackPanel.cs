@@ -18,6 +18,7 @@ using TradeWright.UI.Forms;
 
 namespace Magellano.Tools
 {
+    using Selection = valnoLio.Selection;
     /// <summary>
     /// fornisce un container per controlli messo nel frame principale dell'applicazione con animazioni
     /// e uno stack di pannelli
@@ -1115,7 +1116,7 @@ namespace Magellano.Tools
         /// <summary>
         /// Aggiungi un bottone di link al menu
         /// </summary>
-        public void MenuAdd(string name, string text, EventHandler handler, bool radioButtonBehavior, string tooltip = null)
+        public void MenuAdd(string name, string text, EventHandler handler, bool radioButtonBehavior = false, string tooltip = null)
         {
             LinkButton newButton = new LinkButton(radioButtonBehavior)
             {

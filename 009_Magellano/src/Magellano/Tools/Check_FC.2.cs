@@ -15,6 +15,7 @@ using UnitsConversion;
 using Accessory = Aldenex.Configurator.ConfigHelpers.Accessory;
 
 namespace Magellano.Tools {
+	using Selection = valnoLio.Selection;
 	public  partial class Check_FC: BackPanel {
 
 		private void LoadPlantTypes() {
@@ -201,7 +202,7 @@ namespace Magellano.Tools {
 			string vers=item.codes[3];
 			// Defaults are reloaded every time so overrides from a previously chosen unit do not
 			// persist.
-			nominal_data.loadDefaults();
+			nominal_data = NominalDatas.Default;
 			if (item.WithoutHousing) {
 				unitDrawing="Ducted.jpg";
 			} else {
