@@ -847,7 +847,7 @@ namespace Magellano
             {
                 Updater.Run(this, Updater.UpdaterOperations.Documentation, true, false);
                 ApplicationUpdatePendingOnClose = false;
-                Updater.ApplyPendingUpdate(false);
+                Updater.ApplyPendingUpdate();
                 return;
             }
 
@@ -866,7 +866,7 @@ namespace Magellano
             if (ApplicationUpdatePendingOnClose)
             {
                 ApplicationUpdatePendingOnClose = false;
-                Updater.ApplyPendingUpdate(false);
+                Updater.ApplyPendingUpdate();
                 return;
             }
             Updater.Run(this, Updater.UpdaterOperations.Application, false, false);

@@ -2471,7 +2471,7 @@ namespace Magellano.Tools
                                     try
                                     {
                                         PdfViewer pdfViewer = new PdfViewer();
-                                        pdfViewer.OpenDocument(_args.Data as MemoryStream, null);
+                                        pdfViewer.OpenDocument(_args.Data as MemoryStream);
                                         pdfViewer.Print();
                                     }
                                     catch (Exception exc) { Logger.WriteLine("Error printing pdf: " + exc.Message, true); }
