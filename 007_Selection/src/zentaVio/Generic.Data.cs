@@ -561,6 +561,32 @@ namespace zentaVio
         }
 
         /// <summary>
+        /// The wiring diagrams filed for a job or serial number (the documents table's WIRING rows under that code):
+        /// the number and its rows as the document list shows them (file name without ".pdf", description).
+        /// </summary>
+        public static Tuple<string, string[,]> GetWiringDiagramsFromAPI(string number)
+        {
+            var rows = Query(DB_DOCUMENTS, "SELECT filename, description FROM documents WHERE Code = @code AND Kind = 'WIRING' ORDER BY id;", "@code", number.Trim()).Rows;
+            var table = new string[rows.Count, 2];
+            for (int i = 0; i < rows.Count; i++) { table[i, 0] = Path.GetFileNameWithoutExtension(rows[i][0].ToString()); table[i, 1] = rows[i][1].ToString(); }
+            return Tuple.Create(number, table);
+        }
+
+        /// <summary>
+        /// The units of the current catalogue whose code or name holds the text, and, for a commercial code, the units
+        /// whose configurator name begins it.
+        /// </summary>
+        public static DataTable GetSearchDB(string text)
+        {
+            string l = Lang(), t = text.Trim();
+            var configured = IsCommercialCode(t) ? Query(AttachedConnection("magData3"), "SELECT Code FROM ConfigDefinition WHERE @text LIKE (Name || '_%');", "@text", t).Rows.Cast<DataRow>().Select(r => r[0]) : new object[0];
+            return Query(DB_CATALOG, $"SELECT u.*, u.FullName_{l} AS FullName, u.ShortName_{l} AS ShortName FROM Units AS u WHERE u.isObsolete = 0" +
+                " AND u.Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = @catalog)" +
+                $" AND (u.Code LIKE @like OR u.FullName_{l} LIKE @like OR u.ShortName_{l} LIKE @like OR instr(@codes, ';' || u.Code || ';') > 0) ORDER BY u.Code;",
+                "@catalog", CountryInfo.Catalog, "@like", "%" + t + "%", "@codes", ";" + string.Join(";", configured) + ";");
+        }
+
+        /// <summary>
         /// An image of the documentation folder (images/logos, models, certifications, drawings), by file name with or
         /// without extension (a unit code for the models); a blank placeholder when it is missing.
         /// </summary>

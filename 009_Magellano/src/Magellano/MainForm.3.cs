@@ -113,7 +113,7 @@ namespace Magellano
 
                                     case "--none":
 
-                                        zentaVio.MySession.Current.whichEN14511 = Aldenex.ChillerSelector.Calculator.CalculationRules.None;
+                                        zentaVio.MySession.Current.whichEN14511 = Aldenex.ChillerSelector.Calculator.CalculationRules.none;
 
                                         break;
 

@@ -425,7 +425,7 @@ namespace Magellano.Tools
             ShowPagination = false;
 
             // aggiungi tutti i pulsanti in fondo a sinistra
-            bbCalculate.Text = Selection.Calculate;
+            bbCalculate.Text = valnoLio.Selection.Calculate;
             basicToolTip1.SetToolTip(bbCalculate, valnoLio.LocMain.BackPanel_Calculate + "  (CTRL + E)");
             bbCalculate.Tag = BottomButtons.Calculate; 
             bbCalculate.Click += this.BottomButton_Click;
@@ -626,7 +626,7 @@ namespace Magellano.Tools
                 case BottomButtons.SoundPower:
                     _newElement = new CheckBox
                     {
-                        Text = Selection.SoundPower,
+                        Text = valnoLio.Selection.SoundPower,
                         Image = Resources.backpanel_graph
                     };
 
@@ -637,7 +637,7 @@ namespace Magellano.Tools
                 case BottomButtons.SoundPressure:
                     _newElement = new CheckBox
                     {
-                        Text = Selection.SoundPressure,
+                        Text = valnoLio.Selection.SoundPressure,
                         Image = Resources.backpanel_graph
                     };
 
