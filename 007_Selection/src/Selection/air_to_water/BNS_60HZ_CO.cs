@@ -374,7 +374,7 @@ namespace Selection.air_to_water
         void calcWorkingModes()
         {
             Generic.ISDIAGRAMS UnitDiagram;
-            Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out UnitDiagram);
+            Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out UnitDiagram, "1");
 
             AirToWater.UnitInfo mainUnit = new AirToWater.UnitInfo();
             AirToWater.UnitInfo partialRecUnit = new AirToWater.UnitInfo();

@@ -209,7 +209,7 @@ namespace Selection.air_to_water
             // reused from the cache.
             if (CalculateToo) calcWorkingModes();
 
-            zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curves);
+            zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curves, "1");
 
             // The ESEER curve index depends on the rule and on pumps. Under EN14511_2013 it is
             // [1,2,3] with pumps and [1,2,2] without. Under other rules it is set only with pumps,
