@@ -239,7 +239,7 @@ namespace Magellano
                 string versionNumber = string.Empty;
                 if (string.IsNullOrEmpty(filename))
                     return versionNumber;
-                using (System.Data.SQLite.SQLiteConnection connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + Path.Combine(Common.GetDataBasePath(), filename) + "; Password = " + zentaVio.Generic.Fmt_3d(0.0) + ";"))
+                using (System.Data.SQLite.SQLiteConnection connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + Path.Combine(Common.GetDataBasePath(), filename) + "; Password = " + zentaVio.Generic.Fmt_3d(double.Parse(filename.Split('.')[1])) + ";"))
                 {
                     connection.Open();
                     using (System.Data.SQLite.SQLiteCommand cmd = new System.Data.SQLite.SQLiteCommand("SELECT current FROM dbVersion;", connection))
