@@ -162,15 +162,15 @@ namespace Magellano
             Common.ApplicationInfo.Customize();
 
             // The splash worker only spins until CancelAsync near the end of Load. Until then the
-            // form stays minimized and out of the taskbar, and the splash window is the only thing
-            // the user sees.
+            // form stays minimized, and the splash window is the only thing the user sees. It stays
+            // in the taskbar: Mono rebuilds a shown window whose ShowInTaskbar changes and runs Load
+            // again (and hangs if it is minimized).
             if (!this.splashViewer.IsBusy)
             {
                 Logger.WriteLine("Starting splash screen", true);
                 splash.Show();
 
                 this.WindowState = FormWindowState.Minimized;
-                this.ShowInTaskbar = false;
                 this.splashViewer.RunWorkerAsync();
             }
 
