@@ -721,6 +721,8 @@ namespace Magellano
             {
                 StartPosition = FormStartPosition.Manual;
                 DesktopBounds = Settings.Application.WindowPosition;
+                // Windows keeps the form to its MinimumSize (a first run's saved position is empty); Mono does not.
+                Size = new Size(Math.Max(Width, MinimumSize.Width), Math.Max(Height, MinimumSize.Height));
                 WindowState = FormWindowState.Normal;
                 
             }
