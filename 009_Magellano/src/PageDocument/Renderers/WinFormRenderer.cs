@@ -295,7 +295,10 @@ namespace PageDocument.Renderers
         /// </summary>
         public Control ParseChart(Document.Chart chart)
         {
-            var control = new BasicChart();
+            BasicChart control;
+            // Mono's chart control makes no titles or legends and adds no element to a chart
+            // (NotImplementedException): there the chart is dropped, as one with no series is.
+            try { control = new BasicChart(); } catch (Exception) { return null; }
            
             if (chart.Series.Count == 0)
             {
