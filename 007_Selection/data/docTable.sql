@@ -1,6 +1,7 @@
 -- docTable.edb (DB_DOCUMENTS, in the documentation folder PRODUCT_DOCUMENTS): the documents of each unit.
 -- Kind: SHEET (technical sheet), DOC (manuals...), ACC (accessory sheets; childOf = id of the parent row), BIM, DWG.
 -- WIRING: wiring diagrams (folder wdiag) of Category 0 base, 1 electric board, 2 thermostatic valve, 3 heat recovery, 4 fans, 5 hydronic kit.
+-- AVPAD: anti-vibration kits (folder avpad) of Category 0 kit, 1 anti-vibrating mount.
 -- Lang '' is any language; Config is a LIKE pattern on the chosen options joined by '_' (CAD files).
 CREATE TABLE dbVersion(current TEXT);
 INSERT INTO dbVersion VALUES('1.0.0');
@@ -15,4 +16,5 @@ INSERT INTO documents VALUES(1,'NRGI_2002_CO','SHEET','en','sheets','NRGI_2002_e
 (7,'NRGI_2002_CO','BIM','','bim','NRGI0800.rfa','','NRGI 0800','',0,0,'0800_%',0),
 (8,'NGW_2410_HP','SHEET','en','sheets','NGW_2410_en.pdf','Technical sheet','NGW','',0,0,'',0),
 (9,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_SE.pdf','','Wiring diagram','',0,0,'0150_%',0),
-(10,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_PU.pdf','','Pumps','',0,0,'0150_%U1%',5);
+(10,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_PU.pdf','','Pumps','',0,0,'0150_%U1%',5),
+(11,'NRGI_2002_CO','AVPAD','','avpad','AVX_0800.pdf','','Anti-vibration kit','',0,0,'0800_%',0);

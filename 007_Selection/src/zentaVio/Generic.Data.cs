@@ -540,6 +540,9 @@ namespace zentaVio
         /// <summary>True when the technical description of the unit is in the data (magData.6).</summary>
         public static bool hasTechnicalDocument(string unitCode) => Scalar(DB_TECHDOC, "SELECT 1 FROM TechDoc WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
 
+        /// <summary>True when the documentation has a document of the unit.</summary>
+        public static bool hasDocuments(string unitCode) => Scalar(DB_DOCUMENTS, "SELECT 1 FROM documents WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
+
         /// <summary>The BIM or DWG file (folder, file name in the documentation folder) of a configuration; null when there is none.</summary>
         public static Tuple<string, string> GetCadDocument(string unitCode, string kind, string[] options)
         {
@@ -552,11 +555,16 @@ namespace zentaVio
         /// electric board, thermostatic valve, heat recovery, fans, hydronic kit) holding the '+'-joined names of its
         /// files (in the folder wdiag, without ".pdf"); false when there is none.
         /// </summary>
-        public static bool GetWiringDiagrams(string unitCode, string[] options, ref string[] wiringDiagrams)
+        public static bool GetWiringDiagrams(string unitCode, string[] options, ref string[] wiringDiagrams) => DocumentLists(unitCode, "WIRING", 6, options, ref wiringDiagrams);
+
+        /// <summary>The anti-vibration kits of a configuration (folder avpad) in the same form: category 0 kit, 1 anti-vibrating mount.</summary>
+        public static bool GetAntiVibrationKit(string unitCode, string[] options, ref string[] kits) => DocumentLists(unitCode, "AVPAD", 2, options, ref kits);
+
+        static bool DocumentLists(string unitCode, string kind, int categories, string[] options, ref string[] lists)
         {
-            var rows = Query(DB_DOCUMENTS, "SELECT Category, filename FROM documents WHERE Code = @code AND Kind = 'WIRING' AND @config LIKE Config ORDER BY id;",
-                "@code", unitCode, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>();
-            wiringDiagrams = Enumerable.Range(0, 6).Select(c => string.Join("+", rows.Where(r => Convert.ToInt32(r["Category"]) == c).Select(r => Path.GetFileNameWithoutExtension(r["filename"].ToString())))).ToArray();
+            var rows = Query(DB_DOCUMENTS, "SELECT Category, filename FROM documents WHERE Code = @code AND Kind = @kind AND @config LIKE Config ORDER BY id;",
+                "@code", unitCode, "@kind", kind, "@config", string.Join("_", options ?? new string[0])).Rows.Cast<DataRow>();
+            lists = Enumerable.Range(0, categories).Select(c => string.Join("+", rows.Where(r => Convert.ToInt32(r["Category"]) == c).Select(r => Path.GetFileNameWithoutExtension(r["filename"].ToString())))).ToArray();
             return rows.Any();
         }
 

@@ -557,7 +557,7 @@ namespace Magellano
         /// <summary>
         /// returns the localized texts of a list of calculation messages
         /// </summary>
-        public static List<string> GetErrorText(List<Generic.CalculationMessage> MessageList, string language = null, bool doWarning = false)
+        public static List<string> GetErrorText(List<Generic.CalculationMessage> MessageList, string language = null, bool doWarning = false, bool asCSV = false)
         {
             var returned = new List<string>();
             string message, title;
@@ -766,7 +766,8 @@ namespace Magellano
                 }
             }
 
-            return returned;
+            // asCSV gives the texts as one comma-separated entry (one grid cell).
+            return asCSV ? new List<string> { string.Join(", ", returned) } : returned;
         }
 
         /// <summary>

@@ -180,8 +180,8 @@ namespace Selection.air_to_water
         /// </summary>
         protected sAWchiller ke;
 
-        public virtual double[] GetGenericDiagram(string mainTag, string subTag, eCalcWhere mode = eCalcWhere.None) { return (new double[0]); }
-        public virtual double GetGenericDiagramValue(string mainTag, string subTag, eCalcWhere mode = eCalcWhere.None) { return (0); }
+        public virtual double[] GetGenericDiagram(string mainTag, string subTag = null, eCalcWhere mode = eCalcWhere.None) { return (new double[0]); }
+        public virtual double GetGenericDiagramValue(string mainTag, string subTag = null, eCalcWhere mode = eCalcWhere.None) { return (0); }
         public virtual List<Envelope> GetEnvelopes(string commercialCode, eCalcWhere mode, params double[] parameters) { return (new List<Envelope>()); }
 
         /// <summary>

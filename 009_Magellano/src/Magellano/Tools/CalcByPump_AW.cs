@@ -326,7 +326,7 @@ namespace Magellano.Tools
 					{
 						control_item dc = new control_item();
 						this.uCalc.UpdateOptions(config.CommercialCode, new List<control_item> { dc });
-						// When the calculation method is index 1 (delta T), the inlet is left as
+						// When the calculation method is index 1 (water flow), the inlet is left as
 						// the user entered it.
 						if (Heating.CalculationMethod.SelectedIndex != 1)
 						{
@@ -1007,8 +1007,8 @@ namespace Magellano.Tools
 				unitDS.Results.Cooling.WaterExchanger.Fouling = Cooling.Fouling.InputValue.Value;
 				if (this.mSystem_converter.IsMetricLength()) unitDS.Results.HeightASL = Cooling.HeightASL.InputValue.Value;
 				else unitDS.Results.HeightASL = Generic.ConvertTo(Cooling.HeightASL.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).FullValue;
-				if (this.Cooling.CalculationMethod.SelectedIndex == 1) unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
-				else unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
+				if (this.Cooling.CalculationMethod.SelectedIndex == 1) unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
+				else unitDS.Results.Cooling.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
 			}
 			unitDS.Results.FreeCooling = new AirToWaterResults.Data();
 			unitDS.Results.FreeCooling.ToDo = this.FreeCooling.Visible;
@@ -1028,9 +1028,9 @@ namespace Magellano.Tools
 				unitDS.Results.Heating.WaterExchanger.GlycolType = glycolType;
 				unitDS.Results.Heating.WaterExchanger.Glycol = (int)Heating.Glycol.InputValue.Value;
 				unitDS.Results.Heating.WaterExchanger.Fouling = Heating.Fouling.InputValue.Value;
-				if (this.Heating.CalculationMethod.SelectedIndex == 1) unitDS.Results.Heating.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
+				if (this.Heating.CalculationMethod.SelectedIndex == 1) unitDS.Results.Heating.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
 				else if (this.Heating.CalculationMethod.SelectedIndex == 2) unitDS.Results.Heating.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.eDeltaTexplicit;
-				else unitDS.Results.Heating.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
+				else unitDS.Results.Heating.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
 			}
 			unitDS.Results.Recovery = new AirToWaterResults.Data();
 			unitDS.Results.Recovery.ToDo = this.Recovery.Visible;
@@ -1042,8 +1042,8 @@ namespace Magellano.Tools
 				unitDS.Results.Recovery.WaterExchanger.GlycolType = glycolType;
 				unitDS.Results.Recovery.WaterExchanger.Glycol = (int)Recovery.Glycol.InputValue.Value;
 				unitDS.Results.Recovery.WaterExchanger.Fouling = Recovery.Fouling.InputValue.Value;
-				if (this.Recovery.CalculationMethod.SelectedIndex == 1) unitDS.Results.Recovery.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
-				else unitDS.Results.Recovery.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
+				if (this.Recovery.CalculationMethod.SelectedIndex == 1) unitDS.Results.Recovery.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
+				else unitDS.Results.Recovery.WaterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.DeltaT;
 			}
 		}
 		// private methods

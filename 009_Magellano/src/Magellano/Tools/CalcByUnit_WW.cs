@@ -884,7 +884,7 @@ namespace Magellano.Tools
                     }
                     // A false return means the size could not be rated. It is stepped over like a
                     // rejection, without touching bestIndex.
-                    if (uCalc2.GetUnitData(ref DS, getResult: true))
+                    if (uCalc2.GetUnitData(ref DS, CalculateToo: true))
                     {
                         Generic.CheckCapacity(DS);
                         if (Cooling.OutCapacity.InputValue.HasValue && DS.Results.Cooling.ToDo)
@@ -1029,7 +1029,7 @@ namespace Magellano.Tools
                             oldUnitCode = DS.UnitCode;
                         }
                         // Sizes that cannot be rated are skipped, and the scan goes on past them.
-                        if (!uCalc2.GetUnitData(ref DS, getResult: true))
+                        if (!uCalc2.GetUnitData(ref DS, CalculateToo: true))
                         {
                             continue;
                         }
@@ -1114,7 +1114,7 @@ namespace Magellano.Tools
                             uCalc2.CalculationMode = SelectionCalculationMode.SimpleSelection;
                             oldUnitCode = DS.UnitCode;
                         }
-                        if (!uCalc2.GetUnitData(ref DS, getResult: true))
+                        if (!uCalc2.GetUnitData(ref DS, CalculateToo: true))
                         {
                             continue;
                         }

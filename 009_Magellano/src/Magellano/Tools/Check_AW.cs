@@ -326,11 +326,11 @@ namespace Magellano.Tools
                 UpdateGlycolCombos(eCalcWhere.Cooling, double.NaN);
             }
 
-            if (Common.ResX(ResourceManagers.CatalogData, "note_" + RemoveTwinSuffix(unit_code), null).Length != 0)
+            if (Common.ResX(ResourceManagers.CatalogData, "note_" + unit_code.RemoveTwinSuffix(), null).Length != 0)
             {
                 Label unitNote = new Label();
                 unitNote.Dock = DockStyle.Top;
-                unitNote.Text =  Common.ResX(ResourceManagers.CatalogData, "note_" + RemoveTwinSuffix(unit_code), null);
+                unitNote.Text =  Common.ResX(ResourceManagers.CatalogData, "note_" + unit_code.RemoveTwinSuffix(), null);
                 unitNote.MaximumSize = new System.Drawing.Size(this.control_container.Width, 0);
                 unitNote.Padding = new Padding(0, 16, 0, 16);
                 unitNote.AutoSize = true;
@@ -524,7 +524,7 @@ namespace Magellano.Tools
                 // without element 0 content is ignored.
                 if (jsonAccessoriesList != null)
                 {
-					Accessory.ParseAccessoriesList(jsonAccessoriesList, version, out UnitAccessories);
+					Accessory.ParseAccessoriesList(jsonAccessoriesList, version, ref UnitAccessories);
                     UpdatePrices();
                 }
             }

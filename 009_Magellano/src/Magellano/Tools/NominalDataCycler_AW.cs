@@ -495,10 +495,10 @@ namespace Magellano.Tools
                             calcErrors.Add(new Tuple<string, string[]>(unit.CommercialCode, Common.GetErrorText(unit.Messages, "it").ToArray()));
                         }
 
-                        if (hasCooling) unit.Results.Cooling.WaterExchanger.PressureDrops_no_glycol = uCalc.GetGenericDiagramValue(current_layout: "1", where: Generic.eCalcWhere.cool);
+                        if (hasCooling) unit.Results.Cooling.WaterExchanger.PressureDrops_no_glycol = uCalc.GetGenericDiagramValue(mainTag: "1", mode: Generic.eCalcWhere.cool);
                         if (hasHeating)
                         {
-                            unit.Results.Heating.WaterExchanger.PressureDrops_no_glycol = uCalc.GetGenericDiagramValue(current_layout: "1", where: Generic.eCalcWhere.heat);
+                            unit.Results.Heating.WaterExchanger.PressureDrops_no_glycol = uCalc.GetGenericDiagramValue(mainTag: "1", mode: Generic.eCalcWhere.heat);
                             // hasMediumHeating keeps the value from the last pass that calculated.
                             // It decides whether the extra 55 °C reheating row is produced.
                             if (unit.EnergyData.MODENE == "H")

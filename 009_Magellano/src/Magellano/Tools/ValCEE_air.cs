@@ -195,7 +195,7 @@ namespace Magellano.Tools
 				// The recovery inlet temperature must be set before GetUnitData runs. It is the
 				// outlet minus the delta, e.g. 45 − 5 gives 40.
 				UnitData.Results.Recovery.WaterExchanger.InletTemperature = uCalc.RECOVERY_WATER_OUT - uCalc.RECOVERY_WATER_DT;
-				uCalc.GetUnitData(ref UnitData, forCEE: true);
+				uCalc.GetUnitData(ref UnitData, CalculateToo: true);
 				show_results = new BackPanel();
 				show_results.Title = config.CommercialCode;
 				show_results.ShowButtons = BackPanel.BottomButtons.Close | BackPanel.BottomButtons.Print | BackPanel.BottomButtons.SaveToDisk | BackPanel.BottomButtons.SendViaMail;
