@@ -44,6 +44,22 @@ public class GenericTests
         Assert.Equal(Unit.FlowRate.CubicMeterPerHour, untouched.WaterFlow);
     }
 
+    // The selection screens' documents: a height above sea level (metres) shows in feet in the Imperial system, and
+    // real: prints a condition's temperature as it is, without the unit's decimals.
+    [Fact]
+    public void FloatingDotConvertsMetresAndPrintsRealValues()
+    {
+        var dot = new FloatingDot();
+        dot.SetConversions(new MeasureSystem(MeasureSystems.Imperial));
+        dot.Convert(1000, FloatingDot.Units.Length_m);
+        Assert.Equal("3280.8 ft", dot.ToString(true, System.Globalization.CultureInfo.InvariantCulture));
+        dot.Convert(-4, FloatingDot.Units.Celsius);
+        Assert.Equal("24.8", dot.ToString(real: true).Replace(',', '.'));
+        dot.SetConversions(new MeasureSystem());
+        dot.Convert(0, FloatingDot.Units.Celsius);
+        Assert.Equal(("0", "0.0"), (dot.ToString(real: true), dot.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+    }
+
     [Fact]
     public void FormatsNumbersAndTexts()
     {

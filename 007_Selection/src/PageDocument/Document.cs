@@ -315,9 +315,9 @@ namespace PageDocument
 
         public enum VerticalAlignment { None, Top, Middle, Bottom }
 
-        public enum GridCursors { None, Both, Horizontal, Vertical }
+        public enum GridCursors { None, Both, Horizontal, Vertical, use_vertical = Vertical, CursorX = Vertical }
 
-        public enum TextFormat { Normal, Bold, Italic, LowerCase, UpperCase, Capitalize, NoWrap }
+        public enum TextFormat { Normal, Bold, Italic, LowerCase, UpperCase, Capitalize, NoWrap, Small = Normal }
        
         public enum ColumnData { ColumnName, Width, Class, Alignment, Format, CellValue}
 
@@ -373,7 +373,7 @@ namespace PageDocument
 
         public class Box : baseElement
         {
-            public enum Presets { none, danger , info, success , warning };
+            public enum Presets { none, danger , info, success , warning, Warning = warning, Alert = warning, Smart = warning, bigFrame = warning, showFrame = warning };
 
 
             private Color _backColor;
@@ -723,7 +723,7 @@ namespace PageDocument
             /// Axis titles are shown only when non-empty. Sizes default to 100 percent, and the
             /// fonts start from the current static chart sizes.
             /// </summary>
-            public Chart(string title, string axisXTitle, string axisYTitle, bool restrictXAxisMargins, bool autoXCustomLabels, bool multilineToolTip)
+            public Chart(string title, string axisXTitle, string axisYTitle, bool restrictXAxisMargins = false, bool autoXCustomLabels = false, bool multilineToolTip = false)
             {
                 _series = new List<ChartSerie>();
 
@@ -1431,11 +1431,12 @@ namespace PageDocument
             /// Creates a row, fills it from the values and appends it. See TableRow.ItemArray for
             /// the rules on the values.
             /// </summary>
-            public void NewRow(object[] columns_values)
+            public TableRow NewRow(params object[] columns_values)
             {
                 TableRow newRow = NewRow();
                 newRow.ItemArray(columns_values);
                 Rows.Add(newRow);
+                return newRow;
             }
         }
 

@@ -44,8 +44,9 @@ namespace zentaVio
 
       public string ToString()
       { return ToString(-1); }
-      public string ToString(int forceDecimals)
-      { return ToString(System.Globalization.CultureInfo.CurrentCulture, forceDecimals); }
+      /// <summary>real: the value as it is, without the unit's format (0 °C gives "0", not "0.0").</summary>
+      public string ToString(int forceDecimals = -1, bool real = false)
+      { return real ? Value.ToString() : ToString(System.Globalization.CultureInfo.CurrentCulture, forceDecimals); }
       public string ToString(IFormatProvider provider)
       { return ToString(provider, -1); }
       public string ToString(IFormatProvider provider, int forceDecimals)
@@ -114,7 +115,7 @@ namespace zentaVio
          to_system = toSystem;
       }
 
-      public void SetLocalization(string language)
+      public void SetLocalization(string language = null)
       {
          // An empty language falls back to the application language. An unsupported language
          // leaves the conversion setup untouched.
@@ -179,6 +180,28 @@ namespace zentaVio
       WaterTemperatureDiff,
       WaterMass,
       AirTemperatureDiff,
+      LengthMeters, // a length given in metres (heights above sea level, distances)
+
+      // The names the screens use, each for the quantity its callers convert
+      Capacity = CoolingCapacity_chiller, CoolingCapacity = CoolingCapacity_chiller, Power = CoolingCapacity_chiller, KW = CoolingCapacity_chiller, Power_kW = CoolingCapacity_chiller, Effect_kW = CoolingCapacity_chiller, C0 = CoolingCapacity_chiller, float3Decimal = CoolingCapacity_chiller,
+      HeatingCapacity = HeatingCapacity_chiller, Kcal_H = HeatingCapacity_chiller, C3 = HeatingCapacity_chiller, E = HeatingCapacity_chiller,
+      CoolingPower = CoolingPower_chiller, PowerInput = CoolingPower_chiller, kW = CoolingPower_chiller, AbsorbedPower_kW = CoolingPower_chiller, Effect_kWx = CoolingPower_chiller,
+      HeatingPower = HeatingPower_chiller, HeatingPowerInput = HeatingPower_chiller,
+      Efficiency = CoolingCOP_chiller, Efficiency2 = CoolingCOP_chiller, EER = CoolingCOP_chiller, C2 = CoolingCOP_chiller, None = CoolingCOP_chiller,
+      COP = HeatingCOP_chiller, HeatingCOP = HeatingCOP_chiller, HeatingEfficiency = HeatingCOP_chiller, COPw = HeatingCOP_chiller, C5 = HeatingCOP_chiller, C = HeatingCOP_chiller, float5Decimal = HeatingCOP_chiller,
+      HeatPower = HeatingCapacity_terminal, ElectricPower = CoolingPower_terminal, W = CoolingPower_terminal, PowerW = CoolingPower_terminal, HeatingElectricPower = HeatingPower_terminal,
+      Temperature = AirTemperature, Temperature_OutdoorUnit = AirTemperature, Temperature_C = AirTemperature, TEMP = AirTemperature, Celsius = AirTemperature, degC = AirTemperature, F = AirTemperature,
+      Temperature2 = WaterTemperature, Temp = WaterTemperature, Temperature_Water = WaterTemperature, WATER = WaterTemperature, D = WaterTemperature, D3 = WaterTemperature, degC_delta = WaterTemperature, Fahrenheit = WaterTemperature,
+      TemperatureDiff = WaterTemperatureDiff, DeltaTemperature = WaterTemperatureDiff, NA = WaterTemperatureDiff,
+      Flow = WaterFlow, FlowRate = WaterFlow, WaterFlow_Q = WaterFlow, WaterFlow_m3f = WaterFlow,
+      AirFlow_QV = AirFlow, AirFlow_m3f = AirFlow, m3H = AirFlow, H = AirFlow,
+      WaterDrops = WaterPressureDrops, DropPressure = WaterPressureDrops, WaterPressure = WaterPressureDrops, Temperature_DT = WaterPressureDrops,
+      Pressure = WaterEffectivePressure, Other = WaterEffectivePressure,
+      Prevalenza = AirEffectivePressure, AirPressure = AirEffectivePressure, Pa = AirEffectivePressure, K = AirEffectivePressure,
+      Humidity = Percentage, RelativeHumidity = Percentage, RelativeHumidity_Perc = Percentage,
+      AmperageFLA = Current, ElectricityCurrent_A = Current, AngularSpeed = FanRevolution, Velocity_rpm = FanRevolution,
+      MediumSmall = Length, LengthMillimeters = Length, FanDiameter = Length, Weight_Kg = Weight, Volume = SpaceVolume,
+      Length_m = LengthMeters, Length_M2 = LengthMeters, Distance = LengthMeters,
       };
 
       public enum Certifications
@@ -217,7 +240,7 @@ namespace zentaVio
             Certification = Certifications.AHRI_551;
       }
 
-      public void Convert(Double value, Units what)
+      public void Convert(Double value, Units what = Units.kW)
       {
          UnitsConversion.Unit some_unit = null;
 
@@ -407,6 +430,8 @@ namespace zentaVio
             else
                some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.Millimeter, UnitsConversion.Unit.Length.Inch);
          }
+         if (what == Units.LengthMeters)
+            some_unit = Generic.ConvertTo(value, UnitsConversion.Unit.Length.Meter, to_system.IsMetricLength() ? UnitsConversion.Unit.Length.Meter : UnitsConversion.Unit.Length.Foot);
          if (what == Units.Length)
          {
             some_unit = Generic.ConvertTo(value, from_system.Length, to_system.Length);

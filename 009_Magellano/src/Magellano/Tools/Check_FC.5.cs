@@ -537,7 +537,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.ElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.Power);
+                susd.Convert(1, FloatingDot.Units.CoolingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pf", nHalfSize, StringAlignment.Center) { HeaderText = "Pf", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("ps", nHalfSize, StringAlignment.Center) { HeaderText = "Ps", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
@@ -667,11 +667,11 @@ namespace Magellano.Tools {
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "AbsorbedPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].cool.powerTotal.value, FloatingDot.Units.Power);
+                    susd.Convert(performanceResults[0].runsets[i].cool.powerTotal.value, FloatingDot.Units.CoolingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "CoolingPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].cool.powerSensible.value, FloatingDot.Units.Power);
+                    susd.Convert(performanceResults[0].runsets[i].cool.powerSensible.value, FloatingDot.Units.CoolingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "CoolingSensiblePower", current_language);
                     col++;
@@ -827,7 +827,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.HeatingPower);
+                susd.Convert(1, FloatingDot.Units.HeatingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pt", nHalfSize, StringAlignment.Center) { HeaderText = "Pt", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("db", nHalfSize, StringAlignment.Center) { HeaderText = "Db", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -945,7 +945,7 @@ namespace Magellano.Tools {
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "AbsorbedPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].heat.power.value, FloatingDot.Units.HeatingPower);
+                    susd.Convert(performanceResults[0].runsets[i].heat.power.value, FloatingDot.Units.HeatingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "HeatingPower", current_language);
                     col++;
@@ -1078,7 +1078,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.HeatingPower);
+                susd.Convert(1, FloatingDot.Units.HeatingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pt", nHalfSize, StringAlignment.Center) { HeaderText = "Pt", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("db", nHalfSize, StringAlignment.Center) { HeaderText = "Db", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -1187,7 +1187,7 @@ namespace Magellano.Tools {
                     col++;
                     // These columns read the RX values of the heating results rather than the
                     // water coil values.
-                    susd.Convert(performanceResults[0].runsets[i].heat.powerRX.value, FloatingDot.Units.HeatingPower);
+                    susd.Convert(performanceResults[0].runsets[i].heat.powerRX.value, FloatingDot.Units.HeatingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "HeatingPower", current_language);
                     col++;

@@ -1173,10 +1173,10 @@ namespace Magellano.Tools
             mTable.Columns[0].HeaderBackgroundColor = TableColumnBlue;
             mTable.Columns[2].CellBackgroundColor = TableColumnBlue;
 
-            mDot.Convert(rData.runsets[0].cool.powerTotal.value, FloatingDot.Units.Power);
+            mDot.Convert(rData.runsets[0].cool.powerTotal.value, FloatingDot.Units.CoolingCapacity_terminal);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "CoolingPower", current_language), mDot.Symbol, mDot.ToString());
 
-            mDot.Convert(rData.runsets[0].cool.powerSensible.value, FloatingDot.Units.Power);
+            mDot.Convert(rData.runsets[0].cool.powerSensible.value, FloatingDot.Units.CoolingCapacity_terminal);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "CoolingSensiblePower", current_language), mDot.Symbol, mDot.ToString());
 
             mDot.Convert(UnitData.Plenum.room.cool.temperatureAirDryBulb, FloatingDot.Units.Temperature);

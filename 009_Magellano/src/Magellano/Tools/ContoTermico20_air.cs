@@ -575,7 +575,7 @@ namespace Magellano.Tools
 
                         paragraph = new PageDocument.Document.Paragraph();
                         paragraph.FontSize = mainFontSize;
-                        paragraph.Format = PageDocument.Document.TextFormat.RightAlign;
+                        paragraph.Align = StringAlignment.Far;
                         paragraph.Margin = new Padding(0, 0, 0, spaceBtwnTables);
                         paragraph.Value.Add(
                             Common.ResX(zentaVio.Generic.ResourceManagers.Messages, "ContoTermico_simulator_note2", null));

@@ -521,7 +521,7 @@ namespace Magellano.Tools
 		{
 			#region init
 			Document.Table table;
-			Document.Table.Row row;
+			Document.TableRow row;
 			Document.Paragraph title;
 
 			int paragraph_space = 20;

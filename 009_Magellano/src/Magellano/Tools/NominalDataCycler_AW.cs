@@ -653,7 +653,7 @@ namespace Magellano.Tools
             fDot.Convert(1, FloatingDot.Units.Efficiency);
             tableSymbols[(int)measureSymbols.coolEfficiency] = fDot.Symbol;
 
-            fDot.Convert(1, FloatingDot.Units.HeatingPower);
+            fDot.Convert(1, FloatingDot.Units.HeatingCapacity_chiller);
             tableSymbols[(int)measureSymbols.heatCapacity] = fDot.Symbol;
 
             fDot.Convert(1, FloatingDot.Units.HeatingPowerInput);
@@ -1050,7 +1050,7 @@ namespace Magellano.Tools
                     config.CommercialCode = unit.CommercialCode;
                     if (config.IsValue("application", "2")) // 2P Hydro Heat
                     {
-                        fDot.Convert(unit.Results.FreeCooling.Capacity, FloatingDot.Units.HeatingPower);
+                        fDot.Convert(unit.Results.FreeCooling.Capacity, FloatingDot.Units.HeatingCapacity_chiller);
                         row[k++].Cell.Add(fDot.ToString(3));
                         fDot.Convert(unit.Results.FreeCooling.Power, FloatingDot.Units.HeatingPowerInput);
                         row[k++].Cell.Add(fDot.ToString(3));
@@ -1106,7 +1106,7 @@ namespace Magellano.Tools
 
                 if (hasHeating)
                 {
-                    fDot.Convert(unit.Results.Heating.Capacity, FloatingDot.Units.HeatingPower);
+                    fDot.Convert(unit.Results.Heating.Capacity, FloatingDot.Units.HeatingCapacity_chiller);
                     row[k++].Cell.Add(fDot.ToString(3));
                     fDot.Convert(unit.Results.Heating.Power, FloatingDot.Units.HeatingPowerInput);
                     row[k++].Cell.Add(fDot.ToString(3));
@@ -1267,7 +1267,7 @@ namespace Magellano.Tools
                     {
                         fDot.Convert(unit.Results.Recovery_CoolData.Capacity, FloatingDot.Units.Power);
                         row[k++].Cell.Add(fDot.ToString(3));
-                        fDot.Convert(unit.Results.Recovery.Capacity, FloatingDot.Units.HeatingPower);
+                        fDot.Convert(unit.Results.Recovery.Capacity, FloatingDot.Units.HeatingCapacity_chiller);
                         row[k++].Cell.Add(fDot.ToString(3));
                         // Polyvalent units report the recovery power input; other units report the
                         // power of the cooling side of recovery.

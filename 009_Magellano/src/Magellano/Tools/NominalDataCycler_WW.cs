@@ -744,7 +744,7 @@ namespace Magellano.Tools
             fDot.Convert(1, FloatingDot.Units.Capacity);
             tableSymbols[(int)measureSymbols.coolCapacity] = fDot.Symbol;
 
-            fDot.Convert(1, FloatingDot.Units.Power);
+            fDot.Convert(1, FloatingDot.Units.CoolingPower_chiller);
             tableSymbols[(int)measureSymbols.coolPower] = fDot.Symbol;
 
             fDot.Convert(1, FloatingDot.Units.COP);
@@ -1113,7 +1113,7 @@ namespace Magellano.Tools
                 {
                     fDot.Convert(selection.Results.Cooling.Capacity, FloatingDot.Units.Capacity);
                     row[colId++].Cell.Add(fDot.ToString(3));
-                    fDot.Convert(selection.Results.Cooling.Power, FloatingDot.Units.Power);
+                    fDot.Convert(selection.Results.Cooling.Power, FloatingDot.Units.CoolingPower_chiller);
                     row[colId++].Cell.Add(fDot.ToString(3));
                     fDot.Convert(selection.Results.Cooling.COP(), FloatingDot.Units.COP);
                     row[colId++].Cell.Add(fDot.ToString());
@@ -1499,7 +1499,7 @@ namespace Magellano.Tools
                     {
                         fDot.Convert(selection.Results.Recovery_CoolData.Capacity, FloatingDot.Units.Capacity);
                         row[colId++].Cell.Add(fDot.ToString(3));
-                        fDot.Convert(selection.Results.Recovery_CoolData.Power, FloatingDot.Units.Power);
+                        fDot.Convert(selection.Results.Recovery_CoolData.Power, FloatingDot.Units.CoolingPower_chiller);
                         row[colId++].Cell.Add(fDot.ToString(3));
                         fDot.Convert(selection.Results.Recovery.Capacity, FloatingDot.Units.HeatingCapacity);
                         row[colId++].Cell.Add(fDot.ToString(3));
