@@ -28,7 +28,7 @@ namespace Aldenex.RalvaNo
         /// Ethylene is the only glycol type defined here.
         /// </summary>
         Ethylene,
-        ethylene = Ethylene, Mono = Ethylene
+        ethylene = Ethylene, Mono = Ethylene, EthyleneGlycol = Ethylene, Ethylene_Glycol = Ethylene
     }
 
     [Serializable]
@@ -43,8 +43,7 @@ namespace Aldenex.RalvaNo
     public enum UnitEngineType
     {
         Multispeed,
-        Inverter,
-        Single = Multispeed, Dupley = Inverter, directExpansion = Multispeed
+        Inverter
     }
 
     [Serializable]
@@ -57,8 +56,7 @@ namespace Aldenex.RalvaNo
         F6,
         Preloaded,
         NoFilter,
-        Washable,
-        Prefiled = Preloaded, none = NoFilter
+        Washable
     }
 
     [Serializable]
@@ -70,8 +68,7 @@ namespace Aldenex.RalvaNo
         FloorStanding,
         FloorCeiling,
         Cassette,
-        NotDucted,
-        NoDucted = NotDucted
+        NotDucted
     }
 
     [Serializable]
@@ -90,7 +87,7 @@ namespace Aldenex.RalvaNo
         V400_III_50,
         PS220V60Hz = V220Hz60, PS230V50Hz = V230Hz50, PS230V60Hz = V230Hz60, PS120V60Hz = V120Hz60, PS208_230V50_60Hz = V208_230Hz50_60,
         PS220_230V60Hz = V220_230Hz60, PS110_240V50_60Hz = V110_240Hz50_60, PS110_240V60Hz = V110_240Hz60, PS120V50_60Hz = V120Hz50_60,
-        PS220V50_60Hz = V220Hz50_60, Supply_230_50_1 = V230Hz50
+        PS220V50_60Hz = V220Hz50_60, Supply_230_50_1 = V230Hz50, Standard = V230Hz50, Frequency_50 = V230Hz50, ThreePhase = V400_III_50
     }
 
     [Serializable]
@@ -102,6 +99,10 @@ namespace Aldenex.RalvaNo
         FourPipeResistance,
         // database codes 2T, 2T_RX, 4T, 4T_RX; RX: heating by the electric resistance
         twoPipeSystem = TwoPipe, twoPipeSystemRX = TwoPipeResistance, fourPipeSystem = FourPipe, fourPipeSystemRX = FourPipeResistance,
-        TT = TwoPipe, _2PipesClosed = TwoPipe, twoPipesReversible = TwoPipeResistance, fourPipes = FourPipeResistance
+        TT = TwoPipe, _2PipesClosed = TwoPipe, twoPipesReversible = TwoPipeResistance, fourPipes = FourPipeResistance,
+        TwoPipes = TwoPipe, _2Pipes = TwoPipe, direct = TwoPipe, PipeSystem2_Cooling = TwoPipe,
+        TwoPipesWithElectricalResistance = TwoPipeResistance, _2_2Pipes = TwoPipeResistance, indirect = TwoPipeResistance, PipeSystem2 = TwoPipeResistance,
+        FourPipes = FourPipe, _2_4Pipes = FourPipe, four_pipes = FourPipe, PipeSystem4 = FourPipe, FourPipesSplit = FourPipe,
+        FourPipesWithElectricalResistance = FourPipeResistance, _4Pipes = FourPipeResistance, primary_secondary = FourPipeResistance, PipeSystem4_Separated = FourPipeResistance
     }
 }

@@ -12,6 +12,10 @@ namespace Aldenex.RalvaNo
         NotDefined = 0,
         Default = NotDefined,
         Compliant = InTolerance,
+        // the screens' names for the same ratings (colours: Good green, InTolerance yellow, Bad red)
+        Undefined = NotDefined, OK = Good, Ok = Good, Selected = Good, Green = Good, HighSelection = Good,
+        Attention = InTolerance, Suspicious = InTolerance, Orange = InTolerance, AverageSelection = InTolerance,
+        Error = Bad, Excluded = Bad, NotListed = Bad, Regulation = Bad,
 
         Good = 1,
 

@@ -100,7 +100,7 @@ namespace Aldenex.RalvaNo
             this.cool = new UnitSelectionCoolParams();
             this.heat = new UnitSelectionHeatParams();
             this.installationType = null;
-            this.engineType = UnitEngineType.directExpansion;
+            this.engineType = UnitEngineType.Multispeed;
             this.airFlow = null;
             this.airFlowTolerance = 10;
             this.prevalence = null;

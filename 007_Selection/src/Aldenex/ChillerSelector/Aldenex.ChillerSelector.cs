@@ -77,6 +77,9 @@ namespace Aldenex.ChillerSelector
                 Polyvalent = 6,
                 CondenserLess = 7,
                 EvaporatorLess = 8,
+                // the screens' names
+                HeatPump = CoolingAndHeating, HeatPumpInverter = HeatingOnly, HeatOnly = HeatingOnly,
+                Free = GlycolFree, Brine_to_brine = GlycolFree, G = GlycolFree, TCW2 = FreeCooling, TEV2 = GlycolFree,
             }
         }
 
@@ -97,6 +100,9 @@ namespace Aldenex.ChillerSelector
             EN_14511_2013 = EN14511_2013,
             EN14511_2018 = 4,
             EN14511_2022 = 5,
+            // the screens' names for a calculation outside EN14511
+            None = none, Undefined = none, Automatic = none, Compliant = none, UserDefined = none, SpecificData = none, NearParameters = none,
+            LegacyAHRI = none, EN14511_OLD = none, EUROVENT = none, HTM = none, UNI_CEI = none,
         }
 
         public enum ChillerType
@@ -124,12 +130,16 @@ namespace Aldenex.ChillerSelector
             OnOff_Inverter = 3,
             SlideValveModulation = 4,
             SpeedRegulation = 5,
+            // the screens' names of the three speed-controlled drivers
+            DCBrushLess = Inverter, onSeries = Inverter, Hybrid = OnOff_Inverter, MagInverter = OnOff_Inverter, ECDCBrushLess = OnOff_Inverter, Brushness = OnOff_Inverter, TW_QDIRECT = OnOff_Inverter,
+            IES = SpeedRegulation, Transinverter = SpeedRegulation, ECConstant = SpeedRegulation, IE4 = SpeedRegulation, NN_QDIRECT = SpeedRegulation,
         }
 
         public enum OperatingMode
         {
             Cooling = 0,
             Heating = 1,
+            HeatPump = Heating,
         }
 
         public enum SelectionCalculationMode

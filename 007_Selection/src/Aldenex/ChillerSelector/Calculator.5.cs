@@ -359,7 +359,8 @@ namespace Aldenex.ChillerSelector
                 AirToWater = 0,
                 WaterToWater = 1,
                 AirToAir = 2,
-                AirToAir_Split = 3
+                AirToAir_Split = 3,
+                AirWater = AirToWater, WaterWater = WaterToWater, AirAir = AirToAir, Inverter = AirToAir_Split, AirAir_VRF = AirToAir_Split
             }
 
 
@@ -393,7 +394,8 @@ namespace Aldenex.ChillerSelector
                 AirToWater = 0,
                 WaterToWater = 1,
                 AirToAir = 2,
-                AirToAir_Split = 3
+                AirToAir_Split = 3,
+                AW = AirToWater, WW = WaterToWater, AA = AirToAir, AC = AirToAir_Split, AirToAirMulti = AirToAir_Split
             }
 
 

@@ -179,7 +179,7 @@ namespace Aldenex.ChillerSelector
 
         public class SoundData
         {
-            public enum SoundTypes { Nominal, FullFanSpeed, ScopPointC}
+            public enum SoundTypes { Nominal, FullFanSpeed, ScopPointC, A = Nominal, dBA = Nominal, Power = Nominal, NPower = Nominal, PowerDb_a = Nominal, A_Calculated = Nominal, TotalDependent_dBA_calculated = Nominal }
             public SoundTypes Type;
             public double Power;
             public double Pressure;
@@ -605,7 +605,7 @@ namespace Aldenex.ChillerSelector
         public class CoolingCircuitType
         {
             public enum CompressorTypes { None, Reciprocating, Scroll, Rotary, Screw, Centrifugal }
-            public enum GasTypes { None, R22, R407C, R410A, R134a, R1234ze, R32, R513A, R515B, R454B, R290 }
+            public enum GasTypes { None, R22, R407C, R410A, R134a, R1234ze, R32, R513A, R515B, R454B, R290, R134A_P = R513A }
             public struct RefrigerantLine
             {
                 public int Circuit;           // Circuit number

@@ -179,7 +179,11 @@ namespace Aldenex.ChillerSelector
         public enum GlycolType
         {
             Ethylene = 0,
-            Propylene = 1
+            Propylene = 1,
+            // the screens' names; water (no glycol) is the default type, read with 0 % glycol
+            ETHYLENE = Ethylene, Ethylene_Glycol = Ethylene, EG_Ethylene = Ethylene, ETHYL_EG = Ethylene, EthilenicGlycol = Ethylene, Etilenico = Ethylene,
+            None = Ethylene, NoGlycol = Ethylene, NO_GLYCOL = Ethylene, Water = Ethylene,
+            PROPYLENE = Propylene, Propylene_Glycol = Propylene, PG = Propylene, PG_Propylene = Propylene, Propilene = Propylene, PropilenicGlycol = Propylene, Propilenico = Propylene, Monopropylene = Propylene, Glycol = Propylene
         }
 
         /// <summary>

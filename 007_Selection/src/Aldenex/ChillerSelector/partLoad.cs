@@ -54,7 +54,8 @@ namespace Aldenex.ChillerSelector
             /// <summary>Recupero aria espulsa</summary>
             Air_Recovery,
             /// <summary>Recupero dell'acqua calda sanitaria</summary>
-            Water_Recovery
+            Water_Recovery,
+            CoolingMode = Cooling, HeatingModeWW = Heating
         }
 
         /// <summary>Rappresenta una riga della griglia dei carichi parziali aria/acqua</summary>

@@ -77,7 +77,7 @@ namespace Aldenex.RalvaNo
                     case "DUCT":
                         return UnitInstallationType.Ducted;
                     case "NO_DUCT":
-                        return UnitInstallationType.NoDucted;
+                        return UnitInstallationType.NotDucted;
                     case "CASSETT":
                         return UnitInstallationType.Cassette;
                     case "WALL":
@@ -95,9 +95,9 @@ namespace Aldenex.RalvaNo
                 switch (_str)
                 {
                     case "PL":
-                        return UnitEngineType.Single;
+                        return UnitEngineType.Multispeed;
                     case "INV":
-                        return UnitEngineType.Dupley;
+                        return UnitEngineType.Inverter;
                 }
             }
             else if (typeof(T) == typeof(UnitFilterEfficiency))
@@ -119,9 +119,9 @@ namespace Aldenex.RalvaNo
                     case "":
                         return null;
                     case "NO_FILTRO":
-                        return UnitFilterEfficiency.none;
+                        return UnitFilterEfficiency.NoFilter;
                     case "PRECARICATO":
-                        return UnitFilterEfficiency.Prefiled;
+                        return UnitFilterEfficiency.Preloaded;
                     case "WASHABLE":
                         return UnitFilterEfficiency.Washable;
                 }
@@ -278,7 +278,7 @@ namespace Aldenex.RalvaNo
                         return "FLCEIL";
                     case UnitInstallationType.Cassette:
                         return "CASSETT";
-                    case UnitInstallationType.NoDucted:
+                    case UnitInstallationType.NotDucted:
                         return "NO_DUCT";
                 }
             }
@@ -286,9 +286,9 @@ namespace Aldenex.RalvaNo
             {
                 switch ((UnitEngineType)obj)
                 {
-                    case UnitEngineType.Single:
+                    case UnitEngineType.Multispeed:
                         return "PL";
-                    case UnitEngineType.Dupley:
+                    case UnitEngineType.Inverter:
                         return "INV";
                 }
             }
@@ -313,11 +313,11 @@ namespace Aldenex.RalvaNo
                         return "G4";
                     case UnitFilterEfficiency.F6:
                         return "F6";
-                    case UnitFilterEfficiency.Prefiled:
+                    case UnitFilterEfficiency.Preloaded:
                         return "PRECARICATO";
                     case UnitFilterEfficiency.Washable:
                         return "WASHABLE";
-                    case UnitFilterEfficiency.none:
+                    case UnitFilterEfficiency.NoFilter:
                         return "NO_FILTRO";
                 }
             }
@@ -572,7 +572,7 @@ namespace Aldenex.RalvaNo
                     // NoDucted widens the filter to every non-ducted installation type (concealed,
                     // floor standing, floor ceiling, cassette, no-duct); any other type must match
                     // exactly.
-                    if(uit != UnitInstallationType.NoDucted)
+                    if(uit != UnitInstallationType.NotDucted)
                     {
                         cmd += " and exists (select * from RALVANO_unit_installation_type as b where b.item = a.item and b.item_2 = a.item_2 and b.item_3 = a.item_3 and b.item_4 = a.item_4 and b.item_5 = a.item_5 and a.id_performance_user = b.id_performance_user and id_installation_type = @installationType)";
                         myCommand.Parameters.AddWithValue("installationType", ConvertTypeToStringDB<UnitInstallationType>(uit));
@@ -584,7 +584,7 @@ namespace Aldenex.RalvaNo
                         myCommand.Parameters.AddWithValue("uITFloorStanding", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.FloorStanding));
                         myCommand.Parameters.AddWithValue("uITFloorCeiling", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.FloorCeiling));
                         myCommand.Parameters.AddWithValue("uITCassette", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.Cassette));
-                        myCommand.Parameters.AddWithValue("uITNoDucted", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.NoDucted));
+                        myCommand.Parameters.AddWithValue("uITNoDucted", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.NotDucted));
                     }
                 }
 
@@ -1021,7 +1021,7 @@ namespace Aldenex.RalvaNo
                 string cmd = "select * from RalvaNo_unit as a where id_performance_user = @performanceId";
                 if (uit != null)
                 {
-                    if (uit == UnitInstallationType.NoDucted)
+                    if (uit == UnitInstallationType.NotDucted)
                     {
                         // Unlike the list query, this subquery does not tie id_performance_user,
                         // so a matching installation row from any performance entry with the same
@@ -1031,7 +1031,7 @@ namespace Aldenex.RalvaNo
                         myCommand.Parameters.AddWithValue("uITFloorStanding", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.FloorStanding));
                         myCommand.Parameters.AddWithValue("uITFloorCeiling", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.FloorCeiling));
                         myCommand.Parameters.AddWithValue("uITCassette", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.Cassette));
-                        myCommand.Parameters.AddWithValue("uITNoDucted", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.NoDucted));
+                        myCommand.Parameters.AddWithValue("uITNoDucted", ConvertTypeToStringDB<UnitInstallationType>(UnitInstallationType.NotDucted));
                     }
                     else
                     {

@@ -1145,11 +1145,11 @@ namespace Magellano.Tools
                         // set in the unit's EnergyApplications.
                         if (!string.IsNullOrEmpty(energyWhat))
                         {
-                            if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_low) != EnergyApplications.SEER_low)
+                            if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                                 isTooFar = true;
-                            if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_high) != EnergyApplications.SEER_high)
+                            if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                                 isTooFar = true;
-                            if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEPR_high) != EnergyApplications.SEPR_high)
+                            if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                                 isTooFar = true;
                         }
 
@@ -1263,11 +1263,11 @@ namespace Magellano.Tools
 
                             if (!string.IsNullOrEmpty(energyWhat))
                             {
-                                if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_low) != EnergyApplications.SEER_low)
+                                if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                                     isTooFar = true;
-                                if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_high) != EnergyApplications.SEER_high)
+                                if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                                     isTooFar = true;
-                                if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEPR_high) != EnergyApplications.SEPR_high)
+                                if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                                     isTooFar = true;
                             }
 
@@ -1349,11 +1349,11 @@ namespace Magellano.Tools
 
                             if (!string.IsNullOrEmpty(energyWhat))
                             {
-                                if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_low) != EnergyApplications.SEER_low)
+                                if (energyWhat == "seer-low" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                                     isTooFar = true;
-                                if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEER_high) != EnergyApplications.SEER_high)
+                                if (energyWhat == "seer-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                                     isTooFar = true;
-                                if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & EnergyApplications.SEPR_high) != EnergyApplications.SEPR_high)
+                                if (energyWhat == "sepr-high" && (tmpUnitDS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                                     isTooFar = true;
                             }
 
@@ -2038,15 +2038,15 @@ namespace Magellano.Tools
                 bool isIt;
                 if (CountryInfo.IsEuropeanCatalog())
                 {
-                    isIt = (unitDs.EnergyData.EnergyApplications & EnergyApplications.SEER_low) == EnergyApplications.SEER_low;
+                    isIt = (unitDs.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp;
                     tRow.Add(isIt ? LocMain.button_Yes : LocMain.button_No);
                     tColor.Add(GetResultColor(isIt ? AttributeResult.Selected : AttributeResult.Excluded));
                     tInfo.Add(string.Empty);
-                    isIt = (unitDs.EnergyData.EnergyApplications & EnergyApplications.SEER_high) == EnergyApplications.SEER_high;
+                    isIt = (unitDs.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp;
                     tRow.Add(isIt ? LocMain.button_Yes : LocMain.button_No);
                     tColor.Add(GetResultColor(isIt ? AttributeResult.Selected : AttributeResult.Excluded));
                     tInfo.Add(string.Empty);
-                    isIt = (unitDs.EnergyData.EnergyApplications & EnergyApplications.SEPR_high) == EnergyApplications.SEPR_high;
+                    isIt = (unitDs.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp;
                     tRow.Add(isIt ? LocMain.button_Yes : LocMain.button_No);
                     tColor.Add(GetResultColor(isIt ? AttributeResult.Selected : AttributeResult.Excluded));
                     tInfo.Add(string.Empty);

@@ -1090,7 +1090,7 @@ namespace Magellano.Tools
                 buffer.Text = valnoLio.Selection.AvailableFanSpeed;
 
                 buffer_grid.AddRadioColumn("radio");
-                if (performanceResults[index].unitPerformance.engineType == UnitEngineType.INVERTER)
+                if (performanceResults[index].unitPerformance.engineType == UnitEngineType.Inverter)
                 {
                     buffer_grid.AddTextColumn("speed", valnoLio.Selection.InverterFanSupplyControl, string.Empty);
                 }
@@ -1118,7 +1118,7 @@ namespace Magellano.Tools
                 {
                     c.Clear();
                     c.Add(new object[] { idx == performanceResults[index].runsets.indexSet, "speed" });
-                    if (performanceResults[index].unitPerformance.engineType == UnitEngineType.RPM)
+                    if (performanceResults[index].unitPerformance.engineType == UnitEngineType.Multispeed)
                     {
                         // RPM engines show steps as V1, V2 and so on, using the 0-based index plus
                         // one. Other engine types show the runset attribute value with one
@@ -1405,19 +1405,19 @@ namespace Magellano.Tools
                     buffer_unit.installationType = UnitInstallationType.Cassette;
                     break;
                 case "WALL":
-                    buffer_unit.installationType = UnitInstallationType.Vertical;
+                    buffer_unit.installationType = UnitInstallationType.Wall;
                     break;
                 case "DUCT":
                     buffer_unit.installationType = UnitInstallationType.Ducted;
                     break;
                 case "CONC":
-                    buffer_unit.installationType = UnitInstallationType.Ducted_Concealed;
+                    buffer_unit.installationType = UnitInstallationType.Concealed;
                     break;
                 case "FLSTAN":
-                    buffer_unit.installationType = UnitInstallationType.Horizontal_with_Stand;
+                    buffer_unit.installationType = UnitInstallationType.FloorStanding;
                     break;
                 case "FLCEIL":
-                    buffer_unit.installationType = UnitInstallationType.Horizontal_Ceilling;
+                    buffer_unit.installationType = UnitInstallationType.FloorCeiling;
                     break;
             }
 
@@ -1555,7 +1555,7 @@ namespace Magellano.Tools
             }
             // The speed column header is taken from the first result, on the assumption that every
             // result shares its engine type.
-            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.INVERTER)
+            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Inverter)
             {
                 rGrid.AddTextColumn("speed", valnoLio.Selection.InverterFanSupplyControl, string.Empty, Color.White, Color.Black, true);
             }
@@ -1761,7 +1761,7 @@ namespace Magellano.Tools
 
 
             // Speed
-            if (unit_performance.unitPerformance.engineType == UnitEngineType.RPM)
+            if (unit_performance.unitPerformance.engineType == UnitEngineType.Multispeed)
             {
                 values.Add("V" + (index + 1));
                 colors.Add(Color.White);

@@ -957,15 +957,15 @@ namespace Magellano.Tools
                         // EnergyApplications.
                         if (!string.IsNullOrEmpty(energyWhat))
                         {
-                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerLow) != OperatingAttributes.SeerLow)
+                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerHigh) != OperatingAttributes.SeerHigh)
+                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeprHigh) != OperatingAttributes.SeprHigh)
+                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                             {
                                 isOverBorder = true;
                             }
@@ -1070,15 +1070,15 @@ namespace Magellano.Tools
                         }
                         if (!string.IsNullOrEmpty(energyWhat))
                         {
-                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerLow) != OperatingAttributes.SeerLow)
+                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerHigh) != OperatingAttributes.SeerHigh)
+                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeprHigh) != OperatingAttributes.SeprHigh)
+                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                             {
                                 isOverBorder = true;
                             }
@@ -1152,15 +1152,15 @@ namespace Magellano.Tools
                         }
                         if (!string.IsNullOrEmpty(energyWhat))
                         {
-                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerLow) != OperatingAttributes.SeerLow)
+                            if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeerHigh) != OperatingAttributes.SeerHigh)
+                            if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
                             {
                                 isOverBorder = true;
                             }
-                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & OperatingAttributes.SeprHigh) != OperatingAttributes.SeprHigh)
+                            if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
                             {
                                 isOverBorder = true;
                             }
@@ -2006,15 +2006,15 @@ namespace Magellano.Tools
                 tiMessages.Add(string.Empty);
                 if (Generic.CountryInfo.IsEuropeanCatalog())
                 {
-                    bool is_on = (ds.EnergyData.EnergyApplications & OperatingAttributes.SeerLow) == OperatingAttributes.SeerLow;
+                    bool is_on = (ds.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp;
                     row.Add((is_on ? LocMain.button_Yes : LocMain.button_No));
                     rCol.Add(Common.GetResultColor(is_on ? AttributeResult.Ok : AttributeResult.NotListed));
                     tiMessages.Add(string.Empty);
-                    is_on = (ds.EnergyData.EnergyApplications & OperatingAttributes.SeerHigh) == OperatingAttributes.SeerHigh;
+                    is_on = (ds.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp;
                     row.Add((is_on ? LocMain.button_Yes : LocMain.button_No));
                     rCol.Add(Common.GetResultColor(is_on ? AttributeResult.Ok : AttributeResult.NotListed));
                     tiMessages.Add(string.Empty);
-                    is_on = (ds.EnergyData.EnergyApplications & OperatingAttributes.SeprHigh) == OperatingAttributes.SeprHigh;
+                    is_on = (ds.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp;
                     row.Add((is_on ? LocMain.button_Yes : LocMain.button_No));
                     rCol.Add(Common.GetResultColor(is_on ? AttributeResult.Ok : AttributeResult.NotListed));
                     tiMessages.Add(string.Empty);

@@ -740,9 +740,9 @@ namespace Magellano.Tools
                             // the requested seasonal-efficiency flag bit.
                             if (!string.IsNullOrEmpty(energyWhat))
                             {
-                                if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEER_12_7) != sEnergyData.Applications.SEER_12_7) passFlag = true;
-                                if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEER_23_18) != sEnergyData.Applications.SEER_23_18) passFlag = true;
-                                if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEPR_12_7) != sEnergyData.Applications.SEPR_12_7) passFlag = true;
+                                if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) passFlag = true;
+                                if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) passFlag = true;
+                                if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) passFlag = true;
                             }
 
                             if (!passFlag)
@@ -823,9 +823,9 @@ namespace Magellano.Tools
 
                             if (!string.IsNullOrEmpty(energyWhat))
                             {
-                                if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEER_12_7) != sEnergyData.Applications.SEER_12_7) passFlag = true;
-                                if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEER_23_18) != sEnergyData.Applications.SEER_23_18) passFlag = true;
-                                if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & sEnergyData.Applications.SEPR_12_7) != sEnergyData.Applications.SEPR_12_7) passFlag = true;
+                                if (energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) passFlag = true;
+                                if (energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) passFlag = true;
+                                if (energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) passFlag = true;
                             }
 
                             if (!passFlag)
@@ -1519,22 +1519,22 @@ namespace Magellano.Tools
 
                 if (zentaVio.Generic.CountryInfo.IsEuropeanCatalog())
                 {
-                    bool flag1 = (((Aldenex.ChillerSelector.Calculator.sEnergyData.Applications)thisUnit.EnergyData.EnergyApplications &
-                                   Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEER_12_7) == Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEER_12_7);
+                    bool flag1 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                                   Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp);
 
                     strValues.Add(flag1 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
                     fColor.Add(Common.GetResultColor(flag1 ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag2 = (((Aldenex.ChillerSelector.Calculator.sEnergyData.Applications)thisUnit.EnergyData.EnergyApplications &
-                                   Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEER_23_18) == Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEER_23_18);
+                    bool flag2 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                                   Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp);
 
                     strValues.Add(flag2 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
                     fColor.Add(Common.GetResultColor(flag2 ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag3 = (((Aldenex.ChillerSelector.Calculator.sEnergyData.Applications)thisUnit.EnergyData.EnergyApplications &
-                                   Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEPR_12_7) == Aldenex.ChillerSelector.Calculator.sEnergyData.Applications.SEPR_12_7);
+                    bool flag3 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                                   Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp);
 
                     strValues.Add(flag3 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
                     fColor.Add(Common.GetResultColor(flag3 ? AttributeResult.OK : AttributeResult.Error));

@@ -747,7 +747,7 @@ namespace Magellano.Tools
                     // Pre-checks the speed currently shown on the main row.
                     row.Add(new Object[] { i == this.performanceResults[rowCode].runsets.indexSet, "speed" });
 
-                    if (this.performanceResults[rowCode].unitPerformance.engineType == UnitEngineType.MultiSpeedMotor)
+                    if (this.performanceResults[rowCode].unitPerformance.engineType == UnitEngineType.Multispeed)
                     {
                         // Multi-speed motors show speeds as V1, V2, ... from the zero-based runset
                         // index. For example, index 2 becomes "V3".
@@ -1232,7 +1232,7 @@ namespace Magellano.Tools
 
             // The speed column header depends on the motor type chosen at calculation time. Each
             // row's value format follows its own result's engineType.
-            if ((UnitEngineType)this.FanMotorType.SelectedValue == UnitEngineType.InverterFan)
+            if ((UnitEngineType)this.FanMotorType.SelectedValue == UnitEngineType.Inverter)
                 rGrid.AddTextColumn("speed", Selection.InverterFanSupplyControl, string.Empty, Color.White, Color.Black, true);
             else
                 rGrid.AddTextColumn("speed", Selection.FanSpeed, string.Empty, Color.White, Color.Black, true);
@@ -1385,7 +1385,7 @@ namespace Magellano.Tools
             tooltips.Add(Common.GetResultName(unit_performance.unitSetPerformance.dimensions.depth.verify));
 
             // Add speed/score
-            if (unit_performance.unitPerformance.engineType == UnitEngineType.MultiSpeedMotor)
+            if (unit_performance.unitPerformance.engineType == UnitEngineType.Multispeed)
             {
                 // Multi-speed motors show a 1-based speed label; other motor types show the
                 // runset's attribute value with one decimal.

@@ -847,11 +847,11 @@ namespace Magellano.Tools {
 							// An empty value means "all". Otherwise the unit must carry the
 							// matching energy-application flag.
 							if(!string.IsNullOrEmpty(energyWhat)){
-								if(energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER12) != sWWchillerData.EnergyApps.SEER12)
+								if(energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
 									failed = true;
-								if(energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER23) != sWWchillerData.EnergyApps.SEER23)
+								if(energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
 									failed = true;
-								if(energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEPR12) != sWWchillerData.EnergyApps.SEPR12)
+								if(energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
 									failed = true;
 							}
 							
@@ -909,11 +909,11 @@ namespace Magellano.Tools {
                                 failed = true;
 
 							if(!string.IsNullOrEmpty(energyWhat)){
-								if(energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER12) != sWWchillerData.EnergyApps.SEER12)
+								if(energyWhat == "seer-low" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp)
 									failed = true;
-								if(energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER23) != sWWchillerData.EnergyApps.SEER23)
+								if(energyWhat == "seer-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp)
 									failed = true;
-								if(energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEPR12) != sWWchillerData.EnergyApps.SEPR12)
+								if(energyWhat == "sepr-high" && (DS.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) != Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp)
 									failed = true;
 							}
 
@@ -1577,17 +1577,17 @@ namespace Magellano.Tools {
                 _notes.Add(string.Empty);
 
 				if(Generic.CountryInfo.IsEuropeanCatalog()){
-					bool eEfficiency = (unit.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER12) == sWWchillerData.EnergyApps.SEER12;
+					bool eEfficiency = (unit.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp;
 					newValues.Add(eEfficiency ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
 					_colors.Add(Common.GetResultColor(eEfficiency ? AttributeResult.OK : AttributeResult.Regulation));
 					_notes.Add(string.Empty);
 					
-					eEfficiency = (unit.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEER23) == sWWchillerData.EnergyApps.SEER23;
+					eEfficiency = (unit.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp;
 					newValues.Add(eEfficiency ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
 					_colors.Add(Common.GetResultColor(eEfficiency ? AttributeResult.OK : AttributeResult.Regulation));
 					_notes.Add(string.Empty);
 					
-					eEfficiency = (unit.EnergyData.EnergyApplications & sWWchillerData.EnergyApps.SEPR12) == sWWchillerData.EnergyApps.SEPR12;
+					eEfficiency = (unit.EnergyData.EnergyApplications & Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp;
 					newValues.Add(eEfficiency ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
 					_colors.Add(Common.GetResultColor(eEfficiency ? AttributeResult.OK : AttributeResult.Regulation));
 					_notes.Add(string.Empty);

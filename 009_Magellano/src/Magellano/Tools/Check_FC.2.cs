@@ -56,13 +56,12 @@ namespace Magellano.Tools {
 				if (s=="4T_RX") { labels.Add(Selection.PlantType_4pipesAndRX); continue; }
 			}
 			switch(this.room.systemPipesType) {
-				case UnitSystemPipesType.automatic: selected=0; break;				
-				case UnitSystemPipesType.two_pipe: selected=1; break;
-				// The index assumes the combo lists 2T_RX between 2T and 4T; when 2T_RX was
-				// removed, 4T moves up one slot. Automatic maps to the first entry, whatever it
-				// is.
-				case UnitSystemPipesType.two_pipe_and_rx: selected=codes.Contains("2T_RX") ? 2 : 1; break;
-				case UnitSystemPipesType.four_pipes: selected=codes.Contains("2T_RX") ? 3 : 2; break;
+				case UnitSystemPipesType.TwoPipe: selected=0; break;				
+				case UnitSystemPipesType.TwoPipeResistance: selected=1; break;
+				// The index assumes the combo lists 2T, 2T_RX, 4T, 4T_RX in this order; when 2T_RX
+				// was removed, the four-pipe entries move up one slot.
+				case UnitSystemPipesType.FourPipe: selected=codes.Contains("2T_RX") ? 2 : 1; break;
+				case UnitSystemPipesType.FourPipeResistance: selected=codes.Contains("2T_RX") ? 3 : 2; break;
 			}
 			PlantType.Setup(labels.ToArray(), tags.ToArray(), selected);
 		}
@@ -146,8 +145,8 @@ namespace Magellano.Tools {
 							performanceResults[0].unitSetPerformance.unit.item_3.Trim()==codesInfo[selectedIndex].codes[2] &&
 							performanceResults[0].unitSetPerformance.unit.item_4.Trim()==codesInfo[selectedIndex].codes[3] &&
 							performanceResults[0].unitSetPerformance.unit.item_5.Trim()==codesInfo[selectedIndex].codes[4] &&
-							((performanceResults[0].unitSelection.installationType==UnitInstallationType.ducted && codesInfo[selectedIndex].IsDucted) || 
-							(performanceResults[0].unitSelection.installationType!=UnitInstallationType.ducted && !codesInfo[selectedIndex].IsDucted))
+							((performanceResults[0].unitSelection.installationType==UnitInstallationType.Ducted && codesInfo[selectedIndex].IsDucted) || 
+							(performanceResults[0].unitSelection.installationType!=UnitInstallationType.Ducted && !codesInfo[selectedIndex].IsDucted))
 						   ) break;
 					}
 				}

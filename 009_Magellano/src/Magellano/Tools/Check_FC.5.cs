@@ -14,7 +14,6 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator.SoundData;
-using Aldenex.ChillerSelector.Calculator.SoundEnergyCorrections;
 using static PageDocument.Document;
 
 namespace Magellano.Tools {
@@ -497,7 +496,7 @@ namespace Magellano.Tools {
                 int nHalfSize = 100 / nColumns;
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -576,7 +575,7 @@ namespace Magellano.Tools {
 
                     // AC fans are labelled V1, V2 and so on by position. Inverter fans show their
                     // control value with one decimal.
-                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                         row[col].Cell.Add("V" + (i + 1));
                         row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "FanSpeed", current_language);
                     } else {
@@ -723,7 +722,7 @@ namespace Magellano.Tools {
                 }
 
                 // Inverter units get a print-only page break before heating.
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.InverterFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Inverter) {
                     document.Add(new PageDocument.Document.PageBreak() { ShowOnPrintOnly = true });
                 }
 
@@ -793,7 +792,7 @@ namespace Magellano.Tools {
                 int nHalfSize = 100 / nColumns;
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -865,7 +864,7 @@ namespace Magellano.Tools {
                         perfGridIndexes[i] = -1;
                     }
 
-                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                         row[col].Cell.Add("V" + (i + 1));
                         row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "FanSpeed", current_language);
                     } else {
@@ -991,7 +990,7 @@ namespace Magellano.Tools {
                     perfGridIndexes = new int[performanceResults[0].runsets.Count];
                 }
 
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.InverterFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Inverter) {
                     document.Add(new PageDocument.Document.PageBreak() { ShowOnPrintOnly = true });
                 }
 
@@ -1044,7 +1043,7 @@ namespace Magellano.Tools {
                 int nHalfSize = 100 / nColumns;
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -1105,7 +1104,7 @@ namespace Magellano.Tools {
                         perfGridIndexes[i] = -1;
                     }
 
-                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                    if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                         row[col].Cell.Add("V" + (i + 1));
                         row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "FanSpeed", current_language);
                     } else {
@@ -1216,7 +1215,7 @@ namespace Magellano.Tools {
             para.FontSize = document.FontSize_Notes;
             para.Margin = new System.Windows.Forms.Padding(0, 0, 0, (int)nParagraphGap);
 
-            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                 para.Value.Add("Fs: " + Common.ResX(ResourceManagers.prw_manager, "FanSpeed", current_language) + "; ");
             } else {
                 para.Value.Add("Vi: " + Common.ResX(ResourceManagers.prw_manager, "InverterFanSupplyControl", current_language) + "; ");
@@ -1277,7 +1276,7 @@ namespace Magellano.Tools {
                 // AC fans label their series with the whole speed number; inverter fans use one
                 // decimal.
                 string fmtStrSeriesLegend;
-                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                     fmtStrSeriesLegend = "{0}";
                 } else {
                     fmtStrSeriesLegend = "{0:0.0}";
@@ -1291,7 +1290,7 @@ namespace Magellano.Tools {
 
                     // For inverter fans the first sample sits at x = 1.4 instead of 1, so a
                     // control value of 1.4 reads row 0 exactly.
-                    if (speed == 1 && performanceResults[0].unitPerformance.engineType == UnitEngineType.InverterFan) {
+                    if (speed == 1 && performanceResults[0].unitPerformance.engineType == UnitEngineType.Inverter) {
                         curveX = 1.4;
                     }
 
@@ -1324,7 +1323,7 @@ namespace Magellano.Tools {
                             double F2;
                             double F3;
 
-                            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.ACFan) {
+                            if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
                                 // For AC fans the run set value is taken as the speed number 1..9
                                 // and used directly as a list index. A value outside 1..9 would
                                 // index past the lists.

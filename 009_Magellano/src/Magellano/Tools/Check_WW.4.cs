@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using TradeWright.UI.Forms;
 using UnitsConversion;
-using Configuration = Aldenex.ChillerSelector.Calculator.Configuration;
 
 namespace Magellano.Tools
 {

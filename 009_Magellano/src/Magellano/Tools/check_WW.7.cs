@@ -19,7 +19,6 @@ using Magellano.Tools;
 using Patagames.Pdf.Net;
 using valnoLio;
 using Patagames.Pdf.Net.Controls.WinForms;
-using static Aldenex.ChillerSelector.glycolData.GlycolConstants;
 using SettingsManager;
 using System.Data.SQLite;
 using System.Diagnostics.Eventing.Reader;
@@ -72,7 +71,7 @@ namespace Magellano.Tools
             if (isCondenserLess)
             {
 
-                CondenserLess.InnerGlycol.InputValue = Math.Max((double)CondenserLess.InnerGlycol.InputValue, GlycolConstants.GetMinimumGlycolByWater((double)CondenserLess.InnerWaterOutTemperature.InputValue, type));
+                CondenserLess.InnerGlycol.InputValue = Math.Max((double)CondenserLess.InnerGlycol.InputValue, glycolData.GetMinimumGlycolByWater((double)CondenserLess.InnerWaterOutTemperature.InputValue, type));
             }
             else if (this.syncGlycols)
             {
@@ -81,8 +80,8 @@ namespace Magellano.Tools
                 glycolC = glycolH = 0.0;
                 if (what == Generic.eCalcWhere.Cooling)
                 {
-                    if (Cooling.Visible) glycolC = GlycolConstants.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type);
-                    if (Heating.Visible) glycolH = GlycolConstants.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type);
+                    if (Cooling.Visible) glycolC = glycolData.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type);
+                    if (Heating.Visible) glycolH = glycolData.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type);
                     glycol = Math.Max(glycolC, glycolH);
                     // The edited side's current value is the base for the max, and the other side
                     // is then copied from Cooling, so both always end equal. With cooling at 10
@@ -95,8 +94,8 @@ namespace Magellano.Tools
                     if (isPolyvalent == false || (isPolyvalent && hasPartialRecovery))
                     {
                         glycolC = glycolH = 0.0;
-                        if (Cooling.Visible) glycolC = GlycolConstants.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type);
-                        if (Heating.Visible) glycolH = GlycolConstants.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type);
+                        if (Cooling.Visible) glycolC = glycolData.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type);
+                        if (Heating.Visible) glycolH = glycolData.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type);
                         glycol = Math.Max(glycolC, glycolH);
                         Cooling.InnerGlycol.InputValue = Math.Max((double)Cooling.InnerGlycol.InputValue, glycol);
                         Heating.InnerGlycol.InputValue = Cooling.InnerGlycol.InputValue;
@@ -105,16 +104,16 @@ namespace Magellano.Tools
 
                 if (what == Generic.eCalcWhere.Heating)
                 {
-                    if (Cooling.Visible) glycolC = GlycolConstants.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type);
-                    if (Heating.Visible) glycolH = GlycolConstants.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type);
+                    if (Cooling.Visible) glycolC = glycolData.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type);
+                    if (Heating.Visible) glycolH = glycolData.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type);
                     glycol = Math.Max(glycolC, glycolH);
                     Cooling.OuterGlycol.InputValue = Math.Max((double)Heating.OuterGlycol.InputValue, glycol);
                     Heating.OuterGlycol.InputValue = Cooling.OuterGlycol.InputValue;
                     if (isPolyvalent == false || (isPolyvalent && hasPartialRecovery))
                     {
                         glycolC = glycolH = 0.0;
-                        if (Cooling.Visible) glycolC = GlycolConstants.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type);
-                        if (Heating.Visible) glycolH = GlycolConstants.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type);
+                        if (Cooling.Visible) glycolC = glycolData.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type);
+                        if (Heating.Visible) glycolH = glycolData.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type);
                         glycol = Math.Max(glycolC, glycolH);
                         Cooling.InnerGlycol.InputValue = Math.Max((double)Heating.InnerGlycol.InputValue, glycol);
                         Heating.InnerGlycol.InputValue = Cooling.InnerGlycol.InputValue;
@@ -129,13 +128,13 @@ namespace Magellano.Tools
                 {
                     glycol = Math.Max(
                         (double)Cooling.OuterGlycol.InputValue,
-                        GlycolConstants.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type)
+                        glycolData.GetMinimumGlycolByWater((double)Cooling.OuterWaterOutTemperature.InputValue, type)
                     );
                     Cooling.OuterGlycol.InputValue = glycol;
 
                     glycol = Math.Max(
                         (double)Cooling.InnerGlycol.InputValue,
-                        GlycolConstants.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type)
+                        glycolData.GetMinimumGlycolByWater((double)Cooling.InnerWaterOutTemperature.InputValue, type)
                     );
 
                     Cooling.InnerGlycol.InputValue = glycol;
@@ -144,13 +143,13 @@ namespace Magellano.Tools
                 {
                     glycol = Math.Max(
                         (double)Heating.OuterGlycol.InputValue,
-                        GlycolConstants.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type)
+                        glycolData.GetMinimumGlycolByWater((double)Heating.OuterWaterOutTemperature.InputValue, type)
                     );
                     Heating.OuterGlycol.InputValue = glycol;
 
                     glycol = Math.Max(
                         (double)Heating.InnerGlycol.InputValue,
-                        GlycolConstants.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type)
+                        glycolData.GetMinimumGlycolByWater((double)Heating.InnerWaterOutTemperature.InputValue, type)
                     );
                     Heating.InnerGlycol.InputValue = glycol;
                 }

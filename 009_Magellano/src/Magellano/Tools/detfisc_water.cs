@@ -570,7 +570,7 @@ namespace Magellano.Tools
                 paragraph.Value.Add(
                     string.Format(
                         Common.ResX(ResourceManagers.Tools, "DataDeclaredAs"),
-                        UnitData.CalculationRule.GetEN14511label()));
+                        Common.GetEN14511label(UnitData.CalculationRule)));
 
                 paragraph.Value.Add(new PageDocument.Document.NewLine());
 
@@ -620,7 +620,7 @@ namespace Magellano.Tools
                 paragraph.Value.Add(
                     string.Format(
                         Common.ResX(ResourceManagers.Tools, "DataDeclaredAs"),
-                        UnitData.CalculationRule.GetEN14511label()));
+                        Common.GetEN14511label(UnitData.CalculationRule)));
 
                 paragraph.Value.Add(new PageDocument.Document.NewLine());
 
