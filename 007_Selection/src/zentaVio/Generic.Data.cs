@@ -374,6 +374,9 @@ namespace zentaVio
         /// <summary>The description of a family of the catalogue (chiller_air, chiller_water, air_handling, other).</summary>
         public static string GetFamily(string family) => Scalar(DB_CATALOG, $"SELECT Desc_{Lang()} FROM Families WHERE Family = @family;", "@family", family)?.ToString() ?? family;
 
+        /// <summary>The description of a sub type of the catalogue (fancoil, air_chiller...).</summary>
+        public static string GetSubTypeDescription(string subType) => GetCatalogData("SUBTYPE", subType)?.Rows[0]["Description"].ToString() ?? subType;
+
         public static bool IsSelectable(this string unitCode)
         {
             var row = UnitRow(unitCode);
@@ -539,6 +542,9 @@ namespace zentaVio
 
         /// <summary>True when the technical description of the unit is in the data (magData.6).</summary>
         public static bool hasTechnicalDocument(string unitCode) => Scalar(DB_TECHDOC, "SELECT 1 FROM TechDoc WHERE Code = @code LIMIT 1;", "@code", unitCode) != null;
+
+        /// <summary>True when the unit has sheets or other documents in the documentation language.</summary>
+        public static bool hasDocuments(string unitCode) => GetDocuments("DOCS", unitCode) != null;
 
         /// <summary>The BIM or DWG file (folder, file name in the documentation folder) of a configuration; null when there is none.</summary>
         public static Tuple<string, string> GetCadDocument(string unitCode, string kind, string[] options)

@@ -22,10 +22,10 @@ namespace zentaVio
         public enum MeasureSystems
         {
             International, Imperial, UserDefined, Aldenex, NotSet, ImperialMixed, Load, MIPE, Met_Imp, Metric, Predefined, RUS, S, SI_MIXED,
-            INTERNATIONAL = International, SI = International, Internationa = International, international = International, ISU = International, MKS = International, SI_EU = International, International2 = International, international_ITpreview2015 = International,
+            INTERNATIONAL = International, SI = International, Internationa = International, ISU = International, MKS = International, SI_EU = International, international_ITpreview2015 = International,
             IMPERIAL = Imperial, IP = Imperial, imperial = Imperial, EngUS = Imperial, US = Imperial,
             Custom = UserDefined, User = UserDefined, USER_SYSTEM = UserDefined, Users = UserDefined, UserStd = UserDefined, Personalized = UserDefined, myCompanySystem = UserDefined, Mixed = UserDefined,
-            ALDENEX_SYSTEM = Aldenex, AldenexSystem = Aldenex, AldenexUnit = Aldenex, Aemec = Aldenex
+            ALDENEX_SYSTEM = Aldenex, AldenexSystem = Aldenex, AldenexUnit = Aldenex, Aemec = Aldenex, international = Aldenex, International2 = Aldenex
         }
         public enum ResourceManagers { AldenexClimaticData, AldenexGeneralData, Bookmarks, CALCULUS, CONFIGURATOR, CatalogData, Cloud, Common, Configurator, DefaultIT, Envelope, ExtendedResXRM, FanCoil, Form, GeneralData, Help, Home, LOCAL, Language, LocMag, LocMain, LocSel, LocSys, LocTools, Local, Localization, MagSettings, Magellano, MagellanoGlobalResources, Main, Messages, Options, Page, Point, Report_Offer, Selection, SelectionWiz, Side, System, TITLES, TOOLS, Text, Tip, Tools, UI, UM, UserInterface, VARIE4, ValnoLio, accessory_manager, calc_details, calc_form, chiller_manager, common_manager, config, configurator, constant, explainerTxt, fc_manager, generic_template, infotexts, keywords, location, magellano, magellano_desc, main, messages, prw_manager, resm_p_generic_4, selection, valnoLio, zentaVio }
         /// <summary>The price list shown: none, the Italian list (index 1 of the rates) or the export one (index 2).</summary>

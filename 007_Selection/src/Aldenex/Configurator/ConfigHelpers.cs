@@ -788,6 +788,8 @@ namespace Aldenex.Configurator
                 return result;
             }
 
+            public string GetTitle(string language) => GetTitle(this, language);
+
             public static List<string> GetIdList(List<Accessory> accessories)
             {
                 var result = new List<string>();

@@ -34,13 +34,15 @@ namespace Aldenex.RCDCSelector
         public enum FamilyTypes
         {
             RemoteCondenser,
-            DryCooler
+            DryCooler,
+            FAMILY = RemoteCondenser, ONLY_UNIT = DryCooler
         }
 
         public enum CalculationMethods
         {
             WaterOutTemperature,
-            WaterFlow
+            WaterFlow,
+            OutletTemperature = WaterOutTemperature, Flow = WaterFlow
         }
 
         public enum InstallationTypes

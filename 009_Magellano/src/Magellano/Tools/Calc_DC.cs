@@ -541,7 +541,7 @@ namespace Magellano.Tools
     {
       // A fresh data object is built for each calculation so no earlier results carry over.
       this.UnitData = new Aldenex.RCDCSelector.Calculator.sRCDC();
-      this.UnitData.Refrigerant = Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R_410A;
+      this.UnitData.Refrigerant = Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R410A;
       this.UnitData.Exchangers.FinsType = (Aldenex.RCDCSelector.Calculator.FinsTypes)cbo_FinsType.SelectedIndex;
       // // Lettura degli inputs dell'utilizzatore
       this.UnitData.Results.Fans.InletTemperature = AirTemperature.InputValue.Value;

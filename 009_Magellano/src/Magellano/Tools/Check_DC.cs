@@ -1438,7 +1438,7 @@ namespace Magellano.Tools
                 UnitData.Sounds.PressureDistance = (int)Generic.ConvertTo(BoxMethod.InputValue.Value, Unit.Length.Foot, Unit.Length.Meter).Value;
             }
             UnitData.UnitFamily = unit_code;
-            UnitData.Refrigerant = RefrigerantTypes.WATER;
+            UnitData.Refrigerant = RefrigerantTypes.Water;
             UnitData.Fans.FanCode = cbo_FanFamilies.SelectedValue.ToString();
             UnitData.Fans.Diameter = (int)cbo_FanDiameters.SelectedValue;
             UnitData.Fans.Number = (int)cbo_FanNumbers.SelectedValue;

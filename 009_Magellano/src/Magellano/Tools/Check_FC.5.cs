@@ -14,7 +14,6 @@ using static Aldenex.Configurator.ConfigHelpers;
 using Aldenex.Utilities;
 using Aldenex.ChillerSelector;
 using static Aldenex.ChillerSelector.Calculator.SoundData;
-using Aldenex.ChillerSelector.Calculator.SoundEnergyCorrections;
 using static PageDocument.Document;
 
 namespace Magellano.Tools {
@@ -359,7 +358,7 @@ namespace Magellano.Tools {
 
             para = new PageDocument.Document.Paragraph();
             para.Margin = new System.Windows.Forms.Padding(0, 0, 0, (int)nParagraphGap);
-            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Extensions.GetRalvaNoVersion());
+            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Aldenex.RalvaNo.Extensions.GetRalvaNoVersion());
             para.Value.Add(new PageDocument.Document.NewLine());
 
             if (!string.IsNullOrEmpty(selectionNote)) {

@@ -540,7 +540,7 @@ namespace Magellano.Tools
                 {
                     // Accessories saved with the selection replace those loaded by config_Changed,
                     // and prices are worked out again for them.
-                    Accessory.ParseAccessoriesList(jsonAccessoriesList, jsonVersion, out UnitAccessories);
+                    Accessory.ParseAccessoriesList(jsonAccessoriesList, jsonVersion, ref UnitAccessories);
                     UpdatePrices();
                 }
             }

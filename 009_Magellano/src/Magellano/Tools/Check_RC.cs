@@ -1509,7 +1509,7 @@ namespace Magellano.Tools
 
                 if (this.UnitData.Messages.Any(o => o.IsWarning == true) == true)
                 {
-                    foreach (string attributed in Common.GetErrorText(this.UnitData.Messages.GetWarnings(), this.current_language, top_level_list: true))
+                    foreach (string attributed in Common.GetErrorText(this.UnitData.Messages.GetWarnings(), this.current_language, doWarning: true))
                     {
                         box_2.Value.Add(attributed);
                     }
