@@ -358,7 +358,7 @@ namespace Magellano.Tools {
 
             para = new PageDocument.Document.Paragraph();
             para.Margin = new System.Windows.Forms.Padding(0, 0, 0, (int)nParagraphGap);
-            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Extensions.GetRalvaNoVersion());
+            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Aldenex.RalvaNo.Extensions.GetRalvaNoVersion());
             para.Value.Add(new PageDocument.Document.NewLine());
 
             if (!string.IsNullOrEmpty(selectionNote)) {
