@@ -1912,7 +1912,7 @@ namespace PageDocument
             /// Fills a row created by NewRow. There must be exactly one value per column, in column
             /// order. A null array or a length mismatch throws before any cell is touched.
             /// </summary>
-            public void ItemArray(object[] values)
+            public void ItemArray(params object[] values)
             {
                 if (values == null)
                     throw new Exception("ItemArray array is null");
