@@ -8,6 +8,7 @@ namespace PageDocument.Charting
     Top,
     Right,
     Bottom,
-    Left
+    Left,
+    top = Top, right = Right, bottom = Bottom, left = Left
   }
 }

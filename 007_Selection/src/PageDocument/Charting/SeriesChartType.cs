@@ -18,6 +18,7 @@ namespace PageDocument.Charting
     Doughnut,
     Pie,
     Radar,
-    PolarArea
+    PolarArea,
+    Column = Bar
   }
 }
