@@ -21,10 +21,10 @@ namespace zentaVio
         /// <summary>The measure systems; names of one system stand for the same value.</summary>
         public enum MeasureSystems
         {
-            International, Imperial, UserDefined, Aldenex, NotSet, ImperialMixed, Load, MIPE, Met_Imp, Metric, Predefined, RUS, S, SI_MIXED,
+            International, Imperial, UserDefined, Aldenex, ImperialMixed, Load, Met_Imp, Metric, RUS, S, SI_MIXED,
             INTERNATIONAL = International, SI = International, Internationa = International, ISU = International, MKS = International, SI_EU = International, international_ITpreview2015 = International,
-            IMPERIAL = Imperial, IP = Imperial, imperial = Imperial, EngUS = Imperial, US = Imperial,
-            Custom = UserDefined, User = UserDefined, USER_SYSTEM = UserDefined, Users = UserDefined, UserStd = UserDefined, Personalized = UserDefined, myCompanySystem = UserDefined, Mixed = UserDefined,
+            IMPERIAL = Imperial, IP = Imperial, imperial = Imperial, EngUS = Imperial, US = Imperial, MIPE = Imperial,
+            Custom = UserDefined, User = UserDefined, USER_SYSTEM = UserDefined, Users = UserDefined, UserStd = UserDefined, Personalized = UserDefined, myCompanySystem = UserDefined, Mixed = UserDefined, Predefined = UserDefined, NotSet = UserDefined,
             ALDENEX_SYSTEM = Aldenex, AldenexSystem = Aldenex, International2 = Aldenex, international = Aldenex, AldenexUnit = Aldenex, Aemec = Aldenex
         }
         public enum ResourceManagers { AldenexClimaticData, AldenexGeneralData, Bookmarks, CALCULUS, CONFIGURATOR, CatalogData, Cloud, Common, Configurator, DefaultIT, Envelope, ExtendedResXRM, FanCoil, Form, GeneralData, Help, Home, LOCAL, Language, LocMag, LocMain, LocSel, LocSys, LocTools, Local, Localization, MagSettings, Magellano, MagellanoGlobalResources, Main, Messages, Options, Page, Point, Report_Offer, Selection, SelectionWiz, Side, System, TITLES, TOOLS, Text, Tip, Tools, UI, UM, UserInterface, VARIE4, ValnoLio, accessory_manager, calc_details, calc_form, chiller_manager, common_manager, config, configurator, constant, explainerTxt, fc_manager, generic_template, infotexts, keywords, location, magellano, magellano_desc, main, messages, prw_manager, resm_p_generic_4, selection, valnoLio, zentaVio }

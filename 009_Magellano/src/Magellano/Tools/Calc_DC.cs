@@ -100,10 +100,10 @@ namespace Magellano.Tools
       // measure
       mSystem = zentaVio.Generic.MeasureSystems.International;
       // The control works from a MeasureSystems value derived from the settings' SystemIndex:
-      // Metric maps to Imperial, Imperial maps to NotSet, and anything else stays International.
+      // Imperial maps to Imperial, the customized system to NotSet (the user's), and anything else stays International.
       // BottomButtons_Click compares against this value to skip reselecting the current system.
-      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Metric) mSystem = zentaVio.Generic.MeasureSystems.Imperial;
-      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Imperial) mSystem = zentaVio.Generic.MeasureSystems.NotSet;
+      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Imperial) mSystem = zentaVio.Generic.MeasureSystems.Imperial;
+      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Customized) mSystem = zentaVio.Generic.MeasureSystems.NotSet;
       mSystem_converter = zentaVio.MySession.Current.AppSystem;
 
       #region [ Initialize Limits and Button Events ]
