@@ -358,7 +358,7 @@ namespace Magellano.Tools {
 
             para = new PageDocument.Document.Paragraph();
             para.Margin = new System.Windows.Forms.Padding(0, 0, 0, (int)nParagraphGap);
-            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Extensions.GetRalvaNoVersion());
+            para.Value.Add(Common.ResX(ResourceManagers.common_manager, "CalculationEngine", current_language) + ": RalvaNo v" + Aldenex.RalvaNo.Extensions.GetRalvaNoVersion());
             para.Value.Add(new PageDocument.Document.NewLine());
 
             if (!string.IsNullOrEmpty(selectionNote)) {
@@ -536,7 +536,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.ElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.Power);
+                susd.Convert(1, FloatingDot.Units.CoolingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pf", nHalfSize, StringAlignment.Center) { HeaderText = "Pf", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("ps", nHalfSize, StringAlignment.Center) { HeaderText = "Ps", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
@@ -666,11 +666,11 @@ namespace Magellano.Tools {
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "AbsorbedPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].cool.powerTotal.value, FloatingDot.Units.Power);
+                    susd.Convert(performanceResults[0].runsets[i].cool.powerTotal.value, FloatingDot.Units.CoolingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "CoolingPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].cool.powerSensible.value, FloatingDot.Units.Power);
+                    susd.Convert(performanceResults[0].runsets[i].cool.powerSensible.value, FloatingDot.Units.CoolingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "CoolingSensiblePower", current_language);
                     col++;
@@ -826,7 +826,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.HeatingPower);
+                susd.Convert(1, FloatingDot.Units.HeatingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pt", nHalfSize, StringAlignment.Center) { HeaderText = "Pt", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("db", nHalfSize, StringAlignment.Center) { HeaderText = "Db", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -944,7 +944,7 @@ namespace Magellano.Tools {
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "AbsorbedPower", current_language);
                     col++;
-                    susd.Convert(performanceResults[0].runsets[i].heat.power.value, FloatingDot.Units.HeatingPower);
+                    susd.Convert(performanceResults[0].runsets[i].heat.power.value, FloatingDot.Units.HeatingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "HeatingPower", current_language);
                     col++;
@@ -1077,7 +1077,7 @@ namespace Magellano.Tools {
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
-                susd.Convert(1, FloatingDot.Units.HeatingPower);
+                susd.Convert(1, FloatingDot.Units.HeatingCapacity_terminal);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pt", nHalfSize, StringAlignment.Center) { HeaderText = "Pt", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 susd.Convert(1, FloatingDot.Units.Temperature);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("db", nHalfSize, StringAlignment.Center) { HeaderText = "Db", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -1186,7 +1186,7 @@ namespace Magellano.Tools {
                     col++;
                     // These columns read the RX values of the heating results rather than the
                     // water coil values.
-                    susd.Convert(performanceResults[0].runsets[i].heat.powerRX.value, FloatingDot.Units.HeatingPower);
+                    susd.Convert(performanceResults[0].runsets[i].heat.powerRX.value, FloatingDot.Units.HeatingCapacity_terminal);
                     row[col].Cell.Add(susd.ToString());
                     row[col].Cell.ToolTip = Common.ResX(ResourceManagers.prw_manager, "HeatingPower", current_language);
                     col++;
