@@ -10,7 +10,7 @@ CREATE TABLE SubTypes(SubType TEXT PRIMARY KEY, Family TEXT, Desc_en TEXT, Desc_
 INSERT INTO SubTypes(SubType, Family, Desc_en, Desc_it) VALUES('air_chiller','chiller_air','Air-cooled chillers','Refrigeratori condensati ad aria'),
 ('air_heatpump','chiller_air','Air-to-water heat pumps','Pompe di calore aria-acqua'),
 ('water_heatpump','chiller_water','Water-to-water heat pumps','Pompe di calore acqua-acqua'),
-('fan_coil','air_handling','Fan coils','Ventilconvettori'),
+('fancoil','air_handling','Fan coils','Ventilconvettori'),
 ('dry_cooler','other','Dry coolers','Dry cooler'),
 ('remote_condenser','other','Remote condensers','Condensatori remoti');
 -- Certifications: names separated by ';'. Unit1_from/to: cooling capacity range (kW), Unit2_from/to: heating capacity range, read by the searches.
@@ -21,7 +21,7 @@ CREATE TABLE Units(Code TEXT PRIMARY KEY, SubType TEXT, isObsolete INTEGER, isSe
 INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
   ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('NRGI_2002_CO','air_chiller',0,1,0,'EUROVENT','NRGI.jpg',180,260,NULL,NULL,'NRGI','NRGI','NRGI - inverter air-cooled chiller','NRGI - refrigeratore inverter condensato ad aria'),
 ('NGW_2410_HP','water_heatpump',0,1,0,'EUROVENT','NGW.jpg',35,60,40,70,'NGW','NGW','NGW - water-to-water heat pump','NGW - pompa di calore acqua-acqua'),
-('FCZ','fan_coil',0,1,0,'','FCZ.jpg',1,5,1,6,'FCZ','FCZ','FCZ - fan coil','FCZ - ventilconvettore'),
+('FCZ','fancoil',0,1,0,'','FCZ.jpg',1,5,1,6,'FCZ','FCZ','FCZ - fan coil','FCZ - ventilconvettore'),
 ('DRC','dry_cooler',0,1,0,'','DRC.jpg',20,80,NULL,NULL,'DRC','DRC','DRC - dry cooler','DRC - dry cooler'),
 ('RCN','remote_condenser',0,1,0,'','RCN.jpg',20,80,NULL,NULL,'RCN','RCN','RCN - remote condenser','RCN - condensatore remoto'),
 ('NRL_OLD_CO','air_chiller',1,0,1,'','NRL.jpg',50,90,NULL,NULL,'NRL','NRL','NRL - air-cooled chiller (out of production)','NRL - refrigeratore (fuori produzione)');
