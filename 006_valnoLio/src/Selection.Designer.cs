@@ -1819,6 +1819,12 @@ namespace valnoLio {
             }
         }
         
+        public static string noSelection_silent {
+            get {
+                return ResourceManager.GetString("noSelection_silent", resourceCulture);
+            }
+        }
+        
         public static string note_accessoryNeeded {
             get {
                 return ResourceManager.GetString("note_accessoryNeeded", resourceCulture);

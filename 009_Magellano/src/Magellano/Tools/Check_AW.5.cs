@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using PageDocument.Renderers;
+using zentaVio;
 using static zentaVio.Generic;
 using UnitsConversion;
 

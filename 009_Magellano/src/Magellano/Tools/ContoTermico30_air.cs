@@ -346,7 +346,7 @@ namespace Magellano.Tools
 
 			FloatingDot dot = new FloatingDot();
 			dot.SetConversions(MySession.Current.AppSystem);
-			dot.SetLocalization(null);
+			dot.SetLocalization();
 			dot.ParseCertifications(UnitData.Certifications);
 
 			// GetMinimumValues also resets IsLowTemperature from cbo_UseFor, so every

@@ -215,7 +215,7 @@ namespace Magellano.Tools
             // Formatter
             zentaVio.FloatingDot ff = new zentaVio.FloatingDot();
             ff.SetConversions(zentaVio.MySession.Current.AppSystem);
-            ff.SetLocalization(null);
+            ff.SetLocalization();
             // The certifications are loaded into the formatter before any value is formatted.
             ff.ParseCertifications(UnitData.Certifications);
 

@@ -481,7 +481,7 @@ namespace Magellano.Tools
             PageDocument.Document.Paragraph paragraph;
             FloatingDot fd = new FloatingDot();
             fd.SetConversions(MySession.Current.AppSystem);
-            fd.SetLocalization(null);
+            fd.SetLocalization();
 
             fd.ParseCertifications(UnitData.Certifications);
 
