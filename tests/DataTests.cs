@@ -136,6 +136,8 @@ public class DataTests
         Assert.True(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0150", "S", "U1", "00", "°", "°" }, ref wiring));
         Assert.Equal(new[] { "NGW_0150_SE", "", "", "", "", "NGW_0150_PU" }, wiring);
         Assert.False(Generic.GetWiringDiagrams("NGW_2410_HP", new[] { "0200", "S", "00", "00", "°", "°" }, ref wiring));
+        Assert.True(Generic.GetAntiVibrationKit("NRGI_2002_CO", new[] { "0800", "0", "A" }, ref wiring));
+        Assert.Equal(new[] { "AVX_0800", "" }, wiring);
     }
 
     [Fact]
