@@ -4,6 +4,9 @@ namespace UnitsConversion
 {
     public static class Utilities
     {
+        /// <summary>A value in one length unit as a Unit in another, in the form value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter).</summary>
+        public static Unit ConvertTo(this double value, Unit.Length src, Unit.Length dest) => new Unit((int)src, value, UnitTable.LengthTable).Convert((int)dest);
+
         public static object CreateInstance(string typeName)
         {
             // allocate instance

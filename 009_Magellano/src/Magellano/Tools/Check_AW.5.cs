@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using PageDocument.Renderers;
-using zentaVio;
 using static zentaVio.Generic;
 using UnitsConversion;
 
