@@ -60,9 +60,9 @@ namespace Magellano.Tools
             results.Columns.Add(string.Empty, 100, HorizontalAlignment.Right);
             // docked at the top in reverse order
             control_container.Controls.Add(results);
-            control_container.Controls.AddRange(inputs[eCalcWhere.Heating].Reverse().ToArray());
+            control_container.Controls.AddRange(Enumerable.Reverse(inputs[eCalcWhere.Heating]).ToArray());
             control_container.Controls.Add(heating);
-            control_container.Controls.AddRange(inputs[eCalcWhere.Cooling].Reverse().ToArray());
+            control_container.Controls.AddRange(Enumerable.Reverse(inputs[eCalcWhere.Cooling]).ToArray());
             control_container.Controls.Add(new Label { Text = valnoLio.Selection.Cooling, Dock = DockStyle.Top });
             control_container.Controls.Add(config);
             ShowButtons = BottomButtons.Calculate;
