@@ -180,7 +180,6 @@ namespace zentaVio
     /// <summary>The conversions in the forms the screens call them: value.ConvertTo(src, dest) and src.ConvertTo(value, dest).</summary>
     public static class UnitConversionExtensions
     {
-        public static Unit ConvertTo(this double value, Unit.Length src, Unit.Length dest) => Generic.ConvertTo(value, src, dest);
         public static Unit ConvertTo(this double value, Unit.Power src, Unit.Power dest) => Generic.ConvertTo(value, src, dest);
         public static Unit ConvertTo(this double value, Unit.Weight src, Unit.Weight dest) => Generic.ConvertTo(value, src, dest);
         public static Unit ConvertTo(this Unit.FlowRate src, double value, Unit.FlowRate dest) => Generic.ConvertTo(value, src, dest);
