@@ -50,16 +50,16 @@ namespace Magellano.Tools
         struct NominalDatas
         {
             /// <summary>
-            /// Rated conditions: cooling at 35/24 °C air and 12/7 °C water, heating at 20 °C air
+            /// Rated conditions: cooling at 27/19 °C air and 7/12 °C water, heating at 20 °C air
             /// and 45/40 °C water.
             /// </summary>
             public static NominalDatas Default = new NominalDatas(
                 /*coolEnabled*/  true,
                 /*NECO*/  false,
-                /*coolAirTempDB*/  35,
-                /*coolAirTempWB*/  24,
-                /*coolWaterIn*/  12,
-                /*coolWaterOut*/  7,
+                /*coolAirTempDB*/  27,
+                /*coolAirTempWB*/  19,
+                /*coolWaterIn*/  7,
+                /*coolWaterOut*/  12,
                 /*heatEnabled*/  false,
                 /*NEHEA*/ false,
                 /*heatAirTemp*/  20,
