@@ -100,10 +100,10 @@ namespace Magellano.Tools
       // measure
       mSystem = zentaVio.Generic.MeasureSystems.International;
       // The control works from a MeasureSystems value derived from the settings' SystemIndex:
-      // Metric maps to Imperial, Imperial maps to NotSet, and anything else stays International.
+      // Imperial maps to Imperial, the customized system to NotSet (the user's), and anything else stays International.
       // BottomButtons_Click compares against this value to skip reselecting the current system.
-      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Metric) mSystem = zentaVio.Generic.MeasureSystems.Imperial;
-      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Imperial) mSystem = zentaVio.Generic.MeasureSystems.NotSet;
+      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Imperial) mSystem = zentaVio.Generic.MeasureSystems.Imperial;
+      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Customized) mSystem = zentaVio.Generic.MeasureSystems.NotSet;
       mSystem_converter = zentaVio.MySession.Current.AppSystem;
 
       #region [ Initialize Limits and Button Events ]
@@ -541,7 +541,7 @@ namespace Magellano.Tools
     {
       // A fresh data object is built for each calculation so no earlier results carry over.
       this.UnitData = new Aldenex.RCDCSelector.Calculator.sRCDC();
-      this.UnitData.Refrigerant = Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R_410A;
+      this.UnitData.Refrigerant = Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R410A;
       this.UnitData.Exchangers.FinsType = (Aldenex.RCDCSelector.Calculator.FinsTypes)cbo_FinsType.SelectedIndex;
       // // Lettura degli inputs dell'utilizzatore
       this.UnitData.Results.Fans.InletTemperature = AirTemperature.InputValue.Value;
