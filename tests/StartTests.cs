@@ -49,6 +49,8 @@ public class StartTests
             finally
             {
                 Environment.CurrentDirectory = cwd;
+                SettingsManager.Settings.Proxy.Enabled = false;
+                Updater.SetProxy();
                 if (installed == null) key.DeleteValue("installed"); else key.SetValue("installed", installed);
             }
         }
