@@ -41,3 +41,8 @@ INSERT INTO SymbolsXRef VALUES('NRGI_2002_CO','R32'),('NRGI_2002_CO','inverter')
 INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
   ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('BSM_1501_60HZ_CO','air_chiller',0,1,0,'AHRI','BSM.jpg',35,60,NULL,NULL,'BSM','BSM','BSM - air-cooled chiller','BSM - refrigeratore condensato ad aria');
 INSERT INTO CatalogsUnits VALUES('BSM_1501_60HZ_CO','CAT_60HZ_NA');
+-- part-t-fcdcrc: the dry-cooler and remote-condenser families of magData.7 (the screens name their models after the unit code).
+INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
+  ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('WDR','dry_cooler',0,1,0,'','WDR.jpg',60,140,NULL,NULL,'WDR','WDR','WDR - dry cooler','WDR - dry cooler'),
+('CDR','remote_condenser',0,1,0,'','CDR.jpg',80,160,NULL,NULL,'CDR','CDR','CDR - remote condenser','CDR - condensatore remoto');
+INSERT INTO CatalogsUnits VALUES('WDR','CAT_50HZ'),('CDR','CAT_50HZ');

@@ -60,3 +60,5 @@ DROP TABLE oxyvap;
 CREATE TABLE oxyvap(UnitFamily TEXT, FanNumber INTEGER, checkAirFlow INTEGER, area REAL);
 INSERT INTO oxyvap VALUES('WDR',2,26000,4.6),('WDR',3,39000,6.9);
 INSERT INTO rates VALUES('WDR0821','',9800,0),('WDR0831','',13200,0),('CDR0821','',8900,0),('CDR0831','',12100,0),('WDR0821','PC',650,0),('WDR0821','OM',0,1);
+-- part-t-fcdcrc: the names of the accessories WDR0821 prices (the screens list them by these).
+INSERT INTO accex_localizations VALUES('en','PC','Painted fins'),('it','PC','Alette preverniciate'),('en','OM','Horizontal mounting'),('it','OM','Montaggio orizzontale');

@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Magellano;
+using Magellano.Tools;
+using Xunit;
+using zentaVio;
+
+/// <summary>The fan-coil, dry-cooler and remote-condenser screens, opened as the main window opens them and calculated.</summary>
+public class FanCoilCoolerScreenTests
+{
+    static FanCoilCoolerScreenTests()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ToolsTests).TypeHandle);
+    }
+
+    static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+    // opens the unit's screen in a tab, as the main window's unit list does (a plain window holds the tab: the main
+    // window's own loading reads the installation's settings)
+    static T Open<T>(MainForm main, string unitCode) where T : BackPanel
+    {
+        Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
+        var tabs = new TabControl { Dock = DockStyle.Fill };
+        tabs.TabPages.Add(new TabPage());
+        var host = new Form { Size = new System.Drawing.Size(1000, 800) };
+        host.Controls.Add(tabs);
+        host.Show();
+        main.openSelection(tabs.TabPages[0], unitCode);
+        Application.DoEvents();
+        return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
+    }
+
+    // clicks the screen's Calculate button
+    static void Calculate(BackPanel screen) =>
+        typeof(BackPanel).GetMethod("BottomButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new[] { typeof(BackPanel).GetField("bbCalculate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen), EventArgs.Empty });
+
+    [Fact]
+    public void DryCoolerCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_DC>(main, "WDR");
+            screen.AirTemperature.InputValue = 35;
+            screen.WaterInTemperature.InputValue = 45;
+            screen.WaterOutTemperature.InputValue = 40;
+            Calculate(screen);
+            var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
+            Assert.Equal("WDR0821", Field<BackPanel>(screen, "show_results").Title);     // the results shown, first size listed
+            Assert.InRange(unit.Results.Capacity, 55000, 75000);
+            Assert.InRange(unit.Results.Exchangers.Flow, unit.Results.Capacity / (4186 * 5.0) * 3600 * 1.02, 20000); // 30 % glycol by default
+        }
+    }
+}
