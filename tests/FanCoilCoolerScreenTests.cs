@@ -52,4 +52,20 @@ public class FanCoilCoolerScreenTests
             Assert.InRange(unit.Results.Exchangers.Flow, unit.Results.Capacity / (4186 * 5.0) * 3600 * 1.02, 20000); // 30 % glycol by default
         }
     }
+
+    [Fact]
+    public void RemoteCondenserCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_RC>(main, "CDR");
+            screen.AirTemperature.InputValue = 35;
+            Field<BasicInputRow>(screen, "CondensingTemperature").InputValue = 50;
+            Calculate(screen);
+            var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
+            Assert.Equal("CDR0821", Field<BackPanel>(screen, "show_results").Title);
+            Assert.Equal(Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R410A, unit.Refrigerant);   // the first of the list
+            Assert.InRange(unit.Results.Capacity, 100000, 140000);
+        }
+    }
 }
