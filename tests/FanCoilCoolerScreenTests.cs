@@ -32,9 +32,23 @@ public class FanCoilCoolerScreenTests
         return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
     }
 
-    // clicks the screen's Calculate button
-    static void Calculate(BackPanel screen) =>
+    // clicks the screen's Calculate button; a message box it shows is closed and its text returned
+    static string Calculate(BackPanel screen)
+    {
+        string message = null;
+        var timer = new Timer { Interval = 300, Enabled = true };
+        timer.Tick += (s, e) =>
+        {
+            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) as string ?? box.Text;
+                box.Close();
+            }
+        };
         typeof(BackPanel).GetMethod("BottomButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new[] { typeof(BackPanel).GetField("bbCalculate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen), EventArgs.Empty });
+        timer.Dispose();
+        return message;
+    }
 
     [Fact]
     public void DryCoolerCheckedInItsScreen()
@@ -45,7 +59,7 @@ public class FanCoilCoolerScreenTests
             screen.AirTemperature.InputValue = 35;
             screen.WaterInTemperature.InputValue = 45;
             screen.WaterOutTemperature.InputValue = 40;
-            Calculate(screen);
+            Assert.Null(Calculate(screen));
             var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
             Assert.Equal("WDR0821", Field<BackPanel>(screen, "show_results").Title);     // the results shown, first size listed
             Assert.InRange(unit.Results.Capacity, 55000, 75000);
@@ -61,11 +75,28 @@ public class FanCoilCoolerScreenTests
             var screen = Open<Check_RC>(main, "CDR");
             screen.AirTemperature.InputValue = 35;
             Field<BasicInputRow>(screen, "CondensingTemperature").InputValue = 50;
-            Calculate(screen);
+            Assert.Null(Calculate(screen));
             var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
             Assert.Equal("CDR0821", Field<BackPanel>(screen, "show_results").Title);
             Assert.Equal(Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R410A, unit.Refrigerant);   // the first of the list
             Assert.InRange(unit.Results.Capacity, 100000, 140000);
+        }
+    }
+
+    [Fact]
+    public void FanCoilCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_FC>(main, "FCZ");
+            Console.WriteLine(Calculate(screen));
+            Console.WriteLine($"FC {Field<BackPanel>(screen, "show_results")?.Title} cfg={Field<bool>(screen, "hasConfig")} perfs={Field<System.Collections.IList>(screen, "unitPerformances")?.Count}");
+            var room = Field<Aldenex.RalvaNo.EnvironmentSet>(screen, "room");
+            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(room));
+            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(Field<Aldenex.RalvaNo.UnitSelection>(screen, "unitSelection")));
+            Console.WriteLine($"{room.CheckLimits()} {Field<Aldenex.RalvaNo.UnitSelection>(screen, "unitSelection").CheckLimits()}");
+            var sel = Field<Aldenex.RalvaNo.PerformanceSelector>(screen, "selector");
+            Console.WriteLine(sel == null ? "nosel" : Newtonsoft.Json.JsonConvert.SerializeObject(sel, new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore, MaxDepth = 4 }).Substring(0, 3000));
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Magellano.Tools
         struct NominalDatas
         {
             /// <summary>
-            /// Rated conditions: cooling at 35/24 °C air and 12/7 °C water, heating at 20 °C air
+            /// Rated conditions: cooling at 35/24 °C air and 7/12 °C water, heating at 20 °C air
             /// and 45/40 °C water.
             /// </summary>
             public static NominalDatas Default = new NominalDatas(
@@ -58,8 +58,8 @@ namespace Magellano.Tools
                 /*NECO*/  false,
                 /*coolAirTempDB*/  35,
                 /*coolAirTempWB*/  24,
-                /*coolWaterIn*/  12,
-                /*coolWaterOut*/  7,
+                /*coolWaterIn*/  7,
+                /*coolWaterOut*/  12,
                 /*heatEnabled*/  false,
                 /*NEHEA*/ false,
                 /*heatAirTemp*/  20,
