@@ -27,6 +27,7 @@ public class FanCoilCoolerScreenTests
         var host = new Form { Size = new System.Drawing.Size(1000, 800) };
         host.Controls.Add(tabs);
         host.Show();
+        main.Disposed += (s, e) => host.Dispose();
         main.openSelection(tabs.TabPages[0], unitCode);
         Application.DoEvents();
         return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
@@ -89,14 +90,16 @@ public class FanCoilCoolerScreenTests
         using (var main = new MainForm())
         {
             var screen = Open<Check_FC>(main, "FCZ");
-            Console.WriteLine(Calculate(screen));
-            Console.WriteLine($"FC {Field<BackPanel>(screen, "show_results")?.Title} cfg={Field<bool>(screen, "hasConfig")} perfs={Field<System.Collections.IList>(screen, "unitPerformances")?.Count}");
-            var room = Field<Aldenex.RalvaNo.EnvironmentSet>(screen, "room");
-            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(room));
-            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(Field<Aldenex.RalvaNo.UnitSelection>(screen, "unitSelection")));
-            Console.WriteLine($"{room.CheckLimits()} {Field<Aldenex.RalvaNo.UnitSelection>(screen, "unitSelection").CheckLimits()}");
-            var sel = Field<Aldenex.RalvaNo.PerformanceSelector>(screen, "selector");
-            Console.WriteLine(sel == null ? "nosel" : Newtonsoft.Json.JsonConvert.SerializeObject(sel, new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore, MaxDepth = 4 }).Substring(0, 3000));
+            screen.Cooling.AirTemperature.InputValue = 27;                  // water left at the screen's rated 7/12 and 45/40
+            screen.Cooling.WetAirTemperature.InputValue = 19;
+            Assert.Null(Calculate(screen));
+            Assert.Equal("FCZ200", Field<BackPanel>(screen, "show_results").Title);
+            var runsets = Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0].runsets;
+            Assert.Equal(new[] { 200.0, 300, 380 }, runsets.Where(r => r.attributes.usable).Select(r => r.airFlow.value));   // the speeds the unit has
+            Assert.Equal(1900, runsets[2].cool.powerTotal.value, 6);       // 5 W per m3/h at the top speed
+            Assert.Equal(1520, runsets[2].cool.powerSensible.value, 6);
+            Assert.Equal(3040, runsets[2].heat.power.value, 6);
+            Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
         }
     }
 }

@@ -44,3 +44,9 @@ INSERT INTO RalvaNo_unit_performance(id_performance_user, unita, modello, voltag
   cool_pct, cool_pcs, cool_qw, cool_dp, cool_port_aria, heat_70_ph, heat_70_qw, heat_70_dp, heat_70_port_aria, portata_min, portata_max)
 VALUES('FCZ200','1','FCZ200','230/50/1','FLSTAN','PL','2T','G2',3,1.9,1.5,330,8.1,340,4.6,330,7.0,340,150,600),
 ('FCZ300','1','FCZ300','230/50/1','FLSTAN','PL','2T','G2',3,2.9,2.2,500,11.9,520,6.8,500,10.2,520,200,900);
+-- part-t-fcdcrc: what the fan-coil screen calculates FCZ200 with: three speeds (air flows pl_v1..3_d, m3/h), total and
+-- sensible cooling and heating capacity against air flow (W = slope x m3/h, rated at the top speed), one conversion
+-- coefficient each for cooling and heating (1 at 7/12 °C water, 19/27 °C air; 45/40 °C water, 20 °C air).
+UPDATE RalvaNo_unit_performance SET pl_v1_d = 200, pl_v2_d = 300, pl_v3_d = 380, coeff_corr_pot_t_pa_d = 5, coeff_corr_pot_s_pa_d = 4,
+  coeff_corr_pot_t_risc_pa_d = 8, cool_port_aria = 380, heat_70_port_aria = 380 WHERE id_performance_user = 'FCZ200';
+INSERT INTO RalvaNo_coeff_conv_potenza VALUES('RAFFR',7,5,19,27,1,1),('RISC',45,5,13.8,20,1,0);
