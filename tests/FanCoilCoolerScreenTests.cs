@@ -90,9 +90,7 @@ public class FanCoilCoolerScreenTests
         using (var main = new MainForm())
         {
             var screen = Open<Check_FC>(main, "FCZ");
-            screen.Cooling.AirTemperature.InputValue = 27;                  // water left at the screen's rated 7/12 and 45/40
-            screen.Cooling.WetAirTemperature.InputValue = 19;
-            Assert.Null(Calculate(screen));
+            Assert.Null(Calculate(screen));                                  // at the rated 27/19 °C air, 7/12 °C water, heating 20 °C, 45/40 °C
             Assert.Equal("FCZ200", Field<BackPanel>(screen, "show_results").Title);
             var runsets = Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0].runsets;
             Assert.Equal(new[] { 200.0, 300, 380 }, runsets.Where(r => r.attributes.usable).Select(r => r.airFlow.value));   // the speeds the unit has
