@@ -185,9 +185,15 @@ namespace zentaVio
         /// </summary>
         public static List<Calculator.Envelope> LoadEnvelopes(string unitCode, string unitSize, string unitVersion, eCalcWhere operationMode = eCalcWhere.Cooling, eCalcWhere useAs = eCalcWhere.None)
         {
+            return LoadEnvelopes(unitCode, unitSize, unitVersion, operationMode.ToString().ToLowerInvariant(), useAs);
+        }
+
+        /// <summary>As above, for a mode named as in the data ("cooling+dhw": the envelopes of the stages, in their order).</summary>
+        public static List<Calculator.Envelope> LoadEnvelopes(string unitCode, string unitSize, string unitVersion, string operationMode, eCalcWhere useAs)
+        {
             var list = new List<Calculator.Envelope>();
             var rows = Query(DB_CHILLER, "SELECT * FROM Envelopes WHERE Code = @code AND @size LIKE Size AND @version LIKE Version AND Mode = @mode ORDER BY OrderBy;",
-                "@code", unitCode, "@size", unitSize ?? "", "@version", unitVersion ?? "", "@mode", operationMode.ToString().ToLowerInvariant());
+                "@code", unitCode, "@size", unitSize ?? "", "@version", unitVersion ?? "", "@mode", operationMode);
             foreach (DataRow row in rows.Rows)
             {
                 var envelope = new Calculator.Envelope((Calculator.Envelope.EnvelopeType)Convert.ToInt32(row["Type"]), row["Tag"].ToString(), row["Description"].ToString())
