@@ -15,11 +15,11 @@ public class FanCoilCoolerScreenTests
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ToolsTests).TypeHandle);
     }
 
-    static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+    internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
     // opens the unit's screen in a tab, as the main window's unit list does (a plain window holds the tab: the main
     // window's own loading reads the installation's settings)
-    static T Open<T>(MainForm main, string unitCode) where T : BackPanel
+    internal static T Open<T>(MainForm main, string unitCode) where T : BackPanel
     {
         Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
         var tabs = new TabControl { Dock = DockStyle.Fill };
@@ -34,7 +34,7 @@ public class FanCoilCoolerScreenTests
     }
 
     // clicks the screen's Calculate button; a message box it shows is closed and its text returned
-    static string Calculate(BackPanel screen)
+    internal static string Calculate(BackPanel screen)
     {
         string message = null;
         var timer = new Timer { Interval = 300, Enabled = true };

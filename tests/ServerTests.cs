@@ -6,11 +6,17 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Linq;
+using System.Windows.Forms;
 using Magellano;
 using Magellano.CloudingService;
+using Magellano.Tools;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SettingsManager;
+using zentaVio;
 using Xunit;
+using static FanCoilCoolerScreenTests;
 
 // The servers the program calls, through their stand-ins (stubs/UpdateServer, stubs/CloudService), each started here
 // on a free loopback port over a new folder and stopped at the end.
@@ -80,5 +86,54 @@ public class ServerTests
             Assert.Equal("{\"unit\":\"NRK0100\"}", cloud.GetSelection("user@example.org", "key", id));
         }
         finally { server.Kill(); }
+    }
+
+    [Fact]
+    public void SelectionSavedFromACheckScreenIsListedAndOpenedAgain()
+    {
+        var server = Start("CloudService.exe", NewFolder(), out string url);
+        try
+        {
+            var settings = typeof(Updater).Assembly.GetType("Magellano.Properties.Settings");
+            ((System.Configuration.SettingsBase)settings.GetProperty("Default").GetValue(null))["Magellano_CloudingService_magCloud"] = url + "service.asmx";
+            // the user as Common.LoadUserData leaves it after a login
+            MySession.Current.User.Email = "user@example.org";
+            MySession.Current.User.Password = "key";
+            MySession.Current.User.isLogged = true;
+            using (var main = new MainForm())
+            {
+                var screen = Open<Check_DC>(main, "WDR");
+                screen.AirTemperature.InputValue = 35;
+                Assert.Null(Calculate(screen));
+                var results = Field<BackPanel>(screen, "show_results");
+
+                // the results' cloud button, answering yes to its question (and closing any box the steps below show)
+                string message = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 300, Enabled = true };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) as string;
+                        box.DialogResult = DialogResult.Yes;
+                    }
+                };
+                typeof(BackPanel).GetMethod("BottomButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(results, new object[] { results.Controls.Find("bbCloudUpload", true).Single(), EventArgs.Empty });
+                Assert.Equal(valnoLio.LocMain.Cloud_SaveOk, message);
+
+                using (var list = new CloudList())
+                {
+                    list.Show();
+                    var row = Assert.Single(list.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>());
+                    Assert.Equal("WDR0821", row.Cells["CommercialCode"].Value);
+                    CloudList.OpenSelection(main, Convert.ToInt32(row.Cells["ID"].Value));
+                }
+                var tabs = Field<TabControl>(main, "mainTabControl");
+                var reopened = Assert.Single(tabs.SelectedTab.Controls.OfType<Check_DC>());
+                Assert.Equal(JsonConvert.SerializeObject(Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData")), JsonConvert.SerializeObject(Field<Aldenex.RCDCSelector.Calculator.sRCDC>(reopened, "UnitData")));
+                timer.Dispose();
+            }
+        }
+        finally { server.Kill(); MySession.Current.User.Reset(); }
     }
 }
