@@ -49,8 +49,10 @@ public class StartTests
             finally
             {
                 Environment.CurrentDirectory = cwd;
+                // the updater's state as the start found it (the start's check left "no internet")
                 SettingsManager.Settings.Proxy.Enabled = false;
                 Updater.SetProxy();
+                typeof(Updater).GetField("_errCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Updater.ErrorCodes.None);
                 if (installed == null) key.DeleteValue("installed"); else key.SetValue("installed", installed);
             }
         }
