@@ -167,3 +167,11 @@ INSERT INTO Curves VALUES('REPURO','100','%','1','',1,1,1,200,302.8),
 ('REPURO','','PLS350','3','',1,1,4,1400,58),
 ('REPURO','','PLS350','3','',1,1,5,1800,95),
 ('REPURO','','PLS350','3','',1,1,6,2000,118);
+-- part-t-awww: BSM_1501_60HZ_CO's part-load EER at 100/75/50/25 % (curve 1), read for the notes of the check screen.
+INSERT INTO Generic VALUES('BSM_1501_60HZ_CO','150','%','1','0',10.2,12.9,15.3,16.0,NULL,NULL,NULL,NULL,NULL,NULL),('BSM_1501_60HZ_CO','200','%','1','0',10.1,13.2,15.6,16.4,NULL,NULL,NULL,NULL,NULL,NULL);
+-- part-t-awww: NGW_2410_HP's cooling envelope with the user (evaporator) water on X, as the model reads it and the heating envelope is given.
+UPDATE Envelopes SET Points = '4 20, 4 50, 18 50, 18 20' WHERE Code = 'NGW_2410_HP' AND Mode = 'cooling';
+-- part-t-awww: NGW_2410_HP's capacities and powers in W, as the calculators read them (they were given in kW).
+UPDATE Performances SET Capacity = Capacity * 1000, Power = Power * 1000 WHERE Code = 'NGW_2410_HP';
+-- part-t-awww: drop coefficients of these families in kPa/(l/h)² as CalcDPx takes them (they were given as drops in kPa, about at their 7000 l/h).
+UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoefficient2 * 2.0E-8 WHERE Code IN ('NGW_2410_HP', 'BSM_1501_60HZ_CO');

@@ -35,7 +35,7 @@ namespace Magellano.Tools
         private BasicInputRow[] updateOnChange;// che variano al variare delle condizioni
 		
 		private MeasureSystems mSystem;
-		private MeasureSystem mSystem_converter;
+		private MeasureSystem mSystem_converter = MySession.Current.AppSystem;
         private string current_language;
         private string unit_code, unit_shortName, unit_fullName;
 
@@ -163,7 +163,7 @@ namespace Magellano.Tools
 			zentaVio.MySession.Current.SuperUser = false;
 			
 			this.ShowButtons = 
-				BottomButtons.PrintPreview |
+				BottomButtons.Calculate | BottomButtons.PrintPreview |
 				BottomButtons.DataSheet |
 				BottomButtons.Exit |
 				BottomButtons.OK;

@@ -33,7 +33,7 @@ namespace Magellano.Tools {
         private string[] wiring_diagrams;
         private BasicInputRow[] updateOnChange;
         private Generic.MeasureSystems mSystem;
-        private Generic.MeasureSystem mSystem_converter;
+        private Generic.MeasureSystem mSystem_converter = MySession.Current.AppSystem;
         private string current_language;
         // the items of operationMode, in the order Check_WW.5 gives them
         private enum OperationModesIndex { Cooling, Heating, Both }
@@ -163,7 +163,7 @@ namespace Magellano.Tools {
             MySession.Current.SuperUser = false;
             // Print, Send, Back and Next are always shown; the other buttons depend on app
             // features, country frequency and super-user visibility.
-            ShowButtons = BottomButtons.PrintButton | BottomButtons.SendButton | BottomButtons.BackButton | BottomButtons.NextButton;
+            ShowButtons = BottomButtons.Calculate | BottomButtons.PrintButton | BottomButtons.SendButton | BottomButtons.BackButton | BottomButtons.NextButton;
             if (AppFeatures.ShowMeasures)
                 ShowButtons |= BottomButtons.ChangeMeasureSystem;
             if (AppFeatures.ShowDocumentation) {
