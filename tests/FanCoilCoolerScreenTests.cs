@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Magellano;
+using Magellano.Tools;
+using Xunit;
+using zentaVio;
+
+/// <summary>The fan-coil, dry-cooler and remote-condenser screens, opened as the main window opens them and calculated.</summary>
+public class FanCoilCoolerScreenTests
+{
+    static FanCoilCoolerScreenTests()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ToolsTests).TypeHandle);
+    }
+
+    internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+    // opens the unit's screen in a tab, as the main window's unit list does (a plain window holds the tab: the main
+    // window's own loading reads the installation's settings)
+    internal static T Open<T>(MainForm main, string unitCode) where T : BackPanel
+    {
+        Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
+        var tabs = new TabControl { Dock = DockStyle.Fill };
+        tabs.TabPages.Add(new TabPage());
+        var host = new Form { Size = new System.Drawing.Size(1000, 800) };
+        host.Controls.Add(tabs);
+        host.Show();
+        main.Disposed += (s, e) => host.Dispose();
+        main.openSelection(tabs.TabPages[0], unitCode);
+        Application.DoEvents();
+        return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
+    }
+
+    // clicks the screen's Calculate button; a message box it shows is closed and its text returned
+    internal static string Calculate(BackPanel screen)
+    {
+        string message = null;
+        var timer = new Timer { Interval = 300, Enabled = true };
+        timer.Tick += (s, e) =>
+        {
+            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) as string ?? box.Text;
+                box.Close();
+            }
+        };
+        typeof(BackPanel).GetMethod("BottomButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new[] { typeof(BackPanel).GetField("bbCalculate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen), EventArgs.Empty });
+        timer.Dispose();
+        return message;
+    }
+
+    [Fact]
+    public void DryCoolerCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_DC>(main, "WDR");
+            screen.AirTemperature.InputValue = 35;
+            screen.WaterInTemperature.InputValue = 45;
+            screen.WaterOutTemperature.InputValue = 40;
+            Assert.Null(Calculate(screen));
+            var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
+            Assert.Equal("WDR0821", Field<BackPanel>(screen, "show_results").Title);     // the results shown, first size listed
+            Assert.InRange(unit.Results.Capacity, 55000, 75000);
+            Assert.InRange(unit.Results.Exchangers.Flow, unit.Results.Capacity / (4186 * 5.0) * 3600 * 1.02, 20000); // 30 % glycol by default
+        }
+    }
+
+    [Fact]
+    public void RemoteCondenserCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_RC>(main, "CDR");
+            screen.AirTemperature.InputValue = 35;
+            Field<BasicInputRow>(screen, "CondensingTemperature").InputValue = 50;
+            Assert.Null(Calculate(screen));
+            var unit = Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData");
+            Assert.Equal("CDR0821", Field<BackPanel>(screen, "show_results").Title);
+            Assert.Equal(Aldenex.RCDCSelector.Calculator.RefrigerantTypes.R410A, unit.Refrigerant);   // the first of the list
+            Assert.InRange(unit.Results.Capacity, 100000, 140000);
+        }
+    }
+
+    [Fact]
+    public void FanCoilCheckedInItsScreen()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_FC>(main, "FCZ");
+            Assert.Null(Calculate(screen));                                  // at the rated 27/19 °C air, 7/12 °C water, heating 20 °C, 45/40 °C
+            Assert.Equal("FCZ200", Field<BackPanel>(screen, "show_results").Title);
+            var runsets = Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0].runsets;
+            Assert.Equal(new[] { 200.0, 300, 380 }, runsets.Where(r => r.attributes.usable).Select(r => r.airFlow.value));   // the speeds the unit has
+            Assert.Equal(1900, runsets[2].cool.powerTotal.value, 6);       // 5 W per m3/h at the top speed
+            Assert.Equal(1520, runsets[2].cool.powerSensible.value, 6);
+            Assert.Equal(3040, runsets[2].heat.power.value, 6);
+            Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
+        }
+    }
+}
