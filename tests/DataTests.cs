@@ -122,7 +122,7 @@ public class DataTests
         Assert.Equal(new[] { "0800", "1000" }, sizes);
         Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(220, 260)).Rows);
         // both asked capacities must be met
-        Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40, 60), Tuple.Create(60, 70)).Rows);
+        Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40000, 60000), Tuple.Create(60000, 70000)).Rows);
         Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300, 400)).Rows);
     }
 
