@@ -39,7 +39,7 @@ namespace Magellano.Tools
         private BasicInputRow[] updateOnChange;
 
         private zentaVio.Generic.MeasureSystems mSystem;
-        private zentaVio.Generic.MeasureSystem mSystem_converter;
+        private zentaVio.Generic.MeasureSystem mSystem_converter = zentaVio.MySession.Current.AppSystem;
 
         private string current_language;
         private string unit_code;
