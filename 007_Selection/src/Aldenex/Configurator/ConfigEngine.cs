@@ -8,7 +8,7 @@ using Aldenex.Configurator;
 using System.Linq.Dynamic.Core;
 namespace Aldenex.Configurator
 {
-    public class ConfigEngine
+    public partial class ConfigEngine
     {
         public enum MessageTypes : int
         {

@@ -386,8 +386,8 @@ namespace Selection.air_to_water
                 switch (CalculationMode)
                 {
                     // Every mode currently takes the same analysis path.
-                    case SelectionCalculationMode.ESEER:
-                    case SelectionCalculationMode.CJARM:
+                    case SelectionCalculationMode.Full:
+                    case SelectionCalculationMode.Simply:
                     default:
                         ch100.Calculate_Cooling_EnergyAnalysis(ref ke, unitCode,
                             keys.Item1,
