@@ -8,8 +8,15 @@ using Aldenex.Configurator;
 using System.Linq.Dynamic.Core;
 namespace Aldenex.Configurator
 {
-    public partial class ConfigEngine
+    public class ConfigEngine
     {
+        /// <summary>The names of the configuration keys, as NRG_2002_CO reads them.</summary>
+        public static class FieldNames
+        {
+            public const string Size = "size", Model = "model", Version = "version", FanGroup = "fan_group", Plumbing = "plumbing",
+                HeatRecovery = "heat_recovery", Application = "application";
+        }
+
         public enum MessageTypes : int
         {
             None = 0,
@@ -784,7 +791,7 @@ namespace Aldenex.Configurator
             return Indexes[c] == ci;
         }
 
-        public bool IsValue(string configKey, string[] configValues)
+        public bool IsValue(string configKey, params string[] configValues)
         {
             bool bRes = false;
 
