@@ -268,7 +268,7 @@ namespace Magellano.Tools
 
         void InitCheck()
         {        
-            ShowButtons = BottomButtons.TechnicalDoc | BottomButtons.SuperUser;
+            ShowButtons = BottomButtons.Calculate | BottomButtons.TechnicalDoc | BottomButtons.SuperUser;
             if (AppFeatures.ShowMeasures) { ShowButtons |= BottomButtons.ChangeMeasureSystem; }
             if (AppFeatures.ShowDocumentation)
             {

@@ -142,7 +142,7 @@ namespace Magellano.Tools
             // through the button or saved options.
             MySession.Current.SuperUser = false;
 
-            ShowButtons = BottomButtons.EnterLCD | BottomButtons.ShowPrices | BottomButtons.CompactOutput | BottomButtons.TechnicalDoc;
+            ShowButtons = BottomButtons.Calculate | BottomButtons.EnterLCD | BottomButtons.ShowPrices | BottomButtons.CompactOutput | BottomButtons.TechnicalDoc;
 
             if (AppFeatures.ShowMeasures == true)
             {
