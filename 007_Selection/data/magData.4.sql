@@ -3,7 +3,7 @@
 CREATE TABLE dbVersion(current TEXT);
 INSERT INTO dbVersion VALUES('1.0.0');
 CREATE TABLE Performances(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Capacity REAL, Power REAL, Current REAL);
-INSERT INTO Performances VALUES('NRGI_2002_CO','0800','%','cooling',201.5,62.1,112.4),('NRGI_2002_CO','1000','%','cooling',243.8,76.9,138.2),
+INSERT INTO Performances VALUES('NRGI_2002_CO','0800','A','cooling',201500,62100,112.4),('NRGI_2002_CO','1000','A','cooling',243800,76900,138.2),
 ('NGW_2410_HP','0150','%','cooling',41.2,8.6,16.1),('NGW_2410_HP','0150','%','heating',48.9,11.2,20.3),
 ('NGW_2410_HP','0200','%','cooling',55.7,11.8,21.9),('NGW_2410_HP','0200','%','heating',65.4,15.1,27.2);
 -- Key 3: power supply (Value_0 volt, Value_1 Hz, Value_2 phases, Value_3 neutral, Value_4 protection);
@@ -175,3 +175,8 @@ UPDATE Envelopes SET Points = '4 20, 4 50, 18 50, 18 20' WHERE Code = 'NGW_2410_
 UPDATE Performances SET Capacity = Capacity * 1000, Power = Power * 1000 WHERE Code = 'NGW_2410_HP';
 -- part-t-awww: drop coefficients of these families in kPa/(l/h)² as CalcDPx takes them (they were given as drops in kPa, about at their 7000 l/h).
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoefficient2 * 2.0E-8 WHERE Code IN ('NGW_2410_HP', 'BSM_1501_60HZ_CO');
+-- part-awfix: NRGI_2002_CO's cooling envelopes with the water out on X and the air on Y, as the model reads them (they were given the other way);
+-- its drop coefficients in kPa/(l/h)² as CalcDPx takes them (they were given as drops in kPa, about at its 35000 l/h).
+UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'std';
+UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
+UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
