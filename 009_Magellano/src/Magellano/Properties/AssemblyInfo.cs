@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 // (My Documents\<LegalTrademarks>\<FileDescription>) take their names from it.
 [assembly: AssemblyTitle("Magellano")]
 [assembly: AssemblyDescription("")]
-[assembly: AssemblyCompany("ALDENEX")]
+[assembly: AssemblyCompany("Evterix")]
 [assembly: AssemblyProduct("Magellano")]
 [assembly: AssemblyTrademark("ALDENEX")]
 [assembly: ComVisible(false)]
