@@ -44,6 +44,14 @@ public class AirWaterScreenTests
     }
 
     [Fact]
+    public void SampleFamilyChecked()
+    {
+        Assert.Equal("NRGI08000A000°", Calculated<Check_AW>("NRGI_2002_CO", s => { s.Cooling.AirTemperature.InputValue = 35; s.Cooling.WaterOutTemperature.InputValue = 7; }, out var screen));
+        Assert.Equal(201500, screen.UnitData.Results.Cooling.Capacity_no_glycol);   // its data in W, inside its envelope, at its nominal flow
+        Assert.Empty(screen.UnitData.Messages);
+    }
+
+    [Fact]
     public void WaterToWaterUnitChecked()
     {
         Assert.Equal("NGW0150S0000°°", Calculated<Check_WW>("NGW_2410_HP", s => s.Cooling.InnerWaterOutTemperature.InputValue = 9, out var screen));

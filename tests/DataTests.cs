@@ -92,8 +92,8 @@ public class DataTests
         var envelopes = Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Cooling);
         Assert.Equal(new[] { "std", "dcp" }, envelopes.Select(e => e.Tag));
         Assert.Equal(6, envelopes[0].Points.Count);
-        Assert.True(envelopes[0].Contains(new System.Drawing.PointF(35, 7)));
-        Assert.False(envelopes[0].Contains(new System.Drawing.PointF(35, -5)));
+        Assert.True(envelopes[0].Contains(new System.Drawing.PointF(7, 35)));
+        Assert.False(envelopes[0].Contains(new System.Drawing.PointF(-5, 35)));
         Assert.Equal(Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.LowTemperature, envelopes[1].Type);
         Assert.Empty(Generic.LoadEnvelopes("NRGI_2002_CO", "0800", "A", Generic.eCalcWhere.Heating));
         // shown for heating, the standard envelope takes the heating colour
@@ -118,12 +118,12 @@ public class DataTests
     [Fact]
     public void UnitRangeSearchedByCapacity()
     {
-        var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190, 250)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
+        var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190000, 250000)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
         Assert.Equal(new[] { "0800", "1000" }, sizes);
-        Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(220, 260)).Rows);
+        Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(220000, 260000)).Rows);
         // both asked capacities must be met
         Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40000, 60000), Tuple.Create(60000, 70000)).Rows);
-        Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300, 400)).Rows);
+        Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300000, 400000)).Rows);
     }
 
     [Fact]
