@@ -33,8 +33,9 @@ namespace Magellano.Tools {
         public bool IsLayoutSuspended
         {
             // Reads the non-public Control.IsLayoutSuspended flag through reflection, since the
-            // framework does not expose it.
-            get { return (bool)typeof(Control).GetProperty("IsLayoutSuspended", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this, null); }
+            // framework does not expose it (Mono's Control keeps it as the counter layout_suspended).
+            get { return (bool?)typeof(Control).GetProperty("IsLayoutSuspended", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(this, null)
+                    ?? (int)typeof(Control).GetField("layout_suspended", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this) > 0; }
         }
         public string Caption {
             get { return tCaption.Text; }

@@ -613,8 +613,8 @@ namespace Magellano.Tools
 			}
 
 			// Colours and tooltips go to the last row, the one just added.
-			SetRowsColor(backColors, Rows[Rows.GetLastRow(DataGridViewElementStates.None)]);
-			SetRowsTooltip(tooltips, Rows[Rows.GetLastRow(DataGridViewElementStates.None)]);
+			SetRowsColor(backColors, Rows[Rows.Count - 1]);
+			SetRowsTooltip(tooltips, Rows[Rows.Count - 1]);
 		}
 
 		public void SetRowsColor(Color[] backColors, int rowIndex)

@@ -49,7 +49,7 @@ namespace Magellano.Tools
         private BasicFolderBrowseRow folderBrowse;
         private CapacityCyclerMode[] modes;
         private BasicToggleRow searchOneSize;
-        private MeasureSystem iSys;
+        private MeasureSystem iSys = new MeasureSystem();
         private System.Windows.Forms.Label oneSizeDesc;
         private System.Windows.Forms.Panel panel_fileFormat;
         private System.Windows.Forms.RadioButton fileFormat2;

@@ -72,7 +72,7 @@ namespace Magellano.Tools
         private ProgressBarForm pBar;
         private List<CalculationMessage> calculationMessages = new List<CalculationMessage>();
 
-        private MeasureSystem iSys;
+        private MeasureSystem iSys = new MeasureSystem();
 
         private System.ComponentModel.BackgroundWorker bWorker = new System.ComponentModel.BackgroundWorker();
 

@@ -38,7 +38,7 @@ namespace Magellano.Tools
         private List<string> errorLog = new List<string>();
         private ProgressBarForm pBar;
         private FloatingDot fDot = new FloatingDot();
-        private MeasureSystem iSys;
+        private MeasureSystem iSys = new MeasureSystem();
         /// <summary>
         /// Source-side step in heating, in K.
         /// </summary>
