@@ -20,7 +20,7 @@ namespace SettingsManager
             public string DocumentationLanguage = "en";
             public string Catalog = string.Empty;
             public string DocumentationPath = string.Empty;
-            public string DocumentationWebPath = string.Empty;
+            public string DocumentationWebPath = Magellano.Properties.Settings.Default.Magellano_Updater + "doc/";
             public string PreviousVersion = "0.0.0.0";
             public bool HeadlessMode;
             public bool ShowOOP;
