@@ -1,16 +1,14 @@
-// Stand-in for Pdfium.Net SDK (Patagames.Pdf, Patagames.Pdf.Enums, Patagames.Pdf.Net): no PDF renderer here.
-// A document reads its page count and page size from the file; pages render as blank (white) bitmaps, have
-// no text layer, and a search finds nothing. PdfCommon.Initialize loads nothing and checks no licence.
+// Stand-in for Pdfium.Net SDK (Patagames.Pdf, Patagames.Pdf.Enums, Patagames.Pdf.Net), over PDFium itself (libpdfium.so
+// of the NuGet package bblanchon.PDFium.Linux, next to this assembly): documents, page count, page sizes and page
+// images are PDFium's. The pages have no text layer here, and a search finds nothing. PdfCommon.Initialize starts
+// PDFium and checks no licence.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Globalization;
+using System.Drawing.Imaging;
 using System.IO;
-using System.IO.Compression;
-using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
 using Patagames.Pdf.Enums;
 using Patagames.Pdf.Net.EventArguments;
 
@@ -44,14 +42,41 @@ namespace Patagames.Pdf.Net.EventArguments
 
 namespace Patagames.Pdf.Net
 {
+    /// <summary>The PDFium functions the stand-in calls (fpdfview.h).</summary>
+    internal static class Pdfium
+    {
+        const string Lib = "pdfium";
+        static bool started;
+
+        [DllImport(Lib)] static extern void FPDF_InitLibrary();
+        [DllImport(Lib)] internal static extern IntPtr FPDF_LoadMemDocument(IntPtr data, int size, string password);
+        [DllImport(Lib)] internal static extern uint FPDF_GetLastError();
+        [DllImport(Lib)] internal static extern void FPDF_CloseDocument(IntPtr document);
+        [DllImport(Lib)] internal static extern int FPDF_GetPageCount(IntPtr document);
+        [DllImport(Lib)] internal static extern int FPDF_GetPageSizeByIndex(IntPtr document, int index, out double width, out double height);
+        [DllImport(Lib)] internal static extern IntPtr FPDF_LoadPage(IntPtr document, int index);
+        [DllImport(Lib)] internal static extern void FPDF_ClosePage(IntPtr page);
+        [DllImport(Lib)] internal static extern IntPtr FPDFBitmap_CreateEx(int width, int height, int format, IntPtr buffer, int stride);
+        [DllImport(Lib)] internal static extern void FPDFBitmap_Destroy(IntPtr bitmap);
+        [DllImport(Lib)] internal static extern void FPDF_RenderPageBitmap(IntPtr bitmap, IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int flags);
+        [DllImport(Lib)] internal static extern int FPDF_PageToDevice(IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, double pageX, double pageY, out int deviceX, out int deviceY);
+
+        internal static void Start()
+        {
+            if (!started)
+                FPDF_InitLibrary();
+            started = true;
+        }
+    }
+
     public static class PdfCommon
     {
-        public static void Initialize(string licenseKey = null, string specificPath = null) { }
+        public static void Initialize(string licenseKey = null, string specificPath = null) => Pdfium.Start();
     }
 
     public class PdfBitmap : IDisposable
     {
-        public PdfBitmap(int width, int height, bool isUseAlpha) => Image = new Bitmap(width, height);
+        public PdfBitmap(int width, int height, bool isUseAlpha) => Image = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 
         public Image Image { get; private set; }
 
@@ -78,20 +103,55 @@ namespace Patagames.Pdf.Net
 
     public class PdfPage
     {
-        internal PdfPage(float width, float height) { Width = width; Height = height; }
+        private readonly PdfDocument document;
+        private readonly int index;
+
+        internal PdfPage(PdfDocument document, int index)
+        {
+            this.document = document;
+            this.index = index;
+            Pdfium.FPDF_GetPageSizeByIndex(document.Handle, index, out double width, out double height);
+            Width = (float)width;
+            Height = (float)height;
+        }
 
         public float Width { get; }
         public float Height { get; }
         public PageRotate Rotation => PageRotate.Normal;
         public PdfText Text { get; } = new PdfText();
 
-        /// <summary>A blank page: the area the page covers in the bitmap is filled white.</summary>
-        public void Render(PdfBitmap bitmap, int startX, int startY, int sizeX, int sizeY, PageRotate rotate, RenderFlags flags) =>
-            bitmap.FillRect(startX, startY, sizeX, sizeY, Color.White);
+        /// <summary>Runs an action on PDFium's page, loaded for it.</summary>
+        private T OnPage<T>(Func<IntPtr, T> action)
+        {
+            IntPtr page = Pdfium.FPDF_LoadPage(document.Handle, index);
+            if (page == IntPtr.Zero)
+                throw new Exception("The page " + (index + 1) + " cannot be loaded (PDFium error " + Pdfium.FPDF_GetLastError() + ").");
+            try { return action(page); }
+            finally { Pdfium.FPDF_ClosePage(page); }
+        }
+
+        /// <summary>PDFium draws the page at (startX, startY) in sizeX x sizeY onto the bitmap, over what it holds.</summary>
+        public void Render(PdfBitmap bitmap, int startX, int startY, int sizeX, int sizeY, PageRotate rotate, RenderFlags flags)
+        {
+            var image = (Bitmap)bitmap.Image;
+            BitmapData bits = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+            try
+            {
+                // FPDFBitmap_BGRA (4): the byte order of Format32bppArgb
+                IntPtr target = Pdfium.FPDFBitmap_CreateEx(image.Width, image.Height, 4, bits.Scan0, bits.Stride);
+                OnPage(page => { Pdfium.FPDF_RenderPageBitmap(target, page, startX, startY, sizeX, sizeY, (int)rotate, (int)flags); return 0; });
+                Pdfium.FPDFBitmap_Destroy(target);
+            }
+            finally { image.UnlockBits(bits); }
+        }
 
         /// <summary>Page points (Y up) to device pixels of a page drawn at (startX, startY) in sizeX x sizeY.</summary>
         public Point PageToDevice(int startX, int startY, int sizeX, int sizeY, PageRotate rotate, float pageX, float pageY) =>
-            new Point(startX + (int)(pageX * sizeX / Width), startY + (int)((Height - pageY) * sizeY / Height));
+            OnPage(page =>
+            {
+                Pdfium.FPDF_PageToDevice(page, startX, startY, sizeX, sizeY, (int)rotate, pageX, pageY, out int x, out int y);
+                return new Point(x, y);
+            });
     }
 
     public class PdfPageCollection : List<PdfPage>
@@ -100,44 +160,38 @@ namespace Patagames.Pdf.Net
         public PdfPage CurrentPage => this[CurrentIndex];
     }
 
+    /// <summary>A document PDFium opened from its bytes, which it reads from memory while the document is open.</summary>
     public class PdfDocument
     {
         private readonly byte[] data;
+        private GCHandle pinned;
 
         private PdfDocument(byte[] data)
         {
+            Pdfium.Start();
             this.data = data;
-            string text = Encoding.GetEncoding(28591).GetString(data);
-            if (!text.StartsWith("%PDF-") && text.IndexOf("%PDF-", 0, Math.Min(text.Length, 1024), StringComparison.Ordinal) < 0)
-                throw new Exception("File not in PDF format or corrupted.");
-            text += ObjectStreams(text);
-            int count = Regex.Matches(text, @"/Type\s*/Page\b(?!s)").Count;
-            if (count == 0)
-                count = Regex.Matches(text, @"/Count\s+(\d+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).DefaultIfEmpty(0).Max();
-            Match box = Regex.Match(text, @"/MediaBox\s*\[\s*([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s+([-\d.]+)\s*\]");
-            float[] b = box.Success ? Enumerable.Range(1, 4).Select(i => float.Parse(box.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray() : new[] { 0f, 0f, 612f, 792f };
+            pinned = GCHandle.Alloc(data, GCHandleType.Pinned);
+            Handle = Pdfium.FPDF_LoadMemDocument(pinned.AddrOfPinnedObject(), data.Length, null);
+            if (Handle == IntPtr.Zero)
+            {
+                pinned.Free();
+                throw new Exception("File not in PDF format or corrupted (PDFium error " + Pdfium.FPDF_GetLastError() + ").");
+            }
+            int count = Pdfium.FPDF_GetPageCount(Handle);
             for (int i = 0; i < count; i++)
-                Pages.Add(new PdfPage(Math.Abs(b[2] - b[0]), Math.Abs(b[3] - b[1])));
+                Pages.Add(new PdfPage(this, i));
         }
 
-        /// <summary>The inflated text of the compressed object streams, where page objects may lie.</summary>
-        private string ObjectStreams(string text)
+        internal IntPtr Handle { get; private set; }
+
+        /// <summary>Hands the document back to PDFium (the viewer closing it).</summary>
+        internal void Close()
         {
-            var sb = new StringBuilder();
-            foreach (Match m in Regex.Matches(text, @"/Type\s*/ObjStm[^>]*>>\s*stream\r?\n"))
-            {
-                int start = m.Index + m.Length, end = text.IndexOf("endstream", start, StringComparison.Ordinal);
-                if (end < start + 2)
-                    continue;
-                try
-                {
-                    using (var z = new DeflateStream(new MemoryStream(data, start + 2, end - start - 2), CompressionMode.Decompress))
-                    using (var r = new StreamReader(z, Encoding.GetEncoding(28591)))
-                        sb.Append(r.ReadToEnd());
-                }
-                catch (InvalidDataException) { }
-            }
-            return sb.ToString();
+            if (Handle == IntPtr.Zero)
+                return;
+            Pdfium.FPDF_CloseDocument(Handle);
+            Handle = IntPtr.Zero;
+            pinned.Free();
         }
 
         internal static PdfDocument Load(string path)
@@ -158,6 +212,7 @@ namespace Patagames.Pdf.Net
 
         public PdfPageCollection Pages { get; } = new PdfPageCollection();
 
+        /// <summary>The document is never changed here: saving writes the bytes it was opened from.</summary>
         public void Save(string filename, SaveFlags flags, int version) => File.WriteAllBytes(filename, data);
     }
 

@@ -1,10 +1,11 @@
 // Stand-in for Pdfium.Net SDK's WinForms viewer (Patagames.Pdf.Net.Controls.WinForms.PdfViewer): lays out the
-// document's pages as blank white sheets of their size (vertical, tiled or horizontal; fit width, fit page or
-// zoom), scrolls and pans them, and maps points between the window and the pages. No text layer.
+// document's pages at their size (vertical, tiled or horizontal; fit width, fit page or zoom) and draws the page
+// images PDFium renders, scrolls and pans them, and maps points between the window and the pages. No text layer.
 using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Patagames.Pdf.Enums;
 
 namespace Patagames.Pdf.Net.Controls.WinForms
 {
@@ -24,6 +25,7 @@ namespace Patagames.Pdf.Net.Controls.WinForms
         private int currentIndex;
         private Point panStart;
         private Rectangle[] rects = new Rectangle[0];
+        private readonly System.Collections.Generic.Dictionary<int, PdfBitmap> images = new System.Collections.Generic.Dictionary<int, PdfBitmap>();
 
         public PdfViewer()
         {
@@ -69,6 +71,7 @@ namespace Patagames.Pdf.Net.Controls.WinForms
 
         public void CloseDocument()
         {
+            document?.Close();
             document = null;
             currentIndex = 0;
             UpdateLayout();
@@ -103,6 +106,9 @@ namespace Patagames.Pdf.Net.Controls.WinForms
                 bottom = Math.Max(bottom, r.Bottom);
             }
             AutoScrollMinSize = n == 0 ? Size.Empty : new Size(right + Gap, bottom + Gap);
+            foreach (PdfBitmap image in images.Values)
+                image.Dispose();
+            images.Clear();
             Invalidate();
         }
 
@@ -194,7 +200,16 @@ namespace Patagames.Pdf.Net.Controls.WinForms
             for (int i = 0; i < rects.Length; i++)
             {
                 Rectangle r = CalcActualRect(i);
-                e.Graphics.FillRectangle(Brushes.White, r);
+                if (!r.IntersectsWith(e.ClipRectangle) || r.Width <= 0 || r.Height <= 0)
+                    continue;
+                // each page is rendered once at its laid-out size, on white
+                if (!images.TryGetValue(i, out PdfBitmap image))
+                {
+                    images[i] = image = new PdfBitmap(r.Width, r.Height, true);
+                    image.FillRect(0, 0, r.Width, r.Height, Color.White);
+                    document.Pages[i].Render(image, 0, 0, r.Width, r.Height, PageRotate.Normal, RenderFlags.FPDF_ANNOT | RenderFlags.FPDF_LCD_TEXT);
+                }
+                e.Graphics.DrawImageUnscaled(image.Image, r.Location);
                 e.Graphics.DrawRectangle(i == currentIndex ? Pens.SteelBlue : Pens.Gray, r);
             }
         }
