@@ -20,3 +20,6 @@ INSERT INTO accex_rates VALUES('AVX',380,400);
 UPDATE rates SET KeyTo = '5' WHERE KeyTo = '' AND UnitCode IN ('NRGI_2002_CO','NGW_2410_HP');
 UPDATE rates SET KeyTo = '12' WHERE KeyTo IN ('P1','P2');
 INSERT INTO rates VALUES('EHT_2003','EHT20%','4',1000,1100,0,1000),('EHT_2003','EHT20__A%','8',150,160,0,150);
+-- EGR: the third value the code reads of a unit is 5 - years, the compressors it offers EGR for (NRGI two, NGW one).
+UPDATE EGRbyUnit SET years = 3 WHERE UnitCode = 'NRGI_2002_CO';
+INSERT INTO EGRbyUnit VALUES('NGW_2410_HP',0.018,0.3,4);

@@ -36,7 +36,7 @@ namespace Magellano.Tools
             string code = unitCode.Text.Trim();
             if (unitRate.HasError || compressors.HasError || string.IsNullOrEmpty(Generic.GetUnitFullName(code)))
                 return;
-            foreach (var egr in GetAvailableEGRs(code, Settings.Prices.Which))
+            foreach (var egr in GetAvailableEGRs(code, Generic.IndexNumbers.Italy))
                 prices.Items.Add(new ListViewItem(new[] {
                     Common.ResX(Generic.ResourceManagers.Bookmarks, egr).Replace("#", string.Empty),
                     GetEGRprice(code, unitRate.InputValue ?? 0, (int)(compressors.InputValue ?? 0), egr).ToString("N2") }));
