@@ -102,7 +102,7 @@ namespace Magellano.Tools {
 
         private void NI_foreign_CheckedChanged(object sender, System.EventArgs e)
         {
-            Settings.Prices.Which = zentaVio.Generic.IndexNumbers.Euro;
+            Settings.Prices.Which = zentaVio.Generic.IndexNumbers.FOREIGN;
         }
         private void NI_italy_CheckedChanged(object sender, System.EventArgs e) {
             Settings.Prices.Which = zentaVio.Generic.IndexNumbers.Italy;
