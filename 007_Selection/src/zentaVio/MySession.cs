@@ -34,14 +34,17 @@ namespace zentaVio
                 Eurovent = 7, AHRI = 8, SSP = 9, STC = 10, SPRG = 11, Web = 12, Privato = 13, Cliente = 14;
         }
 
-        public int ID, Level;
+        public int ID;
+        int level;
+        /// <summary>The role; while impersonating, a level set from outside (the profile reloaded) is the own one, kept for "reset".</summary>
+        public int Level { get => level; set { if (ownLevel < 0) level = value; else ownLevel = value; } }
         public string Email = "", Password = "", Name = "", Surname = "", Company = "", City = "", Country = "";
         public bool isLogged, ShowIndexes;
         int ownLevel = -1;
 
         public void Reset()
         {
-            ID = Level = 0; ownLevel = -1;
+            ID = level = 0; ownLevel = -1;
             Email = Password = Name = Surname = Company = City = Country = "";
             isLogged = ShowIndexes = false;
         }
@@ -62,11 +65,11 @@ namespace zentaVio
                 case "ahri": level = SessionUserLevels.AHRI; break;
                 case "eurovent": level = SessionUserLevels.Eurovent; break;
                 case "any": level = SessionUserLevels.Cliente; break;
-                case "reset": if (ownLevel < 0) return false; Level = ownLevel; ownLevel = -1; return true;
+                case "reset": if (ownLevel < 0) return false; this.level = ownLevel; ownLevel = -1; return true;
                 default: return false;
             }
-            if (ownLevel < 0) ownLevel = Level;
-            Level = level;
+            if (ownLevel < 0) ownLevel = this.level;
+            this.level = level;
             return true;
         }
 

@@ -275,10 +275,8 @@ namespace Magellano
 
                                 case "reset":
 
-                                    if (zentaVio.MySession.Current.User.IsFunzionario())
-                                    {
-                                        impersonated = zentaVio.MySession.Current.User.Impersonate(parms[1]);
-                                    }
+                                    // the impersonated role may be below head office: Impersonate itself goes back only from an impersonation
+                                    impersonated = zentaVio.MySession.Current.User.Impersonate(parms[1]);
 
                                     break;
 
