@@ -8,7 +8,7 @@ using Magellano.Tools;
 using Xunit;
 using zentaVio;
 
-/// <summary>The main window's tools on the built databases: the search, the configurator and the quick price.</summary>
+/// <summary>The main window's tools on the built databases: the search, the configurator, the quick price, the documents, EGR, the price list and impersonation.</summary>
 public class ToolsTests
 {
     static ToolsTests()
@@ -49,5 +49,76 @@ public class ToolsTests
         grid.UpdateInfo(price.Multiplier, price.Currency);
         Assert.Equal("€", grid.Currency);
         Assert.Equal(58800 * 0.62, grid.GrandTotal, 6);            // (55900 + plumbing P1 2900) x installer multiplier
+    }
+
+    [Fact]
+    public void UnitDocumentsListedByKind()
+    {
+        SettingsManager.Settings.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName(), "settings.xml");
+        SettingsManager.Settings.Reset();      // a first start's settings
+        using (var main = new MainForm())
+        {
+            var rows = main.FillUnitDocumentation("NRGI_2002_CO", "en");
+            Assert.Equal(new[] { "istr Label", "schede Label", "accex Label" }, rows.OfType<MetroFramework.Controls.MetroLabel>().Select(l => l.Text));
+            Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
+        }
+    }
+
+    static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+    [Fact]
+    public void EgrPricedWhileTheForeignListIsChosen()
+    {
+        SettingsManager.Settings.Prices.Which = Generic.IndexNumbers.FOREIGN;      // as the EGR tile shows
+        Generic.CountryInfo.Initialize("IT");
+        MySession.Current.User.Level = SessionUser.SessionUserLevels.Agente;
+        try
+        {
+            var egr = new CalcEGR();
+            Field<TextBox>(egr, "unitCode").Text = "NRGI_2002_CO";
+            Field<BasicInputRow>(egr, "unitRate").InputValue = 50000;
+            Field<BasicInputRow>(egr, "compressors").InputValue = 2;
+            typeof(CalcEGR).GetMethod("Calculate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(egr, null);
+            var first = Field<ListView>(egr, "prices").Items[0];
+            Assert.Equal((50000 * 0.62 * 0.35 / 100).ToString("N2"), first.SubItems[1].Text);      // EGRbase1: installer price x parts %
+        }
+        finally { MySession.Current.User.Reset(); }
+    }
+
+    [Fact]
+    public void ForeignPriceListSavedByOptions()
+    {
+        SettingsManager.Settings.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName(), "settings.xml");
+        SettingsManager.Settings.Prices.Which = Generic.IndexNumbers.Italy;
+        using (var options = new Options())
+        {
+            options.Show();
+            Field<RadioButton>(options, "NI_foreign").Checked = true;
+            options.Close();
+        }
+        Assert.Equal(Generic.IndexNumbers.FOREIGN, SettingsManager.Settings.Prices.Which);
+    }
+
+    [Fact]
+    public void ImpersonatedLevelKeptWhenTheProfileIsReloaded()
+    {
+        SettingsManager.Settings.Updater.UserData = "7|Ann|Tester|ACME|Milano|it|ann@example.com|1";   // head office
+        try
+        {
+            // as the search box's ">impersonate --agente" and "--reset" do
+            Common.ApplicationInfo.Customize();
+            Assert.True(MySession.Current.User.Impersonate("agente"));
+            Common.ApplicationInfo.Customize();
+            Assert.True(MySession.Current.User.IsAgente());
+            Assert.True(MySession.Current.User.Impersonate("reset"));
+            Common.ApplicationInfo.Customize();
+            Assert.True(MySession.Current.User.isMe());
+        }
+        finally
+        {
+            SettingsManager.Settings.Updater.UserData = string.Empty;
+            MySession.Current.User.Reset();
+            AppFeatures.Reset();
+        }
     }
 }
