@@ -809,7 +809,7 @@ namespace Magellano
                     {
                         using (var connection = new SQLiteConnection())
                         {
-                            connection.ConnectionString = $"Data Source = {localPath}; Password = {Generic.Fmt_3d(2)}";
+                            connection.ConnectionString = $"Data Source = {localPath}; Password = {Generic.Fmt_3d(double.Parse(o["name"].ToString().Split('.')[1]))}";
                             connection.Open();
                             using (var command = new SQLiteCommand("SELECT current FROM dbVersion;", connection))
                             {
