@@ -73,6 +73,64 @@ public class ServerTests
         finally { server.Kill(); }
     }
 
+    // An address setting of the program (internal Properties.Settings)
+    static void SetAddress(string name, string url) =>
+        ((System.Configuration.SettingsBase)typeof(Updater).Assembly.GetType("Magellano.Properties.Settings").GetProperty("Default").GetValue(null))[name] = url;
+
+    [Fact]
+    public void SignInLoadsTheRegisteredUserAndAWrongPasswordNone()
+    {
+        string root = NewFolder();
+        Directory.CreateDirectory(Path.Combine(root, "users"));
+        File.WriteAllLines(Path.Combine(root, "users", "user@example.org"), new[] { "key", "7|Anna|Rossi|Evterix|Padova|IT|user@example.org|3" });
+        var server = Start("UpdateServer.exe", root, out string url);
+        try
+        {
+            SetAddress("Magellano_Login", url);
+            Settings.FilePath = Path.Combine(NewFolder(), "settings.xml");
+            Settings.Updater.UserMail = "user@example.org";
+            Settings.Updater.UserPassword = "key";
+            Common.LoadUserData(true);
+            Assert.True(MySession.Current.User.isLogged);
+            Assert.Equal((7, "Rossi", "it", 3), (MySession.Current.User.ID, MySession.Current.User.Surname, MySession.Current.User.Country, MySession.Current.User.Level));
+
+            Settings.Updater.UserPassword = "wrong";
+            Common.LoadUserData(true);
+            Assert.False(MySession.Current.User.isLogged);
+        }
+        finally { server.Kill(); MySession.Current.User.Reset(); }
+    }
+
+    [Fact]
+    public void DatabasesAreOfferedOnlyWhenTheServedVersionIsNewer()
+    {
+        string root = NewFolder(), cwd = Environment.CurrentDirectory;
+        Directory.CreateDirectory(Path.Combine(root, "db", "1.0.0"));
+        File.WriteAllText(Path.Combine(root, "db", "1.0.0", "magData.3.zip"), "zip");
+        var server = Start("UpdateServer.exe", root, out string url);
+        using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ALDENEX\MAGELLANO"))
+        {
+            object installed = key.GetValue("installed");
+            key.SetValue("installed", 1);
+            try
+            {
+                SetAddress("Magellano_Updater", url);
+                Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin");
+                // magData.3.edb here is 1.0.0, as served
+                Assert.False(Updater.IsDataBasesUpdateAvailable());
+                Directory.CreateDirectory(Path.Combine(root, "db", "1.1.0"));
+                File.WriteAllText(Path.Combine(root, "db", "1.1.0", "magData.3.zip"), "zip");
+                Assert.True(Updater.IsDataBasesUpdateAvailable());
+            }
+            finally
+            {
+                server.Kill();
+                Environment.CurrentDirectory = cwd;
+                if (installed == null) key.DeleteValue("installed"); else key.SetValue("installed", installed);
+            }
+        }
+    }
+
     [Fact]
     public void SelectionSavedToTheCloudIsListedAndReadBack()
     {

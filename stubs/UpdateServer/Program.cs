@@ -1,9 +1,15 @@
-// Stand-in for the update server that Updater.cs calls (foo.asp, dbVersions.json and the files it downloads).
+// Stand-in for the update server that Updater.cs calls (foo.asp, dbVersions.json and the files it downloads), and for
+// the sign-in (ping.asp, gus.asp) and alert (aab.asp) services that Common.cs and MainForm.2.cs call.
 // It serves a folder of this machine on 127.0.0.1 and answers from what the folder holds:
 //   app/<version>/<setup>.msi  the application versions (the highest is offered)
 //   doc/docTable.edb           the documentation table;  doc/<folder>/<file>: the documents
 //   db/<version>/<name>.zip    the databases, each zip holding <name>.edb (the highest version of each is offered)
 //   status                     optional: the answer word to foo.asp (busy, stop, skip, force); "run" without it
+// and, for the sign-in and alert services the program reaches through its own settings (Magellano_Login, Magellano_Alerts):
+//   ping.asp                   answers 1 (the connection check)
+//   users/<mail>               a registered user: line 1 the password, line 2 the profile line gus.asp answers
+//                              (id|name|surname|company|city|country|mail|level[|extras]); a wrong password gets nothing
+//   alert                      optional: the alert aab.asp answers (Style|Message); nothing without it
 // Start: mono UpdateServer.exe <folder> [port]; the program's update URL is then http://127.0.0.1:<port>/
 using System;
 using System.IO;
@@ -48,6 +54,24 @@ static class UpdateServer
             string setup = app == null ? "" : site + "app/" + Path.GetFileName(app) + "/" + Path.GetFileName(Directory.GetFiles(app, "*.msi")[0]);
             string answer = string.Join("|", status, setup, site + "doc/docTable.edb", site + "docs.xml", app == null ? "0.0.0.0" : Path.GetFileName(app));
             Send(c, Encoding.ASCII.GetBytes(Convert.ToBase64String(Encoding.GetEncoding(28591).GetBytes(answer))));
+        }
+        else if (path == "ping.asp")
+            Send(c, Encoding.ASCII.GetBytes("1"));
+        else if (path == "gus.asp")
+        {
+            // the POSTed form: mail=...&pass=..., each escaped
+            var form = new StreamReader(c.Request.InputStream).ReadToEnd().Split('&').Select(kv => kv.Split('='))
+                .ToDictionary(kv => kv[0], kv => Uri.UnescapeDataString(kv.Length > 1 ? kv[1] : ""));
+            string user = Path.Combine(root, "users", Path.GetFileName(form["mail"]));
+            var lines = File.Exists(user) ? File.ReadAllLines(user) : new string[0];
+            bool known = lines.Length > 1 && lines[0] == form["pass"];
+            Console.WriteLine("  sign-in: " + form["mail"] + (known ? " accepted" : " refused"));
+            Send(c, Encoding.UTF8.GetBytes(known ? lines[1] : ""));
+        }
+        else if (path == "aab.asp")
+        {
+            string alert = Path.Combine(root, "alert");
+            Send(c, Encoding.ASCII.GetBytes(File.Exists(alert) ? Convert.ToBase64String(Encoding.GetEncoding(28591).GetBytes(File.ReadAllText(alert).Trim())) : ""));
         }
         else if (path == "dbVersions.json")
         {

@@ -477,7 +477,7 @@ namespace Magellano
             {
                 // The time-of-day query string makes each URL differ, so a cached reply is never
                 // reused.
-                var wwwrequest = System.Net.WebRequest.Create(@"https://www.vendor.example/getmagellano/ping.asp?q=" + DateTime.Now.ToString("HHmmssff"));
+                var wwwrequest = System.Net.WebRequest.Create(Properties.Settings.Default.Magellano_Login + "ping.asp?q=" + DateTime.Now.ToString("HHmmssff"));
                 wwwrequest.Proxy = Updater.Proxy;
                 var result = (System.Net.HttpWebResponse)wwwrequest.GetResponse();
                 var stream = result.GetResponseStream();
@@ -798,7 +798,7 @@ namespace Magellano
             // the form body.
             string requestBody = "mail=" + Uri.EscapeDataString(userMail) + "&pass=" + Uri.EscapeDataString(userPassword);
             byte[] requestBodyBytes = System.Text.Encoding.UTF8.GetBytes(requestBody);
-            string requestUrl = @"https://www.vendor.example/getmagellano/gus.asp?q=" + DateTime.Now.ToString("HHmmssff");
+            string requestUrl = Properties.Settings.Default.Magellano_Login + "gus.asp?q=" + DateTime.Now.ToString("HHmmssff");
             string contentType = "application/x-www-form-urlencoded";
             string responseString = null;
 

@@ -637,7 +637,7 @@ namespace Magellano
                 // The time-based q value changes on every request, so together with the no-cache
                 // header each poll gets a fresh answer.
                 string args = $"id={MySession.Current.User.ID}&ln={MySession.Current.oLang.Application}&ca={CountryInfo.Catalog}&co={CountryInfo.CountryIsoCode}&cn={CountryInfo.Continent}&vr={Common.ApplicationInfo.InternalVersion}&ty={type}&q={DateTime.Now.ToString("HHmmssff")}";
-                Stream stream = webClient.OpenRead("https://www.hvacvendor.example/getmagellano/aab.asp" + "?" + args);
+                Stream stream = webClient.OpenRead(Properties.Settings.Default.Magellano_Alerts + "aab.asp" + "?" + args);
 
                 using (var reader = new StreamReader(stream))
                 {

@@ -30,5 +30,21 @@ namespace Magellano.Properties {
                 return ((string)(this["Magellano_Updater"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.vendor.example/getmagellano/")]
+        public string Magellano_Login {
+            get {
+                return ((string)(this["Magellano_Login"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.hvacvendor.example/getmagellano/")]
+        public string Magellano_Alerts {
+            get {
+                return ((string)(this["Magellano_Alerts"]));
+            }
+        }
     }
 }
