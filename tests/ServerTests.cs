@@ -115,6 +115,7 @@ public class ServerTests
             try
             {
                 SetAddress("Magellano_Updater", url);
+                MainForm.demoMode = false;      // signed in (an earlier test may have left demo mode)
                 Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin");
                 // magData.3.edb here is 1.0.0, as served
                 Assert.False(Updater.IsDataBasesUpdateAvailable());

@@ -56,6 +56,7 @@ public class ToolsTests
     {
         SettingsManager.Settings.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName(), "settings.xml");
         SettingsManager.Settings.Reset();      // a first start's settings
+        MainForm.demoMode = false;             // signed in: demo mode lists the sheets alone
         using (var main = new MainForm())
         {
             var rows = main.FillUnitDocumentation("NRGI_2002_CO", "en");
