@@ -1092,10 +1092,14 @@ public class PdfRenderer
                 }
                 else if (cell is Document.TableChartCell)
                 {
-                    row[columnIndex].Format.Alignment = ParagraphAlignment.Center;
-                    var picture = row[columnIndex].AddParagraph().AddImage(SaveImage(((Document.TableChartCell)cell).Chart().AlternateImage));
-                    picture.Width = (double)docTable.Columns[columnIndex].Width * 0.9;
-                    picture.LockAspectRatio = true;
+                    // A chart without its image is skipped, as in ParseChart.
+                    if (((Document.TableChartCell)cell).Chart().AlternateImage != null)
+                    {
+                        row[columnIndex].Format.Alignment = ParagraphAlignment.Center;
+                        var picture = row[columnIndex].AddParagraph().AddImage(SaveImage(((Document.TableChartCell)cell).Chart().AlternateImage));
+                        picture.Width = (double)docTable.Columns[columnIndex].Width * 0.9;
+                        picture.LockAspectRatio = true;
+                    }
                 }
                 else if (cell is Document.TableCheckBoxCell)
                 {

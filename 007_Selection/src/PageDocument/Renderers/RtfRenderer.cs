@@ -781,6 +781,11 @@ namespace PageDocument.Renderers
                             {
                                 cell.AppendText(new RtfImage(new Bitmap(((Document.TableImageCell)textCell).Image().Value), RtfImageFormat.Png));
                             }
+                            else if (textCell is Document.TableChartCell) // Chart: its image, when it has one
+                            {
+                                if (((Document.TableChartCell)textCell).Chart().AlternateImage != null)
+                                    cell.AppendText(new RtfImage(new Bitmap(((Document.TableChartCell)textCell).Chart().AlternateImage), RtfImageFormat.Png));
+                            }
                             else if (textCell is Document.TableCheckBoxCell) // Checkbox [ò]
                             {
                                 // TableRadioButtonCell is tested inside the checkbox branch, so a
