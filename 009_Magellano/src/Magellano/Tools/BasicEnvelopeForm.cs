@@ -26,7 +26,11 @@ namespace Magellano.Tools
         {
             InitializeComponent();
 
-            this.chart = new BasicChart();
+            button_accept.Text = Common.ResX(ResourceManagers.Localization, "button_OK");
+            button_cancel.Text = Common.ResX(ResourceManagers.Localization, "button_Cancel");
+            // Mono's chart control adds no element to a chart (NotImplementedException): there the
+            // window opens without its chart, as WinFormRenderer drops it, and offers no point to accept.
+            try { this.chart = new BasicChart(); } catch (Exception) { button_accept.Enabled = false; return; }
             this.chart.ChartClick += ChartClick;
 
             chartContainer.Controls.Add(this.chart);
@@ -34,9 +38,6 @@ namespace Magellano.Tools
 
             this.chart.ShowCursorsEverywhere = true;
             this.chart.Dock = DockStyle.Fill;
-
-            button_accept.Text = Common.ResX(ResourceManagers.Localization, "button_OK");
-            button_cancel.Text = Common.ResX(ResourceManagers.Localization, "button_Cancel");
         }
 
         private zentaVio.Generic.ChartSerie wpoint;
@@ -103,11 +104,11 @@ namespace Magellano.Tools
 
         /// <summary>
         /// Loads the page chart's settings, series and envelopes into the dialog. An empty envelope
-        /// list returns early and leaves the chart unconfigured and envelopes null.
+        /// list, or no chart (under Mono), returns early and leaves the chart unconfigured and envelopes null.
         /// </summary>
         public void FillChart(Chart pageChart, List<Envelope> envelopeList)
         {
-            if (envelopeList.Count == 0)
+            if (envelopeList.Count == 0 || this.chart == null)
             {
                 return;
             }
