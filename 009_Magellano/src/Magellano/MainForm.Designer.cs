@@ -444,6 +444,7 @@ namespace Magellano
             this.tileGroup_left_1.Name = "tileGroup_left_1";
             this.tileGroup_left_1.Size = new System.Drawing.Size(496, 124);
             this.tileGroup_left_1.TabIndex = 0;
+            this.tileGroup_left_1.WrapContents = false;
             this.tileGroup_left_2.AutoSize = true;
             this.tileGroup_left_2.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.tileGroup_left_2.Controls.Add(this.CatalogTile);
