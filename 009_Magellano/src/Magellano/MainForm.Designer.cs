@@ -483,6 +483,7 @@ namespace Magellano
             this.tileGroup_right_1.Name = "tileGroup_right_1";
             this.tileGroup_right_1.Size = new System.Drawing.Size(124, 496);
             this.tileGroup_right_1.TabIndex = 0;
+            this.tileGroup_right_1.WrapContents = false;
             this.SelLabel_others.ActiveControl = null;
             this.SelLabel_others.BackColor = System.Drawing.Color.WhiteSmoke;
             this.SelLabel_others.ForeColor = System.Drawing.Color.DimGray;

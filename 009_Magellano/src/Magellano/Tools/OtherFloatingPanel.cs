@@ -283,6 +283,7 @@ namespace Magellano.Tools
             mainPanel.Padding = new Padding(20, 15, 20, 15);
             mainPanel.Size = new System.Drawing.Size(666, 549);
             mainPanel.TabIndex = 1;
+            mainPanel.WrapContents = false;
             // 
             // firstRow_Label
             // 
@@ -310,6 +311,7 @@ namespace Magellano.Tools
             firstRow_Panel.Name = "firstRow_Panel";
             firstRow_Panel.Size = new System.Drawing.Size(372, 125);
             firstRow_Panel.TabIndex = 1;
+            firstRow_Panel.WrapContents = false;
             // 
             // first_check
             // 
@@ -403,6 +405,7 @@ namespace Magellano.Tools
             secondRow_Panel.Name = "secondRow_Panel";
             secondRow_Panel.Size = new System.Drawing.Size(372, 125);
             secondRow_Panel.TabIndex = 3;
+            secondRow_Panel.WrapContents = false;
             // 
             // second_check
             // 
@@ -498,6 +501,7 @@ namespace Magellano.Tools
             thirdRow_Panel.Name = "thirdRow_Panel";
             thirdRow_Panel.Size = new System.Drawing.Size(620, 125);
             thirdRow_Panel.TabIndex = 5;
+            thirdRow_Panel.WrapContents = false;
             // 
             // rules_ts11300
             // 
@@ -625,6 +629,7 @@ namespace Magellano.Tools
             Opacity = 0.98D;
             ShowIcon = false;
             ShowInTaskbar = false;
+            StartPosition = FormStartPosition.Manual;
             mainPanel.ResumeLayout(false);
             mainPanel.PerformLayout();
             firstRow_Panel.ResumeLayout(false);

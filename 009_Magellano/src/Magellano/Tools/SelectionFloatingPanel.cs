@@ -370,6 +370,7 @@ namespace Magellano.Tools
             this.mainPanel.Padding = new Padding(20, 15, 20, 15);
             this.mainPanel.Size = new Size(542, 549);
             this.mainPanel.TabIndex = 1;
+            this.mainPanel.WrapContents = false;
             // 
             // firstRow_Label
             // 
@@ -397,6 +398,7 @@ namespace Magellano.Tools
             this.firstRow_Panel.Name = "firstRow_Panel";
             this.firstRow_Panel.Size = new Size(372, 125);
             this.firstRow_Panel.TabIndex = 1;
+            this.firstRow_Panel.WrapContents = false;
             // 
             // check_check
             // 
@@ -490,6 +492,7 @@ namespace Magellano.Tools
             this.secondRow_Panel.Name = "secondRow_Panel";
             this.secondRow_Panel.Size = new Size(372, 125);
             this.secondRow_Panel.TabIndex = 3;
+            this.secondRow_Panel.WrapContents = false;
             // 
             // calc_features
             // 
@@ -584,6 +587,7 @@ namespace Magellano.Tools
             this.thirdRow_Panel.Name = "thirdRow_Panel";
             this.thirdRow_Panel.Size = new Size(496, 125);
             this.thirdRow_Panel.TabIndex = 5;
+            this.thirdRow_Panel.WrapContents = false;
             // 
             // rules_ts11300
             // 
@@ -689,6 +693,7 @@ namespace Magellano.Tools
             this.Opacity = 0.98D;
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.Manual;
             this.mainPanel.ResumeLayout(false);
             this.mainPanel.PerformLayout();
             this.firstRow_Panel.ResumeLayout(false);
