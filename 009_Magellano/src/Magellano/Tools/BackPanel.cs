@@ -2728,6 +2728,7 @@ namespace Magellano.Tools
             this.flowMidMenu.Name = "flowMidMenu";
             this.flowMidMenu.Size = new System.Drawing.Size(333, 33);
             this.flowMidMenu.TabIndex = 2;
+            this.flowMidMenu.WrapContents = false;
             // 
             // data_container
             // 
