@@ -367,6 +367,7 @@ namespace Magellano.Tools
             rowsStyle.SelectionBackColor = System.Drawing.Color.Gainsboro;
             rowsStyle.SelectionForeColor = System.Drawing.Color.Black;
             this.docGrid.RowsDefaultCellStyle = rowsStyle;
+            this.docGrid.RowTemplate.Height = 36;
             this.docGrid.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.docGrid.ShowCellErrors = false;
             this.docGrid.ShowCellToolTips = false;
