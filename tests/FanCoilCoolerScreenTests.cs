@@ -100,4 +100,36 @@ public class FanCoilCoolerScreenTests
             Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
         }
     }
+
+    [Fact]
+    public void FanCoilSearchByFeaturesListsItsUnits()
+    {
+        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
+        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        {
+            host.Show();
+            var search = new Calc_FC();
+            search.Show(tabs.TabPages[0]);                              // as the selection panel's search by features
+            Field<BasicComboRow>(search, "FanMotorType").SelectedIndex = 1;
+            Assert.Null(Calculate(search));
+            var results = tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
+            Assert.Equal("FCZ200 (VCZ)", results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Code"].Value);
+        }
+    }
+
+    [Fact]
+    public void DryCoolerReportWithItsSoundChartSaved()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_DC>(main, "WDR");
+            Assert.Null(Calculate(screen));                                  // at the screen's own conditions
+            var report = Field<PageDocument.Document>(screen, "result_document");   // its sound chart in a table cell, with no image under Mono
+            string pdf = System.IO.Path.GetTempFileName() + ".pdf", rtf = System.IO.Path.GetTempFileName() + ".rtf";
+            Assert.True(Common.SavePDF(pdf, "WDR0821", report));
+            Assert.True(PdfSharpCore.Pdf.IO.PdfReader.Open(pdf, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly).PageCount >= 1);
+            Assert.True(Common.SaveRTF(rtf, "WDR0821", report));
+            Assert.Contains("WDR0821", System.IO.File.ReadAllText(rtf));
+        }
+    }
 }
