@@ -168,7 +168,7 @@ namespace valnoLio
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to With.
+        ///   Looks up a localized string similar to With {0} the option {1} cannot be chosen.
         /// </summary>
         public static string Error_With
         {

@@ -95,7 +95,7 @@ namespace zentaVio
                 return true;
             }
 
-            public static bool IsEuropeanCatalog(string catalog = null) => (catalog ?? Catalog).StartsWith("CAT_50HZ");
+            public static bool IsEuropeanCatalog(string catalog = null) => (string.IsNullOrEmpty(catalog) ? Catalog : catalog).StartsWith("CAT_50HZ");
             public static bool IsNordAmericanCatalog(string catalog = null) => (catalog ?? Catalog) == "CAT_60HZ_NA";
             public static bool Is60HzCatalog(string catalog = null) => (catalog ?? Catalog).StartsWith("CAT_60HZ");
 

@@ -436,13 +436,13 @@ namespace zentaVio
                    $" OR EXISTS (SELECT 1 FROM FilterUsers AS f WHERE {match} LIKE f.ItemMatch AND f.WhatHide = {hide} AND f.UserID = {MySession.Current.User.ID.ToString(CultureInfo.InvariantCulture)}))";
         }
 
-        /// <summary>Italian provinces (id_prov, nome), the municipalities of a province (id_com, nome, zona_cli), or one municipality with its climatic zone.</summary>
+        /// <summary>Italian provinces (id_reg, id_prov, nome), the municipalities of a province (id_com, nome, zona_cli), or one municipality with its climatic zone.</summary>
         public static DataTable GetContoTermicoData(ContoTermico what = ContoTermico.Province, int id_regione = -1, int id_provincia = -1, int id_comune = -1)
         {
             switch (what)
             {
                 case ContoTermico.Province:
-                    return Query(DB_ENERGY, "SELECT id_prov, nome FROM province WHERE @reg < 0 OR id_reg = @reg ORDER BY nome;", "@reg", id_regione);
+                    return Query(DB_ENERGY, "SELECT id_reg, id_prov, nome FROM province WHERE @reg < 0 OR id_reg = @reg ORDER BY nome;", "@reg", id_regione);
                 case ContoTermico.Comuni:
                     return Query(DB_ENERGY, "SELECT id_com, id_prov, nome, zona_cli FROM comuni WHERE id_prov = @prov ORDER BY nome;", "@prov", id_provincia);
                 default:
