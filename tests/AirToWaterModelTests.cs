@@ -71,4 +71,21 @@ public class AirToWaterModelTests
         model.UpdateOptions(Code, ctrls);
         Assert.Equal(new double?[] { 35, -20, 50, 7, 4, 15 }, ctrls.SelectMany(c => new double?[] { c.value, c.minimum_value, c.maximum_value }));
     }
+
+    [Fact]
+    public void HeatPumpRatedInBothModes()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_HP");
+        model.Init("NRGI_2002_HP", Generic.eSelectionType.Checking, "NRGH0800HA000°");
+        var ds = new sAWchiller { UnitCode = "NRGI_2002_HP", CommercialCode = "NRGH0800HA000°" };
+        ds.Results.Cooling.ToDo = ds.Results.Heating.ToDo = true;
+        ds.Results.Cooling.AirExchanger.DryTemperature = 35;
+        ds.Results.Cooling.WaterExchanger.OutletTemperature = 7;
+        ds.Results.Heating.AirExchanger.DryTemperature = 7;
+        ds.Results.Heating.WaterExchanger.OutletTemperature = 45;
+        Assert.True(model.GetUnitData(ref ds));
+        Assert.Equal(195000, ds.Results.Cooling.Capacity);                  // the size 0800 of the data at its rating points
+        Assert.Equal(210000, ds.Results.Heating.Capacity);
+        Assert.Equal(64000, ds.Results.Heating.Power);
+    }
 }

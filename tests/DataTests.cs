@@ -31,7 +31,7 @@ public class DataTests
         Assert.Equal("NRGI - inverter air-cooled chiller", Generic.GetUnitFullName("NRGI_2002_CO"));
         Assert.True(Generic.CheckCertification("NRGI_2002_CO", "EUROVENT"));
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
-        Assert.Equal(new[] { "air_chiller" }, Generic.GetCatalogData("SELECTION_FAMILY_LIST", "air").Rows.Cast<System.Data.DataRow>().Select(r => r["SubType"]));
+        Assert.Equal(new[] { "air_chiller", "air_heatpump" }, Generic.GetCatalogData("SELECTION_FAMILY_LIST", "air").Rows.Cast<System.Data.DataRow>().Select(r => r["SubType"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
         Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));
@@ -143,9 +143,9 @@ public class DataTests
     [Fact]
     public void TechnicalDocumentOfItsOptionsAndValues()
     {
-        string Text(bool xp10) => string.Join("|", Generic.GetTechnicalDocument("en", "NRGI_2002_CO", "model", false, false, xp10, 201.54, 35.0, 12.0, 7.0)
+        string Text(bool xp10) => string.Join("|", Generic.GetTechnicalDocument("en", "NRGI_2002_CO", "model", false, false, xp10, 201540, 35.0, 12.0, 7.0)
             .Select(p => string.Join("", p.Value.Cast<object>())));
-        Assert.Equal("Inverter air-cooled chiller with axial fans.|Cooling capacity 201.5 kW with air at 35.0 °C and water 12.0/7.0 °C.", Text(false));
+        Assert.Equal("Inverter air-cooled chiller with axial fans.|Cooling capacity 201540 W with air at 35.0 °C and water 12.0/7.0 °C.", Text(false));
         Assert.EndsWith("|Compressor sound enclosure (XP10).", Text(true));
         Assert.Empty(Generic.GetTechnicalDocument(language: "en", unitConfig: "XYZ_0000_CO", modelKey: "model", capacity: 10.0));
     }

@@ -180,3 +180,38 @@ UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoe
 UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'std';
 UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
+-- i20: the P80L pump's power curve in kW, as pumpData reads it (it was given in W); NRGI_2002_CO's inverter
+-- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW).
+UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName = 'P80L';
+UPDATE CoolingCircuits SET InverterMaximumPower = InverterMaximumPower * 1000 WHERE Code = 'NRGI_2002_CO';
+UPDATE Fans SET PlatePower = PlatePower * 1000 WHERE Code = 'NRGI_2002_CO';
+-- i20: NRGI_2002_HP (model H, version A), sizes 0800 and 1000: capacities and powers in W, plate powers in W,
+-- drop coefficients in kPa/(l/h)² (cooling, heating); polynomials normalised to 1 at 35 °C air / 7 °C water (cooling,
+-- on water then air) and 7 °C air / 45 °C water (heating, on air then water); envelopes on the same axes.
+INSERT INTO Performances VALUES('NRGI_2002_HP','0800','A','cooling',195000,63000,114.0),('NRGI_2002_HP','0800','A','heating',210000,64000,116.0),
+('NRGI_2002_HP','1000','A','cooling',236000,78000,140.0),('NRGI_2002_HP','1000','A','heating',255000,79000,142.0);
+INSERT INTO Generic VALUES('NRGI_2002_HP','0800','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','70','0',15.0,15.0,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','70','0',17.5,17.5,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','70','1',6.2,6.2,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','70','1',6.8,6.8,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','0','0',0.93,0.88,0.81,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','0','0',0.94,0.89,0.82,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('NRGI_2002_HP','0800','%','cooling',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','cooling',1,0,5,77500,1900,2200,0),
+('NRGI_2002_HP','0800','%','heating',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','heating',1,0,5,77500,1900,2200,0);
+INSERT INTO Exchangers VALUES('NRGI_2002_HP','0800','%',0,0,1,1,'3"','3"',18.5,17300,57600,6.9E-9,7.5E-9,1,24,0,0),('NRGI_2002_HP','1000','%',0,0,1,1,'3"','3"',22.0,20900,69800,6.3E-9,6.9E-9,1,24,0,0);
+INSERT INTO CoolingCircuits VALUES('NRGI_2002_HP','0800','%',1,0,4,0,74000,2,0.03,0),('NRGI_2002_HP','1000','%',1,0,4,0,90000,2,0.03,0);
+INSERT INTO Currents VALUES('NRGI_2002_HP','0800','%',150.0,150.0,168.0,200.0,10),('NRGI_2002_HP','1000','%',183.0,183.0,205.0,250.0,10);
+INSERT INTO SizeWeights VALUES('NRGI_2002_HP','0800','%',1950,1990,2450,0,0,2200,0,0,4750,0,0,0,0,0),('NRGI_2002_HP','1000','%',2260,2305,2450,0,0,2200,0,0,5950,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('NRGI_2002_HP','0800','%',1500,1500,1500,1500,0,0,0,0),('NRGI_2002_HP','1000','%',1500,1500,1500,1500,0,0,0,0);
+INSERT INTO SoundData VALUES('NRGI_2002_HP','0800','%','cooling','',35,NULL,1200,700,89.5,57.5,91.2,88.0,86.3,85.1,83.0,78.4,72.1,65.0),
+('NRGI_2002_HP','1000','%','cooling','',35,NULL,1200,700,90.5,58.3,92.0,89.1,87.2,86.0,84.1,79.3,73.0,66.2);
+INSERT INTO Energy VALUES('NRGI_2002_HP','NRGH%','MA',128.0,185.0,'A+',0,0),('NRGI_2002_HP','NRGH%','BA',162.0,190.2,'A++',0,0);
+INSERT INTO Polynomial VALUES('NRGI_2002_HP','0800','H','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','heating','capacity',0,-20,52,1.05,0.025,-0.005,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','heating','absorbed',0,-20,52,0.36,-0.005,0.015,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','heating','capacity',0,-20,52,1.05,0.025,-0.005,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','heating','absorbed',0,-20,52,0.36,-0.005,0.015,0,0,0,0,0,0,0);
+INSERT INTO Envelopes VALUES('NRGI_2002_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'5 -10, 5 46, 15 46, 18 35, 18 -10'),
+('NRGI_2002_HP','%','%','heating',0,'std','Envelope_Standard','Standard','',0,0,0,1,4,'-15 25, -15 45, -5 55, 35 55, 35 25');
+INSERT INTO Pumps VALUES('NRGI_2002_HP','%','%','%','P1','P80L',1,1);

@@ -6,6 +6,6 @@ INSERT INTO dbVersion VALUES('1.0.0');
 CREATE TABLE TechDoc(Code TEXT, Option TEXT, Lang TEXT, Section INTEGER, Flag TEXT, Text TEXT);
 INSERT INTO TechDoc VALUES('NRGI_2002_CO','%','en',0,'','Inverter air-cooled chiller with axial fans.'),
 ('NRGI_2002_CO','%','it',0,'','Refrigeratore inverter condensato ad aria con ventilatori assiali.'),
-('NRGI_2002_CO','%','en',1,'','Cooling capacity {6} kW with air at {7} °C and water {8}/{9} °C.'),
+('NRGI_2002_CO','%','en',1,'','Cooling capacity {6} W with air at {7} °C and water {8}/{9} °C.'),
 ('NRGI_2002_CO','%','en',2,'5','Compressor sound enclosure (XP10).'),
 ('NGW_2410_HP','%','en',0,'','Water-to-water heat pump with scroll compressors.');
