@@ -215,3 +215,7 @@ INSERT INTO Polynomial VALUES('NRGI_2002_HP','0800','H','A','cooling','capacity'
 INSERT INTO Envelopes VALUES('NRGI_2002_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'5 -10, 5 46, 15 46, 18 35, 18 -10'),
 ('NRGI_2002_HP','%','%','heating',0,'std','Envelope_Standard','Standard','',0,0,0,1,4,'-15 25, -15 45, -5 55, 35 55, 35 25');
 INSERT INTO Pumps VALUES('NRGI_2002_HP','%','%','%','P1','P80L',1,1);
+-- i20: NRGI_2002_CO's version E (low noise), sizes 0800 and 1000, in W; its polynomials as version A's.
+INSERT INTO Performances VALUES('NRGI_2002_CO','0800','E','cooling',193000,60500,109.8),('NRGI_2002_CO','1000','E','cooling',234000,75000,134.9);
+INSERT INTO Polynomial SELECT code, size, model, 'E', mode, type, step, branch_min, branch_max, value_0, value_1, value_2, value_3, value_4, value_5, value_6, value_7, value_8, value_9
+  FROM Polynomial WHERE code = 'NRGI_2002_CO' AND version = 'A';
