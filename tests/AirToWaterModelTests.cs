@@ -88,4 +88,15 @@ public class AirToWaterModelTests
         Assert.Equal(210000, ds.Results.Heating.Capacity);
         Assert.Equal(64000, ds.Results.Heating.Power);
     }
+
+    [Fact]
+    public void ChillerListedWithinTolerance()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_CO");
+        model.Init("NRGI_2002_CO", Generic.eSelectionType.AerBase, null);
+        var ds = new sAWchiller();
+        ds.Results.Cooling.Capacity_Asked = 200000;                          // 201500 W of size 0800, within 10 %
+        ds.Results.Cooling.Capacity_Asked_Tolerance = 10;
+        Assert.Equal(new[] { "NRGI08000A000°" }, model.GetAvailableUnits(new List<string> { "air_chiller", "version-highefficiency" }, ds).Select(u => u.Item2));
+    }
 }

@@ -118,9 +118,9 @@ public class DataTests
     [Fact]
     public void UnitRangeSearchedByCapacity()
     {
-        var sizes = Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(190000, 250000)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
+        var sizes = Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(190000, 250000)).Rows.Cast<System.Data.DataRow>().Select(r => r["Size"]);
         Assert.Equal(new[] { "0800", "1000" }, sizes);
-        Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", null, Tuple.Create(220000, 260000)).Rows);
+        Assert.Single(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(220000, 260000)).Rows);
         // both asked capacities must be met
         Assert.Single(Generic.FindUnitRange("NGW_2410_HP", null, Tuple.Create(40000, 60000), Tuple.Create(60000, 70000)).Rows);
         Assert.Empty(Generic.FindUnitRange("NRGI_2002_CO", new[] { "A" }, Tuple.Create(300000, 400000)).Rows);

@@ -224,7 +224,7 @@ namespace Selection.air_to_water
 
             // The capacity range is the asked capacity plus and minus the tolerance percentage:
             // 100 with 10% gives 90 to 110. With no asked capacity the range stays 0 to 0.
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) capacity_range = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) capacity_range = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100.0))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100.0))));
             tab = Generic.FindUnitRange(unitCode, vv.ToArray(), capacity_range);
 
             if (tab == null || tab.Rows.Count == 0) return units;

@@ -604,19 +604,19 @@ namespace Magellano.Tools
                         if (
                             (Cooling.OutCapacity.InputValue != null &&
                              DS.Results.Cooling.ToDo &&
-                             DS.Results.Cooling.Capacity < (int)(Cooling.OutCapacity.InputValue.Value * (1.0 - Cooling.OutCapacity.Percentage.SelectedItem / 100)))
+                             DS.Results.Cooling.Capacity < (int)(Cooling.OutCapacity.InputValue.Value * (1.0 - Cooling.OutCapacity.Percentage.SelectedItem / 100.0)))
 
                             ||
 
                             (FreeCooling.OutCapacity.InputValue != null &&
                              DS.Results.FreeCooling.ToDo &&
-                             DS.Results.FreeCooling.Capacity < (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 - FreeCooling.OutCapacity.Percentage.SelectedItem / 100)))
+                             DS.Results.FreeCooling.Capacity < (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 - FreeCooling.OutCapacity.Percentage.SelectedItem / 100.0)))
 
                             ||
 
                             (Heating.OutCapacity.InputValue != null &&
                              DS.Results.Heating.ToDo &&
-                             DS.Results.Heating.Capacity < (int)(Heating.OutCapacity.InputValue.Value * (1.0 - Heating.OutCapacity.Percentage.SelectedItem / 100)))
+                             DS.Results.Heating.Capacity < (int)(Heating.OutCapacity.InputValue.Value * (1.0 - Heating.OutCapacity.Percentage.SelectedItem / 100.0)))
                            )
                         {
                             // Too small: move towards larger models. In the reversed direction,
@@ -626,19 +626,19 @@ namespace Magellano.Tools
                         else if (
                           (Cooling.OutCapacity.InputValue != null &&
                            DS.Results.Cooling.ToDo &&
-                           DS.Results.Cooling.Capacity > (int)(Cooling.OutCapacity.InputValue.Value * (1.0 + Cooling.OutCapacity.Percentage.SelectedItem / 100)))
+                           DS.Results.Cooling.Capacity > (int)(Cooling.OutCapacity.InputValue.Value * (1.0 + Cooling.OutCapacity.Percentage.SelectedItem / 100.0)))
 
                           ||
 
                           (FreeCooling.OutCapacity.InputValue != null &&
                            DS.Results.FreeCooling.ToDo &&
-                           DS.Results.FreeCooling.Capacity > (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 + FreeCooling.OutCapacity.Percentage.SelectedItem / 100)))
+                           DS.Results.FreeCooling.Capacity > (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 + FreeCooling.OutCapacity.Percentage.SelectedItem / 100.0)))
 
                           ||
 
                           (Heating.OutCapacity.InputValue != null &&
                            DS.Results.Heating.ToDo &&
-                           DS.Results.Heating.Capacity > (int)(Heating.OutCapacity.InputValue.Value * (1.0 + Heating.OutCapacity.Percentage.SelectedItem / 100)))
+                           DS.Results.Heating.Capacity > (int)(Heating.OutCapacity.InputValue.Value * (1.0 + Heating.OutCapacity.Percentage.SelectedItem / 100.0)))
                            )
                         {
                             // Too large: shrink from the top when reversed, else keep advancing
@@ -700,19 +700,19 @@ namespace Magellano.Tools
 
                             if (
                                 Cooling.OutCapacity.InputValue != null && DS.Results.Cooling.ToDo &&
-                                DS.Results.Cooling.Capacity < (int)(Cooling.OutCapacity.InputValue.Value * (1.0 - Cooling.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.Cooling.Capacity < (int)(Cooling.OutCapacity.InputValue.Value * (1.0 - Cooling.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
                             if (
                                 FreeCooling.OutCapacity.InputValue != null && DS.Results.FreeCooling.ToDo &&
-                                DS.Results.FreeCooling.Capacity < (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 - FreeCooling.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.FreeCooling.Capacity < (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 - FreeCooling.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
                             if (
                                 Heating.OutCapacity.InputValue != null && DS.Results.Heating.ToDo &&
-                                DS.Results.Heating.Capacity < (int)(Heating.OutCapacity.InputValue.Value * (1.0 - Heating.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.Heating.Capacity < (int)(Heating.OutCapacity.InputValue.Value * (1.0 - Heating.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
@@ -791,19 +791,19 @@ namespace Magellano.Tools
 
                             if (
                                 Cooling.OutCapacity.InputValue != null && DS.Results.Cooling.ToDo &&
-                                DS.Results.Cooling.Capacity > (int)(Cooling.OutCapacity.InputValue.Value * (1.0 + Cooling.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.Cooling.Capacity > (int)(Cooling.OutCapacity.InputValue.Value * (1.0 + Cooling.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
                             if (
                                 FreeCooling.OutCapacity.InputValue != null && DS.Results.FreeCooling.ToDo &&
-                                DS.Results.FreeCooling.Capacity > (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 + FreeCooling.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.FreeCooling.Capacity > (int)(FreeCooling.OutCapacity.InputValue.Value * (1.0 + FreeCooling.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
                             if (
                                 Heating.OutCapacity.InputValue != null && DS.Results.Heating.ToDo &&
-                                DS.Results.Heating.Capacity > (int)(Heating.OutCapacity.InputValue.Value * (1.0 + Heating.OutCapacity.Percentage.SelectedItem / 100))
+                                DS.Results.Heating.Capacity > (int)(Heating.OutCapacity.InputValue.Value * (1.0 + Heating.OutCapacity.Percentage.SelectedItem / 100.0))
                                )
                                 passFlag |= TOBEFIND;
 
@@ -1315,9 +1315,9 @@ namespace Magellano.Tools
 
             if (unitDS.Results.Cooling.ToDo && unitDS.Results.Cooling.Capacity_Asked > 0)
             {
-                capAsk = (int)(unitDS.Results.Cooling.Capacity_Asked * (1 + unitDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+                capAsk = (int)(unitDS.Results.Cooling.Capacity_Asked * (1 + unitDS.Results.Cooling.Capacity_Asked_Tolerance / 100.0));
 
-                capAskTo = (int)(unitDS.Results.Cooling.Capacity_Asked * (1 - unitDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+                capAskTo = (int)(unitDS.Results.Cooling.Capacity_Asked * (1 - unitDS.Results.Cooling.Capacity_Asked_Tolerance / 100.0));
                 // Below 4 degrees leaving water, the upper bound is doubled before the query runs.
                 // This keeps units whose catalogue range would otherwise exclude them at these
                 // conditions. The band is widened only upwards.
@@ -1334,9 +1334,9 @@ namespace Magellano.Tools
             }
             if (unitDS.Results.Heating.ToDo && unitDS.Results.Heating.Capacity_Asked > 0)
             {
-                capAsk = (int)(unitDS.Results.Heating.Capacity_Asked * (1 + unitDS.Results.Heating.Capacity_Asked_Tolerance / 100));
+                capAsk = (int)(unitDS.Results.Heating.Capacity_Asked * (1 + unitDS.Results.Heating.Capacity_Asked_Tolerance / 100.0));
 
-                capAskTo = (int)(unitDS.Results.Heating.Capacity_Asked * (1 - unitDS.Results.Heating.Capacity_Asked_Tolerance / 100));
+                capAskTo = (int)(unitDS.Results.Heating.Capacity_Asked * (1 - unitDS.Results.Heating.Capacity_Asked_Tolerance / 100.0));
 
                 mSel = string.Format(
 @" AND ({0} >= Unit2_from + 0 AND CASE WHEN Unit2_to IS NULL THEN 1 = 1 ELSE {1} <= Unit2_to + 0 END)",
