@@ -181,9 +181,10 @@ UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = '
 UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
 -- i20: the P80L pump's power curve in kW, as pumpData reads it (it was given in W); NRGI_2002_CO's inverter
--- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW).
+-- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW), its compressors driven by inverter (2).
 UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName = 'P80L';
 UPDATE CoolingCircuits SET InverterMaximumPower = InverterMaximumPower * 1000 WHERE Code = 'NRGI_2002_CO';
+UPDATE CoolingCircuits SET CompressorDriver = 2 WHERE Code = 'NRGI_2002_CO';
 UPDATE Fans SET PlatePower = PlatePower * 1000 WHERE Code = 'NRGI_2002_CO';
 -- i20: NRGI_2002_HP (model H, version A), sizes 0800 and 1000: capacities and powers in W, plate powers in W,
 -- drop coefficients in kPa/(l/h)² (cooling, heating); polynomials normalised to 1 at 35 °C air / 7 °C water (cooling,
@@ -197,7 +198,7 @@ INSERT INTO Generic VALUES('NRGI_2002_HP','0800','%','3','0',400,50,3,0,0,NULL,N
 INSERT INTO Fans VALUES('NRGI_2002_HP','0800','%','cooling',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','cooling',1,0,5,77500,1900,2200,0),
 ('NRGI_2002_HP','0800','%','heating',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','heating',1,0,5,77500,1900,2200,0);
 INSERT INTO Exchangers VALUES('NRGI_2002_HP','0800','%',0,0,1,1,'3"','3"',18.5,17300,57600,6.9E-9,7.5E-9,1,24,0,0),('NRGI_2002_HP','1000','%',0,0,1,1,'3"','3"',22.0,20900,69800,6.3E-9,6.9E-9,1,24,0,0);
-INSERT INTO CoolingCircuits VALUES('NRGI_2002_HP','0800','%',1,0,4,0,74000,2,0.03,0),('NRGI_2002_HP','1000','%',1,0,4,0,90000,2,0.03,0);
+INSERT INTO CoolingCircuits VALUES('NRGI_2002_HP','0800','%',2,0,4,0,74000,2,0.03,0),('NRGI_2002_HP','1000','%',2,0,4,0,90000,2,0.03,0);
 INSERT INTO Currents VALUES('NRGI_2002_HP','0800','%',150.0,150.0,168.0,200.0,10),('NRGI_2002_HP','1000','%',183.0,183.0,205.0,250.0,10);
 INSERT INTO SizeWeights VALUES('NRGI_2002_HP','0800','%',1950,1990,2450,0,0,2200,0,0,4750,0,0,0,0,0),('NRGI_2002_HP','1000','%',2260,2305,2450,0,0,2200,0,0,5950,0,0,0,0,0);
 INSERT INTO SecurityAreas VALUES('NRGI_2002_HP','0800','%',1500,1500,1500,1500,0,0,0,0),('NRGI_2002_HP','1000','%',1500,1500,1500,1500,0,0,0,0);
