@@ -31,7 +31,7 @@ public class DataTests
         Assert.Equal("NRGI - inverter air-cooled chiller", Generic.GetUnitFullName("NRGI_2002_CO"));
         Assert.True(Generic.CheckCertification("NRGI_2002_CO", "EUROVENT"));
         Assert.Equal(new[] { "NGW_2410_HP" }, Generic.GetCatalogData("UNITLIST_NO-OOP", "water_heatpump").Rows.Cast<System.Data.DataRow>().Select(r => r["Code"]));
-        Assert.Equal(new[] { "air_chiller", "air_heatpump" }, Generic.GetCatalogData("SELECTION_FAMILY_LIST", "air").Rows.Cast<System.Data.DataRow>().Select(r => r["SubType"]));
+        Assert.Equal(new[] { "air_chiller", "air_heatpump", "air_multifunction" }, Generic.GetCatalogData("SELECTION_FAMILY_LIST", "air").Rows.Cast<System.Data.DataRow>().Select(r => r["SubType"]));
         Assert.True(Generic.IsCommercialCode("NRGI08000A0P1°"));
         Assert.True(Generic.HasConfiguration("NGW_2410_HP"));
         Assert.True(Generic.hasTechnicalDocument("NGW_2410_HP"));

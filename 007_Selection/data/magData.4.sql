@@ -220,3 +220,43 @@ INSERT INTO Pumps VALUES('NRGI_2002_HP','%','%','%','P1','P80L',1,1);
 INSERT INTO Performances VALUES('NRGI_2002_CO','0800','E','cooling',193000,60500,109.8),('NRGI_2002_CO','1000','E','cooling',234000,75000,134.9);
 INSERT INTO Polynomial SELECT code, size, model, 'E', mode, type, step, branch_min, branch_max, value_0, value_1, value_2, value_3, value_4, value_5, value_6, value_7, value_8, value_9
   FROM Polynomial WHERE code = 'NRGI_2002_CO' AND version = 'A';
+-- i20: CPS_2007_UP, sizes 0150 and 0200. Key 10: rated data of its working modes by sp (W, A; 0 cooling, 1 recovery,
+-- 2 booster, 3 cooling+booster, 4 recovery+booster, 5 cooling+recovery, 6 all three); key 11: tapping pump and loop pump
+-- at minimum and duty flow (W). No polynomials: the capsule rates at its data. Exchangers: 0 cooling, 1 booster, 2 recovery.
+-- Envelopes: cooling (water out, air), recovery (air, water out), booster (its water out, the loop's); where cooling and
+-- recovery work together, each on the other's water.
+INSERT INTO Generic VALUES('CPS_2007_UP','0150','%','10','0',150000,45000,80,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','1',165000,47000,82,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','2',60000,15000,30,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','3',150000,45000,110,60000,15000,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','4',165000,47000,112,60000,15000,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','5',190000,45000,80,145000,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','6',190000,45000,110,60000,15000,145000,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','0',200000,60000,105,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','1',220000,62000,108,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','2',80000,20000,40,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','3',200000,60000,145,80000,20000,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','4',220000,62000,148,80000,20000,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','5',255000,60000,105,195000,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','6',255000,60000,145,80000,20000,195000,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','11','0',120,250,400,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','11','0',150,300,480,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('CPS_2007_UP','0150','%','cooling',2,0,3,48000,1500,1800,0),('CPS_2007_UP','0200','%','cooling',2,0,4,64000,1500,1800,0);
+INSERT INTO Exchangers VALUES('CPS_2007_UP','0150','%',0,0,1,1,'2 1/2"','2 1/2"',12.0,10000,40000,6.0E-8,0,0,0,0,0),('CPS_2007_UP','0150','%',1,0,1,0,'1 1/4"','1 1/4"',2.0,2000,10000,0,1.0E-6,0,0,0,0),
+('CPS_2007_UP','0150','%',2,0,1,1,'2 1/2"','2 1/2"',12.0,5000,45000,0,6.0E-8,0,0,0,0),
+('CPS_2007_UP','0200','%',0,0,1,1,'3"','3"',15.0,13000,52000,4.0E-8,0,0,0,0,0),('CPS_2007_UP','0200','%',1,0,1,0,'1 1/2"','1 1/2"',2.6,2500,13000,0,6.0E-7,0,0,0,0),
+('CPS_2007_UP','0200','%',2,0,1,1,'3"','3"',15.0,6000,58000,0,4.0E-8,0,0,0,0);
+INSERT INTO CoolingCircuits VALUES('CPS_2007_UP','0150','%',1,0,2,24000,0,2,0.03,0),('CPS_2007_UP','0200','%',1,0,2,32000,0,2,0.03,0);
+INSERT INTO Currents VALUES('CPS_2007_UP','0150','%',120.0,260.0,135.0,160.0,10),('CPS_2007_UP','0200','%',160.0,330.0,180.0,200.0,10);
+INSERT INTO SizeWeights VALUES('CPS_2007_UP','0150','%',1650,1720,2200,0,0,2200,0,0,4100,0,0,0,0,0),('CPS_2007_UP','0200','%',1980,2070,2200,0,0,2200,0,0,5200,0,0,0,0,0);
+INSERT INTO SoundData VALUES('CPS_2007_UP','0150','%','cooling','',35,12000700,NULL,NULL,86.0,54.0,88.0,85.1,83.2,82.0,80.1,75.3,69.0,62.1),
+('CPS_2007_UP','0200','%','cooling','',35,12000700,NULL,NULL,87.0,55.0,89.1,86.0,84.1,83.0,81.0,76.2,70.1,63.0);
+INSERT INTO Envelopes VALUES('CPS_2007_UP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 -10, 18 -10, 18 46, 4 46'),
+('CPS_2007_UP','%','%','recovery',1,'rec','Envelope_Standard','Standard','',0,0,0,0,4,'-15 30, 42 30, 42 55, -15 55'),
+('CPS_2007_UP','%','%','dhw',2,'dhw','Envelope_Standard','Standard','',0,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','cooling+dhw',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 -10, 18 -10, 18 46, 4 46'),
+('CPS_2007_UP','%','%','cooling+dhw',2,'dhw','Envelope_Standard','Standard','',1,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','recovery+dhw',1,'rec','Envelope_Standard','Standard','',0,0,0,0,4,'-15 30, 42 30, 42 55, -15 55'),
+('CPS_2007_UP','%','%','recovery+dhw',2,'dhw','Envelope_Standard','Standard','',1,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','cooling+recovery',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 25, 18 25, 18 60, 4 60'),
+('CPS_2007_UP','%','%','cooling+recovery',1,'rec','Envelope_Standard','Standard','',1,0,0,0,4,'4 30, 18 30, 18 55, 4 55'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 25, 18 25, 18 60, 4 60'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',1,'rec','Envelope_Standard','Standard','',1,0,0,0,4,'4 30, 18 30, 18 55, 4 55'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',2,'dhw','Envelope_Standard','Standard','',2,0,0,0,4,'50 20, 73 20, 73 60, 50 60');
+INSERT INTO Pumps VALUES('CPS_2007_UP','%','%','%','R1','C40K',1,1);
+INSERT INTO pump_data VALUES('C40K','Circulator 40, power in kW',230,50,1,2,0.5,NULL,0.45,2000,45000,0.8,3.8,30,30,40,40,1,12,
+  130,0,-0.00000004,NULL,NULL,NULL,NULL,NULL,NULL,NULL,0.3,0.00001,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
