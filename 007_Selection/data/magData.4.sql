@@ -180,3 +180,83 @@ UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoe
 UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'std';
 UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
+-- i20: the P80L pump's power curve in kW, as pumpData reads it (it was given in W); NRGI_2002_CO's inverter
+-- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW), its compressors driven by inverter (2).
+UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName = 'P80L';
+UPDATE CoolingCircuits SET InverterMaximumPower = InverterMaximumPower * 1000 WHERE Code = 'NRGI_2002_CO';
+UPDATE CoolingCircuits SET CompressorDriver = 2 WHERE Code = 'NRGI_2002_CO';
+UPDATE Fans SET PlatePower = PlatePower * 1000 WHERE Code = 'NRGI_2002_CO';
+-- i20: NRGI_2002_HP (model H, version A), sizes 0800 and 1000: capacities and powers in W, plate powers in W,
+-- drop coefficients in kPa/(l/h)² (cooling, heating); polynomials normalised to 1 at 35 °C air / 7 °C water (cooling,
+-- on water then air) and 7 °C air / 45 °C water (heating, on air then water); envelopes on the same axes.
+INSERT INTO Performances VALUES('NRGI_2002_HP','0800','A','cooling',195000,63000,114.0),('NRGI_2002_HP','0800','A','heating',210000,64000,116.0),
+('NRGI_2002_HP','1000','A','cooling',236000,78000,140.0),('NRGI_2002_HP','1000','A','heating',255000,79000,142.0);
+INSERT INTO Generic VALUES('NRGI_2002_HP','0800','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','70','0',15.0,15.0,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','70','0',17.5,17.5,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','70','1',6.2,6.2,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','70','1',6.8,6.8,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRGI_2002_HP','0800','%','0','0',0.93,0.88,0.81,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRGI_2002_HP','1000','%','0','0',0.94,0.89,0.82,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('NRGI_2002_HP','0800','%','cooling',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','cooling',1,0,5,77500,1900,2200,0),
+('NRGI_2002_HP','0800','%','heating',1,0,4,62000,1900,2200,0),('NRGI_2002_HP','1000','%','heating',1,0,5,77500,1900,2200,0);
+INSERT INTO Exchangers VALUES('NRGI_2002_HP','0800','%',0,0,1,1,'3"','3"',18.5,17300,57600,6.9E-9,7.5E-9,1,24,0,0),('NRGI_2002_HP','1000','%',0,0,1,1,'3"','3"',22.0,20900,69800,6.3E-9,6.9E-9,1,24,0,0);
+INSERT INTO CoolingCircuits VALUES('NRGI_2002_HP','0800','%',2,0,4,0,74000,2,0.03,0),('NRGI_2002_HP','1000','%',2,0,4,0,90000,2,0.03,0);
+INSERT INTO Currents VALUES('NRGI_2002_HP','0800','%',150.0,150.0,168.0,200.0,10),('NRGI_2002_HP','1000','%',183.0,183.0,205.0,250.0,10);
+INSERT INTO SizeWeights VALUES('NRGI_2002_HP','0800','%',1950,1990,2450,0,0,2200,0,0,4750,0,0,0,0,0),('NRGI_2002_HP','1000','%',2260,2305,2450,0,0,2200,0,0,5950,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('NRGI_2002_HP','0800','%',1500,1500,1500,1500,0,0,0,0),('NRGI_2002_HP','1000','%',1500,1500,1500,1500,0,0,0,0);
+INSERT INTO SoundData VALUES('NRGI_2002_HP','0800','%','cooling','',35,NULL,1200,700,89.5,57.5,91.2,88.0,86.3,85.1,83.0,78.4,72.1,65.0),
+('NRGI_2002_HP','1000','%','cooling','',35,NULL,1200,700,90.5,58.3,92.0,89.1,87.2,86.0,84.1,79.3,73.0,66.2);
+INSERT INTO Energy VALUES('NRGI_2002_HP','NRGH%','MA',128.0,185.0,'A+',0,0),('NRGI_2002_HP','NRGH%','BA',162.0,190.2,'A++',0,0);
+INSERT INTO Polynomial VALUES('NRGI_2002_HP','0800','H','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','heating','capacity',0,-20,52,1.05,0.025,-0.005,0,0,0,0,0,0,0),
+('NRGI_2002_HP','0800','H','A','heating','absorbed',0,-20,52,0.36,-0.005,0.015,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','heating','capacity',0,-20,52,1.05,0.025,-0.005,0,0,0,0,0,0,0),
+('NRGI_2002_HP','1000','H','A','heating','absorbed',0,-20,52,0.36,-0.005,0.015,0,0,0,0,0,0,0);
+INSERT INTO Envelopes VALUES('NRGI_2002_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'5 -10, 5 46, 15 46, 18 35, 18 -10'),
+('NRGI_2002_HP','%','%','heating',0,'std','Envelope_Standard','Standard','',0,0,0,1,4,'-15 25, -15 45, -5 55, 35 55, 35 25');
+INSERT INTO Pumps VALUES('NRGI_2002_HP','%','%','%','P1','P80L',1,1);
+-- i20: NRGI_2002_CO's version E (low noise), sizes 0800 and 1000, in W; its polynomials as version A's.
+INSERT INTO Performances VALUES('NRGI_2002_CO','0800','E','cooling',193000,60500,109.8),('NRGI_2002_CO','1000','E','cooling',234000,75000,134.9);
+INSERT INTO Polynomial SELECT code, size, model, 'E', mode, type, step, branch_min, branch_max, value_0, value_1, value_2, value_3, value_4, value_5, value_6, value_7, value_8, value_9
+  FROM Polynomial WHERE code = 'NRGI_2002_CO' AND version = 'A';
+-- i20: CPS_2007_UP, sizes 0150 and 0200. Key 10: rated data of its working modes by sp (W, A; 0 cooling, 1 recovery,
+-- 2 booster, 3 cooling+booster, 4 recovery+booster, 5 cooling+recovery, 6 all three); key 11: tapping pump and loop pump
+-- at minimum and duty flow (W). No polynomials: the capsule rates at its data. Exchangers: 0 cooling, 1 booster, 2 recovery.
+-- Envelopes: cooling (water out, air), recovery (air, water out), booster (its water out, the loop's); where cooling and
+-- recovery work together, each on the other's water.
+INSERT INTO Generic VALUES('CPS_2007_UP','0150','%','10','0',150000,45000,80,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','1',165000,47000,82,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','2',60000,15000,30,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','3',150000,45000,110,60000,15000,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','4',165000,47000,112,60000,15000,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0150','%','10','5',190000,45000,80,145000,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','10','6',190000,45000,110,60000,15000,145000,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','0',200000,60000,105,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','1',220000,62000,108,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','2',80000,20000,40,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','3',200000,60000,145,80000,20000,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','4',220000,62000,148,80000,20000,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','10','5',255000,60000,105,195000,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0200','%','10','6',255000,60000,145,80000,20000,195000,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','11','0',120,250,400,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','11','0',150,300,480,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('CPS_2007_UP','0150','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL),('CPS_2007_UP','0200','%','3','0',400,50,3,1,0,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('CPS_2007_UP','0150','%','cooling',2,0,3,48000,1500,1800,0),('CPS_2007_UP','0200','%','cooling',2,0,4,64000,1500,1800,0);
+INSERT INTO Exchangers VALUES('CPS_2007_UP','0150','%',0,0,1,1,'2 1/2"','2 1/2"',12.0,10000,40000,6.0E-8,0,0,0,0,0),('CPS_2007_UP','0150','%',1,0,1,0,'1 1/4"','1 1/4"',2.0,2000,10000,0,1.0E-6,0,0,0,0),
+('CPS_2007_UP','0150','%',2,0,1,1,'2 1/2"','2 1/2"',12.0,5000,45000,0,6.0E-8,0,0,0,0),
+('CPS_2007_UP','0200','%',0,0,1,1,'3"','3"',15.0,13000,52000,4.0E-8,0,0,0,0,0),('CPS_2007_UP','0200','%',1,0,1,0,'1 1/2"','1 1/2"',2.6,2500,13000,0,6.0E-7,0,0,0,0),
+('CPS_2007_UP','0200','%',2,0,1,1,'3"','3"',15.0,6000,58000,0,2.5E-8,0,0,0,0);
+INSERT INTO CoolingCircuits VALUES('CPS_2007_UP','0150','%',1,0,2,24000,0,2,0.03,0),('CPS_2007_UP','0200','%',1,0,2,32000,0,2,0.03,0);
+INSERT INTO Currents VALUES('CPS_2007_UP','0150','%',120.0,260.0,135.0,160.0,10),('CPS_2007_UP','0200','%',160.0,330.0,180.0,200.0,10);
+INSERT INTO SizeWeights VALUES('CPS_2007_UP','0150','%',1650,1720,2200,0,0,2200,0,0,4100,0,0,0,0,0),('CPS_2007_UP','0200','%',1980,2070,2200,0,0,2200,0,0,5200,0,0,0,0,0);
+INSERT INTO SoundData VALUES('CPS_2007_UP','0150','%','cooling','',35,12000700,NULL,NULL,86.0,54.0,88.0,85.1,83.2,82.0,80.1,75.3,69.0,62.1),
+('CPS_2007_UP','0200','%','cooling','',35,12000700,NULL,NULL,87.0,55.0,89.1,86.0,84.1,83.0,81.0,76.2,70.1,63.0);
+INSERT INTO Envelopes VALUES('CPS_2007_UP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 -10, 18 -10, 18 46, 4 46'),
+('CPS_2007_UP','%','%','recovery',1,'rec','Envelope_Standard','Standard','',0,0,0,0,4,'-15 30, 42 30, 42 55, -15 55'),
+('CPS_2007_UP','%','%','dhw',2,'dhw','Envelope_Standard','Standard','',0,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','cooling+dhw',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 -10, 18 -10, 18 46, 4 46'),
+('CPS_2007_UP','%','%','cooling+dhw',2,'dhw','Envelope_Standard','Standard','',1,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','recovery+dhw',1,'rec','Envelope_Standard','Standard','',0,0,0,0,4,'-15 30, 42 30, 42 55, -15 55'),
+('CPS_2007_UP','%','%','recovery+dhw',2,'dhw','Envelope_Standard','Standard','',1,0,0,0,4,'50 20, 73 20, 73 60, 50 60'),
+('CPS_2007_UP','%','%','cooling+recovery',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 25, 18 25, 18 60, 4 60'),
+('CPS_2007_UP','%','%','cooling+recovery',1,'rec','Envelope_Standard','Standard','',1,0,0,0,4,'4 30, 18 30, 18 55, 4 55'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',0,'std','Envelope_Standard','Standard','',0,0,0,0,0,'4 25, 18 25, 18 60, 4 60'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',1,'rec','Envelope_Standard','Standard','',1,0,0,0,4,'4 30, 18 30, 18 55, 4 55'),
+('CPS_2007_UP','%','%','cooling+recovery+dhw',2,'dhw','Envelope_Standard','Standard','',2,0,0,0,4,'50 20, 73 20, 73 60, 50 60');
+INSERT INTO Pumps VALUES('CPS_2007_UP','%','%','%','R1','C40K',1,1);
+INSERT INTO pump_data VALUES('C40K','Circulator 40, power in kW',230,50,1,2,0.5,NULL,0.45,2000,45000,0.8,3.8,30,30,40,40,1,12,
+  130,0,-0.00000004,NULL,NULL,NULL,NULL,NULL,NULL,NULL,0.3,0.00001,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
