@@ -1319,10 +1319,9 @@ namespace Magellano.Tools {
                         feature_List.Add("mode-cooling-only");
                         uCount++;
                         break;
-                    // The heat-pump symbol goes into the IN list without raising uCount, so it
-                    // does not add to the count a unit must reach.
                     case "water_heatpump":
                         feature_List.Add("mode-cooling-and-heating");
+                        uCount++;
                         break;
                     case "water_multifunction_2pipes":
                     case "water_multifunction_4pipes":
