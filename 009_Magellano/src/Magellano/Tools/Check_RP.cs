@@ -1561,7 +1561,7 @@ namespace Magellano.Tools
         // Check_RP
         // 
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
-        this.Name = "Check_RC";
+        this.Name = "Check_RP";
         this.Size = new System.Drawing.Size(890, 519);
         this.control_container.ResumeLayout(false);
         this.control_container.PerformLayout();
