@@ -259,14 +259,14 @@ namespace Selection.water_to_water
       {
         // The tolerance is a percentage, and the bounds are truncated to int. Example: 100 asked
         // with 10 % gives 90..110, and 101.5 with 10 % gives 91..111.
-        searchRangeCooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-          (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+        searchRangeCooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d)),
+          (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d)));
       }
 
       if (referenceDS.Results.Heating.Capacity_Asked > 0)
       {
-        searchRangeHeating = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-          (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+        searchRangeHeating = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100d)),
+          (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100d)));
       }
 
       var foundUnits = FindUnitRange(unitCode, null, searchRangeCooling, searchRangeHeating, null);
@@ -306,9 +306,9 @@ namespace Selection.water_to_water
             eCalcWhere.Heating);
 
           // The cooling user outlet is tested on the X axis of the cooling envelope, and the
-          // heating outer outlet on the Y axis of the heating envelope.
+          // heating user outlet on the Y axis of the heating envelope.
           if (envCooling.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature)
-            && envHeating.IsInRangeOfYaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature))
+            && envHeating.IsInRangeOfYaxis((float)referenceDS.Results.Heating.InnerExchanger.OutletTemperature))
           {
             list.Add(new Tuple<string, string>(
               unitConfig.UnitCode,
