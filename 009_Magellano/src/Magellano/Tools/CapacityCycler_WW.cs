@@ -754,7 +754,7 @@ namespace Magellano.Tools
         {
             // Rows linked to another mode, such as mode3 with LinkModeTo Recovery, are not run on
             // their own. Their values are read while the Recovery row is processed.
-            CapacityCyclerMode[] todoModes = modes.Where(o => o.OperationMode != eCalcWhere.Hidden && o.LinkModeTo == eCalcWhere.Hidden).ToArray();
+            CapacityCyclerMode[] todoModes = modes.Where(o => o.OperationMode != eCalcWhere.Hidden && o.LinkModeTo == eCalcWhere.Unknown).ToArray();
             string[] sizes = null;
             double coolGEOwout = 0;
             double coolGEOstep = 0;
