@@ -69,6 +69,18 @@ public class WaterToWaterModelTests
     }
 
     [Fact]
+    public void HeatPumpListedForAnAskedCapacity()
+    {
+        var unit = Model<Selection.water_to_water._Base>("water_to_water", "NGW_2410_HP");
+        unit.Init("NGW_2410_HP", Generic.eSelectionType.OnlyCoolingHeatingCapacity, null);
+        var asked = new sWWchiller();                                   // as Calc_WW asks a heat pump: 45 kW ± 15 %, 12/7 °C user water, 10/5 °C source and 40/45 °C user water in heating
+        asked.Results.Cooling.Capacity_Asked = 45000; asked.Results.Cooling.Capacity_Asked_Tolerance = 15;
+        asked.Results.Cooling.InnerExchanger.OutletTemperature = 7;
+        asked.Results.Heating.OuterExchanger.OutletTemperature = 5; asked.Results.Heating.InnerExchanger.OutletTemperature = 45;
+        Assert.Equal(new[] { "NGW0150S0000°°" }, unit.GetAvailableUnits(new List<string> { "water_heatpump", "version-standard" }, asked).Select(u => u.Item2));
+    }
+
+    [Fact]
     public void DryCoolerVerifiedByItsFamily()
     {
         var unit = new Aldenex.RCDCSelector.Calculator.sRCDC { UnitFamily = "WDR" };
