@@ -180,9 +180,9 @@ UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoe
 UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'std';
 UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
--- i20: the P80L pump's power curve in kW, as pumpData reads it (it was given in W); NRGI_2002_CO's inverter
+-- i20: the pumps' power curves in kW, as pumpData reads them (they were given in W); NRGI_2002_CO's inverter
 -- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW), its compressors driven by inverter (2).
-UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName = 'P80L';
+UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName IN ('P80L', 'C25', 'C32');
 UPDATE CoolingCircuits SET InverterMaximumPower = InverterMaximumPower * 1000 WHERE Code = 'NRGI_2002_CO';
 UPDATE CoolingCircuits SET CompressorDriver = 2 WHERE Code = 'NRGI_2002_CO';
 UPDATE Fans SET PlatePower = PlatePower * 1000 WHERE Code = 'NRGI_2002_CO';
