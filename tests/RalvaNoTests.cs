@@ -90,4 +90,12 @@ public class RalvaNoTests
         Assert.True(s.error);
         Assert.Empty(s.results);
     }
+
+    // A given water flow (1900 W over 330 l/h: about 5 K) leaves the water warmer when cooling, cooler when heating.
+    [Fact]
+    public void GivenWaterFlowPutsTheOutletOnItsSide()
+    {
+        Assert.InRange(Calculator.CalculateCoefficientConversion(EnvironmentType.Cooling, Coefficients, 7, 19, 27, 1900, 330)[2], 11.5, 12.5);
+        Assert.InRange(Calculator.CalculateCoefficientConversion(EnvironmentType.Heating, new double[,] { { 45, 5, 13.8, 20, 1, 0 } }, 45, 13.8, 20, 1900, 330)[2], 39.5, 40.5);
+    }
 }

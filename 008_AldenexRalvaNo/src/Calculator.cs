@@ -613,9 +613,9 @@ namespace Aldenex.RalvaNo
         {
             double tempWaterOut = 0;
             if (etype == EnvironmentType.Heating)
-                tempWaterOut = tempWaterIn + tempWaterDelta;
-            else
                 tempWaterOut = tempWaterIn - tempWaterDelta;
+            else
+                tempWaterOut = tempWaterIn + tempWaterDelta;
 
             return CalculateCoefficientConversion(etype, coefficientsMatrix, tempWaterIn, tempWaterOut, tempAirWB, tempAirDB)[0] * powerNominal;
         }
@@ -645,14 +645,14 @@ namespace Aldenex.RalvaNo
             {
                 //If is the first iteration, estimate the water delta (+1 or -1)
                 if (tempTable.Count() == 0)
-                    tempEstimatedDelta = (etype == EnvironmentType.Heating) ? tempWaterIn + 1 : tempWaterIn - 1;
+                    tempEstimatedDelta = (etype == EnvironmentType.Heating) ? tempWaterIn - 1 : tempWaterIn + 1;
 
                 //If is the second iteration, estimate the water delta (+5 or -5)
                 if (tempTable.Count() == 1)
                 {
                     // The second guess is 5 K past the inlet. Two distinct points are needed
                     // before the straight-line intersection below can be formed.
-                    tempEstimatedDelta = (etype == EnvironmentType.Heating) ? tempWaterIn + 5 : tempWaterIn - 5;
+                    tempEstimatedDelta = (etype == EnvironmentType.Heating) ? tempWaterIn - 5 : tempWaterIn + 5;
                 }
 
                 //If the temp delta table > 2, do a linear interpolation to estimate the water flow delta
@@ -772,8 +772,8 @@ namespace Aldenex.RalvaNo
 
                 //Try to fit the estimated water delta
                 double powerFrom_MassFlow_SpecificHeatWater_DT = CalculatePowerFrom_MassFlow_SpecificHeatWater_DT(massFlow, specificHeatWater, rangeCentered);
-                // The sign of ΔT is applied inside the helper: added to the inlet for heating,
-                // subtracted for cooling.
+                // The sign of ΔT is applied inside the helper: subtracted from the inlet for heating,
+                // added for cooling.
                 double powerFrom_Coefficients = CalculatePowerFrom_Coeff_PowerNominal(etype, coefficientsMatrix, tempWaterIn, rangeCentered, tempAirWB, powerNominal, tempAirDB);
 
                 //Get the best approximation found
@@ -799,9 +799,9 @@ namespace Aldenex.RalvaNo
 
                 double tempWaterOut = 0;
                 if (etype == EnvironmentType.Heating)
-                    tempWaterOut = tempWaterIn + tempDelta.Value;
-                else
                     tempWaterOut = tempWaterIn - tempDelta.Value;
+                else
+                    tempWaterOut = tempWaterIn + tempDelta.Value;
 
                 coefficients = CalculateCoefficientConversion(etype, coefficientsMatrix, tempWaterIn, tempWaterOut, tempAirWB, tempAirDB).Concat(new double[] { tempWaterOut }).ToArray();
             }
