@@ -41,6 +41,7 @@ namespace Magellano.Tools
             // docked at the top in reverse order
             control_container.Controls.AddRange(new Control[] { UnitPriceGrid, soundFucker, FanData_Heads, FanData_AirFlow, GroupVentilation, operationMode, Glycol, flangeConfig,
                 panel_configurator, PowerSupplyType, PlantType, ApplicationLabel, VersionLabel, UnitSizeLabel, Description_box });
+            Name = "Check_FC";
             control_container.MaximumSize = new Size(512, 0);
             control_container.MinimumSize = new Size(512, 0);
             control_container.ResumeLayout(false);
