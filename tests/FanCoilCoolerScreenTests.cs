@@ -96,7 +96,7 @@ public class FanCoilCoolerScreenTests
             Assert.Equal(new[] { 200.0, 300, 380 }, runsets.Where(r => r.attributes.usable).Select(r => r.airFlow.value));   // the speeds the unit has
             Assert.Equal(1900, runsets[2].cool.powerTotal.value, 6);       // 5 W per m3/h at the top speed
             Assert.Equal(1520, runsets[2].cool.powerSensible.value, 6);
-            Assert.Equal(3040, runsets[2].heat.power.value, 6);
+            Assert.Equal(2280, runsets[2].heat.power.value, 6);
             Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
         }
     }

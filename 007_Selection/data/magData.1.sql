@@ -53,7 +53,8 @@ INSERT INTO RalvaNo_coeff_conv_potenza VALUES('RAFFR',7,5,19,27,1,1),('RISC',45,
 -- issue 19: a second size every user sees (FCZ400; FCZ300 stays shown to user 1001 only), speeds, capacities, absorbed power
 -- (W per speed, pot_elettr_v*_coeff_c) and sound power (dB(A) = a + b x m3/h) for each size, and conversion coefficients
 -- over a range of water and air temperatures (cooling: ptot falls with the inlet water and the water difference and rises
--- with the wet bulb, rst rises with the dry bulb; heating: ptot follows the mean water temperature less the air's).
+-- with the wet bulb, rst rises with the dry bulb; heating: ptot follows the mean water temperature less the air's). Heating
+-- 6 W per m3/h at 45/40 °C (FCZ200's 8 heated the air above the water).
 INSERT INTO RALVANO_unit VALUES('FCZ400','FCZ400','','','','','FCZ','400','V','2T','230/50/1',548,1080,224,'',1);
 INSERT INTO CrossReference VALUES('FCZ','FCZ400');
 INSERT INTO RALVANO_unit_installation_type VALUES('FCZ400','FCZ400','','','','','FLSTAN');
@@ -62,13 +63,13 @@ INSERT INTO RALVANO_unit_accessory VALUES('FCZ400','VCZ',0);
 INSERT INTO RalvaNo_unit_performance(id_performance_user, unita, modello, voltage_frequency, tipo_unita, tipo_motore, tipo_impianto, effic_filtro, speed,
   cool_pct, cool_pcs, cool_qw, cool_dp, cool_port_aria, heat_70_ph, heat_70_qw, heat_70_dp, heat_70_port_aria, portata_min, portata_max)
 VALUES('FCZ400','1','FCZ400','230/50/1','FLSTAN','PL','2T','G2',3,4.0,3.1,690,14.0,680,9.2,690,12.0,680,300,1200);
-UPDATE RalvaNo_unit_performance SET pot_elettr_v1_coeff_c = 12, pot_elettr_v2_coeff_c = 18, pot_elettr_v3_coeff_c = 25,
+UPDATE RalvaNo_unit_performance SET coeff_corr_pot_t_risc_pa_d = 6, pot_elettr_v1_coeff_c = 12, pot_elettr_v2_coeff_c = 18, pot_elettr_v3_coeff_c = 25,
   pot_sonora_coeff_a = 20, pot_sonora_coeff_b = 0.1 WHERE id_performance_user = 'FCZ200';
 UPDATE RalvaNo_unit_performance SET pl_v1_d = 300, pl_v2_d = 420, pl_v3_d = 520, coeff_corr_pot_t_pa_d = 5.6, coeff_corr_pot_s_pa_d = 4.3,
-  coeff_corr_pot_t_risc_pa_d = 8.5, cool_port_aria = 520, heat_70_port_aria = 520, pot_elettr_v1_coeff_c = 15, pot_elettr_v2_coeff_c = 22,
+  coeff_corr_pot_t_risc_pa_d = 6, cool_port_aria = 520, heat_70_port_aria = 520, pot_elettr_v1_coeff_c = 15, pot_elettr_v2_coeff_c = 22,
   pot_elettr_v3_coeff_c = 30, pot_sonora_coeff_a = 22, pot_sonora_coeff_b = 0.07 WHERE id_performance_user = 'FCZ300';
 UPDATE RalvaNo_unit_performance SET pl_v1_d = 400, pl_v2_d = 550, pl_v3_d = 680, coeff_corr_pot_t_pa_d = 5.9, coeff_corr_pot_s_pa_d = 4.5,
-  coeff_corr_pot_t_risc_pa_d = 8.8, pot_elettr_v1_coeff_c = 20, pot_elettr_v2_coeff_c = 30, pot_elettr_v3_coeff_c = 42,
+  coeff_corr_pot_t_risc_pa_d = 6.2, pot_elettr_v1_coeff_c = 20, pot_elettr_v2_coeff_c = 30, pot_elettr_v3_coeff_c = 42,
   pot_sonora_coeff_a = 24, pot_sonora_coeff_b = 0.05 WHERE id_performance_user = 'FCZ400';
 INSERT INTO RalvaNo_coeff_conv_potenza VALUES('RAFFR',7,5,17,25,0.88,1.0),('RAFFR',7,5,17,27,0.88,1.08),('RAFFR',7,5,19,25,1.0,0.92),
 ('RAFFR',7,8,17,25,0.79,1.0),('RAFFR',7,8,17,27,0.79,1.08),('RAFFR',7,8,19,25,0.91,0.92),('RAFFR',7,8,19,27,0.91,1.0),
