@@ -18,5 +18,6 @@ INSERT INTO documents VALUES(1,'NRGI_2002_CO','SHEET','en','sheets','NRGI_2002_e
 (9,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_SE.pdf','','Wiring diagram','',0,0,'0150_%',0),
 (10,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_PU.pdf','','Pumps','',0,0,'0150_%U1%',5),
 (11,'NRGI_2002_CO','AVPAD','','avpad','AVX_0800.pdf','','Anti-vibration kit','',0,0,'0800_%',0);
--- issue 19: the fan coils' technical sheet (in the documentation folder: schede/FCZ.pdf).
-INSERT INTO documents VALUES(NULL,'FCZ','SHEET','','schede','FCZ.pdf','Technical sheet','FCZ','',0,0,'',0);
+-- issue 19: the fan coils' technical sheet (FCZ.pdf, in the documentation folder itself: a single subfolder there is what the
+-- first start takes for documentation not yet downloaded).
+INSERT INTO documents VALUES(NULL,'FCZ','SHEET','','','FCZ.pdf','Technical sheet','FCZ','',0,0,'',0);
