@@ -2567,9 +2567,9 @@ namespace Magellano.Tools
         {
             // The handler given to MenuAdd is wrapped in a new delegate (handler.Invoke), so it
             // cannot be unsubscribed by reference. Instead, the Click entry is fetched from the
-            // control's private event list through Control's static EventClick key.
+            // control's private event list through Control's static EventClick key (ClickEvent under Mono).
             BindingFlags eventFlags = BindingFlags.Static | BindingFlags.NonPublic;
-            object click = typeof(Control).GetField("EventClick", eventFlags).GetValue(b);
+            object click = (typeof(Control).GetField("EventClick", eventFlags) ?? typeof(Control).GetField("ClickEvent", eventFlags)).GetValue(b);
             PropertyInfo list = b.GetType().GetProperty("Events", BindingFlags.Instance | BindingFlags.NonPublic);
             EventHandlerList eventHandlerList = (EventHandlerList)list.GetValue(b, null);
             // The indexer returns the combined delegate, so every Click handler on the button is
