@@ -100,4 +100,21 @@ public class FanCoilCoolerScreenTests
             Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
         }
     }
+
+    // A fan-coil selection, as saved to the cloud or into its PDF, opens again in its own screen (found by the screen's name).
+    [Fact]
+    public void FanCoilSelectionOpensAgain()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_FC>(main, "FCZ");
+            Assert.Null(Calculate(screen));
+            var timer = new Timer { Interval = 300, Enabled = true };    // closes the box of an error
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            main.openSelectionFromData(main, (string)typeof(Check_FC).GetMethod("SaveSelectionData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null));
+            var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
+            Assert.Equal("FCZ200", Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(reopened, "performanceResults")[0].unitSetPerformance.unit.item);
+            timer.Dispose();
+        }
+    }
 }
