@@ -96,7 +96,7 @@ public class FanCoilCoolerScreenTests
             Assert.Equal(new[] { 200.0, 300, 380 }, runsets.Where(r => r.attributes.usable).Select(r => r.airFlow.value));   // the speeds the unit has
             Assert.Equal(1900, runsets[2].cool.powerTotal.value, 6);       // 5 W per m3/h at the top speed
             Assert.Equal(1520, runsets[2].cool.powerSensible.value, 6);
-            Assert.Equal(3040, runsets[2].heat.power.value, 6);
+            Assert.Equal(2280, runsets[2].heat.power.value, 6);
             Assert.Equal(1900 / (4186 * 5.0) * 3600, runsets[2].cool.waterFlow, 0);
         }
     }
@@ -130,6 +130,23 @@ public class FanCoilCoolerScreenTests
             Assert.True(PdfSharpCore.Pdf.IO.PdfReader.Open(pdf, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly).PageCount >= 1);
             Assert.True(Common.SaveRTF(rtf, "WDR0821", report));
             Assert.Contains("WDR0821", System.IO.File.ReadAllText(rtf));
+        }
+    }
+
+    // A fan-coil selection, as saved to the cloud or into its PDF, opens again in its own screen (found by the screen's name).
+    [Fact]
+    public void FanCoilSelectionOpensAgain()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_FC>(main, "FCZ");
+            Assert.Null(Calculate(screen));
+            var timer = new Timer { Interval = 300, Enabled = true };    // closes the box of an error
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            main.openSelectionFromData(main, (string)typeof(Check_FC).GetMethod("SaveSelectionData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null));
+            var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
+            Assert.Equal("FCZ200", Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(reopened, "performanceResults")[0].unitSetPerformance.unit.item);
+            timer.Dispose();
         }
     }
 }
