@@ -44,15 +44,15 @@ INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications
   ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('WDR','dry_cooler',0,1,0,'','WDR.jpg',60,140,NULL,NULL,'WDR','WDR','WDR - dry cooler','WDR - dry cooler'),
 ('CDR','remote_condenser',0,1,0,'','CDR.jpg',80,160,NULL,NULL,'CDR','CDR','CDR - remote condenser','CDR - condensatore remoto');
 INSERT INTO CatalogsUnits VALUES('WDR','CAT_50HZ'),('CDR','CAT_50HZ');
--- i20: NRGI_2002_CO found by the search by features: its cooling range in W (as the search compares it) and its cooling-only mode.
+-- NRGI_2002_CO found by the search by features: its cooling range in W (as the search compares it) and its cooling-only mode.
 UPDATE Units SET Unit1_from = Unit1_from * 1000, Unit1_to = Unit1_to * 1000 WHERE Code = 'NRGI_2002_CO';
 INSERT INTO SymbolsXRef VALUES('NRGI_2002_CO','mode-cooling-only');
--- i20: NRGI_2002_HP, the inverter air-to-water heat pump, sizes 0800 and 1000 (capacity ranges in W).
+-- NRGI_2002_HP, the inverter air-to-water heat pump, sizes 0800 and 1000 (capacity ranges in W).
 INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
   ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('NRGI_2002_HP','air_heatpump',0,1,0,'EUROVENT','NRGI.jpg',170000,250000,190000,270000,'NRGI H','NRGI H','NRGI H - inverter air-to-water heat pump','NRGI H - pompa di calore inverter aria-acqua');
 INSERT INTO CatalogsUnits VALUES('NRGI_2002_HP','CAT_50HZ'),('NRGI_2002_HP','CAT_50HZ_UE');
 INSERT INTO SymbolsXRef VALUES('NRGI_2002_HP','mode-cooling-and-heating');
--- i20: CPS_2007_UP, a multifunction unit (cooling, heating and domestic hot water by its booster), sizes 0150 and 0200 (W).
+-- CPS_2007_UP, a multifunction unit (cooling, heating and domestic hot water by its booster), sizes 0150 and 0200 (W).
 INSERT INTO SubTypes(SubType, Family, Desc_en, Desc_it) VALUES('air_multifunction','chiller_air','Air-cooled multifunction units','Unità polivalenti condensate ad aria');
 INSERT INTO Units(Code, SubType, isObsolete, isSelectable, isOOP, Certifications, Image, Unit1_from, Unit1_to, Unit2_from, Unit2_to,
   ShortName_en, ShortName_it, FullName_en, FullName_it) VALUES('CPS_2007_UP','air_multifunction',0,1,0,'','CPS.jpg',140000,200000,150000,220000,'CPS','CPS','CPS - multifunction unit with booster','CPS - unità polivalente con booster');

@@ -50,7 +50,7 @@ VALUES('FCZ200','1','FCZ200','230/50/1','FLSTAN','PL','2T','G2',3,1.9,1.5,330,8.
 UPDATE RalvaNo_unit_performance SET pl_v1_d = 200, pl_v2_d = 300, pl_v3_d = 380, coeff_corr_pot_t_pa_d = 5, coeff_corr_pot_s_pa_d = 4,
   coeff_corr_pot_t_risc_pa_d = 8, cool_port_aria = 380, heat_70_port_aria = 380 WHERE id_performance_user = 'FCZ200';
 INSERT INTO RalvaNo_coeff_conv_potenza VALUES('RAFFR',7,5,19,27,1,1),('RISC',45,5,13.8,20,1,0);
--- issue 19: a second size every user sees (FCZ400; FCZ300 stays shown to user 1001 only), speeds, capacities, absorbed power
+-- A second size every user sees (FCZ400; FCZ300 stays shown to user 1001 only), speeds, capacities, absorbed power
 -- (W per speed, pot_elettr_v*_coeff_c) and sound power (dB(A) = a + b x m3/h) for each size, and conversion coefficients
 -- over a range of water and air temperatures (cooling: ptot falls with the inlet water and the water difference and rises
 -- with the wet bulb, rst rises with the dry bulb; heating: ptot follows the mean water temperature less the air's). Heating

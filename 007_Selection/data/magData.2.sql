@@ -15,5 +15,5 @@ CREATE TABLE province(id_prov INTEGER, id_reg INTEGER, nome TEXT, sigla TEXT);
 INSERT INTO province VALUES(28,5,'Padova','PD'),(29,5,'Rovigo','RO'),(15,3,'Milano','MI');
 CREATE TABLE comuni(id_com INTEGER, id_prov INTEGER, nome TEXT, zona_cli TEXT, gradi_giorno INTEGER);
 INSERT INTO comuni VALUES(28060,28,'Padova','E',2383),(29041,29,'Rovigo','E',2466),(29004,29,'Bellombra','E',2460),(15146,15,'Milano','E',2404);
--- i20: NRGI_2002_HP's seasonal heating data (ErP 813/2013), by its name NRGH.
+-- NRGI_2002_HP's seasonal heating data (ErP 813/2013), by its name NRGH.
 INSERT INTO aipcs993_energy_data VALUES('NRGH%','NRGH','H',0.02,128,'','A++','A+','35',185.0,190.2,182.0,175.4,180.1,171.3,166.8,162,165,158,128,131,125);

@@ -52,12 +52,12 @@ INSERT INTO ConfigSizes VALUES('WWM_1709_60HZ_CO','0050',0,1,'#_1_°_°_°'),('W
 -- The heat recovery unit REPURO, sizes 100 and 170.
 INSERT INTO ConfigDefinition VALUES('REPURO','REP',1,'size|100:170','','','','');
 INSERT INTO ConfigSizes VALUES('REPURO','100',0,1,'#'),('REPURO','170',0,1,'#');
--- i20: NRGI_2002_CO's nominal tables by size; the AVX accessory's price (NI, as the accessory list reads it).
+-- NRGI_2002_CO's nominal tables by size; the AVX accessory's price (NI, as the accessory list reads it).
 UPDATE ConfigDefinition SET NoD_Keys = 'size' WHERE Code = 'NRGI_2002_CO';
 UPDATE AccexDefinition SET NI = 380 WHERE accID = 'AVX';
--- i20: NRGI_2002_HP (NRGH, model H), sizes 0800 and 1000, with or without the P1 pump.
+-- NRGI_2002_HP (NRGH, model H), sizes 0800 and 1000, with or without the P1 pump.
 INSERT INTO ConfigDefinition VALUES('NRGI_2002_HP','NRGH',1,'size|0800:1000 model|H version|A fan_group|0 plumbing|00:P1 heat_recovery|°','','','','size');
 INSERT INTO ConfigSizes VALUES('NRGI_2002_HP','0800',0,1,'#_H_A_0_00_°'),('NRGI_2002_HP','1000',0,1,'#_H_A_0_00_°');
--- i20: CPS_2007_UP (CPS), sizes 0150 and 0200, its recovery loop with the R1 pump.
+-- CPS_2007_UP (CPS), sizes 0150 and 0200, its recovery loop with the R1 pump.
 INSERT INTO ConfigDefinition VALUES('CPS_2007_UP','CPS',1,'size|0150:0200 fan_group|°:J plumbing|00 rec_plumbing|R1 coil|°','','','','');
 INSERT INTO ConfigSizes VALUES('CPS_2007_UP','0150',0,1,'#_°_00_R1_°'),('CPS_2007_UP','0200',0,1,'#_°_00_R1_°');

@@ -180,13 +180,13 @@ UPDATE Exchangers SET Kcoefficient = Kcoefficient * 2.0E-8, Kcoefficient2 = Kcoe
 UPDATE Envelopes SET Points = '5 -10, 5 46, 15 46, 18 35, 18 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'std';
 UPDATE Envelopes SET Points = '-8 -10, -8 40, 5 40, 5 -10' WHERE Code = 'NRGI_2002_CO' AND Tag = 'dcp';
 UPDATE Exchangers SET Kcoefficient = Kcoefficient * 8.0E-10, Kcoefficient2 = Kcoefficient2 * 8.0E-10 WHERE Code = 'NRGI_2002_CO';
--- i20: the pumps' power curves in kW, as pumpData reads them (they were given in W); NRGI_2002_CO's inverter
+-- The pumps' power curves in kW, as pumpData reads them (they were given in W); NRGI_2002_CO's inverter
 -- compressors' and fans' plate powers in W, as the CEE sheet reads them (they were given in kW), its compressors driven by inverter (2).
 UPDATE pump_data SET power_0 = power_0 / 1000.0, power_1 = power_1 / 1000.0, power_2 = power_2 / 1000.0 WHERE simplifiedName IN ('P80L', 'C25', 'C32');
 UPDATE CoolingCircuits SET InverterMaximumPower = InverterMaximumPower * 1000 WHERE Code = 'NRGI_2002_CO';
 UPDATE CoolingCircuits SET CompressorDriver = 2 WHERE Code = 'NRGI_2002_CO';
 UPDATE Fans SET PlatePower = PlatePower * 1000 WHERE Code = 'NRGI_2002_CO';
--- i20: NRGI_2002_HP (model H, version A), sizes 0800 and 1000: capacities and powers in W, plate powers in W,
+-- NRGI_2002_HP (model H, version A), sizes 0800 and 1000: capacities and powers in W, plate powers in W,
 -- drop coefficients in kPa/(l/h)² (cooling, heating); polynomials normalised to 1 at 35 °C air / 7 °C water (cooling,
 -- on water then air) and 7 °C air / 45 °C water (heating, on air then water); envelopes on the same axes.
 INSERT INTO Performances VALUES('NRGI_2002_HP','0800','A','cooling',195000,63000,114.0),('NRGI_2002_HP','0800','A','heating',210000,64000,116.0),
@@ -216,11 +216,11 @@ INSERT INTO Polynomial VALUES('NRGI_2002_HP','0800','H','A','cooling','capacity'
 INSERT INTO Envelopes VALUES('NRGI_2002_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'5 -10, 5 46, 15 46, 18 35, 18 -10'),
 ('NRGI_2002_HP','%','%','heating',0,'std','Envelope_Standard','Standard','',0,0,0,1,4,'-15 25, -15 45, -5 55, 35 55, 35 25');
 INSERT INTO Pumps VALUES('NRGI_2002_HP','%','%','%','P1','P80L',1,1);
--- i20: NRGI_2002_CO's version E (low noise), sizes 0800 and 1000, in W; its polynomials as version A's.
+-- NRGI_2002_CO's version E (low noise), sizes 0800 and 1000, in W; its polynomials as version A's.
 INSERT INTO Performances VALUES('NRGI_2002_CO','0800','E','cooling',193000,60500,109.8),('NRGI_2002_CO','1000','E','cooling',234000,75000,134.9);
 INSERT INTO Polynomial SELECT code, size, model, 'E', mode, type, step, branch_min, branch_max, value_0, value_1, value_2, value_3, value_4, value_5, value_6, value_7, value_8, value_9
   FROM Polynomial WHERE code = 'NRGI_2002_CO' AND version = 'A';
--- i20: CPS_2007_UP, sizes 0150 and 0200. Key 10: rated data of its working modes by sp (W, A; 0 cooling, 1 recovery,
+-- CPS_2007_UP, sizes 0150 and 0200. Key 10: rated data of its working modes by sp (W, A; 0 cooling, 1 recovery,
 -- 2 booster, 3 cooling+booster, 4 recovery+booster, 5 cooling+recovery, 6 all three); key 11: tapping pump and loop pump
 -- at minimum and duty flow (W). No polynomials: the capsule rates at its data. Exchangers: 0 cooling, 1 booster, 2 recovery.
 -- Envelopes: cooling (water out, air), recovery (air, water out), booster (its water out, the loop's); where cooling and

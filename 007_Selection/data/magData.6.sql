@@ -9,7 +9,7 @@ INSERT INTO TechDoc VALUES('NRGI_2002_CO','%','en',0,'','Inverter air-cooled chi
 ('NRGI_2002_CO','%','en',1,'','Cooling capacity {6} W with air at {7} °C and water {8}/{9} °C.'),
 ('NRGI_2002_CO','%','en',2,'5','Compressor sound enclosure (XP10).'),
 ('NGW_2410_HP','%','en',0,'','Water-to-water heat pump with scroll compressors.');
--- issue 19: the fan coils' technical description (Check_FC passes the size as {4}, the cooling capacity in W as {8}, the
+-- The fan coils' technical description (Check_FC passes the size as {4}, the cooling capacity in W as {8}, the
 -- air dry bulb as {10} and the water in/out as {12}/{13}).
 INSERT INTO TechDoc VALUES('FCZ','%','en',0,'','Fan coil for two-pipe systems, with a three-speed fan.'),
 ('FCZ','%','it',0,'','Ventilconvettore per impianti a due tubi, con ventilatore a tre velocità.'),

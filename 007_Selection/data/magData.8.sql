@@ -23,7 +23,7 @@ INSERT INTO rates VALUES('EHT_2003','EHT20%','4',1000,1100,0,1000),('EHT_2003','
 -- EGR: the third value the code reads of a unit is 5 - years, the compressors it offers EGR for (NRGI two, NGW one).
 UPDATE EGRbyUnit SET years = 3 WHERE UnitCode = 'NRGI_2002_CO';
 INSERT INTO EGRbyUnit VALUES('NGW_2410_HP',0.018,0.3,4);
--- i20: NRGI_2002_HP's prices (the size at position 5, the pump at 12).
+-- NRGI_2002_HP's prices (the size at position 5, the pump at 12).
 INSERT INTO rates VALUES('NRGI_2002_HP','NRGH0800%','5',52100,54700,0,52100),('NRGI_2002_HP','NRGH1000%','5',60400,63400,0,60400),('NRGI_2002_HP','NRGH_______P1%','12',2900,3050,0,2900);
--- i20: CPS_2007_UP's prices.
+-- CPS_2007_UP's prices.
 INSERT INTO rates VALUES('CPS_2007_UP','CPS0150%','5',61500,64600,0,61500),('CPS_2007_UP','CPS0200%','5',72800,76400,0,72800);
