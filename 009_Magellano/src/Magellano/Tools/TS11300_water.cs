@@ -250,7 +250,7 @@ namespace Magellano.Tools
             // The calculator class is resolved by name from the unit code with ".UE" removed. A
             // missing class gives null, and the dynamic calls below then fail.
             dynamic testCalculator = assembly.CreateInstance("Selection.water_to_water." + unitCode.Replace(".UE", ""));
-            testCalculator.Init(unitCode);
+            testCalculator.Init(unitCode, eSelectionType.normal_catalog, unitCCode);
             testCalculator.SkipStatusOnErrors = MySession.Current.User.IsFunzionario();
 
             calc_data.UnitCode = unitCode;
