@@ -59,7 +59,6 @@ namespace Patagames.Pdf.Net
         [DllImport(Lib)] internal static extern IntPtr FPDFBitmap_CreateEx(int width, int height, int format, IntPtr buffer, int stride);
         [DllImport(Lib)] internal static extern void FPDFBitmap_Destroy(IntPtr bitmap);
         [DllImport(Lib)] internal static extern void FPDF_RenderPageBitmap(IntPtr bitmap, IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int flags);
-        [DllImport(Lib)] internal static extern int FPDF_PageToDevice(IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, double pageX, double pageY, out int deviceX, out int deviceY);
 
         internal static void Start()
         {
@@ -120,38 +119,31 @@ namespace Patagames.Pdf.Net
         public PageRotate Rotation => PageRotate.Normal;
         public PdfText Text { get; } = new PdfText();
 
-        /// <summary>Runs an action on PDFium's page, loaded for it.</summary>
-        private T OnPage<T>(Func<IntPtr, T> action)
+        /// <summary>PDFium draws the page at (startX, startY) in sizeX x sizeY onto the bitmap, over what it holds.</summary>
+        public void Render(PdfBitmap bitmap, int startX, int startY, int sizeX, int sizeY, PageRotate rotate, RenderFlags flags)
         {
             IntPtr page = Pdfium.FPDF_LoadPage(document.Handle, index);
             if (page == IntPtr.Zero)
                 throw new Exception("The page " + (index + 1) + " cannot be loaded (PDFium error " + Pdfium.FPDF_GetLastError() + ").");
-            try { return action(page); }
-            finally { Pdfium.FPDF_ClosePage(page); }
-        }
-
-        /// <summary>PDFium draws the page at (startX, startY) in sizeX x sizeY onto the bitmap, over what it holds.</summary>
-        public void Render(PdfBitmap bitmap, int startX, int startY, int sizeX, int sizeY, PageRotate rotate, RenderFlags flags)
-        {
             var image = (Bitmap)bitmap.Image;
             BitmapData bits = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             try
             {
                 // FPDFBitmap_BGRA (4): the byte order of Format32bppArgb
                 IntPtr target = Pdfium.FPDFBitmap_CreateEx(image.Width, image.Height, 4, bits.Scan0, bits.Stride);
-                OnPage(page => { Pdfium.FPDF_RenderPageBitmap(target, page, startX, startY, sizeX, sizeY, (int)rotate, (int)flags); return 0; });
+                Pdfium.FPDF_RenderPageBitmap(target, page, startX, startY, sizeX, sizeY, (int)rotate, (int)flags);
                 Pdfium.FPDFBitmap_Destroy(target);
             }
-            finally { image.UnlockBits(bits); }
+            finally
+            {
+                image.UnlockBits(bits);
+                Pdfium.FPDF_ClosePage(page);
+            }
         }
 
         /// <summary>Page points (Y up) to device pixels of a page drawn at (startX, startY) in sizeX x sizeY.</summary>
         public Point PageToDevice(int startX, int startY, int sizeX, int sizeY, PageRotate rotate, float pageX, float pageY) =>
-            OnPage(page =>
-            {
-                Pdfium.FPDF_PageToDevice(page, startX, startY, sizeX, sizeY, (int)rotate, pageX, pageY, out int x, out int y);
-                return new Point(x, y);
-            });
+            new Point(startX + (int)(pageX * sizeX / Width), startY + (int)((Height - pageY) * sizeY / Height));
     }
 
     public class PdfPageCollection : List<PdfPage>
