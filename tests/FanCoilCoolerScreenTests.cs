@@ -7,7 +7,7 @@ using Magellano.Tools;
 using Xunit;
 using zentaVio;
 
-/// <summary>The fan-coil, dry-cooler and remote-condenser screens, opened as the main window opens them and calculated.</summary>
+/// <summary>The fan-coil, dry-cooler, remote-condenser and chilled-beam screens, opened as the main window opens them and calculated.</summary>
 public class FanCoilCoolerScreenTests
 {
     static FanCoilCoolerScreenTests()
@@ -147,6 +147,27 @@ public class FanCoilCoolerScreenTests
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
             Assert.Equal("FCZ200", Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(reopened, "performanceResults")[0].unitSetPerformance.unit.item);
             timer.Dispose();
+        }
+    }
+
+    // A chilled beam's report carries its selection, which opens again in the chilled-beam screen.
+    [Fact]
+    public void ChilledBeamReportOpensAgain()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_CB>(main, "EHT_2003");
+            Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(screen, "inputs")[Generic.eCalcWhere.Cooling][2].InputValue = 10;   // fresh air, m3/h
+            Assert.Null(Calculate(screen));
+            Assert.True(screen.UnitData.Results.Cooling.CapacityWater > 0);
+            string pdf = System.IO.Path.GetTempFileName() + ".pdf";
+            Assert.True(Common.SavePDF(pdf, "EHT2012A", (PageDocument.Document)typeof(Check_CB).GetMethod("BuildDocument", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null)));
+            var timer = new Timer { Interval = 300, Enabled = true };    // closes the box of an error
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            main.openSelectionFromData(main, new PageDocument.Renderers.PdfRenderer().GetUnitSelection(pdf));
+            timer.Dispose();
+            var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_CB>());
+            Assert.Equal(10, Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(reopened, "inputs")[Generic.eCalcWhere.Cooling][2].InputValue);
         }
     }
 }

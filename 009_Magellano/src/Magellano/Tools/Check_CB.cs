@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using zentaVio;
 using static zentaVio.Generic;
+using Document = PageDocument.Document;
+using U = zentaVio.FloatingDot.Units;
 
 namespace Magellano.Tools
 {
@@ -65,8 +68,9 @@ namespace Magellano.Tools
             control_container.Controls.AddRange(Enumerable.Reverse(inputs[eCalcWhere.Cooling]).ToArray());
             control_container.Controls.Add(new Label { Text = valnoLio.Selection.Cooling, Dock = DockStyle.Top });
             control_container.Controls.Add(config);
-            ShowButtons = BottomButtons.Calculate;
-            ClickedButton += (s, e) => { if (e.FiredButton == BottomButtons.Calculate) Calculate(); };
+            ShowButtons = BottomButtons.Calculate | BottomButtons.SaveToDisk;
+            BottomButtonEnable(BottomButtons.SaveToDisk, false);
+            ClickedButton += (s, e) => { if (e.FiredButton == BottomButtons.Calculate) Calculate(); else if (e.FiredButton == BottomButtons.SaveToDisk) { e.handled = true; Save(); } };
         }
 
         /// <summary>
@@ -121,6 +125,7 @@ namespace Magellano.Tools
             results.Items.Clear();
             bool ok = uCalc.CalculateUnit(ref ds);
             UnitData = ds;
+            BottomButtonEnable(BottomButtons.SaveToDisk, ok);
             foreach (var m in ds.Messages)
                 results.Items.Add(new ListViewItem(new[] { Common.ResX(ResourceManagers.Selection, "calcErr_" + m.message), string.Empty, string.Empty }) { ForeColor = m.IsWarning ? System.Drawing.Color.DarkOrange : System.Drawing.Color.Red });
             if (!ok)
@@ -135,6 +140,37 @@ namespace Magellano.Tools
             results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.MassFlow, f(c.MassFlow), heating.Checked ? f(h.MassFlow) : string.Empty }));
             results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.ExchangerPressureDrops, f(c.PressureDrops), heating.Checked ? f(h.PressureDrops) : string.Empty }));
             results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.SoundPower, f(c.SoundPower), heating.Checked ? f(h.SoundPower) : string.Empty }));
+        }
+
+        private void Save()
+        {
+            var sf = new SaveFileDialog { FileName = UnitData.CommercialCode.Replace("/", "-"), DefaultExt = "pdf", Filter = "Adobe PDF (*.pdf)|*.pdf" };
+            if (sf.ShowDialog(this) == DialogResult.OK)
+                Common.SavePDF(sf.FileName, UnitData.CommercialCode, BuildDocument());
+        }
+
+        /// <summary>
+        /// The results document; it carries the selection, which openSelectionFromData opens again in this screen.
+        /// </summary>
+        private Document BuildDocument()
+        {
+            var document = new Document();
+            var selection = new JArray(new JObject(new JProperty("version", 3), new JProperty("selName", nameof(Check_CB)), new JProperty("unitCode", unit_code), new JProperty("comCode", config.CommercialCode),
+                new JProperty("unitCatalog", CountryInfo.Catalog), new JProperty("unitType", GetSubType(unit_code))), JObject.FromObject(UnitData));
+            CheckDocument.Header(document, UnitData.CommercialCode, null, selection.ToString(Formatting.None), null);
+            CheckDocument.Messages(document, UnitData.Messages, false, uCalc.GetNotes(true), null);
+            CheckDocument.Configuration(document, config, unit_code, null);
+            foreach (var (caption, d, heat) in new[] { (valnoLio.Selection.Cooling, UnitData.Results.Cooling, false), (valnoLio.Selection.Heating, UnitData.Results.Heating, true) })
+                if (d.ToDo)
+                {
+                    var capacity = heat ? U.HeatingCapacity_terminal : U.CoolingCapacity_terminal;
+                    CheckDocument.Mode(document, caption, MySession.Current.AppSystem, null, (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.AirFlow + ")", d.CapacityAir, capacity),
+                        (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.WaterFlow + ")", d.CapacityWater, capacity), (valnoLio.Selection.tempWaterOut, d.WaterOutletTemperature, U.WaterTemperature),
+                        (valnoLio.Selection.MassFlow, d.MassFlow, U.WaterMass), (valnoLio.Selection.ExchangerPressureDrops, d.PressureDrops, U.WaterPressureDrops));
+                    document.Add(new Document.Paragraph(valnoLio.Selection.SoundPower + ": " + d.SoundPower + " " + valnoLio.Selection.MSU_dBA));
+                }
+            CheckDocument.Notes(document, uCalc.GetNotes(false), uCalc.TechnicalDocument());
+            return document;
         }
     }
 }
