@@ -5,18 +5,14 @@ using static zentaVio.Generic;
 
 public class CapsuleTests
 {
-    // Ratios 1 at the nominal point: capacity 1 + 0.03 (x - xn) - 0.01 (y - yn), power 1 - 0.01 (x - xn) + 0.015 (y - yn).
-    static double[] Cap(double xn, double yn) => new[] { 1 - 0.03 * xn + 0.01 * yn, 0.03, -0.01, 0, 0, 0, 0, 0, 0, 0 };
-    static double[] Pow(double xn, double yn) => new[] { 1 + 0.01 * xn - 0.015 * yn, -0.01, 0.015, 0, 0, 0, 0, 0, 0, 0 };
-
     [Fact]
     public void CoolingOnlyAndBoosterOnlyRated()
     {
-        var cooling = new Capsule.UnitInfo { CoolingCapacity = 100000, CoolingPower = 30000, Current = 50, coeff_cooling_capacity = Cap(7, 35), coeff_cooling_power = Pow(7, 35) };
+        var cooling = new Capsule.UnitInfo { CoolingCapacity = 100000, CoolingPower = 30000, Current = 50, coeff_cooling_capacity = EngineTests.Cap(7, 35), coeff_cooling_power = EngineTests.Pow(7, 35) };
         cooling.air_exchanger.Temperature = 35;
         cooling.cooling_exchanger.WaterOut_temperature = 7;
         var booster = new Capsule.UnitInfo { RecoveryCapacity = 80000, RecoveryPower = 20000, BoosterCapacity = 30000, BoosterPower = 10000, Current = 60,
-            coeff_booster_capacity = Cap(55, 45), coeff_booster_power = Pow(55, 45) };
+            coeff_booster_capacity = EngineTests.Cap(55, 45), coeff_booster_power = EngineTests.Pow(55, 45) };
         booster.air_exchanger.Temperature = 7;
         booster.recovery_exchanger.WaterOut_temperature = 45;
         booster.booster_exchanger.WaterOut_temperature = 55;

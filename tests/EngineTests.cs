@@ -7,8 +7,8 @@ using static zentaVio.Generic;
 public class EngineTests
 {
     // Ratios 1 at the nominal point: capacity 1 + 0.03 (x - xn) - 0.01 (y - yn), power 1 - 0.01 (x - xn) + 0.015 (y - yn).
-    static double[] Cap(double xn, double yn) => new[] { 1 - 0.03 * xn + 0.01 * yn, 0.03, -0.01, 0, 0, 0, 0, 0, 0, 0 };
-    static double[] Pow(double xn, double yn) => new[] { 1 + 0.01 * xn - 0.015 * yn, -0.01, 0.015, 0, 0, 0, 0, 0, 0, 0 };
+    internal static double[] Cap(double xn, double yn) => new[] { 1 - 0.03 * xn + 0.01 * yn, 0.03, -0.01, 0, 0, 0, 0, 0, 0, 0 };
+    internal static double[] Pow(double xn, double yn) => new[] { 1 + 0.01 * xn - 0.015 * yn, -0.01, 0.015, 0, 0, 0, 0, 0, 0, 0 };
 
     static Envelope Box(float x0, float x1, float y0, float y1)
     {

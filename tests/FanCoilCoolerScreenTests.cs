@@ -156,8 +156,9 @@ public class FanCoilCoolerScreenTests
     {
         using (var main = new MainForm())
         {
+            BasicInputRow FreshAir(Check_CB s) => Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(s, "inputs")[Generic.eCalcWhere.Cooling][2];
             var screen = Open<Check_CB>(main, "EHT_2003");
-            Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(screen, "inputs")[Generic.eCalcWhere.Cooling][2].InputValue = 10;   // fresh air, m3/h
+            FreshAir(screen).InputValue = 10;   // m3/h
             Assert.Null(Calculate(screen));
             Assert.True(screen.UnitData.Results.Cooling.CapacityWater > 0);
             string pdf = System.IO.Path.GetTempFileName() + ".pdf";
@@ -167,7 +168,7 @@ public class FanCoilCoolerScreenTests
             main.openSelectionFromData(main, new PageDocument.Renderers.PdfRenderer().GetUnitSelection(pdf));
             timer.Dispose();
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_CB>());
-            Assert.Equal(10, Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(reopened, "inputs")[Generic.eCalcWhere.Cooling][2].InputValue);
+            Assert.Equal(10, FreshAir(reopened).InputValue);
         }
     }
 }

@@ -88,17 +88,22 @@ namespace Aldenex.ChillerSelector
             int before = Messages.Count, nominal = u.CoolingPower + u.RecoveryPower + u.BoosterPower;
             bool air = !double.IsNaN(u.air_exchanger.Temperature);
             double total = 0, kits = 0, pumpCurrent;
+            // The results of a cooling or recovery stage, with its pumps: their power is returned.
+            double Finish(AirToWaterResults.Data d, int cap, int capNoGlycol, double pow, List<Envelope> envelopes, eCalcWhere where)
+            {
+                d.Capacity = cap; d.Capacity_no_glycol = capNoGlycol; d.Power_no_pumps = (int)Math.Round(pow); d.Envelopes = envelopes;
+                double pumps = AirToWater.Pumps(d.Pumps, d.WaterExchanger, where, Messages, false, out double stageCurrent);
+                d.Power = d.Power_no_pumps + (int)pumps;
+                d.Current = WaterToWater.Current(u.Current, nominal, d.Power_no_pumps, nominalVolt, unitVolt) + stageCurrent;
+                return pumps;
+            }
             if (c != null && c.ToDo && u.CoolingCapacity > 0)
             {
                 double y = air ? c.AirExchanger.DryTemperature : r.WaterExchanger.OutletTemperature, ny = air ? u.air_exchanger.Temperature : u.recovery_exchanger.WaterOut_temperature;
                 int cap, capNoGlycol;
                 double pow = Stage(c.WaterExchanger, u.cooling_exchanger, u.CoolingCapacity, u.CoolingPower, u.coeff_cooling_capacity, u.coeff_cooling_power,
                     u.cooling_exchanger.WaterOut_temperature, ny, c.WaterExchanger.OutletTemperature, y, u.cooling_envelopes, GasType_mainUnit, true, eCalcWhere.Cooling, out capNoGlycol, out cap);
-                c.Capacity = cap; c.Capacity_no_glycol = capNoGlycol; c.Power_no_pumps = (int)Math.Round(pow); c.Envelopes = u.cooling_envelopes;
-                double pumps = AirToWater.Pumps(c.Pumps, c.WaterExchanger, eCalcWhere.Cooling, Messages, false, out pumpCurrent);
-                c.Power = c.Power_no_pumps + (int)pumps;
-                c.Current = WaterToWater.Current(u.Current, nominal, c.Power_no_pumps, nominalVolt, unitVolt) + pumpCurrent;
-                total += pow; kits += pumps; current += c.Current;
+                total += pow; kits += Finish(c, cap, capNoGlycol, pow, u.cooling_envelopes, eCalcWhere.Cooling); current += c.Current;
             }
             if (r != null && r.ToDo && u.RecoveryCapacity > 0)
             {
@@ -106,11 +111,7 @@ namespace Aldenex.ChillerSelector
                 int cap, capNoGlycol;
                 double pow = Stage(r.WaterExchanger, u.recovery_exchanger, u.RecoveryCapacity, u.RecoveryPower, u.coeff_recovery_capacity, u.coeff_recovery_power,
                     nx, u.recovery_exchanger.WaterOut_temperature, x, r.WaterExchanger.OutletTemperature, u.recovery_envelopes, GasType_mainUnit, false, eCalcWhere.CPS_MediumHeating, out capNoGlycol, out cap);
-                r.Capacity = cap; r.Capacity_no_glycol = capNoGlycol; r.Power_no_pumps = (int)Math.Round(pow); r.Envelopes = u.recovery_envelopes;
-                double pumps = AirToWater.Pumps(r.Pumps, r.WaterExchanger, eCalcWhere.CPS_MediumHeating, Messages, false, out pumpCurrent);
-                r.Power = r.Power_no_pumps + (int)pumps;
-                r.Current = WaterToWater.Current(u.Current, nominal, r.Power_no_pumps, nominalVolt, unitVolt) + pumpCurrent;
-                total += pow; kits += pumps; current += r.Current;
+                total += pow; kits += Finish(r, cap, capNoGlycol, pow, u.recovery_envelopes, eCalcWhere.CPS_MediumHeating); current += r.Current;
             }
             if (b != null && b.ToDo && u.BoosterCapacity > 0)
             {

@@ -12,7 +12,7 @@ using U = zentaVio.FloatingDot.Units;
 namespace Magellano.Tools
 {
     /// <summary>
-    /// The parts of the results document that the chiller checks (Check_AW, Check_UP, Check_WW) share:
+    /// The parts of the results document that the checks (Check_AW, Check_UP, Check_WW, Check_CB) share:
     /// heading with the selection it carries, messages, configuration, one table a working mode,
     /// prices and notes.
     /// </summary>
@@ -127,6 +127,16 @@ namespace Magellano.Tools
             (valnoLio.Selection.WaterFlow, d.WaterExchanger.Flow, U.WaterFlow),
             (valnoLio.Selection.WaterPressureDrops, d.WaterExchanger.PressureDrops, U.WaterPressureDrops),
             (valnoLio.Selection.Glycol, d.WaterExchanger.Glycol, U.Percentage) };
+
+        /// <summary>
+        /// The quantities of a chilled beam's working mode, in the order its screen lists them.
+        /// </summary>
+        internal static (string, double, U)[] ChilledBeam(sChilledBeam.UnitResults.Data d, bool heating) => new (string, double, U)[] {
+            (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.AirFlow + ")", d.CapacityAir, heating ? U.HeatingCapacity_terminal : U.CoolingCapacity_terminal),
+            (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.WaterFlow + ")", d.CapacityWater, heating ? U.HeatingCapacity_terminal : U.CoolingCapacity_terminal),
+            (valnoLio.Selection.tempWaterOut, d.WaterOutletTemperature, U.WaterTemperature),
+            (valnoLio.Selection.MassFlow, d.MassFlow, U.WaterMass),
+            (valnoLio.Selection.ExchangerPressureDrops, d.PressureDrops, U.WaterPressureDrops) };
 
         /// <summary>
         /// The quantities of a water-to-water working mode: the user side (inner) and the source side (outer).

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using zentaVio;
 using static zentaVio.Generic;
 using Document = PageDocument.Document;
-using U = zentaVio.FloatingDot.Units;
 
 namespace Magellano.Tools
 {
@@ -134,11 +133,10 @@ namespace Magellano.Tools
             var h = ds.Results.Heating;
             Func<double, string> f = v => v.ToString("0.##");
             results.Items.Add(new ListViewItem(new[] { string.Empty, valnoLio.Selection.Cooling, heating.Checked ? valnoLio.Selection.Heating : string.Empty }));
-            results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.AirFlow + ")", f(c.CapacityAir), heating.Checked ? f(h.CapacityAir) : string.Empty }));
-            results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.WaterFlow + ")", f(c.CapacityWater), heating.Checked ? f(h.CapacityWater) : string.Empty }));
-            results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.tempWaterOut, f(c.WaterOutletTemperature), heating.Checked ? f(h.WaterOutletTemperature) : string.Empty }));
-            results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.MassFlow, f(c.MassFlow), heating.Checked ? f(h.MassFlow) : string.Empty }));
-            results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.ExchangerPressureDrops, f(c.PressureDrops), heating.Checked ? f(h.PressureDrops) : string.Empty }));
+            var cooling = CheckDocument.ChilledBeam(c, false);
+            var heated = CheckDocument.ChilledBeam(h, true);
+            for (int i = 0; i < cooling.Length; i++)
+                results.Items.Add(new ListViewItem(new[] { cooling[i].Item1, f(cooling[i].Item2), heating.Checked ? f(heated[i].Item2) : string.Empty }));
             results.Items.Add(new ListViewItem(new[] { valnoLio.Selection.SoundPower, f(c.SoundPower), heating.Checked ? f(h.SoundPower) : string.Empty }));
         }
 
@@ -163,10 +161,7 @@ namespace Magellano.Tools
             foreach (var (caption, d, heat) in new[] { (valnoLio.Selection.Cooling, UnitData.Results.Cooling, false), (valnoLio.Selection.Heating, UnitData.Results.Heating, true) })
                 if (d.ToDo)
                 {
-                    var capacity = heat ? U.HeatingCapacity_terminal : U.CoolingCapacity_terminal;
-                    CheckDocument.Mode(document, caption, MySession.Current.AppSystem, null, (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.AirFlow + ")", d.CapacityAir, capacity),
-                        (valnoLio.Selection.CapacityPower + " (" + valnoLio.Selection.WaterFlow + ")", d.CapacityWater, capacity), (valnoLio.Selection.tempWaterOut, d.WaterOutletTemperature, U.WaterTemperature),
-                        (valnoLio.Selection.MassFlow, d.MassFlow, U.WaterMass), (valnoLio.Selection.ExchangerPressureDrops, d.PressureDrops, U.WaterPressureDrops));
+                    CheckDocument.Mode(document, caption, MySession.Current.AppSystem, null, CheckDocument.ChilledBeam(d, heat));
                     document.Add(new Document.Paragraph(valnoLio.Selection.SoundPower + ": " + d.SoundPower + " " + valnoLio.Selection.MSU_dBA));
                 }
             CheckDocument.Notes(document, uCalc.GetNotes(false), uCalc.TechnicalDocument());
