@@ -51,6 +51,38 @@ public class AirWaterScreenTests
         Assert.Empty(screen.UnitData.Messages);
     }
 
+    // The search by features (versions A and E, 12/7 °C water, ± 10 %): none of 250 kW at 45 °C air ends in "no Selection",
+    // 200 kW at 35 °C lists NRGI0800A; a search still busy after 30 s is cancelled, as its Cancel button would
+    [Fact]
+    public void SearchByFeaturesEnds()
+    {
+        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
+        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        {
+            host.Show();
+            var search = new Calc_AW();
+            search.Show(tabs.TabPages[0]);
+            foreach (var version in new[] { "toggle_highEfficiency", "toggle_highEfficiencyLownoise" })    // NRGI's A and E
+                FanCoilCoolerScreenTests.Field<CheckBox>(search, version).Checked = true;
+            var cooling = FanCoilCoolerScreenTests.Field<BasicAWbox>(search, "Cooling");
+            cooling.OutCapacity.Percentage.SelectedIndex = 0;
+            (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (45, 250000);
+            var worker = FanCoilCoolerScreenTests.Field<System.ComponentModel.BackgroundWorker>(search, "bWorker");
+            bool busy = false;
+            var end = DateTime.Now.AddSeconds(30);
+            using (var watch = new Timer { Interval = 1000, Enabled = true })
+            {
+                watch.Tick += (s, e) => { if (DateTime.Now > end && worker.IsBusy) { busy = true; worker.CancelAsync(); } };
+                Assert.Equal(valnoLio.Selection.noSelection, FanCoilCoolerScreenTests.Calculate(search));
+            }
+            Assert.False(busy);
+            (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (35, 200000);
+            Assert.Null(FanCoilCoolerScreenTests.Calculate(search));
+            var results = tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
+            Assert.Equal("NRGI08000A000°", results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells[1].Value);
+        }
+    }
+
     [Fact]
     public void WaterToWaterUnitChecked()
     {

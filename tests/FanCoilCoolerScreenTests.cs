@@ -33,14 +33,15 @@ public class FanCoilCoolerScreenTests
         return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
     }
 
-    // clicks the screen's Calculate button; a message box it shows is closed and its text returned
+    // clicks the screen's Calculate button; a message box it shows is closed and its text returned (a search's
+    // progress bar stays: it closes when the search ends)
     internal static string Calculate(BackPanel screen)
     {
         string message = null;
         var timer = new Timer { Interval = 300, Enabled = true };
         timer.Tick += (s, e) =>
         {
-            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is ProgressBarForm)).ToList())
             {
                 message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) as string ?? box.Text;
                 box.Close();

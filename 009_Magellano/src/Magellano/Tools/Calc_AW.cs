@@ -554,10 +554,10 @@ namespace Magellano.Tools
                     // midpoint equals Sto.
                     int SmedIndex = (Sfrom + Sto) / 2;
 
-                    // When the midpoint has reached the top bound without any hit, the range is
-                    // reset to the whole list and searching restarts from the top downwards. This
-                    // scans the remaining side instead of stopping.
-                    if (SmedIndex == Sto && _found == -1) // realize elementAt is beyond half
+                    // When the midpoint first reaches the top bound without any hit, the range is
+                    // reset to the whole list once and searching restarts from the top downwards.
+                    // Reversed, the search ends when Sto passes Sfrom.
+                    if (SmedIndex == Sto && _found == -1 && Sfoot == 1) // realize elementAt is beyond half
                     {
                         Sfrom = 0;
                         Sto = foundUnits.Count - 1;
