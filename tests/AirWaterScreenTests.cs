@@ -61,4 +61,19 @@ public class AirWaterScreenTests
         Assert.Equal(48900, results.Heating.Capacity_no_glycol);            // cooling + heating, the heating box at its rated point
         Assert.Equal(49023, results.Heating.Capacity);
     }
+
+    // A water-to-water selection saved with ethylene glycol opens again with it: the same flow once calculated.
+    [Fact]
+    public void WaterToWaterSelectionOpensAgainWithItsGlycol()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = FanCoilCoolerScreenTests.Open<Check_WW>(main, "NGW_2410_HP");
+            screen.Cooling.OuterGlycol.InputValue = 30;                      // % of ethylene, the first glycol, on the source side
+            Assert.Null(FanCoilCoolerScreenTests.Calculate(screen));
+            var reopened = FanCoilCoolerScreenTests.OpenedAgain(main, screen);
+            Assert.Null(FanCoilCoolerScreenTests.Calculate(reopened));
+            Assert.Equal(screen.UnitData.Results.Cooling.OuterExchanger.Flow, reopened.UnitData.Results.Cooling.OuterExchanger.Flow);
+        }
+    }
 }

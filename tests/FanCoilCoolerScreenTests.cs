@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Magellano;
 using Magellano.Tools;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using zentaVio;
 
-/// <summary>The fan-coil, dry-cooler, remote-condenser and chilled-beam screens, opened as the main window opens them and calculated.</summary>
+/// <summary>The fan-coil, dry-cooler, remote-condenser, chilled-beam and heat-recovery screens, opened as the main window opens them and calculated.</summary>
 public class FanCoilCoolerScreenTests
 {
     static FanCoilCoolerScreenTests()
@@ -17,20 +20,36 @@ public class FanCoilCoolerScreenTests
 
     internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
-    // opens the unit's screen in a tab, as the main window's unit list does (a plain window holds the tab: the main
-    // window's own loading reads the installation's settings)
-    internal static T Open<T>(MainForm main, string unitCode) where T : BackPanel
+    // a tab on a plain shown window (the main window is not shown here: its own loading reads the installation's settings)
+    static TabPage ShownTab(MainForm main)
     {
-        Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
         var tabs = new TabControl { Dock = DockStyle.Fill };
         tabs.TabPages.Add(new TabPage());
         var host = new Form { Size = new System.Drawing.Size(1000, 800) };
         host.Controls.Add(tabs);
         host.Show();
         main.Disposed += (s, e) => host.Dispose();
-        main.openSelection(tabs.TabPages[0], unitCode);
+        return tabs.TabPages[0];
+    }
+
+    // opens the unit's screen in a tab, as the main window's unit list does
+    internal static T Open<T>(MainForm main, string unitCode) where T : BackPanel
+    {
+        Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
+        var page = ShownTab(main);
+        main.openSelection(page, unitCode);
         Application.DoEvents();
-        return Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
+        return Assert.Single(page.Controls.OfType<T>());
+    }
+
+    // the screen's saved selection in a new screen of its kind, as the main window's Open (openSelectionFromData) makes it
+    internal static T OpenedAgain<T>(MainForm main, T screen) where T : BackPanel
+    {
+        var saved = JsonConvert.DeserializeObject<List<JToken>>((string)typeof(T).GetMethod("SaveSelectionData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null));
+        var reopened = (T)Activator.CreateInstance(typeof(T), saved);
+        reopened.Show(ShownTab(main));
+        Application.DoEvents();
+        return reopened;
     }
 
     // clicks the screen's Calculate button; a message box it shows is closed and its text returned
@@ -169,6 +188,20 @@ public class FanCoilCoolerScreenTests
             timer.Dispose();
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_CB>());
             Assert.Equal(10, FreshAir(reopened).InputValue);
+        }
+    }
+
+    // A heat-recovery selection of its second size opens again on that size.
+    [Fact]
+    public void HeatRecoverySelectionOpensAgainOnItsSize()
+    {
+        using (var main = new MainForm())
+        {
+            var screen = Open<Check_RP>(main, "REPURO");
+            ((ComboBox)screen.Controls.Find("cbo_size", true).Single()).SelectedIndex = 1;
+            Assert.Null(Calculate(screen));
+            Assert.Equal("REP170", screen.UnitData.CommercialCode);
+            Assert.Equal("REP170", Field<ConfigBuilder>(OpenedAgain(main, screen), "config").CommercialCode);
         }
     }
 }

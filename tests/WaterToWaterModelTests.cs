@@ -103,6 +103,9 @@ public class WaterToWaterModelTests
         var unit = Model<Selection.heat_recovery._Base>("heat_recovery", "REPURO");
         unit.Init("REPURO", Generic.eSelectionType.Heat_Recovery, "REP100");
         unit.FreshSideFilter = "G4";
+        var boxes = new[] { 100, 0, 900, 0 }.Select(v => new control_item { value = v }).ToList();
+        unit.UpdateOptions("REP100", boxes);                                   // the flow and pressure boxes, as the check screen asks
+        Assert.Equal(new double?[] { 200, 1100, 1100, 900 }, new[] { boxes[0].minimum_value, boxes[0].maximum_value, boxes[0].value, boxes[2].value });   // the fan curve's range: 100 below it goes to its top, 900 stays
         var DS = new Generic.sAirRecovery { UnitCode = "REPURO", CommercialCode = "REP100" };
         DS.RoomSide.Flow = 600; DS.RoomSide.DryTemperature = 20; DS.RoomSide.RelativeHumidity = 50;
         DS.AmbientSide.Flow = 600; DS.AmbientSide.DryTemperature = 0; DS.AmbientSide.RelativeHumidity = 80;

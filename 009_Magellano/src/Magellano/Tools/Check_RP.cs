@@ -194,6 +194,7 @@ namespace Magellano.Tools
         //--- Create and initialize panel for calculation
 
         config = new ConfigBuilder(unit_code);
+        if (UnitData != null) config.CommercialCode = UnitData.CommercialCode;
         config.Dock = DockStyle.Top;
         config.OptionChanged += config_Changed;
         panel_configurator.Controls.Add(config);

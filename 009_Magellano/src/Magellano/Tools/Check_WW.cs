@@ -325,7 +325,7 @@ namespace Magellano.Tools {
                 optionalGasChoose.SelectedIndex = 1;
             }
             // Glycol
-            if (UnitData.Results.Cooling.InnerExchanger.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene)
+            if (UnitData.Results.Cooling.InnerExchanger.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.Glycol)
                 Glycol.SelectedIndex = 1;
 
             // Set Data                        
