@@ -54,10 +54,10 @@ public class AirWaterScreenTests
     [Fact]
     public void WaterToWaterUnitChecked()
     {
-        Assert.Equal("NGW0150S0000°°", Calculated<Check_WW>("NGW_2410_HP", s => s.Cooling.InnerWaterOutTemperature.InputValue = 9, out var screen));
+        Assert.Equal("NGW0150S0000°°", Calculated<Check_WW>("NGW_2410_HP", s => s.Cooling.InnerWaterOutTemperature.InputValue = 8, out var screen));
         var results = screen.UnitData.Results;
-        Assert.Equal((12, 9), (results.Cooling.InnerExchanger.InletTemperature, results.Cooling.InnerExchanger.OutletTemperature));
-        Assert.Equal(39891, results.Cooling.Capacity_no_glycol);            // below the rated 41200: a 3 K step in place of 5
+        Assert.Equal((12, 8), (results.Cooling.InnerExchanger.InletTemperature, results.Cooling.InnerExchanger.OutletTemperature));
+        Assert.Equal(42181, results.Cooling.Capacity_no_glycol);            // above the rated 41200 at 8 °C water out, less for a 4 K step in place of 5
         Assert.Equal(48900, results.Heating.Capacity_no_glycol);            // cooling + heating, the heating box at its rated point
         Assert.Equal(49023, results.Heating.Capacity);
     }

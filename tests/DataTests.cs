@@ -81,7 +81,7 @@ public class DataTests
         Assert.Equal(1.21, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 35)[0]);
         Assert.Equal(1.10, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 20)[0]);
         Assert.Equal(-0.006, Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 1, 35)[2]);
-        Assert.Equal(0.52, Generic.LoadPolynomial("NGW_2410_HP", "0150", "S", "", Generic.ePolyType.HeatingAbsorbed, 0, 10)[0]);
+        Assert.Equal(0.547, Generic.LoadPolynomial("NGW_2410_HP", "0150", "S", "", Generic.ePolyType.HeatingAbsorbed, 0, 10)[0]);
         Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.CoolingCapacity, 0, 60));
         Assert.Null(Generic.LoadPolynomial("NRGI_2002_CO", "0800", "0", "A", Generic.ePolyType.HeatingCapacity, 0, 35));
     }

@@ -69,7 +69,7 @@ public class WaterToWaterModelTests
     }
 
     [Fact]
-    public void HeatPumpListedForAnAskedCapacity()
+    public void HeatPumpRatedAndListedForAnAskedCapacity()
     {
         var unit = Model<Selection.water_to_water._Base>("water_to_water", "NGW_2410_HP");
         unit.Init("NGW_2410_HP", Generic.eSelectionType.OnlyCoolingHeatingCapacity, null);
@@ -78,6 +78,21 @@ public class WaterToWaterModelTests
         asked.Results.Cooling.InnerExchanger.OutletTemperature = 7;
         asked.Results.Heating.OuterExchanger.OutletTemperature = 5; asked.Results.Heating.InnerExchanger.OutletTemperature = 45;
         Assert.Equal(new[] { "NGW0150S0000°°" }, unit.GetAvailableUnits(new List<string> { "water_heatpump", "version-standard" }, asked).Select(u => u.Item2));
+        unit.Init("NGW_2410_HP", Generic.eSelectionType.Checking, "NGW0200S0000°°");
+        WaterToWaterResults Rate(double source, double heatSource)   // 7 °C user water in cooling, 45 °C in heating
+        {
+            var DS = new sWWchiller { UnitCode = "NGW_2410_HP", CommercialCode = "NGW0200S0000°°" };
+            DS.Results.Cooling.ToDo = DS.Results.Heating.ToDo = true;
+            DS.Results.Cooling.InnerExchanger.OutletTemperature = 7; DS.Results.Cooling.OuterExchanger.OutletTemperature = source;
+            DS.Results.Heating.InnerExchanger.OutletTemperature = 45; DS.Results.Heating.OuterExchanger.OutletTemperature = heatSource;
+            Assert.True(unit.GetUnitData(ref DS));
+            return DS.Results;
+        }
+        var rated = Rate(35, 7);
+        Assert.Equal(new[] { 55700, 11800, 65400, 15100 }, new[] { rated.Cooling.Capacity, rated.Cooling.Power, rated.Heating.Capacity, rated.Heating.Power });
+        var off = Rate(30, 5);
+        Assert.InRange(off.Cooling.Capacity, 55701, 60000);             // cooler source water: more cooling
+        Assert.InRange(off.Heating.Capacity, 60000, 65399);             // colder source water: less heating
     }
 
     [Fact]

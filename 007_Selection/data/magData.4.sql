@@ -63,14 +63,14 @@ INSERT INTO Polynomial VALUES('NRGI_2002_CO','0800','0','A','cooling','capacity'
 ('NRGI_2002_CO','0800','0','A','cooling','absorbed',1,-20,52,0.19,-0.005,0.010,0,0,0,0,0,0,0),
 ('NRGI_2002_CO','1000','0','A','cooling','capacity',0,-20,52,1.21,0.030,-0.012,0,0,0,0,0,0,0),
 ('NRGI_2002_CO','1000','0','A','cooling','absorbed',0,-20,52,0.37,-0.010,0.020,0,0,0,0,0,0,0),
-('NGW_2410_HP','0150','S','','cooling','capacity',0,-10,60,0.85,0.030,-0.004,0,0,0,0,0,0,0),
-('NGW_2410_HP','0150','S','','cooling','absorbed',0,-10,60,0.63,-0.008,0.011,0,0,0,0,0,0,0),
-('NGW_2410_HP','0150','S','','heating','capacity',0,-10,60,0.98,0.025,-0.002,0,0,0,0,0,0,0),
-('NGW_2410_HP','0150','S','','heating','absorbed',0,-10,60,0.52,-0.006,0.011,0,0,0,0,0,0,0),
-('NGW_2410_HP','0200','S','','cooling','capacity',0,-10,60,0.85,0.030,-0.004,0,0,0,0,0,0,0),
-('NGW_2410_HP','0200','S','','cooling','absorbed',0,-10,60,0.63,-0.008,0.011,0,0,0,0,0,0,0),
-('NGW_2410_HP','0200','S','','heating','capacity',0,-10,60,0.98,0.025,-0.002,0,0,0,0,0,0,0),
-('NGW_2410_HP','0200','S','','heating','absorbed',0,-10,60,0.52,-0.006,0.011,0,0,0,0,0,0,0);
+('NGW_2410_HP','0150','S','','cooling','capacity',0,-10,60,0.93,0.030,-0.004,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','cooling','absorbed',0,-10,60,0.671,-0.008,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','heating','capacity',0,-10,60,0.915,0.025,-0.002,0,0,0,0,0,0,0),
+('NGW_2410_HP','0150','S','','heating','absorbed',0,-10,60,0.547,-0.006,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','cooling','capacity',0,-10,60,0.93,0.030,-0.004,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','cooling','absorbed',0,-10,60,0.671,-0.008,0.011,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','heating','capacity',0,-10,60,0.915,0.025,-0.002,0,0,0,0,0,0,0),
+('NGW_2410_HP','0200','S','','heating','absorbed',0,-10,60,0.547,-0.006,0.011,0,0,0,0,0,0,0);
 -- Operating envelopes (Generic.LoadEnvelopes): Points is "x y, x y, ..." (air or source temperature, leaving water temperature);
 -- Type is Calculator.Envelope.EnvelopeType, Color an EnvelopeColor.
 CREATE TABLE Envelopes(Code TEXT, Size TEXT, Version TEXT, Mode TEXT, Type INTEGER, Tag TEXT, LocalizationTag TEXT, Description TEXT, Rules TEXT,
