@@ -61,6 +61,8 @@ public class ToolsTests
         {
             var rows = main.FillUnitDocumentation("NRGI_2002_CO", "en");
             Assert.Equal(new[] { "istr Label", "schede Label", "accex Label" }, rows.OfType<MetroFramework.Controls.MetroLabel>().Select(l => l.Text));
+            var sheet = Assert.Single(main.FillUnitDocumentation("FCZ", "en").OfType<Button>());     // the fan coils' sheet, where the update server keeps the sheets
+            Assert.Equal("url://" + SettingsManager.Settings.Application.DocumentationWebPath + "schede/FCZ.pdf", sheet.Tag);
             Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
         }
     }

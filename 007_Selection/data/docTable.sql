@@ -19,6 +19,5 @@ INSERT INTO documents VALUES(1,'NRGI_2002_CO','SHEET','en','schede','NRGI_2002_e
 (10,'NGW_2410_HP','WIRING','','wdiag','NGW_0150_PU.pdf','','Pumps','',0,0,'0150_%U1%',5),
 (11,'NRGI_2002_CO','AVPAD','','avpad','AVX_0800.pdf','','Anti-vibration kit','',0,0,'0800_%',0);
 INSERT INTO documents VALUES(221,'NGW_2410_HP','DOC','en','istr','NGW_2410_IM_en.pdf','Installation manual','NGW','',0,0,'',0);
--- The fan coils' technical sheet (FCZ.pdf, in the documentation folder itself: a single subfolder there is what the
--- first start takes for documentation not yet downloaded).
-INSERT INTO documents VALUES(NULL,'FCZ','SHEET','','','FCZ.pdf','Technical sheet','FCZ','',0,0,'',0);
+-- The fan coils' technical sheet.
+INSERT INTO documents VALUES(NULL,'FCZ','SHEET','','schede','FCZ.pdf','Technical sheet','FCZ','',0,0,'',0);
