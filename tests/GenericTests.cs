@@ -42,6 +42,13 @@ public class GenericTests
         Assert.False(untouched.LoadCustomization(saved.Replace("WaterFlow=8", "WaterFlow=99")));
         Assert.False(untouched.LoadCustomization(""));
         Assert.Equal(Unit.FlowRate.CubicMeterPerHour, untouched.WaterFlow);
+        // Customized makes the user's system the application's; a screen that switches its own to SI leaves the user's as saved.
+        var session = new MySession();
+        session.UserSystem.LoadCustomization(saved);
+        session.AppSystem = session.UserSystem;
+        MeasureSystem screen = session.AppSystem;
+        screen.SetInternationalSystem();
+        Assert.Equal(Unit.Power.TonOfRefrigeration, session.UserSystem.CoolingCapacity_Chiller);
     }
 
     // The selection screens' documents: a height above sea level (metres) shows in feet in the Imperial system, and

@@ -12,8 +12,11 @@ namespace zentaVio
         /// <summary>The units the data and the calculations are written in.</summary>
         public static MeasureSystem AldenexSystem = new MeasureSystem(MeasureSystems.Aldenex);
 
-        /// <summary>A measure system: the unit of each quantity the program shows.</summary>
-        public class MeasureSystem
+        /// <summary>
+        /// A measure system: the unit of each quantity the program shows. A value: a screen that takes the application's
+        /// or the user's system has its own copy, so switching it to SI or Imperial leaves those as they are.
+        /// </summary>
+        public struct MeasureSystem
         {
             /// <summary>The systems the user may choose (their order is the order of the menu).</summary>
             public enum Systems
@@ -104,7 +107,7 @@ namespace zentaVio
             static FieldInfo[] Quantities => typeof(MeasureSystem).GetFields().Where(f => f.FieldType.IsEnum && f.FieldType.DeclaringType == typeof(Unit)).ToArray();
 
             /// <summary>The units of the system as text ("WaterTemperature=1;..."), for the settings.</summary>
-            public string SaveCustomization() => string.Join(";", Quantities.Select(f => f.Name + "=" + (int)f.GetValue(this)));
+            public string SaveCustomization() { object units = this; return string.Join(";", Quantities.Select(f => f.Name + "=" + (int)f.GetValue(units))); }
 
             /// <summary>Reads the units written by SaveCustomization; false (and nothing changed) when the text is not such.</summary>
             public bool LoadCustomization(string text)
@@ -114,7 +117,9 @@ namespace zentaVio
                 FieldInfo[] fields = Quantities;
                 if (fields.Any(f => !values.ContainsKey(f.Name) || !int.TryParse(values[f.Name], out int code) || !Enum.IsDefined(f.FieldType, code)))
                     return false;
-                foreach (FieldInfo f in fields) f.SetValue(this, Enum.ToObject(f.FieldType, int.Parse(values[f.Name])));
+                object units = this;
+                foreach (FieldInfo f in fields) f.SetValue(units, Enum.ToObject(f.FieldType, int.Parse(values[f.Name])));
+                this = (MeasureSystem)units;
                 UsedMeasureSystem = MeasureSystems.UserDefined;
                 return true;
             }
