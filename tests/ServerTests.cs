@@ -55,10 +55,23 @@ public class ServerTests
             zentaVio.Generic.PRODUCT_DOCUMENTS = docs;
             Settings.Updater.UpdateSHEETS = true;
 
-            Assert.Equal(Updater.AvailableUpdateStates.Yes, Updater.IsUpdateAvailable());
+            // The check while the application download is under way (its request held here, unanswered), as Run goes on
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+            var setup = new TcpListener(IPAddress.Loopback, 0);
+            setup.Start();
+            typeof(Updater).GetField("remoteCommand", hidden).SetValue(null, new[] { "run", $"http://127.0.0.1:{((IPEndPoint)setup.LocalEndpoint).Port}/setup.msi", "", "", "" });
+            Task.Run(() =>
+            {
+                typeof(Updater).GetMethod("InitWorkers", hidden).Invoke(null, null);
+                typeof(Updater).GetMethod("UpdateApplication", hidden).Invoke(null, null);
+            }).Wait();
+            using (setup.AcceptTcpClient())
+                Assert.Equal(Updater.AvailableUpdateStates.Yes, Updater.IsUpdateAvailable());
+            setup.Stop();
+            Assert.True(SpinWait.SpinUntil(() => Updater.ErrorCode == Updater.ErrorCodes.ApplicationUpdateAborted, 30000));
+            typeof(Updater).GetField("_errCode", hidden).SetValue(null, Updater.ErrorCodes.None);
 
             // The documentation update as Run starts it once the server answered (Run itself first needs ping.asp).
-            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
             typeof(Updater).GetField("docPending", hidden).SetValue(null, true);
             Task.Run(() =>
             {

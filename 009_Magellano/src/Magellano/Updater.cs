@@ -589,6 +589,7 @@ namespace Magellano
             //Apre uno Stream di input
             try
             {
+                WebClient webClient = new() { Proxy = Proxy }; //its own: the UI thread goes on with the static one
                 s = webClient.OpenRead(remoteCommand[1] + "?r=" + DateTime.Now.Ticks.ToString());
                 targetFile = new FileStream(tmp_msi_path, FileMode.Create);
                 appSize = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"]);
