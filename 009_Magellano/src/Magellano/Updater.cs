@@ -576,7 +576,7 @@ namespace Magellano
         private static void UpdateApplication()
         {
             Logger.WriteLine("Updater: start application download.", true);
-            aWorker.RunWorkerAsync();
+            aWorker.RunWorkerAsync(remoteCommand[1]);
         }
         private static void ApplicationCheckFor(object? sender, DoWorkEventArgs e)
         {
@@ -590,7 +590,7 @@ namespace Magellano
             try
             {
                 WebClient webClient = new() { Proxy = Proxy }; //its own: the UI thread goes on with the static one
-                s = webClient.OpenRead(remoteCommand[1] + "?r=" + DateTime.Now.Ticks.ToString());
+                s = webClient.OpenRead(e.Argument + "?r=" + DateTime.Now.Ticks.ToString());
                 targetFile = new FileStream(tmp_msi_path, FileMode.Create);
                 appSize = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"]);
                 Logger.WriteLine("Updater: size of new updater -> " + appSize.ToString(), true);
