@@ -192,13 +192,14 @@ public class FanCoilCoolerScreenTests
         }
     }
 
-    // A heat-recovery selection of its second size opens again on that size.
+    // A heat-recovery check calculates on its first size's defaults; a selection of its second size opens again on that size.
     [Fact]
     public void HeatRecoverySelectionOpensAgainOnItsSize()
     {
         using (var main = new MainForm())
         {
             var screen = Open<Check_RP>(main, "REPURO");
+            Assert.Null(Calculate(screen));
             ((ComboBox)screen.Controls.Find("cbo_size", true).Single()).SelectedIndex = 1;
             Assert.Null(Calculate(screen));
             Assert.Equal("REP170", screen.UnitData.CommercialCode);

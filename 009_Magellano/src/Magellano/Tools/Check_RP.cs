@@ -352,9 +352,9 @@ namespace Magellano.Tools
 
         if (unit_code == "REPURO")
         {
-          UpdateBasicInputRows(ExhaustAir.AirFlow, ExhaustAir.EffectivePressure, FreshAir.AirFlow, FreshAir.EffectivePressure);
           // Index 0 is the G4 filter and index 1 is F7, matching the order used in FillUpData.
           uCalc.FreshSideFilter = (FreshFilter.SelectedIndex == 0 ? "G4" : "F7");
+          UpdateBasicInputRows(ExhaustAir.AirFlow, ExhaustAir.EffectivePressure, FreshAir.AirFlow, FreshAir.EffectivePressure);
         }
 
         WaterPlenum.Visible = (DeliveryPlenum.SelectedIndex != 0);
