@@ -715,8 +715,7 @@ namespace Magellano
 
             MySession.Current.showOOP = Settings.Application.ShowOOP;
 
-            // Customized shares the UserSystem instance itself rather than copying its values into
-            // AppSystem.
+            // Customized copies the UserSystem's units into AppSystem (a MeasureSystem is a value).
             if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Customized)
                 MySession.Current.AppSystem = MySession.Current.UserSystem;
             else if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial)

@@ -718,7 +718,7 @@ namespace Magellano
 
             if (systemIndex == zentaVio.Generic.MeasureSystem.Systems.Customized)
             {
-                // The user's system object itself is assigned, not a copy.
+                // A copy of the user's system is assigned (a MeasureSystem is a value).
                 zentaVio.MySession.Current.AppSystem = zentaVio.MySession.Current.UserSystem;
             }
 

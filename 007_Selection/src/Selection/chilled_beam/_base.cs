@@ -69,9 +69,8 @@ namespace Selection.chilled_beam {
                 switch (value) {
                     case zentaVio.Generic.MeasureSystems.International: mSystem_converter.SetInternationalSystem(); break;
                     case zentaVio.Generic.MeasureSystems.Imperial: mSystem_converter.SetImperialSystem(); break;
-                    // Custom replaces the converter with the session user system instead of
-                    // reconfiguring the current one, so later switches to the other systems change
-                    // that user system.
+                    // Custom replaces the converter with a copy of the session user system instead of
+                    // reconfiguring the current one.
                     case zentaVio.Generic.MeasureSystems.Custom: mSystem_converter = zentaVio.MySession.Current.UserSystem; break;
                     case zentaVio.Generic.MeasureSystems.Aldenex: mSystem_converter.SetAldenexSystem(); break;
                 }

@@ -31,8 +31,8 @@ namespace Selection.remote_condenser
                         mSystem_converter.SetAldenexSystem();
                         break;
                     case MeasureSystems.Custom:
-                        // Custom replaces the converter with the session's user system instead of
-                        // reconfiguring it, so later Set* calls modify that shared object.
+                        // Custom replaces the converter with a copy of the session's user system instead of
+                        // reconfiguring it.
                         mSystem_converter = MySession.Current.UserSystem;
                         break;
                     case MeasureSystems.Imperial:

@@ -282,7 +282,7 @@ namespace Magellano.Tools
             if (this.MeasureSystem_InternationalSys.Checked) { MySession.Current.AppSystem.SetInternationalSystem(); }
             if (this.MeasureSystem_ImperialSys.Checked) { MySession.Current.AppSystem.SetImperialSystem(); }
             // For the custom system, the user's per-quantity choices are stored first, and then
-            // the session's active system becomes the user system object itself.
+            // the session's active system becomes a copy of the user system.
             if (this.MeasureSystem_CustomizedSys.Checked) {
                 this.MeasureSystemSet();
                 MySession.Current.AppSystem = MySession.Current.UserSystem;
