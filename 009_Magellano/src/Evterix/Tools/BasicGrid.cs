@@ -230,8 +230,8 @@ namespace Magellano.Tools
 				// would throw.
 				partWidth = (column.Width * 100 / this.Width);
 
-				if (column.InheritedStyle.Font.Italic) align |= TextFormat.Italic;
-				if (column.InheritedStyle.Font.Bold) align |= TextFormat.Bold;
+				if ((column.InheritedStyle.Font ?? Font).Italic) align |= TextFormat.Italic;
+				if ((column.InheritedStyle.Font ?? Font).Bold) align |= TextFormat.Bold;
 
 				if (column is DataGridViewImageColumnEx)
 				{
