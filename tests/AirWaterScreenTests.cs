@@ -52,7 +52,8 @@ public class AirWaterScreenTests
     }
 
     // The search by features (versions A and E, 12/7 °C water, ± 10 %): none of 250 kW at 45 °C air ends in "no Selection",
-    // 200 kW at 35 °C lists NRGI0800A; a search still busy after 30 s is cancelled, as its Cancel button would
+    // 200 kW at 35 °C lists NRGI0800A, and the list's Export saves it; a search still busy after 30 s is cancelled, as its
+    // Cancel button would
     [Fact]
     public void SearchByFeaturesEnds()
     {
@@ -79,7 +80,23 @@ public class AirWaterScreenTests
             (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (35, 200000);
             Assert.Null(FanCoilCoolerScreenTests.Calculate(search));
             var results = tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
-            Assert.Equal("NRGI08000A000°", results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells[1].Value);
+            var grid = results.data_container.Controls.OfType<DataGridView>().Single();
+            Assert.Equal("NRGI08000A000°", grid.Rows[0].Cells[1].Value);
+            // its Export, saved through the Save As dialog: the file holds the list's headers and rows as the screen shows them
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".xlsx");
+            var save = new Timer { Interval = 300, Enabled = true };
+            save.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f =>
+                { save.Dispose(); f.Controls.OfType<ComboBox>().Single(c => c.Text == results.Title).Text = file; f.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick(); });
+            results.BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
+            var shown = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).ToList();
+            using (var excel = new OfficeOpenXml.ExcelPackage(new System.IO.FileInfo(file)))
+            {
+                var sheet = excel.Workbook.Worksheets.Single();
+                Assert.Equal((grid.RowCount + 2, shown.Count + 1), (sheet.Dimension.End.Row, sheet.Dimension.End.Column));
+                Assert.Equal(shown.Select(c => c.HeaderCell.Value), sheet.Cells[2, 2, 2, shown.Count + 1].Select(c => c.Text));
+                foreach (DataGridViewRow row in grid.Rows)
+                    Assert.Equal(shown.Select(c => row.Cells[c.Index].Value), sheet.Cells[row.Index + 3, 2, row.Index + 3, shown.Count + 1].Select(c => c.Text));
+            }
         }
     }
 
