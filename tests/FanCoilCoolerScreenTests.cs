@@ -192,7 +192,8 @@ public class FanCoilCoolerScreenTests
         }
     }
 
-    // A heat-recovery check calculates on its first size's defaults; a selection of its second size opens again on that size.
+    // A heat-recovery check calculates on its first size's defaults; the F7 filter chosen changes its figures; a selection
+    // of its second size with F7 and a plenum opens again on that size, that filter and plenum, and those figures.
     [Fact]
     public void HeatRecoverySelectionOpensAgainOnItsSize()
     {
@@ -201,9 +202,19 @@ public class FanCoilCoolerScreenTests
             var screen = Open<Check_RP>(main, "REPURO");
             Assert.Null(Calculate(screen));
             ((ComboBox)screen.Controls.Find("cbo_size", true).Single()).SelectedIndex = 1;
+            screen.ExhaustAir.AirFlow.InputValue = screen.FreshAir.AirFlow.InputValue = 800;
             Assert.Null(Calculate(screen));
-            Assert.Equal("REP170", screen.UnitData.CommercialCode);
-            Assert.Equal("REP170", Field<ConfigBuilder>(OpenedAgain(main, screen), "config").CommercialCode);
+            var g4 = screen.UnitData.AbsorbedPower;
+            Field<BasicComboRow>(screen, "FreshFilter").SelectedIndex = 1;
+            Assert.Null(Calculate(screen));
+            Assert.NotEqual(g4, screen.UnitData.AbsorbedPower);
+            Field<BasicComboRow>(screen, "DeliveryPlenum").SelectedIndex = 1;
+            var message = Calculate(screen);                                         // the sample data have no plenum coil
+            var again = OpenedAgain(main, screen);
+            Assert.Equal("REP170", Field<ConfigBuilder>(again, "config").CommercialCode);
+            Assert.Equal(new[] { 1, 1 }, new[] { Field<BasicComboRow>(again, "FreshFilter").SelectedIndex, Field<BasicComboRow>(again, "DeliveryPlenum").SelectedIndex });
+            Assert.Equal(message, Calculate(again));
+            Assert.Equal(screen.UnitData.AbsorbedPower, again.UnitData.AbsorbedPower);
         }
     }
 }

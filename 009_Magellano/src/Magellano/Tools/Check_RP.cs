@@ -44,6 +44,7 @@ namespace Magellano.Tools
 
       private BackPanel show_results;
       private OperatingMode plenumMode = OperatingMode.Cooling;
+      private int fresh_filter, delivery_plenum;
 
       private MeasureSystems mSystem;
       private MeasureSystem mSystem_converter;
@@ -100,8 +101,8 @@ namespace Magellano.Tools
         try
         {
           UnitData = selectionObject[1].ToObject<sAirRecovery>();
-          FreshFilter.SelectedIndex = (int)selectionObject[2]["fresh_filter"];
-          DeliveryPlenum.SelectedIndex = (int)selectionObject[2]["delivery_plenum"];
+          fresh_filter = (int)selectionObject[2]["fresh_filter"];
+          delivery_plenum = (int)selectionObject[2]["delivery_plenum"];
 
           unit_code = UnitData.UnitCode;
 
@@ -208,8 +209,10 @@ namespace Magellano.Tools
         uCalc.Init(unit_code, eSelectionType.Heat_Recovery, config.CommercialCode);
         FillUpData();
 
-        // The filter starts on the first option.
-        FreshFilter.SelectedIndex = 0;
+        // The filter and the plenum start on the first option, or on a reopened selection's.
+        FreshFilter.SelectedIndex = fresh_filter;
+        DeliveryPlenum.SelectedIndex = delivery_plenum;
+        FreshFilter.ItemChanged += (s, a) => config_Changed(s, null);
 
         config.ReCheck();
 
