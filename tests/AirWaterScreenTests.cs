@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Magellano;
 using Magellano.Tools;
+using OfficeOpenXml;
 using Xunit;
 
 /// <summary>The air-to-water and water-to-water check screens, opened by the main window and calculated with their Calculate button.</summary>
@@ -106,6 +108,49 @@ public class AirWaterScreenTests
             var reopened = FanCoilCoolerScreenTests.OpenedAgain(main, screen);
             Assert.Null(FanCoilCoolerScreenTests.Calculate(reopened));
             Assert.Equal(screen.UnitData.Results.Cooling.OuterExchanger.Flow, reopened.UnitData.Results.Cooling.OuterExchanger.Flow);
+        }
+    }
+
+    // A by-size or by-pump list saved by a user who is not shown the index numbers: the sheet leaves out the hidden index
+    // column and keeps every other column of the list, Dimension B among them.
+    [Theory]
+    [InlineData(typeof(CalcByUnit_AW))]
+    [InlineData(typeof(CalcByUnit_WW))]
+    [InlineData(typeof(CalcByPump_AW))]
+    public void ListSavedWithoutIndexesKeepsItsColumns(Type kind)
+    {
+        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
+        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        bool showIndexes = zentaVio.MySession.Current.User.ShowIndexes;
+        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        using (var timer = new Timer { Interval = 300 })
+        {
+            host.Show();
+            zentaVio.MySession.Current.User.ShowIndexes = false;
+            var screen = (BackPanel)Activator.CreateInstance(kind);
+            screen.Show(tabs.TabPages[0]);
+            if (screen is CalcByUnit_WW) FanCoilCoolerScreenTests.Field<BasicComboRow>(screen, "calc_UnitModel").SelectedIndex = 1;  // the heat pumps, NGW
+            if (screen is CalcByPump_AW) FanCoilCoolerScreenTests.Field<BasicInputRow>(screen, "PlantDrops").InputValue = 50;     // kPa
+            Assert.Null(FanCoilCoolerScreenTests.Calculate(screen));
+            timer.Tick += (s, e) =>     // the folder chosen in the folder dialog, the box of the save closed
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    if (box.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) is FolderBrowserDialog dialog)
+                        (dialog.SelectedPath, box.DialogResult) = (folder, DialogResult.OK);
+                    else
+                        box.Close();
+                }
+            };
+            timer.Start();
+            tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.GetType() == typeof(BackPanel)).BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
+            zentaVio.MySession.Current.User.ShowIndexes = showIndexes;
+        }
+        using (var package = new ExcelPackage(new FileInfo(Directory.GetFiles(folder).Single())))
+        {
+            var header = package.Workbook.Worksheets[1].Cells["A2:Z2"].Select(c => c.Text.Split('\n')[0]).ToList();
+            Assert.Contains(valnoLio.GeneralData.Dimension_B, header);
+            Assert.DoesNotContain(valnoLio.Selection.IndexNumber, header);
         }
     }
 }

@@ -646,10 +646,6 @@ namespace Magellano.Tools
 				var rGrid = ttp.data_container.Controls.OfType<BasicGrid>().FirstOrDefault();
 				if (rGrid != null) {
 					dt = rGrid.ToTable();
-					// Column 2 is the "Nindex" column added in FillResultsGrid. It is dropped from
-					// the export when indexes are hidden, so this relies on the column order set
-					// up there.
-					if (!MySession.Current.User.ShowIndexes) dt.Columns.RemoveAt(2);
 					if (dt.Rows.Count == 0) {	// empty list
 						MessageBox.Show(this.FindForm(), LocMain.Cloud_EmptyList, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;

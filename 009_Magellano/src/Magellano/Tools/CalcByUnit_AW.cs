@@ -900,9 +900,6 @@ namespace Magellano.Tools
                         {
                             dGrid = flex.ToTable();
 
-                            if (!MySession.Current.User.ShowIndexes)
-                                dGrid.Columns.RemoveAt(2);
-
                             if (dGrid.Rows.Count == 0)
                             {
                                 MessageBox.Show(FindForm(), LocMain.Cloud_EmptyList, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1872,8 +1869,8 @@ namespace Magellano.Tools
             rGrid.Columns[1].Frozen = true;
 
             rGrid.AddTextColumn("Nindex", Selection.IndexNumber, "#", System.Drawing.Color.White, System.Drawing.Color.Black, true);
-            // Column 2 holds the index numbers, and SaveToDisk removes it by position when indexes
-            // are hidden.
+            // Column 2 holds the index numbers; when indexes are hidden, ToTable leaves it out of the
+            // saved list.
             rGrid.Columns[2].Visible = MySession.Current.User.ShowIndexes;
 
             rGrid.AddTextColumn("dim_A", GeneralData.Dimension_A, ConvertTo(1, AldenexSystem.Length, mSystem_converter.Length).UnitSymbol, System.Drawing.Color.White, System.Drawing.Color.Black, true);

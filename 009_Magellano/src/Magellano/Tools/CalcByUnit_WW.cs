@@ -729,12 +729,6 @@ namespace Magellano.Tools
                 if (grid != null)
                 {
                     t = grid.ToTable();
-                    if (!MySession.Current.User.ShowIndexes)
-                    {
-                        // Column 2 holds the index numbers. It is dropped from the export when the
-                        // user may not see them, which matches the hidden grid column.
-                        t.Columns.RemoveAt(2);
-                    }
                     if (t.Rows.Count == 0)
                     {
                         MessageBox.Show(FindForm(), LocMain.Cloud_EmptyList, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
