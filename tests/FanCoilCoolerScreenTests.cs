@@ -200,6 +200,7 @@ public class FanCoilCoolerScreenTests
         {
             var screen = Open<Check_RP>(main, "REPURO");
             Assert.Null(Calculate(screen));
+            Assert.InRange(screen.UnitData.Efficiency, 1, 100);               // on its defaults, the top of the fan curve
             ((ComboBox)screen.Controls.Find("cbo_size", true).Single()).SelectedIndex = 1;
             Assert.Null(Calculate(screen));
             Assert.Equal("REP170", screen.UnitData.CommercialCode);

@@ -118,18 +118,18 @@ public class WaterToWaterModelTests
         var unit = Model<Selection.heat_recovery._Base>("heat_recovery", "REPURO");
         unit.Init("REPURO", Generic.eSelectionType.Heat_Recovery, "REP100");
         unit.FreshSideFilter = "G4";
-        var boxes = new[] { 100, 0, 900, 0 }.Select(v => new control_item { value = v }).ToList();
+        var boxes = new[] { 100, 0, 300, 0 }.Select(v => new control_item { value = v }).ToList();
         unit.UpdateOptions("REP100", boxes);                                   // the flow and pressure boxes, as the check screen asks
-        Assert.Equal(new double?[] { 200, 1100, 1100, 900 }, new[] { boxes[0].minimum_value, boxes[0].maximum_value, boxes[0].value, boxes[2].value });   // the fan curve's range: 100 below it goes to its top, 900 stays
+        Assert.Equal(new double?[] { 200, 450, 450, 300 }, new[] { boxes[0].minimum_value, boxes[0].maximum_value, boxes[0].value, boxes[2].value });   // the fan curve's range: 100 below it goes to its top, 300 stays
         var DS = new Generic.sAirRecovery { UnitCode = "REPURO", CommercialCode = "REP100" };
-        DS.RoomSide.Flow = 600; DS.RoomSide.DryTemperature = 20; DS.RoomSide.RelativeHumidity = 50;
-        DS.AmbientSide.Flow = 600; DS.AmbientSide.DryTemperature = 0; DS.AmbientSide.RelativeHumidity = 80;
+        DS.RoomSide.Flow = 350; DS.RoomSide.DryTemperature = 20; DS.RoomSide.RelativeHumidity = 50;
+        DS.AmbientSide.Flow = 350; DS.AmbientSide.DryTemperature = 0; DS.AmbientSide.RelativeHumidity = 80;
         Assert.True(unit.CalculateUnit(DS), string.Join(",", DS.Messages.Select(m => m.message)));
-        Assert.InRange(DS.AmbientSide.OutletDryTemperature, 10, 15);          // the fresh air warmed by the exhaust
+        Assert.InRange(DS.AmbientSide.OutletDryTemperature, 15, 17);          // the fresh air warmed by the exhaust
         Assert.InRange(DS.RoomSide.OutletDryTemperature, 5, 10);
-        Assert.InRange(DS.Capacity, 600 / 3600.0 * 1.2 * 1005 * 12.5, 600 / 3600.0 * 1.2 * 1005 * 13);
+        Assert.InRange(DS.Capacity, 350 / 3600.0 * 1.2 * 1005 * 16, 350 / 3600.0 * 1.2 * 1005 * 16.5);
         Assert.Equal(new[] { 20, 19, 18 }, DS.RoomSide.OutletFanData.Take(3).Select(f => f.FanSpeed));   // fastest first
-        Assert.Equal(225.2, DS.RoomSide.OutletFanData[0].EffectivePressure);   // the curve at 600 m3/h
+        Assert.Equal(131, DS.RoomSide.OutletFanData[0].EffectivePressure);     // the curve at 350 m3/h
         DS.RoomSide.Flow = 1500;                                                // beyond the fan curve
         Assert.False(unit.CalculateUnit(DS));
         Assert.Contains(DS.Messages, m => m.message == Generic.eCalcMessages.AirFlow);
