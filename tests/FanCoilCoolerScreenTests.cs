@@ -203,7 +203,7 @@ public class FanCoilCoolerScreenTests
             Assert.Null(Calculate(screen));
             Assert.InRange(screen.UnitData.Efficiency, 1, 100);               // on its defaults, the top of the fan curve
             ((ComboBox)screen.Controls.Find("cbo_size", true).Single()).SelectedIndex = 1;
-            screen.ExhaustAir.AirFlow.InputValue = screen.FreshAir.AirFlow.InputValue = 800;
+            screen.ExhaustAir.AirFlow.InputValue = screen.FreshAir.AirFlow.InputValue = 500;
             Assert.Null(Calculate(screen));
             var g4 = screen.UnitData.AbsorbedPower;
             Field<BasicComboRow>(screen, "FreshFilter").SelectedIndex = 1;
