@@ -167,9 +167,9 @@ public class DataTests
         try
         {
             MySession.Current.User.ID = 7;
-            Assert.Equal("FCZ200,FCZ400", Visible());
+            Assert.Equal("FCZ200,FCZ400,UL16P", Visible());
             MySession.Current.User.ID = 1001;
-            Assert.Equal("FCZ200,FCZ300,FCZ400", Visible());
+            Assert.Equal("FCZ200,FCZ300,FCZ400,UL16P", Visible());
         }
         finally { MySession.Current.User.ID = user; }
     }

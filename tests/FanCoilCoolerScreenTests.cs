@@ -193,7 +193,8 @@ public class FanCoilCoolerScreenTests
     }
 
     // A heat-recovery check calculates on its first size's defaults; the F7 filter chosen changes its figures; a selection
-    // of its second size with F7 and a plenum opens again on that size, that filter and plenum, and those figures.
+    // of its second size with F7 and a plenum cooling (fresh air 32 °C, its air 2 K above the recovery's) opens again on
+    // that size, that filter and plenum, and those figures.
     [Fact]
     public void HeatRecoverySelectionOpensAgainOnItsSize()
     {
@@ -209,12 +210,17 @@ public class FanCoilCoolerScreenTests
             Assert.Null(Calculate(screen));
             Assert.NotEqual(g4, screen.UnitData.AbsorbedPower);
             Field<BasicComboRow>(screen, "DeliveryPlenum").SelectedIndex = 1;
-            var message = Calculate(screen);                                         // the sample data have no plenum coil
+            screen.FreshAir.AirTemperature.InputValue = 32;
+            screen.FreshAir.AirTemperature.ValueChanged(null, null);
+            screen.WaterPlenum.DeltaT.InputValue = 2;
+            Assert.Null(Calculate(screen));
             var again = OpenedAgain(main, screen);
             Assert.Equal("REP170", Field<ConfigBuilder>(again, "config").CommercialCode);
             Assert.Equal(new[] { 1, 1 }, new[] { Field<BasicComboRow>(again, "FreshFilter").SelectedIndex, Field<BasicComboRow>(again, "DeliveryPlenum").SelectedIndex });
-            Assert.Equal(message, Calculate(again));
+            Assert.Null(Calculate(again));
             Assert.Equal(screen.UnitData.AbsorbedPower, again.UnitData.AbsorbedPower);
+            Assert.Equal(screen.UnitData.Plenum.results.runsets[0].cool.powerTotal.value, again.UnitData.Plenum.results.runsets[0].cool.powerTotal.value);
         }
     }
+
 }

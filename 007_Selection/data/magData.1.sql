@@ -77,3 +77,10 @@ INSERT INTO RalvaNo_coeff_conv_potenza VALUES('RAFFR',7,5,17,25,0.88,1.0),('RAFF
 ('RAFFR',12,8,17,25,0.49,1.1),('RAFFR',12,8,17,27,0.49,1.18),('RAFFR',12,8,19,25,0.61,1.02),('RAFFR',12,8,19,27,0.61,1.1),
 ('RISC',45,5,13.8,15,1.2222,0),('RISC',45,10,13.8,15,1.1111,0),('RISC',45,10,13.8,20,0.8889,0),('RISC',70,5,13.8,15,2.3333,0),
 ('RISC',70,5,13.8,20,2.1111,0),('RISC',70,10,13.8,15,2.2222,0),('RISC',70,10,13.8,20,2.0,0);
+-- The heat-recovery unit's water plenum coil up to size 350 (REPURO.SetupPlenum reads UL16P by item, not ducted):
+-- capacities against air flow as the fan coils' (W = slope x m3/h; cooling total and sensible at 7/12 °C water and
+-- 27/19 °C air, heating at 45/40 °C water and 20 °C air), nominal water flows (l/h) and drops (kPa).
+INSERT INTO RALVANO_unit VALUES('UL16P','UL16P','','','','','UL','16','P',NULL,'230/50/1',0,0,0,'',1);
+INSERT INTO RalvaNo_unit_performance(id_performance_user, unita, modello, voltage_frequency, tipo_unita, tipo_motore, cool_qw, cool_dp,
+  heat_70_qw, heat_70_dp, coeff_corr_pot_t_pa_d, coeff_corr_pot_s_pa_d, coeff_corr_pot_t_risc_pa_d)
+VALUES('UL16P','1','UL16P','230/50/1','NO_DUCT','PL',800,15,400,6,6,4.5,5);

@@ -253,6 +253,8 @@ namespace Magellano.Tools
         FreshAir.RelativeHumidity.InputValue = UnitData.AmbientSide.RelativeHumidity;
         FreshAir.AirFlow.InputValue = UnitData.AmbientSide.Flow;
         FreshAir.EffectivePressure.InputValue = UnitData.AmbientSide.EffectivePressure;
+        // The plenum mode and water ranges follow the reopened temperatures before its water values are set.
+        BIR_ValueChanged(null, null);
 
         WaterPlenum.DeltaT.InputValue = UnitData.Plenum.DTplenum;
         WaterPlenum.WaterInTemperature.InputValue = UnitData.Plenum.room.cool.temperatureWaterIn;
