@@ -21,14 +21,7 @@ public class AirWaterScreenTests
     {
         using (var main = new MainForm())
         {
-            Application.RemoveMessageFilter((IMessageFilter)typeof(MainForm).GetField("_scroller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
-            var tabs = new TabControl { Dock = DockStyle.Fill };
-            tabs.TabPages.Add(new TabPage());
-            var host = new Form { Width = 1200, Height = 900 };
-            host.Controls.Add(tabs);
-            host.Show();
-            main.openSelection(tabs.TabPages[0], unitCode);
-            screen = Assert.Single(tabs.TabPages[0].Controls.OfType<T>());
+            screen = FanCoilCoolerScreenTests.Open<T>(main, unitCode);
             inputs(screen);
             screen.BottomButtonPerformClick(BackPanel.BottomButtons.Calculate);
             return ((BackPanel)typeof(T).GetField("show_results", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).Title;
@@ -59,12 +52,10 @@ public class AirWaterScreenTests
     [Fact]
     public void SearchByFeaturesEnds()
     {
-        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
-        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        using (FanCoilCoolerScreenTests.ShownTab(out TabPage tab))
         {
-            host.Show();
             var search = new Calc_AW();
-            search.Show(tabs.TabPages[0]);
+            search.Show(tab);
             foreach (var version in new[] { "toggle_highEfficiency", "toggle_highEfficiencyLownoise" })    // NRGI's A and E
                 FanCoilCoolerScreenTests.Field<CheckBox>(search, version).Checked = true;
             var cooling = FanCoilCoolerScreenTests.Field<BasicAWbox>(search, "Cooling");
@@ -81,7 +72,7 @@ public class AirWaterScreenTests
             Assert.False(busy);
             (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (35, 200000);
             Assert.Null(FanCoilCoolerScreenTests.Calculate(search));
-            var results = tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
+            var results = tab.Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
             var grid = results.data_container.Controls.OfType<DataGridView>().Single();
             Assert.Equal("NRGI08000A000°", grid.Rows[0].Cells[1].Value);
             // its Export, saved through the Save As dialog: the file holds the list's headers and rows as the screen shows them
@@ -136,16 +127,14 @@ public class AirWaterScreenTests
     [InlineData(typeof(CalcByPump_AW))]
     public void ListSavedWithoutIndexesKeepsItsColumns(Type kind)
     {
-        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
         string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         bool showIndexes = zentaVio.MySession.Current.User.ShowIndexes;
-        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        using (FanCoilCoolerScreenTests.ShownTab(out TabPage tab))
         using (var timer = new Timer { Interval = 300 })
         {
-            host.Show();
             zentaVio.MySession.Current.User.ShowIndexes = false;
             var screen = (BackPanel)Activator.CreateInstance(kind);
-            screen.Show(tabs.TabPages[0]);
+            screen.Show(tab);
             if (screen is CalcByUnit_WW) FanCoilCoolerScreenTests.Field<BasicComboRow>(screen, "calc_UnitModel").SelectedIndex = 1;  // the heat pumps, NGW
             if (screen is CalcByPump_AW) FanCoilCoolerScreenTests.Field<BasicInputRow>(screen, "PlantDrops").InputValue = 50;     // kPa
             Assert.Null(FanCoilCoolerScreenTests.Calculate(screen));
@@ -160,7 +149,7 @@ public class AirWaterScreenTests
                 }
             };
             timer.Start();
-            tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.GetType() == typeof(BackPanel)).BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
+            tab.Controls.OfType<BackPanel>().Single(p => p.GetType() == typeof(BackPanel)).BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
             zentaVio.MySession.Current.User.ShowIndexes = showIndexes;
         }
         using (var package = new ExcelPackage(new FileInfo(Directory.GetFiles(folder).Single())))

@@ -20,16 +20,24 @@ public class FanCoilCoolerScreenTests
 
     internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
-    // a tab on a plain shown window (the main window is not shown here: its own loading reads the installation's settings)
-    static TabPage ShownTab(MainForm main)
+    // a tab on a plain shown window, which the caller disposes (the main window is not shown here: its own loading reads
+    // the installation's settings)
+    internal static Form ShownTab(out TabPage page)
     {
         var tabs = new TabControl { Dock = DockStyle.Fill };
-        tabs.TabPages.Add(new TabPage());
+        tabs.TabPages.Add(page = new TabPage());
         var host = new Form { Size = new System.Drawing.Size(1000, 800) };
         host.Controls.Add(tabs);
         host.Show();
+        return host;
+    }
+
+    // such a tab, its window disposed with the main window
+    static TabPage ShownTab(MainForm main)
+    {
+        var host = ShownTab(out TabPage page);
         main.Disposed += (s, e) => host.Dispose();
-        return tabs.TabPages[0];
+        return page;
     }
 
     // opens the unit's screen in a tab, as the main window's unit list does
@@ -124,15 +132,13 @@ public class FanCoilCoolerScreenTests
     [Fact]
     public void FanCoilSearchByFeaturesListsItsUnits()
     {
-        var tabs = new TabControl { Dock = DockStyle.Fill, TabPages = { new TabPage() } };
-        using (var host = new Form { Size = new System.Drawing.Size(1000, 800), Controls = { tabs } })
+        using (ShownTab(out TabPage tab))
         {
-            host.Show();
             var search = new Calc_FC();
-            search.Show(tabs.TabPages[0]);                              // as the selection panel's search by features
+            search.Show(tab);                                           // as the selection panel's search by features
             Field<BasicComboRow>(search, "FanMotorType").SelectedIndex = 1;
             Assert.Null(Calculate(search));
-            var results = tabs.TabPages[0].Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
+            var results = tab.Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
             Assert.Equal("FCZ200 (VCZ)", results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Code"].Value);
         }
     }
