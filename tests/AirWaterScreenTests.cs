@@ -75,21 +75,30 @@ public class AirWaterScreenTests
             var results = tab.Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
             var grid = results.data_container.Controls.OfType<DataGridView>().Single();
             Assert.Equal("NRGI08000A000°", grid.Rows[0].Cells[1].Value);
-            // its Export, saved through the Save As dialog: the file holds the list's headers and rows as the screen shows them
-            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".xlsx");
-            var save = new Timer { Interval = 300, Enabled = true };
-            save.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f =>
-                { save.Dispose(); f.Controls.OfType<ComboBox>().Single(c => c.Text == results.Title).Text = file; f.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick(); });
-            results.BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
-            var shown = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).ToList();
-            using (var excel = new OfficeOpenXml.ExcelPackage(new System.IO.FileInfo(file)))
-            {
-                var sheet = excel.Workbook.Worksheets.Single();
-                Assert.Equal((grid.RowCount + 2, shown.Count + 1), (sheet.Dimension.End.Row, sheet.Dimension.End.Column));
-                Assert.Equal(shown.Select(c => c.HeaderCell.Value), sheet.Cells[2, 2, 2, shown.Count + 1].Select(c => c.Text));
-                foreach (DataGridViewRow row in grid.Rows)
-                    Assert.Equal(shown.Select(c => row.Cells[c.Index].Value), sheet.Cells[row.Index + 3, 2, row.Index + 3, shown.Count + 1].Select(c => c.Text));
-            }
+            Exported(results);
+        }
+    }
+
+    // the list's Export, saved through the Save As dialog: the file holds the list's headers and rows as the screen shows
+    // them, and a picture in each icon cell
+    internal static void Exported(BackPanel results)
+    {
+        var grid = results.data_container.Controls.OfType<DataGridView>().Single();
+        var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".xlsx");
+        var save = new Timer { Interval = 300, Enabled = true };
+        save.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f =>
+            { save.Dispose(); f.Controls.OfType<ComboBox>().Single(c => c.Text == results.Title).Text = file; f.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick(); });
+        results.BottomButtonPerformClick(BackPanel.BottomButtons.SaveToDisk);
+        var shown = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).ToList();
+        using (var excel = new OfficeOpenXml.ExcelPackage(new System.IO.FileInfo(file)))
+        {
+            var sheet = excel.Workbook.Worksheets.Single();
+            Assert.Equal((grid.RowCount + 2, shown.Count + 1), (sheet.Dimension.End.Row, sheet.Dimension.End.Column));
+            Assert.Equal(shown.Select(c => c.HeaderCell.Value), sheet.Cells[2, 2, 2, shown.Count + 1].Select(c => c.Text));
+            foreach (DataGridViewRow row in grid.Rows)
+                Assert.Equal(shown.Select(c => row.Cells[c.Index].Value is System.Drawing.Image ? "" : row.Cells[c.Index].Value), sheet.Cells[row.Index + 3, 2, row.Index + 3, shown.Count + 1].Select(c => c.Text));
+            Assert.Equal(from DataGridViewRow row in grid.Rows from c in shown where row.Cells[c.Index].Value is System.Drawing.Image select (row.Index + 2, shown.IndexOf(c) + 1),
+                sheet.Drawings.Select(d => (d.From.Row, d.From.Column)));      // 0-based
         }
     }
 

@@ -129,6 +129,7 @@ public class FanCoilCoolerScreenTests
         }
     }
 
+    // The search by features lists its units, for 1900 and 3000 W of cooling, and its list's Export saves them
     [Fact]
     public void FanCoilSearchByFeaturesListsItsUnits()
     {
@@ -137,9 +138,14 @@ public class FanCoilCoolerScreenTests
             var search = new Calc_FC();
             search.Show(tab);                                           // as the selection panel's search by features
             Field<BasicComboRow>(search, "FanMotorType").SelectedIndex = 1;
-            Assert.Null(Calculate(search));
-            var results = tab.Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
-            Assert.Equal("FCZ200 (VCZ)", results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Code"].Value);
+            foreach (var (cooling, first) in new[] { (1900, "FCZ200 (VCZ)"), (3000, "FCZ400") })
+            {
+                search.Cooling.OutTotalCapacity.InputValue = cooling;
+                Assert.Null(Calculate(search));
+                var results = tab.Controls.OfType<BackPanel>().First(p => p.Name == "calc_results");    // the newest, in front
+                Assert.Equal(first, results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Code"].Value);
+                AirWaterScreenTests.Exported(results);
+            }
         }
     }
 

@@ -641,6 +641,7 @@ namespace zentaVio
         public static Image ScaleImage(Image image, int width, int height)
         {
             var result = new Bitmap(width, height);
+            result.SetResolution(96, 96);
             using (var g = Graphics.FromImage(result))
             {
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;

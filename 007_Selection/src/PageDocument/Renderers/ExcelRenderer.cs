@@ -766,7 +766,7 @@ namespace PageDocument.Renderers
 									PageDocument.Document.Image image		= ((PageDocument.Document.TableImageCell)cell).Image();
 									ExcelPicture pic						= this.worksheet.Drawings.AddPicture("pic" + this.rowIndex.ToString() + this.columnIndex.ToString() + "_" + c.ToString(), image.Value);
 									pic.SetSize(image.Width, image.Height);
-									pic.SetPosition(this.rowIndex, 0, c1, 0);
+									pic.SetPosition(this.rowIndex - 1, 0, c1 - 1, 0);
 									pic.EditAs				= eEditAs.OneCell;
 									this.worksheet.Column(c1).Width	= ExcelHelper.Pixel2ColumnWidth(this.worksheet, image.Width);
 									this.worksheet.Row(this.rowIndex).Height	= ExcelHelper.Pixel2RowHeight(image.Height);
