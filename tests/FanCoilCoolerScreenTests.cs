@@ -172,6 +172,13 @@ public class FanCoilCoolerScreenTests
             main.openSelectionFromData(main, (string)typeof(Check_FC).GetMethod("SaveSelectionData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null));
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
             Assert.Equal("FCZ200", Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(reopened, "performanceResults")[0].unitSetPerformance.unit.item);
+            // the by-size list's PDF of that result (its DirectSave, the screen not shown) names the unit and opens again on it
+            var saved = new Check_FC(Field<List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0]).DirectSave(MySession.Current.AppSystem, MySession.Current.oLang.Application);
+            Assert.Equal("FCZ200", saved.Title);
+            main.openSelectionFromData(main, saved.SelectionData);
+            var again = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
+            Assert.NotSame(reopened, again);
+            Assert.Equal(1900, Field<List<Aldenex.RalvaNo.PerformanceResults>>(again, "performanceResults")[0].runsets[2].cool.powerTotal.value, 6);
             timer.Dispose();
         }
     }

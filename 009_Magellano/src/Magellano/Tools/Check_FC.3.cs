@@ -364,13 +364,12 @@ namespace Magellano.Tools
 
 		/// <summary>
 		/// Serialises the selection as a five-element array: header, performance results,
-		/// accessories, extras, footer. Header and footer are null unless isLoaded; version 2 marks
-		/// this layout.
+		/// accessories, extras, footer. The footer is null unless isLoaded (a direct save's unshown
+		/// screen: the combos then follow the results); version 2 marks this layout.
 		/// </summary>
 		private string SaveSelectionData()
 		{
 			JObject selData = null;
-			if (isLoaded == true)
 			{
 				selData = new JObject
 				(

@@ -255,6 +255,8 @@ namespace Magellano.Tools
             current_language = language;
 
             this.Certifications = Generic.GetUnitCertifications(unit_code);
+            UnitTitle = performanceResults[0].unitSetPerformance.unit.item.Trim();
+            FillUpData();   // the form's values that the saved selection's header reads, as Setup fills them
 
             // This local document shadows the field, so a direct save never replaces the document
             // shown on screen.
