@@ -145,6 +145,7 @@ public class FanCoilCoolerScreenTests
                 var results = tab.Controls.OfType<BackPanel>().First(p => p.Name == "calc_results");    // the newest, in front
                 Assert.Equal(first, results.data_container.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Code"].Value);
                 AirWaterScreenTests.Exported(results);
+                Assert.Equal(new Aldenex.Utilities.RelativeHumidityCalculator().CalculateTemperatureWB(20, 50), Field<List<Aldenex.RalvaNo.PerformanceResults>>(search, "performanceResults")[0].room.heat.temperatureAirWetBulb);   // its heating air, 20 °C 50 %
             }
         }
     }
@@ -178,8 +179,15 @@ public class FanCoilCoolerScreenTests
             main.openSelectionFromData(main, (string)typeof(Check_FC).GetMethod("SaveSelectionData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null));
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());
             Assert.Equal("FCZ200", Field<System.Collections.Generic.List<Aldenex.RalvaNo.PerformanceResults>>(reopened, "performanceResults")[0].unitSetPerformance.unit.item);
-            // the by-size list's PDF of that result (its DirectSave, the screen not shown) names the unit and opens again on it
-            var saved = new Check_FC(Field<List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0]).DirectSave(MySession.Current.AppSystem, MySession.Current.oLang.Application);
+            // the by-size list on the same defaults: its FCZ200 heats the air as the check screen does, and its PDF (its
+            // DirectSave, the screen not shown) names the unit and opens again on it
+            var bySize = new CalcByUnit_FC();
+            bySize.Show(ShownTab(main));
+            Assert.Null(Calculate(bySize));
+            var listed = Field<List<Aldenex.RalvaNo.PerformanceResults>>(bySize, "performanceResults").Single(r => r.unitSetPerformance.unit.item.Trim() == "FCZ200");
+            var heat = Field<List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0].runsets[2].heat;
+            Assert.Equal(new[] { heat.outletTemperatureAirDB, heat.outletTemperatureAirWB }, new[] { listed.runsets[2].heat.outletTemperatureAirDB, listed.runsets[2].heat.outletTemperatureAirWB });
+            var saved = new Check_FC(listed).DirectSave(MySession.Current.AppSystem, MySession.Current.oLang.Application);
             Assert.Equal("FCZ200", saved.Title);
             main.openSelectionFromData(main, saved.SelectionData);
             var again = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_FC>());

@@ -1367,6 +1367,7 @@ namespace Magellano.Tools
 
             buffer_room.heat.temperatureAirDryBulb = Heating.AirTemperature.InputValue.Value;
             buffer_room.heat.relativeHumidity = Heating.RelativeHumidity.InputValue.Value;
+            buffer_room.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(buffer_room.heat.temperatureAirDryBulb, buffer_room.heat.relativeHumidity);
 
             // Heating - Water
             if (buffer_room.systemPipesType != UnitSystemPipesType.TwoPipesWithElectricalResistance)

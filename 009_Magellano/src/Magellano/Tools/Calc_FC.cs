@@ -1081,6 +1081,7 @@ namespace Magellano.Tools
             tempEnvSet.heat.enabled = true;
             tempEnvSet.heat.temperatureAirDryBulb = this.Heating.AirTemperature.InputValue.Value;
             tempEnvSet.heat.relativeHumidity = this.Heating.RelativeHumidity.InputValue.Value;
+            tempEnvSet.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(tempEnvSet.heat.temperatureAirDryBulb, tempEnvSet.heat.relativeHumidity);
             // With PipeSystem2 ("2T_RX"), heating water inputs are not read at all. The heat water
             // fields keep the defaults of a new EnvironmentSet.
             if (tempEnvSet.systemPipesType != UnitSystemPipesType.PipeSystem2)
