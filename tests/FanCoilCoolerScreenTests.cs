@@ -189,7 +189,8 @@ public class FanCoilCoolerScreenTests
         }
     }
 
-    // A chilled beam's report carries its selection, which opens again in the chilled-beam screen.
+    // A chilled beam's report carries its selection, which opens again in the chilled-beam screen; the screen names its tab and
+    // tells of a field out of its range.
     [Fact]
     public void ChilledBeamReportOpensAgain()
     {
@@ -199,6 +200,7 @@ public class FanCoilCoolerScreenTests
             var screen = Open<Check_CB>(main, "EHT_2003");
             FreshAir(screen).InputValue = 10;   // m3/h
             Assert.Null(Calculate(screen));
+            Assert.Equal(Generic.GetUnitFullName("EHT_2003"), screen.Parent.Text);
             Assert.True(screen.UnitData.Results.Cooling.CapacityWater > 0);
             string pdf = System.IO.Path.GetTempFileName() + ".pdf";
             Assert.True(Common.SavePDF(pdf, "EHT2012A", (PageDocument.Document)typeof(Check_CB).GetMethod("BuildDocument", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null)));
@@ -208,6 +210,10 @@ public class FanCoilCoolerScreenTests
             timer.Dispose();
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_CB>());
             Assert.Equal(10, FreshAir(reopened).InputValue);
+            var waterIn = Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(screen, "inputs")[Generic.eCalcWhere.Cooling][4];
+            Field<TextBox>(waterIn, "tValue").Text = "30";   // °C, out of its range, as typed
+            waterIn.ReCheck();
+            Assert.Equal(valnoLio.LocMain.Selection_MaskErrors, Calculate(screen));
         }
     }
 

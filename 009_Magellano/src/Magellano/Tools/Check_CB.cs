@@ -72,6 +72,12 @@ namespace Magellano.Tools
             ClickedButton += (s, e) => { if (e.FiredButton == BottomButtons.Calculate) Calculate(); else if (e.FiredButton == BottomButtons.SaveToDisk) { e.handled = true; Save(); } };
         }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Common.FindControl<TabPage>(this).Text = Title;
+        }
+
         /// <summary>
         /// Room temperature, room humidity, fresh air flow, fresh air temperature, water inlet, water step: value, minimum, maximum each.
         /// </summary>
@@ -117,7 +123,10 @@ namespace Magellano.Tools
         private void Calculate()
         {
             if (inputs.Values.SelectMany(r => r).Any(r => r.Visible && r.HasError))
+            {
+                MessageBox.Show(FindForm(), valnoLio.LocMain.Selection_MaskErrors, valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
+            }
             var ds = new sChilledBeam { UnitCode = unit_code, CommercialCode = config.CommercialCode };
             ds.Results.Cooling = GetInputs(eCalcWhere.Cooling, true);
             ds.Results.Heating = GetInputs(eCalcWhere.Heating, heating.Checked);
