@@ -239,6 +239,8 @@ public class FanCoilCoolerScreenTests
             Assert.Equal(new[] { 1, 1 }, new[] { Field<BasicComboRow>(again, "FreshFilter").SelectedIndex, Field<BasicComboRow>(again, "DeliveryPlenum").SelectedIndex });
             Assert.Null(Calculate(again));
             Assert.Equal(screen.UnitData.AbsorbedPower, again.UnitData.AbsorbedPower);
+            Func<string, string> label = caption => Field<PageDocument.Document>(again, "result_document").Controls.OfType<PageDocument.Document.Table>().SelectMany(t => t.Rows.Cast<PageDocument.Document.TableRow>()).Where(r => string.Concat(r[0].Cell.Get()) == Common.ResX(Generic.ResourceManagers.Report_Offer, caption)).Select(r => string.Concat(r[1].Cell.Get())).Single();
+            Assert.Equal(new[] { label("RecHeatingPower"), Common.Usymb[0] + " / " + Common.Usymb[12] }, new[] { label("AbsorbedPower"), label("RecoverySFP") });   // the report's absorbed power in W as its heating power, its SFP in W per m³/h
             Assert.Equal(screen.UnitData.Plenum.results.runsets[0].cool.powerTotal.value, again.UnitData.Plenum.results.runsets[0].cool.powerTotal.value);
         }
     }

@@ -1266,12 +1266,12 @@ namespace Magellano.Tools
         mTable.Columns[1].CellBackgroundColor = TableColumnGray;
         mDot.Convert(UnitData.Capacity, FloatingDot.Units.HeatPower);
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecHeatingPower", current_language), mDot.Symbol, mDot.ToString());
-        mDot.Convert(UnitData.AbsorbedPower, FloatingDot.Units.Current);
+        mDot.Convert(UnitData.AbsorbedPower, FloatingDot.Units.ElectricPower);
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "AbsorbedPower", current_language), mDot.Symbol, mDot.ToString());
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoveryEfficiency", current_language), Common.Usymb[42], Fmt_0d(UnitData.Efficiency));
         // Specific fan power is absorbed power divided by fresh air flow converted to cubic metres
         // per hour. For example, 150 / 300 m³/h gives 0.50. A zero fresh flow divides by zero.
-        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoverySFP", current_language), (Common.Usymb[0] + " / " + Common.Usymb[13]), Fmt_2d(UnitData.AbsorbedPower / Generic.ConvertTo((double)UnitData.AmbientSide.Flow, AldenexSystem.AirFlow, FlowRate.CubicMeterPerHour).Value));
+        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoverySFP", current_language), (Common.Usymb[0] + " / " + Common.Usymb[12]), Fmt_2d(UnitData.AbsorbedPower / Generic.ConvertTo((double)UnitData.AmbientSide.Flow, AldenexSystem.AirFlow, FlowRate.CubicMeterPerHour).Value));
         mDot.Convert(UnitData.Moisture, FloatingDot.Units.WaterFlow);
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterProduced", current_language), mDot.Symbol, mDot.ToString());
         document.Add(mTable);
