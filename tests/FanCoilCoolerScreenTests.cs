@@ -204,7 +204,8 @@ public class FanCoilCoolerScreenTests
     {
         using (var main = new MainForm())
         {
-            BasicInputRow FreshAir(Check_CB s) => Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(s, "inputs")[Generic.eCalcWhere.Cooling][2];
+            BasicInputRow Cooling(Check_CB s, int row) => Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(s, "inputs")[Generic.eCalcWhere.Cooling][row];
+            BasicInputRow FreshAir(Check_CB s) => Cooling(s, 2);
             var screen = Open<Check_CB>(main, "EHT_2003");
             FreshAir(screen).InputValue = 10;   // m3/h
             Assert.Null(Calculate(screen));
@@ -218,7 +219,7 @@ public class FanCoilCoolerScreenTests
             timer.Dispose();
             var reopened = Assert.Single(Field<TabControl>(main, "mainTabControl").SelectedTab.Controls.OfType<Check_CB>());
             Assert.Equal(10, FreshAir(reopened).InputValue);
-            var waterIn = Field<System.Collections.Generic.Dictionary<Generic.eCalcWhere, BasicInputRow[]>>(screen, "inputs")[Generic.eCalcWhere.Cooling][4];
+            var waterIn = Cooling(screen, 4);
             Field<TextBox>(waterIn, "tValue").Text = "30";   // °C, out of its range, as typed
             waterIn.ReCheck();
             Assert.Equal(valnoLio.LocMain.Selection_MaskErrors, Calculate(screen));
