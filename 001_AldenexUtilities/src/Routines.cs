@@ -178,8 +178,13 @@ namespace Aldenex.Utilities
                     x = maximum;
 
                 if (m.Count() >= 2)
-                    x = (double)GetXIntersectionTwoStraightLines(m[m.Count() - 1][0], m[m.Count() - 1][1], m[m.Count() - 2][0], m[m.Count() - 2][1],
+                {
+                    double? xIntersection = GetXIntersectionTwoStraightLines(m[m.Count() - 1][0], m[m.Count() - 1][1], m[m.Count() - 2][0], m[m.Count() - 2][1],
                                                                    m[m.Count() - 1][0], m[m.Count() - 1][2], m[m.Count() - 2][0], m[m.Count() - 2][2]);
+                    if (xIntersection == null)
+                        break;
+                    x = xIntersection.Value;
+                }
 
                 double y1 = Funct1(Funct1Params.Concat(new double[] { x }).ToArray());
                 double y2 = Funct2(Funct2Params.Concat(new double[] { x }).ToArray());
