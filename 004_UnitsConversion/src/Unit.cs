@@ -557,7 +557,7 @@ namespace UnitsConversion {
 					// This counts the characters after the first '.' in the format. Example:
 					// "##0.000" gives 3, so 12.34567 reads back as 12.346. An unknown code or a
 					// null format throws here, and the catch below turns that into 0 digits.
-					digit = UnitFormat.Substring(UnitFormat.IndexOf(".") + 1).Length;
+					digit = UnitFormat.IndexOf(".") < 0 ? 0 : UnitFormat.Substring(UnitFormat.IndexOf(".") + 1).Length;
 				} catch {
 					digit = 0;
 				}
