@@ -53,9 +53,9 @@ namespace Aldenex.RalvaNo
                 switch(es.limitsError)
                 {
                     case "coolheatEnabled":
-                        // This lookup passes no language id, unlike every other case, so the
-                        // message comes from whatever text GetAppText returns by default.
-                        error = db.GetAppText("indicare_almeno_una_delle_due_tipologie_dimpianto");
+                        // This lookup passes the language id like every other case, but the
+                        // message carries no range suffix.
+                        error = db.GetAppText("indicare_almeno_una_delle_due_tipologie_dimpianto", language.id);
                         break;
 
                     case "cool.temperatureAirDryBulb":
