@@ -268,8 +268,8 @@ namespace Aldenex.ChillerSelector
 				var b2 = copyTo.Results.Heating.OuterPumps.DeepCopy(); // outer pumps of heating mode
 
 				var c1 = copyTo.Results.Recovery.InnerPumps.DeepCopy(); // inner pumps of recovery mode
-                var d1 = copyTo.Results.Recovery.InnerPumps.DeepCopy(); // inner pumps of recovery mode
-                var d2 = copyTo.Results.Recovery.OuterPumps.DeepCopy(); // outer pumps of recovery mode
+                var d1 = copyTo.Results.JollyData.InnerPumps.DeepCopy(); // inner pumps of jolly mode
+                var d2 = copyTo.Results.JollyData.OuterPumps.DeepCopy(); // outer pumps of jolly mode
 
                 this.ClearData();
 				copyTo.EnergyAnalysis.Cooling.Clear();
