@@ -33,6 +33,10 @@ namespace Aldenex.ChillerSelector
         /// <param name="rule">Versione della norma utilizzata per il calcolo</param>
         public static void CalculateEN14511(ref double coolCapacity, ref double recCapacity, ref double recPower, double cool_water_flow, double cool_water_drops, double cool_water_heads, double rec_water_flow, double rec_water_drops, double rec_water_heads, List<pumpData> cool_pump_kit, List<pumpData> rec_pump_kit, CalculationRules rule)
         {
+            if (rec_pump_kit == null)
+                rec_pump_kit = new List<pumpData>();
+            if (cool_pump_kit == null)
+                cool_pump_kit = new List<pumpData>();
             // Correzione dei valori di potenzialità
             double Pump_Contribution = 0;
             double PumpCirc_Contribution = 0;
@@ -95,6 +99,7 @@ namespace Aldenex.ChillerSelector
                     }
                     else
                     {
+                        Pump_Contribution = CalculatePumpContrib_2004(cool_water_flow, cool_water_drops);
                         coolCapacity -= Pump_Contribution;
                         recPower += Pump_Contribution;
                     }
@@ -485,8 +490,7 @@ namespace Aldenex.ChillerSelector
                     {
                         // Lato Evaporatore
                         double eIE = 100;
-                        // Flags are reset here because the recovery block below reuses them; it
-                        // does not reset them itself.
+                        // Flags are reset here because the recovery block below reuses them.
                         minimumIE = false;
                         savePump = false;
                         foreach (pumpData p in cool_pump_kit)
@@ -509,6 +513,8 @@ namespace Aldenex.ChillerSelector
                     {
                         // Lato Recupero
                         double eIE = 100;
+                        minimumIE = false;
+                        savePump = false;
                         foreach (pumpData p in rec_pump_kit)
                         {
                             totalPower += p.AbsorbedPower;
@@ -529,10 +535,10 @@ namespace Aldenex.ChillerSelector
                     {
                         // Lato Booster
                         Pump_Contribution = CalculatePumpContrib_capacity_2018(boost_water_flow, boost_water_drops, 100, false, false);
-                        boostCapacity += Pump_Contribution * (savePump ? -1 : 1);
+                        boostCapacity += Pump_Contribution;
 
                         Pump_Contribution = CalculatePumpContrib_absorbed_2018(boost_water_flow, boost_water_drops, false, false);
-                        totalPower += Pump_Contribution * (savePump ? -1 : 1);
+                        totalPower += Pump_Contribution;
                     }
                     break;
             }
