@@ -297,9 +297,10 @@ namespace Aldenex.ChillerSelector
                 return V[V.Length - 1];
             }
             int last = V.Length - 1;
-            // Above V[0] the line through the first two points is used. Otherwise the line through
-            // the last two points is used.
-            if (Xv > V[0])
+            // Beyond the V[0] end of the table (below it when V ascends, above it when V descends)
+            // the line through the first two points is used. Otherwise the line through the last
+            // two points is used.
+            if ((Xv - V[0]) * (V[last] - V[0]) < 0)
                 return z[1] + (Xv - V[1]) / (V[0] - V[1]) * (z[0] - z[1]);
             return z[last - 1] + (Xv - V[last - 1]) / (V[last] - V[last - 1]) * (z[last] - z[last - 1]);
         }
