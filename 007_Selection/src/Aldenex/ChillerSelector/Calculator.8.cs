@@ -319,6 +319,7 @@ namespace Aldenex.ChillerSelector
                                     if (modene.Length == 1)
                                     {
                                         var extraData = new ExtraData();
+                                        extraData.FAMI = FAMI;
                                         Generic.ReadUnitValue(ref reader, out extraData.ITEM, "ComCode");
                                         Generic.ReadUnitValue(ref reader, out extraData.ETAS, "ETAS");
                                         extraData.ETAS = Math.Round(extraData.ETAS, 2, MidpointRounding.AwayFromZero);
@@ -368,6 +369,8 @@ namespace Aldenex.ChillerSelector
                                                                     p.PlantFlowPattern == PlantFlowPattern && 
                                                                     (isW2W ? p.SourceFlowPattern == SourceFlowPattern : true)
                                                                     ) ?? new ExtraData();
+                                        extraData.FAMI = FAMI;
+                                        Generic.ReadUnitValue(ref reader, out extraData.ITEM, "ComCode");
 
                                         // Records whether the entry was already in Extras before
                                         // this row, so that the second row of a pair updates it
