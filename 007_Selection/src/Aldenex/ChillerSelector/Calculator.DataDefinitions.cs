@@ -732,7 +732,7 @@ namespace Aldenex.ChillerSelector
             }
             public bool IsEmpty()
             {
-                return !(true
+                return !(false
                          || !Cooling.IsEmpty()
 						 || !Heating.IsEmpty() 
 			             || !FreeCooling.IsEmpty()								 
@@ -746,9 +746,9 @@ namespace Aldenex.ChillerSelector
 						 || !Dimensions.IsEmpty() 
 						 || !TransportKit.IsEmpty() 
 						 || !SecurityArea.IsEmpty() 
-                         || Weight_empty == 0 
-						 || Weight_working == 0 
-						 || Weight_transport == 0);
+                         || Weight_empty != 0 
+						 || Weight_working != 0 
+						 || Weight_transport != 0);
             }                    
         }                        
                                  
@@ -807,7 +807,7 @@ namespace Aldenex.ChillerSelector
             }
             public bool IsEmpty()
             {
-                return !(true
+                return !(false
                          || !Cooling.IsEmpty()
                          || !Recovery.IsEmpty()
                          || !Booster.IsEmpty()
@@ -824,9 +824,9 @@ namespace Aldenex.ChillerSelector
                          || !Electrics.IsEmpty()
                          || !Dimensions.IsEmpty()
                          || !TransportKit.IsEmpty()
-                         || Weight_empty == 0
-                         || Weight_working == 0
-                         || Weight_transport == 0);
+                         || Weight_empty != 0
+                         || Weight_working != 0
+                         || Weight_transport != 0);
             }
         }
 
@@ -877,7 +877,7 @@ namespace Aldenex.ChillerSelector
             }
             public bool IsEmpty()
             {
-                return !(true
+                return !(false
                          || !Cooling.IsEmpty()
                          || !Heating.IsEmpty()
                          || !Recovery.IsEmpty()
@@ -889,9 +889,9 @@ namespace Aldenex.ChillerSelector
                          || !Dimensions.IsEmpty()
                          || !TransportKit.IsEmpty()
                          || !SecurityArea.IsEmpty()
-                         || Weight_empty == 0
-                         || Weight_working == 0
-                         || Weight_transport == 0);
+                         || Weight_empty != 0
+                         || Weight_working != 0
+                         || Weight_transport != 0);
             }
         }
 
