@@ -1100,6 +1100,8 @@ namespace Aldenex.ChillerSelector
                         }
                         else
                         {
+                            power[s] = power[s] + fan_power;
+
                             // In TargetCapacity mode, row 1 is the target row. Its flow, drops and
                             // heads are recomputed at the target capacity, and later rows reuse
                             // that flow.
@@ -1656,9 +1658,9 @@ namespace Aldenex.ChillerSelector
                     }
 
                     waterDt = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Condenser, true);
-                    // The flow is multiplied by the glycol flow coefficient here and again below,
-                    // so part-load rows carry the coefficient squared, unlike row 0.
-                    waterFlow = (Calculator.CalcQx((Int32)hospowe, values[i].WaterDT, waterDt) * glycol.GetFlowCoefficient(waterDt));
+                    // The flow is multiplied by the glycol flow coefficient once, below, after
+                    // the drops are computed, as for row 0.
+                    waterFlow = Calculator.CalcQx((Int32)hospowe, values[i].WaterDT, waterDt);
 
                     drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, waterDt, calculatorMode);
                     if (drops < 0) drops = 1;
