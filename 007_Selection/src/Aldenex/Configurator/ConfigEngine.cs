@@ -242,9 +242,12 @@ namespace Aldenex.Configurator
                             DataRow row = rView.Row;
                             pairs.Add(new Tuple<string, int, string>(row["Pair"].ToString(), Convert.ToInt32(row["Type"]), row["Message"].ToString()));
                         }
-                        // With no size key, one nameless Size holds all pair rules. CheckPairs
+                        // With no size key, the first Size holds all pair rules. CheckPairs
                         // reads it as UnitSizes[0].
-                        UnitSizes.Add(new Size { Pairs = pairs });
+                        if (UnitSizes.Count > 0)
+                            UnitSizes[0].Pairs = pairs;
+                        else
+                            UnitSizes.Add(new Size { Pairs = pairs });
                     }
                     else
                     {
@@ -1039,7 +1042,7 @@ namespace Aldenex.Configurator
                 return false;
 
             if (!loopToLast)
-                e = s;
+                e = s + 1;
 
             var cfg = GetChosenOptions();
             for (int i = s; i < e; i++)
@@ -1242,6 +1245,7 @@ namespace Aldenex.Configurator
 
                             if (opifCfg != null && sizeKeyIndex != -1 && curCfg[sizeKeyIndex] == opifCfg[sizeKeyIndex])
                             {
+                                subCheck = true;
                                 for (int j = 0; j < curCfg.Count; j++)
                                 {
                                     // A run of '.' as wide as the option is a wildcard for that
@@ -1249,7 +1253,7 @@ namespace Aldenex.Configurator
                                     if (sizeKeyIndex != j && opifCfg[j] != ".".PadLeft(curCfg[j].Length, '.'))
                                     {
                                         subCheck = (opifCfg[j] == curCfg[j]);
-                                        if (subCheck)
+                                        if (!subCheck)
                                             break;
                                     }
                                 }
@@ -1560,7 +1564,7 @@ namespace Aldenex.Configurator
                     if (BindToMatches)
                         _CommercialCode += Options[sizeKeyIndex][Indexes[sizeKeyIndex]];
                     else
-                        _CommercialCode += "".PadLeft(Options[sizeKeyIndex][sizeKeyIndex].Length, '_');
+                        _CommercialCode += "".PadLeft(Options[sizeKeyIndex][Indexes[sizeKeyIndex]].Length, '_');
                 }
                 else
                 {
