@@ -602,7 +602,7 @@ namespace Aldenex.RCDCSelector
                 // Starts one before the last entry so that i + 1 stays inside the array.
                 for (int i = diameterItems.Length - 2; i >= 0; i--)
                 {
-                    if (connectionsDiameter.Contains(diameterItems[i]))
+                    if ((i > 0 ? connectionsDiameter.Replace(diameterItems[0], "") : connectionsDiameter).Contains(diameterItems[i]))
                     {
                         return diameterItems[i + 1];
                     }
