@@ -527,8 +527,10 @@ namespace Aldenex.RCDCSelector
                 {
                     // Each permitted fan speed is a separate candidate. Speed changes sound, air
                     // flow and capacity, so all of them are recomputed inside.
+                    var loadedUnit = Calculator.Clone(_unit);
                     foreach (int checkPercentage in _unit.Fans.GetSpeedPercentages(fanLimit))
                     {
+                        _unit.Messages = Calculator.Clone(loadedUnit).Messages;
                         _unit.Fans.SetSpeed(checkPercentage);
                         finsSpacing = _unit.Exchangers.finsSpacing;
                         
@@ -1176,7 +1178,7 @@ namespace Aldenex.RCDCSelector
             }
 
             OutletAirTemperature = System.Math.Round(Wout, 2);
-            if (Wout > 62.5)
+            if (Wout > 62.5 && Wout <= 78.5)
             {
                 _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
             }
@@ -1349,7 +1351,7 @@ namespace Aldenex.RCDCSelector
                 else
                 {
                     delta_Tin = -_unit.Results.Exchangers.InletTemperature + t_aria_step2;
-                    delta_Tout = -_unit.Results.Exchangers.OutletTemperature + inletAirTemperature;
+                    delta_Tout = -Wout + inletAirTemperature;
                 }
 
                 double moltlog_vf;
@@ -1506,7 +1508,7 @@ namespace Aldenex.RCDCSelector
             #endregion
 
             OutletAirTemperature = System.Math.Round(t_aria_step2, 2);
-            if (t_aria_step2 > 62.5)
+            if (t_aria_step2 > 62.5 && t_aria_step2 <= 78.5)
             {
                 _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.FansTooHot, IsWarning = true });
             }
