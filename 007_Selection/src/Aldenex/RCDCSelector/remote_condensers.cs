@@ -187,6 +187,7 @@ namespace Aldenex.RCDCSelector
             _unit.Results.Exchangers.ConnectionsPerCollector = ConnectionsPerCollectors.Single;
 
             // The per-collector capacity uses integer watts divided by N_coil.
+            if (uCalc == null) uCalc = (_Base)assembly.CreateInstance("Selection.remote_condenser." + _unit.UnitFamily);
             _unit.Results.Exchangers.ConnectionsIn = uCalc.CustomizeInletConnections(_unit.Refrigerant, _unit.Exchangers.coilCode, _unit.Exchangers.N_coil, _unit.Results.Capacity / _unit.Exchangers.N_coil);
             _unit.Results.Exchangers.ConnectionsOut = uCalc.CustomizeOutletConnections(_unit.Refrigerant, _unit.Exchangers.coilCode, _unit.Exchangers.N_coil, _unit.Results.Capacity / _unit.Exchangers.N_coil);
             // Connections go on opposite sides when there are fewer than 1.5 tubes per feeder.
@@ -253,7 +254,7 @@ namespace Aldenex.RCDCSelector
                     operatingDataUnit.Messages.Add(new CalculationMessage { message = eCalcMessages.Generic });
                     return false;
                 }
-                if (InletAirTemperature < 20 || InletAirTemperature > 50)
+                if (operatingDataUnit.Results.Fans.InletTemperature < 20 || operatingDataUnit.Results.Fans.InletTemperature > 50)
                 {
                     operatingDataUnit.Messages.Add(new CalculationMessage { message = eCalcMessages.OutOfLimits });
                     return false;
