@@ -774,6 +774,8 @@ namespace Aldenex.RalvaNo
                 conn.Dispose();
                 return null;
             }
+            conn.Close();
+            conn.Dispose();
             return kp;
         }
 
@@ -833,9 +835,10 @@ namespace Aldenex.RalvaNo
         public List<UnitAccessory> GetListAccessoriesUnit(Unit unit, List<UnitAccessory> listAccessoryAlreadySelected = null)
         {
             var accessories = new List<UnitAccessory>();
+            SQLiteConnection conn = null;
             try
             {
-                SQLiteConnection conn = this.ConnectionDB();
+                conn = this.ConnectionDB();
 
                 SQLiteCommand myCommand = new SQLiteCommand("select * from RALVANO_unit_accessory where rtrim(item_unit) = @item_unit order by item_accessory asc");
                 myCommand.Parameters.AddWithValue("item_unit", unit.item.Trim());
@@ -914,6 +917,11 @@ namespace Aldenex.RalvaNo
             {
                 var msg = e.Message;
                 Console.WriteLine(msg);
+            }
+            if (conn != null)
+            {
+                conn.Close();
+                conn.Dispose();
             }
             return accessories;
         }
