@@ -28,7 +28,14 @@ public static class EnumExtensions
 
         // Both operands are widened to UInt64, so signed and unsigned underlying types compare the
         // same way. A zero-valued flag always returns true.
-        var num = Convert.ToUInt64(value);
-        return ((Convert.ToUInt64(variable) & num) == num);
+        var num = ToBits(value);
+        return ((ToBits(variable) & num) == num);
+    }
+
+    private static ulong ToBits(Enum e)
+    {
+        if (Enum.GetUnderlyingType(e.GetType()) == typeof(ulong))
+            return Convert.ToUInt64(e);
+        return unchecked((ulong)Convert.ToInt64(e));
     }
 }
