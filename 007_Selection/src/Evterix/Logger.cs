@@ -103,10 +103,10 @@ namespace Magellano
 		{
 			if (log != null)
 			{
-				// log is not set to null here, so writes made while suspended reach a closed
-				// writer.
+				// log is set to null here, so writes made while suspended are skipped.
 				log.Close();
 			}
+			log = null;
 		}
 
 		public static void Write(string value, bool printTime = true)
