@@ -1402,7 +1402,7 @@ namespace PageDocument
 
                 for (int i = 0; i < _columns.Count; i++)
                 {
-                    if (_columns[i] is TableCheckBoxColumn)
+                    if (_columns[i] is TableCheckBoxColumn && !(_columns[i] is TableRadioButtonColumn))
                         row[i, ColumnData.CellValue] = new TableCheckBoxCell();
                     else if (_columns[i] is TableImageColumn)
                         row[i, ColumnData.CellValue] = new TableImageCell();
@@ -1524,7 +1524,7 @@ namespace PageDocument
                 {
                     if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.LowerCase))
                         throw new Exception("Capitalize and LowerCase aren't compatible together.");
-                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase))
+                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase) && value != TextFormat.Capitalize)
                         throw new Exception("Capitalize and UpperCase aren't compatible together.");
                     if (value.HasFlag(TextFormat.LowerCase) && value.HasFlag(TextFormat.UpperCase))
                         throw new Exception("LowerCase and UpperCase aren't compatible together.");
@@ -1828,7 +1828,7 @@ namespace PageDocument
                 {
                     if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.LowerCase))
                         throw new Exception("Capitalize and LowerCase aren't compatible together.");
-                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase))
+                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase) && value != TextFormat.Capitalize)
                         throw new Exception("Capitalize and UpperCase aren't compatible together.");
                     if (value.HasFlag(TextFormat.LowerCase) && value.HasFlag(TextFormat.UpperCase))
                         throw new Exception("LowerCase and UpperCase aren't compatible together.");
@@ -1903,7 +1903,7 @@ namespace PageDocument
                 {
                     this[i, ColumnData.ColumnName] = columns[i].ColumnName;
                     this[i, ColumnData.Width] = columns[i].PercentageWidth;
-                    this[i, ColumnData.Alignment] = columns[i].Align;
+                    _columns[i].Align = columns[i].Align;
                     this[i, ColumnData.CellValue] = columns[i].Cell;
                 }
             }
@@ -1927,7 +1927,7 @@ namespace PageDocument
                     // wrong type throws an InvalidCastException.
                     TableCell cell = (TableCell)this[i, ColumnData.CellValue];
 
-                    if (cell is TableCheckBoxCell)
+                    if (cell is TableCheckBoxCell && !(cell is TableRadioButtonCell))
                         ((TableCheckBoxCell)cell).Add((bool)values[i]);
                     else if (cell is TableImageCell)
                         ((TableImageCell)cell).Add((Image)values[i]);
@@ -1977,7 +1977,7 @@ namespace PageDocument
                 {
                     if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.LowerCase))
                         throw new Exception("Capitalize and LowerCase aren't compatible together.");
-                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase))
+                    if (value.HasFlag(TextFormat.Capitalize) && value.HasFlag(TextFormat.UpperCase) && value != TextFormat.Capitalize)
                         throw new Exception("Capitalize and UpperCase aren't compatible together.");
                     if (value.HasFlag(TextFormat.LowerCase) && value.HasFlag(TextFormat.UpperCase))
                         throw new Exception("LowerCase and UpperCase aren't compatible together.");
