@@ -246,7 +246,7 @@ namespace PageDocument.Renderers
             // An empty box, or one that arrives before any section, opens a new worksheet named
             // after the next sheet number, e.g. "Section 3" when there are 2 sheets.
             if (box.Value.Count == 0 || this.worksheet == null) { this.ParseSection(new PageDocument.Document.Section("Section " + (this.renderer.Workbook.Worksheets.Count + 1).ToString())); }
-			ExcelShape shape						= this.worksheet.Drawings.AddShape("txtShape", eShapeStyle.RtTriangle);
+			ExcelShape shape						= this.worksheet.Drawings.AddShape("txtShape" + this.worksheet.Drawings.Count.ToString(), eShapeStyle.Rect);
 			shape.Border.LineCap					= eLineCap.Round;
 			shape.Border.LineStyle					= eLineStyle.Solid;
 			shape.Border.Width						= box.BorderWidth;
@@ -254,8 +254,6 @@ namespace PageDocument.Renderers
 			shape.Border.Fill.Style					= eFillStyle.SolidFill;
 			shape.Fill.Style						= eFillStyle.SolidFill;
 			shape.Fill.Color						= box.BackgroundColor;
-			// This second assignment means the fill ends up with ForeColor, not BackgroundColor.
-			shape.Fill.Color						= box.ForeColor;
 			shape.TextAlignment						= eTextAlignment.Justified;
 			shape.TextAnchoring						= eTextAnchoringType.Center;
 			shape.TextAnchoringControl				= false;
@@ -292,6 +290,8 @@ namespace PageDocument.Renderers
 					shape.RichText.Add(System.Environment.NewLine);
 				}
 			}
+			// The text is drawn in ForeColor, set on each run; the shape's own style gives white text.
+			foreach (ExcelParagraph run in shape.RichText) { run.Color = box.ForeColor; }
 			shape.SetPosition(this.rowIndex-1, 7, this.columnIndex-1, 7);
 			// The width is 16 times the current column's pixel width. The height is the current
 			// row's pixel height times (item count + 4), which leaves room for padding.
@@ -548,8 +548,8 @@ namespace PageDocument.Renderers
             // new worksheet.
             if (table.Rows.Count == 0 || this.worksheet == null) { this.ParseSection(new PageDocument.Document.Section("Section " + (this.renderer.Workbook.Worksheets.Count + 1).ToString())); }
             // The selected row index counts from the first table row. It is moved up once for the
-            // caption and once for the header block, then compared with the offset from the
-            // table's start row.
+            // caption, once for the header row and once for its unit row, then compared with the
+            // offset from the table's start row.
             rowIndexSelection = table.FixedSelectedRowIndex;
             
 			int columns = 0;
@@ -636,6 +636,7 @@ namespace PageDocument.Renderers
 				if (UnitFound) 
 				{
 					this.rowIndex++;
+					rowIndexSelection++;
 					c1										= this.columnIndex;
 					c2										= this.columnIndex - 1;
 					for (int c = 0; c < table.Columns.Count; c++)
@@ -913,6 +914,7 @@ namespace PageDocument.Renderers
             {
                 if (this.removeComments) { doc.RemoveComments(); }
                 ConvertTo(doc.DocumentNode, new PreceedingDomTextInfo(false));
+                this.CloseParagraph();
             }
             internal void ConvertContentTo(HtmlNode node, PreceedingDomTextInfo textInfo)
             {
@@ -977,7 +979,7 @@ namespace PageDocument.Renderers
                                 case "a":
                                     doConvertAtEnd = true;
                                     keepTextInfo = true;
-                                    this.CloseParagraph();
+                                    if (this.paragraphText != null) { this.CloseParagraph(); this.paragraphText = string.Empty; }
                                     break;
                                 case "div":
                                 case "body":
@@ -1015,14 +1017,14 @@ namespace PageDocument.Renderers
                                     doConvertAtEnd = true;
                                     textInfo.WritePrecedingWhiteSpace = false;
                                     keepTextInfo = true;
-                                    this.CloseParagraph();
+                                    if (this.paragraphText != null) { this.CloseParagraph(); this.paragraphText = string.Empty; }
                                     break;
                                 case "li":
                                     this.CloseParagraph();
                                     this.cellIndent = 2;
-                                    // A list item takes its raw inner HTML at once, tags included,
+                                    // A list item takes its inner text at once, tags removed,
                                     // and is not walked any further.
-                                    this.paragraphText = HtmlEntity.DeEntitize(Regex.Replace(node.InnerHtml, @"\s{2,}", " "));
+                                    this.paragraphText = HtmlEntity.DeEntitize(Regex.Replace(node.InnerText, @"\s{2,}", " "));
                                     this.CloseParagraph();
                                     doConvertAtEnd = true;
                                     keepTextInfo = false;
