@@ -187,39 +187,42 @@ namespace PageDocument.Renderers
             try
             {
 
+                StringBuilder css = new StringBuilder(_css.ToString());
+                StringBuilder js = new StringBuilder(_js.ToString());
+
                 if (_useBootstrap)
                 {
                     // Bootstrap CSS is inserted at the start, so the default stylesheet and any
                     // added CSS come later and take precedence.
-                    _css.Insert(0, Resources.bootstrap_css);
+                    css.Insert(0, Resources.bootstrap_css);
                 }
 
                 if (_defaultCSS)
                 {
-                    _css.Append(Resources.style);
+                    css.Append(Resources.style);
                 }
 
                 if (_useJQuery || _useBootstrap)
                 {
                     // jQuery is inserted first, so it is defined before Bootstrap JS and the other
                     // scripts that use it. Bootstrap alone also brings jQuery in.
-                    _js.Insert(0, Resources.jquery);
+                    js.Insert(0, Resources.jquery);
                 }
 
                 if (_useBootstrap)
                 {
-                    _js.Append(Resources.bootstrap_js);
+                    js.Append(Resources.bootstrap_js);
                 }
 
                 if (_useCharts)
                 {
                     // Chart.js must come before chart_stuff, which runs after it and builds on it.
-                    _js.Append(Resources.chart);
-                    _js.Append(Resources.chart_stuff);
+                    js.Append(Resources.chart);
+                    js.Append(Resources.chart_stuff);
                 }
 
                 // We'll always use our scripts...
-                _js.Append(Resources.scripts);
+                js.Append(Resources.scripts);
 
                 // The arguments fill the page template in this order: language, title, body style,
                 // CSS, JavaScript, then the body markup.
@@ -227,8 +230,8 @@ namespace PageDocument.Renderers
                     _iso,
                     _title,
                     body,
-                    _css.ToString(),
-                    _js.ToString(),
+                    css.ToString(),
+                    js.ToString(),
                     RenderBodyOnly(document));
 
             }
@@ -1004,7 +1007,7 @@ namespace PageDocument.Renderers
                     else
                     if (((string)data) == " ")
                     {
-                        content = "&nbsp;";
+                        content += "&nbsp;";
                     }
                     else
                     {
@@ -1804,11 +1807,11 @@ namespace PageDocument.Renderers
         private string EscapeQuote(string text)
         {
 
-            // Only single quotes are escaped, because the results go inside single-quoted
-            // JavaScript strings. A null value becomes an empty string.
+            // Backslashes and both quote symbols are escaped, because the results go inside
+            // single- or double-quoted JavaScript strings. A null value becomes an empty string.
             if (text == null) { return string.Empty; }
 
-            return text.Replace("'", @"\'");
+            return text.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"");
 
         }
 
