@@ -74,17 +74,16 @@ namespace PageDocument.Renderers
         }
 
         /// <summary>
-        /// Builds a fresh document on every call. An empty control list returns before this.rtf is
-        /// replaced, so Render then writes whatever the previous call left, or null on a first
-        /// call.
+        /// Builds a fresh document on every call. An empty control list returns after this.rtf is
+        /// replaced, so Render then writes an empty document.
         /// </summary>
         public void ConvertToRtf(Document document)
         {
-            // E' vuoto...
-            if (document.Controls.Count == 0) return;
-
             // Inizializzo il documento...
             this.rtf = new RtfDocument();
+
+            // E' vuoto...
+            if (document.Controls.Count == 0) return;
             // Maps each colour to its position in rtf.ColorTable. Every add to one must be matched
             // by an add to the other, because new indices are taken from colors.Count.
             this.colors = new Dictionary<Color, int>();
@@ -123,7 +122,7 @@ namespace PageDocument.Renderers
                     break;
                 // These dimensions are used as written for A3.
                 case PageSize.A3:
-                    this.rtf.PageWidth = TwipConverter.ToTwip(210f, MetricUnit.Millimeter);
+                    this.rtf.PageWidth = TwipConverter.ToTwip(297f, MetricUnit.Millimeter);
                     this.rtf.PageHeight = TwipConverter.ToTwip(420f, MetricUnit.Millimeter);
                     break;
                 // Unknown PageSize values fall back to A4. 210 mm is 210 / 25.4 * 1440, about
