@@ -93,10 +93,12 @@ namespace Selection
 					ke.UnitSize = unitConfig.GetKey("size");
 
 					// A code that cannot be parsed stops here, before ClearData, so ke keeps its
-					// earlier contents. oldComCode is already updated, so the next call with this
-					// same code takes the reuse branch.
-					if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+					// earlier contents. oldComCode is reset, so the next call with this same code
+					// loads again instead of taking the reuse branch.
+					if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) {
+						oldComCode = string.Empty;
 						return false;
+					}
 
 					ke.ClearData();
 
