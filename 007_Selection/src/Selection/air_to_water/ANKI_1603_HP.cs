@@ -110,7 +110,7 @@ namespace Selection.air_to_water
                 // From here on, ke and unitDS refer to the same object, so every change below also
                 // reaches the caller's instance.
                 ke = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
                 // A linked engine is configured by its owner, so it is only read here.
                 if (!this.isEngineLinked)
                 {
@@ -181,6 +181,7 @@ namespace Selection.air_to_water
                     ke.GeneralData.Weight_empty = 0;
                     ke.GeneralData.Weight_working = 0;
                 }
+                this.oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)
@@ -545,7 +546,7 @@ namespace Selection.air_to_water
                 // Pumps are deep-copied so the part-load calculation cannot change the result pump
                 // lists.
                 part_load.Calculate(
-                    unitConfig.UnitCode, unitConfig.GetKey("size"), cool.Item1, cool.Item2,
+                    unitCode, unitConfig.GetKey("size"), cool.Item1, cool.Item2,
                     ke.Results.Cooling.PartLoadData,
                     ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
                     ke.GeneralData.WaterExchanger.Kcoefficient, BufferVol,
@@ -567,7 +568,7 @@ namespace Selection.air_to_water
                     ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow;
                 }
                 part_load.Calculate(
-                    unitConfig.UnitCode, unitConfig.GetKey("size"), heat.Item1, heat.Item2,
+                    unitCode, unitConfig.GetKey("size"), heat.Item1, heat.Item2,
                     ke.Results.Heating.PartLoadData,
                     ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT,
                     ke.GeneralData.WaterExchanger.Kcoefficient, BufferVol,
