@@ -103,10 +103,11 @@ namespace Selection.air_to_water
             }
             else
             {
-                // A new code makes the caller's structure the cache. oldComCode is set before the
-                // parse check, so the next call with this same code takes the cached branch.
+                // A new code makes the caller's structure the cache. oldComCode is cleared here and
+                // set only once the code has parsed and its values have loaded, so a code that
+                // failed is handled again.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine belongs to the caller and already holds its code, so only an
                 // engine created in Init is given the new code.
                 if (!isEngineLinked)
@@ -122,6 +123,7 @@ namespace Selection.air_to_water
                 nominalVolt = 230;
                 if (!ke.LoadValues(string.Empty, string.Empty, unitConfig.GetKey("plumbing"), string.Empty, string.Empty, string.Empty, unitConfig.GetKey("plumbing"), string.Empty, unitConfig.GetKey("plumbing"), string.Empty))
                     return false;
+                oldComCode = ke.CommercialCode;
 
                 // Recomputed here because the size, and so the heating step, can change with the
                 // commercial code. It must run before the heating inlet reference below uses it.
