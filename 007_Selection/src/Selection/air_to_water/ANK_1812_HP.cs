@@ -79,15 +79,15 @@ namespace Selection.air_to_water
                 // From here on ke and unitDS refer to the same object. Every change below lands in
                 // the caller's data set.
                 ke = unitDS;
-                // The code is remembered before loading, so a failed load below is not retried for
-                // the same code.
+                // The code is remembered before loading and forgotten again if parsing or loading
+                // below fails, so the same code is retried.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before ClearData wipes the current
                 // values.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -95,7 +95,7 @@ namespace Selection.air_to_water
                 // gives 400 V. The pump list and the calculator both depend on these voltages.
                 if (unitConfig.GetKey("power_supply") == "M") { unitVolt = 230; nominalVolt = 230; } else { unitVolt = 400; nominalVolt = 400; }
                 if (!ke.LoadValues(unitConfig.GetKey("power_supply"), string.Empty, Generic.BuildDbVersion(unitConfig.GetKey("plumbing"), unitConfig.GetKey("power_supply")), string.Empty, string.Empty, string.Empty, unitConfig.GetKey("power_supply"), string.Empty, unitConfig.GetKey("plumbing"), string.Empty))
-                { return false; }
+                { oldComCode = string.Empty; return false; }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The cooling inlet is the outlet plus the temperature difference: 7 + 5 = 12 °C
                 // with the defaults.
