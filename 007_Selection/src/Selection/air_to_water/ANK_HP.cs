@@ -82,8 +82,8 @@ namespace Selection.air_to_water
 			DS.GeneralData.HeatingData.referenceAirTemperatureWB = HEATING_AIR - 1;
 			// The heating inlet is the outlet minus the heating step. For example, 45 with a step
 			// of 5 gives an inlet of 40.
-			DS.GeneralData.HeatingData.referenceWaterTemperatureIN = COOLING_WATER_OUT - HEATING_WATER_DT;
-			DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = COOLING_WATER_OUT;
+			DS.GeneralData.HeatingData.referenceWaterTemperatureIN = HEATING_WATER_OUT - HEATING_WATER_DT;
+			DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = HEATING_WATER_OUT;
 
 			// Size "020" gets its own drawing, other sizes below "100" share a second pair, and
 			// "100" and above get "ANK_3" whatever the plumbing is. Plumbing "A" picks the "b"
@@ -274,9 +274,9 @@ namespace Selection.air_to_water
 					{
                         // Check "Greater than 'n' percent"
                         if (!(((DS.GeneralData.CoolingData.Capacity < (referenceDS.Results.Cooling.Capacity_Asked * 0.7)) & referenceDS.Results.Cooling.Capacity_Asked != 0.0))
-							& !(DS.GeneralData.CoolingData.Capacity > (referenceDS.Results.Cooling.Capacity_Asked * 1.3))
+							& !((DS.GeneralData.CoolingData.Capacity > (referenceDS.Results.Cooling.Capacity_Asked * 1.3)) & referenceDS.Results.Cooling.Capacity_Asked != 0.0)
 							& !(((DS.GeneralData.HeatingData.Capacity < (referenceDS.Results.Heating.Capacity_Asked * 0.7)) & referenceDS.Results.Heating.Capacity_Asked != 0.0))
-							& !(DS.GeneralData.HeatingData.Capacity > (referenceDS.Results.Heating.Capacity_Asked * 1.3))
+							& !((DS.GeneralData.HeatingData.Capacity > (referenceDS.Results.Heating.Capacity_Asked * 1.3)) & referenceDS.Results.Heating.Capacity_Asked != 0.0)
 							& !((soundPowerTolerance > 0) && (DS.GeneralData.SoundData.Power > soundPowerTolerance)))
 						{
 							ret.Add(DS);
@@ -299,8 +299,11 @@ namespace Selection.air_to_water
             Aldenex.ChillerSelector.AirToWater.UnitInfo wmReduced = new Aldenex.ChillerSelector.AirToWater.UnitInfo();
 
 			// Calc
+			bool anyFaked = false;
 			wmRated.Capacity  = FakeMyValues(zentaVio.Generic.ePolyType.CoolingCapacity, DS.Results.Cooling, DS.GeneralData.CoolingData.Capacity);
+			anyFaked |= isFakedValues;
 			wmRated.Power = FakeMyValues(zentaVio.Generic.ePolyType.CoolingAbsorbed, DS.Results.Cooling, DS.GeneralData.CoolingData.Power);
+			anyFaked |= isFakedValues;
 			wmRated.Current = DS.GeneralData.CoolingData.Current;
 			wmRated.Voltage = nominalVolt;
 
@@ -334,14 +337,16 @@ namespace Selection.air_to_water
 			wmRated.envelopes = loadEnvelopes(zentaVio.Generic.eCalcWhere.Cooling);
             
             wmReduced.Capacity = FakeMyValues(zentaVio.Generic.ePolyType.HeatingCapacity, DS.Results.Heating, DS.GeneralData.HeatingData.Capacity);
+            anyFaked |= isFakedValues;
             wmReduced.Power = FakeMyValues(zentaVio.Generic.ePolyType.HeatingAbsorbed, DS.Results.Heating, DS.GeneralData.HeatingData.Power);
+            anyFaked |= isFakedValues;
             wmReduced.Current = DS.GeneralData.HeatingData.Current;
             wmReduced.Voltage = nominalVolt;
 
             wmReduced.Air_temperature = HEATING_AIR;
             wmReduced.DCPsetpoint = DS.Results.Heating.AirExchanger.Temperature;
-            // The heating mode takes its outlet from HEATING_WATER_OUT, while the reference data
-            // set in CalculateUnit uses COOLING_WATER_OUT for heating.
+            // The heating mode takes its outlet from HEATING_WATER_OUT, as does the reference data
+            // set in CalculateUnit for heating.
             wmReduced.WaterOut_temperature = HEATING_WATER_OUT;
 
             wmReduced.DT = HEATING_WATER_DT;
@@ -369,10 +374,9 @@ namespace Selection.air_to_water
 			// GlycolFreeSidePercentage and unitVolt feed the same calculation.
 			crntUnit = new Aldenex.ChillerSelector.AirToWater(wmRated, null, wmReduced, null, GlycolFreeSidePercentage, 0, unitVolt, DS.CalculationRule);
 			crntUnit.RunWithoutRules(DS);
-            // Calculation rules run only when no tabulated value was used. isFakedValues holds the
-            // result of the last FakeMyValues call only, the heating absorbed one, so earlier
-            // substitutions do not affect this test.
-            if (!isFakedValues)
+            // Calculation rules run only when no tabulated value was used. anyFaked collects the
+            // flag from each of the four FakeMyValues calls.
+            if (!anyFaked)
             {
                 crntUnit.ApplyCalculationRules(DS);
             }
@@ -396,7 +400,7 @@ namespace Selection.air_to_water
 			int I = 0;
 			double Temp = 0.0;
             // Cleared on every call, so the flag reflects only the last call made.
-            // calcWorkingModes calls this four times and reads the flag once afterwards.
+            // calcWorkingModes calls this four times and reads the flag after each call.
             isFakedValues = false;
 
 			if (DS.CalculationRule != Aldenex.ChillerSelector.Calculator.CalculationRules.EN_14511_2013)
