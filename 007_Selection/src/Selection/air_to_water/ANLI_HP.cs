@@ -100,7 +100,7 @@ namespace Selection.air_to_water
             else
             {
                 // From here on ke refers to the caller's data. The cache key is updated before
-                // loading, so a load that fails still marks this code as seen.
+                // loading, so a load that fails after the size check still marks this code as seen.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -115,6 +115,7 @@ namespace Selection.air_to_water
                 // message is added.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
