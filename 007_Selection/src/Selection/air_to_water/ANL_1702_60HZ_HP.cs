@@ -114,7 +114,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                { return false; }
+                { oldComCode = string.Empty; return false; }
                 ke.ClearData();
 
                 // Define nominal values of volts
@@ -135,7 +135,7 @@ namespace Selection.air_to_water
                                     @"" /* water_outlet */, 
                                     unitConfig.GetKey("plumbing") /* plumbing */, 
                                     @""))
-                { return false; }
+                { oldComCode = string.Empty; return false; }
 
 
                 // Add working parameters of the unit
