@@ -70,8 +70,8 @@ namespace Selection.air_to_water
             else
             {
                 // New code: ke now refers to the caller's structure, and oldComCode is updated
-                // before loading. A parsing failure below returns false while oldComCode already
-                // holds the new code, so the next call with this code takes the cached branch.
+                // before loading. A parsing or loading failure below resets oldComCode, so the
+                // next call with this code loads it again.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 if(!isEngineLinked) unitConfig.CommercialCode=ke.CommercialCode;
@@ -80,6 +80,7 @@ namespace Selection.air_to_water
                 // before clearing data.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -108,7 +109,10 @@ namespace Selection.air_to_water
                                     string.Empty,
                                     BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("plumbing") }),
                                     string.Empty))
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is outlet plus delta T: with the defaults, 7 + 5 = 12.
