@@ -110,7 +110,7 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed leaves the size key unusable, so stop before
                 // loading values.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                { return false; }
+                { oldComCode = string.Empty; return false; }
                 // Results from any previous unit must not leak into the new one.
                 ke.ClearData();
 
@@ -131,6 +131,7 @@ namespace Selection.air_to_water
                                     @"" /* accessories_hydraulics */, @"" /* allowance */, @"" /* anti_condensation */))
                 {
                     // No matching data row, so nothing can be rated.
+                    oldComCode = string.Empty;
                     return false;
                 }
 
