@@ -84,7 +84,7 @@ namespace Selection.air_to_water
                 // not be reset from the dataset.
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
                 ke.UnitSize = unitConfig.GetKey("size");
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 
                 ke.ClearData();
 
@@ -101,7 +101,7 @@ namespace Selection.air_to_water
                                    string.Empty, string.Empty, string.Empty,
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
-                                   unitConfig.GetKey("version"), unitConfig.GetKey("version"), string.Empty)) { return false; }
+                                   unitConfig.GetKey("version"), unitConfig.GetKey("version"), string.Empty)) { oldComCode = string.Empty; return false; }
 
                 // The reference condensing temperature is set from the evaporating default (5),
                 // not from a condensing value, and the air reference is 35.
