@@ -106,9 +106,10 @@ namespace Selection.air_to_water
                 // also lands in the caller's data set.
                 ke = unitDS;
 
-                // Stored before loading, so a load that fails below is not retried for the same
-                // code; the next call takes the reuse path.
-                oldComCode = unitDS.CommercialCode;
+                // Cleared before loading and stored only once the load completes, so a load that
+                // fails below is retried for the same code.
+                string newComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is driven by its owner, so its code is set only when this class
                 // owns the engine.
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
@@ -191,6 +192,8 @@ namespace Selection.air_to_water
                         ke.GeneralData.CoolingCircuit.OilCharge = null;
                     }
                 }
+
+                oldComCode = newComCode;
             }
 
             // This runs on both paths, so results are recalculated even when the catalogue data
