@@ -104,14 +104,14 @@ namespace Selection.air_to_water
                 // remembered. The next call with the same code then takes the cheaper branch
                 // above.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = ke.CommercialCode;
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that fails to parse stops here, before ke.ClearData, so no partial data
-                // is built. Since oldComCode was already updated, the next call with the same code
-                // takes the reuse branch.
+                // is built. Since oldComCode is not yet updated, the next call with the same code
+                // loads the data again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
                 ke.ClearData();
@@ -129,6 +129,7 @@ namespace Selection.air_to_water
                     BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("plumbing")),
                     string.Empty) == false)
                     return false;
+                oldComCode = unitDS.CommercialCode;
                 //SetupDS-1----Chiller conditions-------------------------------
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Cooling reference water enters warmer than it leaves. With the defaults, the
@@ -466,7 +467,7 @@ namespace Selection.air_to_water
 
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), polyE.Item1, polyE.Item2,
                     ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT,
-                    ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(), 
+                    ke.GeneralData.WaterExchanger.Kcoefficient2, 1, ke.Results.Heating.Pumps.DeepCopy(), 
                     partLoad.OperatingMode.Heating, ke.CalculationRule);
 
                 if (ke.Results.Heating.PartLoadData[0].Load == 100)
