@@ -95,8 +95,8 @@ namespace Selection.air_to_water
             DS.GeneralData.HeatingData.referenceAirTemperatureDB = HEATING_AIR;
             // The wet bulb is one degree below the dry bulb, so 7 gives 6.
             DS.GeneralData.HeatingData.referenceAirTemperatureWB = HEATING_AIR - 1;
-            DS.GeneralData.HeatingData.referenceWaterTemperatureIN = COOLING_WATER_OUT - HEATING_WATER_DT;
-            DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = COOLING_WATER_OUT;
+            DS.GeneralData.HeatingData.referenceWaterTemperatureIN = HEATING_WATER_OUT - HEATING_WATER_DT;
+            DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = HEATING_WATER_OUT;
             // Sizes up to 040 use drawing 1. Sizes from above 040 up to but not including 102 use
             // drawing 2. Larger sizes use drawing 3.
             if (unitConfig.IsSizeEqualToOrLessThan("040"))
