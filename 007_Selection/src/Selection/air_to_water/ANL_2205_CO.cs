@@ -80,8 +80,7 @@ namespace Selection.air_to_water
             else
             {
                 // A new commercial code rebuilds ke from unitDS. oldComCode is updated before any
-                // loading step, so a later failure in this branch still leaves the code marked as
-                // cached.
+                // loading step and cleared again if a later step in this branch fails.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine is owned by the caller and already carries its code, so it is
@@ -95,6 +94,7 @@ namespace Selection.air_to_water
                 // already held in ke.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -106,6 +106,7 @@ namespace Selection.air_to_water
                 // built from the recovery and version keys.
                 if (!ke.LoadValues(unitConfig.GetKey("version"), zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.IsValue("heat_recovery", "°") ? "" : zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"), zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
