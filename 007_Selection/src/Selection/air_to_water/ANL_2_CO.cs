@@ -317,7 +317,7 @@ namespace Selection.air_to_water
         {
             zentaVio.Generic.ISDIAGRAMS curve;
             // Curve "2" is only used when pumps are fitted, to derive the K coefficient below.
-            zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curve, "2");
+            bool pumpCurveRead = zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out curve, "2");
             loadPolyData(zentaVio.Generic.ePolyType.CoolingCapacity);
 
 
@@ -328,9 +328,9 @@ namespace Selection.air_to_water
             cooling.DT = COOLING_WATER_DT;
             cooling.DT_min = COOLING_WATER_DT_MIN;
             cooling.DT_max = COOLING_WATER_DT_MAX;
-            // With pumps the K coefficient comes from the pump curve. Without pumps it is the
-            // exchanger's own value.
-            if (DS.Results.Cooling.Pumps.Count > 0)
+            // With pumps the K coefficient comes from the pump curve when it can be read.
+            // Otherwise it is the exchanger's own value.
+            if (DS.Results.Cooling.Pumps.Count > 0 && pumpCurveRead)
                 cooling.Kcoefficient = Aldenex.ChillerSelector.Calculator.CalcKcoeff((int)curve.Curv.C[1, 1, 1], curve.Curv.C[1, 2, 1]);
             else
                 cooling.Kcoefficient = DS.GeneralData.WaterExchanger.Kcoefficient;
