@@ -82,8 +82,8 @@ namespace Selection.air_to_water
             // Wet bulb is taken as one degree below dry bulb. For example, 7 gives 6.
             DS.GeneralData.HeatingData.referenceAirTemperatureWB = HEATING_AIR - 1;
             // Heating inlet equals the outlet minus HEATING_WATER_DT.
-            DS.GeneralData.HeatingData.referenceWaterTemperatureIN = COOLING_WATER_OUT - HEATING_WATER_DT;
-            DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = COOLING_WATER_OUT;
+            DS.GeneralData.HeatingData.referenceWaterTemperatureIN = HEATING_WATER_OUT - HEATING_WATER_DT;
+            DS.GeneralData.HeatingData.referenceWaterTemperatureOUT = HEATING_WATER_OUT;
 
 
             // Drawing choice: sizes up to 300 use the first drawing, 340 the second, and all
