@@ -107,9 +107,8 @@ namespace Selection.air_to_water
                 // From here on, ke and unitDS hold the same object, so the loaded data is written
                 // into the caller's structure as well.
                 ke = unitDS;
-                // The code is stored before the parse check below, so a code that fails to parse
-                // is not parsed again on a repeated call; the next call goes straight to the reuse
-                // branch.
+                // The code is stored before the parse check below and cleared again when it fails
+                // to parse, so a repeated call parses it again.
                 oldComCode = unitDS.CommercialCode;
 
                 // A linked engine already carries its own commercial code and must not be
@@ -125,6 +124,7 @@ namespace Selection.air_to_water
 
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
