@@ -111,8 +111,8 @@ namespace Selection.air_to_water
             else
             {
                 // From here on ke is the cached record; the caller's struct becomes the source of
-                // the new load, and oldComCode is set before any check can fail, so a failed load
-                // is still cached under this code.
+                // the new load, and oldComCode is set before the checks and cleared again when one
+                // fails, so a failed load is not cached under this code.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -128,6 +128,7 @@ namespace Selection.air_to_water
                 // ClearData, so ke still holds whatever the caller passed in.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -185,6 +186,7 @@ namespace Selection.air_to_water
                             unitConfig.GetKey("version"))
                         )
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
