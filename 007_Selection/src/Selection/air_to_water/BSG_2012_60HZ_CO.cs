@@ -98,9 +98,8 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                 // ke must be assigned before oldComCode is updated, because every following step
                 // writes into ke and only at the end is the result copied back into unitDS.
                 ke = unitDS;    // local copy used to update and then check values into the calling function
-                // oldComCode is stored before the parsing and database checks below, so if either
-                // fails, the next call with the same code takes the cached branch and does not try
-                // again.
+                // oldComCode is stored before the parsing and database checks below and cleared
+                // again if either fails, so the next call with the same code loads it again.
                 oldComCode = unitDS.CommercialCode;
 
                 // A linked engine already carries its commercial code from the caller, so it is
@@ -113,7 +112,10 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                 // A code that cannot be parsed leaves no usable keys, so loading stops here before
                 // ke.ClearData wipes the existing data.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
 
@@ -149,7 +151,11 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                         , this.unitConfig.GetKey("version")
                         , Generic.BuildDbVersion(this.unitConfig.GetKey("heat_recovery"), this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing"))
                         , string.Empty
-                )) return false;
+                ))
+                {
+                    oldComCode = string.Empty;
+                    return false;
+                }
 
                 // initializing file's data not contained into the DB
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
