@@ -121,11 +121,10 @@ namespace Selection.air_to_water
             }
             else
             {
-                // A new commercial code takes the caller's structure as the cache and records the
-                // code first, so the next call with the same code takes the fast path above even
-                // when loading fails below.
+                // A new commercial code takes the caller's structure as the cache; the code is
+                // recorded only once loading succeeds, so a failed load is retried on the next call.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine already carries its code, so it is only rewritten when this
                 // class owns the engine.
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
@@ -164,6 +163,7 @@ namespace Selection.air_to_water
                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                    unitConfig.GetKey("version"))
                     ) return false;
+                oldComCode = ke.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is outlet plus DT, e.g. 7 + 5 = 12 °C with the defaults from
