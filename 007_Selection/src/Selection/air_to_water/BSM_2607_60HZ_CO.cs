@@ -115,6 +115,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -137,6 +138,7 @@ namespace Selection.air_to_water
                                     "",        //HEATING AMPERE
                                     ""))       //RCPD
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
