@@ -78,7 +78,7 @@ namespace Selection.air_to_water
             {
                 // New commercial code: unitDS becomes the cache and everything below is reloaded;
                 // oldComCode is updated before the loading can fail, so a later call with this
-                // code takes the cached branch.
+                // code takes the cached branch unless the code could not be parsed.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine is owned by the caller and keeps its own code; only a private
@@ -93,6 +93,7 @@ namespace Selection.air_to_water
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     //errore di verifica
+                    oldComCode = string.Empty;
                     return false;
                 }
 
