@@ -128,7 +128,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops the load here, before any data is cleared or
                 // loaded.
-                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
 
@@ -160,6 +160,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
                     ke.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
