@@ -94,7 +94,8 @@ namespace Selection.air_to_water
         public override bool GetUnitData(ref sCapsule unitDS, bool CalculateToo = true)
         {
             // Identifico il modello ottimizzando il caricamento dati.
-            if (oldComCode == unitDS.CommercialCode)
+            bool cached = oldComCode == unitDS.CommercialCode;
+            if (cached)
             {
                 if (CalculateToo)
                 {
@@ -115,10 +116,7 @@ namespace Selection.air_to_water
                 // DS keeps the caller's capsule as the cache for the next call with the same
                 // commercial code.
                 DS = unitDS;
-                // Store the code before any early return below, so a code that failed to parse is
-                // still treated as loaded on the next call and not read again.
-                oldComCode = unitDS.CommercialCode;
-
+                oldComCode = string.Empty;
                 // A linked engine already carries its own commercial code, so it is set only when
                 // this class owns the engine.
                 if (!isEngineLinked)
@@ -144,6 +142,10 @@ namespace Selection.air_to_water
                 //electrics_group, fan_group, plumbing, rec_plumbing, sky_group, led_group, bms_g1, bms_g2, bms_g3, mp_pcb, vip_pcb
                 if (!DS.LoadValues(string.Empty, unitConfig.GetKey("fan_group"), unitConfig.GetKey("plumbing"), unitConfig.GetKey("rec_plumbing"), "DHW", string.Empty, "DHW", string.Empty, string.Empty, string.Empty, string.Empty))
                     return false;
+
+                // Store the code only after parsing and loading succeed, so a code that failed is
+                // read again on the next call.
+                oldComCode = unitDS.CommercialCode;
 
                 DS.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Inlet temperatures are derived from the default outlet and step. Cooling: 7 + 5
@@ -188,7 +190,7 @@ namespace Selection.air_to_water
                 calcWorkingModes();
 
             // Aggiungo al peso lett. le pompe
-            if (DS.GeneralData.Weight_empty > 0)
+            if (!cached && DS.GeneralData.Weight_empty > 0)
             {
                 foreach (pumpData pump in DS.Results.WorkingModes.CoolingOnly.Cooling.Pumps)
                 {
