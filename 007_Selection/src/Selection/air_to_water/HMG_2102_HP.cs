@@ -90,8 +90,8 @@ namespace Selection.air_to_water
 				// From here ke and unitDS refer to the same data set, so everything loaded below
 				// is seen by the caller before the final assignment.
 				ke = unitDS;
-				// The code is cached before loading, so a failed parse or load still counts as
-				// loaded for the next call with the same code.
+				// The code is cached before loading and cleared again if the parse or load fails,
+				// so the next call with the same code loads it anew.
 				oldComCode = unitDS.CommercialCode;
 				if (!isEngineLinked)
 				{
@@ -103,6 +103,7 @@ namespace Selection.air_to_water
 				// false with ke already reassigned.
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.ClearData();
@@ -112,6 +113,7 @@ namespace Selection.air_to_water
 				nominalVolt = 400;
 				if (!ke.LoadValues("", "", "", "", "", "", "", "", "", ""))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
