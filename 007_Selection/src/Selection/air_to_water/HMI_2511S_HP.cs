@@ -94,8 +94,8 @@ namespace Selection.air_to_water
 			else
 			{
 				// ke is assigned to unitDS before anything is loaded. An early return false below
-				// therefore leaves ke only partly loaded, and oldComCode is already set to the new
-				// code.
+				// therefore leaves ke only partly loaded, so oldComCode is cleared there and the next
+				// call reloads.
 				ke = unitDS;
 				oldComCode = unitDS.CommercialCode;
 				if (!isEngineLinked)
@@ -107,6 +107,7 @@ namespace Selection.air_to_water
 				// fall through.
 				if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.ClearData();
@@ -124,6 +125,7 @@ namespace Selection.air_to_water
 				}
 				if (!ke.LoadValues(unitConfig.GetKey("power_supply"), "", "", "", "", "", unitConfig.GetKey("power_supply"), "", "", ""))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -204,13 +206,15 @@ namespace Selection.air_to_water
 			{
 				return list;
 			}
+			string currentComCode = unitConfig.CommercialCode;
 			foreach (DataRow row in dataTable.Rows)
 			{
 				// Forcing each size onto the shared unitConfig changes its current size. After the
-				// loop, the configuration holds the last row's size.
+				// loop, the configuration is set back to its previous commercial code.
 				unitConfig.ForceKey("size", row["Size"].ToString());
 				list.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
 			}
+			unitConfig.CommercialCode = currentComCode;
 			return list;
 		}
 
