@@ -459,12 +459,12 @@ namespace Selection.air_to_water
                     ke.GeneralData.Heating.Capacity,
                     ke.GeneralData.Heating.Power,
                     HEATING_WATER_DT,
-                    ke.GeneralData.WaterExchanger.Kcoefficient,
+                    ke.GeneralData.WaterExchanger.Kcoefficient2,
                     (double)partialRecFactor,
                     ke.Results.Heating.Pumps.DeepCopy(),
                     partLoad.OperatingMode.Heating, ke.CalculationRule,
-                    ke.GeneralData.Cooling.AirExchanger.Power,
-                    ke.GeneralData.Cooling.AirExchanger.AirFlow,
+                    ke.GeneralData.Heating.AirExchanger.Power,
+                    ke.GeneralData.Heating.AirExchanger.AirFlow,
                     ke.Results.FanRequestedAvailablePressure,
                     ke.GeneralData.Heating.AirExchanger.Efficiency);
 
