@@ -101,8 +101,8 @@ namespace Selection.air_to_water
 			else
 			{
 				ke = unitDS;
-				// oldComCode is updated before loading. If LoadValues fails, the next call with
-				// the same code goes through the cached branch.
+				// oldComCode is updated before loading. If parsing or LoadValues fails, it is
+				// cleared so the next call with the same code loads again.
 				oldComCode = unitDS.CommercialCode;
 				if (!isEngineLinked)
 				{
@@ -116,6 +116,7 @@ namespace Selection.air_to_water
 				// stays in place.
 				if (messages.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -137,6 +138,7 @@ namespace Selection.air_to_water
 											BuildDbVersion(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }),
 											unitConfig.GetKey("version")))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -622,7 +624,7 @@ namespace Selection.air_to_water
 				ke.GeneralData.Cooling.AirExchanger.Power,
 				ke.GeneralData.Cooling.AirExchanger.AirFlow,
 				ke.Results.FanRequestedAvailablePressure,
-				ke.GeneralData.Heating.AirExchanger.Efficiency
+				ke.GeneralData.Cooling.AirExchanger.Efficiency
 				);
 		}
 
