@@ -115,6 +115,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -145,14 +146,15 @@ namespace Selection.air_to_water
                 if (!ke.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing"), unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"), string.Empty, unitConfig.GetKey("power_supply")
                     , string.Empty, unitConfig.GetKey("plumbing"), string.Empty))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
                 ke.GeneralData.Cooling.referenceWaterTemperatureOUT = COOLING_WATER_OUT;
 
-                // fanHeads holds the maximum external static pressure per envelope; loadEnvelopes
-                // and UpdateAirHeads index it, so it must be loaded before either runs.
+                // fanHeads holds the maximum external static pressure per envelope; UpdateAirHeads
+                // indexes it, so it must be loaded before that runs.
                 fanHeads = zentaVio.Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("power_supply"), "1", "0");
                 ke.GeneralData.Cooling.AirExchanger.NominalStaticPressure = 120;
                 ke.GeneralData.Cooling.AirExchanger.MaximumStaticPressure = 400;
@@ -545,7 +547,9 @@ namespace Selection.air_to_water
             {
                 // The maximum pressure is the fan head of the last envelope containing the
                 // operating point, or index 0 if none does.
-                rP_max = fanHeads[EnvelopeIndexByEsp(abox.value, wbox.value, zentaVio.Generic.eCalcWhere.Cooling)];
+                int envIdx = EnvelopeIndexByEsp(abox.value, wbox.value, zentaVio.Generic.eCalcWhere.Cooling);
+                if (fanHeads.Length > 1 && fanHeads[0] == fanHeads[1]) { envIdx++; }
+                rP_max = fanHeads[envIdx];
             }
 
             // A control with no limits yet is treated as uninitialised and reset to 120 Pa.
@@ -746,7 +750,8 @@ namespace Selection.air_to_water
 
             // When the first two envelopes share the same fan head the first is dropped, shifting
             // indices used with fanHeads in UpdateAirHeads.
-            if (ret.Count > 1 && fanHeads[0] == fanHeads[1]) { ret.RemoveAt(0); }
+            var heads = zentaVio.Generic.LoadGenericDiagram(unitCode, unitSize, unitVersion, "1", "0");
+            if (ret.Count > 1 && heads != null && heads[0] == heads[1]) { ret.RemoveAt(0); }
 
             // fraziona l'aspetto delle singole envelopes in base al tipo di applicazione
             foreach (var env in ret)
