@@ -148,9 +148,9 @@ namespace Selection.air_to_water
 				// ke takes the caller's structure itself, so the cache and unitDS share one object
 				// until unitDS is reassigned at the end.
 				ke = unitDS;
-				// The code is cached before parsing, so a code that fails to parse here is not
-				// parsed again on the next call with the same code.
-				oldComCode = unitDS.CommercialCode;
+				// The cached code is cleared before parsing and set only once the data is loaded,
+				// so a code that fails to parse or load here is parsed again on the next call.
+				oldComCode = string.Empty;
 				if (!isEngineLinked)
 				{
 					unitConfig.CommercialCode = ke.CommercialCode;
@@ -211,6 +211,7 @@ namespace Selection.air_to_water
 				{
 					return false;
 				}
+				oldComCode = unitDS.CommercialCode;
 
 				// Loads all the unit specific conditions, befor parameter calculation
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
