@@ -108,10 +108,9 @@ namespace Selection.air_to_water
             }
             else
             {
-                // ke and unitDS now refer to the same object. Resetting oldComCode before loading
-                // means that if the load fails, the next call with the same code goes down the
-                // fast path with partly loaded data.
-                ke = unitDS; oldComCode = unitDS.CommercialCode;
+                // ke and unitDS now refer to the same object. oldComCode is cleared here and set
+                // again only once loading succeeds, so a failed load is tried again on the next call.
+                ke = unitDS; oldComCode = string.Empty;
                 if (!this.isEngineLinked)
                 {
 					unitConfig.CommercialCode = ke.CommercialCode;
@@ -150,6 +149,7 @@ namespace Selection.air_to_water
 								Generic.BuildDbVersion(unitConfig.GetKey("version"), "00", "00") :
 								Generic.BuildDbVersion(unitConfig.GetKey("version"), "__", "__"), string.Empty))
                     return false;
+                oldComCode = unitDS.CommercialCode;
 
                 // Thermal dispersion of 0.95 is the share of compressor power subtracted when the
                 // recovery-side capacity becomes cooling capacity in the part-load synthesis.
@@ -181,12 +181,13 @@ namespace Selection.air_to_water
 				loadPlumbingData();
 			}
 
-            if (CalculateToo)
-                calcWorkingModes();
-
             // DCPXon is reset on every call. It is only set back to true by calcWorkingModes when
             // the calculation reports an active DCP.
             DCPXon = false;
+
+            if (CalculateToo)
+                calcWorkingModes();
+
             unitDS = ke;
             // Success means no error-level messages were collected. Warnings do not fail the call.
             return !ke.Messages.HasErrors();
@@ -263,7 +264,7 @@ namespace Selection.air_to_water
 			Tuple<int, int> qrangecool = new Tuple<int, int>(0, 0);
 			Tuple<int, int> qrangeheat = new Tuple<int, int>(0, 0);
 
-			if (!searchedKeys.Contains("air_multifunction") || !searchedKeys.Contains("version-highefficiency"))
+			if (!searchedKeys.Contains("air_multifunction") || (!searchedKeys.Contains("version-highefficiency") && !searchedKeys.Contains("version-lownoise-highefficiency")))
 				return foundUnits;
 
 			if (searchedKeys.Contains("version-highefficiency"))
@@ -624,7 +625,8 @@ namespace Selection.air_to_water
                 }
             }
 
-			ke.Results.Recovery.PartLoadData.Clear();
+			if (!ke.Results.Recovery.Status)
+				ke.Results.Recovery.PartLoadData.Clear();
 
             if (ke.Results.Recovery.PartLoadData.Count > 0)
             {
