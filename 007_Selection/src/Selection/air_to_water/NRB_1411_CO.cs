@@ -126,9 +126,9 @@ namespace Selection.air_to_water
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked) this.unitConfig.CommercialCode = ke.CommercialCode;
                 this.ke.UnitSize = this.unitConfig.GetKey("size");
-                // Nothing is loaded for a code that fails to parse; oldComCode is already updated,
-                // so the next call with the same code takes the cached branch.
-                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                // Nothing is loaded for a code that fails to parse; oldComCode is reset, so the
+                // next call with the same code tries to load again.
+                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 
                 ke.ClearData();
 
@@ -154,7 +154,7 @@ namespace Selection.air_to_water
                     BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing")),
                     this.unitConfig.GetKey("version")
                 ))
-                { return false; }
+                { oldComCode = string.Empty; return false; }
 
                 this.ke.GeneralData.Cooling.referenceAirTemperatureDB = this.COOLING_AIR;
                 this.ke.GeneralData.Cooling.referenceWaterTemperatureIN = this.COOLING_WATER_OUT + this.COOLING_WATER_DT;
