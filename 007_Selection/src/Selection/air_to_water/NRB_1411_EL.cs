@@ -86,11 +86,12 @@ namespace Selection.air_to_water
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = ke.CommercialCode;
 
-                // A parsing error on the commercial code stops the load; oldComCode has already
-                // been updated, so the next call with the same code takes the cached branch.
+                // A parsing error on the commercial code stops the load; oldComCode is reset, so
+                // the next call with the same code loads the data again.
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -113,6 +114,7 @@ namespace Selection.air_to_water
                         unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"),
                         unitConfig.GetKey("version"), unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
