@@ -109,9 +109,9 @@ namespace Selection.air_to_water
             }
             else
             {
-                // A new code rebinds ke to the caller's data set before loading. oldComCode is set
-                // before the parse check, so a failed parse still counts as loaded on the next
-                // call.
+                // A new code rebinds ke to the caller's data set before loading. oldComCode is
+                // cleared again when the parse or the load fails, so a failed load does not count as
+                // loaded on the next call.
                 ke = unitDS;
 
                 oldComCode = unitDS.CommercialCode;
@@ -120,7 +120,10 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops the load before any data in ke is cleared.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -145,7 +148,10 @@ namespace Selection.air_to_water
                     Generic.BuildDbVersion(new string[] { unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }),       // dbKeys.Electrical
                     Generic.BuildDbVersion(new string[] { unitConfig.GetKey("model"), unitConfig.GetKey("version") })                                    // dbKeys.Dimension
                     ))
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is outlet plus DT. With the defaults that is 7 + 5 = 12.
