@@ -88,11 +88,11 @@ namespace Selection.air_to_water
 			}
 			else
 			{
-				// ke now refers to the caller's structure. oldComCode is set before loading, so a
-				// load that fails further on is still treated as cached on the next call with the
-				// same code.
+				// ke now refers to the caller's structure. oldComCode is cleared before loading and
+				// set only once the values have loaded, so a load that fails is done again on the
+				// next call.
 				ke = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 				if (!isEngineLinked)
 				{
 					unitConfig.CommercialCode = ke.CommercialCode;
@@ -123,6 +123,7 @@ namespace Selection.air_to_water
 					Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), //Flowrates and Pressure Drops
 					unitConfig.GetKey("version"))) //Cooling Circuit
 					return false;
+				oldComCode = unitDS.CommercialCode;
 
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 				// The reference inlet is the outlet plus the design DT, so 7 + 5 gives 12 °C.
