@@ -534,7 +534,7 @@ namespace Selection.air_to_water
 
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), _polySearchKeysHeat.Item1, _polySearchKeysHeat.Item2,
                                     ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power,
-                                    HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, voltFactor,
+                                    HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, voltFactor,
                                     ke.Results.Heating.Pumps.DeepCopy(), Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, ke.CalculationRule);
                 if (ke.Results.Heating.PartLoadData[0].Load == 100.0)
                 {
