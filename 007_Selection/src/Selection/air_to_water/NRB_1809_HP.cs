@@ -125,11 +125,11 @@ namespace Selection.air_to_water
             }
             else
             {
-                // From here on ke and the caller's unitDS are the same object. oldComCode is set
-                // before any check that can fail, so a failed parse or load is not retried until
-                // the code changes.
+                // From here on ke and the caller's unitDS are the same object. oldComCode is
+                // cleared here and set again only after the code parses and the values load, so a
+                // failed parse or load is tried again on the next call.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is owned by the caller and already holds the code, so it is only
                 // written when this class owns its own engine.
                 if (!isEngineLinked)
@@ -170,6 +170,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The cooling reference inlet is the outlet plus DT, for example 7 + 5 = 12 °C.
@@ -653,7 +654,7 @@ namespace Selection.air_to_water
 
                 // NEW PARTLOAD ELABORATION
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), polyHeatConfs.Item1, polyHeatConfs.Item2, ke.Results.Heating.PartLoadData,
-                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, altitude,
+                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, altitude,
                     ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
 
                 // At 100% load the first row takes the full load results
