@@ -109,7 +109,11 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // When the code fails to parse, return before ClearData so the existing data is
                 // left untouched.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = String.Empty;
+                    return false;
+                }
 
                 ke.ClearData();
 
@@ -138,7 +142,10 @@ namespace Selection.air_to_water
                 if (!ke.LoadValues(BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group"), unitConfig.GetKey("power_supply")), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group"), unitConfig.GetKey("power_supply")),
                     BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.IsValue("heat_recovery", "°") ? "" : BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"),
                     BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"), BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version")))
+                {
+                    oldComCode = String.Empty;
                     return false;
+                }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
