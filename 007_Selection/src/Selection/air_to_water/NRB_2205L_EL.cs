@@ -70,9 +70,9 @@ namespace Selection.air_to_water
             if (oldComCode != unitDS.CommercialCode)
             {
                 ke = unitDS;
-                // The code is stored before the parse check, so if parsing fails the next call
-                // with the same code skips reloading and runs on the cleared data.
-                oldComCode = unitDS.CommercialCode;
+                // The stored code stays empty until the unit data have loaded, so a failed
+                // parse or load is retried on the next call.
+                oldComCode = String.Empty;
                 // Ottiene il rispettivo valore nei casi in cui l'unità non è collegata alla UE configuratrice
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
                 // interpreto il codice unita
@@ -98,6 +98,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"),
                     unitConfig.GetKey("version")))
                     return false; //non trovo i dati nel database
+                oldComCode = unitDS.CommercialCode;
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The evaporating reference is stored in the condensing-temperature field.
                 ke.GeneralData.Cooling.referenceCondensingTemperature = COOLING_EVAPORATING;
