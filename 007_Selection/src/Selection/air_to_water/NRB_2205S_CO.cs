@@ -80,10 +80,10 @@ namespace Selection.air_to_water
             else
             {
                 // A new commercial code rebinds the cached data set to the caller's object and
-                // reloads everything; the code is stored first so the next call with the same code
-                // takes the cached path.
+                // reloads everything; the code is cleared here and stored once loading succeeds so
+                // the next call with the same code takes the cached path.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine is owned by the caller and already holds the code, so it is
                 // written only when this class owns the engine.
@@ -142,6 +142,7 @@ namespace Selection.air_to_water
                     ke.GeneralData.Dimensions.DrawingName = $"Square_RecessedFans_QEe{(ke.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
 
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Configurazione e calcolo delle diverse modalità di funzionamento del gruppo
@@ -603,8 +604,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Codes "00" and "09" carry no pump list, so the pump list, standby count and pump
-            // currents are all left as they are.
+            // Codes "00" and "09" carry no pump list, so the standby count is reset and the pump
+            // list and pump currents are left as they are.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00", "09"))
                 return;
 
