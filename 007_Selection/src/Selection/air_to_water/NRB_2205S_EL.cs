@@ -85,6 +85,7 @@ namespace Selection.air_to_water
                 // GetKey.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = String.Empty;
                     return false;
                 }
                 // azzero dati mediante reset di successive classi
@@ -106,7 +107,10 @@ namespace Selection.air_to_water
                     String.Empty, String.Empty, String.Empty, 
                     unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version"),
                     String.Empty))
+                {
+                    oldComCode = String.Empty;
                     return false; //non trovo i dati nel database
+                }
                 // The reference evaporating temperature is written into the condensing-temperature
                 // field.
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
