@@ -116,6 +116,7 @@ namespace Selection.air_to_water
 				ke.UnitSize = unitConfig.GetKey("size");
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.ClearData();
@@ -142,6 +143,7 @@ namespace Selection.air_to_water
 					)
 				)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -699,6 +701,7 @@ namespace Selection.air_to_water
 			// Plumbing "00" has no pumps, so the pump list and pump warnings are skipped.
 			if (unitConfig.IsValue("plumbing", "00"))
 			{
+				standby_pumps = 0;
 				return;
 			}
 
