@@ -117,7 +117,7 @@ namespace Selection.air_to_water
                 // From here on, ke and unitDS refer to the same instance until it is reassigned at
                 // the end of the method.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                     this.unitConfig.CommercialCode = ke.CommercialCode;
@@ -181,6 +181,7 @@ namespace Selection.air_to_water
                 // Runs after LoadValues, because it adds pump currents to the electrical data just
                 // loaded.
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)
