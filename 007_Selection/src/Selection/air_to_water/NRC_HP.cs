@@ -118,7 +118,7 @@ namespace Selection.air_to_water
                 //novellamento il dataset e imposto il codice commerciale
                 ke = unitDS;
                 // Remember the code only after ke points to the new dataset, so a later call with
-                // the same code takes the fast path.
+                // the same code takes the fast path; a failed parse or load clears it again.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked)
@@ -132,6 +132,7 @@ namespace Selection.air_to_water
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     //error
+                    oldComCode = "";
                     return false;
                 }
 
@@ -184,6 +185,7 @@ namespace Selection.air_to_water
                         message = eCalcMessages.DataLoading,
                         Clearable = false
                     });
+                    oldComCode = "";
                     return false;
                 }
 
