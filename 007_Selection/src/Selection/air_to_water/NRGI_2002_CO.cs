@@ -467,8 +467,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing "00" and "09" load no pumps, so the pump list and standby count stay as
-            // they were.
+            // Plumbing "00" and "09" load no pumps, so the pump list stays as it was and the
+            // standby count is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00", "09")) return;
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
