@@ -648,7 +648,7 @@ namespace Selection.air_to_water
                     ke.GeneralData.Heating.Capacity,
                     ke.GeneralData.Heating.Power,
                     HEATING_WATER_DT,
-                    ke.GeneralData.WaterExchanger.Kcoefficient,
+                    ke.GeneralData.WaterExchanger.Kcoefficient2,
                     1.0,
                     ke.Results.Heating.Pumps.DeepCopy(),
                     partLoad.OperatingMode.Heating,
