@@ -104,8 +104,7 @@ namespace Selection.air_to_water
                 // From here on, ke and the caller's object are the same instance until the end of
                 // this method.
                 ke = unitDS;
-                // Update the old commCode
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (isEngineLinked == false)
                     unitConfig.CommercialCode = ke.CommercialCode;
                 // When the code cannot be parsed, this returns before any data is cleared, so ke
@@ -151,6 +150,8 @@ namespace Selection.air_to_water
                 }
 
                 loadPlumbingData();
+                // Update the old commCode
+                oldComCode = comCode;
             }
             if(CalculateToo)
             {
@@ -492,6 +493,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            this.standby_pumps = 0;
             // Plumbing "00" and "09" load no pump list.
             if (unitConfig.IsValue("plumbing", "00", "09")) return;
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(
