@@ -108,8 +108,8 @@ namespace Selection.air_to_water
                 // Ho bisogno di un nuovo set di dati
 
                 ke = unitDS;
-                // The code is remembered before loading, so if any later step returns false the
-                // next call with the same code takes the cached branch instead of reloading.
+                // The code is remembered before loading and forgotten again if parsing or the
+                // database load fails, so the next call with the same code reloads.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
@@ -119,7 +119,7 @@ namespace Selection.air_to_water
                 // A code that fails to parse stops here, before ClearData, so nothing in ke has
                 // been reset yet.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                { return false; }
+                { oldComCode = string.Empty; return false; }
 
                 // Data is cleared only after the size key has been read successfully; rates are
                 // set afterwards so ClearData does not wipe them.
@@ -144,7 +144,7 @@ namespace Selection.air_to_water
                                        unitConfig.GetKey(ConfigEngine.FieldNames.HeatRecovery),
                     unitConfig.GetKey(ConfigEngine.FieldNames.Version), unitConfig.GetKey(ConfigEngine.FieldNames.Version), unitConfig.GetKey(ConfigEngine.FieldNames.Version), unitConfig.GetKey(ConfigEngine.FieldNames.Version),
                     ""  // non serve
-                    )) { return false; }// exit point
+                    )) { oldComCode = string.Empty; return false; }// exit point
                 
 
                 // dati di progetto
