@@ -162,6 +162,7 @@ namespace Selection.air_to_water
 				ke.UnitSize = unitConfig.GetKey("size");
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -185,6 +186,7 @@ namespace Selection.air_to_water
 								   unitConfig.GetKey("version"),
 								   ""))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
