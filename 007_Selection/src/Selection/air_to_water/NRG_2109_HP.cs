@@ -305,8 +305,8 @@ namespace Selection.air_to_water
         public override PageDocument.Document.Paragraph[] TechnicalDocument(string language=null)
         {
             if (this.ke == null || this.unitConfig == null) return null;
-            // S1 and S2 never both hold: S1 covers units without J that need DCPX or already have
-            // speed-controlled fans, and S2 covers DCPX on a unit with none of those.
+            // S1 covers units without J that need DCPX or already have speed-controlled fans,
+            // and S2 covers DCPX on a unit with none of those, so DCPX there sets both.
             bool with_S1 = !unitConfig.IsValue("fan_group", "J") && (this.DCPXon || unitConfig.IsValue("heat_recovery", "D") || unitConfig.IsValue("version", "L") || unitConfig.IsValue("version", "E"));
             bool with_S2 = this.DCPXon && (!unitConfig.IsValue("fan_group", "J") && !unitConfig.IsValue("heat_recovery", "D") && !unitConfig.IsValue("version", "L") && !unitConfig.IsValue("version", "E"));
 
@@ -558,10 +558,10 @@ namespace Selection.air_to_water
             if (this.ke.Results.Heating.PartLoadData.Count > 0 && this.ke.Results.Heating.Status)
             {
                 if (this.ke.Results.Heating.PartLoadData[0].WaterDT == 0) this.ke.Results.Heating.PartLoadData[0].WaterFlow = this.ke.Results.Heating.WaterExchanger.Flow;
-                // Heating part load uses the cooling K coefficient as well.
+                // Heating part load uses the heating K coefficient, as at full load.
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), heat_key.Item1, heat_key.Item2, this.ke.Results.Heating.PartLoadData,
                     this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, HEATING_WATER_DT,
-                    this.ke.GeneralData.WaterExchanger.Kcoefficient, pcent100, this.ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
+                    this.ke.GeneralData.WaterExchanger.Kcoefficient2, pcent100, this.ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
 
 
 
