@@ -108,7 +108,10 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed leaves the size and option keys unusable, so
                 // loading stops before any database lookup.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -132,7 +135,10 @@ namespace Selection.air_to_water
                     BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
                     BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                     unitConfig.GetKey("version")))
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 
