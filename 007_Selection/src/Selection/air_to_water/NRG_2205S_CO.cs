@@ -100,10 +100,11 @@ namespace Selection.air_to_water
             }
             else
             {
-                // On a new code ke starts from the caller's data. oldComCode is set before any
-                // loading, so a later failure here still counts this code as loaded.
+                // On a new code ke starts from the caller's data. oldComCode is cleared here and
+                // set only after loading completes, so a failure here makes the next call load
+                // this code again.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = ke.CommercialCode;
@@ -165,6 +166,7 @@ namespace Selection.air_to_water
                 {
                     ke.EnergyData.Extras.RemoveAll(m => m.ITEM.EndsWith("0_"));
                 }
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo)
             {
@@ -662,14 +664,14 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing 00 and 09 have no pump list, so the pumps, standby count and current
-            // additions are all skipped.
+            // Plumbing 00 and 09 have no pump list, so the standby count stays 0 and the pumps
+            // and current additions are skipped.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00", "09"))
             {
                 return;
             }
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int pumpNum = 0;
