@@ -556,14 +556,14 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
-            // Plumbing "00" has no pumps, so FLA, LRA and standby_pumps are left as they are.
+            // Plumbing "00" has no pumps, so FLA and LRA are left as they are and standby_pumps is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) { return; }
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // Free cooling gets its own copy of the pump list, so results written on one list do
             // not change the other.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             // For plumbing codes starting with D, B, J or K, each pump has a standby, so the count
             // in the document doubles.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B") ||
