@@ -120,8 +120,8 @@ namespace Selection.air_to_water
                 // show in the caller's data.
                 this.ke = unitDS;
 
-                // The cache key is stored before validation, so a code that fails to parse is not
-                // reloaded on the next call with the same code.
+                // The cache key is stored before validation and cleared again if parsing or value
+                // loading fails, so the next call with the same code reloads it.
                 this.oldComCode = unitDS.CommercialCode;
 
                 /* APPLY COMMERCIAL CODE TO THE CALCULATOR ONLY IF NOT ENGINE-LINKED */
@@ -136,6 +136,7 @@ namespace Selection.air_to_water
                 // database.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    this.oldComCode = String.Empty;
                     return false;
                 }
 
@@ -166,6 +167,7 @@ namespace Selection.air_to_water
                         )
                     )
                 {
+                    this.oldComCode = String.Empty;
                     return false;
                 }
 
