@@ -118,9 +118,8 @@ namespace Selection.air_to_water
                 // Here ke becomes the caller's data set and is not a copy. Every later write to ke
                 // is seen through unitDS as well.
                 ke = unitDS;
-                // This is stored before the parse check below. A code that fails to parse is
-                // therefore still remembered. If the same code comes again, it takes the cached
-                // branch and is not parsed a second time.
+                // This is stored before the parse check below. A code that fails to parse or load
+                // is forgotten again there. If the same code comes again, it is loaded a second time.
                 oldComCode = unitDS.CommercialCode;
 
                 // set current configuration
@@ -131,7 +130,10 @@ namespace Selection.air_to_water
                 // Only ParsingCodeError aborts the load. Other message types from the engine let
                 // loading go on.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
 
@@ -156,7 +158,7 @@ namespace Selection.air_to_water
                                    BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),  // heatrecovery - version - plumbing
                                    unitConfig.GetKey("version")                     // version
                                    ))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 // setup default cooling condition
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -192,13 +194,14 @@ namespace Selection.air_to_water
                 }
             }
 
+            // DCPXon is reset before any calculation. So when calcWorkingModes sets it from
+            // the calculator, GetUnitData returns with that value.
+            DCPXon = false;
+
             // perform calculation
             if (CalculateToo)
                 calcWorkingModes();
 
-            // DCPXon is reset after any calculation. So even when calcWorkingModes sets it from
-            // the calculator, GetUnitData always returns with it false.
-            DCPXon = false;
             unitDS = ke;
 
             // The call succeeds only when no error-level message is present. Warnings still count
