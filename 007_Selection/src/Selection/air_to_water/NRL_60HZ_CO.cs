@@ -233,6 +233,7 @@ namespace Selection.air_to_water
                 }
             }
 
+            DCPXon = false;
             if (CalculateToo)
             {
                 if (unitConfig.IsValue("heat_recovery", "D"))
@@ -263,8 +264,6 @@ namespace Selection.air_to_water
                 | unitConfig.IsValue("version", "E")
                 | unitConfig.IsValue("heat_recovery", "D"))
             { DCPXon = false; }
-
-            DCPXon = false;
 
 
             //AHRI CERTIFICATION
