@@ -110,7 +110,10 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A commercial code that cannot be parsed ends loading before any data is touched.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -137,6 +140,7 @@ namespace Selection.air_to_water
                 {
                     // Rated data must load; failure is a non-clearable error.
                     ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -159,6 +163,7 @@ namespace Selection.air_to_water
                         || !Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out DVC[2], "9"))
                     {
                         ke.Messages.Add(new Generic.CalculationMessage() { @where = Generic.eCalcWhere.None, message = Generic.eCalcMessages.EffectivePressure_Pump });
+                        oldComCode = string.Empty;
                         return false;
                     }
                 }
@@ -189,6 +194,7 @@ namespace Selection.air_to_water
                 }
             }
 
+            DCPXon = false;
             if (CalculateToo)
                 calcWorkingModes();
 
@@ -197,7 +203,6 @@ namespace Selection.air_to_water
             unitDS.GeneralData.Cooling.IPLV = unitDS.GeneralData.Cooling.ESEER;
             unitDS.GeneralData.Cooling.ESEER = 0;
 
-            DCPXon = false;
             // Sizes 080 and above drop the AHRI-air-550 certification.
             if (unitConfig.IsSizeEqualToOrGreaterThan("080"))
                 ke.Certifications = Generic.RemoveCertification(ke.Certifications, "AHRI-air-550");
