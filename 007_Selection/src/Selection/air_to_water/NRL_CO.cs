@@ -94,11 +94,11 @@ namespace Selection.air_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
 
                 ke.UnitSize = unitConfig.GetKey("size");
-                // If the code cannot be parsed, oldComCode has already been updated. A later call
-                // with the same code therefore skips this block and goes straight to the copy
-                // path.
+                // If the code cannot be parsed, oldComCode is cleared, so a later call with the
+                // same code runs this block again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -135,6 +135,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery")))
                 {
                     ke.Messages.Add(new CalculationMessage { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -303,7 +304,7 @@ namespace Selection.air_to_water
         {
             if (ke == null || unitConfig == null) return null;
 
-            // hasHMIPLUS and hasHMIPXON never both hold. With fan group J, both are false.
+            // With fan group J, both are false. DCPX on a unit without D, L or E sets both.
             bool hasHMIPLUS = !unitConfig.IsValue("fan_group", "J") && (DCPXon || unitConfig.IsValue("heat_recovery", "D") || unitConfig.IsValue("version", "L") || unitConfig.IsValue("version", "E"));
             bool hasHMIPXON = DCPXon && !unitConfig.IsValue("fan_group", "J") && !unitConfig.IsValue("heat_recovery", "D") && !unitConfig.IsValue("version", "L") && !unitConfig.IsValue("version", "E");
 
