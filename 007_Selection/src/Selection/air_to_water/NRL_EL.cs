@@ -79,8 +79,7 @@ namespace Selection.air_to_water
             else
             {
                 // From here ke refers to the caller's structure. oldComCode is set before any
-                // early return, so a parse or load failure still leaves the code marked as
-                // current.
+                // early return, and a parse or load failure clears it again.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -94,7 +93,10 @@ namespace Selection.air_to_water
                 // A product code that cannot be parsed stops here, before any ratings are cleared
                 // or loaded.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = String.Empty;
                     return false;
+                }
                 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -119,9 +121,10 @@ namespace Selection.air_to_water
                 // couldn't get old version
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
-                    // This message is not clearable, so later recalculation with the same code
-                    // keeps reporting the load failure through the cached messages.
+                    // This message is not clearable, and the code is forgotten, so a later call
+                    // with the same code loads again and reports the load failure again.
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = String.Empty;
                     return false;
                 }
 
