@@ -106,9 +106,8 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A parsing error in the commercial code ends here with no message added, and
-                // oldComCode is already updated, so a later call with the same code takes the
-                // cached branch.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                // oldComCode is cleared, so a later call with the same code loads again.
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -129,6 +128,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°", null, null))
                 {
                     ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
