@@ -106,7 +106,10 @@ namespace Selection.air_to_water
                 // loading before any data is cleared.
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 // get the specific instructions for that model
                 unitVersion = unitConfig.ReadDbSearchVersion();
@@ -142,6 +145,7 @@ namespace Selection.air_to_water
                 if (ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null) == false)
                 {
                     ke.Messages.Add(new zentaVio.Generic.CalculationMessage { message = zentaVio.Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
