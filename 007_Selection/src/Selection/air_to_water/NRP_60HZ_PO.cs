@@ -110,6 +110,7 @@ namespace Selection.air_to_water
                 // read.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) 
                 { 
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -142,6 +143,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "T", new double[] { COOLING_WATER_DT, 5, 5, 5 }, new double[] { 9.48, 9.5, 42.5, 42.5}))
                 {
                     ke.Messages.Add(new zentaVio.Generic.CalculationMessage { message = zentaVio.Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -185,13 +187,13 @@ namespace Selection.air_to_water
                     ke.GeneralData.Weight_working = 0;
                 }
             }
-            // DCPXon is reset after every call. It stays true only when this call's calculation
-            // reported DCP as active.
+            // DCPXon is reset before the calculation. It ends true only when this call's
+            // calculation reported DCP as active.
+            DCPXon = false;
             if (CalculateToo)
             {
                 calcWorkingModes();
             }
-            DCPXon = false;
             unitDS = ke;
             return !ke.Messages.HasErrors();
         }
