@@ -81,6 +81,11 @@ namespace Selection.air_to_water
             // empty.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked)
+                {
+                    unitConfig.CommercialCode = unitDS.CommercialCode;
+                }
+
                 if (CalculateToo)
                 {
                     // With the same code, previously loaded data is reused. Only results are
@@ -117,6 +122,7 @@ namespace Selection.air_to_water
 
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -151,6 +157,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "T"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -414,12 +421,12 @@ namespace Selection.air_to_water
 
             // Calculation runs on both the fresh-load and the cached path, after all data for the
             // current code is in place.
+            DCPXon = false;
+
             if (CalculateToo)
             {
                 calcWorkingModes();
             }
-
-            DCPXon = false;
 
             unitDS = ke;
             // The result depends only on error-level messages. Warnings still let the call
