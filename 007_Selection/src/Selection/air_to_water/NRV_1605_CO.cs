@@ -81,10 +81,10 @@ namespace Selection.air_to_water
                     unitConfig.CommercialCode = ke.CommercialCode;
                 ke.UnitSize = unitConfig.GetKey("size");
 
-                // On a parse error the cached code is already updated, so the next call with the
-                // same code takes the cached branch.
+                // On a parse error the cached code is cleared, so the next call with the
+                // same code parses it again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                { return false; }  // errori di calcolo o pf
+                { oldComCode = string.Empty; return false; }  // errori di calcolo o pf
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -106,7 +106,7 @@ namespace Selection.air_to_water
                     zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
                     unitConfig.GetKey("version")
                     ))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Reference inlet is outlet plus design delta, e.g. 7 + 5 = 12.
