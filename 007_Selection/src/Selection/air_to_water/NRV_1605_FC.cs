@@ -121,7 +121,11 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed gives no valid keys, so loading stops here.
                 // oldComCode has already been updated at this point.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = String.Empty;
+                    return false;
+                }
 
                 ke.ClearData();
 
@@ -152,7 +156,7 @@ namespace Selection.air_to_water
                     /* FCoolingDetail */ unitConfig.GetKey("version"),
                     /* FCoolingESEER  */ qFreeCooling,
                     /* FCoolingEAER   */ unitConfig.GetKey("version")))
-                    return false;
+                { oldComCode = String.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB    = COOLING_AIR;
                 // The reference inlet is the outlet plus the design ΔT: 7 + 5 = 12 °C.
