@@ -94,7 +94,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before ClearData. The cached set is
                 // therefore left as it was.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
 
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -116,7 +116,7 @@ namespace Selection.air_to_water
                         Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
                         Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
                         unitConfig.GetKey("version")
-                        )) { return false; }
+                        )) { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
@@ -400,7 +400,7 @@ namespace Selection.air_to_water
                 {
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
                 }
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), PolySrcKeys.Item1, PolySrcKeys.Item2,
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), PolySrcKeys.Item1, PolySrcKeys.Item2,
                     ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
 
                 // At 100 % load the first point is overwritten with the full-load results, so it
