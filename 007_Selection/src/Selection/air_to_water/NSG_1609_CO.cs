@@ -104,7 +104,10 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed stops here, before ClearData, so the structure
                 // keeps its previous contents.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    this.oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
 
@@ -147,7 +150,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"), // version recovery
                                    Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
                                    unitConfig.GetKey("version")))
-                { return false; }
+                { this.oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB    = (COOLING_AIR);
                 // With the defaults the reference inlet is 7 + 5 = 12 °C and the outlet is 7 °C.
