@@ -77,8 +77,8 @@ namespace Selection.air_to_water
 			else
 			{
 				// From here on the caller's structure becomes the cache, and oldComCode is updated
-				// before parsing, so a code that fails to parse is not retried on the next call
-				// with the same code.
+				// before parsing; it is cleared again when parsing or loading fails, so the next
+				// call with the same code retries.
 				ke = unitDS;
 				oldComCode = unitDS.CommercialCode;
 				if (!isEngineLinked)
@@ -90,6 +90,7 @@ namespace Selection.air_to_water
 				ke.UnitSize = unitConfig.GetKey("size");
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.ClearData();
@@ -120,6 +121,7 @@ namespace Selection.air_to_water
 				// recovery data is loaded.
 				if (!ke.LoadValues(unitConfig.GetKey("version"), Generic.BuildDbVersion(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("fan_group") }), Generic.BuildDbVersion(new string[] { unitConfig.GetKey("application"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }), unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version") }), unitConfig.GetKey("heat_recovery"), Generic.BuildDbVersion(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("coil") }), unitConfig.GetKey("version"), Generic.BuildDbVersion(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("fan_group") }), Generic.BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version") }), unitConfig.GetKey("version")))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
@@ -559,6 +561,8 @@ namespace Selection.air_to_water
 					break;
 				case Generic.ePolyType.WaterExchangerCapacity:
 				case Generic.ePolyType.WaterExchangerDP:
+				case Generic.ePolyType.TotalRecoveryCapacity:
+				case Generic.ePolyType.TotalRecoveryAbsorbed:
 					dryTemperature = ke.Results.Recovery.WaterExchanger.OutletTemperature;
 					tuple = PolynomialSearchKeys(partLoad.OperatingMode.Water_Recovery, unitConfig.CommercialCode);
 					break;
