@@ -101,6 +101,7 @@ namespace Selection.air_to_water
                 // own.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 
@@ -117,6 +118,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage { message = eCalcMessages.DataLoading, Clearable = false });
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 
