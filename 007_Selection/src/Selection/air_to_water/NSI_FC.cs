@@ -102,9 +102,10 @@ namespace Selection.air_to_water
 
                     ke.UnitSize = unitConfig.GetKey("size");
                     // A code that cannot be parsed ends the call with no message added to ke.
-                    // oldComCode has already been updated at this point.
+                    // oldComCode is cleared here so that the next call reloads the data.
                     if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     {
+                        oldComCode = String.Empty;
                         return false;
                     }
 
@@ -122,6 +123,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = String.Empty;
                     return false;
                 }
 
