@@ -95,7 +95,10 @@ namespace Selection.air_to_water {
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that fails to parse stops the load before ClearData, so the previous
                 // contents of ke are left in place.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) {
+                    oldComCode = string.Empty;
+                    return false;
+                }
 
                 ke.ClearData();
 
@@ -117,7 +120,7 @@ namespace Selection.air_to_water {
                                                             Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")), // punti 7
                                                             Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), // punti 8
                                                             Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")) // punti 9
-                                                           )) return false;
+                                                           )) { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
