@@ -82,8 +82,8 @@ namespace Selection.air_to_water
             else
             {
                 // The caller's structure becomes the cache, and oldComCode is set before the
-                // parsing check. A code that fails to parse is therefore treated as cached on the
-                // next call and is not parsed again.
+                // parsing check. A code that fails to parse clears oldComCode again, so the next
+                // call parses it again.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine already holds the code, so the commercial code is pushed into
@@ -93,6 +93,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = this.unitConfig.GetKey("size");
                 if (this.unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -104,7 +105,7 @@ namespace Selection.air_to_water
                 // The fan group key fills several slots. Recovery "°" is passed as an empty
                 // recovery key to LoadValues.
                 if (!ke.LoadValues(this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("fan_group"), this.unitConfig.GetKey("plumbing"), this.unitConfig.IsValue("heat_recovery", "°") ? "" : this.unitConfig.GetKey("heat_recovery"), this.unitConfig.GetKey("heat_recovery"), null, this.unitConfig.GetKey("fan_group"), Generic.BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("fan_group")), this.unitConfig.GetKey("fan_group"), null))
-                    return false;
+                { oldComCode = string.Empty; return false; }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is the outlet plus the default delta T: 7 + 5 = 12 °C.
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
