@@ -112,6 +112,7 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed stops the load before any data is cleared or read.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -152,7 +153,7 @@ namespace Selection.air_to_water
                     BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")),
                     unitConfig.GetKey("version")
                     ))
-                { return false; }
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is the outlet plus the nominal DT. With the Setup values
@@ -408,8 +409,8 @@ namespace Selection.air_to_water
 
             if (ke == null || unitConfig == null) { return null; }
 
-            // SC and DC are mutually exclusive. DC needs DCPX active with none of J, L, E or N. SC
-            // covers those options unless fan group J is chosen. DCPXon comes from the last
+            // DC needs DCPX active with none of J, L, E or N, and then SC holds too. SC covers
+            // DCPX and those options unless fan group J is chosen. DCPXon comes from the last
             // calculation run.
             bool SC = (!unitConfig.IsValue("fan_group", "J") && (DCPXon || unitConfig.IsValue("version", "L") || unitConfig.IsValue("version", "E") || unitConfig.IsValue("version", "N")));
             bool DC = (DCPXon && (!unitConfig.IsValue("fan_group", "J") && !unitConfig.IsValue("version", "L") && !unitConfig.IsValue("version", "E") && !unitConfig.IsValue("version", "N")));
