@@ -147,9 +147,8 @@ namespace Selection.air_to_water
                 // From here on ke and unitDS refer to the same object, so writes to ke also land
                 // in the caller's dataset.
                 ke = unitDS;
-                // oldComCode is updated before any load can fail, so a failed load is not retried
-                // on the next call with the same code; the later call takes the cached branch
-                // instead.
+                // oldComCode is updated before loading and cleared again if parsing or loading
+                // fails, so a failed load is retried on the next call with the same code.
                 oldComCode = unitDS.CommercialCode;
 
                 // CALCOLO CICLO FRIGORIFERO
@@ -158,7 +157,7 @@ namespace Selection.air_to_water
                 // GetKey parses the commercial code; the parse error must be checked before
                 // ClearData, or stale data would be cleared for a code that cannot be read.
                 ke.UnitSize = unitConfig.GetKey("size");
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
 
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -197,6 +196,7 @@ namespace Selection.air_to_water
                                     BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),           // 9° Parametro = modello + recupero + versione refrigeUE + accessori idraulici
                                     BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))                                         // 10° Parametro = modello + versione refrigeUE
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
