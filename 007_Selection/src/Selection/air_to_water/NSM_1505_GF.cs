@@ -88,7 +88,7 @@ namespace Selection.air_to_water
                 // From here on ke and unitDS refer to the same structure, so LoadValues and
                 // ClearData act on the caller's data too.
                 ke = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                     this.unitConfig.CommercialCode = ke.CommercialCode;
@@ -138,6 +138,8 @@ namespace Selection.air_to_water
 
                 if (res == false)
                     return (false);
+
+                this.oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = this.COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = (this.COOLING_WATER_OUT + this.COOLING_WATER_DT);
