@@ -119,6 +119,7 @@ namespace Selection.air_to_water
                 // and no message is added.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -174,7 +175,10 @@ namespace Selection.air_to_water
                         unitConfig.GetKey("version")),
                     unitConfig.GetKey("version")
                 ))
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 //manage calculation parameters
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
