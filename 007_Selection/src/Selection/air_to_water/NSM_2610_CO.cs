@@ -96,9 +96,8 @@ namespace Selection.air_to_water
                 // A new commercial code makes ke alias the caller's structure. From here on, every
                 // write to ke also lands in unitDS until the final assignment.
                 ke = unitDS;
-                // The code is recorded before the loading below can fail. A failed load therefore
-                // still counts as cached, and the next call with the same code goes down the
-                // repeat branch.
+                // The code is recorded before the loading below. A failed load clears it again, so
+                // the next call with the same code reloads instead of using the repeat branch.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked)
@@ -115,6 +114,7 @@ namespace Selection.air_to_water
                 {
                     // The parsing error is checked only after the size key is read. On a bad code,
                     // ke.UnitSize may already hold whatever GetKey returned.
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -151,6 +151,7 @@ namespace Selection.air_to_water
                 // LoadValues signature.
                 if (!(ke.LoadValues(unitConfig.GetKey("version"), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("version"), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), unitConfig.GetKey("version"), unitConfig.GetKey("version"))))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
