@@ -96,9 +96,9 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 // A code the engine cannot parse stops loading before the version is read.
-                // oldComCode is already updated, so the next call with the same code takes the
-                // cached branch.
-                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                // oldComCode is cleared, so the next call with the same code loads again instead of
+                // taking the cached branch.
+                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                     
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -494,7 +494,7 @@ namespace Selection.air_to_water
             Envelope newOne;
 
             // The application key must match a valve added in Setup (°, X or Y). Any other key
-            // leaves valveUsed null and fails at the split below.
+            // leaves valveUsed null, and the envelopes are then returned without splitting.
             ThermostaticValve valveUsed = tValves.Find(unitConfig.GetKey("application"));
             // This is reset on every build, so the valve warning in GetNotes reflects only the
             // most recent envelope computation.
@@ -556,6 +556,7 @@ namespace Selection.air_to_water
             envelopes.Add(newOne, eCalcWhere.Cooling);
 
 
+            if (valveUsed != null)
             foreach (Envelope env in envelopes)
             {
                 // With valve X and a cooling outlet below its first slicer, the envelope is drawn
