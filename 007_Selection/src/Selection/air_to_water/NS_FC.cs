@@ -143,10 +143,8 @@ namespace Selection.air_to_water
             {
                 // clear the data redoing the calculation each time
                 ke = unitDS;
+                oldComCode = string.Empty;
 
-                // Store the code before loading so that the next call with the same code takes the
-                // cached branch, even if loading fails below.
-                oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked)
                 {
                     // When the engine is shared with the caller, its commercial code is already
@@ -241,8 +239,15 @@ namespace Selection.air_to_water
                     ke.GeneralData.Weight_empty = 0;
                     ke.GeneralData.Weight_working = 0;
                 }
+
+                // Store the code after loading so that only a fully loaded code takes the cached
+                // branch on the next call.
+                oldComCode = unitDS.CommercialCode;
             }
 
+            // Reset before calcWorkingModes sets it. When the calculation is skipped, the flag
+            // stays false.
+            DCPXon = false;
             if (CalculateToo)
             {
                 // The expression reads as (heat_recovery D && application Y) | application Z,
@@ -269,9 +274,6 @@ namespace Selection.air_to_water
                 calcWorkingModes();
             }
 
-            // Reset before calcWorkingModes sets it. When the calculation is skipped, the flag
-            // stays false.
-            DCPXon = false;
             // the original data is no more needed
             // I need to preserve pumps informations
             unitDS = ke;
@@ -334,8 +336,8 @@ namespace Selection.air_to_water
                     notes.Add(new FormattedText(
                         GetLocalizedString(ResourceManagers.Selection, "alert_checkOperatingField", language)));
                 }
-                // showValveChange is set by the last loadEnvelopes call, so the warning reflects
-                // the most recent envelope build.
+                // showValveChange is set by the last cooling loadEnvelopes call, so the warning
+                // reflects the most recent cooling envelope build.
                 if (showValveChange)
                 {
                     // warning to show
@@ -727,8 +729,8 @@ namespace Selection.air_to_water
             // makes valveInstalled null below.
             ThermostaticValve valveInstalled = tValves.Find(unitConfig.GetKey("application"));
 
-            // Reset on every call. Only the slicing loop below can set it again.
-            showValveChange = false;
+            // Reset on every cooling build. Only the slicing loop below can set it again.
+            if (operationMode != eCalcWhere.FreeCooling) { showValveChange = false; }
 
             if (operationMode == eCalcWhere.FreeCooling)
             {
@@ -804,7 +806,7 @@ namespace Selection.air_to_water
                     // For valve "X" a cooling outlet below its slicer is shown unsplit and dashed,
                     // and the valve warning is raised. Without data in ke the envelopes are always
                     // split.
-                    if (valveInstalled.Name == "X" && ke != null)
+                    if (valveInstalled != null && valveInstalled.Name == "X" && ke != null)
                     {
                         if (ke.Results.Cooling.ToDo && ke.Results.Cooling.WaterExchanger.OutletTemperature < valveInstalled.Slicers[0])
                         {
@@ -819,7 +821,7 @@ namespace Selection.air_to_water
                             item.SplitFromXvalue(valveInstalled.Slicers, valveInstalled.EnvelopeIndex);
                         }
                     }
-                    else
+                    else if (valveInstalled != null)
                     {
                         item.SplitFromXvalue(valveInstalled.Slicers, valveInstalled.EnvelopeIndex);
                     }
