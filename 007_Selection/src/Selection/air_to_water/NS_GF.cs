@@ -284,8 +284,8 @@ namespace Selection.air_to_water
                     }
                 }
 
-                // showValveChange is set by the most recent loadEnvelopes call, so this note
-                // follows the last cooling envelope built.
+                // showValveChange is set by the most recent cooling loadEnvelopes call, so this
+                // note follows the last cooling envelope built.
                 if (showValveChange)
                     e.Add(new FormattedText(GetLocalizedString(ResourceManagers.Selection, "alert_valveX", language)));
             }
@@ -605,9 +605,10 @@ namespace Selection.air_to_water
             Aldenex.ChillerSelector.Calculator.Envelope env;
             Aldenex.ChillerSelector.Calculator.ThermostaticValve tValve = tValves.Find(unitConfig.GetKey("application"));
 
-            // Reset on every call, so only a cooling envelope built with valve X can turn the
-            // valve note on.
-            showValveChange = false;
+            // Reset on every cooling call, so only a cooling envelope built with valve X can turn
+            // the valve note on.
+            if (operationMode != eCalcWhere.FreeCooling)
+                showValveChange = false;
             if (operationMode == eCalcWhere.FreeCooling)
             {
                 env = new Aldenex.ChillerSelector.Calculator.Envelope();
