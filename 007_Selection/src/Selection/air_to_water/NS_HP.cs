@@ -86,6 +86,7 @@ namespace Selection.air_to_water
                 // A bad commercial code cannot give a size, so nothing else is loaded.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    this.oldComCode = string.Empty;
                     return false;
                 }
                 unitVersion = unitConfig.ReadDbSearchVersion();
