@@ -115,10 +115,11 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
 
-                // A code that cannot be parsed leaves ke unloaded while oldComCode is already
-                // updated.
+                // A code that cannot be parsed leaves ke unloaded, so oldComCode is cleared and
+                // the next call reloads.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 } // ERRORE: Sul codice commerciale da cui estraggo i dati della macchina
 
