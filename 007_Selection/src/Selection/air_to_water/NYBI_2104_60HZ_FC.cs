@@ -108,6 +108,7 @@ namespace Selection.air_to_water
                 // as it was.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -150,6 +151,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("heat_recovery"),
                     unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
