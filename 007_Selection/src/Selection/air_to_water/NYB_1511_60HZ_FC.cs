@@ -67,8 +67,8 @@ namespace Selection.air_to_water
             UnitInfo.Family = Aldenex.ChillerSelector.Calculator.UnitInfos.Families.AirCondensed;
             UnitInfo.Type = Aldenex.ChillerSelector.Calculator.UnitInfos.Types.FreeCooling;
             UnitInfo.DisableEN14511 = true;
-            // Only the "°" application has a valve entry, so loadEnvelopes assumes this key is
-            // configured; with another key, Find may return no entry.
+            // Only the "°" application has a valve entry, so loadEnvelopes splits only for this
+            // key; with another key, Find returns no entry.
             tValves.Add(new Aldenex.ChillerSelector.Calculator.ThermostaticValve("°", 4, 1));
         }
         public override bool GetUnitData(ref Aldenex.ChillerSelector.Calculator.sAWchiller unitDS, bool CalculateToo = true)
@@ -93,10 +93,10 @@ namespace Selection.air_to_water
             }
             else
             {
-                // The incoming structure becomes the cache and its code is remembered first, so a
-                // later failure still leaves oldComCode set to this code.
+                // The incoming structure becomes the cache and its code is remembered only once
+                // the values have loaded, so a failure before that forces a reload next time.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
                 ke.UnitSize = unitConfig.GetKey("size");
                 // The size is read before the parse result is checked, because GetKey is what
@@ -144,6 +144,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = ke.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is the outlet plus ΔT, for example 6.7 + 5.56 = 12.26 °C.
@@ -646,8 +647,9 @@ namespace Selection.air_to_water
             var t_valve = tValves.Find(unitConfig.GetKey("application"));
             // The envelopes are split at the valve's x slicers, keeping the part given by the
             // valve's index.
-            foreach (Aldenex.ChillerSelector.Calculator.Envelope e in res)
-                e.SplitFromXvalue(t_valve.Slicers, t_valve.EnvelopeIndex);
+            if (t_valve != null)
+                foreach (Aldenex.ChillerSelector.Calculator.Envelope e in res)
+                    e.SplitFromXvalue(t_valve.Slicers, t_valve.EnvelopeIndex);
 
             if (operationMode == zentaVio.Generic.eCalcWhere.FreeCooling)
             {
