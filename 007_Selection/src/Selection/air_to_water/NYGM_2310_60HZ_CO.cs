@@ -106,9 +106,9 @@ namespace Selection.air_to_water
                 // From here ke and the caller's structure are the same object, so every later
                 // write to ke also changes unitDS.
                 ke = unitDS;
-                // The code is stored before the lookup succeeds, so a failed lookup is still
-                // remembered as the current code.
-                oldComCode = unitDS.CommercialCode;
+                // The code is cleared before the lookup and stored only once the lookup and the
+                // values have loaded, so a failed lookup is never remembered as the current code.
+                oldComCode = string.Empty;
 
                 // A linked engine is driven by its owner, so its commercial code is never
                 // overwritten here.
@@ -168,6 +168,8 @@ namespace Selection.air_to_water
                         string.Empty
                     ))
                   return false;
+
+                oldComCode = unitDS.CommercialCode;
 
                 // ------------------------------------- TEMPERATURA - VALORI EER
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
