@@ -124,7 +124,10 @@ namespace Selection.air_to_water
                 // On a code parsing error this returns before ClearData, so the previous data are
                 // left as they were.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -161,7 +164,10 @@ namespace Selection.air_to_water
                     unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"),
                     string.Empty,
                     versionXpower, string.Empty, fanGroup, string.Empty))
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;
