@@ -140,6 +140,7 @@ namespace Selection.air_to_water
                 // whatever it held.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -184,6 +185,7 @@ namespace Selection.air_to_water
                                    BuildDbVersion(new[] { unitConfig.GetKey("fan_group"), unitConfig.GetKey("plumbing") }),
                                    string.Empty))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
