@@ -107,7 +107,7 @@ namespace Selection.air_to_water
 				// ke now shares the caller's object, and unitDS is assigned ke again at the end. A
 				// new code therefore loads straight into the caller's structure.
 				ke = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 				// A linked engine is owned by the caller and already holds its code, so only an
 				// engine created here is given the new code.
 				if (!isEngineLinked)
@@ -189,6 +189,7 @@ namespace Selection.air_to_water
 						ke.GeneralData.Dimensions.C % 1190 == 0 ? "i" : "e",
 						ke.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
 
+				oldComCode = ke.CommercialCode;
 				loadPlumbingData();
 			}
 
@@ -582,8 +583,8 @@ namespace Selection.air_to_water
 
 		private void loadPlumbingData()
 		{
-			// Plumbing options 00 and 2T load no pumps. This also leaves standby_pumps at its
-			// previous value.
+			// Plumbing options 00 and 2T load no pumps. standby_pumps is set to zero first.
+			standby_pumps = 0;
 			if (unitConfig.IsValue("plumbing", "00") || unitConfig.IsValue("plumbing", "2T"))
 				return;
 
