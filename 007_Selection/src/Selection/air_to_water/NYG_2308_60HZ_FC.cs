@@ -552,6 +552,7 @@ namespace Selection.air_to_water
 		private void loadPlumbingData()
 		{
 			//check for plumbing
+			standby_pumps = 0;
 			if (unitConfig.IsValue("plumbing", "00") || unitConfig.IsValue("plumbing", "2T")) return;
 
 			ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
