@@ -145,10 +145,9 @@ namespace Selection.air_to_water
                 // ke is taken over from the caller's dataset before ClearData, so the cached state
                 // used by later calls with the same code is this very object.
                 ke = unitDS;
-                // The cache key is stored before parsing and loading, so if either fails and
-                // returns false, a repeated call with the same code takes the cached branch and
-                // does not retry the load.
-                oldComCode = unitDS.CommercialCode;
+                // The cache key is cleared here and stored only after parsing and loading succeed,
+                // so a repeated call after a failure does not take the cached branch.
+                oldComCode = string.Empty;
 
                 // When the engine is shared through Init(ConfigEngine), the commercial code is
                 // owned by the caller and is not overwritten here.
@@ -196,6 +195,8 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Inlet water in cooling is outlet plus delta T, for example 6.67 + 5.56 = 12.23
