@@ -110,7 +110,7 @@ namespace Selection.air_to_water
 			else
 			{
 				ke = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 
 				if (!isEngineLinked)
 				{
@@ -206,6 +206,7 @@ namespace Selection.air_to_water
 				ke.GeneralData.Dimensions.DrawingName = $"VBlock_QE{(unitConfig.IsSizeEqualTo("1800") || ke.GeneralData.Cooling.AirExchanger.Number / 2 > 5 ? "e" : "i")}{(ke.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
 
 				loadPlumbingData();
+				oldComCode = unitDS.CommercialCode;
 			}
 
 			if (CalculateToo)
