@@ -120,6 +120,7 @@ namespace Selection.air_to_water
 				// the size only.
 				if (unitConfig.Message.Item3 == MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -144,6 +145,7 @@ namespace Selection.air_to_water
 						  unitConfig.GetKey("version"),
 						  string.Empty))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
@@ -235,9 +237,8 @@ namespace Selection.air_to_water
 			Tuple<int, int> coolingRange = new Tuple<int, int>(0, 0);
 			Tuple<int, int> heatingRange = new Tuple<int, int>(0, 0);
 
-			// Both keys must be present, so the check below for "version-highefficiency" is always
-			// true once this point is passed.
-			if (!searchedKeys.Contains("air_multifunction") || !searchedKeys.Contains("version-highefficiency"))
+			// The multifunction key must be present. The versions asked for are checked below.
+			if (!searchedKeys.Contains("air_multifunction"))
 			{
 				return ret;
 			}
