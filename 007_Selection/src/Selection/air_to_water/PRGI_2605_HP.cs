@@ -115,7 +115,7 @@ namespace Selection.air_to_water
             else
             {
                 // ke now refers to the caller's dataset, and oldComCode is updated before loading.
-                // If a later step fails, the next call with the same code takes the cached path.
+                // If a later step fails, oldComCode is cleared so the next call loads again.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -129,6 +129,7 @@ namespace Selection.air_to_water
                 // current values.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -143,6 +144,7 @@ namespace Selection.air_to_water
                 // second key always gets the raw option.
                 if (!ke.LoadValues("", "", unitConfig.GetKey("plumbing"), unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"), "", "", "", "", ""))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
