@@ -109,9 +109,10 @@ namespace Selection.air_to_water
                 }
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops the load before any data is cleared or read.
-                // In that case oldComCode has already been updated.
+                // In that case oldComCode is cleared so that the next call reloads.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -662,8 +663,8 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Codes 00 (no plumbing) and 09 load no pump list, so standby_pumps keeps its previous
-            // value.
+            // Codes 00 (no plumbing) and 09 load no pump list, so standby_pumps stays at zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", new string[] { "00", "09" }))
             {
                 return;
@@ -671,8 +672,6 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = zentaVio.Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-
-            standby_pumps = 0;
 
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
