@@ -111,8 +111,8 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that fails to parse gives up before ke.ClearData, so ke keeps its earlier
-                // contents while oldComCode already points at the new code.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                // contents and oldComCode is cleared so the next call loads the data again.
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -133,7 +133,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),
                     unitConfig.GetKey("version"),
                     unitConfig.GetKey("version"),
-                    string.Empty)) return false;
+                    string.Empty)) { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Cooling inlet is outlet plus DT: 7 + 5 gives 12 °C in, 7 °C out.
