@@ -101,7 +101,7 @@ namespace Selection.air_to_water
             else
             {
                 // New code: ke now refers to the caller's data, and oldComCode is set before
-                // parsing, so a parse failure below is still treated as cached next time.
+                // parsing; it is cleared again if parsing or loading fails below.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -113,7 +113,10 @@ namespace Selection.air_to_water
                 // A bad commercial code stops here, before ClearData, so no data is loaded or
                 // cleared.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 this.unitVersion = this.unitConfig.ReadDbSearchVersion();
 
@@ -137,6 +140,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -256,10 +260,12 @@ namespace Selection.air_to_water
 
             ISDIAGRAMS mydata;
 
-            // On a failed curve read a generic message is added but the fit below still runs on
-            // mydata.
+            // On a failed curve read a generic message is added and the pressure check is skipped.
             if (!wLetturaCurva(this.unitCode, unitConfig.GetKey("size"), this.unitVersion, out mydata, "1"))
+            {
                 ke.Messages.Add(new CalculationMessage() { where = eCalcWhere.None, message = eCalcMessages.Generic });
+                return;
+            }
 
             polyfit.Init();
 
