@@ -92,8 +92,8 @@ namespace Selection.air_to_water
             else
             {
                 ke = unitDS;
-                // oldComCode is stored before parsing, so a later call with the same bad code
-                // takes the cached path.
+                // oldComCode is stored before parsing and cleared again if the code fails to
+                // parse.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!this.isEngineLinked)
@@ -102,7 +102,10 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false;
+                }
 
                 this.unitVersion = this.unitConfig.ReadDbSearchVersion();
 
@@ -177,7 +180,7 @@ namespace Selection.air_to_water
             if (unitConfig.CommercialCode == commercialCode)
                 return loadEnvelopes();
 
-            return base.GetEnvelopes(commercialCode, mode, Array.Empty<double>());
+            return base.GetEnvelopes(commercialCode, mode, parameters);
         }
 
         private string oldComCode = string.Empty;
