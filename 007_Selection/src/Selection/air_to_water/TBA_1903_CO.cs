@@ -97,10 +97,11 @@ namespace Selection.air_to_water
                 }
 
                 ke.UnitSize = unitConfig.GetKey("size");
-                // Reloading stops when the code cannot be parsed. oldComCode has already been
-                // updated, so a later call with the same code takes the cached branch.
+                // Reloading stops when the code cannot be parsed. oldComCode is cleared, so a
+                // later call with the same code reloads again.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -128,6 +129,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version")
                  ))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
