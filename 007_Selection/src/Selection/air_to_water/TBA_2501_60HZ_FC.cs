@@ -124,6 +124,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -145,6 +146,7 @@ namespace Selection.air_to_water
                 }
                 if (ke.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing"), string.Empty, unitConfig.GetKey("heat_recovery"), string.Empty, Generic.BuildDbVersion(unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"), unitConfig.GetKey("version"), string.Empty) == false)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
