@@ -92,10 +92,10 @@ namespace Selection.air_to_water
 			}
 			else
 			{
-				// From here ke is the caller's data set. Remembering the code lets the next call
-				// with the same code take the cached path above.
+				// From here ke is the caller's data set. The code is remembered only once loading
+				// completes, so the next call with the same code takes the cached path above.
 				ke = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 
 				// A linked engine is owned by the caller, so its commercial code is not
 				// overwritten here. The same rule holds in PolynomialSearchKeys, UpdateOptions and
@@ -139,6 +139,8 @@ namespace Selection.air_to_water
 				ke.GeneralData.Dimensions.DrawingName = $"VBlock_QE{"i"}{(ke.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
 
 				loadPlumbingData();
+
+				oldComCode = ke.CommercialCode;
 
                 // For these coil options no weights, gas charge or oil charge are reported.
                 // Zeroing Weight_empty also skips the working-weight sum further down.
