@@ -96,7 +96,7 @@ namespace Selection.air_to_water
             else
             {
                 // From here on, ke and the caller's record are the same object. oldComCode is set
-                // before loading, so a failed load is not retried for the same code.
+                // before loading and cleared again if the code cannot be parsed.
                 ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -108,9 +108,12 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 // A code that cannot be parsed stops here. ke is already bound and oldComCode is
-                // already set.
+                // cleared, so the same code is loaded again on the next call.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    this.oldComCode = string.Empty;
                     return false;
+                }
 
                 ke.ClearData();
 
