@@ -82,11 +82,11 @@ namespace Selection.air_to_water
             }
             else
             {
-                // A new commercial code reloads everything. Remembering the code first means a
-                // load that fails below still counts as "seen", so the next call with this code
-                // takes the reuse branch.
+                // A new commercial code reloads everything. The code is remembered only once the
+                // load completes, so a load that fails below is retried on the next call with
+                // this code.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -155,6 +155,8 @@ namespace Selection.air_to_water
                     ke.GeneralData.CoolingCircuit.GasCharge = null;
                     ke.GeneralData.CoolingCircuit.OilCharge = null;
                 }
+
+                oldComCode = unitDS.CommercialCode;
             }
 
             // CALCULATE
@@ -497,6 +499,7 @@ namespace Selection.air_to_water
         void loadPlumbingData()
         {
             // Pumps
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
                 return;
 
