@@ -114,8 +114,8 @@ namespace Selection.air_to_water
             else
             {
                 ke = unitDS;
-                // The code is remembered before loading, so a later failure still counts this code
-                // as loaded.
+                // The code is remembered before loading. A later failure clears it, so the next
+                // request with this code loads it again.
                 oldComCode = unitDS.CommercialCode;
                 if (!this.isEngineLinked)
                 {
@@ -125,6 +125,7 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed stops here, before any database lookup.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 //
@@ -149,6 +150,7 @@ namespace Selection.air_to_water
                     Generic.BuildDbVersion(this.unitConfig.GetKey("model"), this.unitConfig.GetKey("version")))                                         //range
                     )
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 //
