@@ -106,14 +106,14 @@ namespace Selection.air_to_water
             {
                 ke = unitDS;
                 // The code is remembered before loading starts, so a later call with the same code
-                // takes the reuse branch above.
+                // takes the reuse branch above unless the code could not be parsed.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code the engine cannot parse ends the call here without adding a message to
                 // ke.
-                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
                 // ke is cleared before the stored values are loaded, so nothing from a previous
