@@ -95,7 +95,7 @@ namespace Selection.air_to_water
                 // later calls with the same code reuse it and only refresh results, so pumps
                 // loaded here survive recalculation.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = ke.CommercialCode;
@@ -103,7 +103,7 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that fails to parse stops the load before any data is cleared, so ke
-                // keeps only the new reference and cache key.
+                // keeps only the new reference and no cache key.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     return false;
@@ -131,6 +131,7 @@ namespace Selection.air_to_water
                                    /*dims    */ Generic.BuildDbVersion(unitConfig.GetKey("version"),
                                                                        unitConfig.GetKey("plumbing")),
                                    /*format*/   string.Empty)) { return false; }
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB    = COOLING_AIR;
 
