@@ -99,11 +99,11 @@ namespace Selection.air_to_water
             }
             else
             {
-                // From here ke refers to the caller's data set. oldComCode is set before the loads
-                // below, so a failed load is still treated as cached on the next call with the
-                // same code.
+                // From here ke refers to the caller's data set. oldComCode is cleared here and set
+                // only after the loads below succeed, so a failed load is loaded again on the next
+                // call with the same code.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = ke.CommercialCode;
                 ke.UnitSize = unitConfig.GetKey("size");
@@ -127,6 +127,7 @@ namespace Selection.air_to_water
                     g.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), //section_exch_ver
                     string.Empty)) //section_option_ver
                     return false;
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is derived: 7 out + 5 DT = 35... no, 7 + 5 = 12.
