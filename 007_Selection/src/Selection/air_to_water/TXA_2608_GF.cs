@@ -116,8 +116,7 @@ namespace Selection.air_to_water
             {
                 this.ke = unitDS;
                 // The code is recorded before the loading steps below. If parsing or loading then
-                // fails, a later call with the same code takes the cached branch with partial
-                // data.
+                // fails, the code is cleared so a later call with the same code loads again.
                 this.oldComCode = unitDS.CommercialCode;
 
                 if (!this.isEngineLinked)
@@ -130,6 +129,7 @@ namespace Selection.air_to_water
                 // false, so callers must test the result.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    this.oldComCode = String.Empty;
                     return false;
                 }
 
@@ -156,6 +156,7 @@ namespace Selection.air_to_water
                                         this.unitConfig.GetKey("version"),
                                         string.Empty))
                 {
+                    this.oldComCode = String.Empty;
                     return false;
                 }
 
