@@ -86,8 +86,8 @@ namespace Selection.air_to_water
                 // reloads everything; the same code with CalculateToo only recopies the cached
                 // data into the caller's set, keeping its pumps, and recalculates.
                 ke = unitDS;
-                // Stored before loading finishes, so a later early return still leaves this code
-                // marked as loaded and the next call with it takes the recopy path.
+                // Stored before loading finishes; a parse error clears it again, while a later early
+                // return still leaves this code marked as loaded and the next call takes the recopy path.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked)
@@ -100,6 +100,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = String.Empty;
                     return false;
                 }
 
