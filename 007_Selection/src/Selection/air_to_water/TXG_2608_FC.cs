@@ -81,10 +81,10 @@ namespace Selection.air_to_water
             }
             else
             {
-                // From here on ke is the loaded dataset. oldComCode is set before loading
-                // finishes, so a later failure is not retried on the next call with the same code.
+                // From here on ke is the loaded dataset. oldComCode is set only once loading has
+                // succeeded, so a failure is retried on the next call with the same code.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = String.Empty;
 
                 // A linked engine already carries its own code; only an engine this class owns is
                 // re-pointed to the requested code.
@@ -108,6 +108,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = ke.CommercialCode;
 
                 // The reference inlet water is the outlet plus the nominal rise: 7 + 5 = 12.
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
