@@ -97,7 +97,7 @@ namespace Selection.air_to_water
                     unitConfig.CommercialCode = ke.CommercialCode;
                 }
                 ke.UnitSize = unitConfig.GetKey("size");
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -116,6 +116,7 @@ namespace Selection.air_to_water
                                     ""
                                     ))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
