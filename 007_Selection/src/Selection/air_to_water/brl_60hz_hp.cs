@@ -100,11 +100,11 @@ namespace Selection.air_to_water
 			}
 			else
 			{
-				// ke now refers to the caller's data set. The commercial code is cached only after
-				// this point, so a later failure return still leaves oldComCode updated, and a
-				// repeat call takes the fast branch above.
+				// ke now refers to the caller's data set. The commercial code is cached only once
+				// parsing and data loading succeed, so a failed code is processed again on a
+				// repeat call.
 				ke = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 				// A linked engine is owned by the caller, so its commercial code is never
 				// overwritten here.
 				if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
@@ -138,6 +138,7 @@ namespace Selection.air_to_water
 					ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
 					return false;
 				}
+				oldComCode = unitDS.CommercialCode;
 
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 				// The cooling inlet reference is outlet plus ΔT (7 + 5 = 12 °C), while the heating
@@ -273,7 +274,17 @@ namespace Selection.air_to_water
 								if (unitConfig.CheckConfiguration(chosenOptions))
 								{
 									// Let's verify reference DS
-									List<Envelope> _filterOnCool = loadEnvelopes(chosenOptions[unitConfig.GetKeyIndex("size")], chosenOptions[unitConfig.GetKeyIndex("application")], eCalcWhere.Cooling);
+									List<Envelope> _filterOnCool;
+									var savedKe = ke;
+									try
+									{
+										ke = referenceDS;
+										_filterOnCool = loadEnvelopes(chosenOptions[unitConfig.GetKeyIndex("size")], chosenOptions[unitConfig.GetKeyIndex("application")], eCalcWhere.Cooling);
+									}
+									finally
+									{
+										ke = savedKe;
+									}
 									filterEnvelope = loadEnvelopes(chosenOptions[unitConfig.GetKeyIndex("size")], chosenOptions[unitConfig.GetKeyIndex("application")], eCalcWhere.Heating);
 									if (_filterOnCool.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) &&
 										filterEnvelope.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
