@@ -68,7 +68,7 @@ namespace Selection.air_to_water
         /// </summary>
         public virtual double BOOSTER_WATER_IN_MIN { get { return _customBoostInMin ?? (BOOSTER_WATER_OUT_MIN - BOOSTER_WATER_DT_MAX); } set { _customBoostInMin = value; } }
         public virtual double BOOSTER_WATER_IN_MAX { get { return _customBoostInMax ?? (BOOSTER_WATER_OUT_MAX - BOOSTER_WATER_DT_MIN); } set { _customBoostInMax = value; } }
-        public virtual double BOOSTER_WATER_IN { get { return _customBoostIn ?? (BOOSTER_INTERNAL_WATER_OUT - BOOSTER_WATER_DT); } set { _customBoostIn = value; } }
+        public virtual double BOOSTER_WATER_IN { get { return _customBoostIn ?? (BOOSTER_WATER_OUT - BOOSTER_WATER_DT); } set { _customBoostIn = value; } }
 
         public SelectionCalculationMode CalculationMode = SelectionCalculationMode.Full;
         public UnitInfos UnitInfo = new UnitInfos();
