@@ -108,8 +108,8 @@ namespace Selection.air_to_water
             else
             {
                 // ke now holds the caller's unitDS, and the code compared on the next call is
-                // updated before any step below can return false. A failed load is therefore not
-                // retried for the same code on the next call.
+                // updated here. A step below that returns false clears it again, so a failed load
+                // is retried for the same code on the next call.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 //
@@ -120,9 +120,10 @@ namespace Selection.air_to_water
                 // STEP 1 : calcolo dimensione unità
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before ClearData. ke keeps whatever it
-                // held, and oldComCode already names the new code.
+                // held, and oldComCode is cleared.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 // STEP 2 : imposto i dati di lavoro            
@@ -156,6 +157,7 @@ namespace Selection.air_to_water
                                    zentaVio.Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("plumbing")),
                                    string.Empty) == false)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 //
