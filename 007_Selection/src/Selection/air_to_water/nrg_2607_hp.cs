@@ -119,7 +119,10 @@ namespace Selection.air_to_water
                 // after GetKey, and size does not depend on accessories.
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    oldComCode = string.Empty;
                     return false; // I'm using the key "size" because doesn't have accessories
+                }
 
                 // Clearing happens after the parse check, so a code that fails to parse leaves the
                 // previous data in place.
@@ -617,7 +620,7 @@ namespace Selection.air_to_water
                     searchKeysHeat.Item1, searchKeysHeat.Item2,
                     ke.Results.Heating.PartLoadData,
                     ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power,
-                    HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient,
+                    HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2,
                     ambientT, ke.Results.Heating.Pumps.DeepCopy(),
                     partLoad.OperatingMode.Heating, ke.CalculationRule);
 
