@@ -87,8 +87,9 @@ namespace Selection.chilled_beam {
 
             unitDS = DS;
 
-            // Warnings do not fail the calculation; only messages flagged as errors do.
-            return (!DS.Messages.HasErrors());
+            // Warnings do not fail the calculation; messages flagged as errors and a failed cooling
+            // calculation do.
+            return (!DS.Messages.HasErrors() && (!DS.Results.Cooling.ToDo || DS.Results.Cooling.Status));
         }
 
         public override void UpdateOptions(string commercial_code, List<control_item> ctrls) {
@@ -170,6 +171,10 @@ namespace Selection.chilled_beam {
                 // result equals 1000 when capacity/(step*mass*cp) is 1, so the step found
                 // satisfies capacity = step * mass flow * cp, which the next lines rely on.
                 GoalSeekResult result = goal.SeekResult(1000, 5);
+                if (result.InputVariable == null) {
+                    data.Status = false;
+                    return;
+                }
                 data.ThermalStep = (double) result.InputVariable.Value;
                 data.CapacityWater = (int) (data.ThermalStep * data.MassFlow * HEAT_CAPACITY_WATER);
 
