@@ -763,12 +763,12 @@ namespace Selection.heat_recovery
             ASR1 = DS.RoomSide.OutletFanData[0].FanSpeed;
             P1 = DS.RoomSide.OutletFanData[0].AirFlow;
             acp = DS.RoomSide.OutletFanData[0].EffectivePressure;
-            acp1 = polyData[0] + polyData[1] * ASR1 + polyData[2] * Math.Pow(ASR1, 2d) + polyData[3] * Math.Pow(ASR1, 3d) + (polyData[4] + polyData[5] * ASR1 + polyData[6] * Math.Pow(ASR1, 2d)) * acp + (polyData[7] + polyData[8] * ASR1 + polyData[9] * Math.Pow(ASR1, 2d)) * P1 + (polyData[10] + polyData[11] * ASR1) * Math.Pow(acp, 2d) + (polyData[12] + polyData[13] * ASR1) * acp * P1 + (polyData[14] + polyData[15] * ASR1) * Math.Pow(P1, 2d) + polyData[16] * Math.Pow(acp, 3d) + polyData[17] * Math.Pow(acp, 2d) + polyData[18] * acp * Math.Pow(P1, 2d) + polyData[19] * Math.Pow(P1, 3d);
+            acp1 = polyData[0] + polyData[1] * ASR1 + polyData[2] * Math.Pow(ASR1, 2d) + polyData[3] * Math.Pow(ASR1, 3d) + (polyData[4] + polyData[5] * ASR1 + polyData[6] * Math.Pow(ASR1, 2d)) * acp + (polyData[7] + polyData[8] * ASR1 + polyData[9] * Math.Pow(ASR1, 2d)) * P1 + (polyData[10] + polyData[11] * ASR1) * Math.Pow(acp, 2d) + (polyData[12] + polyData[13] * ASR1) * acp * P1 + (polyData[14] + polyData[15] * ASR1) * Math.Pow(P1, 2d) + polyData[16] * Math.Pow(acp, 3d) + polyData[17] * Math.Pow(acp, 2d) * P1 + polyData[18] * acp * Math.Pow(P1, 2d) + polyData[19] * Math.Pow(P1, 3d);
 
             ASR1 = DS.AmbientSide.OutletFanData[0].FanSpeed;
             P1 = DS.AmbientSide.OutletFanData[0].AirFlow;
             acp = DS.AmbientSide.OutletFanData[0].EffectivePressure;
-            acpTOT = polyData[0] + polyData[1] * ASR1 + polyData[2] * Math.Pow(ASR1, 2d) + polyData[3] * Math.Pow(ASR1, 3d) + (polyData[4] + polyData[5] * ASR1 + polyData[6] * Math.Pow(ASR1, 2d)) * acp + (polyData[7] + polyData[8] * ASR1 + polyData[9] * Math.Pow(ASR1, 2d)) * P1 + (polyData[10] + polyData[11] * ASR1) * Math.Pow(acp, 2d) + (polyData[12] + polyData[13] * ASR1) * acp * P1 + (polyData[14] + polyData[15] * ASR1) * Math.Pow(P1, 2d) + polyData[16] * Math.Pow(acp, 3d) + polyData[17] * Math.Pow(acp, 2d) + polyData[18] * acp * Math.Pow(P1, 2d) + polyData[19] * Math.Pow(P1, 3d);
+            acpTOT = polyData[0] + polyData[1] * ASR1 + polyData[2] * Math.Pow(ASR1, 2d) + polyData[3] * Math.Pow(ASR1, 3d) + (polyData[4] + polyData[5] * ASR1 + polyData[6] * Math.Pow(ASR1, 2d)) * acp + (polyData[7] + polyData[8] * ASR1 + polyData[9] * Math.Pow(ASR1, 2d)) * P1 + (polyData[10] + polyData[11] * ASR1) * Math.Pow(acp, 2d) + (polyData[12] + polyData[13] * ASR1) * acp * P1 + (polyData[14] + polyData[15] * ASR1) * Math.Pow(P1, 2d) + polyData[16] * Math.Pow(acp, 3d) + polyData[17] * Math.Pow(acp, 2d) * P1 + polyData[18] * acp * Math.Pow(P1, 2d) + polyData[19] * Math.Pow(P1, 3d);
 
             // The cast truncates. For example, 37.6 + 41.9 + 4 = 83.5 becomes 83.
             return (int)(acp1 + acpTOT + 4.0d);
