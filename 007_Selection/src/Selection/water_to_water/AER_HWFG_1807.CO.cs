@@ -104,7 +104,7 @@ namespace Selection.water_to_water
             {
                 // Assign to internal DS
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -114,7 +114,8 @@ namespace Selection.water_to_water
                 DS.UnitSize = unitConfig.GetKey("size");
 
                 // A code that fails to parse stops loading before DS is cleared. In that case DS
-                // already points at the caller's structure and oldComCode is already updated.
+                // already points at the caller's structure, and oldComCode stays empty until the
+                // data has loaded, so the next call reloads.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     return false;
@@ -164,6 +165,7 @@ namespace Selection.water_to_water
                 // The drawing gets an "_SP" suffix only when the technical space dimension is
                 // filled in. For example, "WF_Small_SP.jpg" versus "WF_Small.jpg".
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WF_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
             else if (CalculateToo)
             {
