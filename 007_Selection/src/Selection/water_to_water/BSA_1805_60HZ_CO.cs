@@ -154,10 +154,10 @@ namespace Selection.water_to_water
             else
             {
                 // From here on this.DS and unitDS are the same object, so clearing and loading
-                // below also change the caller's data. The code is stored before parsing, so a
-                // failed parse is not retried for the same code.
+                // below also change the caller's data. No code is cached until the load succeeds,
+                // so a failed parse or load is retried, whichever code comes next.
                 this.DS = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                 {
@@ -215,6 +215,7 @@ namespace Selection.water_to_water
                 // to 4 are the EER values at the 100, 75, 50 and 25 % load steps in the notes
                 // table. A value of 0 means no data.
                 this.EERs = zentaVio.Generic.LoadGenericDiagram(this.unitCode, this.unitConfig.GetKey("size"), string.Empty, "0", "0");
+                this.oldComCode = unitDS.CommercialCode;
             }
 
 
