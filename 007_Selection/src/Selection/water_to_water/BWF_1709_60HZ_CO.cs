@@ -116,14 +116,14 @@ namespace Selection.water_to_water
                 // DS now shares the caller's structure, so every change below writes straight into
                 // unitDS as well.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is owned by the caller and already holds its code; only a
                 // private engine is re-parsed here.
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
-                // When the code fails to parse, oldComCode has already been updated, so the next
-                // call with the same code takes the cached branch and never reloads.
+                // oldComCode stays empty until the data has loaded, so after a failed parse or load
+                // the next call with the same code reloads instead of taking the cached branch.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
@@ -176,6 +176,7 @@ namespace Selection.water_to_water
 
                 // diagram data
                 EERs = LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("version"), "0", "0");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // xp10 check (changes the gas type)
