@@ -148,13 +148,13 @@ namespace Selection.water_to_water
                 // DS takes the caller's object itself, so later changes to DS are seen through
                 // unitDS.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // check data coherence
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
-                // A code that cannot be parsed stops here, before DS.ClearData. oldComCode has
-                // already been updated, though.
+                // A code that cannot be parsed stops here, before DS.ClearData. oldComCode is
+                // only updated once the data has loaded.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) return false;
 
                 DS.ClearData();
@@ -195,6 +195,7 @@ namespace Selection.water_to_water
                 // The diagram is searched with an empty version and "0" keys, so one EER set
                 // serves every version of a size.
                 EERs = LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), string.Empty, "0", "0");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)
