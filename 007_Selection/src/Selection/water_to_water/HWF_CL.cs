@@ -88,10 +88,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS takes the caller's structure, and the remembered code is updated before
-                // parsing. A parse error therefore still marks this code as loaded.
+                // DS takes the caller's structure. The remembered code stays empty until the data
+                // has loaded, so a code that fails to parse or load is reloaded on the next call.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -138,6 +138,7 @@ namespace Selection.water_to_water
                 standardGasType = DS.GeneralData.CoolingCircuit.GasType;
                 // A "_SP" drawing is used only when the technical space dimensions are not empty.
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Small{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty()) ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // The refrigerant is reapplied on every call, cached or not. The database gas is kept
