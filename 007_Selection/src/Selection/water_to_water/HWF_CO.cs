@@ -125,15 +125,15 @@ namespace Selection.water_to_water
                 // A new commercial code makes the caller's structure the new cache, so later calls
                 // with the same code copy from it.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 //if there is no engine, by now the commercial code is completely parsed
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
 
                 DS.UnitSize = unitConfig.GetKey("size");
-                // On a parse error the method returns before DS is cleared or loaded, so DS still
-                // holds the previous unit's data while oldComCode already names the new code.
+                // On a parse error the method returns before DS is cleared or loaded. No code is
+                // cached until the data has loaded, so the next call parses again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
@@ -170,6 +170,7 @@ namespace Selection.water_to_water
     // type on every call, so this saved value is what restores it when XP10 is off.
     standardGasType = DS.GeneralData.CoolingCircuit.GasType;
                 DS.GeneralData.Dimensions.DrawingName = $"WF_Small{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (hasOptionalXP10)
