@@ -255,10 +255,10 @@ namespace Selection.water_to_water
             if (selType == Generic.eSelectionType.Checking)
             {
                 var envelopes = this.loadEnvelopes(Generic.eCalcWhere.Heating);
-                // In checking mode, the limits come from the envelopes. The minimum is the highest
+                // In checking mode, the limits come from the envelopes. The minimum is the lowest
                 // lower X bound among them, and the maximum is the highest upper X bound. The
                 // default is then clamped into that range.
-                temperature_min = envelopes.Max(envelope => envelope.MinX());
+                temperature_min = envelopes.Min(envelope => envelope.MinX());
                 temperature_max = envelopes.Max(envelope => envelope.MaxX());
 
                 if (temperature < temperature_min) temperature = temperature_min;
@@ -294,7 +294,7 @@ namespace Selection.water_to_water
                 var envelopes = this.loadEnvelopes(Generic.eCalcWhere.Heating);
                 // The user side reads the Y axis of the same heating envelopes that the source
                 // side reads on X.
-                temperature_min = envelopes.Max(envelope => envelope.MinY());
+                temperature_min = envelopes.Min(envelope => envelope.MinY());
                 temperature_max = envelopes.Max(envelope => envelope.MaxY());
                 if (temperature < temperature_min) temperature = temperature_min;
                 if (temperature > temperature_max) temperature = temperature_max;
