@@ -659,12 +659,15 @@ namespace Aldenex.RalvaNo
                 if (tempTable.Count() >= 2)
                 {
                     //Get line interception
-                    tempEstimatedDelta = (double)Routines.GetXIntersectionTwoStraightLines(
+                    double? xIntersection = Routines.GetXIntersectionTwoStraightLines(
                                                                                             tempTable[tempTable.Count() - 1][0], tempTable[tempTable.Count() - 1][1],
                                                                                             tempTable[tempTable.Count() - 2][0], tempTable[tempTable.Count() - 2][1],
                                                                                             tempTable[tempTable.Count() - 1][0], tempTable[tempTable.Count() - 1][2],
                                                                                             tempTable[tempTable.Count() - 2][0], tempTable[tempTable.Count() - 2][2]
-                                                                                          ).Value;
+                                                                                          );
+                    if (xIntersection == null)
+                        break;
+                    tempEstimatedDelta = xIntersection.Value;
                 }
 
                 double calcWaterGlycoled = glycoledWaterFlow;
@@ -762,12 +765,15 @@ namespace Aldenex.RalvaNo
                 if (tempTable.Count() >= 2)
                 {
                     //Get line interception
-                    rangeCentered = (double)Routines.GetXIntersectionTwoStraightLines(
+                    double? xIntersection = Routines.GetXIntersectionTwoStraightLines(
                                                                                         tempTable[tempTable.Count() - 1][0], tempTable[tempTable.Count() - 1][1],
                                                                                         tempTable[tempTable.Count() - 2][0], tempTable[tempTable.Count() - 2][1],
                                                                                         tempTable[tempTable.Count() - 1][0], tempTable[tempTable.Count() - 1][2],
                                                                                         tempTable[tempTable.Count() - 2][0], tempTable[tempTable.Count() - 2][2]
-                                                                                      ).Value;
+                                                                                      );
+                    if (xIntersection == null)
+                        break;
+                    rangeCentered = xIntersection.Value;
                 }
 
                 //Try to fit the estimated water delta
