@@ -1082,6 +1082,11 @@ namespace Aldenex.RalvaNo
             }
             catch (Exception)
             {
+                if (closeDB)
+                {
+                    connSQLSRV.Close();
+                    connSQLSRV.Dispose();
+                }
                 return null;
             }
         }
