@@ -252,13 +252,12 @@ namespace Aldenex.RalvaNo
 
         /// <summary>
         /// Appends the range to the message. Example: mess "X", min 5, max 30 gives "X (min: 5 |
-        /// max: 30)", with the "min"/"max" labels fetched from the app texts. The language argument
-        /// is not passed to those two lookups, and the numbers use the current culture's ToString
-        /// format.
+        /// max: 30)", with the "min"/"max" labels fetched from the app texts in the given language,
+        /// and the numbers in the current culture's ToString format.
         /// </summary>
         private string GetTextLimitsValueRange(string mess, double min, double max, Language language)
         {
-            return mess + " (" + db.GetAppText("min") + ": " + min.ToString() + " | " + db.GetAppText("max") + ": " + max.ToString() + ")";
+            return mess + " (" + db.GetAppText("min", language.id) + ": " + min.ToString() + " | " + db.GetAppText("max", language.id) + ": " + max.ToString() + ")";
         }
 
         /// <summary>
