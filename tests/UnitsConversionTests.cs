@@ -21,6 +21,14 @@ public class UnitsConversionTests
     }
 
     [Fact]
+    public void ValueRoundsToTheDecimalsOfItsFormat()
+    {
+        // Pa has the format "0" (no decimals), bar "0.00".
+        Assert.Equal(12.0, new Unit((int)Unit.Pressure.Pascal, 12.34, UnitTable.PressureTable).Value);
+        Assert.Equal(1.23, new Unit((int)Unit.Pressure.Bar, 1.2345, UnitTable.PressureTable).Value);
+    }
+
+    [Fact]
     public void RejectsUnknownUnitsAndConversions()
     {
         var t = new Unit(UnitTable.TemperatureTable);
