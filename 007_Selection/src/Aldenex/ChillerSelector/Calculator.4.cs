@@ -150,6 +150,7 @@ namespace Aldenex.ChillerSelector
                     }
                     else
                     {
+                        Pump_Contribution = CalculatePumpContrib_2011(cool_water_flow, cool_water_drops);
                         coolCapacity -= Pump_Contribution;
                         recPower += Pump_Contribution;
                     }
@@ -200,6 +201,7 @@ namespace Aldenex.ChillerSelector
                     }
                     else
                     {
+                        Pump_Contribution = CalculatePumpContrib_2013(cool_water_flow, cool_water_drops);
                         coolCapacity -= Pump_Contribution;
                         recPower += Pump_Contribution;
                     }
@@ -313,6 +315,7 @@ namespace Aldenex.ChillerSelector
                         }
                         else
                         {
+                            Pump_Contribution = CalculatePumpContrib_2004(cool_water_flow, cool_water_drops);
                             coolCapacity -= Pump_Contribution;
                             totalPower += Pump_Contribution;
                         }
@@ -379,6 +382,7 @@ namespace Aldenex.ChillerSelector
                         }
                         else
                         {
+                            Pump_Contribution = CalculatePumpContrib_2011(cool_water_flow, cool_water_drops);
                             coolCapacity -= Pump_Contribution;
                             totalPower += Pump_Contribution;
                         }
@@ -443,6 +447,7 @@ namespace Aldenex.ChillerSelector
                         }
                         else
                         {
+                            Pump_Contribution = CalculatePumpContrib_2013(cool_water_flow, cool_water_drops);
                             coolCapacity -= Pump_Contribution;
                             totalPower += Pump_Contribution;
                         }
