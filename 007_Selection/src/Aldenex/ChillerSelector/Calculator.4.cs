@@ -280,6 +280,10 @@ namespace Aldenex.ChillerSelector
         /// <param name="rule">Versione della norma utilizzata per il calcolo</param>
         public static void CalculateEN14511(ref double coolCapacity, ref double recCapacity, ref double boostCapacity, ref double totalPower, double cool_water_flow, double cool_water_drops, double cool_water_heads, double rec_water_flow, double rec_water_drops, double rec_water_heads, double boost_water_flow, double boost_water_drops, List<pumpData> cool_pump_kit, List<pumpData> rec_pump_kit, CalculationRules rule)
         {
+            if (rec_pump_kit == null)
+                rec_pump_kit = new List<pumpData>();
+            if (cool_pump_kit == null)
+                cool_pump_kit = new List<pumpData>();
             // Correzione dei valori di potenzialità
             double Pump_Contribution = 0;
             double PumpCirc_Contribution = 0;
