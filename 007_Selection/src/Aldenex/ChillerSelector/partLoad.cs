@@ -2036,7 +2036,7 @@ namespace Aldenex.ChillerSelector
 
                     // Outer heat is capacity plus power for a condenser and capacity minus power
                     // for an evaporator. The power term is not multiplied by thermalCoeff here.
-                    outerWaterFlow = Calculator.CalcQx((int)(hospowe + hospowr * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerWaterDt) * outerGlycol.GetFlowCoefficient(outerWaterDt);
+                    outerWaterFlow = Calculator.CalcQx((int)(hospowe + hospowr * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerWaterDt);
 
                     outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerWaterDt, calculatorMode);
                     if (outerDrops < 0) outerDrops = 1;
@@ -2060,7 +2060,7 @@ namespace Aldenex.ChillerSelector
                     }
 
 
-                    innerWaterFlow = Calculator.CalcQx((int)hospowe, values[i].InnerWaterDt, innerWaterDt) * innerGlycol.GetFlowCoefficient(innerWaterDt);
+                    innerWaterFlow = Calculator.CalcQx((int)hospowe, values[i].InnerWaterDt, innerWaterDt);
                     innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerWaterDt, calculatorMode);
                     if (innerDrops < 0) innerDrops = 1;
 
