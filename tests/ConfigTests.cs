@@ -57,6 +57,16 @@ public class ConfigTests
         Assert.Equal(new[] { "EHT_2003" }, codes);
     }
 
+    // "Next size" without forcing steps to the adjacent size (the heat recovery check's menu).
+    [Fact]
+    public void NextSizeStepsToTheAdjacentSize()
+    {
+        var cfg = new ConfigEngine("REPURO") { CommercialCode = "REP100" };
+        Assert.True(cfg.SizeNext(false));
+        Assert.Equal("REP170", cfg.CommercialCode);
+        Assert.False(cfg.SizeNext(false));                          // already the last size
+    }
+
     [Fact]
     public void OlderConfiguratorDecodesItsCodes()
     {
