@@ -321,9 +321,11 @@ namespace Aldenex.RCDCSelector
                 // A is compared with height, B with width and C with length.
                 if ((_unit.Dimensions.A > maxHeight) || (_unit.Dimensions.B > maxWidth) || (_unit.Dimensions.C > maxLength)) continue;
 
+                var loadedUnit = Calculator.Clone(_unit);
                 foreach (int testPercentage in _unit.Fans.GetSpeedPercentages(fanLimit))
                 {
                     #region unit calculation
+                    _unit.Messages = Calculator.Clone(loadedUnit).Messages;
                     _unit.Fans.SetSpeed(testPercentage);
 
                     finsSpacing = _unit.Exchangers.finsSpacing;
@@ -377,9 +379,8 @@ namespace Aldenex.RCDCSelector
                     }
 
                     #region Unit check
-                    // The clone is never reset between speeds, so once a non-warning message is
-                    // added in one speed step, every later speed of the same model is skipped as
-                    // well.
+                    // The messages are reset to the loaded unit's for each speed, so a non-warning
+                    // message of one speed step does not skip the later speeds of the same model.
                     if (_unit.Messages.Any(o => o.IsWarning == false)) continue;
                     #endregion
 
