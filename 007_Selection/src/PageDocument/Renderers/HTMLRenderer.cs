@@ -1358,33 +1358,34 @@ namespace PageDocument.Renderers
 
             string str = string.Empty;
 
-            // Flags can be combined. Each class ends with a space so the results can be joined.
-            if ((format & TextFormat.Bold) == TextFormat.Bold)
+            // The values are not flags, so one format is matched whole. Each class ends with a
+            // space so the results can be joined.
+            if (format == TextFormat.Bold)
             {
                 str += "strong ";
             }
 
-            if ((format & TextFormat.Capitalize) == TextFormat.Capitalize)
+            if (format == TextFormat.Capitalize)
             {
                 str += "text-capitalize ";
             }
 
-            if ((format & TextFormat.Italic) == TextFormat.Italic)
+            if (format == TextFormat.Italic)
             {
                 str += "italic ";
             }
 
-            if ((format & TextFormat.LowerCase) == TextFormat.LowerCase)
+            if (format == TextFormat.LowerCase)
             {
                 str += "text-lowercase ";
             }
 
-            if ((format & TextFormat.NoWrap) == TextFormat.NoWrap)
+            if (format == TextFormat.NoWrap)
             {
                 str += "text-nowrap ";
             }
 
-            if ((format & TextFormat.UpperCase) == TextFormat.UpperCase)
+            if (format == TextFormat.UpperCase)
             {
                 str += "text-uppercase ";
             }

@@ -492,13 +492,12 @@ namespace PageDocument.Renderers
 
                 if (!column.Hide)
                 {
-                    // Case flags are checked in order, so when several are set the last one
-                    // (ProperCase) wins.
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.LowerCase)) { headerText = column.HeaderText.ToLower(); }
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.UpperCase)) { headerText = column.HeaderText.ToUpper(); }
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.Capitalize)) { headerText = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(column.HeaderText.ToLower()); }
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.Italic)) { fs = fs | FontStyle.Italic; }
-                    if (column.HeaderFormat.HasFlag(Document.TextFormat.Bold)) { fs = fs | FontStyle.Bold; }
+                    // The values are not flags, so each format is matched whole.
+                    if (column.HeaderFormat == Document.TextFormat.LowerCase) { headerText = column.HeaderText.ToLower(); }
+                    if (column.HeaderFormat == Document.TextFormat.UpperCase) { headerText = column.HeaderText.ToUpper(); }
+                    if (column.HeaderFormat == Document.TextFormat.Capitalize) { headerText = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(column.HeaderText.ToLower()); }
+                    if (column.HeaderFormat == Document.TextFormat.Italic) { fs = fs | FontStyle.Italic; }
+                    if (column.HeaderFormat == Document.TextFormat.Bold) { fs = fs | FontStyle.Bold; }
 
                     if (column is Document.TableImageColumn)
                     {
@@ -605,11 +604,11 @@ namespace PageDocument.Renderers
                                         continue;
                                     }
 
-                                    // Non-NewLine parts must be strings; only the first matching
-                                    // case flag is applied.
-                                    if (cell.Format.HasFlag(Document.TextFormat.LowerCase)) { text += ((string)o).ToLower(); }
-                                    else if (cell.Format.HasFlag(Document.TextFormat.UpperCase)) { text += ((string)o).ToUpper(); }
-                                    else if (cell.Format.HasFlag(Document.TextFormat.Capitalize)) { text += CultureInfo.CurrentCulture.TextInfo.ToTitleCase(((string)o).ToLower()); }
+                                    // Non-NewLine parts must be strings; the case format is
+                                    // matched whole.
+                                    if (cell.Format == Document.TextFormat.LowerCase) { text += ((string)o).ToLower(); }
+                                    else if (cell.Format == Document.TextFormat.UpperCase) { text += ((string)o).ToUpper(); }
+                                    else if (cell.Format == Document.TextFormat.Capitalize) { text += CultureInfo.CurrentCulture.TextInfo.ToTitleCase(((string)o).ToLower()); }
                                     else { text += (string)o; }
                                 }
 
@@ -645,8 +644,8 @@ namespace PageDocument.Renderers
                             if (cell is Document.TableTextCell)
                             {
                                 FontStyle fs = FontStyle.Regular;
-                                if (cell.Format.HasFlag(Document.TextFormat.Italic)) { fs |= FontStyle.Italic; }
-                                if (cell.Format.HasFlag(Document.TextFormat.Bold)) { fs |= FontStyle.Bold; }
+                                if (cell.Format == Document.TextFormat.Italic) { fs |= FontStyle.Italic; }
+                                if (cell.Format == Document.TextFormat.Bold) { fs |= FontStyle.Bold; }
                                 control.Rows[index2].Cells[j].Style.Font = new Font(control.Font.FontFamily, control.Font.Size, fs);
                             }
 
