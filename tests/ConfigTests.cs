@@ -113,6 +113,14 @@ public class ConfigTests
     }
 
     [Fact]
+    public void DryCoolerConnectionKitOneSizeUp()
+    {
+        Assert.Equal("3/4\"", Common.DiametroAttacchiDryCoolers(2000));   // a small coil flow
+        Assert.Equal("1\"", Common.DiametroKitConnessione("3/4\""));
+        Assert.Equal("3\"", Common.DiametroKitConnessione("2\"1/2"));
+    }
+
+    [Fact]
     public void RemoteCondenserChecked()
     {
         var unit = new Calculator.sRCDC { UnitFamily = "CDR", Refrigerant = Calculator.RefrigerantTypes.R410A };

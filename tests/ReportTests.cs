@@ -69,6 +69,27 @@ public class ReportTests
     }
 
     [Fact]
+    public void Excel_BoxesAreRectanglesInTheirBackground()
+    {
+        var report = Report();
+        foreach (var preset in new[] { Document.Box.Presets.danger, Document.Box.Presets.warning })   // errors and notes, as a check screen adds them
+        {
+            var box = new Document.Box { Preset = preset };
+            box.Value.Add("Note");
+            report.Add(box);
+        }
+        var file = Temp(".xlsx");
+        Assert.True(new ExcelRenderer().Render(report, file));
+        using (var package = new ExcelPackage(new FileInfo(file)))
+        {
+            var shapes = package.Workbook.Worksheets.SelectMany(s => s.Drawings.OfType<OfficeOpenXml.Drawing.ExcelShape>()).ToList();
+            Assert.Equal(2, shapes.Count);
+            Assert.All(shapes, s => Assert.Equal(eShapeStyle.Rect, s.Style));
+            Assert.Equal(new[] { "F2DEDE", "FCF8E3" }, shapes.Select(s => (s.Fill.Color.ToArgb() & 0xFFFFFF).ToString("X6")));
+        }
+    }
+
+    [Fact]
     public void Html_HasTable()
     {
         var html = new HtmlRenderer { UseDefaultCSS = true, UseBootstrap = true, UseCharts = true }.Render(Report());
