@@ -99,4 +99,31 @@ public class AirToWaterModelTests
         ds.Results.Cooling.Capacity_Asked_Tolerance = 10;
         Assert.Equal(new[] { "NRGI08000A000°" }, model.GetAvailableUnits(new List<string> { "air_chiller", "version-highefficiency" }, ds).Select(u => u.Item2));
     }
+
+    [Fact]
+    public void CapsuleWeighsTheSameWhenCalculatedAgain()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
+        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, "CPS0150°00R1°");
+        var weights = Enumerable.Range(0, 2).Select(i =>
+        {
+            var ds = new sCapsule { UnitCode = "CPS_2007_UP", CommercialCode = "CPS0150°00R1°" };   // a new one for each Calculate, as its screen does
+            model.GetUnitData(ref ds);
+            return (ds.GeneralData.Weight_empty, ds.GeneralData.Weight_working);
+        }).ToList();
+        Assert.True(weights[0].Weight_empty > 1650);                         // the size 0150 with its R1 pump
+        Assert.Equal(weights[0], weights[1]);
+    }
+
+    [Fact]
+    public void CapsuleCodeNotParsedFailsEachTime()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
+        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, "CPS0150°00R1°");
+        for (int i = 0; i < 2; i++)
+        {
+            var ds = new sCapsule { UnitCode = "CPS_2007_UP", CommercialCode = "CPS0300°00R1°" };   // no size 0300
+            Assert.False(model.GetUnitData(ref ds));
+        }
+    }
 }
