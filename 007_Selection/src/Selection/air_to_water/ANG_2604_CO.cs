@@ -131,7 +131,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                 ke.UnitSize = this.unitConfig.GetKey("size");
 
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 ke.ClearData();
 

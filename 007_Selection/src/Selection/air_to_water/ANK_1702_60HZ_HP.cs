@@ -117,6 +117,7 @@ namespace Selection.air_to_water
                 // here with no data cleared.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -93,10 +93,11 @@ namespace Selection.air_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode; 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code the configurator cannot parse stops the call here, before ClearData. The
-                // previous ke contents are therefore left in place, even though oldComCode already
-                // points at the new code.
+                // previous ke contents are therefore left in place, and oldComCode is cleared so
+                // the next call with this code parses it again.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();

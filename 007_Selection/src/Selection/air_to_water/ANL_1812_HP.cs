@@ -119,7 +119,7 @@ namespace Selection.air_to_water
                 // A code that cannot be parsed aborts before any data is cleared or loaded, so ke
                 // keeps its previous contents.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 #region General data reading
                 ke.ClearData();

@@ -130,7 +130,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
                 // Stop before clearing the sheet when the code did not parse.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 ke.ClearData();
 

@@ -146,7 +146,8 @@ namespace Selection.air_to_water
                 // reset data
                 ke = unitDS;
                 // The new code is cached before loading. If loading fails, the next call with the
-                // same code takes the cached branch without reloading.
+                // same code takes the cached branch without reloading; a code that does not parse
+                // is forgotten again.
                 this.oldComCode = unitDS.CommercialCode;
                 if (!this.isEngineLinked)
                 {
@@ -158,7 +159,7 @@ namespace Selection.air_to_water
                 // A code the configurator cannot parse stops here, before ClearData. This leaves
                 // ke's previous content untouched.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
                 // Old values are cleared after parsing succeeds and before LoadValues refills
                 // them.
                 ke.ClearData();

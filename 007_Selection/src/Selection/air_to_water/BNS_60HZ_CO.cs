@@ -119,7 +119,7 @@ namespace Selection.air_to_water
 
                 //CHECKING PARSING ERRORS
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 //SEARCHING FOR DATABASE VERSION
                 unitVersion = unitConfig.ReadDbSearchVersion();

@@ -88,7 +88,8 @@ namespace Selection.air_to_water
             else
             {
                 // ke takes the caller's structure, and oldComCode is set before loading, so a
-                // failed load below still counts as loaded for this code on the next call.
+                // failed load below still counts as loaded for this code on the next call. A code
+                // that does not parse is forgotten again.
                 ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -102,7 +103,7 @@ namespace Selection.air_to_water
                 // Stops after reading the size if the commercial code could not be parsed; no data
                 // is cleared or loaded.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 

@@ -94,7 +94,7 @@ namespace Selection.air_to_water
 
         ke.UnitSize = unitConfig.GetKey("size");
         if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
-          return false;
+        { oldComCode = string.Empty; return false; }
 
         // dati dipendenti da potenza unità
         unitVersion = unitConfig.ReadDbSearchVersion();

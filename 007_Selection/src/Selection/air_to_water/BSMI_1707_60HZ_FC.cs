@@ -139,7 +139,7 @@ namespace Selection.air_to_water
                 // copio i dati nella struttura temporanea
                 ke = unitDS;
                 // The code is stored before loading, so a later call with the same code takes the
-                // reuse branch even when this load fails below.
+                // reuse branch even when this load fails below, unless the code does not parse.
                 oldComCode = unitDS.CommercialCode;
 
                 // forzo la costruzione del commerciale senza passare dalla UI unitConfig.build...
@@ -151,7 +151,7 @@ namespace Selection.air_to_water
                 // The size key is read before this check, so on a parse error ke.UnitSize may
                 // already hold a value from a bad code.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 // prepare unit
                 ke.ClearData();

@@ -114,10 +114,11 @@ namespace Selection.air_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode; //set config engine
                 ke.UnitSize = unitConfig.GetKey("size");
                 
-                // When the code cannot be parsed, the call stops here. oldComCode has already been
-                // updated, so a second call with the same code takes the cached branch.
+                // When the code cannot be parsed, the call stops here. oldComCode is cleared, so a
+                // second call with the same code parses it again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

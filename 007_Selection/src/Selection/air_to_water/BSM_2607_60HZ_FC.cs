@@ -117,6 +117,7 @@ namespace Selection.air_to_water
 				// A parse error stops here, before ke's data is cleared.
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 

@@ -116,7 +116,7 @@ namespace Selection.air_to_water
             {
                 // From here on ke is the working data set. oldComCode is stored before the loading
                 // steps below, so a later call with the same code takes the cached path even if
-                // this load fails partway.
+                // this load fails partway, unless the code does not parse.
                 ke = unitDS;
                 oldComCode = ke.CommercialCode;
 
@@ -131,6 +131,7 @@ namespace Selection.air_to_water
                 // A code the engine cannot parse stops loading before any data is cleared or read.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -112,7 +112,7 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // On a code that cannot be parsed, stop before clearing data or loading values.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;

@@ -98,7 +98,7 @@ namespace Selection.air_to_water
                 //SIZE
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops loading before any data is cleared or loaded.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 //DATI GENERALI
                 ke.ClearData();

@@ -100,7 +100,7 @@ namespace Selection.air_to_water
             {
                 // From here on ke and unitDS are the same object, and oldComCode already holds the
                 // new code. That happens before parsing, so an early return below still counts
-                // this code as loaded.
+                // this code as loaded, except for a code that does not parse.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -113,6 +113,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
