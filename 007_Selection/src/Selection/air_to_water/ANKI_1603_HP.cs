@@ -487,8 +487,7 @@ namespace Selection.air_to_water
             hot.DT = HEATING_WATER_DT;
             hot.DT_min = HEATING_WATER_DT_MIN;
             hot.DT_max = HEATING_WATER_DT_MAX;
-            // Heating uses the second exchanger coefficient. Part-load heating below still passes
-            // the first one.
+            // Heating uses the second exchanger coefficient, at full load and at part load below.
             hot.Kcoefficient = ke.GeneralData.WaterExchanger.Kcoefficient2;
             hot.Qmin = ke.GeneralData.WaterExchanger.MinimumFlow;
             hot.Qmax = ke.GeneralData.WaterExchanger.MaximumFlow;
@@ -571,7 +570,7 @@ namespace Selection.air_to_water
                     unitCode, unitConfig.GetKey("size"), heat.Item1, heat.Item2,
                     ke.Results.Heating.PartLoadData,
                     ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT,
-                    ke.GeneralData.WaterExchanger.Kcoefficient, BufferVol,
+                    ke.GeneralData.WaterExchanger.Kcoefficient2, BufferVol,
                     ObjectExtensions.DeepCopy(ke.Results.Heating.Pumps), partLoad.OperatingMode.Heating,
                     ke.CalculationRule);
                 if (ke.Results.Heating.PartLoadData[0].Load == 100)
