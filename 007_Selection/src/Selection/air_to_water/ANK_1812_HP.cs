@@ -301,7 +301,7 @@ namespace Selection.air_to_water
                 // A zero temperature difference on the first part-load row falls back to the
                 // full-load water flow.
                 if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0) { ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow; }
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), cool_key.Item1, cool_key.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), cool_key.Item1, cool_key.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
                 // The 100 % row is overwritten with the full-load results, so it matches the main
                 // figures exactly.
                 if (ke.Results.Cooling.PartLoadData[0].Load == 100) { ke.Results.Cooling.PartLoadData[0].Capacity = ke.Results.Cooling.Capacity; ke.Results.Cooling.PartLoadData[0].Power = ke.Results.Cooling.Power; ke.Results.Cooling.PartLoadData[0].EER = ke.Results.Cooling.COP(); }
@@ -309,7 +309,7 @@ namespace Selection.air_to_water
             if (ke.Results.Heating.PartLoadData.Count > 0 && ke.Results.Heating.Status)
             {
                 if (ke.Results.Heating.PartLoadData[0].WaterDT == 0) { ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow; }
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), heat_key.Item1, heat_key.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(), Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, ke.CalculationRule);
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), heat_key.Item1, heat_key.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(), Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, ke.CalculationRule);
                 if (ke.Results.Heating.PartLoadData[0].Load == 100) { ke.Results.Heating.PartLoadData[0].Capacity = ke.Results.Heating.Capacity; ke.Results.Heating.PartLoadData[0].Power = ke.Results.Heating.Power; ke.Results.Heating.PartLoadData[0].EER = ke.Results.Heating.COP(); }
             }
             // IPLV is computed even when the cooling status is false, and it always uses the AHRI
