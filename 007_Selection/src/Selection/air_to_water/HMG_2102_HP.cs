@@ -212,13 +212,15 @@ namespace Selection.air_to_water
 			{
 				return list;
 			}
+			string currentComCode = unitConfig.CommercialCode;
 			foreach (System.Data.DataRow row in dataTable.Rows)
 			{
-				// Forcing the size changes the shared engine, so after the loop it is left on the
-				// last listed size.
+				// Forcing the size changes the shared engine, so after the loop it is set back to
+				// its previous commercial code.
 				unitConfig.ForceKey("size", row["Size"].ToString());
 				list.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
 			}
+			unitConfig.CommercialCode = currentComCode;
 			return list;
 		}
 

@@ -190,13 +190,15 @@ namespace Selection.air_to_water
             DataTable dt = FindUnitRange(unitCode, null, coolingCapacity, heatingCapacity);
             if (dt == null || dt.Rows.Count == 0) return unitList;
 
+            string currentComCode = unitConfig.CommercialCode;
             foreach (DataRow dr in dt.Rows)
             {
                 // Forcing the size rewrites the engine codes, so each row reads its unit and
-                // commercial code right after.
+                // commercial code right after, and the previous code is set back after the loop.
                 unitConfig.ForceKey("size", dr["Size"].ToString());
                 unitList.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
             }
+            unitConfig.CommercialCode = currentComCode;
 
             return unitList;
         }

@@ -395,13 +395,15 @@ namespace Selection.air_to_water
             if (machines == null || machines.Rows.Count == 0) return retList;
 
             // pescaggio unità
+            string currentComCode = unitConfig.CommercialCode;
             foreach (DataRow row in machines.Rows)
             {
-                // Forcing the size changes the shared configuration, so after this loop it holds
-                // the last size found.
+                // Forcing the size changes the shared configuration, so after this loop it is set
+                // back to its previous commercial code.
                 unitConfig.ForceKey("size", row["Size"].ToString());
                 retList.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
             }
+            unitConfig.CommercialCode = currentComCode;
 
             return retList;
         }

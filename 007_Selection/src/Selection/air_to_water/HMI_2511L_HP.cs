@@ -236,13 +236,15 @@ namespace Selection.air_to_water
                 return result;
             }
 
+            string currentComCode = unitConfig.CommercialCode;
             foreach (System.Data.DataRow row in rows.Rows)
             {
-                // ForceKey changes the shared unitConfig, so after the loop it is left on the last
-                // size found, not the one it had before.
+                // ForceKey changes the shared unitConfig, so after the loop it is set back to the
+                // commercial code it had before.
                 unitConfig.ForceKey("size", row["Size"].ToString());
                 result.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
             }
+            unitConfig.CommercialCode = currentComCode;
 
             return result;
         }

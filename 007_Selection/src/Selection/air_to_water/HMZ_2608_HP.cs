@@ -234,14 +234,16 @@ namespace Selection.air_to_water
             fromDB = FindUnitRange(unitCode: unitCode, null, requestedResults_Cooling, requestedResults_Heating);
             if (fromDB == null || fromDB.Rows.Count == 0) return ret;
 
+            string currentComCode = unitConfig.CommercialCode;
             foreach (DataRow r in fromDB.Rows)
             {
                 // Forcing each size onto the shared engine changes its current size, so after the
-                // loop unitConfig holds the last row's size.
+                // loop unitConfig is set back to its previous commercial code.
                 unitConfig.ForceKey("size", r["Size"].ToString());
 
                 ret.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.CommercialCode));
             }
+            unitConfig.CommercialCode = currentComCode;
             return ret;
         }
         public override bool hasFanSpeedControl() => true;
