@@ -158,10 +158,10 @@ namespace Selection.air_to_water
           ke.GeneralData.Weight_working = 0;
         }
       }
+      // Reset on every call; calcWorkingModes sets it back from the calculation.
+      DCPXon = false;
       if (CalculateToo)
         calcWorkingModes();
-
-      DCPXon = false;
 
       unitDS = ke;
       return !ke.Messages.HasErrors();
