@@ -125,7 +125,7 @@ namespace Selection.air_to_water
             {
                 // ke now refers to the caller's data set, and every later step fills it in place.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = String.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = ke.CommercialCode;
@@ -158,6 +158,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is derived from the outlet and DT. Cooling: 7 + 5 = 12 °C

@@ -109,9 +109,9 @@ namespace Selection.air_to_water
                 // From here on ke and unitDS are the same object, so everything below writes
                 // straight into the caller's data set.
                 this.ke = unitDS;
-                // The cache key is stored before loading, so a load that fails below is still
-                // treated as cached on the next call with the same code.
-                oldComCode = unitDS.CommercialCode;
+                // The cache key is cleared before loading and stored once the values have loaded, so
+                // a load that fails below is done again on the next call with the same code.
+                oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                 {
@@ -144,6 +144,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The cooling reference inlet is the outlet plus the design step. With the

@@ -104,10 +104,10 @@ namespace Selection.air_to_water
             else
             {
                 // A new commercial code makes the caller's dataset the working copy; oldComCode is
-                // stored before any check, so a later call with the same code takes the cached
-                // path even if this load fails.
+                // cleared here and stored once the values have loaded, so a load that fails is done
+                // again on the next call with the same code.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine already carries the code, so it is only pushed when this class
                 // owns the engine.
@@ -142,6 +142,7 @@ namespace Selection.air_to_water
                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                    unitConfig.GetKey("version")))
                     return false;
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The cooling reference inlet is outlet plus DT; with the defaults it is 7 + 5 =

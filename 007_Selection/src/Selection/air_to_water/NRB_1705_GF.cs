@@ -121,7 +121,7 @@ namespace Selection.air_to_water
                 // ke takes over the caller's structure here, so later steps change unitDS directly
                 // until it is assigned again at the end.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) {
                     unitConfig.CommercialCode = ke.CommercialCode;
                 }
@@ -152,6 +152,7 @@ namespace Selection.air_to_water
                     Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                     Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
                         return false;
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;

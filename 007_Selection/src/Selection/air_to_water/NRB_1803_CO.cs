@@ -80,7 +80,7 @@ namespace Selection.air_to_water
             if (oldComCode != unitDS.CommercialCode)// to make sure there is any difference in code
             {
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = ke.CommercialCode;
 
@@ -116,6 +116,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"), string.Empty))
                     return false;
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet temperature is the outlet plus the design rise, e.g. 7 + 5 =

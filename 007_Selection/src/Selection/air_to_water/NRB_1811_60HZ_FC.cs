@@ -123,9 +123,9 @@ namespace Selection.air_to_water
             {
                 //carico i dati
                 this.ke = unitDS;
-                // The code is recorded before any early return below. A failed load is therefore
-                // not retried on the next call with the same code.
-                this.oldComCode = unitDS.CommercialCode;
+                // The code is cleared before any early return below and recorded once the values
+                // have loaded, so a failed load is tried again on the next call with the same code.
+                this.oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                     this.unitConfig.CommercialCode = this.ke.CommercialCode;
@@ -194,6 +194,7 @@ namespace Selection.air_to_water
                     this.unitConfig.GetKey("version")                       //energy analysis (from sCalculator)
                     ))
                     return false;
+                this.oldComCode = unitDS.CommercialCode;
 
                 //ambient
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

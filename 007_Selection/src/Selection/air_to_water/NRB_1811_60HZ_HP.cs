@@ -149,7 +149,7 @@ namespace Selection.air_to_water
             else
             {
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = ke.CommercialCode;
@@ -209,6 +209,7 @@ namespace Selection.air_to_water
                 {
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
 
                 // ----------------------------------------------------------
                 //      CONDIZIONI DI TARATURA UNITA'

@@ -80,10 +80,10 @@ namespace Selection.air_to_water
             else
             {
                 // From here on, ke is the same object the caller passed in, and oldComCode records
-                // which code it was loaded for.
+                // which code it was loaded for, once the values have loaded.
                 ke = unitDS;
 
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 
                 // A linked engine belongs to the caller and already holds the code, so the code is
                 // pushed into it only when this class created it.
@@ -123,6 +123,7 @@ namespace Selection.air_to_water
                     string.Empty //version for reheating remote
                     ))
                     return false;
+                oldComCode = unitDS.CommercialCode;
 
                 // The reference condensing temperature takes the evaporating default, since this
                 // unit has no evaporator of its own.

@@ -146,9 +146,9 @@ namespace Selection.air_to_water
 				// From here ke and unitDS are the same object, so messages added to either end up
 				// in the returned data.
 				ke = unitDS;
-				// Stored before the parse check, so a bad code is also cached; calling again with
-				// the same code takes the skip branch.
-				oldComCode = unitDS.CommercialCode;
+				// Cleared before the parse check and stored once the values have loaded, so a bad
+				// code is loaded again on the next call with the same code.
+				oldComCode = string.Empty;
 
 				// aggiorno engine in caso di unità already-linked
 				if (!isEngineLinked)
@@ -195,6 +195,7 @@ namespace Selection.air_to_water
 				{
 					return false;
 				}
+				oldComCode = unitDS.CommercialCode;
 
 				// store dei dati non presenti nelle tabelle (volendo si può bypassare ma non farlo)
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

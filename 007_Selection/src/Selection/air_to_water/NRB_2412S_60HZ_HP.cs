@@ -101,7 +101,7 @@ namespace Selection.air_to_water
                 // From here ke and the caller's data set are the same object, so everything loaded
                 // below is written straight into the caller's data.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // if I'm not linked to an engine, the config code must be fixed, otherwise it comes from the engine itself
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
@@ -133,6 +133,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"),
                     Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")),
                     unitConfig.GetKey("version"), unitConfig.GetKey("version"), "")) { return false; }
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is the outlet plus the design rise, for example 7 + 5 = 12

@@ -79,7 +79,7 @@ namespace Selection.air_to_water
             if (oldComCode != unitDS.CommercialCode)
             {
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
                 ke.UnitSize = unitConfig.GetKey(ConfigEngine.KEY.size);
                 // Return before reading the version or loading data, since the size key cannot be
@@ -128,6 +128,7 @@ namespace Selection.air_to_water
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
 
                 // early load
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

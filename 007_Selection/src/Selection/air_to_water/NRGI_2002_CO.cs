@@ -85,10 +85,10 @@ namespace Selection.air_to_water
             }
             else
             {
-                // ke takes the caller's data set and oldComCode is updated before parsing, so a
-                // later call with the same code skips the reload even if parsing failed here.
+                // ke takes the caller's data set and oldComCode is cleared before parsing and set once
+                // the values have loaded, so a later call with the same code loads again if this fails.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
 
                 ke.UnitSize = unitConfig.GetKey("size");
@@ -115,6 +115,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    unitConfig.GetKey("version"),
                                    "")) return false;
+                oldComCode = unitDS.CommercialCode;
 
                 // set default to nominal value
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -113,7 +113,7 @@ namespace Selection.air_to_water
                 // A new commercial code makes this instance adopt the passed data set as ke. All
                 // later steps fill ke and return it through unitDS.
                 ke = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine already holds the right code and is not overwritten here.
                 if (!isEngineLinked)
@@ -149,6 +149,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),
                     string.Empty
                     )) return false;
+                oldComCode = unitDS.CommercialCode;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Water in is out plus DT, for example 7 + 5 = 12.
