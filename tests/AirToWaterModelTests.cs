@@ -126,4 +126,19 @@ public class AirToWaterModelTests
             Assert.False(model.GetUnitData(ref ds));
         }
     }
+
+    [Fact]
+    public void UnparsableCodeFailsAgainOnTheSameCode()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_CO");
+        model.Init("NRGI_2002_CO", Generic.eSelectionType.Checking, "NRGI08000A000°");
+        for (int call = 0; call < 2; call++)                                 // version X is not in the data: no call loads or rates it
+        {
+            var ds = new sAWchiller { UnitCode = "NRGI_2002_CO", CommercialCode = "NRGI08000X000°" };
+            ds.Results.Cooling.ToDo = true;
+            ds.Results.Cooling.AirExchanger.DryTemperature = 35;
+            ds.Results.Cooling.WaterExchanger.OutletTemperature = 7;
+            Assert.False(model.GetUnitData(ref ds), $"call {call + 1}");
+        }
+    }
 }
