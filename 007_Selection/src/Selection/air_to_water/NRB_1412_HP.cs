@@ -642,11 +642,10 @@ namespace Selection.air_to_water
                 {
                     ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow;
                 }
-                // Heating part load uses the cooling Kcoefficient here, while the full-load
-                // heating calculation uses Kcoefficient2.
+                // Heating part load uses Kcoefficient2, as the full-load heating calculation does.
                 this.part_load.Calculate(this.unitCode, this.unitConfig.GetKey("size"), hkeys.Item1, hkeys.Item2,
                     ke.Results.Heating.PartLoadData,
-                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, SM,
+                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, SM,
                     ke.Results.Heating.Pumps.DeepCopy(),
                     partLoad.OperatingMode.Heating, ke.CalculationRule);
 

@@ -581,7 +581,7 @@ namespace Selection.air_to_water
                 if (ke.Results.Heating.PartLoadData[0].WaterDT == 0) { ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow; }
 
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), heatSearchKeys.Item1, heatSearchKeys.Item2, ke.Results.Heating.PartLoadData,
-                                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient,
+                                    ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2,
                                     inputCurrent, ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
 
                 // copio i valori per la pagina di riepilogo
