@@ -533,6 +533,7 @@ namespace Selection.air_to_water
         #region Utility
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing "00" means no pumps: no pump list, no current added and no missing-pump
             // message.
             if (unitConfig.IsValue("plumbing", "00"))

@@ -664,6 +664,7 @@ namespace Selection.air_to_water
 
 		private void loadPlumbingData()
 		{
+			standby_pumps = 0;
 			// Plumbing "00" loads no pumps, and the pump list stays as LoadValues left it.
 			if (unitConfig.IsValue("plumbing", "00"))
 			{

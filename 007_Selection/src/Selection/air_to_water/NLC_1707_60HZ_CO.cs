@@ -694,6 +694,7 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
+            this.standby_pumps = 0;
             if (unitConfig.IsValue("plumbing","00")) { return; }
             ke.Results.Cooling.Pumps = zentaVio.Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             standby_pumps = 0;

@@ -801,6 +801,8 @@ namespace Selection.air_to_water
         }
 		void loadPlumbingData()
 		{
+			standby_pumps = 0;
+			rec_standby_pumps = 0;
 			// Aggiungo i dati sugli accessori idraulici
 			if (!unitConfig.IsValue("plumbing", "00"))
 			{
@@ -809,8 +811,6 @@ namespace Selection.air_to_water
 
 				standby_pumps = 0;
 				// A main plumbing code starting with "D" doubles the pump count on the sheet.
-				// standby_pumps keeps its previous value when there is no plumbing, because it is
-				// only reset inside this branch.
 				if (unitConfig.GetKey("plumbing").StartsWith("D"))
 					standby_pumps = ke.Results.Cooling.Pumps.Count;
 

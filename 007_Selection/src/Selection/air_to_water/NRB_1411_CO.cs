@@ -760,6 +760,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            this.standby_pumps = 0;
             if (this.unitConfig.IsValue("plumbing", "00")) { return; }
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(this.unitCode, null,
                 this.unitConfig.GetKey("model"), null,

@@ -645,6 +645,7 @@ namespace Selection.air_to_water
         // Setup Work Data for Plumbing Component
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // skip if no plumb
             if (unitConfig.IsValue("plumbing", "00"))
                 return;

@@ -644,6 +644,7 @@ namespace Selection.air_to_water
 		}
 		void loadPlumbingData()
 		{
+			standby_pumps = 0;
 			if (unitConfig.IsValue("plumbing", "00")) return;
 
 			// - Caricamento Pumps Table Data

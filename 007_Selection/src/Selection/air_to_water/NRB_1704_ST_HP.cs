@@ -587,6 +587,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Get pump data
             if (unitConfig.IsValue("plumbing", "00"))
                 return;

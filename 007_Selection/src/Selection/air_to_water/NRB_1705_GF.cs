@@ -642,6 +642,7 @@ namespace Selection.air_to_water
         /// </summary>
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Units without plumbing ("00") keep no pump list, no stand-by pumps and unchanged
             // currents.
             if (unitConfig.IsValue("plumbing", "00"))

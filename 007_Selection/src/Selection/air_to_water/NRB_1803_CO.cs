@@ -611,8 +611,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing "00" or "09" loads no pumps and keeps the earlier pump list and standby
-            // count.
+            standby_pumps = 0;
+            // Plumbing "00" or "09" loads no pumps and keeps the earlier pump list; the standby
+            // count stays at zero.
             if (unitConfig.IsValue("plumbing", new string[] { "00", "09" }))
                 return;
 

@@ -713,6 +713,7 @@ namespace Selection.air_to_water
         /// </summary>
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing "00" and "09" have no pump list to load. "09" is instead handled as extra
             // power in calcWorkingModes.
             if (unitConfig.IsValue("plumbing", "00", "09"))

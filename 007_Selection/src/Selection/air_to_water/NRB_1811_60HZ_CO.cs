@@ -666,7 +666,9 @@ namespace Selection.air_to_water
 
         void loadPlumbingData()
         {
-            // Plumbing 00 means no pumps, so the pump list and standby count are not touched.
+            standby_pumps = 0;
+            // Plumbing 00 means no pumps, so the pump list is not touched and the standby count
+            // stays at zero.
             if (unitConfig.IsValue("plumbing", "00")) return;
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);

@@ -816,8 +816,9 @@ namespace Selection.air_to_water
         //pumps
         private void loadPlumbingData()
         {
-            // Plumbing "00" leaves the pump lists and standby count as they were. No pump-mismatch
-            // message is raised in that case.
+            standby_pumps = 0;
+            // Plumbing "00" leaves the pump lists as they were and the standby count at zero. No
+            // pump-mismatch message is raised in that case.
             if (this.unitConfig.IsValue("plumbing", "00")) //no pump
                 return;
 

@@ -889,7 +889,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing "00" means no pumps. The pump lists and standby_pumps are left untouched.
+            standby_pumps = 0;
+            // Plumbing "00" means no pumps. The pump lists are left untouched and standby_pumps
+            // stays at zero.
             if (unitConfig.IsValue("plumbing", "00"))
             {
                 return;

@@ -901,6 +901,7 @@ namespace Selection.air_to_water
 		/// </summary>
 		private void loadPlumbingData()
 		{
+			standby_pumps = 0;
 			// se non ci sono opzioni, skippa
 			if (unitConfig.IsValue("plumbing", "00"))
 			{

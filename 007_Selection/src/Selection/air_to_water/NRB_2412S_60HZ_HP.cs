@@ -640,6 +640,7 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing 00 has no pumps and 09 is handled in calcWorkingModes, so neither gets a
             // pump list.
             if (unitConfig.IsValue("plumbing", "00", "09")) { return; }

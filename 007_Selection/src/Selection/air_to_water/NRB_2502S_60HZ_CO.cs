@@ -595,6 +595,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Ci sono solo due casi facoltativi, NO POMPA, e POMPA DATA DI DEFAULT
             if (unitConfig.IsValue("plumbing", "00")) return;
             if (unitConfig.IsValue("plumbing", "09")) return;
