@@ -91,8 +91,8 @@ namespace Selection.air_to_water
                 // ke and unitDS now refer to the same object, so everything loaded below is
                 // written into the caller's data set.
                 ke = unitDS;
-                // The code is stored before loading finishes, so a load that fails after this
-                // point still counts as cached on the next call.
+                // The code is stored before loading finishes and cleared again if parsing or
+                // loading fails, so the next call with the same code loads again.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = ke.CommercialCode;
@@ -100,7 +100,7 @@ namespace Selection.air_to_water
                 // Stop on a code that cannot be parsed, before ClearData wipes the previous
                 // values.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
@@ -118,7 +118,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),
                     unitConfig.GetKey("version"),
                     unitConfig.GetKey("version")))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 // Parametri di selezione
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -95,6 +95,7 @@ namespace Selection.air_to_water
 				ke.UnitSize = unitConfig.GetKey("size");
 				// A code that cannot be parsed stops the load before any catalogue data is read.
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) {
+						oldComCode = string.Empty;
 						return false;
 				}
 				
@@ -117,7 +118,7 @@ namespace Selection.air_to_water
 				                   BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
 				                   unitConfig.GetKey("version")
 				                  )
-					) return false;
+					) { oldComCode = string.Empty; return false; }
 				
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 				// The reference inlet is the outlet plus the temperature difference, so 7 + 5

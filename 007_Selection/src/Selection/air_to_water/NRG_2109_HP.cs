@@ -97,8 +97,8 @@ namespace Selection.air_to_water
             }
             else
             {
-                // unitDS becomes the cache from here on; oldComCode is set before LoadValues, so a
-                // failed load is not retried for this code.
+                // unitDS becomes the cache from here on; oldComCode is set before LoadValues and
+                // cleared again if parsing or loading fails, so a failed load is retried.
                 this.ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -109,7 +109,7 @@ namespace Selection.air_to_water
                 this.ke.UnitSize = this.unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before ClearData, so the previous
                 // contents of ke are left in place.
-                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 this.ke.ClearData();
                 this.ke.rateItaly = this.unitConfig.UnitRateIta;
@@ -123,7 +123,7 @@ namespace Selection.air_to_water
                                         BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing")),
                                         (unitConfig.IsValue("heat_recovery", "°")) ? "" : BuildDbVersion(this.unitConfig.GetKey("heat_recovery"), this.unitConfig.GetKey("version")), this.unitConfig.GetKey("heat_recovery"),
                                         this.unitConfig.GetKey("version"), this.unitConfig.GetKey("version"), this.unitConfig.GetKey("version"),
-                                        BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing")), this.unitConfig.GetKey("version"))) return false;
+                                        BuildDbVersion(this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing")), this.unitConfig.GetKey("version"))) { oldComCode = string.Empty; return false; }
 
                 this.ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Cooling water inlet equals outlet plus DT: 7 + 5 = 12 °C.

@@ -116,7 +116,7 @@ namespace Selection.air_to_water
                 #region Imposta i dati del modello
                 ke.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops here, before any data is cleared or loaded.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;
                 ke.rateForeign = unitConfig.UnitRateExp;
@@ -137,7 +137,7 @@ namespace Selection.air_to_water
                                    BuildDbVersion(new[] { unitConfig.GetKey("model"), unitConfig.GetKey("version") }),
                                    BuildDbVersion(new[] { unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }),
                                    BuildDbVersion(new[] { unitConfig.GetKey("model"), unitConfig.GetKey("version") })))
-                { return false; }
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is outlet plus delta T, for example 7 + 5 = 12.

@@ -92,6 +92,7 @@ namespace Selection.air_to_water
                 // intact.
                 if(unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -113,6 +114,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),
                     unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

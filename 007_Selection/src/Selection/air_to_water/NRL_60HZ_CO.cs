@@ -122,10 +122,9 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 // A code that cannot be parsed stops here, before the version lookup and data
-                // clearing. oldComCode is already set, so a later call with the same code goes
-                // down the cached branch.
+                // clearing. oldComCode is cleared, so a later call with the same code loads again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -160,6 +159,7 @@ namespace Selection.air_to_water
                         Clearable = false
                     });
                    
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -182,6 +182,7 @@ namespace Selection.air_to_water
                         if (!Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out DVC[1], "7"))
                         {
                             ke.Messages.Add(new Generic.CalculationMessage() { where = Generic.eCalcWhere.None, message = Generic.eCalcMessages.EffectivePressure_Pump });
+                            oldComCode = string.Empty;
                             return false;
                         }
                         break;
@@ -192,6 +193,7 @@ namespace Selection.air_to_water
                         if (!Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out DVC[1], "8"))
                         {
                             ke.Messages.Add(new Generic.CalculationMessage() { where = Generic.eCalcWhere.None, message = Generic.eCalcMessages.EffectivePressure_Pump });
+                            oldComCode = string.Empty;
                             return false;
                         }
                         break;

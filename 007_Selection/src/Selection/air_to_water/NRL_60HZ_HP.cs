@@ -128,6 +128,7 @@ namespace Selection.air_to_water
                 // loaded.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 unitVersion = unitConfig.ReadDbSearchVersion();
@@ -159,6 +160,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), new double[] { COOLING_WATER_DT, 5, 5, 5 }, new double[] { 9.48, 9.50, 42.50, 52.50 }))
                 {
                     ke.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 
@@ -185,6 +187,7 @@ namespace Selection.air_to_water
                         if (!Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out DVC[1], "7", string.Empty))
                         {
                             ke.Messages.Add(new Generic.CalculationMessage() { where = Generic.eCalcWhere.None, message = Generic.eCalcMessages.EffectivePressure_Pump });
+                            oldComCode = string.Empty;
                             return false;
                         }
                         break;
@@ -195,6 +198,7 @@ namespace Selection.air_to_water
                         if (!Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out DVC[1], "8", string.Empty))
                         {
                             ke.Messages.Add(new Generic.CalculationMessage() { where = Generic.eCalcWhere.None, message = Generic.eCalcMessages.EffectivePressure_Pump });
+                            oldComCode = string.Empty;
                             return false;
                         }
                         break;

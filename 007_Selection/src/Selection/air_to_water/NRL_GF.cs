@@ -102,8 +102,8 @@ namespace Selection.air_to_water
                 // From here on, ke and unitDS refer to the same object, and everything below fills
                 // it in place.
                 ke = unitDS;
-                // The code is recorded before the loading below can fail, so a later call with the
-                // same code takes the cached branch.
+                // The code is recorded before the loading below and cleared again if it fails, so
+                // a later call with the same code loads again.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked)
                 {
@@ -113,6 +113,7 @@ namespace Selection.air_to_water
 
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 unitVersion = unitConfig.ReadDbSearchVersion();
@@ -131,6 +132,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery")))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
                 //if nomial power supply - no FLA, no LRA

@@ -100,8 +100,8 @@ namespace Selection.air_to_water
             else
             {
                 // On a new commercial code, ke takes the caller's object as its environment.
-                // oldComCode is updated before any early return, so a parsing error here is not
-                // retried on the next call with the same code.
+                // oldComCode is updated before any early return and cleared again on a parsing or
+                // loading error, so the next call with the same code loads again.
                 this.ke = unitDS; // Copy Environment
 
                 this.oldComCode = unitDS.CommercialCode;
@@ -111,7 +111,7 @@ namespace Selection.air_to_water
 
                 // This checks the parse result of the commercial code before ClearData and
                 // LoadValues, so a bad code leaves ke uncleared and returns false.
-                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { this.oldComCode = String.Empty; return false; }
 
                 this.ke.ClearData();
                 this.ke.rateItaly = this.unitConfig.UnitRateIta;
@@ -133,6 +133,7 @@ namespace Selection.air_to_water
                                         BuildDbVersion(this.unitConfig.GetKey("version")),
                                         string.Empty))                                                  // Pumps in series
                 {
+                    this.oldComCode = String.Empty;
                     return false;
                 }
 

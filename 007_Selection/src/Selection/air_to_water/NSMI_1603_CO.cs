@@ -110,10 +110,10 @@ namespace Selection.air_to_water
                     unitConfig.CommercialCode = ke.CommercialCode;
                 ke.UnitSize = unitConfig.GetKey("size");
 
-                // On a parsing error the cache key is already updated, so a retry with the same
-                // code takes the cached branch.
+                // On a parsing error the cache key is cleared again, so a retry with the same
+                // code loads again.
                 if(unitConfig.Message.Item3==MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 //---------------------------- GENERALITa----------------------------//
                 ke.ClearData();
@@ -138,7 +138,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),// _I:electrical_version
                     BuildDbVersion(new string[] { unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }) // _L:extra_labels
                     ))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Reference inlet equals outlet plus design delta T, e.g. 7 + 5 = 12.

@@ -116,6 +116,7 @@ namespace Selection.air_to_water
                 // ClearData touches ke.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
@@ -138,6 +139,7 @@ namespace Selection.air_to_water
                                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")),
                                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("fan_group")), null))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 
