@@ -162,12 +162,11 @@ namespace Selection.air_to_water
                 }
             }
 
+            DCPXon = false;
             if (CalculateToo)
             {
                 calcWorkingModes();
             }
-
-            DCPXon = false;
 
             // The caller's reference is replaced by the cached object, so later edits through
             // unitDS change ke too.

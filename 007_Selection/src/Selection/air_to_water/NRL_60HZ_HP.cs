@@ -251,6 +251,7 @@ namespace Selection.air_to_water
             }
 
 
+            DCPXon = false;
             if (CalculateToo)
             {
                 // Needs the pump curve in DVC[1] and the pump lists set above when pumps exist.
@@ -264,15 +265,8 @@ namespace Selection.air_to_water
             // DCPX off? solo nrl60 C/RP+C/ST 
             if (unitConfig.IsValue("fan_group", "I") | unitConfig.IsValue("version", "E") | unitConfig.IsValue("heat_recovery", "D"))
             {
-                // This assignment is superseded by the unconditional one that follows; both paths
-                // leave DCPXon false.
                 DCPXon = false;
             }
-
-            // Whatever the condition above decided, DCPXon is cleared here before the
-            // certification step, so it is false whenever calcWorkingModes did not run, and
-            // otherwise calc.IsDCPactive is overwritten at this point too.
-            DCPXon = false;
 
             // certification
             if (unitConfig.IsSizeEqualToOrGreaterThan("080"))

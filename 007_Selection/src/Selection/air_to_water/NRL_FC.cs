@@ -198,12 +198,10 @@ namespace Selection.air_to_water
             } // end check of com code
 
             //------------------------------------------------------------------ calculating working modes
+            DCPXon = false;
             if (CalculateToo) 
                 calcWorkingModes();
 
-            // This is reset after the calculation, so GetUnitData always leaves DCPXon false, even
-            // when calcWorkingModes set it.
-            DCPXon = false;
             unitDS = ke;
             return !ke.Messages.HasErrors();
         }

@@ -204,11 +204,11 @@ namespace Selection.air_to_water
             ke.Results.Cooling.WaterExchanger.Glycol = 0;
             ke.Results.FreeCooling.WaterExchanger.GlycolType = Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene;
             ke.Results.FreeCooling.WaterExchanger.Glycol = 0;
+            DCPXon = false;
             if (CalculateToo)
             {
                 calcWorkingModes();
             }
-            DCPXon = false;
             unitDS = ke;
             return !ke.Messages.HasErrors();
         }

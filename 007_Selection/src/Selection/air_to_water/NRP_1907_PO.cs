@@ -177,13 +177,11 @@ namespace Selection.air_to_water
                 this.loadPlumbingData();
             }
 
-            // After ke is copied back into the caller, DCPXon is reset and unitDS points to ke.
-            // The result is false whenever ke holds error messages, including those from the
-            // calculation.
+            // DCPXon is cleared here and is set again only by a calculation run. The result is
+            // false whenever ke holds error messages, including those from the calculation.
+            this.DCPXon = false;
             if (CalculateToo) this.calcWorkingModes();
 
-            // DCPXon is cleared here and is set again only by a calculation run.
-            this.DCPXon = false;
             unitDS = this.ke;
 
             return !this.ke.Messages.HasErrors();

@@ -165,11 +165,11 @@ namespace Selection.air_to_water
             }
 
             {
+                DCPXon = false;
                 if (CalculateToo)
                     calcWorkingModes();
             }
             {
-                DCPXon = false;
                 unitDS = ke;
             }
             // Success depends only on error-level messages, so warnings still return true.
