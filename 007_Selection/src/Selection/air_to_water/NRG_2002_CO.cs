@@ -594,11 +594,11 @@ namespace Selection.air_to_water
         {
             // Codes 00 and 09 load no pumps and leave the pump list and electrical data as they
             // are.
+            standby_pumps = 0;
             if (unitConfig.IsValue(ConfigEngine.FieldNames.Plumbing, new[] { "00", "09" })) return;  // plumbing provided by the user
 
             // In older modules only two possibilities 00 and 09
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey(ConfigEngine.FieldNames.Size), unitConfig.GetKey(ConfigEngine.FieldNames.Model), null, unitConfig.GetKey(ConfigEngine.FieldNames.Plumbing), unitVolt);
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int value = 0;

@@ -747,6 +747,7 @@ namespace Selection.air_to_water
 		private void loadPlumbingData()
 		{
 			// Plumbing 00 (none) and 09 (integrated pump) load no pump list here.
+			standby_pumps = 0;
 			if (unitConfig.IsValue("plumbing", new string[] { "00", "09" }))
 			{ return; }
 
@@ -755,7 +756,6 @@ namespace Selection.air_to_water
 			// Heating receives its own copy so later changes to the pumps do not affect cooling.
 			ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-			standby_pumps = 0;
 			if (ke.Results.Cooling.Pumps.Count > 0)
 			{
 				int stdby = 0;

@@ -490,6 +490,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
                 return;
 
@@ -497,7 +498,6 @@ namespace Selection.air_to_water
             // Free cooling gets its own deep copy, so later edits to one mode's pump list do not
             // show up in the other.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy<List<pumpData>>();
-            standby_pumps = 0;
             // A plumbing code of "00" never reaches this point, because the method returns early
             // above. Other codes that start with neither D nor B also keep zero standby pumps.
             if ((unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B")))

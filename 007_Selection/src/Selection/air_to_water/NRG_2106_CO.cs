@@ -623,12 +623,12 @@ namespace Selection.air_to_water
 
 		private void loadPlumbingData ()
 		{
-			// Without plumbing ("00") no pumps are loaded and standby_pumps is not reset here.
+			// Without plumbing ("00") no pumps are loaded and standby_pumps stays zero.
+			standby_pumps = 0;
 			if (unitConfig.IsValue("plumbing", "00"))	return;
 			
 			ke.Results.Cooling.Pumps	= LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
 			
-			standby_pumps = 0;
 			// Plumbing codes starting with "D" or "B" count the whole pump list again as standby,
 			// so 2 pumps show as 4 in the technical text.
 			if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))

@@ -610,12 +610,12 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing 00 has no pumps, so the lists and standby_pumps keep their previous values.
+            // Plumbing 00 has no pumps, so the lists keep their previous values and standby_pumps is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) return;            // there are no pumps
 
             this.ke.Results.Cooling.Pumps = LoadPumpList(this.unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), this.unitVolt);
             this.ke.Results.Heating.Pumps = this.ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             // Plumbing codes starting with D or B have one standby pump for each duty pump, which
             // doubles the datasheet count.
             if(unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))

@@ -697,11 +697,11 @@ namespace Selection.air_to_water
         private void loadPlumbingData()
         {
             // Units without plumbing keep the pump list they have and add no pump current.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
                 return;
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-            standby_pumps = 0;
             // Plumbing codes starting with D or B count every loaded pump again as standby.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))
                 standby_pumps = ke.Results.Cooling.Pumps.Count;

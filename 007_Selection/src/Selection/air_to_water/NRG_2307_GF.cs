@@ -718,6 +718,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            this.standby_pumps = 0;
             if (this.unitConfig.IsValue("plumbing", "00"))
             {
                 return;
@@ -725,8 +726,6 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), this.unitVolt);
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-
-            this.standby_pumps = 0;
 
             // With D or J plumbing, every loaded pump is counted again as a standby pump in the
             // technical text.

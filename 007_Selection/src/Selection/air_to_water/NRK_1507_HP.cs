@@ -489,8 +489,9 @@ namespace Selection.air_to_water
 
         void loadPlumbingData()
         {
-            // Plumbing "00" means no pumps; pump lists and standby count keep their earlier
-            // values.
+            // Plumbing "00" means no pumps; pump lists keep their earlier values and the standby
+            // count is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
             {
                 return;
@@ -498,7 +499,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets its own copy so later per-mode pump edits do not affect each other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int wpN;

@@ -742,12 +742,13 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
+            rec_standby_pumps = 0;
             if (!this.unitConfig.IsValue("plumbing", "00"))
             {
                 this.ke.Results.Cooling.Pumps = Generic.LoadPumpList(this.unitCode, null, null, null, this.unitConfig.GetKey("plumbing"), this.unitVolt);
                 this.ke.Results.Heating.Pumps = this.ke.Results.Cooling.Pumps.DeepCopy();
 
-                standby_pumps = 0;
                 // Plumbing codes starting with "D" count one standby pump for each duty pump.
                 // Recovery uses codes starting with "S".
                 if (this.unitConfig.GetKey("plumbing").StartsWith("D"))
@@ -775,7 +776,6 @@ namespace Selection.air_to_water
             if (!this.unitConfig.IsValue("rec_plumbing", "00"))
             {
                 this.ke.Results.Recovery.Pumps = Generic.LoadPumpList(this.unitCode, null, null, null, this.unitConfig.GetKey("rec_plumbing"), this.unitVolt);
-                rec_standby_pumps = 0;
                 if (this.unitConfig.GetKey("rec_plumbing").StartsWith("S"))
                 {
                     rec_standby_pumps = this.ke.Results.Recovery.Pumps.Count;

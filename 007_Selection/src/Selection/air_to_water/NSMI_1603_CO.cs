@@ -609,12 +609,12 @@ namespace Selection.air_to_water
         private void loadPlumbingData()
         {
             // "00" means no hydronic kit: no pumps are loaded and no pump message is added.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
                 return;
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // _B27,28,29  (_I27,28,29)
-            standby_pumps = 0;
             // Plumbing codes starting with "D" double the pumps; each listed pump has a standby
             // twin.
             if (unitConfig.GetKey("plumbing").StartsWith("D"))

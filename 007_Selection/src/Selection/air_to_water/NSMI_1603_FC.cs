@@ -511,8 +511,9 @@ namespace Selection.air_to_water {
 
         private void loadPlumbingData() {
 
-            // Plumbing "00" means no pumps, so the pump list, standby count and electrical data
-            // stay unchanged.
+            // Plumbing "00" means no pumps, so the pump list and electrical data stay unchanged
+            // and the standby count is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) return;
 
             // re set pump data found on database
@@ -522,7 +523,6 @@ namespace Selection.air_to_water {
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
             //Modificato per SOHR CASE 69945
-            standby_pumps = 0;
             if (unitConfig.GetKey("plumbing").StartsWith("D")) {
                 standby_pumps = ke.Results.Cooling.Pumps.Count;
             }

@@ -582,7 +582,8 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
-            // Plumbing "00" has no pumps; the pump lists and standby count are left as they are.
+            // Plumbing "00" has no pumps; the pump lists are left as they are and the standby count is zero.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
             {
                 return;
@@ -592,7 +593,6 @@ namespace Selection.air_to_water
             // Free cooling gets its own copy of the pump list, so changes made in one mode do not
             // show in the other.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             if (unitConfig.GetKey("plumbing").StartsWith("D"))
             {
                 standby_pumps = ke.Results.Cooling.Pumps.Count;

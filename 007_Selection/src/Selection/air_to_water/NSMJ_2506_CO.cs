@@ -426,11 +426,11 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
-            // Plumbing "00" means no pumps. The pump list, standby count and electrics are then
-            // left as they are, so a standby count from an earlier code can remain.
+            // Plumbing "00" means no pumps. The pump list and electrics are then left as they
+            // are, and the standby count is zero.
+            this.standby_pumps = 0;
             if (this.unitConfig.IsValue("plumbing", "00")) return;
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(this.unitCode, this.unitConfig.GetKey("size"), this.unitConfig.GetKey("model"), null, this.unitConfig.GetKey("plumbing"), this.unitVolt);
-            this.standby_pumps = 0;
             // On "D" plumbing all listed pumps count as standby.
             if (this.unitConfig.GetKey("plumbing").StartsWith("D"))
                 this.standby_pumps = ke.Results.Cooling.Pumps.Count;

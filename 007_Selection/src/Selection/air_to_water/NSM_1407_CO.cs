@@ -773,6 +773,7 @@ namespace Selection.air_to_water
 
             // Units without plumbing keep an empty pump list, no standby pumps, and their loaded
             // weights.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) { return; }
                        
             ke.Results.Cooling.Pumps = zentaVio.Generic.LoadPumpList(
@@ -783,7 +784,6 @@ namespace Selection.air_to_water
                        unitConfig.GetKey("plumbing"),
                        unitVolt);
 
-            standby_pumps = 0;
             // For plumbing codes starting with "D", every loaded pump is also counted as a standby
             // pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D"))

@@ -753,6 +753,7 @@ namespace Selection.air_to_water
         {
             // Plumbing "00" means no hydraulic kit: no pumps are loaded and no missing-pump
             // message is raised.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) { return; }
             // 1. Caricamento dati dalla tabella sistemi idraulici =====================================================
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"), unitVolt);
@@ -761,7 +762,6 @@ namespace Selection.air_to_water
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
             // 2. Ricerca eventuale di pompe di scorta da tarare
-            standby_pumps = 0;
             // With "D" plumbing every loaded pump counts as standby, doubling the reported pump
             // count.
             if (unitConfig.GetKey("plumbing").StartsWith("D")) { standby_pumps = ke.Results.Cooling.Pumps.Count; }

@@ -773,12 +773,12 @@ namespace Selection.air_to_water
         void loadPlumbingData()
         {
             // Plumbing "00" means no hydronic kit, so no pumps, weights or pump message are added.
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) return;
 
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"),
                 unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"), unitVolt);
 
-            standby_pumps = 0;
             //standby pump
             if (unitConfig.GetKey("plumbing").StartsWith("D"))
             {

@@ -701,6 +701,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
             {
                 return;
@@ -708,7 +709,6 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = zentaVio.Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing"), unitVolt);
 
-            standby_pumps = 0;
             // Plumbing codes that start with D count every loaded pump as a standby as well.
             if (unitConfig.GetKey("plumbing").StartsWith("D"))
             {
