@@ -688,7 +688,7 @@ namespace Selection.air_to_water
 				}
 
 				part_load.Calculate(unitCode, unitConfig.GetKey("size"), heat_tuple.Item1, heat_tuple.Item2, ke.Results.Heating.PartLoadData,
-					ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient,
+					ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2,
 					1, ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
 
 				if (ke.Results.Heating.PartLoadData[0].Load == 100)

@@ -443,9 +443,8 @@ namespace Selection.air_to_water
                 {
                     this.ke.Results.Heating.PartLoadData[0].WaterFlow = this.ke.Results.Heating.WaterExchanger.Flow;
                 }
-                // Heating part load uses the cooling K coefficient, whereas the main heating run
-                // uses Kcoefficient2.
-                this.part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), hot_load_keys.Item1, hot_load_keys.Item2, this.ke.Results.Heating.PartLoadData, this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, HEATING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient, part_load_as_full, ke.Results.Heating.Pumps.DeepCopy(), OperatingMode.Heating, ke.CalculationRule);
+                // Heating part load uses the heating K coefficient, as the main heating run does.
+                this.part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), hot_load_keys.Item1, hot_load_keys.Item2, this.ke.Results.Heating.PartLoadData, this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, HEATING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient2, part_load_as_full, ke.Results.Heating.Pumps.DeepCopy(), OperatingMode.Heating, ke.CalculationRule);
                 if (this.ke.Results.Heating.PartLoadData[0].Load == 100.0)
                 {
                     this.ke.Results.Heating.PartLoadData[0].Capacity = this.ke.Results.Heating.Capacity;
