@@ -451,7 +451,7 @@ namespace Selection.air_to_water
                 // flow from the full-load calculation.
                 if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0)
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), application, version,
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), application, version,
                     ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, freecoolingOn,
                     ke.Results.Cooling.Pumps.DeepCopy<List<pumpData>>(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
 

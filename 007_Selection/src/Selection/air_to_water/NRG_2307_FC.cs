@@ -507,7 +507,7 @@ namespace Selection.air_to_water
                 // A first row with a WaterDT of 0 takes the full-load water flow, so the part-load
                 // calculation has a flow to start from.
                 if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0) { ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow; }
-                this.part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), searchkeys.Item1, searchkeys.Item2,
+                this.part_load.Calculate(unitCode, unitConfig.GetKey("size"), searchkeys.Item1, searchkeys.Item2,
                                          ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, deltaT,
                                          ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
 

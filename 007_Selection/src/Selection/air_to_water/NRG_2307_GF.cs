@@ -650,7 +650,7 @@ namespace Selection.air_to_water
                 // Pump lists are deep-copied so part-load calculations cannot change the selected
                 // pumps.
                 this.part_load.Calculate(
-                    unitConfig.UnitCode,
+                    unitCode,
                     this.unitConfig.GetKey("size"),
                     partLoadSearch.Item1,
                     partLoadSearch.Item2,

@@ -427,7 +427,7 @@ namespace Selection.air_to_water
                 }
                 // Pumps are deep-copied so the part-load calculation cannot change the full-load
                 // pump results.
-                this.part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), cool_load_keys.Item1, cool_load_keys.Item2, this.ke.Results.Cooling.PartLoadData, this.ke.GeneralData.Cooling.Capacity, this.ke.GeneralData.Cooling.Power, COOLING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient, part_load_as_full, ke.Results.Cooling.Pumps.DeepCopy(), OperatingMode.Cooling, ke.CalculationRule);
+                this.part_load.Calculate(unitCode, unitConfig.GetKey("size"), cool_load_keys.Item1, cool_load_keys.Item2, this.ke.Results.Cooling.PartLoadData, this.ke.GeneralData.Cooling.Capacity, this.ke.GeneralData.Cooling.Power, COOLING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient, part_load_as_full, ke.Results.Cooling.Pumps.DeepCopy(), OperatingMode.Cooling, ke.CalculationRule);
                 // A 100% point is overwritten with the full-load results so the table matches the
                 // main result exactly.
                 if (this.ke.Results.Cooling.PartLoadData[0].Load == 100.0)
@@ -444,7 +444,7 @@ namespace Selection.air_to_water
                     this.ke.Results.Heating.PartLoadData[0].WaterFlow = this.ke.Results.Heating.WaterExchanger.Flow;
                 }
                 // Heating part load uses the heating K coefficient, as the main heating run does.
-                this.part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), hot_load_keys.Item1, hot_load_keys.Item2, this.ke.Results.Heating.PartLoadData, this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, HEATING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient2, part_load_as_full, ke.Results.Heating.Pumps.DeepCopy(), OperatingMode.Heating, ke.CalculationRule);
+                this.part_load.Calculate(unitCode, unitConfig.GetKey("size"), hot_load_keys.Item1, hot_load_keys.Item2, this.ke.Results.Heating.PartLoadData, this.ke.GeneralData.Heating.Capacity, this.ke.GeneralData.Heating.Power, HEATING_WATER_DT, this.ke.GeneralData.WaterExchanger.Kcoefficient2, part_load_as_full, ke.Results.Heating.Pumps.DeepCopy(), OperatingMode.Heating, ke.CalculationRule);
                 if (this.ke.Results.Heating.PartLoadData[0].Load == 100.0)
                 {
                     this.ke.Results.Heating.PartLoadData[0].Capacity = this.ke.Results.Heating.Capacity;

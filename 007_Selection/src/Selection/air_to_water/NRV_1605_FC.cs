@@ -498,7 +498,7 @@ namespace Selection.air_to_water
                         ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
 
                     part_load.Calculate(
-                        unitConfig.UnitCode, unitConfig.GetKey("size"), polynomial.Item1, polynomial.Item2, ke.Results.Cooling.PartLoadData,
+                        unitCode, unitConfig.GetKey("size"), polynomial.Item1, polynomial.Item2, ke.Results.Cooling.PartLoadData,
                         ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient,
                         derate_recovery, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, rule: ke.CalculationRule);
 

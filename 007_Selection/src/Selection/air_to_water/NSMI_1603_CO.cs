@@ -555,7 +555,7 @@ namespace Selection.air_to_water
                 if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0)
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
 
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2,
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2,
                     ke.Results.Cooling.PartLoadData,
                     ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
                     ke.GeneralData.WaterExchanger.Kcoefficient, fouling_factor,

@@ -466,7 +466,7 @@ namespace Selection.air_to_water {
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
                 }
 
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity,
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity,
                     ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, DT_multiplier, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
                 // A 100% load point is overwritten with the full-load result, so it matches the
                 // main cooling figures exactly.

@@ -534,7 +534,7 @@ namespace Selection.air_to_water
                 {
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
                 }
-                part_load.Calculate(unitConfig.UnitCode, unitConfig.GetKey("size"), poly_keys.Item1, poly_keys.Item2, ke.Results.Cooling.PartLoadData,
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), poly_keys.Item1, poly_keys.Item2, ke.Results.Cooling.PartLoadData,
                                     ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient,
                                     fracLoad, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling, ke.CalculationRule);
                 // The 100 % point is overwritten with the full-load results so the table agrees

@@ -384,7 +384,7 @@ namespace Selection.air_to_water
                 // A first point with a water delta T of 0 takes the full-load water flow instead.
                 if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0)
                     ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
-                part_load.Calculate(this.unitConfig.UnitCode, this.unitConfig.GetKey("size"), searchingKey.Item1, searchingKey.Item2,
+                part_load.Calculate(this.unitCode, this.unitConfig.GetKey("size"), searchingKey.Item1, searchingKey.Item2,
                     ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT,
                     ke.GeneralData.WaterExchanger.Kcoefficient,
                     f, ke.Results.Cooling.Pumps.DeepCopy(), ChillerSelector.partLoad.OperatingMode.Cooling, ke.CalculationRule);

@@ -691,7 +691,7 @@ namespace Selection.air_to_water
                     // A zero DT on the first part-load point means fixed flow, so it takes the
                     // full-load flow.
                     if (ke.Results.Cooling.PartLoadData[0].WaterDT == 0) { ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow; }
-                    part_load.Calculate(unitConfig.UnitCode,
+                    part_load.Calculate(unitCode,
                                         unitConfig.GetKey("size"),
                                         polyKeys.Item1,
                                         polyKeys.Item2,

@@ -518,7 +518,7 @@ namespace Selection.air_to_water
                         ke.Results.Cooling.PartLoadData[0].WaterFlow = ke.Results.Cooling.WaterExchanger.Flow;
 
                     this.part_load.Calculate(
-                        unitConfig.UnitCode,
+                        unitCode,
                         unitConfig.GetKey("size"),
                         kCM.Item1,
                         kCM.Item2,
