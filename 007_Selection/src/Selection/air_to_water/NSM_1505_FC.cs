@@ -723,8 +723,8 @@ namespace Selection.air_to_water
             ke.GeneralData.Cooling.IPLV = part_load.IPLV(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, ke.Results.Cooling.Pumps.DeepCopy(), AHRI_RULE_FOR_50HZ);
         }
         /// <summary>
-        /// Loads one polynomial for the current size and model/version. Free-cooling uses air 0;
-        /// unlisted types get NaN as the air temperature.
+        /// Loads one polynomial for the current size and model/version. Free-cooling uses air 0 and
+        /// total recovery the recovery water outlet; unlisted types get NaN as the air temperature.
         /// </summary>
         private double[] loadPolyData(ePolyType unitType)
         {
@@ -742,6 +742,10 @@ namespace Selection.air_to_water
                     break;
                 case ePolyType.PartialRecoveryCapacity:
                     airTemperature = ke.Results.Cooling.AirExchanger.DryTemperature;        // Ricerca in base all'aria dell'unità, poi confronto con tabella di equivalenze
+                    break;
+                case ePolyType.TotalRecoveryCapacity:
+                case ePolyType.TotalRecoveryAbsorbed:
+                    airTemperature = ke.Results.Recovery.WaterExchanger.OutletTemperature;
                     break;
                 default:
                     airTemperature = double.NaN;
