@@ -88,6 +88,7 @@ namespace Selection.air_to_water
              */
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // Same commercial code as the previous call, so the cached set in ke is reused;
                 // only the results are cleared and the pumps are kept, since loadPlumbingData runs
                 // only when a new set is built.

@@ -134,6 +134,7 @@ namespace Selection.air_to_water
 			// ke while the loaded pumps are preserved.
 			if(oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -76,6 +76,7 @@ namespace Selection.air_to_water
 			// results are cleared, keeping the pumps. Any other code reloads the whole catalogue
 			// set below.
 			if (oldComCode == unitDS.CommercialCode) {
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo) {
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
 					if (ke.Messages.Count > 0) {

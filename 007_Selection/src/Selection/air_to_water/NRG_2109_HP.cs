@@ -81,6 +81,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Same commercial code as the last call: the cached datasheet in ke is copied

@@ -80,6 +80,7 @@ namespace Selection.air_to_water
             // already loaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The pumps chosen on the first load are carried over, so the plumbing lookup

@@ -85,6 +85,7 @@ namespace Selection.air_to_water
             //check unit (gross) data
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // With the same code, ke is refreshed from the caller's data while the already
                 // loaded pump list is kept, so pumps are not reloaded. Messages from that copy
                 // stop the call before any calculation.

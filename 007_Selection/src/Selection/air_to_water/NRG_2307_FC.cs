@@ -98,6 +98,7 @@ namespace Selection.air_to_water
             // only results, keeping the pumps already chosen.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -102,6 +102,7 @@ namespace Selection.air_to_water
             /* UPON ALREADY PROCESSED COMMERCIAL CODES, WE DON'T NEED TO DO THE ENTIRE LOAD, JUST THE RESULTS */
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!this.isEngineLinked) this.unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Pumps are kept, so the pump list loaded with this code survives the reset.

@@ -149,6 +149,7 @@ namespace Selection.air_to_water
             }
             else
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Same code: fresh input is copied over the cached data but the pumps loaded

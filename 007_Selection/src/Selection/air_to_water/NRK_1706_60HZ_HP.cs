@@ -95,6 +95,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // NOTE
                 // I commercial code non sono cambiati ma l'utente potrebbe aver modificato
                 // le prestazioni desiderate (opzione Capacity_Asked) e quindi l'unitDS passata in input

@@ -100,6 +100,7 @@ namespace Selection.air_to_water
             // curve read happens.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {                    
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -96,6 +96,7 @@ namespace Selection.air_to_water
             // already in ke, so only the working data is refreshed while the pump lists are kept.
             if (oldComCode == unitDS.CommercialCode) // cambia solo l'acs
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the current unitDS into ke without touching pumps; any message raised

@@ -198,6 +198,7 @@ namespace Selection.air_to_water
             }
             else if (CalculateToo)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // Same commercial code: the cached results are copied into unitDS without
                 // reloading. Any messages left over from loading end the call early.
                 unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -63,6 +63,7 @@ namespace Selection.air_to_water
             // copy in ke is reused and only the working modes are recalculated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // carica i valori salvati

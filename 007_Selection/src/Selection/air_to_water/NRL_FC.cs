@@ -82,6 +82,7 @@ namespace Selection.air_to_water
             // reset, with the pumps kept, before recalculating.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left on the cached data set stop the calculation here and are

@@ -78,6 +78,7 @@ namespace Selection.air_to_water
             // pumps.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages raised while copying stop the call before any calculation, so a

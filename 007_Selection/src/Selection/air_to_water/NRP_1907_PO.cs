@@ -87,6 +87,7 @@ namespace Selection.air_to_water
             // caller's pumps are kept, and any messages already on ke end the call as a failure.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -87,6 +87,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // A message left over from the copy stops the call before any calculation. Those
                 // messages are handed back to the caller in unitDS.
                 if (CalculateToo) { unitDS.ClearAndCopyDataButKeepingPumps(ref ke); if (ke.Messages.Count > 0) { unitDS.Messages = ke.Messages; return false; } }

@@ -59,6 +59,7 @@ namespace Selection.air_to_water
             // nuovamente la selezione, altrimenti prendo da memoria
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 { // esegue ogni volta i calcoli
                     // The data set is refreshed from the cache but keeps the pumps chosen on it.

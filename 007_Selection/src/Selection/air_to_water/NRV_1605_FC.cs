@@ -95,6 +95,7 @@ namespace Selection.air_to_water
             // calculation is requested.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     //! Copy again 'results' because the calculator changes their local values in any case

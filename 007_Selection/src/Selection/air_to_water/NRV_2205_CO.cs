@@ -77,6 +77,7 @@ namespace Selection.air_to_water
             // the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // If the copy leaves messages, the cached data cannot be used, so they are

@@ -76,6 +76,7 @@ namespace Selection.air_to_water
             // loading.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached ke into the caller's structure while keeping the caller's

@@ -62,6 +62,7 @@ namespace Selection.air_to_water
 			// pump list already chosen.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// The cached data is copied into the caller's structure here, so any message

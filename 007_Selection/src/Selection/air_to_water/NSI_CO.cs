@@ -74,6 +74,7 @@ namespace Selection.air_to_water
             // early if that copy already holds messages.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.ke);

@@ -78,6 +78,7 @@ namespace Selection.air_to_water
             // loaded data are cleared and reused, and the pump lists are kept.
             if (oldComCode == unitDS.CommercialCode)
             {// se non ho bisogno di ricaricare i dati li cancello e riuso quelli vecchi
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

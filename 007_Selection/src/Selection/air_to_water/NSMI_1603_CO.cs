@@ -84,6 +84,7 @@ namespace Selection.air_to_water
             // recalculate without hitting the database again.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo) // Usually used to calculate COMP one by one
                 {
                     // Copies the cached data into the caller's dataset while keeping its pumps, so

@@ -78,6 +78,7 @@ namespace Selection.air_to_water {
             // if the unit and the comm code are the same clear and recopy data from the existing data set
             // if not, reinitialize the tables and re create the object with the new chiller and commercial code
             if (oldComCode == unitDS.CommercialCode) {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo) {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
                     // Copying can report messages. Loading stops at the first one, and the

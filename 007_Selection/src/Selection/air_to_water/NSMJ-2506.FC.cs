@@ -84,6 +84,7 @@ namespace Selection.air_to_water
             // the results are cleared and the already loaded pumps are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // Use what was previously loaded
                 if (CalculateToo)
                 {

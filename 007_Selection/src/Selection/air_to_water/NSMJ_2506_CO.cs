@@ -67,6 +67,7 @@ namespace Selection.air_to_water
             // repeat call only recalculates and does not reload the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) this.unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left on the cache from the first load, such as a pump mismatch,

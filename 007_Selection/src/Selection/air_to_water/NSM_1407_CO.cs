@@ -83,6 +83,7 @@ namespace Selection.air_to_water
             // loaded only on the first pass.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 
                 if (CalculateToo)
                 {

@@ -130,6 +130,7 @@ namespace Selection.air_to_water
             // ke, which also keeps the previously loaded pump selection.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Cached path: ke is passed by ref and refreshed from unitDS, except for the

@@ -175,6 +175,7 @@ namespace Selection.air_to_water
             }
             else if (CalculateToo)
             {
+                if (!this.isEngineLinked) this.unitConfig.CommercialCode = unitDS.CommercialCode;
                 // The pumps already chosen on the caller's data are kept when the cached unit is
                 // copied back.
                 unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
