@@ -94,7 +94,7 @@ namespace Selection.air_to_water
                 // Copy the basic informations
                 ke = unitDS;
                 // The code is stored before loading, so a later call with the same code takes the
-                // short path even if the loading below returns false.
+                // short path; a code that cannot be parsed clears it again.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
 
@@ -102,7 +102,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 // Check for any input errors
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 // BASIC DATA
                 ke.ClearData();

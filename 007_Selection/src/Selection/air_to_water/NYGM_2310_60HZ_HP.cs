@@ -118,8 +118,8 @@ namespace Selection.air_to_water
                 // From here ke and the caller's unitDS are the same object, so the changes below
                 // show up in the caller's structure too.
                 this.ke = unitDS;
-                // Stored before loading, so a code that failed to parse or load is still treated
-                // as cached on the next call with the same code.
+                // Stored before loading, so a code that failed to load is still treated as cached
+                // on the next call with the same code; a code that fails to parse clears it again.
                 this.oldComCode = unitDS.CommercialCode;
 
                 if (!this.isEngineLinked)
@@ -129,7 +129,10 @@ namespace Selection.air_to_water
                 // A code the engine cannot parse stops here, before ClearData, so ke keeps
                 // whatever it held before.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
+                {
+                    this.oldComCode = string.Empty;
                     return false;
+                }
 
                 this.ke.ClearData();
 

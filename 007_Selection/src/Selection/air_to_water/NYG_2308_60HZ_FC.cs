@@ -107,6 +107,7 @@ namespace Selection.air_to_water
 				// ClearData, so ke keeps its earlier contents.
 				if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 				ke.ClearData();

@@ -107,7 +107,7 @@ namespace Selection.air_to_water
 			else
 			{
 				// The cached set and the code are recorded before loading, so the next call with
-				// the same code takes the fast path above.
+				// the same code takes the fast path above unless the code could not be parsed.
 				ke = unitDS;
 				oldComCode = unitDS.CommercialCode;
 				
@@ -120,7 +120,10 @@ namespace Selection.air_to_water
 				// ClearData wipes the dataset.
 				ke.UnitSize = unitConfig.GetKey("size");
 				if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
+				{
+					oldComCode = String.Empty;
 					return false;
+				}
 
 				//Clear dataset
 				ke.ClearData();

@@ -284,8 +284,8 @@ namespace Selection.air_to_water
 
                 ke.UnitSize = unitConfig.GetKey("size");
                 // The size key is read before this check; on a code that fails to parse, the
-                // method returns false before anything else is loaded.
-                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
+                // method returns false before anything else is loaded, and the code is forgotten.
+                if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { oldComCode = string.Empty; return false; }
 
                 ke.ClearData();
                 ke.rateItaly = unitConfig.UnitRateIta;

@@ -104,7 +104,7 @@ namespace Selection.air_to_water
             {
                 // The caller's object becomes the cached data, and oldComCode is updated straight
                 // away, so a later call with the same code takes the cheaper branch above even if
-                // loading below returns early.
+                // loading below returns early, unless the code could not be parsed.
                 this.ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -119,6 +119,7 @@ namespace Selection.air_to_water
                 // set our reason d'etre, hopefully commercial code is ok
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 

@@ -92,7 +92,7 @@ namespace Selection.air_to_water
                 ke = unitDS;
                 // The cache key is recorded before the load succeeds, so a failed load for this
                 // code is not retried by a later call with the same code; that call goes straight
-                // to the copy branch.
+                // to the copy branch. A code that cannot be parsed clears the key again.
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine is owned by the caller and already carries its code; only a
                 // private engine gets the code pushed into it here.
@@ -106,6 +106,7 @@ namespace Selection.air_to_water
                 // without copying messages.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
                 ke.ClearData();
