@@ -710,6 +710,8 @@ namespace Selection.air_to_water
                 envs.Add(env, eCalcWhere.Cooling);
 
 
+                // An application without a valve (Z) leaves tValve null and the envelopes unsplit.
+                if (tValve != null)
                 foreach (var item in envs)
                 {
                     // With valve X and a cooling outlet below its first slicer, every envelope is
