@@ -206,6 +206,7 @@ namespace Selection.air_to_water
             ke.Results.FreeCooling.WaterExchanger.GlycolType = Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene;
             ke.Results.FreeCooling.WaterExchanger.Glycol = 0;
 
+            this.DCPXon = false;
             if (CalculateToo)
             {
                 if (unitConfig.IsValue("heat_recovery", "D"))
@@ -228,7 +229,6 @@ namespace Selection.air_to_water
 
                 calcWorkingModes();
             } //if (CalculateToo)
-            this.DCPXon = false;
             // The caller gets back the shared ke instance, not a copy.
             unitDS = ke;
             return !ke.Messages.HasErrors();

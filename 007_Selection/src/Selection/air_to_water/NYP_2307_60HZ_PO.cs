@@ -209,11 +209,11 @@ namespace Selection.air_to_water
 				oldComCode = unitDS.CommercialCode;
 			}
 
+			DCPXon = false;
 			if (CalculateToo)
 			{
 				calcWorkingModes();
 			}
-			DCPXon = false;
 
 			unitDS = ke;
 			return !ke.Messages.HasErrors();

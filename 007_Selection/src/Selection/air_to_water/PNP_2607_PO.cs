@@ -180,12 +180,11 @@ namespace Selection.air_to_water
 				loadPlumbingData();
 			}
 
+			// This is reset on every call, before calcWorkingModes sets it.
+			DCPXon = false;
 			if (CalculateToo)
 				calcWorkingModes();
 
-			// This is reset after every call. calcWorkingModes sets it, but the reset runs after
-			// that, so callers always read false here.
-			DCPXon = false;
 			unitDS = ke;
 
 			// Success depends only on error messages. Warnings do not fail the call.
