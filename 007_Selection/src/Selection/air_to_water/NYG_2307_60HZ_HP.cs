@@ -742,8 +742,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing 00, 2T and 4T carry no pumps, so the pump lists and standby_pumps are left
-            // untouched.
+            standby_pumps = 0;
+            // Plumbing 00, 2T and 4T carry no pumps, so the pump lists are left untouched and
+            // standby_pumps stays at zero.
             if (unitConfig.IsValue("plumbing", "00") || unitConfig.IsValue("plumbing", "2T") || unitConfig.IsValue("plumbing", "4T"))
             {
                 return;

@@ -697,8 +697,10 @@ namespace Selection.air_to_water
 
 		private void loadPlumbingData()
 		{
+			standby_pumps = 0;
+			rec_standby_pumps = 0;
 			// If either circuit is "0T", no pump list is loaded for either circuit, and the
-			// standby counts keep their previous values.
+			// standby counts stay at zero.
 			if (unitConfig.IsValue("plumbing", "0T") || unitConfig.IsValue("rec_plumbing", "0T"))
 			{
 				return;

@@ -772,6 +772,9 @@ namespace Selection.air_to_water
 		{
 			int i;
 
+			standby_pumps = 0;
+			rec_standby_pumps = 0;
+
 			// general check
 			if (!unitConfig.IsValue("plumbing", "00"))
 			{

@@ -607,6 +607,7 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Option "00" has no pumps, and option "09" is handled as a power and current add-on
             // in calcWorkingModes instead of a pump list.
             if (unitConfig.IsValue("plumbing", new string[] { "00", "09" }))

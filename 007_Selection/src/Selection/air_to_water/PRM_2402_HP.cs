@@ -555,6 +555,7 @@ namespace Selection.air_to_water
         }
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing "00" (no pumps) and "09" (pump handled through the diagram in
             // calcWorkingModes) skip the pump list entirely.
             if (unitConfig.IsValue("plumbing", new string[] { "00", "09" })) return;

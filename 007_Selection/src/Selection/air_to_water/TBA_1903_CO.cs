@@ -569,6 +569,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00"))
             {
                 return;

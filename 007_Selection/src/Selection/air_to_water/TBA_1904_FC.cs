@@ -553,6 +553,7 @@ namespace Selection.air_to_water
 
 		void loadPlumbingData()
 		{
+			standby_pumps = 0;
 			// Plumbing "00" means no pumps, so nothing is loaded and no mismatch message is
 			// raised.
 			if (unitConfig.IsValue("plumbing", "00"))

@@ -134,6 +134,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing option "00" loads no pumps and adds no missing-pump message.
             if (unitConfig.IsValue("plumbing", "00")) return;
 

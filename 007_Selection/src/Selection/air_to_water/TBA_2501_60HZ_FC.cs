@@ -552,6 +552,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing "00" means no hydronic kit, so pumps and the pump check are skipped.
             if (unitConfig.IsValue("plumbing", "00"))
             {

@@ -549,6 +549,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            this.standby_pumps = 0;
             // Code "00" means no hydronic kit, so no pumps are loaded and no pump-mismatch message
             // is raised.
             if (unitConfig.IsValue("plumbing", "00")) return;

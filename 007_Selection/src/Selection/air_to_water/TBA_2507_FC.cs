@@ -555,6 +555,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing "00" means no pumps, so the pump lists keep whatever they held before.
             if (unitConfig.IsValue("plumbing", "00"))
             {

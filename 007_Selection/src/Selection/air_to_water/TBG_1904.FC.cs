@@ -562,6 +562,7 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             // The "00" plumbing value means the unit has no pumps, so nothing is loaded and no
             // pump message is added.
             if (unitConfig.IsValue("plumbing", "00"))

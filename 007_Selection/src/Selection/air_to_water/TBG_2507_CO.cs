@@ -654,8 +654,8 @@ namespace Selection.air_to_water
         /// </summary>
         private void loadPlumbingData()
         {
-            // "00" means no plumbing: no pumps are loaded and standby_pumps keeps its previous
-            // value.
+            this.standby_pumps = 0;
+            // "00" means no plumbing: no pumps are loaded and standby_pumps stays at zero.
             if (this.unitConfig.IsValue("plumbing", "00"))
             {
                 return;

@@ -566,6 +566,7 @@ namespace Selection.air_to_water
 
         void loadPlumbingData()
         {
+            standby_pumps = 0;
             // Plumbing 00 means no pumps. The pump lists, the currents and the missing-pump check
             // are all skipped.
             if (unitConfig.IsValue("plumbing", "00"))

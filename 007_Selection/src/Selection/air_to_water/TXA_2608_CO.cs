@@ -470,7 +470,8 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing code 00 means no pumps; standby_pumps then keeps its earlier value.
+            standby_pumps = 0;
+            // Plumbing code 00 means no pumps; standby_pumps then stays at zero.
             if (unitConfig.IsValue("plumbing", "00")) return;
 
 

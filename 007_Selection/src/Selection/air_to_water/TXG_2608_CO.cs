@@ -483,8 +483,9 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // Plumbing 00 means no pumps: the list and standby count are left as they are and no
-            // missing pump message is added.
+            standby_pumps = 0;
+            // Plumbing 00 means no pumps: the list is left as it is, the standby count stays at
+            // zero and no missing pump message is added.
             if (unitConfig.IsValue("plumbing", "00")) { return; }
 
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode,

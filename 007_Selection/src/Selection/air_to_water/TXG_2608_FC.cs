@@ -510,6 +510,7 @@ namespace Selection.air_to_water
         /// </summary>
         private void loadPlumbingData()
         {
+            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) { return; }
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("plumbing"), unitVolt);
             standby_pumps = 0;

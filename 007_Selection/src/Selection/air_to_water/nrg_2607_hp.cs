@@ -675,8 +675,8 @@ namespace Selection.air_to_water
 
         private void loadPlumbingData()
         {
-            // "00" means no hydronic kit, so no pumps are loaded and standby_pumps keeps its
-            // previous value.
+            standby_pumps = 0;
+            // "00" means no hydronic kit, so no pumps are loaded and standby_pumps stays at zero.
             if (unitConfig.IsValue("plumbing", "00")) return;
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets its own copy so pump changes in one mode cannot affect the other.
