@@ -566,9 +566,9 @@ namespace Selection.air_to_water
                 {
                     ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow;
                 }
-                // Heating part load uses the cooling Kcoefficient, while the heating full-load
-                // setup above uses Kcoefficient2.
-                part_load.Calculate(unitCode, unitConfig.GetKey("size"), heatPolyKeys.Item1, heatPolyKeys.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
+                // Heating part load uses the heating Kcoefficient2, as the heating full-load setup
+                // above does.
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), heatPolyKeys.Item1, heatPolyKeys.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, 1, ke.Results.Heating.Pumps.DeepCopy(), partLoad.OperatingMode.Heating, ke.CalculationRule);
                 if (ke.Results.Heating.PartLoadData[0].Load == 100)
                 {
                     ke.Results.Heating.PartLoadData[0].Capacity = ke.Results.Heating.Capacity;

@@ -610,7 +610,7 @@ namespace Selection.air_to_water
                 {
                     ke.Results.Heating.PartLoadData[0].WaterFlow  = ke.Results.Heating.WaterExchanger.Flow;
                 }
-                part_load.Calculate(unitCode, unitConfig.GetKey("size"), keysh.Item1, keysh.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(), ChillerSelector.partLoad.OperatingMode.Heating, ke.CalculationRule);
+                part_load.Calculate(unitCode, unitConfig.GetKey("size"), keysh.Item1, keysh.Item2, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, 1, ke.Results.Heating.Pumps.DeepCopy(), ChillerSelector.partLoad.OperatingMode.Heating, ke.CalculationRule);
                 if (ke.Results.Heating.PartLoadData[0].Load == 100) 
                 { 
                     ke.Results.Heating.PartLoadData[0].Capacity = ke.Results.Heating.Capacity;

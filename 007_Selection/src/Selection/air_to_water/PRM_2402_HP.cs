@@ -513,7 +513,7 @@ namespace Selection.air_to_water
                     if (ke.Results.Heating.PartLoadData[0].WaterDT == 0.0) ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow;
                     part_load.Calculate(unitCode, unitConfig.GetKey("size"),
                         heat_rules.Item1, heat_rules.Item2, ke.Results.Heating.PartLoadData,
-                        ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1, ke.Results.Heating.Pumps.DeepCopy(),
+                        ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power, HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient2, 1, ke.Results.Heating.Pumps.DeepCopy(),
                         partLoad.OperatingMode.Heating, ke.CalculationRule);
                     if (ke.Results.Heating.PartLoadData[0].Load == 100)
                     {
