@@ -141,4 +141,12 @@ public class AirToWaterModelTests
             Assert.False(model.GetUnitData(ref ds), $"call {call + 1}");
         }
     }
+
+    [Fact]
+    public void CapsuleBoosterInletFollowsItsOutlet()
+    {
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
+        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, null);
+        Assert.Equal(55 - 10, model.BOOSTER_WATER_IN);                      // the booster outlet less its difference, the check screen's default
+    }
 }
