@@ -94,7 +94,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -178,6 +178,7 @@ namespace Selection.water_to_water
                         }
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

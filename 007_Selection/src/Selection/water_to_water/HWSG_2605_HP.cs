@@ -99,10 +99,11 @@ namespace Selection.water_to_water
             }
             else
             {
-                // A new commercial code is loaded from scratch. It is recorded in oldComCode
-                // before loading, so a later load failure still counts as the cached code.
+                // A new commercial code is loaded from scratch. It is recorded in oldComCode only
+                // once loaded, so a code that fails to parse or load is loaded again on the next
+                // call.
                 this.DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine belongs to the caller and already holds its code, so it is only
                 // updated when this class created it.
@@ -137,6 +138,7 @@ namespace Selection.water_to_water
                 // For example, an empty space gives "WaterFrames_Big.jpg".
                 this.DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Big{0}.jpg",
                     this.DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -108,7 +108,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // non ricalcolare il parsing del codice se l'engine è stato imposto dall'esterno
                 if (!isEngineLinked)
@@ -159,6 +159,7 @@ namespace Selection.water_to_water
 
                 standardGasType = DS.GeneralData.CoolingCircuit.GasType;
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WaterFrames_Big{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"));
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (hasOptionalXP10)

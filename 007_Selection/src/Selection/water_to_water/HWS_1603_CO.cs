@@ -130,10 +130,10 @@ namespace Selection.water_to_water
             else
             {
                 // DS and the caller's structure start out as the same object here. oldComCode is
-                // updated before any early return below, so a code that failed parsing or loading
-                // is treated as cached on the next call.
+                // set only after the last early return below, so a code that failed parsing or
+                // loading is loaded again on the next call.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (isEngineLinked == false)
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -224,6 +224,7 @@ namespace Selection.water_to_water
                     }
                 }
 
+                oldComCode = unitDS.CommercialCode;
             }
 
             // The XP10 option forces the refrigerant to R513A. Without it, the gas read at load

@@ -110,10 +110,9 @@ namespace Selection.water_to_water
 			else
 			{
 				DS = unitDS;
-				// The code is recorded before parsing and validation. If a later check returns
-				// false, the next call with the same code takes the cached branch and skips those
-				// checks.
-				oldComCode = unitDS.CommercialCode;
+				// The code is recorded only once parsing and validation have passed. If a check
+				// returns false, the next call with the same code runs those checks again.
+				oldComCode = string.Empty;
 				if (!isEngineLinked)
 				{
 					unitConfig.CommercialCode = DS.CommercialCode;
@@ -172,6 +171,7 @@ namespace Selection.water_to_water
 					}
 				}
 				//---
+				oldComCode = unitDS.CommercialCode;
 			}
 
 			if (CalculateToo)

@@ -117,9 +117,9 @@ namespace Selection.water_to_water
             {
                 //  Initialize DS: default update
                 DS = unitDS;
-                // The code is stored before loading, so the next call with the same code takes the
-                // cached branch whatever the load outcome was.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only after a successful load, so a failed parse or load is
+                // retried on the next call with the same code.
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -167,6 +167,7 @@ namespace Selection.water_to_water
                     DS.EnergyData.Extras.RemoveAll(m => m.PlantVariableFlow);
                     if (DS.EnergyData.PlantVariableFlow) DS.EnergyData.MoveFromExtra(0);
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             //  Calculate working modes.

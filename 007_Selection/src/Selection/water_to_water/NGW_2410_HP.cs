@@ -108,7 +108,7 @@ namespace Selection.water_to_water
       else
       {
         DS = unitDS;
-        oldComCode = unitDS.CommercialCode;
+        oldComCode = string.Empty;
         if (!isEngineLinked)
         {
           unitConfig.CommercialCode = DS.CommercialCode;
@@ -165,6 +165,7 @@ namespace Selection.water_to_water
             DS.EnergyData.MoveFromExtra(0);
           }
         }
+        oldComCode = unitDS.CommercialCode;
       }
 
       if (CalculateToo)

@@ -84,7 +84,7 @@ namespace Selection.water_to_water
                 // DS keeps this reference to the caller's structure; the calls that follow fill it
                 // in place before it is handed back.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -122,6 +122,7 @@ namespace Selection.water_to_water
                 // Pumps add their current and weight to the catalogue values, so this runs only
                 // after LoadValues has set those values.
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo)
             {

@@ -117,9 +117,9 @@ namespace Selection.water_to_water
             {
                 // compilazione dati
                 DS = unitDS;
-                // The code is cached before loading can fail, so a failed parse or load is not
+                // The code is cached only after loading has succeeded, so a failed parse or load is
                 // retried on the next call with the same code.
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -169,6 +169,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = $"WaterFrames_Small{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
                 loadPlumbingData();
                 EERs = zentaVio.Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), string.Empty, "0", "0");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) //Optionals might change, but we do not want to re-calculate if not needed

@@ -112,10 +112,10 @@ namespace Selection.water_to_water
             else
             {
                 // New code: DS is rebound to the caller's structure and everything is reloaded.
-                // oldComCode is set before parsing, so a code that fails to parse is not retried
-                // on the next call.
+                // oldComCode is set only once loading has succeeded, so a code that fails to parse
+                // or load is retried on the next call.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is owned by the caller, so its code is not overwritten here.
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -168,6 +168,7 @@ namespace Selection.water_to_water
                     loadPlumbingData();
                     zentaVio.Generic.wLetturaCurva(unitCode, unitConfig.GetKey("size"), unitVersion, out RecoveryNominalData, "1");
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

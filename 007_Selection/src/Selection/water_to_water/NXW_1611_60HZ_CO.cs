@@ -153,9 +153,9 @@ namespace Selection.water_to_water
 				//first we load the DS from the db file
 				//the DS comes with cooling pump data only
 				DS = unitDS;
-				// The cache key is set before loading, so a load that fails below is not retried
-				// for the same code.
-				oldComCode = unitDS.CommercialCode;
+				// The cache key is set only after loading has succeeded, so a load that fails below
+				// is retried for the same code.
+				oldComCode = string.Empty;
 
 				if (!isEngineLinked) { unitConfig.CommercialCode = DS.CommercialCode; }
 				DS.UnitSize = unitConfig.GetKey("size");
@@ -222,6 +222,7 @@ namespace Selection.water_to_water
 				// EERs[0] holds an IPLV value, and EERs[1] to EERs[4] hold the part-load EER
 				// values shown in GetNotes.
 				EERs = LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), string.Empty, "0", "0");
+				oldComCode = unitDS.CommercialCode;
 			}
 
 			if (CalculateToo)

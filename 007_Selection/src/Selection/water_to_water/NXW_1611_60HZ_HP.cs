@@ -179,7 +179,7 @@ namespace Selection.water_to_water
             {
                 // Retrieve data from config engine
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (isEngineLinked == false) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
 
@@ -222,6 +222,7 @@ namespace Selection.water_to_water
 
                 // EERs for PartLoad
                 EERs = LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), string.Empty, "0", "0");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) calcWorkingModes();

@@ -93,7 +93,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -148,6 +148,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
 
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -121,7 +121,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -190,6 +190,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Small{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? string.Empty : "_SP"));
 
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

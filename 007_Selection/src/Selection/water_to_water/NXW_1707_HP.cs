@@ -101,7 +101,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // The engine is only updated here when it is private to this instance.
                 if (!isEngineLinked) { unitConfig.CommercialCode = DS.CommercialCode; }
@@ -143,6 +143,7 @@ namespace Selection.water_to_water
                 loadPlumbingData();
                 // The "_SP" drawing is used when the technical space is not empty.
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Small{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty()) ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) { calcWorkingModes(); }

@@ -101,7 +101,7 @@ namespace Selection.water_to_water
             {
                 // I have to re-calculate all values
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is driven from outside, so the commercial code is pushed into it
                 // only when this class owns the engine.
                 if (!isEngineLinked)
@@ -143,6 +143,7 @@ namespace Selection.water_to_water
                 // Pump currents are added to FLA and LRA here, so this must run only once per
                 // commercial code or the totals would grow on every call.
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Calculate performances

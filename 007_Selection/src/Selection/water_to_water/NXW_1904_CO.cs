@@ -120,8 +120,8 @@ namespace Selection.water_to_water
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
-                    // Messages left in DS from loading stop the calculation on every later call
-                    // with the same code, so a failed load is not retried until the code changes.
+                    // Messages left in DS stop the calculation on every later call with the same
+                    // code.
                     if (DS.Messages.Count > 0)
                     {
                         unitDS.Messages = DS.Messages;
@@ -138,10 +138,10 @@ namespace Selection.water_to_water
             else
             { 
                 // DS and unitDS refer to the same object from here on, and the cached code is set
-                // before loading. A load that fails below is therefore not retried on the next
-                // call with the same code, and that call takes the cached branch.
+                // only after loading has succeeded. A load that fails below is therefore retried on
+                // the next call with the same code.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if(!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -225,6 +225,7 @@ namespace Selection.water_to_water
                 {
                     loadWSTplumbingData(true);
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -139,9 +139,9 @@ namespace Selection.water_to_water
                 // to DS during loading is seen by the caller even when this method returns false.
                 DS = unitDS;
 
-                // The code is remembered before parsing succeeds, so a code that fails to parse is
-                // not parsed again on the next call; it goes to the reuse path instead.
-                oldComCode = unitDS.CommercialCode;
+                // The code is remembered only once loading has succeeded, so a code that fails to
+                // parse or load is parsed again on the next call.
+                oldComCode = string.Empty;
                 if (isEngineLinked == false)
                 {//if engine is also managed outside, it has already to be updated
 
@@ -207,6 +207,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Small{0}.jpg",
                     DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"
                     );
+                oldComCode = unitDS.CommercialCode;
             }
             // This runs on both paths, so a cached datasheet is recalculated with the caller's new
             // inputs without being reloaded.

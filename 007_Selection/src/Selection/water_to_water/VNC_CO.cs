@@ -112,9 +112,9 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                // Stored before the loading checks, so a code that fails to parse is still treated
-                // as already loaded on the next call.
-                oldComCode = unitDS.CommercialCode;
+                // Stored only after the loading checks, so a code that fails to parse or load is
+                // loaded again on the next call.
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;                //errore nel commerciale
@@ -142,6 +142,7 @@ namespace Selection.water_to_water
                 {
                     DS.Messages.Add(new CalculationMessage { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
                 }
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo) calcWorkingModes();
             //ESEER:

@@ -124,9 +124,9 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                // Stored before the loading checks, so a code that fails to parse is still treated
-                // as already loaded on the next call.
-                oldComCode = unitDS.CommercialCode;
+                // Stored only after the loading checks, so a code that fails to parse or load is
+                // loaded again on the next call.
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
                 // Stops before ClearData, so DS keeps whatever it held when the code does not
@@ -157,6 +157,7 @@ namespace Selection.water_to_water
                     // Missing pumps add a message but do not stop loading.
                     DS.Messages.Add(new CalculationMessage { message = Generic.eCalcMessages.PumpMissedMatch, Clearable = false });
                 }
+                oldComCode = unitDS.CommercialCode;
             }
             // ESEER below is read on every call, even when CalculateToo is false.
             if (CalculateToo) calcWorkingModes();

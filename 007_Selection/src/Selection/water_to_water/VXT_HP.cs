@@ -161,7 +161,7 @@ namespace Selection.water_to_water
                 // A new commercial code replaces the cache. From here on DS and unitDS refer to
                 // the same data for the rest of the call.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -211,6 +211,7 @@ namespace Selection.water_to_water
                             break;
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Calcolo dati unita (raffreddamento/condensazione)

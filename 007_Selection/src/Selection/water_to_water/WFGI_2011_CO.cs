@@ -132,7 +132,7 @@ namespace Selection.water_to_water
         // This path runs only when the commercial code changes. The loaded data is built here and
         // then cached under oldComCode for later calls.
         DS = unitDS;
-        oldComCode = unitDS.CommercialCode;
+        oldComCode = string.Empty;
 
         if (!isEngineLinked)
         {
@@ -217,6 +217,7 @@ namespace Selection.water_to_water
             }
           }
         }
+        oldComCode = unitDS.CommercialCode;
       }
 
       // Calculation always runs on DS after the cache check, so a cached unit is recalculated with

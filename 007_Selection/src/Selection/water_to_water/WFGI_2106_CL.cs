@@ -57,7 +57,7 @@ namespace Selection.water_to_water
                 // A new commercial code rebinds DS to the caller's structure and reloads
                 // everything from the configuration and the database.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine keeps its own commercial code; only an engine created here is
                 // re-pointed to the requested code.
@@ -98,6 +98,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_E_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 else
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) calcWorkingModes();

@@ -119,7 +119,7 @@ namespace Selection.water_to_water
                 // A new commercial code resets the cache. From here DS and the caller's structure
                 // refer to the same object until the end of the method.
                 DS = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
 
                 // A linked engine already carries its own commercial code, which must not be
                 // overwritten.
@@ -128,7 +128,7 @@ namespace Selection.water_to_water
 
                 DS.UnitSize = unitConfig.GetKey("size");
                 // If the code cannot be parsed, the method stops before ClearData, so DS keeps
-                // whatever it held. oldComCode is already updated, however.
+                // whatever it held. oldComCode stays empty, so the next call parses again.
                 if (this.unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) return false;
                 DS.ClearData();
                 DS.rateItaly = unitConfig.UnitRateIta;
@@ -163,6 +163,7 @@ namespace Selection.water_to_water
                 {
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 }
+                this.oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo == true)

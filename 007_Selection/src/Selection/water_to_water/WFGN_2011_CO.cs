@@ -108,7 +108,7 @@ namespace Selection.water_to_water {
             } else {
                 // STEP 02 -------------------------------------------------
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
 
@@ -201,6 +201,7 @@ namespace Selection.water_to_water {
                         }
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // STEP 05 -------------------------------------------------

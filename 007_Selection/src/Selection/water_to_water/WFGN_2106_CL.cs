@@ -93,10 +93,11 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS starts sharing the caller's object. The code is recorded before parsing, so a
-                // code that fails to parse is not loaded again on the next call with that code.
+                // DS starts sharing the caller's object. The code is recorded only once loaded, so
+                // a code that fails to parse or load is loaded again on the next call with that
+                // code.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine belongs to the caller and is already set to the right code, so
                 // it is only rewritten when this class owns it.
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
@@ -149,6 +150,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_E_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 else
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // calcolo i punti di lavoro e restituisco l'oggetto

@@ -85,9 +85,9 @@ namespace Selection.water_to_water
                 // il DS salvato non è quello di questo codice macchina:
                 // re-Populate DS e calculate
                 DS = unitDS;
-                // The code is stored before loading, so a later call with the same code takes the
-                // cached branch even if the load below fails.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only after a successful load, so a later call with the same
+                // code loads again if the load below fails.
+                oldComCode = string.Empty;
 
                 // A linked engine is owned by the caller, so its commercial code is never
                 // overwritten here.
@@ -126,6 +126,7 @@ namespace Selection.water_to_water
                 // The drawing name gets the "_SP" suffix only when the technical space is not
                 // empty.
                 DS.GeneralData.Dimensions.DrawingName = $"WF_Small{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? string.Empty : "_SP")}.jpg";
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

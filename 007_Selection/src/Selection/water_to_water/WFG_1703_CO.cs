@@ -107,9 +107,10 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                // The code is stored before parsing is checked. After a parsing error, a later
-                // call with the same code takes the cached branch above rather than loading again.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only once the data has loaded. After a parsing or load error,
+                // a later call with the same code loads again rather than taking the cached branch
+                // above.
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
 
@@ -145,6 +146,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 else
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo) calcWorkingModes();
             // Working weight is worked out only when the empty weight and both exchanger contents

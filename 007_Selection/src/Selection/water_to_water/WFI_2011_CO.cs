@@ -150,10 +150,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS now refers to the caller's structure and becomes the cache for this
-                // commercial code.
+                // DS now refers to the caller's structure and becomes the cache for this commercial
+                // code once it has loaded.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // Set commercial code
                 if (!isEngineLinked)
@@ -247,6 +247,7 @@ namespace Selection.water_to_water
                         }
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Runs for both a freshly loaded unit and a cached one.

@@ -111,7 +111,7 @@ namespace Selection.water_to_water {
 				// From here on DS and the caller's set are the same object, so ClearData and
 				// LoadValues below change the caller's data directly.
 				this.DS = unitDS;
-				this.oldComCode = unitDS.CommercialCode;
+				this.oldComCode = string.Empty;
 				// A linked engine already carries the commercial code, so it is only pushed into
 				// an engine this class created itself.
 				if (this.isEngineLinked == false) {
@@ -203,6 +203,7 @@ namespace Selection.water_to_water {
 					}
 				}
 				#endregion
+				this.oldComCode = unitDS.CommercialCode;
 			}
 
 			if (CalculateToo) {

@@ -110,8 +110,8 @@ namespace Selection.water_to_water
             {
                 // new unit has been selected, so collect its data and store it for further use
                 DS = unitDS;
-                // cache the commercial code
-                oldComCode = unitDS.CommercialCode;
+                // the commercial code is cached only once its data has loaded
+                oldComCode = string.Empty;
                 // if the encoder has not been provided by an external calculator ...
                 if (!isEngineLinked)
                 {
@@ -124,7 +124,7 @@ namespace Selection.water_to_water
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     // A commercial code that cannot be parsed stops here, before DS is cleared, so
-                    // the old results stay in DS while oldComCode already holds the new code.
+                    // the old results stay in DS while oldComCode stays empty.
                     return false;
                 }
                 // clear precedent calculations
@@ -180,6 +180,7 @@ namespace Selection.water_to_water
                 {
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 }
+                oldComCode = unitDS.CommercialCode;
             }
             // With CalculateToo false the caller must run the calculation; DS is still handed back
             // with whatever results it already holds.

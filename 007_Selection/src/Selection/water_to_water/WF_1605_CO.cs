@@ -123,10 +123,10 @@ namespace Selection.water_to_water
                 // DS and the caller's structure become the same object here, so everything written
                 // to DS below is also visible through unitDS.
                 DS = unitDS;
-                // Stored before parsing succeeds, so a code that fails to parse is not parsed
-                // again on the next call with the same code; that call takes the reuse branch
-                // instead.
-                oldComCode = unitDS.CommercialCode;
+                // Stored only once loading has succeeded, so a code that fails to parse or load is
+                // parsed again on the next call with the same code instead of taking the reuse
+                // branch.
+                oldComCode = string.Empty;
 
                 // A linked engine already holds its own commercial code, so it is left untouched;
                 // only an engine created by this class is re-pointed to the new code.
@@ -189,6 +189,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Small{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 else
                     DS.GeneralData.Dimensions.DrawingName = string.Format("WF_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Applied on every call, including reuse, so switching the XP10 option without

@@ -118,9 +118,9 @@ namespace Selection.water_to_water
                 // From here DS and the caller's set are the same object, so everything below
                 // writes into the caller's data.
                 DS = unitDS;
-                // Cached before loading succeeds, so if parsing or LoadValues fails, a second call
-                // with the same code takes the cached branch instead of retrying.
-                oldComCode = unitDS.CommercialCode;
+                // Cached only after loading succeeds, so if parsing or LoadValues fails, a second
+                // call with the same code retries instead of taking the cached branch.
+                oldComCode = string.Empty;
 
                 // Getting configuration Matches settings
                 if (!isEngineLinked)
@@ -190,6 +190,7 @@ namespace Selection.water_to_water
                 {
                     return false;
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Applied on every call, cached or not, because the option can change without the

@@ -118,9 +118,10 @@ namespace Selection.water_to_water
             else
             {
                 // New commercial code: the caller's object becomes the cache, and oldComCode is
-                // updated before loading, so the next call with this code takes the cached branch.
+                // updated once loading has succeeded, so the next call with this code takes the
+                // cached branch.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // When the engine is linked, its code is owned by the caller and is not pushed
                 // from here.
                 if (!isEngineLinked)
@@ -159,8 +160,8 @@ namespace Selection.water_to_water
                                    unitConfig.GetKey("model"),
                                    false))
                 {
-                    // A failed load leaves oldComCode already set to this code, so a later call
-                    // with the same code takes the cached branch.
+                    // A failed load leaves oldComCode empty, so a later call with the same code
+                    // loads again.
                     return false;
                 }
 
@@ -168,6 +169,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Cooling.ESEER = GetEfficiencyRatio(0);
                 //  define drawing name
                 DS.GeneralData.Dimensions.DrawingName = $"WMX{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
+                oldComCode = unitDS.CommercialCode;
             }
 
             //  perform work operations

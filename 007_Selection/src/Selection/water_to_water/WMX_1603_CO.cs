@@ -99,11 +99,11 @@ namespace Selection.water_to_water
             }
             else
             {
-                // The catalogue load starts here. oldComCode is updated before parsing succeeds,
-                // so a later call with the same code takes the cached branch.
+                // The catalogue load starts here. oldComCode is updated only once the load has
+                // succeeded, so a later call with the same code takes the cached branch.
                 DS = unitDS;
 
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
 
@@ -130,6 +130,7 @@ namespace Selection.water_to_water
 				DS.GeneralData.Cooling.ESEER = GetEfficiencyRatio(0);
 				// The drawing is "WMX.jpg", or "WMX_SP.jpg" when a technical space is present.
 				DS.GeneralData.Dimensions.DrawingName = string.Format("WMX{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"));
+				oldComCode = unitDS.CommercialCode;
             }
 			if (CalculateToo)
 				calcWorkingModes();

@@ -124,17 +124,17 @@ namespace Selection.water_to_water
             else
             {
                 // DS and the caller's structure are the same object from here on, and the code is
-                // remembered so that the next call with it takes the short path above.
+                // remembered once loaded so that the next call with it takes the short path above.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine is owned and kept in step by whoever supplied it, so its
                 // commercial code is only set when this class created the engine itself.
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
-                // A code that cannot be parsed stops the load before DS is cleared. oldComCode has
-                // already been updated, so a repeat call with the same code takes the short path.
+                // A code that cannot be parsed stops the load before DS is cleared. oldComCode
+                // stays empty, so a repeat call with the same code parses again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
                 DS.ClearData();
@@ -171,6 +171,7 @@ namespace Selection.water_to_water
                 // suffix. For example, an empty space gives "WRK.jpg" and a non-empty one gives
                 // "WRK_SP.jpg".
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WRK{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"));
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

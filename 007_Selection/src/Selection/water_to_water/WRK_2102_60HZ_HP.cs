@@ -116,7 +116,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -152,6 +152,7 @@ namespace Selection.water_to_water
                 loadPlumbingData();
 
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WRK{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -132,10 +132,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS takes the caller's structure, and oldComCode records it, so the next call
-                // with this code takes the cached path.
+                // DS takes the caller's structure, and oldComCode records it once loaded, so the
+                // next call with this code takes the cached path.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
@@ -184,6 +184,7 @@ namespace Selection.water_to_water
                 // and indices 1 to 4 fill the part-load table in GetNotes.
                 EERs = zentaVio.Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), string.Empty, "0", "0");
 
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo)
             {

@@ -114,10 +114,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // The caller's data set becomes the working one and the code is remembered. A
-                // later call with the same code takes the cached branch above.
+                // The caller's data set becomes the working one and the code is remembered once
+                // loaded. A later call with the same code takes the cached branch above.
                 this.DS = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
 
                 if (!this.isEngineLinked)
                 {
@@ -164,6 +164,7 @@ namespace Selection.water_to_water
                 // EERs[0] holds the IPLV and EERs[1..4] the four part-load EERs shown in the notes
                 // table. A zero in any entry suppresses that output.
                 this.EERs = zentaVio.Generic.LoadGenericDiagram(this.unitCode, this.unitConfig.GetKey("size"), string.Empty, "0", "0");
+                this.oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -101,7 +101,7 @@ namespace Selection.water_to_water
             {
                 // DS now refers to the caller's structure, so loading below fills unitDS directly.
                 DS = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                 {
@@ -155,6 +155,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
 
                 loadPlumbingData();
+                this.oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -131,9 +131,9 @@ namespace Selection.water_to_water
                 // commercial code changed.
                 DS = unitDS; // sets a new local DS that will be used to housekeep unitDS
 
-                // This is stored before parsing, so the code counts as seen even if the steps
-                // below return early.
-                oldComCode = unitDS.CommercialCode;
+                // This is stored only after the steps below, so a code that returns early is loaded
+                // again on the next call.
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
 
                 DS.UnitSize = unitConfig.GetKey("size");
@@ -184,6 +184,7 @@ namespace Selection.water_to_water
                 // commercial code. Running this on every calculation would add the pump currents
                 // again.
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             // CALCULATIONS

@@ -110,9 +110,9 @@ namespace Selection.water_to_water
         // From here on, DS is the caller's structure itself, and the assignment back to unitDS at
         // the end returns the same object.
         this.DS = unitDS;
-        // The code is remembered before loading finishes. A later call with the same code
-        // therefore takes the cached branch even if this load returns early with an error.
-        this.oldComCode = unitDS.CommercialCode;
+        // The code is remembered only once loading finishes. A later call with the same code
+        // therefore loads again if this load returns early with an error.
+        this.oldComCode = string.Empty;
         // A linked engine already carries the code set by its owner. Only a private engine is
         // pointed at the new code here.
         if (!this.isEngineLinked)
@@ -166,6 +166,7 @@ namespace Selection.water_to_water
         // Pumps are loaded once per commercial code. They also add their currents to FLA and LRA,
         // so running this twice on the same data would count them twice.
         this.loadPlumbingData();
+        this.oldComCode = unitDS.CommercialCode;
       }
       if (CalculateToo)
       {

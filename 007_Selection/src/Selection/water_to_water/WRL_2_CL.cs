@@ -100,9 +100,9 @@ namespace Selection.water_to_water
             {
                 // carico i dati generici dell'unità
                 DS = unitDS;
-                // The code is stored before loading, so even if the load below fails, a later call
-                // with the same code takes the cached branch.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only after loading, so if the load below fails, a later call
+                // with the same code loads again.
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -161,6 +161,7 @@ namespace Selection.water_to_water
                 // Pump currents are added to FLA and LRA here, once per commercial code, because
                 // this branch runs only when the code changes.
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -133,9 +133,9 @@ namespace Selection.water_to_water
             else
             {
                 // A new code replaces the cached set and reloads everything; oldComCode is updated
-                // first, so a failure further down still counts as loaded for the next call.
+                // last, so after a failure further down the next call loads again.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -186,6 +186,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WRL_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
 
                 loadPlumbingData();
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

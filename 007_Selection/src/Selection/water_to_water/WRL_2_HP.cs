@@ -101,7 +101,7 @@ namespace Selection.water_to_water
 			if (oldComCode != unitDS.CommercialCode)
 			{
 				DS = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 				if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
 				DS.UnitSize = unitConfig.GetKey("size");
 				if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) return false;
@@ -142,6 +142,7 @@ namespace Selection.water_to_water
 				loadPlumbingData();
 
 				#endregion
+				oldComCode = unitDS.CommercialCode;
 			}
 			else
 			{

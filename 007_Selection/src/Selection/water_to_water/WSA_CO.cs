@@ -98,7 +98,7 @@ namespace Selection.water_to_water
         // From here on this.DS is the caller's dataset; it is handed back through the ref
         // parameter at the end.
         this.DS = unitDS;
-        this.oldComCode = unitDS.CommercialCode;
+        this.oldComCode = string.Empty;
 
         if (!this.isEngineLinked)
         {
@@ -149,6 +149,7 @@ namespace Selection.water_to_water
         // The drawing name gets the "_SP" suffix only when the technical space is not empty, for
         // example "WaterFrames_Big_SP.jpg".
         this.DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+        this.oldComCode = unitDS.CommercialCode;
       }
       // Calcolo dei vari modi di funzionamento
       if (CalculateToo)

@@ -109,16 +109,16 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS takes on the caller's structure, and oldComCode records the code so the next
-                // call with the same code can take the cached branch above.
+                // DS takes on the caller's structure, and oldComCode records the code once loaded
+                // so the next call with the same code can take the cached branch above.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine is driven by its owner, so its commercial code is only set here
                 // when this class made the engine itself.
                 if (!isEngineLinked) { unitConfig.CommercialCode = DS.CommercialCode; }
                 DS.UnitSize = unitConfig.GetKey("size");
-                // A code that cannot be parsed stops here, before ReadDbSearchVersion and
-                // ClearData touch DS. oldComCode is already updated, though.
+                // A code that cannot be parsed stops here, before ReadDbSearchVersion and ClearData
+                // touch DS. oldComCode stays empty.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError) { return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
@@ -161,6 +161,7 @@ namespace Selection.water_to_water
                 // The drawing name gets the "_SP" suffix only when the technical space is not
                 // empty, so a unit without it uses "WaterFrames_Big.jpg".
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Big{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"));
+                oldComCode = unitDS.CommercialCode;
             }
 
             // With CalculateToo false, only the loaded data is kept. The certification and ESEER

@@ -91,11 +91,11 @@ namespace Selection.water_to_water {
 				}
 			}
 			else {
-				// From here on DS is the caller's structure, and the new code is remembered before
-				// loading. Any early return below still leaves oldComCode set, so a repeat call
-				// with the same code takes the cached branch.
+				// From here on DS is the caller's structure, and the new code is remembered only
+				// after loading. Any early return below leaves oldComCode empty, so a repeat call
+				// with the same code loads again.
 				DS = unitDS;
-				this.oldComCode = unitDS.CommercialCode;
+				this.oldComCode = string.Empty;
 				// A linked engine is owned and kept in step by the caller, so its commercial code
 				// is not overwritten here.
 				if (!isEngineLinked) {
@@ -138,6 +138,7 @@ namespace Selection.water_to_water {
 					false)) return false;
 				//picture for out side graphic
 				DS.GeneralData.Dimensions.DrawingName = string.Format("WaterFrames_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+				this.oldComCode = unitDS.CommercialCode;
 			}
 			// Working weight is only derived when the empty weight and both exchanger contents are
 			// positive. The contents are truncated to whole units, so for example 1200 + 35.8 +

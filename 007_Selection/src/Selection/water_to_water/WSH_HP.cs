@@ -113,10 +113,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS now refers to the caller's object, and oldComCode records which code is
-                // cached.
+                // DS now refers to the caller's object, and oldComCode records which code is cached
+                // once it has loaded.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) { unitConfig.CommercialCode = DS.CommercialCode; }
                 DS.UnitSize = unitConfig.GetKey("size");
                 // A code that cannot be parsed stops the call before any data is cleared or
@@ -181,6 +181,7 @@ namespace Selection.water_to_water
                         }
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // gestione del refrigerante e eurovent

@@ -114,7 +114,7 @@ namespace Selection.water_to_water
                 // DS now refers to the caller's structure, so later changes are seen through
                 // unitDS too.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // non ricalcolare il parsing del codice se l'engine è stato imposto dall'esterno
                 if (!isEngineLinked)
@@ -174,6 +174,7 @@ namespace Selection.water_to_water
                 standardGasType = DS.GeneralData.CoolingCircuit.GasType;
                 // The "_SP" drawing is chosen only when the technical space holds something.
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WaterFrames_Big{0}.jpg", (DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP"));
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Runs on every call, cached or not, because the XP10 option can change without the

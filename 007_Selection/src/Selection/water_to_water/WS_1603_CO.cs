@@ -153,13 +153,13 @@ namespace Selection.water_to_water
                 // DS now refers to the caller's object, so the loading steps below write straight
                 // into unitDS.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if(isEngineLinked == false)
                     unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
-                // An unparsable code stops here, before DS.ClearData. Because oldComCode has
-                // already been updated, the next call with the same code takes the reuse branch.
+                // An unparsable code stops here, before DS.ClearData. Because oldComCode is still
+                // empty, the next call with the same code parses again.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
@@ -238,6 +238,7 @@ namespace Selection.water_to_water
                         }
                     }
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             // Runs on every call, including reuse, so toggling XP10 between calls switches the gas

@@ -111,10 +111,10 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS and unitDS share the loaded data from here on. oldComCode is set before
-                // loading, so a failed load is still treated as set on the next call.
+                // DS and unitDS share the loaded data from here on. oldComCode is set only after
+                // loading, so a failed load is loaded again on the next call.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode; // mark the unit as set
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -157,6 +157,7 @@ namespace Selection.water_to_water
 
                 // The drawing gets the "_SP" suffix only when the technical space is not empty.
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WaterFrames_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode; // mark the unit as set
             }
 
             if (CalculateToo)

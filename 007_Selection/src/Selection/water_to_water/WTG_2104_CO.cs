@@ -90,7 +90,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // A linked engine is owned by the caller and already carries the code, so it is
                 // only overwritten when the engine was created here.
@@ -101,8 +101,8 @@ namespace Selection.water_to_water
 
                 DS.UnitSize = unitConfig.GetKey("size");
 
-                // After a code parse error, DS has already been swapped and oldComCode updated,
-                // but no data has been loaded.
+                // After a code parse error, DS has already been swapped but no data has been
+                // loaded, and oldComCode stays empty.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                 {
                     return false;
@@ -142,6 +142,7 @@ namespace Selection.water_to_water
                     DS.GeneralData.Dimensions.DrawingName = $"WTX_Small{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
                 else
                     DS.GeneralData.Dimensions.DrawingName = $"WTX_Big{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo)

@@ -94,14 +94,13 @@ namespace Selection.water_to_water
                 // DS holds the caller's structure from here on, so everything set below lands in
                 // the caller's data.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if(!isEngineLinked)
                     unitConfig.CommercialCode = DS.CommercialCode;
 
                 // A code that will not parse stops the load here, before ClearData, leaving
-                // oldComCode set to the bad code; a second call with that code then goes through
-                // the cached branch.
+                // oldComCode empty; a second call with that code then parses again.
                 DS.UnitSize = unitConfig.GetKey("size");
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
@@ -143,6 +142,7 @@ namespace Selection.water_to_water
                 {
                     DS.GeneralData.Dimensions.DrawingName = String.Format("WTX_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
                 }
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) calcWorkingModes();

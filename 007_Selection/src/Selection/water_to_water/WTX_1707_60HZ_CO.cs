@@ -90,10 +90,10 @@ namespace Selection.water_to_water
 			else
 			{
 				// A new code binds DS to the caller's structure and reloads everything. oldComCode
-				// is set before parsing, so a code that fails to parse is not parsed again on the
-				// next call.
+				// is set only once loaded, so a code that fails to parse or load is parsed again on
+				// the next call.
 				DS = unitDS;
-				oldComCode = unitDS.CommercialCode;
+				oldComCode = string.Empty;
 				if (!isEngineLinked)
 				{
 					unitConfig.CommercialCode = DS.CommercialCode;
@@ -136,6 +136,7 @@ namespace Selection.water_to_water
 				{
 					DS.GeneralData.Dimensions.DrawingName = string.Format("WTX_Big{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
 				}
+				oldComCode = unitDS.CommercialCode;
 			}
 			if (CalculateToo)
 			{

@@ -87,7 +87,7 @@ namespace Selection.water_to_water
             else
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
                 // A parsing error stops the load before DS is cleared.
@@ -110,6 +110,7 @@ namespace Selection.water_to_water
                 DS.GeneralData.Dimensions.DrawingName = String.Format("WWB_{0}{1}.jpg",
                                                                       unitConfig.GetKey("electrical_panel"),
                                                                       DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             if (CalculateToo) calcWorkingModes();

@@ -113,9 +113,9 @@ namespace Selection.water_to_water
             {
                 // this step is mandatory to gain access to functions from the parent class
                 DS = unitDS;
-                // The code is stored before the parse check, so a code that failed to parse is
-                // treated as cached on the next call.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only after loading, so a code that failed to parse or load is
+                // loaded again on the next call.
+                oldComCode = string.Empty;
 
                 // The size key is read only after the code is set, so it matches the new code.
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
@@ -142,6 +142,7 @@ namespace Selection.water_to_water
                 // Drawing name is WWB_ plus the electrical panel key, with _SP added when the
                 // technical space is not empty.
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WWB_{0}{1}.jpg", unitConfig.GetKey("electrical_panel"), DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // unitDS is reassigned after the calculation, so the caller always gets the shared DS

@@ -108,7 +108,7 @@ namespace Selection.water_to_water
             if (oldComCode != unitDS.CommercialCode)
             {
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
 
@@ -140,6 +140,7 @@ namespace Selection.water_to_water
                 // empty, e.g. panel key "A" gives WWB_A_SP.jpg.
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WWB_{0}{1}.jpg", unitConfig.GetKey("electrical_panel"),
                                                                                         DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
             else if (CalculateToo)
             {

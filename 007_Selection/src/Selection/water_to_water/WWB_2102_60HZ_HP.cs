@@ -105,9 +105,9 @@ namespace Selection.water_to_water
             {
                 // this step is mandatory to gain access to functions from the parent class
                 DS = unitDS;
-                // The code is stored before the parse check, so a failed parse is still treated as
-                // cached on the next call.
-                oldComCode = unitDS.CommercialCode;
+                // The code is stored only after loading, so a failed parse or load is retried on
+                // the next call.
+                oldComCode = string.Empty;
 
                 if (!isEngineLinked) unitConfig.CommercialCode = DS.CommercialCode;
                 DS.UnitSize = unitConfig.GetKey("size");
@@ -132,6 +132,7 @@ namespace Selection.water_to_water
                     return false;
 
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WWB_{0}{1}.jpg", unitConfig.GetKey("electrical_panel"), DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
 
             // DS is returned to the caller through unitDS whether or not a calculation ran.

@@ -114,11 +114,11 @@ namespace Selection.water_to_water
             }
             else
             {
-                // DS now refers to the caller's structure, and oldComCode is updated before the
-                // load has finished. A load that then fails still counts as cached, so the next
-                // call with the same code takes the cached branch above.
+                // DS now refers to the caller's structure, and oldComCode is updated only once the
+                // load has finished. A load that fails is not cached, so the next call with the
+                // same code loads again.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 // A linked engine already holds its configuration, so the commercial code is only
                 // pushed into engines this class created itself.
                 if (!isEngineLinked)
@@ -174,6 +174,7 @@ namespace Selection.water_to_water
                 // Picks the dimension drawing: "WWM.jpg" when the technical space is empty,
                 // otherwise "WWM_SP.jpg".
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WWM{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
             // Without calculation, the caller gets back the loaded or cached data with no results
             // recalculated.

@@ -115,7 +115,7 @@ namespace Selection.water_to_water
                 // DS takes the caller's structure from here on, so the later ClearData and
                 // LoadValues work on that same instance.
                 DS = unitDS;
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
                 if (!isEngineLinked)
                 {
                     unitConfig.CommercialCode = DS.CommercialCode;
@@ -160,6 +160,7 @@ namespace Selection.water_to_water
                 // The drawing gets the "_SP" suffix only when the technical space is not empty,
                 // for example "WWM_SP.jpg" rather than "WWM.jpg".
                 DS.GeneralData.Dimensions.DrawingName = string.Format("WWM{0}.jpg", DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP");
+                oldComCode = unitDS.CommercialCode;
             }
             if (CalculateToo)
             {

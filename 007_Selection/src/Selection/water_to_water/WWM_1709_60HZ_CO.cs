@@ -119,11 +119,11 @@ namespace Selection.water_to_water
             }
             else
             {
-                // The caller's set becomes the working set and the code is remembered before
-                // parsing. A later parse error still leaves oldComCode set, so a retry with the
-                // same code takes the cached branch.
+                // The caller's set becomes the working set and the code is remembered only once
+                // loaded. A parse or load error leaves oldComCode empty, so a retry with the same
+                // code loads again.
                 DS = unitDS;
-                this.oldComCode = unitDS.CommercialCode;
+                this.oldComCode = string.Empty;
                 // A linked engine is owned by the caller and is already positioned on its code, so
                 // it is not reassigned here.
                 if (!this.isEngineLinked)
@@ -190,6 +190,7 @@ namespace Selection.water_to_water
                                     string.Empty, //only used in 1710 models
                                     "0", "0"
                                     );
+                this.oldComCode = unitDS.CommercialCode;
             }
 
             //Continue with the calcs

@@ -109,7 +109,7 @@ namespace Selection.water_to_water
             #endregion
             else
             {
-                oldComCode = unitDS.CommercialCode;
+                oldComCode = string.Empty;
 
                 // DS becomes the working copy for the whole calculation. It is handed back to the
                 // caller at the end of the method.
@@ -121,7 +121,7 @@ namespace Selection.water_to_water
                 DS.UnitSize = unitConfig.GetKey("size");
 
                 // A parsing error returns before ClearData, so DS keeps whatever it held.
-                // oldComCode has already been set to the new code at this point.
+                // oldComCode stays empty until the data has loaded.
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
                     return false;
 
@@ -154,6 +154,7 @@ namespace Selection.water_to_water
                 // The drawing with the "_SP" suffix is chosen whenever the technical space data is
                 // not empty.
                 DS.GeneralData.Dimensions.DrawingName = $"WWM{(DS.GeneralData.Dimensions.IsTechnicalSpaceEmpty() ? "" : "_SP")}.jpg";
+                oldComCode = unitDS.CommercialCode;
             }
 
             if(CalculateToo)
