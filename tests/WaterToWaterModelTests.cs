@@ -42,6 +42,12 @@ public class WaterToWaterModelTests
         var asked = new sWWchiller();
         asked.Results.Cooling.Capacity_Asked = 61000; asked.Results.Cooling.Capacity_Asked_Tolerance = 10;
         Assert.Equal(new[] { "WWM00601°°°" }, unit.GetAvailableUnits(new List<string> { "water_chiller", "version-standard" }, asked).Select(u => u.Item2));
+        for (int i = 0; i < 2; i++)                                           // a code of no size, asked again: still refused, not taken from a load that never was
+        {
+            var none = new sWWchiller { UnitCode = "WWM_1709_60HZ_CO", CommercialCode = "WWM00701°°°" };
+            none.Results.Cooling.ToDo = true;
+            Assert.False(unit.GetUnitData(ref none));
+        }
     }
 
     [Fact]
