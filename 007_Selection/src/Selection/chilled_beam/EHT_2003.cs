@@ -88,8 +88,8 @@ namespace Selection.chilled_beam {
             unitDS = DS;
 
             // Warnings do not fail the calculation; messages flagged as errors and a failed cooling
-            // calculation do.
-            return (!DS.Messages.HasErrors() && (!DS.Results.Cooling.ToDo || DS.Results.Cooling.Status));
+            // or heating calculation do.
+            return (!DS.Messages.HasErrors() && (!DS.Results.Cooling.ToDo || DS.Results.Cooling.Status) && (!DS.Results.Heating.ToDo || DS.Results.Heating.Status));
         }
 
         public override void UpdateOptions(string commercial_code, List<control_item> ctrls) {
@@ -274,6 +274,10 @@ namespace Selection.chilled_beam {
                 GoalSeek goal = new GoalSeek(gs_algorithms);
 
                 GoalSeekResult result = goal.SeekResult(1000, 5);
+                if (result.InputVariable == null) {
+                    data.Status = false;
+                    return;
+                }
                 data.ThermalStep = (double) result.InputVariable.Value;
                 data.CapacityWater = (int) (data.ThermalStep * data.MassFlow * HEAT_CAPACITY_WATER);
 
