@@ -222,9 +222,9 @@ namespace Selection.water_to_water
             if (selType == Generic.eSelectionType.Checking)
             {
                 var env_wtr = loadEnvelopes(Generic.eCalcWhere.Heating);
-                // Both limits take the maximum across envelopes, so the lower limit is the highest
-                // minimum of all envelopes.
-                twlin_low_limit = env_wtr.Max(envelope => envelope.MinX());
+                // The lower limit is the lowest minimum and the upper limit the highest maximum of
+                // all envelopes.
+                twlin_low_limit = env_wtr.Min(envelope => envelope.MinX());
                 twlin_high_limit = env_wtr.Max(envelope => envelope.MaxX());
                 if (default_twlin < twlin_low_limit) default_twlin = twlin_low_limit;
                 if (default_twlin > twlin_high_limit) default_twlin = twlin_high_limit;
