@@ -102,6 +102,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
         {
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any message left on the cached sheet counts as failure here, not only

@@ -95,6 +95,7 @@ namespace Selection.air_to_water
         {
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -85,6 +85,7 @@ namespace Selection.air_to_water
             // results are recalculated, and the pumps already chosen are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached data back into the caller's structure. Any message raised

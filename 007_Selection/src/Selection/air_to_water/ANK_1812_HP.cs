@@ -65,6 +65,7 @@ namespace Selection.air_to_water
             // is skipped.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // With the same code and no calculation asked, nothing is touched and unitDS is
                 // reassigned from ke at the end.
                 if (CalculateToo)

@@ -85,6 +85,7 @@ namespace Selection.air_to_water
             // reloads everything.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left in the cached data make the repeat call fail with those same

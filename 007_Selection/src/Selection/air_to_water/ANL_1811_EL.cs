@@ -84,6 +84,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Same unit: keep the cached data and selected pumps, but clear previous

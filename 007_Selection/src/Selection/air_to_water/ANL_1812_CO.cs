@@ -70,6 +70,7 @@ namespace Selection.air_to_water
             // allora copio i dati salavati e ricalcolo solo se richiesto in input
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Only the calculation results are refreshed here, and pumps already loaded

@@ -59,6 +59,7 @@ namespace Selection.air_to_water
             // is not parsed again.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Pump data is kept when the dataset is refilled from the cached values, and

@@ -86,6 +86,7 @@ namespace Selection.air_to_water
             // refreshed until the code changes.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // no need to read the deails of the unit while, so reuse old stuff
                 if (CalculateToo)
                 {

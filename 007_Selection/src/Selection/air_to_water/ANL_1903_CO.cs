@@ -86,6 +86,7 @@ namespace Selection.air_to_water
             // pumps kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Pumps are kept because loadPlumbingData runs only on the reload path, and

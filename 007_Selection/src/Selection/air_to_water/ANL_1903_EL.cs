@@ -106,6 +106,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
         {
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -88,6 +88,7 @@ namespace Selection.air_to_water
             // result is computed.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo == true)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

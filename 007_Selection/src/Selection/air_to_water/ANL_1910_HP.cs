@@ -123,6 +123,7 @@ namespace Selection.air_to_water
             //
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // load old data again to speedup recalculation
                 if (CalculateToo)
                 {

@@ -65,6 +65,7 @@ namespace Selection.air_to_water
             // database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -89,6 +89,7 @@ namespace Selection.air_to_water
             // when the code changes.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any message left in ke after the reset stops the calculation and is passed

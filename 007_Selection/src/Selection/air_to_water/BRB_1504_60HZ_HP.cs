@@ -95,6 +95,7 @@ namespace Selection.air_to_water
             // the same code.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left on the cached record from the earlier load are returned as a

@@ -74,6 +74,7 @@ namespace Selection.air_to_water
             //clear only if it is different
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     //3-step flow - revert to original data and copy only water

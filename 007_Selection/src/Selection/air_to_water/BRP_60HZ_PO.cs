@@ -72,6 +72,7 @@ namespace Selection.air_to_water
       // already held in ke. Only the calculation inputs are refreshed.
       if (oldComCode == unitDS.CommercialCode)
       {
+        if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
         if (CalculateToo)
         {
           // Pumps are kept so that a pump selection made on the loaded unit survives the

@@ -80,6 +80,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
             // code is the only thing that triggers a reload from the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Restores unitDS from the cached ke while keeping its pumps; messages left on

@@ -106,6 +106,7 @@ namespace Selection.air_to_water
             // one, keeping its pumps, so the unit data loaded earlier is reused.
             if (oldComCode == unitDS.CommercialCode) // Same as before
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached data back into the caller's structure; any messages

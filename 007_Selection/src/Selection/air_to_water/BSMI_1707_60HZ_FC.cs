@@ -121,6 +121,7 @@ namespace Selection.air_to_water
             // se il codice commerciale non cambia la seconda volta che entro
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // Pump list and any pump mismatch message survive the clear. Returning false here
                 // repeats the earlier failure without loading again.
                 if (CalculateToo)

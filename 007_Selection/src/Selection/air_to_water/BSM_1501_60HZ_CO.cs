@@ -93,6 +93,7 @@ namespace Selection.air_to_water
             // code, the cached struct in ke is copied back into unitDS, and its pumps are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // On a repeated code, any message already held by ke aborts the call. The

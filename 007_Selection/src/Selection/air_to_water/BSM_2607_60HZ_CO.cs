@@ -81,6 +81,7 @@ namespace Selection.air_to_water
             // copied here and unitDS is replaced by the cached ke below.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //se il calcolo è sullo stesso modello, basta copiare i dati
                 if (CalculateToo)
                 {

@@ -92,6 +92,7 @@ namespace Selection.air_to_water
 			// back, keeping pumps. Any messages from that copy make the call fail.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

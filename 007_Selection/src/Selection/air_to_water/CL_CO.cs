@@ -99,6 +99,7 @@ namespace Selection.air_to_water
             // full reload in the else branch.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // If this copy leaves messages in ke, they are handed back and the call fails

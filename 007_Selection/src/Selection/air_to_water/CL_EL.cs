@@ -61,6 +61,7 @@ namespace Selection.air_to_water
             // valid, so only the cached unit (ke) is copied back into unitDS and recalculated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo == true)
                 {
                     // Copies the cached data into unitDS while keeping its pumps; messages already

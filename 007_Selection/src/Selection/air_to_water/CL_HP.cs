@@ -102,6 +102,7 @@ namespace Selection.air_to_water
             // different code reloads everything from the configuration.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The pumps survive the copy because loadPlumbingData runs only on the reload

@@ -97,6 +97,7 @@ namespace Selection.air_to_water
             bool cached = oldComCode == unitDS.CommercialCode;
             if (cached)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // On the cached path the caller's capsule receives the stored data, so

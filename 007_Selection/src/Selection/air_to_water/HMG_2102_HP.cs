@@ -73,6 +73,7 @@ namespace Selection.air_to_water
 			// results are cleared and refilled, while pump data is kept.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

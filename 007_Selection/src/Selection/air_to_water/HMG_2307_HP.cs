@@ -80,6 +80,7 @@ namespace Selection.air_to_water
             // resets results (pumps kept); a new code reloads everything below.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached data back into the caller's set while keeping its pumps,

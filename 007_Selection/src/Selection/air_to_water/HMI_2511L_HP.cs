@@ -83,6 +83,7 @@ namespace Selection.air_to_water
             // option under an unchanged commercial code is not reloaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The data is copied back from the cached ke while the pump selection is kept.

@@ -86,6 +86,7 @@ namespace Selection.air_to_water
 			// is reused and only the calculation is repeated.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// Pump data loaded earlier is kept here, so the pump list and its currents are

@@ -128,6 +128,7 @@ namespace Selection.air_to_water
 			// cached ke is reset and reused, keeping the pumps already loaded.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// Ripristino tutte le opzioni ai valori di default (no options) e mantengo i soli valori inseriti dal'utente

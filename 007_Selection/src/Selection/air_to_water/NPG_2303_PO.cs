@@ -95,6 +95,7 @@ namespace Selection.air_to_water
             // else branch.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -103,6 +103,7 @@ namespace Selection.air_to_water
         {
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Same code as last time: the cached data is copied back into unitDS while the

@@ -61,6 +61,7 @@ namespace Selection.air_to_water
             // only copied back into the caller's structure, so catalogue data is not loaded again.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies ke into unitDS while keeping the caller's pump data; any messages

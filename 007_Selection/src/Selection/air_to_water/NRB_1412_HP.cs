@@ -92,6 +92,7 @@ namespace Selection.air_to_water
             // the pump list chosen by loadPlumbingData.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.ke);

@@ -95,6 +95,7 @@ namespace Selection.air_to_water
             // reused and the database is not read again. Pumps are kept so they are not reloaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

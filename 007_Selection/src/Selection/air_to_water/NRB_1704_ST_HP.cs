@@ -88,6 +88,7 @@ namespace Selection.air_to_water
             // is skipped on this path.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // This copies the cached data into the caller's dataset; messages left in the

@@ -105,6 +105,7 @@ namespace Selection.air_to_water
             // the results, keeping the pumps; a new code reloads everything from the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Errors left in ke from the earlier load are handed back to the caller, and

@@ -110,6 +110,7 @@ namespace Selection.air_to_water
             // kept, because loadPlumbingData runs only on a code change.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left in ke by the first load, such as a pump mismatch that is not

@@ -105,6 +105,7 @@ namespace Selection.air_to_water
             // copies cached data back, keeping the pumps already chosen in unitDS.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //dati già caricati
                 if (CalculateToo)
                 {

@@ -132,6 +132,7 @@ namespace Selection.air_to_water
             // Altrimenti leggo le caratteristiche dal database
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // With an unchanged commercial code, data is copied from the cached set while the
                 // pumps already chosen are kept. Without CalculateToo nothing is copied.
                 if (CalculateToo)

@@ -64,6 +64,7 @@ namespace Selection.air_to_water
             // and only the results are recalculated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Results are cleared and copied back from ke while pumps are kept; if the

@@ -128,6 +128,7 @@ namespace Selection.air_to_water
 			// results are refreshed from the cached ke.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				// SKIPPO IL LOAD DEI VALORI
 				if (CalculateToo)
 				{

@@ -64,6 +64,7 @@ namespace Selection.air_to_water
             // results are cleared while the pumps are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages already held by the cached data set stop the calculation and are

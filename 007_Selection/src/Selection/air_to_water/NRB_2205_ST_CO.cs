@@ -90,6 +90,7 @@ namespace Selection.air_to_water
 			// back and the pump list is kept, so the database is not queried again.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -101,6 +101,7 @@ namespace Selection.air_to_water
             // pumps are kept, and the load, voltage and plumbing steps are skipped.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // If clearing left messages, the previous selection is invalid and the call

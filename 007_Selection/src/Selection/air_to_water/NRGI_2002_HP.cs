@@ -96,6 +96,7 @@ namespace Selection.air_to_water
             // pumps are not reloaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // If the cached data carries messages, the copy fails and those messages are

@@ -57,6 +57,7 @@ namespace Selection.air_to_water
         {
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The cached data set is reset here without dropping the pump lists loaded for

@@ -89,6 +89,7 @@ namespace Selection.air_to_water
             // le pompe devono essere copiate dal precedente unitDS
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // ClearAndCopyDataButKeepingPumps reports its problems through ke.Messages,

@@ -74,6 +74,7 @@ namespace Selection.air_to_water
             // and calculate performance whenever requested
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // The same commercial code is already loaded, so the database is not read again.
                 // The data is only reset from ke, and any pumps the caller set are kept.
                 if (CalculateToo)

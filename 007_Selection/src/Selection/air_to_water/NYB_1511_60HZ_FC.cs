@@ -78,6 +78,7 @@ namespace Selection.air_to_water
             // cached data are returned as they stand.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Stored data are copied into ke while the pump selection already made on

@@ -88,6 +88,7 @@ namespace Selection.air_to_water
             // untouched.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Refills the caller's structure from the cached data while keeping its pump

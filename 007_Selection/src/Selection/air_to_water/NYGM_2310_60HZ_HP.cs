@@ -100,6 +100,7 @@ namespace Selection.air_to_water
             // and the database is not read again.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Recalculation starts from the cached unit data copied into the caller's

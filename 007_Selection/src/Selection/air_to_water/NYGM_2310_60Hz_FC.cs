@@ -99,6 +99,7 @@ namespace Selection.air_to_water
             // is reused, and with CalculateToo only the calculation is repeated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any messages stored during the earlier load, such as mapping errors, are

@@ -110,6 +110,7 @@ namespace Selection.air_to_water
             // while the pump selection survives.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any message left in ke from the last run aborts the calculation here, and

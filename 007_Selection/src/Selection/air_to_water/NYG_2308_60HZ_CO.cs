@@ -90,6 +90,7 @@ namespace Selection.air_to_water
 			// database is not read again.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// A copy that leaves messages in ke ends the call with false before any

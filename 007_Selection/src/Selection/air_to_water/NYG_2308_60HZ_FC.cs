@@ -82,6 +82,7 @@ namespace Selection.air_to_water
 			// everything and also reloads the pump list.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// Messages still held by ke (for example a pump mismatch raised at load time)

@@ -125,6 +125,7 @@ namespace Selection.air_to_water
             // into the caller's dataset instead of being rebuilt.
             if (oldComCode == unitDS.CommercialCode) // Don't calcuate twice if the commercial code is the same
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copy the results data but remember to not clean the pumps

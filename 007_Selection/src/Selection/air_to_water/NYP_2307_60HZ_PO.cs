@@ -97,6 +97,7 @@ namespace Selection.air_to_water
 			// lists.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

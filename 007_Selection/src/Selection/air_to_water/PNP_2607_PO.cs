@@ -87,6 +87,7 @@ namespace Selection.air_to_water
 			// loading. It only refreshes unitDS from the cached ke, keeping its pumps.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

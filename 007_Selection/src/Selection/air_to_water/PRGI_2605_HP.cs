@@ -100,6 +100,7 @@ namespace Selection.air_to_water
             // avoids reloading unit data, pumps and drawings.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // When the code is unchanged, the pump list must survive because

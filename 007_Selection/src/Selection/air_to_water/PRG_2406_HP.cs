@@ -80,6 +80,7 @@ namespace Selection.air_to_water
             // everything from the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Calculated data is cleared but the pump list is kept. Pumps are loaded only

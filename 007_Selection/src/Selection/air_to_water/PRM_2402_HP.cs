@@ -91,6 +91,7 @@ namespace Selection.air_to_water
             // results are refreshed, leaving the pump lists untouched.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -71,6 +71,7 @@ namespace Selection.air_to_water
             // reloads everything from the configuration and the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //we may need to recalculate
                 if (CalculateToo)
                 {

@@ -90,6 +90,7 @@ namespace Selection.air_to_water
 			//Skip loading of stuff that do not change between getUnitData calls to lower calc time
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// Cached path: the unit data was already loaded for this commercial code. The

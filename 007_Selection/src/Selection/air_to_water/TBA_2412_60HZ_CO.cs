@@ -261,6 +261,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo == true)
                 {
                     // Same unit as last time: results are cleared and recopied while the loaded

@@ -78,6 +78,7 @@ namespace Selection.air_to_water
 			// reload is skipped.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// ke is passed by ref, so the reset works on the cached data set. Messages

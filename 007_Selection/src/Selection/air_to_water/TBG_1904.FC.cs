@@ -82,6 +82,7 @@ namespace Selection.air_to_water
             //there is no valid reason to enter where commercial codes are different
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -86,6 +86,7 @@ namespace Selection.air_to_water
             // passed object the cached one.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Results are reset from the cached data while the pump list loaded for this

@@ -99,6 +99,7 @@ namespace Selection.air_to_water
             // results are recomputed.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Pumps loaded on the first pass are kept. Any message from the copy aborts

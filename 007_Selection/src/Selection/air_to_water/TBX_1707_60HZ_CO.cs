@@ -71,6 +71,7 @@ namespace Selection.air_to_water
             // held in ke.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // se sto eseguendo il calcolo con la stessa macchina, semplicemente copio i risultati perdendo ciò che ho caricato in componenti
                 if (CalculateToo)
                 {

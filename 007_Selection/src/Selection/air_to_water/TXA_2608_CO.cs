@@ -77,6 +77,7 @@ namespace Selection.air_to_water
             // keeping its pumps.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left on the cached set from the earlier load block the

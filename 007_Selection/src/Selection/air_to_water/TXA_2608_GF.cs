@@ -99,6 +99,7 @@ namespace Selection.air_to_water
             // repeated call skips the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any message already stored on the cached sheet is returned to the caller and

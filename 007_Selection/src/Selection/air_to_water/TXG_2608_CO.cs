@@ -68,6 +68,7 @@ namespace Selection.air_to_water
         {
             if (oldComCode == unitDS.CommercialCode)//SOLO SE è LO STESSO COMMCODE
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Errors kept from the last full load are handed back unchanged, so a code

@@ -67,6 +67,7 @@ namespace Selection.air_to_water
             // copying back what the calculation needs, so the pump list is not reloaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

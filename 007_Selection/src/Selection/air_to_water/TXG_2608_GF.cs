@@ -80,6 +80,7 @@ namespace Selection.air_to_water
             // is reset from the cached record, and any messages still on it abort with false.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -88,6 +88,7 @@ namespace Selection.air_to_water
 			// loaded. Only the results are reset, with pumps kept, before recalculating.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

@@ -93,6 +93,7 @@ namespace Selection.air_to_water
             // parse, LoadValues and the pump lookup are not run again.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);

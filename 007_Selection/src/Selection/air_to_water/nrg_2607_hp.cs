@@ -90,6 +90,7 @@ namespace Selection.air_to_water
             // changing a key without changing the commercial code will not reload anything.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Restores the cached unit data into the caller's structure while keeping the

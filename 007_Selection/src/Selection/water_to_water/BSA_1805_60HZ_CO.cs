@@ -139,6 +139,7 @@ namespace Selection.water_to_water
             // loading and parsing are skipped.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);

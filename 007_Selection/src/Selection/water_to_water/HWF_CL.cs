@@ -73,6 +73,7 @@ namespace Selection.water_to_water
             // skipping configuration parsing and the database load.
             if (oldComCode == unitDS.CommercialCode)
             {                
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if(CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -83,6 +83,7 @@ namespace Selection.water_to_water
             // not reloaded and only the stored results are copied.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // This copies the cached results into the caller's structure but keeps the

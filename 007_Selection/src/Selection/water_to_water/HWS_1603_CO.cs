@@ -117,6 +117,7 @@ namespace Selection.water_to_water
             // caller's pumps, so only the calculation is repeated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -97,6 +97,7 @@ namespace Selection.water_to_water
 			// caller's pumps. Any message already in DS makes this path fail at once.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -98,6 +98,7 @@ namespace Selection.water_to_water
             // only recalculates. A new code reloads everything from the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     //  Restore data starting from the last selection, but keep working modes data freshly calculated.

@@ -94,6 +94,7 @@ namespace Selection.water_to_water
       // pumps, FLA/LRA and weights.
       if (oldComCode == unitDS.CommercialCode)
       {
+        if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
         if (CalculateToo)
         {
           // Stored calculation messages are passed back, and the call fails without recalculating.

@@ -67,6 +67,7 @@ namespace Selection.water_to_water
             // fresh copy.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Results are cleared and copied from the cached DS while the pumps loaded

@@ -100,6 +100,7 @@ namespace Selection.water_to_water
             // pump currents a second time.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Only results are refreshed from DS; existing messages from the cached DS

@@ -98,6 +98,7 @@ namespace Selection.water_to_water
             // recalculated, with the pumps already loaded kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages raised while copying stop the call before any recalculation.

@@ -136,6 +136,7 @@ namespace Selection.water_to_water
 			// copied into the caller's structure, and its pump lists are kept as they are.
 			if (oldComCode == unitDS.CommercialCode)
 			{
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
 					// On the cached path, messages from the previous calculation block the result,

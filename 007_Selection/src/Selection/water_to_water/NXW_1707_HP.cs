@@ -87,6 +87,7 @@ namespace Selection.water_to_water
             // without recalculating.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //=== if called again by the same commercial code, do not reload data from db but...
                 if (CalculateToo)
                 {

@@ -83,6 +83,7 @@ namespace Selection.water_to_water
             // performance calculation.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // I can speed up the process by not re-calculating static values
                 if (CalculateToo)
                 {

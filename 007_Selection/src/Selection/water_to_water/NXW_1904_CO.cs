@@ -117,6 +117,7 @@ namespace Selection.water_to_water
             // because loadPlumbingData runs only on a code change.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

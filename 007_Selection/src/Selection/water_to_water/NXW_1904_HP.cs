@@ -118,6 +118,7 @@ namespace Selection.water_to_water
             // FLA/LRA pump additions run once per code change.
             if ((oldComCode == unitDS.CommercialCode) == true)
             {//same commercial code of my copy
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo == true)
                 {
                     //copy all my values except results and messages

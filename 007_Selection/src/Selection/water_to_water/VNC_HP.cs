@@ -109,6 +109,7 @@ namespace Selection.water_to_water
         {
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Any message left from the earlier load aborts the recalculation, and those

@@ -143,6 +143,7 @@ namespace Selection.water_to_water
             // chose.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // salvataggio nuove pompe

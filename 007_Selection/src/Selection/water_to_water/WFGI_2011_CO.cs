@@ -117,6 +117,7 @@ namespace Selection.water_to_water
       // from loading stop the call early.
       if (oldComCode == unitDS.CommercialCode)
       {
+        if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
         if (CalculateToo)
         {
           unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -40,6 +40,7 @@ namespace Selection.water_to_water
             // into DS; only the working modes are copied and recalculated.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Earlier messages carried by DS make the cached data unusable, so they are

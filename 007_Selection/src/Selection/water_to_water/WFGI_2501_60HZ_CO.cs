@@ -98,6 +98,7 @@ namespace Selection.water_to_water
             //se ricalcolare lo stesso
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //se l'utente ha richiesto una ricalcolo ma nessuna delle chiavi commerciali ha legami
                 //con questa libreria, allora usciamo
                 if (CalculateToo == true)

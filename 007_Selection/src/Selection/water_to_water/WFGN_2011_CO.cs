@@ -95,6 +95,7 @@ namespace Selection.water_to_water {
         public override bool GetUnitData(ref Aldenex.ChillerSelector.Calculator.sWWchiller unitDS, bool CalculateToo = true) {
             // STEP 01 -------------------------------------------------
             if (oldComCode == unitDS.CommercialCode) {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo) {
                     // if commercial code is the same grab calculation data only
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -79,6 +79,7 @@ namespace Selection.water_to_water
             // cached DS is reused and only the calculation runs again.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The cached data is copied into the caller's object, but the caller's pumps

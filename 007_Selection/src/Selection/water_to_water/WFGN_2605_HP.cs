@@ -65,6 +65,7 @@ namespace Selection.water_to_water
             // the database.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // il DS salvato è quello di questo codice macchina:
                 // olny calculate and eventually update messages
                 if (CalculateToo)

@@ -133,6 +133,7 @@ namespace Selection.water_to_water
             // Same commercial code as last time, so the catalogue data is not read again.
             if (oldComCode == unitDS.CommercialCode) // Not changing unit parameters, check if unit is not calculable
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // The caller gets a fresh copy of the cached data, but its pump selection is

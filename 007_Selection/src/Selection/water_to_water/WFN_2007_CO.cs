@@ -99,6 +99,7 @@ namespace Selection.water_to_water {
 			// copied into the caller's set with its pumps kept, and the configuration is not
 			// parsed again. Any messages left from that earlier run make this call return false.
 			if (this.oldComCode == unitDS.CommercialCode) {
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo) {
 					unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);
 					if (this.DS.Messages.Count > 0) {

@@ -92,6 +92,7 @@ namespace Selection.water_to_water
             // if the unit is not changed we don't need to extract all the values again from xml
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // Same commercial code as the last call: the cached data in DS is reused instead
                 // of reloading it, and pumps already chosen in unitDS are kept.
                 if (CalculateToo)

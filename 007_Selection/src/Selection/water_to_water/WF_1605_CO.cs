@@ -105,6 +105,7 @@ namespace Selection.water_to_water
             // run only when the code changes.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached DS into the caller's structure while keeping its pumps; if

@@ -98,6 +98,7 @@ namespace Selection.water_to_water
             // configuration, voltages and values are not reloaded.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Results from the cached DS are copied back into the caller's set while its

@@ -101,6 +101,7 @@ namespace Selection.water_to_water
             // recalculated, so the database is not read again for every recalculation.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Overwrite the caller's data with the cached set while leaving the caller's

@@ -87,6 +87,7 @@ namespace Selection.water_to_water
 			// held by DS end the call with false before any recalculation.
 			if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

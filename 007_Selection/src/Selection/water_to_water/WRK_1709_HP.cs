@@ -109,6 +109,7 @@ namespace Selection.water_to_water
             // is not read again. A different code reloads everything and rebuilds the pumps.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Messages left in DS from the earlier load are handed back to the caller, who

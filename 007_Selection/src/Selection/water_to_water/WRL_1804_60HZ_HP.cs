@@ -99,6 +99,7 @@ namespace Selection.water_to_water
             // without reloading the data.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Cached messages are handed back with a false result, so a failed

@@ -84,6 +84,7 @@ namespace Selection.water_to_water
             // recalculation copies its data into unitDS, and that copy keeps unitDS's own pumps.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Stored messages on the cached DS mean the last run already failed, so this

@@ -118,6 +118,7 @@ namespace Selection.water_to_water
             // refreshed.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 // commercial code NOT changed.
                 if (CalculateToo)
                 {

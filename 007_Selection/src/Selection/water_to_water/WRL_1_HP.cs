@@ -89,6 +89,7 @@ namespace Selection.water_to_water
       // to an equal-looking variant, forces a full reload.
       if (this.oldComCode == unitDS.CommercialCode)
       {
+        if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
         if (CalculateToo)
         {
           // Results are copied into the cached set while the pump lists already on unitDS are

@@ -82,6 +82,7 @@ namespace Selection.water_to_water
             // earlier are not loaded or added twice.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // riassegno solo eventuali modifiche da parte dell'utente

@@ -81,6 +81,7 @@ namespace Selection.water_to_water
       // Il primo blocco serve per evitare di ricaricare i dati se è già stato caricato un DataSet uguale
       if (this.oldComCode == unitDS.CommercialCode)
       {
+        if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
         if (CalculateToo)
         {
           unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);

@@ -79,6 +79,7 @@ namespace Selection.water_to_water {
 			// are not reloaded from the database, and only the calculation inputs are refreshed
 			// from the caller's structure into the cached DS while its pumps are kept.
 			if (this.oldComCode == unitDS.CommercialCode) {
+				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo) {
 					unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
 					// Messages already in the cached DS are handed back and the call fails before

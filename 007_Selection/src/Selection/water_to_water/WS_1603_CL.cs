@@ -97,6 +97,7 @@ namespace Selection.water_to_water
             // refilled from the cached DS, keeping its pumps.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -137,6 +137,7 @@ namespace Selection.water_to_water
             // back, and the pump selections in unitDS are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo == true)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);

@@ -96,6 +96,7 @@ namespace Selection.water_to_water
             // reloaded; only the results held in DS are copied back into unitDS.
             if (oldComCode == unitDS.CommercialCode)// unit is already set
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Pumps in unitDS are kept; everything else comes from the cached DS. Messages

@@ -99,6 +99,7 @@ namespace Selection.water_to_water
             // changed code takes the full load path below.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached data into the caller's structure while keeping the

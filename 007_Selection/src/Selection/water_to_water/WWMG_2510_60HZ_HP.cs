@@ -97,6 +97,7 @@ namespace Selection.water_to_water
             // even back to an earlier one, reloads the whole unit.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     // Copies the cached data into the caller's structure. If an earlier

@@ -104,6 +104,7 @@ namespace Selection.water_to_water
             // skipped.
             if (this.oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 //il codice è stato lanciato, tutti gli accessori sono stati calcolati, non vi sono stati errori
                 if (CalculateToo)
                 {

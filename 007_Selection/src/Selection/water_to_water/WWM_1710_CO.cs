@@ -96,6 +96,7 @@ namespace Selection.water_to_water
             // false. With CalculateToo false, a repeated code returns the cached DS unchanged.
             if (oldComCode == unitDS.CommercialCode)
             {
+                if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
