@@ -589,7 +589,8 @@ namespace Selection.air_to_water
                 }
             }
 
-            this.ke.Results.Recovery.PartLoadData.Clear();
+            if (!this.ke.Results.Recovery.Status)
+                this.ke.Results.Recovery.PartLoadData.Clear();
             if (this.ke.Results.Recovery.PartLoadData.Count > 0)
             {
                 bool isOutOfLimits;

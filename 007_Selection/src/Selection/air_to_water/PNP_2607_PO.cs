@@ -593,7 +593,8 @@ namespace Selection.air_to_water
 				}
 			}
 
-			ke.Results.Recovery.PartLoadData.Clear();
+			if (!ke.Results.Recovery.Status)
+				ke.Results.Recovery.PartLoadData.Clear();
 
 			if (ke.Results.Recovery.PartLoadData.Count > 0)
 			{
