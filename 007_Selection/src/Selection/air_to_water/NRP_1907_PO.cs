@@ -233,7 +233,7 @@ namespace Selection.air_to_water
             List<string> versionCode = new List<string>();
             Tuple<int, int> coolingCapacity = new Tuple<int, int>(0, 0); Tuple<int, int> heatingCapacity = new Tuple<int, int>(0, 0);
 
-            if (!searchedKeys.Contains("air_multifunction") || !searchedKeys.Contains("version-highefficiency")) {
+            if (!searchedKeys.Contains("air_multifunction") || (!searchedKeys.Contains("version-highefficiency") && !searchedKeys.Contains("version-lownoise-highefficiency"))) {
                 return retList;
             }
 
