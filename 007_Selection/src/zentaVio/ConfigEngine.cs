@@ -758,7 +758,7 @@ namespace zentaVio
             if (iSize >= iLast) return false;
             // With loopToLast only the adjacent larger size is tried. Without it, sizes are walked
             // up to the first compatible one.
-            if (loopToLast) iLast = iSize;
+            if (loopToLast) iLast = iSize + 1;
 
             List<string> newConfig = GetChosenOptions();
 
