@@ -527,10 +527,10 @@ namespace Aldenex.RCDCSelector
                 {
                     // Each permitted fan speed is a separate candidate. Speed changes sound, air
                     // flow and capacity, so all of them are recomputed inside.
-                    var loadedUnit = Calculator.Clone(_unit);
+                    var loadedMessages = Calculator.Clone(_unit.Messages);
                     foreach (int checkPercentage in _unit.Fans.GetSpeedPercentages(fanLimit))
                     {
-                        _unit.Messages = Calculator.Clone(loadedUnit).Messages;
+                        _unit.Messages = Calculator.Clone(loadedMessages);
                         _unit.Fans.SetSpeed(checkPercentage);
                         finsSpacing = _unit.Exchangers.finsSpacing;
                         

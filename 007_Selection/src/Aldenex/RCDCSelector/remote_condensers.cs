@@ -321,11 +321,11 @@ namespace Aldenex.RCDCSelector
                 // A is compared with height, B with width and C with length.
                 if ((_unit.Dimensions.A > maxHeight) || (_unit.Dimensions.B > maxWidth) || (_unit.Dimensions.C > maxLength)) continue;
 
-                var loadedUnit = Calculator.Clone(_unit);
+                var loadedMessages = Calculator.Clone(_unit.Messages);
                 foreach (int testPercentage in _unit.Fans.GetSpeedPercentages(fanLimit))
                 {
                     #region unit calculation
-                    _unit.Messages = Calculator.Clone(loadedUnit).Messages;
+                    _unit.Messages = Calculator.Clone(loadedMessages);
                     _unit.Fans.SetSpeed(testPercentage);
 
                     finsSpacing = _unit.Exchangers.finsSpacing;
