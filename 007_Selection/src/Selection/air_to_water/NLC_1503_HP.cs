@@ -552,7 +552,6 @@ namespace Selection.air_to_water
             // alter the other's pumps.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             // A plumbing code containing an even digit counts one standby per running pump. The
             // technical text then reports twice the pump count.
             if (unitConfig.GetKey("plumbing").IndexOfAny(new char[] { '2', '4', '6', '8' }) != -1)

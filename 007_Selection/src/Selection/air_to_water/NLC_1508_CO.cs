@@ -673,7 +673,6 @@ namespace Selection.air_to_water
 			}
 
 			ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-			standby_pumps = 0;
 			// A plumbing code containing 2, 4, 6 or 8 counts every listed pump again as standby.
 			// TechnicalDocument adds this count to the running pumps, which doubles the total
 			// shown.

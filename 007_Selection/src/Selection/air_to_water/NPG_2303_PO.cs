@@ -810,7 +810,6 @@ namespace Selection.air_to_water
 				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("plumbing"), unitVoltage: unitVolt);
 				ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-				standby_pumps = 0;
 				// A main plumbing code starting with "D" doubles the pump count on the sheet.
 				if (unitConfig.GetKey("plumbing").StartsWith("D"))
 					standby_pumps = ke.Results.Cooling.Pumps.Count;
@@ -836,7 +835,6 @@ namespace Selection.air_to_water
 			{
 				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, plumbing: unitConfig.GetKey("rec_plumbing"), unitVoltage: unitVolt);
 
-				rec_standby_pumps = 0;
 				// For recovery plumbing the standby marker is a code starting with "S".
 				if (unitConfig.GetKey("rec_plumbing").StartsWith("S"))
 					rec_standby_pumps = ke.Results.Recovery.Pumps.Count;

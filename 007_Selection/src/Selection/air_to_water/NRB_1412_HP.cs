@@ -720,7 +720,6 @@ namespace Selection.air_to_water
             // mode do not change the other.
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
 
             // Plumbing codes starting with D or B count every loaded pump again as standby, so the
             // technical text reports twice the list size.

@@ -656,7 +656,6 @@ namespace Selection.air_to_water
             // list do not reach the other.
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             // Plumbing codes starting with D or B have a standby pump for every duty pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))
             {

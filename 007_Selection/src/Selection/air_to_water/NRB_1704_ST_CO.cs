@@ -650,7 +650,6 @@ namespace Selection.air_to_water
 
 			// - Caricamento Pumps Table Data
 			ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-			standby_pumps = 0;
 			// Plumbing codes that start with "D" count every loaded pump as standby as well, which
 			// doubles the count shown in the document.
 			if (unitConfig.GetKey("plumbing").StartsWith("D"))

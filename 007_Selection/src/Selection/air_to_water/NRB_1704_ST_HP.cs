@@ -600,7 +600,6 @@ namespace Selection.air_to_water
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
             // Standby pumps
-            standby_pumps = 0;
             // Plumbing codes starting with "D" have one standby pump for each duty pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D"))
                 standby_pumps = ke.Results.Cooling.Pumps.Count; // Standby pumps number is equal to normal ones

@@ -652,7 +652,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             // Plumbing codes starting with D have a stand-by pump for each running pump, so the
             // count doubles in the document.
             if (unitConfig.GetKey("plumbing").StartsWith("D"))

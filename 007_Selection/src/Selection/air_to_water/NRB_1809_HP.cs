@@ -723,7 +723,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"),
                 null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int num;

@@ -674,7 +674,6 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
 
-            standby_pumps = 0;
             // Plumbing codes starting with D or B count every loaded pump again as standby. For
             // example, 2 pumps give 2 standby, for 4 in the document.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B")) standby_pumps = ke.Results.Cooling.Pumps.Count;

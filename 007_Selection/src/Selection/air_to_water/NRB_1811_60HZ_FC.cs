@@ -829,7 +829,6 @@ namespace Selection.air_to_water
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
             //standby pumps numbers
-            standby_pumps = 0;
             // Plumbing keys starting with D or B count every loaded pump as standby.
             if (this.unitConfig.GetKey("plumbing").StartsWith("D") || this.unitConfig.GetKey("plumbing").StartsWith("B"))
                 standby_pumps = ke.Results.Cooling.Pumps.Count;

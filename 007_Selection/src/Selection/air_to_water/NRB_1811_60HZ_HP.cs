@@ -906,7 +906,6 @@ namespace Selection.air_to_water
             // Heating receives its own copy of the cooling pumps, so changes in one mode do not
             // affect the other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             // Plumbing codes starting with D or B count one standby pump for each duty pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))
             {

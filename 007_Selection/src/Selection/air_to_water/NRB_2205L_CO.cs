@@ -911,7 +911,6 @@ namespace Selection.air_to_water
 
 			// The voltage fixed in GetUnitData is the one used for pump lookup.
 			ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-			standby_pumps = 0;
 
 			if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))
 			{

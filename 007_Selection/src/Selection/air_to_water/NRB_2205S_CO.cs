@@ -612,7 +612,6 @@ namespace Selection.air_to_water
                 return;
 
             ke.Results.Cooling.Pumps = zentaVio.Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-            standby_pumps = 0;
 
             // Considero l'assorbimento delle pompe
             if (ke.Results.Cooling.Pumps.Count > 0)

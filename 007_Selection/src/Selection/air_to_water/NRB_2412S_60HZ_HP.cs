@@ -652,7 +652,6 @@ namespace Selection.air_to_water
             // independently.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int buffer = 0;

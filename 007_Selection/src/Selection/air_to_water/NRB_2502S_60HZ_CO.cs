@@ -602,7 +602,6 @@ namespace Selection.air_to_water
             if (unitConfig.IsValue("plumbing", "09")) return;
 
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int tmp = 0;

@@ -733,7 +733,6 @@ namespace Selection.air_to_water
                 );
             // Heating gets its own copy, so changes to one mode's pumps do not affect the other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy(); //Queste unità hanno le stesse pompe in ciclo di raff e riscaldamento
-            standby_pumps = 0;
 
             //Calcolo le pompe di Riserva
             if (ke.Results.Cooling.Pumps.Count > 0)

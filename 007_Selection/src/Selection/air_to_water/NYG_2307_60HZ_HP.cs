@@ -758,7 +758,6 @@ namespace Selection.air_to_water
             // other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
 
             // Any plumbing code with a 2 or a 4 counts every pump again as stand-by.
             if (unitConfig.GetKey("plumbing").IndexOfAny(new[] { '2', '4' }) != -1)

@@ -594,7 +594,6 @@ namespace Selection.air_to_water
 			// other.
 			ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-			standby_pumps = 0;
 			// A plumbing key containing 2 or 4 counts one standby pump for each duty pump. The
 			// datasheet reports the sum of the two.
 			if (unitConfig.GetKey("plumbing").IndexOfAny(new char[] { '2', '4' }) != -1) //with n. pumps > 1 (2 or 4)

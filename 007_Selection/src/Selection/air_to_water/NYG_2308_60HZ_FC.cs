@@ -561,7 +561,6 @@ namespace Selection.air_to_water
 			// Free cooling gets its own pump copy, so changes in one mode do not show in the
 			// other.
 			ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-			standby_pumps = 0;
 			if (unitConfig.GetKey("plumbing").IndexOfAny(new char[] { '2', '4' }) != -1) standby_pumps = ke.Results.Cooling.Pumps.Count;
 
 			if (ke.Results.hasPumps() == false)

@@ -712,7 +712,6 @@ namespace Selection.air_to_water
 				ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
 				// Heating gets its own copy so later changes to one list do not reach the other.
 				ke.Results.Heating.Pumps = ObjectExtensions.DeepCopy(ke.Results.Cooling.Pumps);
-				standby_pumps = 0;
 				// Plumbing codes containing '2' or '4' count every listed pump again as standby.
 				// TechnicalDocument adds this to the running count, so 2 pumps are reported as 4.
 				if (unitConfig.GetKey("plumbing").IndexOfAny(new char[]
@@ -736,7 +735,6 @@ namespace Selection.air_to_water
 			if (!unitConfig.IsValue("rec_plumbing", "00"))
 			{
 				ke.Results.Recovery.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("rec_plumbing"), unitVolt);
-				rec_standby_pumps = 0;
 				if (unitConfig.GetKey("rec_plumbing").IndexOfAny(new char[]
 				{
 					'2',

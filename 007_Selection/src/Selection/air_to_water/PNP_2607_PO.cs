@@ -782,7 +782,6 @@ namespace Selection.air_to_water
 			{
 				ke.Results.Cooling.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("plumbing"), unitVolt);
 				ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy<List<pumpData>>();
-				standby_pumps = 0;
 
 				// Plumbing codes starting with "D" carry one standby pump for each running pump.
 				if (unitConfig.GetKey("plumbing").StartsWith("D"))
@@ -813,7 +812,6 @@ namespace Selection.air_to_water
 			if (!unitConfig.IsValue("rec_plumbing", "00"))
 			{
 				ke.Results.Recovery.Pumps = LoadPumpList(unitCode, unitConfig.GetKey("size"), null, null, unitConfig.GetKey("rec_plumbing"), unitVolt);
-				rec_standby_pumps = 0;
 
 				// Recovery standby pumps are tied to codes starting with "S".
 				if (unitConfig.GetKey("rec_plumbing").StartsWith("S"))

@@ -621,7 +621,6 @@ namespace Selection.air_to_water
             // calculation do not affect the cooling pumps.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             if (ke.Results.Cooling.Pumps.Count > 0)
             {
                 int number = 0;

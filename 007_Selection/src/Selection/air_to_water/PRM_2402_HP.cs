@@ -562,7 +562,6 @@ namespace Selection.air_to_water
             if (unitConfig.IsValue("plumbing", new string[] { "00", "09" })) return;
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             int pumps_stby;
             // The digits after the first character of the plumbing key decide the standby count:
             // an even number means one standby pump, an odd one means none.

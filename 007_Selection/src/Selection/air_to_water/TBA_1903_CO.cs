@@ -579,7 +579,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // With D or J plumbing, every loaded pump counts as standby, so the document reports
             // twice the running count.
-            standby_pumps = 0;
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J"))
             {
                 //manage standby pumps

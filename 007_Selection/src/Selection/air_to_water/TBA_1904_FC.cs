@@ -567,7 +567,6 @@ namespace Selection.air_to_water
 			// other's pumps.
 			ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             // Plumbing starting with D or J carries one standby pump per duty pump. This count is
             // added to the pump total in TechnicalDocument.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J"))

@@ -139,7 +139,7 @@ namespace Selection.air_to_water
             if (unitConfig.IsValue("plumbing", "00")) return;
 
 
-            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt); standby_pumps = 0;
+            ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // Plumbing codes starting with "D" or "J" count every loaded pump again as standby, so
             // the technical sheet reports twice the loaded count.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J")) standby_pumps = ke.Results.Cooling.Pumps.Count;

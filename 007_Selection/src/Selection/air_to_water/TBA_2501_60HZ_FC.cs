@@ -562,7 +562,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // Free cooling gets its own copy of the pump list so the two modes can be rated apart.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J"))
             {
                 standby_pumps = ke.Results.Cooling.Pumps.Count;

@@ -565,7 +565,6 @@ namespace Selection.air_to_water
 
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             // For plumbing codes starting with D or J, every listed pump is counted again as a
             // standby pump in the technical document.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J"))

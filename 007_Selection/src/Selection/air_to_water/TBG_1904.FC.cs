@@ -575,7 +575,6 @@ namespace Selection.air_to_water
             // cooling pumps.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
 
-            standby_pumps = 0;
             // For plumbing codes starting with D or J, every loaded pump is also counted as a
             // standby pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D") ||

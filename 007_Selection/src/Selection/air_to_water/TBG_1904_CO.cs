@@ -507,7 +507,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
 
             // STANDBY PUMP?
-            standby_pumps = 0;
             // Plumbing codes starting with D or J carry one standby pump for each duty pump, so
             // the standby count equals the loaded list. TechnicalDocument adds it to the duty
             // count.

@@ -587,7 +587,6 @@ namespace Selection.air_to_water
             // other.
             ke.Results.FreeCooling.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
             //
-            standby_pumps = 0;
             // Plumbings starting with D or J double the pumps. There is one standby pump for each
             // duty pump.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("J"))

@@ -479,7 +479,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = Generic.LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("plumbing"), unitVolt);
 
 
-            standby_pumps = 0;
             // With plumbing types D_ and J_ every loaded pump is counted again as a standby pump.
             if (unitConfig.IsValue("plumbing_type", "D_") || 
                 unitConfig.IsValue("plumbing_type", "J_"))

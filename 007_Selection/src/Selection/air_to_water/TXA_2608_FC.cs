@@ -508,7 +508,6 @@ namespace Selection.air_to_water
 
             // Reset on every load so a previous plumbing choice does not carry over. With these
             // plumbing types every pump in the list is a standby pump.
-            standby_pumps = 0;
             if (unitConfig.IsValue("plumbing_type", "D_") || unitConfig.IsValue("plumbing_type", "J_"))
                 standby_pumps = ke.Results.Cooling.Pumps.Count;
 

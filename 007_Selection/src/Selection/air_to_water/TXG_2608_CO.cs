@@ -496,7 +496,6 @@ namespace Selection.air_to_water
                 unitConfig.GetKey("plumbing"),
                 unitVolt);
 
-            standby_pumps = 0;
             // For D_ and J_ every loaded pump is counted again as standby.
             if (unitConfig.IsValue("plumbing_type", "D_") || unitConfig.IsValue("plumbing_type", "J_"))//DOPPIA o combinata ASSORBIMENTO
             {

@@ -514,7 +514,6 @@ namespace Selection.air_to_water
             standby_pumps = 0;
             if (unitConfig.IsValue("plumbing", "00")) { return; }
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, null, null, unitConfig.GetKey("plumbing"), unitVolt);
-            standby_pumps = 0;
 
             // These plumbing types carry a standby pump for each duty pump, so the standby count
             // equals the duty count.

@@ -682,7 +682,6 @@ namespace Selection.air_to_water
             ke.Results.Cooling.Pumps = LoadPumpList(unitCode, null, unitConfig.GetKey("model"), null, unitConfig.GetKey("plumbing"), unitVolt);
             // Heating gets its own copy so pump changes in one mode cannot affect the other.
             ke.Results.Heating.Pumps = ke.Results.Cooling.Pumps.DeepCopy();
-            standby_pumps = 0;
             // Plumbing codes starting with D or B have twin pumps, and the second set is counted
             // as standby.
             if (unitConfig.GetKey("plumbing").StartsWith("D") || unitConfig.GetKey("plumbing").StartsWith("B"))
