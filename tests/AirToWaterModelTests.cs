@@ -16,10 +16,10 @@ public class AirToWaterModelTests
 
     const string Code = "BSM1500A°00°°";
 
-    static Selection.air_to_water._Base Model()
+    static Selection.air_to_water._Base Model(string family = "BSM_1501_60HZ_CO", string code = Code, Generic.eSelectionType type = Generic.eSelectionType.Checking)
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.BSM_1501_60HZ_CO");
-        model.Init("BSM_1501_60HZ_CO", Generic.eSelectionType.Checking, Code);
+        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water." + family);
+        model.Init(family, type, code);
         return model;
     }
 
@@ -75,8 +75,7 @@ public class AirToWaterModelTests
     [Fact]
     public void HeatPumpRatedInBothModes()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_HP");
-        model.Init("NRGI_2002_HP", Generic.eSelectionType.Checking, "NRGH0800HA000°");
+        var model = Model("NRGI_2002_HP", "NRGH0800HA000°");
         var ds = new sAWchiller { UnitCode = "NRGI_2002_HP", CommercialCode = "NRGH0800HA000°" };
         ds.Results.Cooling.ToDo = ds.Results.Heating.ToDo = true;
         ds.Results.Cooling.AirExchanger.DryTemperature = 35;
@@ -92,8 +91,7 @@ public class AirToWaterModelTests
     [Fact]
     public void ChillerListedWithinTolerance()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_CO");
-        model.Init("NRGI_2002_CO", Generic.eSelectionType.AerBase, null);
+        var model = Model("NRGI_2002_CO", null, Generic.eSelectionType.AerBase);
         var ds = new sAWchiller();
         ds.Results.Cooling.Capacity_Asked = 200000;                          // 201500 W of size 0800, within 10 %
         ds.Results.Cooling.Capacity_Asked_Tolerance = 10;
@@ -103,8 +101,7 @@ public class AirToWaterModelTests
     [Fact]
     public void CapsuleWeighsTheSameWhenCalculatedAgain()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
-        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, "CPS0150°00R1°");
+        var model = Model("CPS_2007_UP", "CPS0150°00R1°");
         var weights = Enumerable.Range(0, 2).Select(i =>
         {
             var ds = new sCapsule { UnitCode = "CPS_2007_UP", CommercialCode = "CPS0150°00R1°" };   // a new one for each Calculate, as its screen does
@@ -118,8 +115,7 @@ public class AirToWaterModelTests
     [Fact]
     public void CapsuleCodeNotParsedFailsEachTime()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
-        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, "CPS0150°00R1°");
+        var model = Model("CPS_2007_UP", "CPS0150°00R1°");
         for (int i = 0; i < 2; i++)
         {
             var ds = new sCapsule { UnitCode = "CPS_2007_UP", CommercialCode = "CPS0300°00R1°" };   // no size 0300
@@ -130,8 +126,7 @@ public class AirToWaterModelTests
     [Fact]
     public void UnparsableCodeFailsAgainOnTheSameCode()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.NRGI_2002_CO");
-        model.Init("NRGI_2002_CO", Generic.eSelectionType.Checking, "NRGI08000A000°");
+        var model = Model("NRGI_2002_CO", "NRGI08000A000°");
         for (int call = 0; call < 2; call++)                                 // version X is not in the data: no call loads or rates it
         {
             var ds = new sAWchiller { UnitCode = "NRGI_2002_CO", CommercialCode = "NRGI08000X000°" };
@@ -145,8 +140,7 @@ public class AirToWaterModelTests
     [Fact]
     public void CapsuleBoosterInletFollowsItsOutlet()
     {
-        var model = (Selection.air_to_water._Base)typeof(Generic).Assembly.CreateInstance("Selection.air_to_water.CPS_2007_UP");
-        model.Init("CPS_2007_UP", Generic.eSelectionType.Checking, null);
+        var model = Model("CPS_2007_UP", null);
         Assert.Equal(55 - 10, model.BOOSTER_WATER_IN);                      // the booster outlet less its difference, the check screen's default
     }
 }
