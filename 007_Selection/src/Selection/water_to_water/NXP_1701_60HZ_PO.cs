@@ -434,7 +434,7 @@ namespace Selection.water_to_water
             dataRecovery.inner_exchanger.Qmax = DS.GeneralData.RecoveryExchanger.MaximumFlow;
 
             // avvio il calcolo
-            calc = new WaterToWater(dataCooling, dataHeatingCool, dataHeating, dataHeating, null, nominalVolt, unitVolt, DS.CalculationRule);
+            calc = new WaterToWater(dataCooling, dataHeatingCool, dataHeating, dataRecovery, null, nominalVolt, unitVolt, DS.CalculationRule);
 
             calc.IsPolyvalent = true;
             calc.SkipStatusOnErrors = SkipStatusOnErrors;
