@@ -89,7 +89,7 @@ namespace Selection.water_to_water
 
             // LoadOldValues must succeed before hasPumps, the drawing and the plumbing can use the
             // loaded data.
-            if (!DS.LoadOldValues(unitCode, unitConfig.GetKey("power_supply"), string.Empty))
+            if (!DS.LoadOldValues(unitCode, unitVersion, string.Empty))
             {
                 DS.Messages.Add(new CalculationMessage { @where = eCalcWhere.None, message = eCalcMessages.DataLoading });
                 return false;
@@ -308,8 +308,7 @@ namespace Selection.water_to_water
                                 DS.UnitCode = unitConfig.UnitCode;
                                 DS.UnitSize = unit_size;
                                 DS.CommercialCode = unitConfig.CommercialCode;
-                                // The search version is passed here, while CalculateUnit passes
-                                // power_supply in the same slot.
+                                // The search version is passed here, as in CalculateUnit.
                                 if (DS.LoadOldValues(unitCode, unitConfig.ReadDbSearchVersion(), String.Empty))
                                 {
                                     // A zero asked capacity skips this filter. Otherwise nominal
