@@ -29,8 +29,8 @@ namespace Selection.water_to_water
         const double waterFilter = 1.0;
 
         /// <summary>
-        /// Set by calcPrev and added to the totals in GetUnitData. They keep their values between
-        /// calls.
+        /// Set by calcPrev and added to the totals in GetUnitData. calcPrev resets them to zero
+        /// before setting them.
         /// </summary>
         private int coolOuterAbsPower; // potenza assorbita dalla pompa circuito esterno
         private int coolInnerAbsPower; // potenza assorbita dalla pompa circuito interno
@@ -222,8 +222,8 @@ namespace Selection.water_to_water
                 calc_Heating();
                 calcPrev();
                 // The pump powers are added only after calcPrev has run, because calcPrev is what
-                // sets the four pump power fields. These fields are never reset here, so a value
-                // from an earlier call stays in the total when the current call skips that pump.
+                // sets the four pump power fields. calcPrev zeroes them first, so a pump it skips
+                // adds nothing to the total.
                 DS.Results.Cooling.Power += coolOuterAbsPower + coolInnerAbsPower;
                 if (DS.Results.Cooling.Power > 0)
                 {
@@ -567,8 +567,6 @@ namespace Selection.water_to_water
                 glycbCorrFreezPointHeating = unitData.GetPowerCoefficient();
                 glycFlowCoefIndoor = unitData.GetFlowCoefficient(DS.Results.Heating.InnerExchanger.OutletTemperature);
 
-                glycDropsCoefIndoor = unitData.GetDropsCoefficient(DS.Results.Heating.InnerExchanger.OutletTemperature);
-
                 DS.Results.Heating.InnerExchanger.Glycol = unitData.GlycolPercentage;
             }
 
@@ -581,6 +579,7 @@ namespace Selection.water_to_water
                 unitData.GlycolPercentage = DS.Results.Heating.OuterExchanger.Glycol;
 
                 glycFlowCoefOutdoor = unitData.GetFlowCoefficient(DS.Results.Heating.OuterExchanger.OutletTemperature);
+                glycDropsCoefIndoor = unitData.GetDropsCoefficient(DS.Results.Heating.OuterExchanger.OutletTemperature);
 
                 DS.Results.Heating.OuterExchanger.Glycol = unitData.GlycolPercentage;
             }
@@ -658,8 +657,8 @@ namespace Selection.water_to_water
             // catalogue power, at the 3 K default step.
             NominalWaterFlowTmp = Calculator.CalcQx((int)(DS.GeneralData.Heating.Capacity - DS.GeneralData.Heating.Power * cnK), HEATING_GEO_WATER_DT, Tlim_evap);
             IndoorWaterFlowTmp = Calculator.CalcQx((int)(CapacityTmp - PowerTmp * cnK), DS.Results.Heating.OuterExchanger.ThermalStep, Tlim_evap);
-            IndoorDpTmp = Calculator.CalcDPx(IndoorWaterFlowTmp, DS.GeneralData.InnerExchanger.Kcoefficient);
-            IndoorWaterFlowTmp = (int)(IndoorWaterFlowTmp * glycFlowCoefIndoor);
+            IndoorDpTmp = Calculator.CalcDPx(IndoorWaterFlowTmp, DS.GeneralData.OuterExchanger.Kcoefficient);
+            IndoorWaterFlowTmp = (int)(IndoorWaterFlowTmp * glycFlowCoefOutdoor);
             IndoorDpTmp = IndoorDpTmp * glycDropsCoefIndoor;
 
             if (double.IsNaN(DS.GeneralData.OuterExchanger.MinimumFlow))
@@ -687,7 +686,7 @@ namespace Selection.water_to_water
 
             NominalWaterFlowTmp = Calculator.CalcQx(DS.GeneralData.Heating.Capacity, HEATING_USR_WATER_DT, Tlim_cond);
             OutdoorWaterFlowTmp = Calculator.CalcQx(CapacityTmp, DS.Results.Heating.InnerExchanger.ThermalStep, Tlim_cond);
-            OutdoorWaterFlowTmp = (int)(OutdoorWaterFlowTmp * glycFlowCoefOutdoor);
+            OutdoorWaterFlowTmp = (int)(OutdoorWaterFlowTmp * glycFlowCoefIndoor);
             if (double.IsNaN(DS.GeneralData.InnerExchanger.MinimumFlow))
             {
                 if (OutdoorWaterFlowTmp < Calculator.CalcQmin(NominalWaterFlowTmp, HEATING_USR_WATER_DT_MAX))
@@ -806,9 +805,14 @@ namespace Selection.water_to_water
         {
             double a = 0, b = 0;
             ISDIAGRAMS Diag;
+            coolOuterAbsPower = 0;
+            coolInnerAbsPower = 0;
+            heatOuterAbsPower = 0;
+            heatInnerAbsPower = 0;
             // Pump curves are read for the unit's size with the "7" argument. A failed read adds a
-            // Generic message.
-            if (!wLetturaCurva(unitCode, unitConfig.GetKey("size"), string.Empty, out Diag, "7"))
+            // Generic message and skips the head calculations.
+            bool curveRead = wLetturaCurva(unitCode, unitConfig.GetKey("size"), string.Empty, out Diag, "7");
+            if (!curveRead)
             {
                 DS.Messages.Add(new CalculationMessage() { where = eCalcWhere.None, message = eCalcMessages.Generic });
             }
@@ -823,7 +827,7 @@ namespace Selection.water_to_water
                 DS.Results.Heating.OuterPumps.Add(new pumpData());
             }
 
-            if (DS.Results.Cooling.ToDo)
+            if (curveRead && DS.Results.Cooling.ToDo)
             {
                 // pump 1
                 polyfit.Init();
@@ -889,7 +893,7 @@ namespace Selection.water_to_water
                 }
             }
 
-            if (DS.Results.Heating.ToDo)
+            if (curveRead && DS.Results.Heating.ToDo)
             {
                 // pump 1
                 polyfit.Init();
