@@ -578,7 +578,7 @@ namespace Selection.water_to_water
                 var deltaT = Math.Round(tbox_win.value - tbox_wout.value, 2);
 
                 tbox_wout.value = tCur;
-                tbox_win.value = tCur - deltaT;
+                tbox_win.value = tCur + deltaT;
             }
 
             tbox_wout.minimum_value = tMin;
