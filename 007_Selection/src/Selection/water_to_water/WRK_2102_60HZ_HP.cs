@@ -494,6 +494,14 @@ namespace Selection.water_to_water
                 {
                     DS.GeneralData.Electrics.LRA += pump.MaximumInputCurrent;
                 }
+                if (DS.GeneralData.Electrics.MCA > 0)
+                {
+                    DS.GeneralData.Electrics.MCA += pump.MaximumInputCurrent;
+                }
+                if (DS.GeneralData.Electrics.MOP > 0)
+                {
+                    DS.GeneralData.Electrics.MOP += pump.MaximumInputCurrent;
+                }
             }
             foreach (var pump in DS.Results.Cooling.OuterPumps)
             {
