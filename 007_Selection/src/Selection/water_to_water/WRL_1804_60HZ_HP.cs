@@ -797,7 +797,7 @@ namespace Selection.water_to_water
             // With no data set loaded (chart preview) and one envelope for the "X" valve, the
             // envelope is duplicated and split at the valve slicer. The first copy is drawn dashed
             // and unfilled as the zone that needs the valve change. The second is the normal zone.
-            if (tn.Name == "X" && this.DS == null && rtn.Count == 1)
+            if (tn != null && tn.Name == "X" && this.DS == null && rtn.Count == 1)
             {
                 rtn.Insert(0, rtn[0].DeepCopy<Aldenex.ChillerSelector.Calculator.Envelope>());
                 rtn[0].SplitFromXvalue(tn.Slicers, 0);
@@ -806,7 +806,7 @@ namespace Selection.water_to_water
                 rtn[0].Fill = false;
                 rtn[0].LocalizationTag = "ask";
             }
-            else if (tn.Name == "X" && this.DS != null)
+            else if (tn != null && tn.Name == "X" && this.DS != null)
             {
                 // An outlet temperature below the "X" valve slicer (4.0) is outside the standard
                 // zone. If that mode is being calculated, all envelopes turn dashed and the
@@ -847,7 +847,7 @@ namespace Selection.water_to_water
                     }
                 }
             }
-            else
+            else if (tn != null)
             {
                 int ii;
                 // clip off as usually
