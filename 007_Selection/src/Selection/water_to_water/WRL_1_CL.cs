@@ -265,9 +265,9 @@ namespace Selection.water_to_water
             // and this one can both apply.
             if (unitConfig.IsValue("application", "°") || unitConfig.IsValue("heat_recovery", "D")) { min = 4; }
 
-            // An out-of-range value is reset to the nominal 7, not clamped. For example, 20
-            // against the standard 18 limit becomes 7, not 18.
-            if (value < min || value > max) { tbox.value = val; }
+            // An out-of-range value is reset to the nominal 7, kept within the current limits. For
+            // example, 20 against the standard 18 limit becomes 7, not 18.
+            if (value < min || value > max) { tbox.value = Math.Min(Math.Max(val, min), max); }
             tbox.minimum_value = min;
             tbox.maximum_value = max;
 
