@@ -319,8 +319,9 @@ namespace Selection.water_to_water
                 min = tValves.Find(unitConfig.GetKey("application")).Slicers[0];
             }
 
-            // A value outside the range is replaced with the 7 °C default, not clamped to the
-            // nearest limit.
+            // A value outside the range is replaced with the 7 °C default, brought within the
+            // range, not clamped to the nearest limit.
+            preferred = Math.Min(Math.Max(preferred, min), max);
             if (value < min || value > max)
             {
                 tbox.value = preferred;
