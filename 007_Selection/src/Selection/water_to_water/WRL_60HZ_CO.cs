@@ -344,6 +344,7 @@ namespace Selection.water_to_water
             {
                 min = -8;
                 max = tValves.Find(unitConfig.GetKey("application")).Slicers[0];
+                dft = Math.Min(dft, max);
             }
             if (unitConfig.IsValue("application", "X"))
             {
@@ -618,7 +619,7 @@ namespace Selection.water_to_water
                 }
 
                 // geo side
-                if (geoPump != "°")
+                if (geoPump != "°" && geoPump != "V")
                 {
                     pumpCurveData = loadPumpPolyData();
                     pDrops = DS.Results.Cooling.OuterExchanger.PressureDrops;
@@ -689,7 +690,7 @@ namespace Selection.water_to_water
                 }
 
                 // geo side
-                if (geoPump != "°")
+                if (geoPump != "°" && geoPump != "V")
                 {
                     pumpCurveData = loadPumpPolyData();
                     pDrops = DS.Results.Heating.OuterExchanger.PressureDrops;
