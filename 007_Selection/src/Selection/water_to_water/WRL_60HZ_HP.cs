@@ -479,17 +479,17 @@ namespace Selection.water_to_water
                 heatInfo.outer_exchanger.Kcoefficient = DS.GeneralData.Condenser.Kcoefficient;
             else
                 heatInfo.outer_exchanger.Kcoefficient = Calculator.CalcKcoeff((int)(DVC[2]).Curv.C[1, 1, 2], (DVC[2]).Curv.C[1, 2, 2]);
-            heatInfo.inner_exchanger.Qmin = DS.GeneralData.Condenser.MinimumFlow;
-            heatInfo.inner_exchanger.Qmax = DS.GeneralData.Condenser.MaximumFlow;
+            heatInfo.outer_exchanger.Qmin = DS.GeneralData.Condenser.MinimumFlow;
+            heatInfo.outer_exchanger.Qmax = DS.GeneralData.Condenser.MaximumFlow;
             //Inner-Exchanger
             heatInfo.inner_exchanger.WaterOut_temperature = HEATING_USR_WATER_OUT;
             heatInfo.inner_exchanger.DT = HEATING_USR_WATER_DT;
             heatInfo.inner_exchanger.DT_min = HEATING_USR_WATER_DT_MIN;
             heatInfo.inner_exchanger.DT_max = HEATING_USR_WATER_DT_MAX;
             if (unitConfig.IsValue("pump_user", "°"))
-                coolInfo.inner_exchanger.Kcoefficient = DS.GeneralData.Evaporator.Kcoefficient;
+                heatInfo.inner_exchanger.Kcoefficient = DS.GeneralData.Evaporator.Kcoefficient;
             else
-                coolInfo.inner_exchanger.Kcoefficient = Calculator.CalcKcoeff((int)(DVC[2]).Curv.C[1, 1, 1], (DVC[2]).Curv.C[1, 2, 1]);
+                heatInfo.inner_exchanger.Kcoefficient = Calculator.CalcKcoeff((int)(DVC[2]).Curv.C[1, 1, 1], (DVC[2]).Curv.C[1, 2, 1]);
             heatInfo.inner_exchanger.Qmin = DS.GeneralData.Evaporator.MinimumFlow;
             heatInfo.inner_exchanger.Qmax = DS.GeneralData.Evaporator.MaximumFlow;
             //Generic Heating Info
@@ -683,7 +683,7 @@ namespace Selection.water_to_water
                     dataPump = loadPumpPolyData();
                     minLimit = (int)(Calculator.CalcQx((int)(DS.GeneralData.CoolingData.Capacity + DS.GeneralData.CoolingData.Power * DS.GeneralData.CoolingCircuit.ThermalDispersion), COOLING_GEO_WATER_DT) * 0.5);
                     maxLimit = (int)(Calculator.CalcQx((int)(DS.GeneralData.CoolingData.Capacity + DS.GeneralData.CoolingData.Power * DS.GeneralData.CoolingCircuit.ThermalDispersion), COOLING_GEO_WATER_DT) * 1.6);
-                    Qx = DS.Results.Cooling.OuterExchanger.Flow;
+                    Qx = DS.Results.Heating.OuterExchanger.Flow;
                     if (Qx < minLimit)
                     {
                         DS.Messages.Add(new Generic.CalculationMessage { where = Generic.eCalcWhere.Heating, message = Generic.eCalcMessages.MinWaterFlow_Pump });
@@ -696,7 +696,7 @@ namespace Selection.water_to_water
                         if (!(zentaVio.MySession.Current.SuperUser))
                             return;
                     }
-                    pump_AP = (calc_pump(Qx : Qx, poly : dataPump)) - DS.Results.Cooling.OuterExchanger.PressureDrops;
+                    pump_AP = (calc_pump(Qx : Qx, poly : dataPump)) - DS.Results.Heating.OuterExchanger.PressureDrops;
                     if (pump_AP <= 0)
                     {
                         DS.Messages.Add(new Generic.CalculationMessage { where = Generic.eCalcWhere.Heating, message = Generic.eCalcMessages.EffectivePressure_Pump });
