@@ -241,8 +241,8 @@ namespace Selection.water_to_water {
 
 								// The requested cooling user outlet is checked against the X axis
 								// of the cooling envelopes, and the heating geo outlet against the
-								// Y axis of the heating envelopes.
-								if (coolingEnvs.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && envs.IsInRangeOfYaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature)) {
+								// X axis of the heating envelopes.
+								if (coolingEnvs.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && envs.IsInRangeOfXaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature)) {
 									// The returned name is the unit name followed by every option
 									// concatenated with no separator.
 									returnList.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", options.ToArray())));
@@ -474,7 +474,7 @@ namespace Selection.water_to_water {
 					DS.Results.Heating.PartLoadData[0].InnerWaterIn = DS.Results.Heating.InnerExchanger.InletTemperature;
 					DS.Results.Heating.PartLoadData[0].InnerWaterOut = DS.Results.Heating.InnerExchanger.OutletTemperature;
 					DS.Results.Heating.PartLoadData[0].InnerWaterDt = DS.Results.Heating.InnerExchanger.ThermalStep;
-					part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Heating.PartLoadData, DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_USR_WATER_OUT_MIN, out bool partLoad_withDropTemp, DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion, partLoadPercentage, null, null, true, Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, DS.CalculationRule);
+					part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Heating.PartLoadData, DS.GeneralData.Heating.Capacity, DS.GeneralData.Heating.Power, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, out bool partLoad_withDropTemp, DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion, partLoadPercentage, null, null, true, Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, DS.CalculationRule);
 					if (DS.Results.Heating.PartLoadData[0].Load == 100) {
 						DS.Results.Heating.PartLoadData[0].Capacity = DS.Results.Heating.Capacity;
 						DS.Results.Heating.PartLoadData[0].Power = DS.Results.Heating.Power;
