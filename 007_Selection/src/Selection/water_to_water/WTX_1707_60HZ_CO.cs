@@ -154,7 +154,7 @@ namespace Selection.water_to_water
 			EERs = GetEfficiencyData("0", "0");
 			if (EERs[0] != 0)
 			{
-				unitDS.GeneralData.Cooling.IPLV = EERs[0];
+				DS.GeneralData.Cooling.IPLV = EERs[0];
 			}
 			// Copied back last so the caller receives DS even when it was bound in the branch
 			// above.
