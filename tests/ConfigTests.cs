@@ -76,6 +76,10 @@ public class ConfigTests
         Assert.True(cfg.SetKey("plumbing", "N"));
         cfg.CommercialCode = "ANL030°D°°M°";                        // no such size: ignored
         Assert.Equal("ANL025°D°NM°", cfg.CommercialCode);
+        cfg.CommercialCode = "ANL025X°°°M°";                        // no model X: refused
+        Assert.Equal(zentaVio.ConfigEngine.MessageTypes.ParsingCode, cfg.Message.Item3);
+        cfg.CommercialCode = "ANL 020°D°°M°";                       // a space before the size
+        Assert.Equal("ANL020°D°°M°", cfg.CommercialCode);
     }
 
     [Fact]

@@ -65,9 +65,12 @@ namespace zentaVio
             // Devuelve el valor de la clave de configuración por defecto para el tamaño
             public int DefaultValue(int sizeIndex, int configKey)
             {
-                // The default string is read at offset configKey, taking as many characters as the
+                // The default string is read at the summed widths of the preceding keys, taking as many characters as the
                 // key's first option has. When that text matches no option, index 0 is used.
-                string dv = this.SizeDefault[sizeIndex].Substring(configKey, ConfigOptions[configKey].options[0].Length);
+                int offset = 0;
+                for (int k = 0; k < configKey; k++)
+                    offset += ConfigOptions[k].options[0].Length;
+                string dv = this.SizeDefault[sizeIndex].Substring(offset, ConfigOptions[configKey].options[0].Length);
                 for (int i = 0; i < ConfigOptions[configKey].options.Length; i++)
                 {
                     if (dv == ConfigOptions[configKey].options[i])
@@ -229,7 +232,7 @@ namespace zentaVio
                     return null;
 
 
-                unitKeys = comCode.Substring(unitSize.Length).Trim();
+                unitKeys = comCode.TrimStart().Substring(unitSize.Length).Trim();
 
                 comList.Add(unitSize);
 
@@ -331,6 +334,10 @@ namespace zentaVio
                 // configuration and message.
                 if (comCode == null)
                     return;
+
+                // Without Finders the parsed list holds an empty entry before the keys.
+                if (string.IsNullOrEmpty(ConfigData.Finders) && comCode.Count > 1)
+                    comCode.RemoveAt(1);
 
                 ClearMessage();
                 if (CheckConfiguration(comCode))
@@ -1330,6 +1337,8 @@ namespace zentaVio
                 // Busca las claves que hacen de par en el array de tamaño en cuestión. Es decir, combinaciones
                 // incompatibles con un tamaño específico.
 
+                if (Array.IndexOf(this.Options[i], newConfig[i]) == -1) return false;
+
                 keyToCheck = this.Names[i] + ":" + newConfig[i];
 
                 // Every key is checked in turn against the rules of the new size. The first
@@ -1423,7 +1432,7 @@ namespace zentaVio
                         // is not among them, the rest of this rule's tokens are skipped.
                         if (key.Contains("|") && !GetPairValue(key).Contains(newConfiguration[GetPairIndex(key)])) break;
 
-                        if (newConfiguration[GetPairIndex(key)] != GetPairValue(key))
+                        if (!GetPairValue(key).Split('|').Contains(newConfiguration[GetPairIndex(key)]))
                         {
                             foreach (string action in keys.Where(o => { return !o.Contains(GetPairName(newMapKey)); }))
                             {
@@ -1435,7 +1444,7 @@ namespace zentaVio
                     {
                         if (key.Contains("|") && !GetPairValue(key).Contains(newConfiguration[GetPairIndex(key)])) break;
 
-                        if (newConfiguration[GetPairIndex(key)] == GetPairValue(key))
+                        if (GetPairValue(key).Split('|').Contains(newConfiguration[GetPairIndex(key)]))
                         {
                             foreach (string action in keys.Where(o => { return !o.Contains(GetPairName(newMapKey)); }))
                             {
