@@ -66,9 +66,9 @@ namespace zentaVio
             else if ((int)what < 15)
             {
               // AHRI 550 in imperial units formats every unit below index 15 with the table's
-              // significant digits, always with the invariant separator switch based on the
-              // provider. This bypasses forceDecimals and format.
-              return SignificantDigits.Format(Value, ahri_standard[(int)what], provider == System.Globalization.NumberFormatInfo.InvariantInfo, true, true, false);               
+              // significant digits, always with the provider's decimal separator. This bypasses
+              // forceDecimals and format.
+              return SignificantDigits.Format(Value, ahri_standard[(int)what], true, true, true, false).Replace(System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator, System.Globalization.NumberFormatInfo.GetInstance(provider).NumberDecimalSeparator);               
             }
          }
          else if (Certification == Certifications.AHRI_551 && to_system.UsedMeasureSystem == Generic.MeasureSystems.International)
@@ -80,7 +80,7 @@ namespace zentaVio
             }
             else if ((int)what < 15)
             {
-               return SignificantDigits.Format(Value, ahri_standard[(int)what], provider == System.Globalization.NumberFormatInfo.InvariantInfo, true, true, false);
+               return SignificantDigits.Format(Value, ahri_standard[(int)what], true, true, true, false).Replace(System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator, System.Globalization.NumberFormatInfo.GetInstance(provider).NumberDecimalSeparator);
             }
          }
 
