@@ -26,9 +26,9 @@ namespace Magellano
 
                 foreach (ColumnSortInfo sortInfo in _sortingColumns)
                 {
-                    // Only the first row's index is checked against the locked row; when x is the
+                    // Both rows' indices are checked against the locked row; when either is the
                     // locked row every key is skipped and the result is 0.
-                    if ((_lockedRow == -1) || ((dgRow1.Index != _lockedRow)))
+                    if ((_lockedRow == -1) || ((dgRow1.Index != _lockedRow) && (dgRow2.Index != _lockedRow)))
                     {
                         // A null cell value becomes an empty string, so it compares as text "", as
                         // number 0 or as the earliest date.
