@@ -218,6 +218,7 @@ namespace Magellano.Tools
 				Show();
 				// The PNG is decoded from the memory stream. It is then copied into a new Bitmap
 				// so the returned image no longer depends on that stream.
+				stream.Position = 0;
 				image = Image.FromStream(stream);
 			}
 			catch
@@ -505,7 +506,7 @@ namespace Magellano.Tools
 						// new hit test.
 						if (point2.MarkerStyle == System.Windows.Forms.DataVisualization.Charting.MarkerStyle.Circle)
 						{
-							point2.MarkerStyle = System.Windows.Forms.DataVisualization.Charting.MarkerStyle.None;
+							point2.MarkerStyle = Series[i].MarkerStyle;
 						}
 					}
 				}
@@ -611,7 +612,7 @@ namespace Magellano.Tools
 					bool flag = false;
 					// Skips a series if the mouse is more than 25 X units past its last point, or
 					// if the series is hidden, not in the legend, or has tooltips off.
-					if (num > Series[l].Points[Series[l].Points.Count - 1].XValue + 25.0 || !Series[l].Enabled || !Series[l].IsVisibleInLegend || !collection[l].ShowToolTip)
+					if (Series[l].Points.Count == 0 || num > Series[l].Points[Series[l].Points.Count - 1].XValue + 25.0 || !Series[l].Enabled || !Series[l].IsVisibleInLegend || !collection[l].ShowToolTip)
 					{
 						continue;
 					}
