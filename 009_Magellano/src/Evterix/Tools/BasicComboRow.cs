@@ -86,13 +86,12 @@ namespace Magellano.Tools {
                 return _items.FindIndex(o => o.ShownIndex == tCombo.SelectedIndex);
             }
             set {
-                // The value is matched against ShownIndex, so it is a visible-list position, not a
-                // full-list index as the getter returns; with hidden items the two differ.
-                var foundIndex = _items.FindIndex(o => o.ShownIndex == value);
-                if (foundIndex == -1)
+                // The value is a full-list index, as the getter returns; it is mapped to the item's
+                // visible position, and a hidden or out-of-range item clears the selection.
+                if (value < 0 || value >= _items.Count)
                     tCombo.SelectedIndex = -1;
                 else
-                    tCombo.SelectedIndex = _items[foundIndex].ShownIndex;
+                    tCombo.SelectedIndex = _items[value].ShownIndex;
             }
         }
         [Browsable(false)]
@@ -122,10 +121,10 @@ namespace Magellano.Tools {
 
         public bool SetByValue(object value) {
             for (int x = 0; x < _items.Count; x++) {
-                // The loop index is the full-list position but is written straight to the combo,
-                // so this only lines up with the visible list when no earlier item is hidden.
+                // The loop index is the full-list position, so the item's visible position is
+                // what is written to the combo.
                 if (zentaVio.Generic.DeepCompare(_items[x].Value, value)) {
-                    tCombo.SelectedIndex = x;
+                    tCombo.SelectedIndex = _items[x].ShownIndex;
                     // Called directly so listeners are told even when the combo index did not
                     // change and the control raised no event of its own.
                     tCombo_SelectedIndexChanged(tCombo, new EventArgs());
@@ -136,10 +135,11 @@ namespace Magellano.Tools {
         }
 
         public bool SetItemTextByIndex(string newText, int index) {
-            if (index >= 0 && index < tCombo.Items.Count && !String.IsNullOrWhiteSpace(newText))
+            if (index >= 0 && index < _items.Count && !String.IsNullOrWhiteSpace(newText))
             {
                 _items[index].Label = newText;
-                tCombo.Items[index] = newText;
+                if (_items[index].ShownIndex >= 0)
+                    tCombo.Items[_items[index].ShownIndex] = newText;
                 return true;
             }
             return false;
@@ -172,7 +172,7 @@ namespace Magellano.Tools {
             // A missing hidden array means every item is visible; it must exist before the loop
             // indexes it.
             if (hidden == null) hidden = new bool[items?.Length ?? 0];
-            if (items == null || items.Length == 0) return;
+            if (items == null || items.Length == 0) { updateCombo(); return; }
             for (int x = 0; x < items.Length; x++) {
                 var i = new ComboItem {
                     Label = items[x],
@@ -229,9 +229,8 @@ namespace Magellano.Tools {
             // ShownIndex is renumbered after the hidden flags may have changed, so visible items
             // stay 0..n-1 in list order and match the combo's Items.
             _items.ForEach(o => o.ShownIndex = o.Hidden ? -1 : index++);
-            // The upper bound allows Items.Count itself; the SelectedIndex setter then finds no
-            // item with that ShownIndex and clears the selection.
-            if (selectedIndex < 0 || selectedIndex > tCombo.Items.Count) selectedIndex = 0;
+            // The index is a full-list position; out-of-range values fall back to the first item.
+            if (selectedIndex < 0 || selectedIndex >= _items.Count) selectedIndex = 0;
             tCombo.ResumeLayout();
             SelectedIndex = selectedIndex;
         }
