@@ -12,6 +12,7 @@ namespace Magellano.Tools
         private double index_number = 0, price = 0, multiplier = 1;
         private int percent_off = 0;
         private string price_format = "#,##0.##";
+        private bool is_partial = false;
 
         bool numPadComma = false;
 
@@ -78,21 +79,22 @@ namespace Magellano.Tools
         public bool ShowPrice { get { return Price_Check.Checked; } set { Price_Check.Checked = value;  } }
         public bool IsPartial
         {
-            get { return IndexNumber_Alert.Visible; }
+            get { return is_partial; }
             // Height changes only when visibility actually flips, so setting the same value twice
             // never grows or shrinks the row twice.
             set
             {
                 if (value)
                 {
-                    if (!IndexNumber_Alert.Visible)
+                    if (!is_partial)
                         Height = Height + 21;
                 }
                 else
                 {
-                    if (IndexNumber_Alert.Visible)
+                    if (is_partial)
                         Height = Height - 21;
                 }
+                is_partial = value;
                 IndexNumber_Alert.Visible = value;
             }
         }
@@ -249,13 +251,15 @@ namespace Magellano.Tools
             try
             {
                 // On a parse failure d keeps the previous multiplier, and focus stays in the box
-                // because Cancel is set. This path does not apply the 1 to 99 range that the
-                // Multiplier setter enforces.
+                // because Cancel is set. Values outside 1 to 99 reset to 1, as in the Multiplier
+                // setter.
                 d = double.Parse(tb.Text, numberFormatInfo);
             }catch
             {
                 e.Cancel = true;
             }
+            if (d < 1 | d > 99)
+                d = 1;
             tb.Text = d.ToString("0.00");
             multiplier = d;
             UpdatePrice();
