@@ -70,7 +70,7 @@ namespace Magellano.Tools
                 config.CommercialCode = oldsize;
                 Cursor = Cursors.Default;
                 System.Windows.Forms.MessageBox.Show(this, valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine +
-                string.Join(Environment.NewLine, Common.GetErrorText(UnitData.Messages, null, false).ToArray()), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                string.Join(Environment.NewLine, Common.GetErrorText(newData.Messages, null, false).ToArray()), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
 
