@@ -42,8 +42,9 @@ namespace Magellano.Tools {
 			_maxPages = maxPages;
 			_currentPage = currentPage;
 
-			// Buttons are appended without clearing, so calling Setup twice leaves stale buttons
-			// ahead of the new ones.
+			// Buttons from an earlier Setup are removed first, so control index equals page
+			// number.
+			while(flp.Controls.Count > 0) { flp.Controls[0].Dispose(); }
 			for(int page = 0; page < maxPages; page++) { flp.Controls.Add(CreateButton(page)); }
 
 			flp.Controls[currentPage].BackColor = SystemColors.ControlLight;
