@@ -107,7 +107,7 @@ namespace Magellano.Tools
             }
 
             /// <summary>
-            /// Renders the selected rectangle of the current page to a new bitmap, puts it on the
+            /// Renders the selected rectangle of the page where it was drawn to a new bitmap, puts it on the
             /// clipboard, and returns a copy. It returns null when the selection has no area or
             /// when rendering fails. The selection state is cleared before rendering either way.
             /// </summary>
@@ -128,7 +128,7 @@ namespace Magellano.Tools
                     double scale;
                     int hInPixels;
 
-                    PdfPage page = CurrentPage;
+                    PdfPage page = Document.Pages[_shapshotPage];
                     Rectangle rect = GetClientRect();
                     wInPixels = rect.Width;
                     // Scale is client pixels per page point, taken from the on-screen width. For
@@ -157,7 +157,7 @@ namespace Magellano.Tools
                         // bitmap's origin, so only the selected region lands inside the bitmap.
                         Point pt = page.PageToDevice(0, 0, (int)(page.Width * scale), (int)(page.Height * scale), 0, x, y);
 
-                        CurrentPage.Render(bitmap, -pt.X, -pt.Y, (int)(page.Width * scale), (int)(page.Height * scale),
+                        page.Render(bitmap, -pt.X, -pt.Y, (int)(page.Width * scale), (int)(page.Height * scale),
                             page.Rotation, RenderFlags.FPDF_LCD_TEXT);
                         Clipboard.SetImage(bitmap.Image);
                         // The returned Bitmap is a copy, because the PdfBitmap that owns
@@ -957,7 +957,7 @@ namespace Magellano.Tools
         #region ToolStripButtons Events
         /// <summary>
         /// Shared handler for all toolbar buttons. It compares the sender with each button. With no
-        /// document loaded it does nothing. Errors are logged rather than shown.
+        /// document loaded it does nothing. Errors are logged; a failed save is also shown.
         /// </summary>
         private void ToolStripButtons_Click(object sender, EventArgs e)
         {
@@ -991,6 +991,7 @@ namespace Magellano.Tools
                         catch (Exception err)
                         {
                             Logger.WriteLine("PdfViewer -> Error saving file: " + err.Message, true);
+                            MessageBox.Show(err.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                 } 
@@ -1417,8 +1418,8 @@ namespace Magellano.Tools
         /// <summary>
         /// Scroll steps derive from the average page height in the scroll area. For example, a
         /// 10000 px scroll height over 10 pages gives 1000 px per page: arrows Up/Down move 33 px
-        /// and Left/Right move 250 px. This runs before the Document null checks below, so it
-        /// assumes a loaded document with pages.
+        /// and Left/Right move 250 px. Keys pressed with no document, or a document with no
+        /// pages, are ignored.
         /// </summary>
         private void Viewer_KeyDown(object sender, KeyEventArgs e)
         {
@@ -1427,6 +1428,8 @@ namespace Magellano.Tools
             Size size;
             Point point;
 
+            if (viewer.Document == null || viewer.Document.Pages.Count == 0)
+                return;
             size = viewer.AutoScrollMinSize;
             ceilHeight = size.Height / viewer.Document.Pages.Count;
             smallSize = ceilHeight / 30;
@@ -1526,22 +1529,26 @@ namespace Magellano.Tools
 
                     case Keys.Down:
                         viewer.AutoScrollPosition = new Point(point.X, -point.Y + smallSize);
-                        MainForm.mouse_event(6, 100, 100, 0, 0);
+                        if (IsPointerOverViewer())
+                            MainForm.mouse_event(6, 100, 100, 0, 0);
                         break;
 
                     case Keys.Up:
                         viewer.AutoScrollPosition = new Point(point.X, -point.Y - smallSize);
-                        MainForm.mouse_event(6, 100, 100, 0, 0);
+                        if (IsPointerOverViewer())
+                            MainForm.mouse_event(6, 100, 100, 0, 0);
                         break;
 
                     case Keys.Right:
                         viewer.AutoScrollPosition = new Point(point.X, -point.Y + (ceilHeight / 4));
-                        MainForm.mouse_event(6, 100, 100, 0, 0);
+                        if (IsPointerOverViewer())
+                            MainForm.mouse_event(6, 100, 100, 0, 0);
                         break;
 
                     case Keys.Left:
                         viewer.AutoScrollPosition = new Point(point.X, -point.Y - (ceilHeight / 4));
-                        MainForm.mouse_event(6, 100, 100, 0, 0);
+                        if (IsPointerOverViewer())
+                            MainForm.mouse_event(6, 100, 100, 0, 0);
                         break;
 
                     case Keys.Next:
@@ -1566,6 +1573,11 @@ namespace Magellano.Tools
         private void Viewer_KeyUp(object sender, KeyEventArgs e)
         {
             controlKey = false;
+        }
+
+        private bool IsPointerOverViewer()
+        {
+            return viewer.RectangleToScreen(viewer.ClientRectangle).Contains(Control.MousePosition);
         }
 
         /// <summary>
