@@ -69,10 +69,11 @@ namespace Magellano
                 Logger.WriteLine($"Receiving argument: {arg}");
 
                 // The flag is tested before "/P" is seen, so the "/P" argument itself is never
-                // stored as a path. Every argument after it overwrites the documentation path, and
-                // the last one wins.
+                // stored as a path. Only the argument right after it is stored as the
+                // documentation path.
                 if (command)
                 {
+                    command = false;
                     Settings.Application.DocumentationPath = arg.Trim();
                     Settings.Application.Write();
                     Common.UpdateDocumentationPaths();
