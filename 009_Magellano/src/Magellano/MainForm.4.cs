@@ -244,9 +244,9 @@ namespace Magellano
             string docPath = ((Button)sender).Tag.ToString();
             if (docPath.StartsWith("url://"))
             {
-                // Without a logged-in user, only paths containing "\schede\" open when login is
+                // Without a logged-in user, only paths containing "/schede/" open when login is
                 // required; every other online document stops here.
-                if (AppFeatures.IsLoginNeeded && !MySession.Current.User.isLogged && !docPath.Contains(@"\schede\"))
+                if (AppFeatures.IsLoginNeeded && !MySession.Current.User.isLogged && !docPath.Contains("/schede/"))
                 { // documenti online riservati ad utenti loggati, foglioni enologin, per tutti
                     MessageBox.Show(this, LocMain.NotLogged, Common.ApplicationInfo.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
