@@ -71,6 +71,8 @@ namespace Magellano
                 if (MainForm.disableMouseWheelScroller == null)
                 {
                     inner = this.form.ActiveControl;
+                    if (inner == null)
+                        return false;
 
                     var bp = inner as BackPanel;
                     if (bp != null)
@@ -86,7 +88,7 @@ namespace Magellano
                     if (MainForm.disableMouseWheelScroller.Item2 == null || MainForm.disableMouseWheelScroller.Item2.Parent == null)
                         return false;
 
-                    if (!this.form.ActiveControl.Contains(MainForm.disableMouseWheelScroller.Item2))
+                    if (this.form.ActiveControl == null || !this.form.ActiveControl.Contains(MainForm.disableMouseWheelScroller.Item2))
                         return false;
 
                     // A true flag means wheel forwarding is switched off for this target.
