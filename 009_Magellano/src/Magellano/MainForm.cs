@@ -705,6 +705,7 @@ namespace Magellano
             if (closeAfterUpdate)
             {
                 CloseForm(false);
+                return;
             }
 
             // A batch argument containing "S" keeps the window minimized, taking precedence over
