@@ -40,6 +40,8 @@ public class ToolsTests
         Assert.True(config.SetKey("size", "1000"));
         Assert.True(config.SetKey("plumbing", "P1"));
         Assert.Equal("NRGI10000A0P1°", config.CommercialCode);
+        using (var accessories = new Accessories { engine = config.engine })     // an accessory's rule: each "_" stands for the key's own character
+            Assert.True((bool)typeof(Accessories).GetMethod("ExecuteRules", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(accessories, new object[] { 0, Tuple.Create("", "size == _0_0", false) }));
 
         var grid = new BasicPriceGrid();
         grid.Setup(1, 0, "#");

@@ -188,6 +188,7 @@ namespace Magellano.Tools
       foreach (Accessory currentAccessory in filteredAccessories)
       {
         currentAccessory.Selected = false;
+        currentAccessory.RequestFactoryInstallation = false;
         ((CheckBox)this.panel1.Controls.Find(currentAccessory.Name, true)[0]).Checked = false;
         ((CheckBox)this.panel1.Controls.Find("fb_" + currentAccessory.Name, true)[0]).Visible = false;
         ((CheckBox)this.panel1.Controls.Find("fb_" + currentAccessory.Name, true)[0]).Checked = false;
@@ -316,6 +317,11 @@ namespace Magellano.Tools
       {
         string subPair = subPairs[i];
 
+        if (!subPair.StartsWith("+"))
+        {
+          continue;
+        }
+
         if (!parentChecked)
         {
           // When unchecking, a sub-accessory stays selected if another selected accessory still
@@ -324,10 +330,15 @@ namespace Magellano.Tools
           parentChecked = UnitAccessories.FindAll((Accessory o) => o.Pairs.Where(k => k.Item1 == subPair && !k.Item3).Count() != 0 && o.Selected).Count > 0;
         }
 
+        bool wasSelected = this.UnitAccessories.Find((Accessory o) => o.Name == subPair.Substring(1)).Selected;
         this.UnitAccessories.Find((Accessory o) => o.Name == subPair.Substring(1)).Selected = parentChecked;
-        ((CheckBox)this.panel1.Controls.Find(subPair.Substring(1), true)[0]).Checked = parentChecked;
+        Control[] subControls = this.panel1.Controls.Find(subPair.Substring(1), true);
+        if (subControls.Length > 0)
+        {
+          ((CheckBox)subControls[0]).Checked = parentChecked;
+        }
 
-        if (this.UnitAccessories.Find((Accessory o) => o.Name == subPair.Substring(1)).Pairs.Where(p => !p.Item3).Count() > 0)
+        if (wasSelected != parentChecked && this.UnitAccessories.Find((Accessory o) => o.Name == subPair.Substring(1)).Pairs.Where(p => !p.Item3).Count() > 0)
         {
           foreach (Tuple<string, string, bool> currentPair in this.UnitAccessories.Find((Accessory o) => o.Name == subPair.Substring(1)).Pairs.Where(p => !p.Item3))
           {
@@ -350,6 +361,11 @@ namespace Magellano.Tools
       // Only "+" targets are cleared. Unlocked and excluded targets keep their state.
       foreach (Tuple<string, string, bool> pair in this.UnitAccessories[senderIndex].Pairs)
       {
+        if (string.IsNullOrEmpty(pair.Item1))
+        {
+          continue;
+        }
+
         int subIndex = this.UnitAccessories.FindIndex((Accessory o) => o.Name == pair.Item1.Substring(1));
 
         if (pair.Item1.StartsWith("+") && subIndex != -1)
@@ -415,7 +431,7 @@ namespace Magellano.Tools
             {
               throw new Exception("Wrong token length: " + rule);
             }
-            operands[1] = operands[1].Replace('_', engineKey[operands[1].IndexOf('_')]);
+            operands[1] = new string(operands[1].Select((c, n) => c == '_' ? engineKey[n] : c).ToArray());
           }
 
           ruleResults[i] = operands[1] == engineKey;
@@ -429,7 +445,7 @@ namespace Magellano.Tools
             {
               throw new Exception("Wrong token length: " + rule);
             }
-            operands[1] = operands[1].Replace('_', engineKey[operands[1].IndexOf('_')]);
+            operands[1] = new string(operands[1].Select((c, n) => c == '_' ? engineKey[n] : c).ToArray());
           }
 
           ruleResults[i] = operands[1] != engineKey;
