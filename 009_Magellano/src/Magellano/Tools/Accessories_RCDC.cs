@@ -65,6 +65,7 @@ namespace Magellano.Tools
                     // lamp and MB.
                     cbox.Tag = 1;
                     cbox.Checked = acc.quantity > 0;
+                    cbox.Click += Rbox_Click;
                   
                    try { cbox.Text = AccexDescriptions[acc.code]; } catch { cbox.Text = acc.code; }
                     flp.Controls.Add(cbox);
