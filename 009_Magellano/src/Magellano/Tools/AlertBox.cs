@@ -90,6 +90,7 @@ namespace Magellano.Tools
                     // The image is picked from the current style, so Style should be set before
                     // ShowCloseButton.
                     setCloseButtonStyle();
+                    MouseClick -= ClickEvent;
                     MouseClick += ClickEvent;
                     // Switching AutoSize off and on forces a re-measure, so GetPreferredSize can
                     // add room for the new image.
