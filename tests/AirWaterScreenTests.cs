@@ -128,6 +128,24 @@ public class AirWaterScreenTests
         }
     }
 
+    // The part-load grid: a saved list of three rows takes the place of the default locked row, and the limits follow the
+    // measure system there and back
+    [Fact]
+    public void PartloadGridTakesSavedRowsAndUnits()
+    {
+        using (var box = new BasicAWPartloadBox { MeasureSystem = zentaVio.Generic.MeasureSystems.International })
+        {
+            box.Setup(-10, 46, 5, 18);
+            Aldenex.ChillerSelector.partLoad.AirToWaterGridRow Row(int load) => new Aldenex.ChillerSelector.partLoad.AirToWaterGridRow { Load = load, AirTemperature = 35, WaterOut = 7, Locked = load == 100 };
+            box.DataRow = new[] { Row(100) }.ToList();
+            box.DataRow = new[] { Row(100), Row(75), Row(50) }.ToList();
+            Assert.Equal(new[] { 100, 75, 50 }, box.DataRow.Select(r => r.Load));
+            box.MeasureSystem = zentaVio.Generic.MeasureSystems.Imperial;
+            box.MeasureSystem = zentaVio.Generic.MeasureSystems.International;
+            Assert.Equal(46, FanCoilCoolerScreenTests.Field<double>(box, "ec_maximum"), 1);     // °C
+        }
+    }
+
     // A by-size or by-pump list saved by a user who is not shown the index numbers: the sheet leaves out the hidden index
     // column and keeps every other column of the list, Dimension B among them.
     [Theory]

@@ -99,10 +99,11 @@ namespace Magellano.Tools
                 }
                 else if (grid.Rows.Count != value.Count)
                 {
-                    // When the count differs, ClearGrid keeps a locked row if one exists, so the
-                    // Add below can leave more rows than value has while the loop fills only the
-                    // first value.Count of them.
-                    ClearGrid();
+                    // When the count differs, every row is removed, locked or not, and rebuilt
+                    // from value, whose Locked flags restore any lock.
+                    int height = grid.Rows.Count * grid.Rows[0].Height;
+                    grid.Rows.Clear();
+                    grid.Height -= height;
                     grid.Rows.Add(value.Count);
                     grid.Height += grid.Rows.Count * grid.Rows[0].Height;
                 }
@@ -181,8 +182,11 @@ namespace Magellano.Tools
             {
                 // Rows are read in the old unit system before switching, then written back after,
                 // so each temperature is converted old system to base to new; if any cell is
-                // invalid, DataRow returns an empty list and the setter leaves the grid as it is.
+                // invalid, DataRow returns an empty list and each parseable temperature cell is
+                // converted in place instead.
                 List<AirToWaterGridRow> rows = DataRow;
+                int oldAir = (int)mSystem_converter.AirTemperature;
+                int oldWater = (int)mSystem_converter.WaterTemperature;
 
                 switch (value)
                 {
@@ -206,9 +210,21 @@ namespace Magellano.Tools
 
                 grid.Columns[4].HeaderText = Selection.tempWaterOut + Environment.NewLine + partload_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
 
-                // Limits were stored in display units, so they are run through Setup again with
-                // the stored values; Setup treats its input as base-system units.
-                Setup(ec_minimum, ec_maximum, ic_minimum, ic_maximum);
+                // Limits were stored in the old display units, so they are converted back to
+                // base-system units before being run through Setup again.
+                Setup(partload_converter.Convert(ec_minimum, oldAir, (int)AldenexSystem.AirTemperature).Value,
+                      partload_converter.Convert(ec_maximum, oldAir, (int)AldenexSystem.AirTemperature).Value,
+                      partload_converter.Convert(ic_minimum, oldWater, (int)AldenexSystem.WaterTemperature).Value,
+                      partload_converter.Convert(ic_maximum, oldWater, (int)AldenexSystem.WaterTemperature).Value);
+
+                if (rows.Count == 0)
+                {
+                    foreach (DataGridViewRow r in grid.Rows)
+                    {
+                        ConvertCell(r.Cells["Ec"], oldAir, (int)mSystem_converter.AirTemperature);
+                        ConvertCell(r.Cells["Ic"], oldWater, (int)mSystem_converter.WaterTemperature);
+                    }
+                }
 
                 DataRow = rows;
             }
@@ -336,6 +352,15 @@ namespace Magellano.Tools
                 }
             }
             return true;
+        }
+
+        private void ConvertCell(DataGridViewCell cell, int fromUnit, int toUnit)
+        {
+            double v;
+            if (cell.Value != null && double.TryParse(cell.Value.ToString(), NumberStyles.Float, numberFormatInfo, out v))
+            {
+                cell.Value = partload_converter.Convert(v, fromUnit, toUnit).Value;
+            }
         }
 
         public void Setup(double air_minimum, double air_maximum, double water_minimum, double water_maximum, bool clearGrid)
@@ -488,7 +513,6 @@ namespace Magellano.Tools
             {
                 validatedRow.Row = e.RowIndex;
                 validatedRow.Column = e.ColumnIndex;
-                validatedRow.Values = new object[] { grid.Rows[e.RowIndex].Cells[1].Value, grid.Rows[e.RowIndex].Cells[2].Value, grid.Rows[e.RowIndex].Cells[3].Value, grid.Rows[e.RowIndex].Cells[4].Value };
 
                 if (e.ColumnIndex == 1)
                 {
@@ -498,6 +522,8 @@ namespace Magellano.Tools
                 {
                     grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = value;
                 }
+
+                validatedRow.Values = new object[] { grid.Rows[e.RowIndex].Cells[1].Value, grid.Rows[e.RowIndex].Cells[2].Value, grid.Rows[e.RowIndex].Cells[3].Value, grid.Rows[e.RowIndex].Cells[4].Value };
 
                 grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ErrorText = String.Empty;
             }
