@@ -77,9 +77,9 @@ namespace Magellano.Tools
         }
         public void Setup(string[] items, object[] values, bool[] checkedItems)
         {
-            // Clears the values but not the existing boxes, so calling Setup again appends boxes
-            // and shifts indexes out of line with _values.
+            // Clears the values and the existing boxes, so calling Setup again replaces the items.
             _values.Clear();
+            while (flow.Controls.Count > 0) flow.Controls[0].Dispose();
             // An empty item list leaves the row with no boxes.
             if (items.Length == 0) return;
             if (values != null && (items.Length != values.Length))
