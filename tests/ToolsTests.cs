@@ -90,6 +90,29 @@ public class ToolsTests
         finally { MySession.Current.User.Reset(); }
     }
 
+    // A water temperature row shown in °F: its error marker puts back the last accepted value, and a cleared row is an error
+    [Fact]
+    public void InputRowInImperialUnitsRestoresItsValue()
+    {
+        using (var form = new Form())
+        {
+            var row = new BasicInputRow();
+            form.Controls.Add(row);
+            form.Show();
+            row.Setup(12.0, 5.0, 20.0, "WaterTemperature");
+            row.MeasureSystem = Generic.MeasureSystems.Imperial;
+            Field<TextBox>(row, "tValue").Text = "100";                 // °F, above 68 °F (20 °C)
+            row.ReCheck();
+            row.Refresh();
+            typeof(BasicInputRow).GetMethod("ErrBox_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row, new object[] { null, EventArgs.Empty });
+            Assert.Equal(12, row.InputValue.Value, 1);
+            Assert.False(row.HasError);
+            Field<TextBox>(row, "tValue").Text = "";
+            row.ReCheck();
+            Assert.True(row.HasError);
+        }
+    }
+
     [Fact]
     public void ForeignPriceListSavedByOptions()
     {

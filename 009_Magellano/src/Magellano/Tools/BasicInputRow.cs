@@ -68,9 +68,8 @@ namespace Magellano.Tools
             if (errBox.Visible)
             {
                 value = old_value;
-                // old_value is already in display units, but InputValue's setter converts from
-                // base units. The text shown is therefore the setter's conversion of that number.
-                InputValue = value;
+                // old_value is already in display units, so the text is formatted from it directly.
+                tValue.Text = value == null ? string.Empty : ((double)value).ToString(format);
                 tValue_Validating(tValue, new System.ComponentModel.CancelEventArgs());
             }
         }
@@ -420,7 +419,8 @@ namespace Magellano.Tools
                 temp = minimum_value;
 
                 if (MeUnit != null && temp != null)
-                    this.minimum_value = temp = MeUnit.Convert(temp.Value, convertTo, convertFrom).Value;
+                    temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                this.minimum_value = temp;
 
                 // A null current value compares false here, so it stays null.
                 if (value < temp && !MySession.Current.SuperUser)
@@ -433,7 +433,8 @@ namespace Magellano.Tools
             {
                 temp = maximum_value;
                 if (MeUnit != null && temp != null)
-                    this.maximum_value = temp = MeUnit.Convert(temp.Value, convertTo, convertFrom).Value;
+                    temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                this.maximum_value = temp;
 
                 if (value > temp && !MySession.Current.SuperUser)
                 {
@@ -459,7 +460,8 @@ namespace Magellano.Tools
             {
                 double? temp = minimum_value;
                 if (MeUnit != null && temp != null)
-                    this.minimum_value = temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                    temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                this.minimum_value = temp;
 
                 if (value < temp && !MySession.Current.SuperUser)
                 {
@@ -471,7 +473,8 @@ namespace Magellano.Tools
             {
                 double? temp = maximum_value;
                 if (MeUnit != null && temp != null)
-                    this.maximum_value = temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                    temp = MeUnit.Convert(temp.Value, convertFrom, convertTo).Value;
+                this.maximum_value = temp;
                 
                 if (value > temp && !MySession.Current.SuperUser)
                 {
@@ -729,7 +732,8 @@ namespace Magellano.Tools
                 else
                 {
                     // Parsing uses the current culture, so group separators typed in are accepted.
-                    // Text that fails to parse lands in the catch and only turns the border red.
+                    // Text that fails to parse lands in the catch, turns the border red and
+                    // reports WrongValue.
                     num = double.Parse(tValue.Text, numberFormatInfo);
                     pen = Pens.Black;
                     if (minimum_value !=  null && num < minimum_value.Value)
@@ -756,16 +760,18 @@ namespace Magellano.Tools
             catch(Exception)
             {
                 pen = Pens.Red;
+                validateError.Error = Errors.WrongValue;
             }
             finally
             {
                 // Listeners are notified before the error is reconciled below, so they see the
                 // error as it was detected.
                 OnValidated(validateError);
-                // This block is skipped while an external error from RaiseError is active.
+                // This block is skipped while an external error from RaiseError is active or the
+                // text failed to parse.
                 // Otherwise the code keeps the error only if the stored value really lies outside
                 // a bound, and clears it in every other case.
-                if (validateError.Error != Errors.None && !raisedError)
+                if (validateError.Error != Errors.None && validateError.Error != Errors.WrongValue && !raisedError)
                 {
                     pen = Pens.Black;
                     if (minimum_value != null && value < minimum_value)
