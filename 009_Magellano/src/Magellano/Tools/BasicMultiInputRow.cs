@@ -435,8 +435,7 @@ namespace Magellano.Tools
 				// are skipped. The parsed values replace the stored list and the text is rewritten
 				// in the unit format.
 				string[] all_values = tb.Text.Trim().Split(' ');
-				tb.Text = "";
-				values.Clear();
+				List<double> parsed = new List<double>();
 				pen = Pens.Black;
 
 				for (int i = 0; i < all_values.Length; i++)
@@ -446,7 +445,7 @@ namespace Magellano.Tools
 						v = Double.Parse(all_values[i], numberFormatInfo);
 
 						// A repeated value is neither checked nor added again.
-						if (!values.Contains(v))
+						if (!parsed.Contains(v))
 						{
 							if (v < minimum_value)
 							{
@@ -468,10 +467,13 @@ namespace Magellano.Tools
 								pen = Pens.Red;
 							}
 
-							values.Add(v);
+							parsed.Add(v);
 						}
 					}
 				}
+
+				values.Clear();
+				values.AddRange(parsed);
 
 				// The list is sorted only when every value is in range. Otherwise the order typed
 				// is kept.
@@ -480,6 +482,7 @@ namespace Magellano.Tools
 					values.Sort();
 				}
 
+				tb.Text = "";
 				foreach (double value in values)
 				{
 					tb.Text += value.ToString(format) + " ";
