@@ -97,9 +97,10 @@ namespace Magellano.Tools
         }
         public void Setup(string[] items, object[] values, int checkedItem)
         {
-            // Clears the values but not the existing buttons, so a second Setup appends new
-            // buttons after the old ones and indexes no longer line up with _values.
+            // Clears the values and the existing buttons, so a second Setup replaces the old
+            // items and indexes stay in line with _values.
             _values.Clear();
+            while (flow.Controls.Count > 0) flow.Controls[0].Dispose();
             // An empty item list leaves the row with no buttons and no initial selection.
             if (items.Length == 0) return;
             if (values != null && (items.Length != values.Length))
@@ -151,7 +152,7 @@ namespace Magellano.Tools
         private void RadioButton_CheckedChanged(object sender, EventArgs e)
         {
             Control ctrl = Parent;
-            if (isLoading) return;
+            if (isLoading || !((RadioButton)sender).Checked) return;
             // Moves focus to the nearest scrolling panel ancestor, so a click does not leave focus
             // on the button inside it.
             while (ctrl != null)
