@@ -94,7 +94,7 @@ namespace Magellano.Tools
         public string NoteText { get => note.Text; set => note.Text = value; }
 
         /// <summary>Visualizza o noasconde il titolo della nota</summary>
-        [Description("Visualizza o noasconde il titolo della nota"), DefaultValue(false)]
+        [Description("Visualizza o noasconde il titolo della nota"), DefaultValue(true)]
         public bool ShowNote
         {
             get => _showNote;
