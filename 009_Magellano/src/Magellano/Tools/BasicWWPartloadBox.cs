@@ -152,7 +152,7 @@ namespace Magellano.Tools
             set
             {
                 // An empty list leaves the grid untouched; a different count first clears it,
-                // though ClearGrid keeps a locked row, so the new rows are added to it.
+                // though ClearGrid keeps a locked row, so only the rows missing are added to it.
                 if (value.Count == 0) { return; }
 
                 if (this.grid.Rows.Count==0)
@@ -166,8 +166,12 @@ namespace Magellano.Tools
                 else if(this.grid.Rows.Count!= value.Count)
                 {
                     ClearGrid();
-                    this.grid.Rows.Add(value.Count);
-                    this.grid.Height += this.grid.Rows.Count * this.grid.Rows[0].Height;
+                    int added = value.Count - this.grid.Rows.Count;
+                    if (added > 0)
+                    {
+                        this.grid.Rows.Add(added);
+                        this.grid.Height += added * this.grid.Rows[0].Height;
+                    }
                 }
 
                 for (int i = 0; i < value.Count; i++)
@@ -254,9 +258,10 @@ namespace Magellano.Tools
             set
             {
                 // The rows are read in the old unit system before the switch and written back
-                // afterwards, so the shown temperatures are reconverted. If any cell has an error,
-                // DataRow is empty and the setter below leaves the grid as it is.
+                // afterwards, so the shown temperatures are reconverted. If any cell is empty or has
+                // an error, DataRow is empty and the filled temperature cells are converted one by one.
                 Aldenex.ChillerSelector.partLoad.WaterToWaterGridRow[] lastLoad = this.DataRow.ToArray();
+                int oldTemperature = (int)this.mSystem_converter.WaterTemperature;
                 switch (value)
                 {
                     case MeasureSystems.Aldenex:
@@ -276,10 +281,30 @@ namespace Magellano.Tools
                 }
                 this.grid.Columns[3].HeaderText = Selection.tempWaterIn + Environment.NewLine + "(" + Selection.WaterCircuit_sourceSide + ")" + Environment.NewLine + this.partload_converter.Convert((int)this.mSystem_converter.WaterTemperature).UnitSymbol;
                 this.grid.Columns[4].HeaderText = Selection.tempWaterOut + Environment.NewLine + "(" + Selection.WaterCircuit_systemSide + ")" + Environment.NewLine + this.partload_converter.Convert((int)this.mSystem_converter.WaterTemperature).UnitSymbol;
-                // The limits are passed back in the old system's units but Setup reads them as
-                // base units, so after a switch ec and ic limits are converted a second time.
-                this.Setup(this.ec_minimum, this.ec_maximum, this.ic_minimum, this.ic_maximum);
+                // The limits are kept in the old system's units, so they are brought back to base
+                // units before Setup converts them to the new system.
+                this.Setup(this.partload_converter.Convert(this.ec_minimum, oldTemperature, (int)AldenexSystem.WaterTemperature).Value,
+                    this.partload_converter.Convert(this.ec_maximum, oldTemperature, (int)AldenexSystem.WaterTemperature).Value,
+                    this.partload_converter.Convert(this.ic_minimum, oldTemperature, (int)AldenexSystem.WaterTemperature).Value,
+                    this.partload_converter.Convert(this.ic_maximum, oldTemperature, (int)AldenexSystem.WaterTemperature).Value);
+                if (lastLoad.Length == 0)
+                {
+                    foreach (DataGridViewRow r in this.grid.Rows)
+                    {
+                        ConvertTemperatureCell(r.Cells["Ec"], oldTemperature);
+                        ConvertTemperatureCell(r.Cells["Ic"], oldTemperature);
+                    }
+                }
                 this.DataRow = lastLoad.ToList();
+            }
+        }
+
+        private void ConvertTemperatureCell(DataGridViewCell cell, int fromUnit)
+        {
+            double v;
+            if (cell.Value != null && double.TryParse(cell.Value.ToString(), NumberStyles.Float, numberFormatInfo, out v))
+            {
+                cell.Value = this.partload_converter.Convert(v, fromUnit, (int)this.mSystem_converter.WaterTemperature).Value;
             }
         }
 
