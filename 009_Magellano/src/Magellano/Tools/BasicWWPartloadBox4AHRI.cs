@@ -359,6 +359,9 @@ namespace Magellano.Tools
                 // back afterwards so they convert to the new units.
                 List<WaterToWaterGridRow> data = DataRow;
 
+                int oldT = (int)mSystem_converter.WaterTemperature;
+                int oldD = (int)mSystem_converter.WaterTemperatureDiff;
+
                 switch (value)
                 {
                     case MeasureSystems.Aldenex:         mSystem_converter.SetAldenexSystem(); break;
@@ -371,6 +374,15 @@ namespace Magellano.Tools
                     // An unknown value leaves the system and the grid untouched.
                     default: return;
                 }
+
+                this.ec_minimum = this.temperature_converter.Convert(ec_minimum, oldT, (int)mSystem_converter.WaterTemperature).Value;
+                this.ec_maximum = this.temperature_converter.Convert(ec_maximum, oldT, (int)mSystem_converter.WaterTemperature).Value;
+                this.ic_minimum = this.temperature_converter.Convert(ic_minimum, oldT, (int)mSystem_converter.WaterTemperature).Value;
+                this.ic_maximum = this.temperature_converter.Convert(ic_maximum, oldT, (int)mSystem_converter.WaterTemperature).Value;
+                this.ed_minimum = this.temperatureDiff_converter.Convert(ed_minimum, oldD, (int)mSystem_converter.WaterTemperatureDiff).Value;
+                this.ed_maximum = this.temperatureDiff_converter.Convert(ed_maximum, oldD, (int)mSystem_converter.WaterTemperatureDiff).Value;
+                this.id_minimum = this.temperatureDiff_converter.Convert(id_minimum, oldD, (int)mSystem_converter.WaterTemperatureDiff).Value;
+                this.id_maximum = this.temperatureDiff_converter.Convert(id_maximum, oldD, (int)mSystem_converter.WaterTemperatureDiff).Value;
 
                 grid.Columns[2].HeaderText = Selection.tempWaterIn + Environment.NewLine + "(" + Selection.WaterCircuit_sourceSide + ")" + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
                 grid.Columns[3].HeaderText = Selection.tempWaterOut + Environment.NewLine + "(" + Selection.WaterCircuit_sourceSide + ")" + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
@@ -563,7 +575,7 @@ namespace Magellano.Tools
             this.ic_minimum = this.temperature_converter.Convert(innerWaterMinimum, (int)AldenexSystem.WaterTemperature, (int)mSystem_converter.WaterTemperature).Value;
             this.ic_maximum = this.temperature_converter.Convert(innerWaterMaximum, (int)AldenexSystem.WaterTemperature, (int)mSystem_converter.WaterTemperature).Value;
 
-            this.id_minimum = this.temperatureDiff_converter.Convert(innerDeltaTMinimum, (int)AldenexSystem.WaterTemperature, (int)mSystem_converter.WaterTemperature).Value;
+            this.id_minimum = this.temperatureDiff_converter.Convert(innerDeltaTMinimum, (int)AldenexSystem.WaterTemperatureDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
             this.id_maximum = this.temperatureDiff_converter.Convert(innerDeltaTMaximum, (int)AldenexSystem.WaterTemperatureDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
         }
 
@@ -667,7 +679,8 @@ namespace Magellano.Tools
                     double pl = (Convert.ToDouble(grid.Rows[e.RowIndex].Cells[1].Value, numberFormatInfo)) / 100;
                     // The source inlet is checked against the outlet already in the same row, so
                     // the outlet column should hold a value before the inlet is edited.
-                    double ew = double.Parse(grid.Rows[e.RowIndex].Cells[3].FormattedValue.ToString()); //Go
+                    double ew;
+                    if (!double.TryParse(grid.Rows[e.RowIndex].Cells[3].FormattedValue.ToString(), out ew)) e.Cancel = true; //Go
                     double d;
 
                     // In cooling the source side heats up, so the difference is outlet minus
@@ -704,7 +717,8 @@ namespace Magellano.Tools
                 else
                 {
                     double pl = (Convert.ToDouble(grid.Rows[e.RowIndex].Cells[1].Value, numberFormatInfo)) / 100;
-                    double iw = double.Parse(grid.Rows[e.RowIndex].Cells[5].FormattedValue.ToString()); //Wo
+                    double iw;
+                    if (!double.TryParse(grid.Rows[e.RowIndex].Cells[5].FormattedValue.ToString(), out iw)) e.Cancel = true; //Wo
                     double d;
 
                     // The system side uses the reverse sign of the source side. In cooling the
