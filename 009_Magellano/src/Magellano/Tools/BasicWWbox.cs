@@ -54,9 +54,13 @@ namespace Magellano.Tools
 
                 preset = value;
 
+                OuterLabel.Visible = true;
+                InnerLabel.Visible = true;
+
                 if (value == Presets.Cooling)
                 {
                     title.Text = valnoLio.Selection.Cooling;
+                    OuterLabel.Text = valnoLio.Selection.WaterCircuit_sourceSide;
 
                     OuterEvaporatingTemperature.Visible = false;
                     OuterWaterOutTemperature.Visible = true;
