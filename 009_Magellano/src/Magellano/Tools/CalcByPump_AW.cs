@@ -814,6 +814,10 @@ namespace Magellano.Tools
 			this.pBar.Close();
 			// no results, it's canceled
 			if (e.Cancelled) return;
+			if (e.Error != null) {
+				MessageBox.Show(this, e.Error.Message, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
 			// no results ;(
 			if (this.UnitList.Count == 0) {
 				MessageBox.Show(this, Selection.noSelection, Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -848,6 +852,7 @@ namespace Magellano.Tools
 			// Cell 0 holds the unit's position in UnitList, written when the row was built.
 			// Sorting by Code reorders the grid rows, so the row index cannot be used to look the
 			// unit up.
+			if (e.RowIndex < 0) return;
 			int currRow = Int32.Parse(((BasicGrid)sender).Rows[e.RowIndex].Cells[0].Value.ToString());
 			Check_AW cu = new Check_AW(this.UnitList[currRow]);
 			this.Cursor = Cursors.WaitCursor;
@@ -1304,7 +1309,7 @@ namespace Magellano.Tools
 						theValues.Add(Generic.ConvertTo(crs.Results.Recovery.Power, Generic.AldenexSystem.HeatingAbsorbedPower_Chiller, this.mSystem_converter.HeatingAbsorbedPower_Chiller).ToString());
 						theColors.Add(defaultColor); theText.Add(string.Empty);
 					}
-					theValues.Add(Generic.ConvertTo(crs.Results.Recovery.WaterExchanger.OutletTemperature + crs.Results.Recovery.WaterExchanger.ThermalStep, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).ToString());
+					theValues.Add(Generic.ConvertTo(crs.Results.Recovery.WaterExchanger.OutletTemperature - crs.Results.Recovery.WaterExchanger.ThermalStep, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).ToString());
 					theColors.Add(defaultColor); theText.Add(string.Empty);
 					theValues.Add(Generic.ConvertTo(crs.Results.Recovery.WaterExchanger.OutletTemperature, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).ToString());
 					theColors.Add(defaultColor); theText.Add(string.Empty);
