@@ -79,6 +79,28 @@ public class AirWaterScreenTests
         }
     }
 
+    // An air-to-water by-size list where every size is longer than 1 m ends with no selection (one still busy after 30 s
+    // is cancelled, as its Cancel button would)
+    [Fact]
+    public void ListByUnitWithNoSizeShortEnoughEnds()
+    {
+        using (FanCoilCoolerScreenTests.ShownTab(out TabPage tab))
+        {
+            var screen = new CalcByUnit_AW();
+            screen.Show(tab);
+            FanCoilCoolerScreenTests.Field<BasicSlider>(screen, "LengthCheck").Value = 1;
+            var worker = FanCoilCoolerScreenTests.Field<System.ComponentModel.BackgroundWorker>(screen, "bWorker");
+            bool busy = false;
+            var end = DateTime.Now.AddSeconds(30);
+            using (var watch = new Timer { Interval = 1000, Enabled = true })
+            {
+                watch.Tick += (s, e) => { if (DateTime.Now > end && worker.IsBusy) { busy = true; worker.CancelAsync(); } };
+                Assert.Equal(valnoLio.Selection.noSelection, FanCoilCoolerScreenTests.Calculate(screen));
+            }
+            Assert.False(busy);
+        }
+    }
+
     // the list's Export, saved through the Save As dialog: the file holds the list's headers and rows as the screen shows
     // them, and a picture in each icon cell
     internal static void Exported(BackPanel results)

@@ -554,7 +554,7 @@ namespace Magellano.Tools
                 case "NRB_2205S_EL":
                 case "NRB_1411_EL":
                 case "NRB_2205L_EL":
-                    UpdateBasicInputRows(Cooling.AirTemperature, Cooling.CondensingTemperature);
+                    UpdateBasicInputRows(EvaporatorLess.AirTemperature, EvaporatorLess.CondensingTemperature);
 
                     break;
 
@@ -1039,7 +1039,7 @@ namespace Magellano.Tools
                     // then on, a unit that fails on length, sound or energy class shrinks the
                     // window from the top instead of the bottom. This gives a second pass that
                     // approaches from the large end.
-                    if (i == UpB - 1 && tmpIndex == -1)
+                    if (i == UpB - 1 && tmpIndex == -1 && direction == 1)
                     {
                         B = 0; UpB = foundUnits.Count - 1;
                         i = (B + UpB) / 2;
@@ -1427,6 +1427,8 @@ namespace Magellano.Tools
         /// </summary>
         private void GridItem_CellDoubleClick(object sender, System.Windows.Forms.DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0)
+                return;
             int index = int.Parse(((BasicGrid)sender).Rows[e.RowIndex].Cells[0].Value.ToString());
             Check_AW check = new Check_AW(UnitList[index]);
             Cursor = System.Windows.Forms.Cursors.WaitCursor;
@@ -2317,7 +2319,7 @@ namespace Magellano.Tools
                         tInfo.Add(string.Empty);
                     }
 
-                    tRow.Add(ConvertTo(unitDs.Results.Recovery.WaterExchanger.OutletTemperature + unitDs.Results.Recovery.WaterExchanger.ThermalStep, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    tRow.Add(ConvertTo(unitDs.Results.Recovery.WaterExchanger.OutletTemperature - unitDs.Results.Recovery.WaterExchanger.ThermalStep, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     tColor.Add(color);
                     tInfo.Add(string.Empty);
 
