@@ -455,8 +455,8 @@ namespace Magellano.Tools
         }
 
         /// <summary>
-        /// Without plant management the list is built only once. A later call returns early if
-        /// PlantType already has items, so a power supply change does not rebuild it.
+        /// The list is rebuilt on every call, so a unit code or power supply change refreshes it;
+        /// without plant management the chosen plant type stays when the new list has it.
         /// </summary>
         private void LoadPlantTypes()
         {
@@ -465,11 +465,6 @@ namespace Magellano.Tools
             List<string> configs;
 
             int selected = 0;
-
-            if (!isPlantManaged && PlantType.Count > 0)
-            {
-                return;
-            }
 
             if (isPlantManaged)
             {
@@ -537,6 +532,8 @@ namespace Magellano.Tools
                         selected = configs.Contains("2T_RX") ? 3 : 2;
                         break;
                 }
+                // Outside plant management the user's pick stays where the new list still has it.
+                if (!isPlantManaged && PlantType.Count > 0 && dataItems.Contains(PlantType.SelectedValue.ToString())) selected = dataItems.IndexOf(PlantType.SelectedValue.ToString());
 
                 PlantType.Setup(displayItems.ToArray(), dataItems.ToArray(), selected);
             }
@@ -978,7 +975,7 @@ namespace Magellano.Tools
                     return;
                 }
                 else
-                if (room.heat.enabled && room.heat.temperatureWaterOut < room.heat.temperatureWaterIn - MAX_HEAT_DT)
+                if (room.heat.enabled && !room.heat.waterFlowSelected && room.heat.temperatureWaterOut < room.heat.temperatureWaterIn - MAX_HEAT_DT)
                 {
                     UnitsConversion.Unit t = zentaVio.Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.DeltaTemperature, mSystem_converter.WaterTemperature);
                     MessageBox.Show(this, Common.ResX(string.Format(valnoLio.Selection.noSelection_highDT, valnoLio.Selection.Heating, t.Value, t.UnitSymbol)), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1286,9 +1283,8 @@ namespace Magellano.Tools
 
             // Glycol
             Aldenex.RalvaNo.Glycol buffer_glycol = new Aldenex.RalvaNo.Glycol();
-            // A single Glycol object is shared by cooling and heating. When both are enabled, the
-            // heating percentage overwrites the one set for cooling, since both sides reference
-            // the same instance.
+            // This Glycol object is used for cooling. Heating gets its own instance of the same
+            // type, so each side keeps its own percentage.
             if (Glycol.SelectedIndex == 0) buffer_glycol.Type = GlycolType.Ethylene;
 
             // Piping
@@ -1393,9 +1389,11 @@ namespace Magellano.Tools
                 buffer_room.heat.glycolEnabled = Heating.Glycol.InputValue != 0;
                 if (buffer_room.heat.glycolEnabled)
                 {
-                    buffer_glycol.Percentage = Heating.Glycol.InputValue.Value;
+                    Aldenex.RalvaNo.Glycol heat_glycol = new Aldenex.RalvaNo.Glycol();
+                    heat_glycol.Type = buffer_glycol.Type;
+                    heat_glycol.Percentage = Heating.Glycol.InputValue.Value;
 
-                    buffer_room.heat.glycol = buffer_glycol;
+                    buffer_room.heat.glycol = heat_glycol;
                 }
             }
 
@@ -1492,10 +1490,8 @@ namespace Magellano.Tools
                         return false;
                     }
                 }
-                // This heating drop check runs even with waterFlowSelected, where the outlet is 0.
-                // Example: inlet 45 gives a 45 °C "drop", which is over MAX_HEAT_DT, so the run is
-                // rejected.
-                if (buffer_room.heat.temperatureWaterIn - buffer_room.heat.temperatureWaterOut > MAX_HEAT_DT)
+                // This heating drop check is skipped with waterFlowSelected, where the outlet is 0.
+                if (!buffer_room.heat.waterFlowSelected && buffer_room.heat.temperatureWaterIn - buffer_room.heat.temperatureWaterOut > MAX_HEAT_DT)
                 {
                     return false;
                 }
