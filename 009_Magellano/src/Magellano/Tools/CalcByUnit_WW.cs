@@ -1221,6 +1221,10 @@ namespace Magellano.Tools
         /// </summary>
         private void GridItem_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0)
+            {
+                return;
+            }
             int index = int.Parse(((BasicGrid)sender).Rows[e.RowIndex].Cells[0].Value.ToString());
             Check_WW win = new Check_WW(UnitList[index]);
             Cursor = Cursors.WaitCursor;
@@ -1333,7 +1337,7 @@ namespace Magellano.Tools
             {
                 double? inletValue = Heating.OuterWaterInTemperature.InputValue;
                 double? outletValue = Heating.OuterWaterOutTemperature.InputValue;
-                hasError = inletValue < outletValue + uCalc.HEATING_GEO_WATER_DT_MIN || inletValue > outletValue + uCalc.HEATING_GEO_WATER_DT_MIN;
+                hasError = inletValue < outletValue + uCalc.HEATING_GEO_WATER_DT_MIN || inletValue > outletValue + uCalc.HEATING_GEO_WATER_DT_MAX;
                 if (Heating.OuterWaterInTemperature.HasError)
                 {
                     Heating.OuterWaterInTemperature.RaiseError(hasError ? BasicInputRow.Errors.LargerThanMinimum : BasicInputRow.Errors.None);
@@ -1347,7 +1351,7 @@ namespace Magellano.Tools
             {
                 double? inletValue = Heating.OuterWaterInTemperature.InputValue;
                 double? outletValue = Heating.OuterWaterOutTemperature.InputValue;
-                hasError = inletValue < outletValue + uCalc.HEATING_GEO_WATER_DT_MIN || inletValue > outletValue + uCalc.HEATING_GEO_WATER_DT_MIN;
+                hasError = inletValue < outletValue + uCalc.HEATING_GEO_WATER_DT_MIN || inletValue > outletValue + uCalc.HEATING_GEO_WATER_DT_MAX;
                 if (Heating.OuterWaterOutTemperature.HasError)
                 {
                     Heating.OuterWaterOutTemperature.RaiseError(hasError ? BasicInputRow.Errors.LargerThanMinimum : BasicInputRow.Errors.None);
@@ -1558,7 +1562,7 @@ namespace Magellano.Tools
                 unitDS.CalculationRule = CalculationRules.EN14511_OLD;
             }
             unitDS.Results.Cooling = new WaterToWaterResults.Data();
-            unitDS.Results.Cooling.ToDo = Cooling.Visible;
+            unitDS.Results.Cooling.ToDo = Cooling.Visible || CondenserLess.Visible;
             if (Cooling.Visible)
             {
                 unitDS.Results.Cooling.OuterExchanger.InletTemperature = (double)Cooling.OuterWaterInTemperature.InputValue;
@@ -1871,7 +1875,7 @@ namespace Magellano.Tools
             {
                 Color UnitColor3 = rGrid.PresetColor(BasicGrid.ColorPresets.Orange);
                 rGrid.AddTextColumn("recoveryPt", Selection.CapacityPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.HeatingCapacity_Chiller, mSystem_converter.HeatingCapacity_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
-                if (config.IsValue("heat_recovery", "T"))
+                if (config.IsValue("heat_recovery", "T") || isPolyvalent)
                 {
                     rGrid.AddTextColumn("recoveryPa", Selection.AbsorbedPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.HeatingAbsorbedPower_Chiller, mSystem_converter.HeatingAbsorbedPower_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
                 }
@@ -2083,6 +2087,9 @@ namespace Magellano.Tools
                         row.Add(Generic.ConvertTo(ds.Results.Cooling.OuterExchanger.EffectivePressure, Generic.AldenexSystem.WaterEffectivePressure, mSystem_converter.WaterEffectivePressure).ToString());
                         rCol.Add((!(ds.Messages.Count == 0)) ? UnitColor : Common.GetResultColor(ds.Results.Cooling.OuterExchanger.EffectivePressure_Status));
                         tiMessages.Add((ds.Messages.Count == 0) ? Common.GetResultName(ds.Results.Cooling.OuterExchanger.EffectivePressure_Status) : string.Empty);
+                        row.Add("-");
+                        rCol.Add(UnitColor);
+                        tiMessages.Add(string.Empty);
                     }
                     // On the system side of cooling the water is chilled, so the inlet is the
                     // outlet plus the step. The heating columns below reverse both signs.
