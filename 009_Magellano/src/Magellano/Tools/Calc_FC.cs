@@ -526,7 +526,7 @@ namespace Magellano.Tools
 
             // Heating checks the opposite direction: water out may fall at most MAX_HEAT_DT below
             // water in. For example, with 70 in and out at 49, 21 exceeds 20 and is rejected.
-            if (room.heat.enabled && room.heat.temperatureWaterOut < room.heat.temperatureWaterIn - MAX_HEAT_DT)
+            if (room.heat.enabled && !room.heat.waterFlowSelected && room.heat.temperatureWaterOut < room.heat.temperatureWaterIn - MAX_HEAT_DT)
             {
                 UnitsConversion.Unit uT = Generic.ConvertTo(MAX_HEAT_DT, UnitsConversion.Unit.Temperature.DeltaTemperature, this.mSystem_converter.WaterTemperature);
                 MessageBox.Show(this, Common.ResX(string.Format(Selection.noSelection_highDT, Selection.Heating, uT.Value, uT.UnitSymbol)), Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -585,6 +585,7 @@ namespace Magellano.Tools
         {
             #region Filling up subgrid with values
             BasicGrid mainGrid = (BasicGrid)sender;
+            if (e.RowIndex < 0) return;
             // Reads the hidden index cell rather than using e.RowIndex, because sorting by code
             // makes grid order and list order differ.
             int rowCode = int.Parse(mainGrid.Rows[e.RowIndex].Cells[0].Value.ToString());
@@ -595,8 +596,8 @@ namespace Magellano.Tools
             List<object> row = new List<object>();
 
             // Only the last two columns (versions and speeds) open a popup. Clicks elsewhere
-            // return before any dialog is built. Header clicks with RowIndex -1 would already fail
-            // at the parse above.
+            // return before any dialog is built. Header clicks with RowIndex -1 return before the
+            // parse above.
             if (e.ColumnIndex < mainGrid.Columns.Count - 2) return;
             // Columns.Count - 2 is the versions icon column and Count - 1 is the speeds icon. This
             // relies on FillResultsGrid adding those two image columns last.
@@ -840,9 +841,9 @@ namespace Magellano.Tools
                         if ((bool)wGrid.Rows[wSelectedRow].Cells[0].Value) break;
                         wSelectedRow++;
                     }
-                    // Assigning the raw row number as indexSet matches the runset only when
-                    // indexUsableMin is 0. Rows were generated from indexUsableMin upward.
-                    this.performanceResults[rowCode].runsets.indexSet = wSelectedRow;
+                    // Rows were generated from indexUsableMin upward, so the row number is
+                    // offset by indexUsableMin to get the runset.
+                    this.performanceResults[rowCode].runsets.indexSet = this.performanceResults[rowCode].runsets.indexUsableMin + wSelectedRow;
                 }
                 // rowCode indexes performanceResults and e.RowIndex is the visible grid row. Both
                 // are passed because after sorting they usually differ.
@@ -1059,8 +1060,7 @@ namespace Magellano.Tools
             if (tempEnvSet.cool.glycolEnabled)
             {
                 tempGlycol.Percentage = this.Cooling.Glycol.InputValue.Value;
-                // Cooling and heating share the same tempGlycol instance. Setting the heating
-                // percentage later also changes the cooling glycol object.
+                // Heating gets its own glycol object, so its percentage does not change this one.
                 tempEnvSet.cool.glycol = tempGlycol;
             }
             if (this.Cooling.OutTotalCapacity.InputValue != null)
@@ -1104,8 +1104,10 @@ namespace Magellano.Tools
                 tempEnvSet.heat.glycolEnabled = !(this.Heating.Glycol.InputValue == 0);
                 if (tempEnvSet.heat.glycolEnabled)
                 {
-                    tempGlycol.Percentage = this.Heating.Glycol.InputValue.Value;
-                    tempEnvSet.heat.glycol = tempGlycol;
+                    Aldenex.RalvaNo.Glycol heatGlycol = new Aldenex.RalvaNo.Glycol();
+                    heatGlycol.Type = tempGlycol.Type;
+                    heatGlycol.Percentage = this.Heating.Glycol.InputValue.Value;
+                    tempEnvSet.heat.glycol = heatGlycol;
                 }
             }
             if (this.Heating.OutTotalCapacity.InputValue != null)
@@ -1200,9 +1202,9 @@ namespace Magellano.Tools
                 {
                     if (!tempEnvSet.heat.waterFlowSelected & tempEnvSet.heat.temperatureWaterOut >= tempEnvSet.heat.temperatureWaterIn) return false;
                 }
-                // This heating ΔT limit is applied for every plant type, including PipeSystem2
-                // where the water fields were not read.
-                if (tempEnvSet.heat.temperatureWaterIn - tempEnvSet.heat.temperatureWaterOut > MAX_HEAT_DT) return false;
+                // This heating ΔT limit is applied for every plant type unless water flow was
+                // given, including PipeSystem2 where the water fields were not read.
+                if (!tempEnvSet.heat.waterFlowSelected && tempEnvSet.heat.temperatureWaterIn - tempEnvSet.heat.temperatureWaterOut > MAX_HEAT_DT) return false;
             }
             #endregion
 
