@@ -427,6 +427,7 @@ namespace Magellano.Tools
 
 		private void GridItem_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
 		{
+			if (e.RowIndex < 0) return;
 			// Risale il controllo padre
 			TabControl myTab = (TradeWright.UI.Forms.TabControlExtra)Common.FindControl<TabPage>(this).Parent;
 
