@@ -719,7 +719,7 @@ namespace Magellano.Tools {
                     // then on the branches below only lower high, so the search keeps halving
                     // toward the small end. UnitList also keeps entries from earlier catalogue
                     // rows, so this restart only happens while nothing has been listed yet.
-                    if(middle == high && UnitList.Count == 0){
+                    if(middle == high && UnitList.Count == 0 && step == 1){
 						low = 0;
 						high = foundUnits.Count - 1;
 						middle = (low+high)/2;
@@ -978,6 +978,8 @@ namespace Magellano.Tools {
 			DataGridView _grid = (DataGridView)sender;
 			// The index comes from hidden column 0 and not from the row position, because the grid
 			// is sorted after filling.
+			if (e.RowIndex < 0)
+				return;
 			int i = int.Parse(_grid.Rows[e.RowIndex].Cells[0].Value.ToString());
 			Calc_OpenWith crm = new Calc_OpenWith();
 			crm.UnitData = UnitList[i];
@@ -1224,7 +1226,7 @@ namespace Magellano.Tools {
 					else if(Heating.InnerCalculationMethod.SelectedIndex == 2)
 						unitDS.Results.Heating.OuterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.OutputFlowRates;
 					else
-						unitDS.Results.Heating.InnerExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.InputCapacity;
+						unitDS.Results.Heating.OuterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.InputCapacity;
 					
 					unitDS.Results.Heating.InnerExchanger.InletTemperature = Heating.OuterWaterInTemperature.InputValue.Value;
 					unitDS.Results.Heating.InnerExchanger.OutletTemperature = Heating.OuterWaterOutTemperature.InputValue.Value;
@@ -1520,12 +1522,14 @@ namespace Magellano.Tools {
                     // them, and the Messages.Count checks further down see the reduced list.
                     List<Generic.CalculationMessage> PH_MessageList = unit.Messages.FindAll(o => o.IsWarning == true && (o.message == Generic.eCalcMessages.ExchangerTooHighFlow || o.message == Generic.eCalcMessages.ExchangerTooHighPressureDrops || o.message == Generic.eCalcMessages.ExchangerTooLowFlow || o.message == Generic.eCalcMessages.ExchangerTooLowFlowLongContact
 						 || o.message == Generic.eCalcMessages.ExchangerTooHighFlowOutSimulatedBoundaries || o.message == Generic.eCalcMessages.ExchangerTooHighPressureDropsOutSimulatedBoundaries || o.message == Generic.eCalcMessages.ExchangerTooLowFlowOutSimulatedBoundaries || o.message == Generic.eCalcMessages.ExchangerTooLowFlowLongContactOutSimulatedBoundaries));
+                    List<string> modelNotes = new List<string>();
                     if (PH_MessageList.Count > 0) {
-                        _notes.Add(Common.ResX(Generic.ResourceManagers.Common, "alert_waterFlowOutOfSimulatedBoundaries"));
+                        modelNotes.Add(Common.ResX(Generic.ResourceManagers.Common, "alert_waterFlowOutOfSimulatedBoundaries"));
 						foreach (Generic.CalculationMessage item in PH_MessageList)
 							unit.Messages.Remove(item);
                     }
-                    _notes.AddRange(Common.GetErrorText(unit.Messages));
+                    modelNotes.AddRange(Common.GetErrorText(unit.Messages));
+                    _notes.Add(string.Join(Environment.NewLine, modelNotes));
                 }
                 #endregion
 
