@@ -671,6 +671,7 @@ namespace Magellano.Tools
         {
             // Single-size mode binds the configurator to matching options and resets the size
             // selection to its first entry.
+            if (config == null) return;
             if (searchOneSize.Checked)
             {
                 config.BindToMatches = true;
@@ -1518,13 +1519,13 @@ namespace Magellano.Tools
             {
                 uDS.Results.JollyData.OuterExchanger.OutletTemperature = uCalc.HEATING_GEO_WATER_OUT;
                 uDS.Results.JollyData.OuterExchanger.ThermalStep = uCalc.HEATING_GEO_WATER_DT;
-                uDS.Results.JollyData.OuterExchanger.InletTemperature = uDS.Results.Heating.OuterExchanger.OutletTemperature + uDS.Results.Heating.OuterExchanger.ThermalStep;
+                uDS.Results.JollyData.OuterExchanger.InletTemperature = uDS.Results.JollyData.OuterExchanger.OutletTemperature + uDS.Results.JollyData.OuterExchanger.ThermalStep;
                 uDS.Results.JollyData.OuterExchanger.GlycolType = GlycolType.Etilenico;
                 uDS.Results.JollyData.OuterExchanger.Glycol = 0;
 
                 uDS.Results.JollyData.InnerExchanger.OutletTemperature = uCalc.HEATING_USR_WATER_OUT;
                 uDS.Results.JollyData.InnerExchanger.ThermalStep = uCalc.HEATING_USR_WATER_DT;
-                uDS.Results.JollyData.InnerExchanger.InletTemperature = uDS.Results.Heating.InnerExchanger.OutletTemperature - uDS.Results.Heating.InnerExchanger.ThermalStep;
+                uDS.Results.JollyData.InnerExchanger.InletTemperature = uDS.Results.JollyData.InnerExchanger.OutletTemperature - uDS.Results.JollyData.InnerExchanger.ThermalStep;
                 uDS.Results.JollyData.InnerExchanger.GlycolType = GlycolType.Etilenico;
                 uDS.Results.JollyData.InnerExchanger.Glycol = 0;
             }
