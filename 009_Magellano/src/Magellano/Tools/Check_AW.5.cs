@@ -128,7 +128,7 @@ namespace Magellano.Tools
                     var q = BoxMethod.InputValue.Value.ConvertTo( Unit.Length.Foot, Unit.Length.Meter );
                     BoxMethod.Setup( q.Value, 0, 99, Common.Usymb[30] );
                     q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
-                    Cooling.HeightASL.Setup(q.Value, 0, 3000, Common.Usymb[30]);
+                    Cooling.HeightASL.Setup(q.Value, 0, 2000, Common.Usymb[30]);
                 }
                 else {
                     var q = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
