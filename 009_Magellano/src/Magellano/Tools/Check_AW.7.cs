@@ -97,6 +97,7 @@ namespace Magellano.Tools
 					return false;
 
 				inputs = new double[] { this.Heating.AirTemperature.InputValue.Value, this.Heating.WaterOutTemperature.InputValue.Value, this.Heating.WaterInTemperature.Visible ? this.Heating.WaterInTemperature.InputValue.Value : double.NaN };
+				overLimits = true;
 				operatingLimits = this.uCalc.GetEnvelopes(this.config.CommercialCode, mode, inputs);
 				for (int row = 1; row < partToCheck.Count; row++)
 				{
@@ -128,6 +129,7 @@ namespace Magellano.Tools
 					return false;
 
 				inputs = new double[] { this.Recovery.WaterOutTemperature.InputValue.Value, this.Recovery.WaterInTemperature.Visible ? this.Recovery.WaterInTemperature.InputValue.Value : double.NaN };
+				overLimits = true;
 				// Recovery has no air input here, so it sends two values and asks for the heating
 				// envelopes rather than the recovery ones.
 				operatingLimits = this.uCalc.GetEnvelopes(this.config.CommercialCode, eCalcWhere.heating, inputs);
