@@ -131,8 +131,7 @@ namespace Magellano.Tools
 			{
 				// The saved selection is a JSON array: element 0 holds the form options, element 1
 				// the unit data, and an optional element 2 the accessories list. Any failure here
-				// is swallowed, so the panel is left without a unit code and without InitCheck
-				// having run.
+				// is passed on to the caller, so no half-built panel is returned.
 				LoadData = jsonObject[1].ToObject<Aldenex.ChillerSelector.Calculator.sAWchiller>();
 
 				unit_code = LoadData.UnitCode;
@@ -153,7 +152,7 @@ namespace Magellano.Tools
 
 				InitCheck();
 			}
-			catch { }
+			catch { throw; }
 		}
 		
 		private void InitCheck() {
