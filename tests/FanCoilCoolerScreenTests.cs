@@ -93,6 +93,10 @@ public class FanCoilCoolerScreenTests
             Assert.Equal("WDR0821", Field<BackPanel>(screen, "show_results").Title);     // the results shown, first size listed
             Assert.InRange(unit.Results.Capacity, 55000, 75000);
             Assert.InRange(unit.Results.Exchangers.Flow, unit.Results.Capacity / (4186 * 5.0) * 3600 * 1.02, 20000); // 30 % glycol by default
+            Field<BasicComboRow>(screen, "CalculationMethod").SelectedIndex = 1;   // by a flow of the glycol mixture: the plain water's is less
+            Field<BasicInputRow>(screen, "WaterFlow").InputValue = 10000;
+            Assert.Null(Calculate(screen));
+            Assert.InRange(Field<Aldenex.RCDCSelector.Calculator.sRCDC>(screen, "UnitData").Results.Exchangers.Flow, 9000, 9999);
         }
     }
 

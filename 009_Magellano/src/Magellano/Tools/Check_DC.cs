@@ -108,8 +108,7 @@ namespace Magellano.Tools
 
         /// <summary>
         /// Opens a saved selection: element 0 holds the form options and element 1 the serialized
-        /// sRCDC. Any parse failure leaves an empty panel without InitCheck, so no buttons or
-        /// handlers are wired.
+        /// sRCDC. Any parse failure is passed on to the caller, so no empty panel is handed back.
         /// </summary>
         public Check_DC(List<JToken> selectionObject)
         {
@@ -130,6 +129,7 @@ namespace Magellano.Tools
             }
             catch
             {
+                throw;
             }
         }
         #endregion
@@ -266,7 +266,14 @@ namespace Magellano.Tools
                 cb_SpraySystem.Checked = UnitData.Results.SpraySystem.isOnBoard;
                 cb_OxyVap.Checked = UnitData.Results.OxyVap.isOnBoard;
 
-                BoxMethod.InputValue = UnitData.Sounds.PressureDistance;
+                if (mSystem_converter.IsMetricLength())
+                {
+                    BoxMethod.InputValue = UnitData.Sounds.PressureDistance;
+                }
+                else
+                {
+                    BoxMethod.InputValue = Generic.ConvertTo((double)UnitData.Sounds.PressureDistance, Unit.Length.Meter, Unit.Length.Foot).FullValue;
+                }
                 AirTemperature.InputValue = UnitData.Results.Fans.InletTemperature;
                 LowAirTemperature.InputValue = UnitData.Results.Fans.LowTemperature;
                 // HeightASL is stored in meters, so it is converted when the display uses feet.
@@ -1429,6 +1436,7 @@ namespace Magellano.Tools
                 GD.Glycol = glycolData.GlycolType.PROPYLENE;
             else
                 GD.Glycol = glycolData.GlycolType.ETHYLENE;
+            GD.GlycolPercentage = (int)GlycolValue.InputValue;
             if (mSystem_converter.IsMetricLength())
             {
                 UnitData.Sounds.PressureDistance = (int)BoxMethod.InputValue;
