@@ -153,13 +153,15 @@ namespace Magellano.Tools {
 			} else {
 				selectedIndex=comboIndexes[2];
 			}
-			if ((selectedIndex<0) | (selectedIndex>codesInfo.Count)) selectedIndex=0;
+			if ((selectedIndex<0) | (selectedIndex>=codesInfo.Count)) selectedIndex=0;
 			// dedup FCY to unilate recycles
 			if (unit_code.StartsWith("FCY")) {
+				string selectedPlant=(sizeMoving==-1 && this.comboIndexes==null && codesInfo.Count>0) ? codesInfo[selectedIndex].plantType : null;
 				// For FCY only one row per piping type is kept, and its fourth code is blanked.
 				// This changes the shared VersionInfo objects in place, so the blank code also
 				// reaches SetupUnit and the description below.
 				codesInfo=codesInfo.DistinctBy(p => p.plantType).Select(c => {c.codes[3]=string.Empty; return c;}).ToList();
+				if (selectedPlant!=null) selectedIndex=codesInfo.FindIndex(p => p.plantType==selectedPlant);
 			}
 			foreach (UnitVersion.VersionInfo i in codesInfo) {
 				tags.Add(i);
