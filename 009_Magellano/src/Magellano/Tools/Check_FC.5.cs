@@ -126,7 +126,7 @@ namespace Magellano.Tools {
 
             // The "open_all" configuration adds an alert that quotes the maximum number of inline
             // flanges.
-            if (performanceResults[0].unitSetPerformance.unit.item_4.Trim() == "open_all") {
+            if (performanceResults[0].unitSetPerformance.unit.item_4?.Trim() == "open_all") {
                 boxAlert.Value.Add(new PageDocument.Document.FormattedText(string.Format(Common.ResX(ResourceManagers.prw_manager, "alert_ConfH_performances", current_language), flangeConfig.MaxInlineFlanges)));
             }
 
@@ -1474,7 +1474,7 @@ namespace Magellano.Tools {
                         Color = System.Drawing.Color.Red,
                         ChartType = PageDocument.Charting.SeriesChartType.Spline
                     });
-                } else if (GroupVentilation.SelectedIndex == 1) {
+                } else if (GroupVentilation.SelectedIndex == 1 && listXAxisValues.Count > 0) {
                     // Selection mode 1 draws a horizontal marker at the requested pressure. It
                     // runs from the axis minimum to the last x collected above, so it depends on
                     // the lists filled by the earlier blocks.
@@ -1956,6 +1956,7 @@ namespace Magellano.Tools {
                 if (!string.IsNullOrEmpty(unitDrawing)) {
                     para = new PageDocument.Document.Paragraph();
                     para.Value.Add(new PageDocument.Document.Image((System.Drawing.Image)zentaVio.Generic.GetImage(ImageSource.Drawing, unitDrawing)));
+                    document.Add(para);
                 }
 
             }
