@@ -168,9 +168,8 @@ namespace Magellano.Tools
             isLoaded = false;
             resetAirData = false;
 
-            // Any failure while reading the saved JSON is swallowed here, so InitCheck never runs
-            // and the page stays without bottom buttons or size handlers; the caller gets a page
-            // with no error shown.
+            // Any failure while reading the saved JSON is passed on to the caller, so no page
+            // without bottom buttons or size handlers is handed back silently.
             try
             {
                 // Results 1, PerformanceResults and UnitAccessories as JSON    [required]
@@ -181,7 +180,7 @@ namespace Magellano.Tools
                 {
                     // The accessories token is kept as raw JSON and parsed only in Setup, once the
                     // saved format version from the options object is known.
-                    jsonAccessoriesList = JsonConvert.SerializeObject(jsonObject[1]);
+                    jsonAccessoriesList = JsonConvert.SerializeObject(jsonObject[2]);
                 }
                 catch
                 {
@@ -200,7 +199,7 @@ namespace Magellano.Tools
                 {
                     // Saved form fields restore the size, version and application combo selections
                     // in this order; the keys must be present when the object has values, or the
-                    // cast throws and the outer catch leaves the page unset.
+                    // cast throws and the outer catch passes the error on.
                     comboIndexes = new int[] { (int)jsonObject[4]["UnitSizeLabel"], (int)jsonObject[4]["VersionLabel"], (int)jsonObject[4]["ApplicationLabel"] };
                     Description_Text.Text = (string)jsonObject[4]["Description_Text"];
                 }
@@ -242,6 +241,7 @@ namespace Magellano.Tools
             }
             catch
             {
+                throw;
             }
         }
 
