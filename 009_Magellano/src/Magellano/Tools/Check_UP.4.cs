@@ -428,6 +428,7 @@ namespace Magellano.Tools
             if (Booster.PartloadToggle.Checked)
             {
                 Booster.PartloadBox.GlycolType = glycolsel;
+                Booster.PartloadBox.GlycolValue = unitDS.Results.WorkingModes.BoosterOnly.Booster.InnerExchanger.Glycol;
                 Booster.PartloadBox.Fouling = unitDS.Results.WorkingModes.BoosterOnly.Booster.InnerExchanger.Fouling;
 
                 // Index 1 passes the water flow. Any other index, including mass flow, passes the
