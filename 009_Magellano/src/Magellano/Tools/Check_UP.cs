@@ -86,8 +86,7 @@ namespace Magellano.Tools
             try
             {
                 // Index 1 holds the saved capsule and index 0 the form options; a missing element
-                // or a conversion failure falls into the empty catch, leaving the panel without
-                // InitCheck and with no unit code or buttons.
+                // or a conversion failure is passed on to the caller.
                 LoadData = selectionObject[1].ToObject<Aldenex.ChillerSelector.Calculator.sCapsule>();
                 unit_code = LoadData.UnitCode;
                 Title = zentaVio.Generic.GetUnitFullName(unit_code);
@@ -102,7 +101,10 @@ namespace Magellano.Tools
 
                 InitCheck();
             }
-            catch { }
+            catch
+            {
+                throw;
+            }
         }
 
         public string UnitCode
