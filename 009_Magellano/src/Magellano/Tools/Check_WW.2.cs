@@ -908,8 +908,9 @@ namespace Magellano.Tools
 
             operationMode.Visible = (!(isCondenserLess || hideCooling || hideHeating));
 
-            // A checked WST hides the operation mode. WST_title can be unchecked further down, so
-            // this check reads its state from before that.
+            // A checked WST hides the operation mode. WST_title is unchecked first when the model
+            // has no WST, so this check reads its current state.
+            if (!hasWST) WST_title.Checked = false;
             if (WST_title.Checked == true) operationMode.Visible = false;
 
             optionalGasChoose.Visible = hasOptionalGas;
