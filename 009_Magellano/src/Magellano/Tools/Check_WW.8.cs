@@ -423,6 +423,7 @@ namespace Magellano.Tools
                     unitDS.Results.Recovery.OuterExchanger.GlycolType = glycolType;
                     unitDS.Results.Recovery.OuterExchanger.Glycol = (int)this.Recovery.OuterGlycol.InputValue.Value;
                     glycolData.GlycolPercentage = unitDS.Results.Recovery.OuterExchanger.Glycol;
+                    unitDS.Results.Recovery.OuterExchanger.Fouling = this.Recovery.OuterFouling.InputValue.Value;
                     if (Recovery.OuterCalculationMethod.SelectedIndex == 1)
                     {
                         unitDS.Results.Recovery.OuterExchanger.CalcMethod = WaterExchangerResultsData.CalcWith.Flow;
