@@ -55,8 +55,8 @@ namespace Magellano.Tools
             {
                 _ShowSizes = value;
                 // cfgControls is only created when the engine loaded, so on a failed load this
-                // setter throws instead of hiding anything.
-                if (cfgControls.Count > 0 && engine.GetKeyIndex("size")!=-1)
+                // setter only stores the value.
+                if (cfgControls != null && cfgControls.Count > 0 && engine.GetKeyIndex("size")!=-1)
                 {                         
                     cfgControls[engine.GetKeyIndex("size")].Parent.Visible = value;
                 }
@@ -245,7 +245,7 @@ namespace Magellano.Tools
             if (Controls[Controls.Count - 1] is TableLayoutPanel tbl && tbl.Controls.Count>0)
             {
                 if (tbl.Controls[tbl.Controls.Count - 1] is Label lab_note)
-                lab_note.MaximumSize = new Size(lab_note.Width - 16, 0);
+                lab_note.MaximumSize = new Size(tbl.Width - 16, 0);
             }
         }
 
