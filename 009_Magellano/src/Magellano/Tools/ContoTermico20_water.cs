@@ -306,7 +306,7 @@ namespace Magellano.Tools
 				if (!res && MySession.Current.User.IsFunzionario())
 				{
 					// Controllo
-					var result = UnitData.Messages.Select(o =>
+					var result = UnitData.Messages.Where(o =>
 					{
 						return o.message == eCalcMessages.heatingExchangerMinFlow ||
 							   o.message == eCalcMessages.heatingExchangerMaxFlow ||
