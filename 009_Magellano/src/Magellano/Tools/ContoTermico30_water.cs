@@ -320,6 +320,8 @@ namespace Magellano.Tools
 					return;
 				}
 
+				this.GetMinimumValues();
+
 				// Units rated above 2000 kW are refused with the non-compliant message and no
 				// report is produced.
 				if (this.GetPDESIGN() > 2000)
