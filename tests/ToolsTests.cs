@@ -51,6 +51,15 @@ public class ToolsTests
         grid.UpdateInfo(price.Multiplier, price.Currency);
         Assert.Equal("€", grid.Currency);
         Assert.Equal(58800 * 0.62, grid.GrandTotal, 6);            // (55900 + plumbing P1 2900) x installer multiplier
+
+        // a wrong multiplier typed, then put right: its error mark goes, so OK can close the box
+        var multiplier = Field<TextBox>(price, "MultiplierValue");
+        var validating = typeof(FastPrice).GetMethod("MultiplierValue_Validating", BindingFlags.NonPublic | BindingFlags.Instance);
+        multiplier.Text = "x";
+        validating.Invoke(price, new object[] { multiplier, new System.ComponentModel.CancelEventArgs() });
+        multiplier.Text = "2";
+        validating.Invoke(price, new object[] { multiplier, new System.ComponentModel.CancelEventArgs() });
+        Assert.Equal(System.Drawing.Color.White, Field<Panel>(price, "MultiplierPanel").BackColor);
     }
 
     [Fact]

@@ -132,8 +132,8 @@ namespace Magellano.Tools
                 if (val > 0 && val < 20)
                 {
 
-                    this.CurrencyPanel.BackColor = Color.White;
-                    this.CurrencyValue.BackColor = Color.White;
+                    this.MultiplierPanel.BackColor = Color.White;
+                    this.MultiplierValue.BackColor = Color.White;
 
                     this.MultiplierValue.Text = val.ToString("#.00");
                     this.Multiplier = val;
