@@ -11,6 +11,7 @@ namespace Magellano.Tools
         private Font wmFont;
         private Font sbFont;
         private Boolean _opened;
+        private Boolean _sliding;
 
         public EventHandler<EventArgs> BoxClosed;
 
@@ -145,6 +146,9 @@ namespace Magellano.Tools
             // The target is taken from the state before the click, because _opened flips only in
             // TransitionCompleteted. With width 502, opening slides to 70 and closing slides to
             // -432.
+            if (_sliding)
+                return;
+
             Int32 final = _opened ? 70 - grayPanel.Width : 70;
 
             // Widened first so the panel stays visible while it slides. It shrinks back to 70 only
@@ -168,6 +172,7 @@ namespace Magellano.Tools
             Transition transition = new Transition(new TransitionType_EaseInEaseOut(700));
             transition.add(grayPanel, "Left", final);
             transition.TransitionCompletedEvent += new EventHandler<Transition.Args>(TransitionCompleteted);
+            _sliding = true;
             transition.run();
         }
 
@@ -175,6 +180,7 @@ namespace Magellano.Tools
         {
             // Toggled here, not on click, so Open and Close reflect the finished state.
             _opened = !_opened;
+            _sliding = false;
 
             if (_opened)
             {
