@@ -592,6 +592,13 @@ namespace Magellano.Tools
             // A cancelled run is neither saved nor reported.
             if (e.Cancelled) return;
 
+            // A run that threw is not saved; its error is shown instead.
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, "NominalData", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
             // This covers an empty key list, no valid combination, and a model with no pass that
             // calculated.
             if (unitTable.Count == 0)
