@@ -672,6 +672,12 @@ namespace Magellano.Tools
 
             if (e.Cancelled) { return; }
 
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, Common.ResX(Generic.ResourceManagers.keywords, "NoD_Title", "it"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
             // This also covers a configuration for which every combination was rejected or every
             // calculation was skipped.
             if (unitTable.Count == 0)
