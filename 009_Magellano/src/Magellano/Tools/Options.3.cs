@@ -324,7 +324,7 @@ namespace Magellano.Tools
                 // inherit it.
                 clientsGrid_txtbox.KeyPress -= clientsGrid_txtbox_KeyPress;
                 // Client ids are kept upper case, matching how clientsGrid_Load shows them.
-                clientsGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = clientsGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString().ToUpper();
+                clientsGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = clientsGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value?.ToString().ToUpper();
             }
         }
         /// <summary>
