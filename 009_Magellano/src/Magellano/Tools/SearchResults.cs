@@ -107,11 +107,17 @@ namespace Magellano.Tools
         private void searchBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
+            {
+                if (pIndex > 0 && !string.IsNullOrEmpty(searchBox.Text))
+                    pIndex = 0;
                 doSearch();
+            }
         }
 
         private void searchButton_Click(object sender, EventArgs e)
         {
+            if (pIndex > 0 && !string.IsNullOrEmpty(searchBox.Text))
+                pIndex = 0;
             doSearch();
         }
 
@@ -142,9 +148,13 @@ namespace Magellano.Tools
                     {
                         ((UnitBox)c).ClickedButton -= unit_MouseClick;
                         mainPanel.Controls.Remove(c);
+                        c.Dispose();
                     }
                     if (c is Panel)
+                    {
                         mainPanel.Controls.Remove(c);
+                        c.Dispose();
+                    }
                 }
                 mainPanel.ResumeLayout();
 
