@@ -255,9 +255,9 @@ namespace Magellano.Tools
             // up by 180 px.
             int y = this.Location.Y - this.Bounds.Height / 3;
             this.Location = new Point(x, y);
-            // This is the working area of the screen that shows the owner, so the taskbar is
-            // excluded.
-            Rectangle sizebounds = Screen.GetWorkingArea(this.Owner);
+            // This is the working area of the screen that shows the owner, or the panel itself
+            // when there is no owner, so the taskbar is excluded.
+            Rectangle sizebounds = this.Owner != null ? Screen.GetWorkingArea(this.Owner) : Screen.GetWorkingArea(this.Bounds);
 
             // check if out of bounds
             if (!sizebounds.Contains(this.Bounds))
