@@ -352,9 +352,8 @@ namespace Magellano.Tools
                         sWWchiller temp = calc_data.DeepCopy();
                         // A copy is used so that re-running at a single point does not alter
                         // calc_data's part-load rows, which the loop is still reading. The outlet
-                        // is set from the first row's inlet plus this row's step, so rows after
-                        // the first get the first row's inlet.
-                        temp.Results.Cooling.OuterExchanger.OutletTemperature = calc_data.Results.Cooling.PartLoadData[0].OuterWaterIn + calc_data.Results.Cooling.PartLoadData[i].OuterWaterDt;
+                        // is set from this row's own inlet plus this row's step.
+                        temp.Results.Cooling.OuterExchanger.OutletTemperature = calc_data.Results.Cooling.PartLoadData[i].OuterWaterIn + calc_data.Results.Cooling.PartLoadData[i].OuterWaterDt;
                         testCalculator.GetUnitData(ref temp, true);
 
                         // Without part-load support, capacity is scaled linearly from the full
@@ -700,8 +699,8 @@ namespace Magellano.Tools
             if (calc_data.Messages.Count > 0)
             {
                 // Only general errors (neither cooling nor heating), excluding warnings and the
-                // low-voltage message, are assigned here.
-                calculationMessages = calc_data.Messages.Where(m => !m.IsWarning && m.where != eCalcWhere.Cooling && m.where != eCalcWhere.Heating && m.message != eCalcMessages.CannotHandleLowVoltages).ToList();
+                // low-voltage message, are added here.
+                calculationMessages.AddRange(calc_data.Messages.Where(m => !m.IsWarning && m.where != eCalcWhere.Cooling && m.where != eCalcWhere.Heating && m.message != eCalcMessages.CannotHandleLowVoltages).ToList());
             }
         }
 
@@ -713,6 +712,12 @@ namespace Magellano.Tools
         private void bWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             pBar.Close();
+
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine + e.Error.Message, valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
 
             // After a cancel nothing is saved, and the partial lists stay until the next Calculate
             // clears them.
@@ -1300,7 +1305,7 @@ namespace Magellano.Tools
                 tab.Rows.Add(row);
 
                 // acquisisco la lista a pieno carico ordinata in base alla temperatura dell'utenza
-                List<OutputData> two_X_three = heatingData.Where(o => o.Load == 1).OrderBy(x => x.PlantWaterOutTemperature).ToList();
+                List<OutputData> two_X_three = heatingData.Where(o => o.Load == 1 && o.CR == 1).OrderBy(x => x.PlantWaterOutTemperature).ToList();
 
                 // in modalità acqua-acqua, aggiungo le righe vuote
                 int rowCount = heatingFixedSourceInValues.Length;
