@@ -248,7 +248,7 @@ namespace Magellano.Tools
             table.Columns.Add(new PageDocument.Document.TableTextColumn("label", 20));
             table.Columns.Add(new PageDocument.Document.TableTextColumn("value", 20, StringAlignment.Far));
             //
-            if (calc_UnitModel.SelectedIndex == 1)
+            if (calc_UnitModel.SelectedIndex == 1 || calc_UnitModel.SelectedIndex == 2)
             {
                 // POMPA DI CALORE
                 if (UnitData.EnergyData.MODENE == "H")
