@@ -376,7 +376,7 @@ namespace Magellano.Tools
                 }
             }
 
-            e.Graphics.DrawImage((Bitmap)bmp.Clone(), 0, 0);
+            e.Graphics.DrawImage(bmp, 0, 0);
             gfx.Dispose();
             bmp.Dispose();
         }
@@ -472,7 +472,7 @@ namespace Magellano.Tools
                 }
             }
 
-            e.Graphics.DrawImage((Bitmap)bmp.Clone(), 0, 0);
+            e.Graphics.DrawImage(bmp, 0, 0);
             gfx.Dispose();
             bmp.Dispose();
         }
