@@ -391,10 +391,13 @@ namespace Magellano
                 {
                     timer = new System.Threading.Timer((x) =>
                     {
-                        Logger.WriteLine("Updater: run update by Scheduler", true);
-                        isScheduled = true;
-                        Run(ownerForm, operation, true);
-                        isScheduled = false;
+                        ownerForm.Invoke(new MethodInvoker(() =>
+                        {
+                            Logger.WriteLine("Updater: run update by Scheduler", true);
+                            isScheduled = true;
+                            Run(ownerForm, operation, true);
+                            isScheduled = false;
+                        }));
                     }, null, ts.Duration(), TimeSpan.FromDays(1));
                 }
                 else
@@ -535,6 +538,7 @@ namespace Magellano
             //We can check a new version passing its name or calling home for it.
             if (string.IsNullOrEmpty(remote_version))
             {
+                string[] savedCommand = (string[])remoteCommand.Clone();
                 try
                 {
                     webClient.Proxy = Proxy;
@@ -554,6 +558,7 @@ namespace Magellano
                 }
                 catch 
                 {
+                    remoteCommand = savedCommand;
                     return AvailableUpdateStates.Error;
                 }
             }
