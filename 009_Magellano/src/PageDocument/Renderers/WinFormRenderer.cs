@@ -275,10 +275,10 @@ namespace PageDocument.Renderers
                     // box's final value.
                     if (v is Document.NewLine || box.GapBetweenValues)
                     { 
-                        if (v != (object)box.Value[box.Value.Count - 1])
+                        if (v != (object)box.Value[box.Value.Count - 1] && panel.Controls.Count > 0)
                         {
                             // After a NewLine this is the control of an earlier value; if a
-                            // NewLine comes first the panel has no controls and indexing throws.
+                            // NewLine comes first the panel has no controls and no gap is added.
                             Control control = panel.Controls[panel.Controls.Count - 1];
                             control.Margin = new Padding(control.Margin.Left, control.Margin.Top, control.Margin.Right, 16);
                         }
