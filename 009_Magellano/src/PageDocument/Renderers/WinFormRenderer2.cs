@@ -98,7 +98,10 @@ namespace PageDocument.Renderers
                     {
                         // Assumes the named element is a chart; the cast throws for another
                         // element type with that name.
-                        chart.AlternateImage = Image.FromStream(ms);
+                        using (Image streamImage = Image.FromStream(ms))
+                        {
+                            chart.AlternateImage = new Bitmap(streamImage);
+                        }
                     }
                 }
 
