@@ -501,8 +501,8 @@ namespace Aldenex.RalvaNo{
             /* constructor */
             public MeasureUnitSize(){}
             /// <summary>
-            /// Meters round to 0 decimals and millimeters to 3, so a 1.25 m dimension displays as 1
-            /// m while 1250 mm keeps all its digits.
+            /// Meters and millimeters both round to 3 decimals, so a 1.25 m dimension keeps all its
+            /// digits, as does 1250 mm.
             /// </summary>
             public MeasureUnitSize(MeasureUnitSizeType mu)
             {
@@ -518,7 +518,7 @@ namespace Aldenex.RalvaNo{
                         name="Meters";
                         abbreviation ="m";
                         abbreviation2 ="M";
-                        roundDecimal=0;
+                        roundDecimal=3;
                     break;
                     }
                     case MeasureUnitSizeType.Millimeters:{
@@ -596,13 +596,13 @@ namespace Aldenex.RalvaNo{
                 abbreviation2="";
                 roundDecimal=2;
 
-                // The labels set in this branch are the same as those of MeasureUnitSize.Meters,
-                // so whatever is shown for sound power comes from these values.
+                // The labels set in this branch are the decibel A labels, so whatever is shown for
+                // sound power comes from these values.
                 if(mu==MeasureUnitSoundPowerType.dB_A){
                         id = "M";
-                        name="Meters";
-                        abbreviation ="m";
-                        abbreviation2 ="M";
+                        name="Decibel A";
+                        abbreviation ="dB(A)";
+                        abbreviation2 ="DBA";
                         roundDecimal=0;
                 }
             }
