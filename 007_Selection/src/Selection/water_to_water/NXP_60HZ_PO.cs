@@ -458,8 +458,7 @@ namespace Selection.water_to_water
             #endregion
 
             #region calcolo F.C.Recupero
-            // unitSys gets recovery curves and exchanger data, but it is not passed to
-            // WaterToWater. unitAlt fills both heating-side slots instead.
+            // unitSys gets the recovery curves and exchanger data and fills the recovery slot.
             unitSys.coeff_capacity = loadPolyData(ePolyType.TotalRecoveryCapacity);
 
             unitSys.Capacity = DS.GeneralData.RecoveryData.Capacity;
@@ -482,7 +481,7 @@ namespace Selection.water_to_water
             #region CALCOLO FUNZIONAMENTO
             // Voltage here is the supply voltage, while UnitInfo.Voltage uses the nominal voltage.
             // With the shown mapping, the two are always equal.
-            WW = new WaterToWater(unit, unitRec, unitAlt, unitAlt, null, unitVolt, DS.CalculationRule);
+            WW = new WaterToWater(unit, unitRec, unitAlt, unitSys, null, unitVolt, DS.CalculationRule);
             WW.isPolyvalent = true;
             WW.Run(DS);
             #endregion
