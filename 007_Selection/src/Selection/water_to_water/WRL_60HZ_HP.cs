@@ -612,7 +612,7 @@ namespace Selection.water_to_water
                     DS.Results.Cooling.Power_no_glycol += pumpPower;
                     DS.Results.Cooling.InnerExchanger.EffectivePressure = pump_AP;
                 }
-                if (pompa_geo != "°")
+                if (pompa_geo != "°" && pompa_geo != "V")
                 {
                     dataPump = loadPumpPolyData();
                     // The geo nominal flow is based on capacity plus power times the thermal
@@ -678,7 +678,7 @@ namespace Selection.water_to_water
                     DS.Results.Heating.Power_no_glycol += pumpPower;
                     DS.Results.Heating.InnerExchanger.EffectivePressure = pump_AP;
                 }
-                if (pompa_geo != "°")
+                if (pompa_geo != "°" && pompa_geo != "V")
                 {
                     dataPump = loadPumpPolyData();
                     minLimit = (int)(Calculator.CalcQx((int)(DS.GeneralData.CoolingData.Capacity + DS.GeneralData.CoolingData.Power * DS.GeneralData.CoolingCircuit.ThermalDispersion), COOLING_GEO_WATER_DT) * 0.5);
