@@ -731,7 +731,7 @@ namespace Selection.water_to_water
             // Valve X: below its slicer the envelopes are drawn dashed and unfilled, and a print
             // note is flagged. At or above the slicer they are split at the slicer. With no data
             // loaded yet, X envelopes are returned unsplit.
-            if (currvalve.Name == "X")
+            if (currvalve != null && currvalve.Name == "X")
             {
                 if (DS != null)
                 {
@@ -751,7 +751,7 @@ namespace Selection.water_to_water
                     }
                 }
             }
-            else
+            else if (currvalve != null)
             {
                 foreach (var tmpEnv in envsList)
                     tmpEnv.SplitFromXvalue(currvalve.Slicers, currvalve.EnvelopeIndex);
