@@ -910,7 +910,7 @@ namespace Selection.water_to_water
 			// For valve X, an outlet below its threshold draws every envelope dashed and unfilled
 			// and raises the valve-change warning. Otherwise the envelopes are split at the slicer
 			// values.
-			if (valveToUse.Name == "X")
+			if (valveToUse != null && valveToUse.Name == "X")
 			{
 				if (outletTemperature < valveToUse.Slicers[0])
 				{
@@ -927,7 +927,7 @@ namespace Selection.water_to_water
 					{ e.SplitFromXvalue(valveToUse.Slicers, valveToUse.EnvelopeIndex); }
 				}
 			}
-			else
+			else if (valveToUse != null)
 			{
 				foreach (Envelope e in envs)
 				{ e.SplitFromXvalue(valveToUse.Slicers, valveToUse.EnvelopeIndex); }
