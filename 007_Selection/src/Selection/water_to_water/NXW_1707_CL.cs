@@ -450,7 +450,7 @@ namespace Selection.water_to_water
             // The flag is reset on every envelope load and read later by GetNotes. The
             // valve-change warning therefore reflects only the most recent envelope request.
             showValveChange = false;
-            if (cm.Name == "X")
+            if (cm != null && cm.Name == "X")
             {
                 // For valve X, an outlet temperature below its first slicer draws every envelope
                 // dashed and unfilled and raises the valve-change warning. Otherwise the envelopes
@@ -472,7 +472,7 @@ namespace Selection.water_to_water
                     }
                 }
             }
-            else
+            else if (cm != null)
             {
                 foreach (var env in ret)
                 {
