@@ -858,7 +858,7 @@ namespace Selection.water_to_water
             List<Envelope> envelopes = Generic.LoadEnvelopes(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("model"), Generic.eCalcWhere.Cooling, useAs);
 
             ThermostaticValve tValve = tValves.Find(unitConfig.GetKey("application"));
-            if (tValve.Name == "X")
+            if (tValve != null && tValve.Name == "X")
             {
                 if (outletTemperature < tValve.Slicers[0])
                 {
@@ -875,7 +875,7 @@ namespace Selection.water_to_water
                         envi.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
                 }
             }
-            else
+            else if (tValve != null)
             {
                 foreach (Envelope envi in envelopes)
                     envi.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
