@@ -395,7 +395,7 @@ namespace Selection.water_to_water
             ThermostaticValve valvePt = tValves.Find(unitConfig.GetKey("application"));
             // Reset on every call so the valve warning reflects only the last envelope set loaded.
             showValveChange = false;
-            if (valvePt.Name == "X")
+            if (valvePt != null && valvePt.Name == "X")
             {
                 // For valve X, an outlet below its slicer, or any call that disables splitting,
                 // draws all envelopes dashed and unfilled and raises the valve change alert
@@ -415,7 +415,7 @@ namespace Selection.water_to_water
                         e.SplitFromXvalue(valvePt.Slicers, valvePt.EnvelopeIndex);
                 }
             }
-            else
+            else if (valvePt != null)
             {
                 // Other valves always split at their slicers; "Y" uses envelope index 0, "°" and
                 // "X" use index 1.
