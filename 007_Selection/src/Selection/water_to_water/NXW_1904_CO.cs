@@ -1121,7 +1121,7 @@ namespace Selection.water_to_water
             // For valve "X", outlets below its slicer, or any check that does not split, draw the
             // envelope dashed and unfilled, and flag the valve-change warning. Otherwise the
             // envelope is split at the slicers.
-            if (t.Name == "X")
+            if (t != null && t.Name == "X")
             {
                 if ((outletTemperature < t.Slicers[0]) | (splitX == false))
                 {
@@ -1140,7 +1140,7 @@ namespace Selection.water_to_water
                     }
                 }
             }
-            else
+            else if (t != null)
             {
                 foreach (var envel in envelops)
                 {
