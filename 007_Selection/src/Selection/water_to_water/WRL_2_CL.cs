@@ -538,7 +538,7 @@ namespace Selection.water_to_water
             // Valve "X" below its 4 °C slicer draws the envelope dashed and unfilled and raises
             // the valve warning instead of splitting it. When no data is loaded, the plain split
             // is used.
-            if (tValve.Name == "X" && DS != null)
+            if (tValve != null && tValve.Name == "X" && DS != null)
             {
                 if (outletTemperature < tValve.Slicers[0])
                 {
@@ -553,7 +553,7 @@ namespace Selection.water_to_water
                     plainEnvelope.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
                 }
             }
-            else
+            else if (tValve != null)
             {
                 plainEnvelope.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
             }
