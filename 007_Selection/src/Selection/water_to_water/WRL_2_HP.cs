@@ -658,7 +658,7 @@ namespace Selection.water_to_water
 			tempEnvelope.Type = Aldenex.ChillerSelector.Calculator.Envelope.EnvelopeType.Standard;
 			// With no data set loaded (chart only), valve "X" gives two envelopes: the lower part,
 			// dashed and tagged "ask", and the upper standard part.
-			if (tempVal.Name == "X" && DS == null)
+			if (tempVal != null && tempVal.Name == "X" && DS == null)
 			{
 				output.Add(tempEnvelope.DeepCopy());
 				output[0].SplitFromXvalue(tempVal.Slicers, 0); // Lower center has partialization
@@ -668,7 +668,7 @@ namespace Selection.water_to_water
 				output[0].Fill = false;
 				output[0].LocalizationTag = "ask";
 			}
-			else if (tempVal.Name == "X" && DS != null)
+			else if (tempVal != null && tempVal.Name == "X" && DS != null)
 			{
 				// With valve "X" and a linked data set, a user outlet below the first slicer while
 				// that mode is requested draws the full envelope dashed and unfilled, and sets
@@ -681,7 +681,7 @@ namespace Selection.water_to_water
 				}
 				else tempEnvelope.SplitFromXvalue(tempVal.Slicers, tempVal.EnvelopeIndex); // Lower cut part
 			}
-			else tempEnvelope.SplitFromXvalue(tempVal.Slicers, tempVal.EnvelopeIndex); // Lower cut part
+			else if (tempVal != null) tempEnvelope.SplitFromXvalue(tempVal.Slicers, tempVal.EnvelopeIndex); // Lower cut part
 			output.Add(tempEnvelope, operationMode);
 			return output;
 		}
