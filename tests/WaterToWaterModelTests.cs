@@ -84,6 +84,8 @@ public class WaterToWaterModelTests
         asked.Results.Cooling.InnerExchanger.OutletTemperature = 7;
         asked.Results.Heating.OuterExchanger.OutletTemperature = 5; asked.Results.Heating.InnerExchanger.OutletTemperature = 45;
         Assert.Equal(new[] { "NGW0150S0000°°" }, unit.GetAvailableUnits(new List<string> { "water_heatpump", "version-standard" }, asked).Select(u => u.Item2));
+        asked.Results.Cooling.Capacity_Asked_Tolerance = 30;                // 31.5..58.5 kW: two sizes, each listed
+        Assert.Equal(new[] { "NGW0150S0000°°", "NGW0200S0000°°" }, unit.GetAvailableUnits(new List<string> { "water_heatpump", "version-standard" }, asked).Select(u => u.Item2));
         unit.Init("NGW_2410_HP", Generic.eSelectionType.Checking, "NGW0200S0000°°");
         WaterToWaterResults Rate(double source, double heatSource)   // 7 °C user water in cooling, 45 °C in heating
         {

@@ -286,9 +286,10 @@ namespace Selection.water_to_water
         // Index 0 of the chosen options holds the size. Each found row overwrites it in place
         // before the application options are tried.
         codeOptions[0] = row["Size"].ToString();
+        isMatch = false;
         foreach (string option in unitConfig.GetKeyOptionList("application"))
         {
-          // Once a match has been found, no further application options are tried.
+          // Once a match has been found for this size, no further application options are tried.
           if (isMatch)
           {
             break;
