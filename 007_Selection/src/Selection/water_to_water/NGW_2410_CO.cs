@@ -258,11 +258,12 @@ namespace Selection.water_to_water
             {
                 // Position 0 of the option list is taken to be the size key.
                 newConfig[0] = row["Size"].ToString();
+                found = false;
 
                 foreach (string el in unitConfig.GetKeyOptionList("application"))
                 {
-                    // Once a match is found every later iteration is skipped, so at most one unit
-                    // is returned: the first size and application that fit.
+                    // Once a match is found the later applications are skipped, so each size adds
+                    // at most one unit: the first application that fits.
                     if (found) continue;
 
                     newConfig[unitConfig.GetKeyIndex("application")] = el;
