@@ -306,6 +306,10 @@ namespace Selection.water_to_water
             heatingInfo.Capacity = DS.GeneralData.Heating.Capacity;
             heatingInfo.Power = DS.GeneralData.Heating.Power;
             heatingInfo.Current = DS.GeneralData.Heating.Current;
+            // Plant type 2 heating starts from the user pumps, as loadPlumbingData loads it, also
+            // on a repeat call, where the last run left the recovery pumps in heating.
+            if (unitConfig.IsValue("plant_type", "2"))
+                DS.Results.Heating.InnerPumps = DS.Results.Cooling.InnerPumps.DeepCopy();
             heatingInfo.outer_exchanger.WaterOut_temperature = HEATING_GEO_WATER_OUT;
             heatingInfo.outer_exchanger.DT = HEATING_GEO_WATER_DT;
             heatingInfo.outer_exchanger.DT_min = HEATING_GEO_WATER_DT_MIN;
