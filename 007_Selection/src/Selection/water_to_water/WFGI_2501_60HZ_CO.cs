@@ -142,8 +142,8 @@ namespace Selection.water_to_water
                 // empty string is passed in that position, while the raw key is still passed in
                 // the next argument and in the database version.
                 if (!DS.LoadValues(String.Empty, String.Empty, unitConfig.GetKey("application"), ((unitConfig.IsValue("heat_recovery", "°") == true) ? "" : unitConfig.GetKey("heat_recovery")), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("application"), String.Empty, unitConfig.GetKey("setup"), zentaVio.Generic.BuildDbVersion(new[] { unitConfig.GetKey("setup"), unitConfig.GetKey("heat_recovery") }), string.Empty)) return false;
-                // Without heat recovery ("°"), the outer exchanger connection text is blanked, so
-                // documents built later show no connections for it.
+                // With heat recovery (not "°"), the outer exchanger connection text is blanked, as
+                // in the sister models, so documents built later show no connections for it.
                 if (!unitConfig.IsValue("heat_recovery", "°"))
                 {
                     DS.GeneralData.OuterExchanger.ConnectionsIn = string.Empty;
