@@ -501,17 +501,17 @@ namespace Selection.water_to_water
       source2.outer_exchanger.DT_max = this.HEATING_GEO_WATER_DT_MAX;
       // Heating uses the second set of K coefficients for each exchanger.
       source2.outer_exchanger.Kcoefficient = this.DS.GeneralData.OuterExchanger.Kcoefficient2;
-      // In heating, the source exchanger takes its flow limits from the inner exchanger's data and
-      // the user exchanger takes them from the outer exchanger's data.
-      source2.outer_exchanger.Qmin = this.DS.GeneralData.InnerExchanger.MinimumFlow;
-      source2.outer_exchanger.Qmax = this.DS.GeneralData.InnerExchanger.MaximumFlow;
+      // The refrigerant reverses, not the water: each water circuit keeps its own exchanger and
+      // so its flow limits, as in cooling.
+      source2.outer_exchanger.Qmin = this.DS.GeneralData.OuterExchanger.MinimumFlow;
+      source2.outer_exchanger.Qmax = this.DS.GeneralData.OuterExchanger.MaximumFlow;
       source2.inner_exchanger.WaterOut_temperature = this.HEATING_USR_WATER_OUT;
       source2.inner_exchanger.DT = this.HEATING_USR_WATER_DT;
       source2.inner_exchanger.DT_min = this.HEATING_USR_WATER_DT_MIN;
       source2.inner_exchanger.DT_max = this.HEATING_USR_WATER_DT_MAX;
       source2.inner_exchanger.Kcoefficient = this.DS.GeneralData.InnerExchanger.Kcoefficient2;
-      source2.inner_exchanger.Qmin = this.DS.GeneralData.OuterExchanger.MinimumFlow;
-      source2.inner_exchanger.Qmax = this.DS.GeneralData.OuterExchanger.MaximumFlow;
+      source2.inner_exchanger.Qmin = this.DS.GeneralData.InnerExchanger.MinimumFlow;
+      source2.inner_exchanger.Qmax = this.DS.GeneralData.InnerExchanger.MaximumFlow;
       source2.Capacity = this.DS.GeneralData.Heating.Capacity;
       source2.Power = this.DS.GeneralData.Heating.Power;
       source2.Current = this.DS.GeneralData.Heating.Current;
