@@ -419,7 +419,7 @@ namespace Selection.water_to_water
             tbox.maximum_value = COOLING_GEO_WATER_OUT_MAX - DTmin;
 
             if (cval < tbox.minimum_value || cval > tbox.maximum_value)
-                tbox.value = DTdef;
+                tbox.value = COOLING_GEO_WATER_OUT - DTdef;
         }
 
         private void calcWorkingModes()
