@@ -410,8 +410,8 @@ namespace Selection.water_to_water
             tbox.maximum_value = COOLING_GEO_WATER_OUT_MAX - minValue;
 
             // The check runs against the limits just set, and a reject falls back to the default
-            // DT of the active mode.
-            if (newValue < (double)tbox.minimum_value || newValue > (double)tbox.maximum_value) tbox.value = curValue;
+            // outlet less the default DT of the active mode.
+            if (newValue < (double)tbox.minimum_value || newValue > (double)tbox.maximum_value) tbox.value = COOLING_GEO_WATER_OUT - curValue;
         }
 
         private void calcWorkingModes()
