@@ -491,10 +491,10 @@ namespace Selection.water_to_water
             // pump_geo "V" they become 25 - 15 = 10 and 55 - 5 = 50.
             tbox.minimum_value = COOLING_GEO_WATER_OUT_MIN - maxDT;
             tbox.maximum_value = COOLING_GEO_WATER_OUT_MAX - minDT;
-            // An out-of-range entry is replaced with the default difference, not with a
-            // temperature, so the box then holds defDT (5.17, or 15 with pump_geo "V").
+            // An out-of-range entry is replaced with the default outlet less the default
+            // difference (5.17, or 15 with pump_geo "V").
             if (iVal < tbox.minimum_value | iVal > tbox.maximum_value)
-                tbox.value = defDT;
+                tbox.value = COOLING_GEO_WATER_OUT - defDT;
         }
         #endregion
 
