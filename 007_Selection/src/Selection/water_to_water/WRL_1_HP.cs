@@ -353,11 +353,11 @@ namespace Selection.water_to_water
       tbox.maximum_value = new double?(this.COOLING_GEO_WATER_OUT_MAX - num1);
       double? nullable = tbox.minimum_value;
       double num5 = num4;
-      // A value below the minimum or above the maximum is reset to the default temperature
-      // difference, not to a temperature.
+      // A value below the minimum or above the maximum is reset to the default outlet less the
+      // default temperature difference.
       if ((nullable.HasValue ? (nullable.GetValueOrDefault() > num5 ? 1 : 0) : 0) != 0)
       {
-        tbox.value = num3;
+        tbox.value = this.COOLING_GEO_WATER_OUT - num3;
       }
       else
       {
@@ -365,7 +365,7 @@ namespace Selection.water_to_water
         double num6 = num4;
         if ((nullable.HasValue ? (nullable.GetValueOrDefault() < num6 ? 1 : 0) : 0) == 0)
           return;
-        tbox.value = num3;
+        tbox.value = this.COOLING_GEO_WATER_OUT - num3;
       }
     }
 
@@ -401,7 +401,7 @@ namespace Selection.water_to_water
       double num5 = num4;
       if ((nullable.HasValue ? (nullable.GetValueOrDefault() > num5 ? 1 : 0) : 0) != 0)
       {
-        tbox.value = num3;
+        tbox.value = this.HEATING_GEO_WATER_OUT + num3;
       }
       else
       {
@@ -409,7 +409,7 @@ namespace Selection.water_to_water
         double num6 = num4;
         if ((nullable.HasValue ? (nullable.GetValueOrDefault() < num6 ? 1 : 0) : 0) == 0)
           return;
-        tbox.value = num3;
+        tbox.value = this.HEATING_GEO_WATER_OUT + num3;
       }
     }
 
@@ -435,7 +435,7 @@ namespace Selection.water_to_water
       double num5 = num4;
       if ((nullable.HasValue ? (nullable.GetValueOrDefault() > num5 ? 1 : 0) : 0) != 0)
       {
-        tbox.value = num3;
+        tbox.value = this.HEATING_USR_WATER_OUT - num3;
       }
       else
       {
@@ -443,7 +443,7 @@ namespace Selection.water_to_water
         double num6 = num4;
         if ((nullable.HasValue ? (nullable.GetValueOrDefault() < num6 ? 1 : 0) : 0) == 0)
           return;
-        tbox.value = num3;
+        tbox.value = this.HEATING_USR_WATER_OUT - num3;
       }
     }
 
