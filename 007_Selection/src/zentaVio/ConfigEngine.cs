@@ -1456,7 +1456,7 @@ namespace zentaVio
                     {
                         // A failed plain condition makes the whole rule inapplicable, so any
                         // conflicts gathered from it are discarded.
-                        if (newConfiguration[GetPairIndex(key)] != GetPairValue(key))
+                        if (!GetPairValue(key).Split('|').Contains(newConfiguration[GetPairIndex(key)]))
                         {
                             blnCumplePar = false;
                             lstTempReturn.Clear();
