@@ -495,10 +495,10 @@ namespace Magellano.Tools
             {
                 // No size in the chosen direction could be calculated, so the configuration goes
                 // back to the commercial code it had before the move. The error text comes from
-                // UnitData, which still holds the last accepted calculation.
+                // the last size tried.
                 config.CommercialCode = previous_cc;
                 Cursor = Cursors.Default;
-                System.Windows.Forms.MessageBox.Show(this, valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine + String.Join(Environment.NewLine, Common.GetErrorText(UnitData.Messages, null).ToArray()), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(this, valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine + String.Join(Environment.NewLine, Common.GetErrorText(pass.Messages, null).ToArray()), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 

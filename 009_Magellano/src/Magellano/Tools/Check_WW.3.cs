@@ -724,7 +724,7 @@ namespace Magellano.Tools
                 // before the move.
                 config.CommercialCode = backupCommCode;
                 Cursor = Cursors.Default;
-                MessageBox.Show(this, Selection.noSelection + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, Common.GetErrorText(UnitData.Messages).ToArray()), Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, Selection.noSelection + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine, Common.GetErrorText(backupUnit.Messages).ToArray()), Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             else
