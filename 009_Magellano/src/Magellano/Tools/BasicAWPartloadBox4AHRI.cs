@@ -231,6 +231,7 @@ namespace Magellano.Tools
                 // Rows are read in the old unit system before switching and rewritten afterwards,
                 // so stored values convert to the new units instead of being reinterpreted.
                 List<AirToWaterGridRow> tmp = DataRow;
+                int oldAir = (int)mSystem_converter.AirTemperature, oldWater = (int)mSystem_converter.WaterTemperature, oldDiff = (int)mSystem_converter.WaterTemperatureDiff;
                 switch (value)
                 {
                     case MeasureSystems.Aldenex:
@@ -252,6 +253,14 @@ namespace Magellano.Tools
                 grid.Columns[2].HeaderText = Selection.tempAirbsExt + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.AirTemperature).UnitSymbol;
                 grid.Columns[3].HeaderText = Selection.tempWaterIn + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
                 grid.Columns[4].HeaderText = Selection.tempWaterOut + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
+
+                // The limits are kept in the shown units, so they follow the switch too.
+                ec_minimum = temperature_converter.Convert(ec_minimum, oldAir, (int)mSystem_converter.AirTemperature).Value;
+                ec_maximum = temperature_converter.Convert(ec_maximum, oldAir, (int)mSystem_converter.AirTemperature).Value;
+                ic_minimum = temperature_converter.Convert(ic_minimum, oldWater, (int)mSystem_converter.WaterTemperature).Value;
+                ic_maximum = temperature_converter.Convert(ic_maximum, oldWater, (int)mSystem_converter.WaterTemperature).Value;
+                dt_minimum = temperatureDiff_converter.Convert(dt_minimum, oldDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
+                dt_maximum = temperatureDiff_converter.Convert(dt_maximum, oldDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
 
                 this.DataRow = tmp;
             }
@@ -366,8 +375,8 @@ namespace Magellano.Tools
         }
         /// <summary>
         /// Limits are given in the base unit system and stored converted to the current display
-        /// system, because cell values are compared as displayed; call it again after changing
-        /// MeasureSystem.
+        /// system, because cell values are compared as displayed; MeasureSystem converts them when
+        /// it changes.
         /// </summary>
         public void Setup(double air_minimum, double air_maximum, double water_minimum, double water_maximum, double deltaT_value, double deltaT_minimum, double deltaT_maximum)
         {
