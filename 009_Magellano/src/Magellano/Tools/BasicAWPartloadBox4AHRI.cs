@@ -548,9 +548,6 @@ namespace Magellano.Tools
 
             validatedRow.Row = e.RowIndex;
             validatedRow.Column = e.ColumnIndex;
-            // Values captures the row's cells before the new value is written below, so column
-            // e.ColumnIndex still holds its previous content.
-            validatedRow.Values = new object[] { grid.Rows[e.RowIndex].Cells[1].Value, grid.Rows[e.RowIndex].Cells[2].Value, grid.Rows[e.RowIndex].Cells[3].Value, grid.Rows[e.RowIndex].Cells[4].Value };
             if (e.ColumnIndex == 1)
             {
                 // Load is stored as a whole percent because column 1 is typed as int; 45.6 becomes
@@ -561,6 +558,7 @@ namespace Magellano.Tools
             {
                 grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = result;
             }
+            validatedRow.Values = new object[] { grid.Rows[e.RowIndex].Cells[1].Value, grid.Rows[e.RowIndex].Cells[2].Value, grid.Rows[e.RowIndex].Cells[3].Value, grid.Rows[e.RowIndex].Cells[4].Value };
             grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ErrorText = String.Empty;
         }
 
@@ -670,8 +668,8 @@ namespace Magellano.Tools
         #region ValidatingRows Class
 
         /// <summary>
-        /// Event data for RowChanged: the edited cell and the row's load and three temperatures as
-        /// they were before the new value was stored.
+        /// Event data for RowChanged: the edited cell and the row's load and three temperatures,
+        /// the new value included.
         /// </summary>
         public class ValidatingRows : EventArgs
         {
