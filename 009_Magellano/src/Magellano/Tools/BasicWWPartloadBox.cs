@@ -524,16 +524,8 @@ namespace Magellano.Tools
                 return;
             }
 
-            // The row is captured before the edited cell is written below, so Values holds the
-            // cell's previous value for the column being edited.
             validatedRow.Row = e.RowIndex;
             validatedRow.Column = e.ColumnIndex;
-            validatedRow.Values = new object[] {
-                this.grid.Rows[e.RowIndex].Cells[1].Value,
-                this.grid.Rows[e.RowIndex].Cells[2].Value,
-                this.grid.Rows[e.RowIndex].Cells[3].Value,
-                this.grid.Rows[e.RowIndex].Cells[4].Value
-            };
 
             if (e.ColumnIndex == 1)
             {
@@ -545,6 +537,14 @@ namespace Magellano.Tools
             {
                 this.grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = validatedValue;
             }
+
+            // The row is captured after the edited cell is written, so Values holds its new value.
+            validatedRow.Values = new object[] {
+                this.grid.Rows[e.RowIndex].Cells[1].Value,
+                this.grid.Rows[e.RowIndex].Cells[2].Value,
+                this.grid.Rows[e.RowIndex].Cells[3].Value,
+                this.grid.Rows[e.RowIndex].Cells[4].Value
+            };
 
             this.grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ErrorText = String.Empty;
         }

@@ -752,6 +752,13 @@ namespace Magellano.Tools
                 validatedRow.Row = e.RowIndex;
                 validatedRow.Column = e.ColumnIndex;
 
+                // The load column is stored as a whole percent, so 75.4 becomes 75. The
+                // temperature columns keep the parsed double.
+                if (e.ColumnIndex == 1)
+                    grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = (int)Math.Round(v, 0);
+                else
+                    grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = v;
+
                 validatedRow.Values = new object[]
                 {
                     grid.Rows[e.RowIndex].Cells[1].Value,
@@ -760,13 +767,6 @@ namespace Magellano.Tools
                     grid.Rows[e.RowIndex].Cells[4].Value,
                     grid.Rows[e.RowIndex].Cells[5].Value
                 };
-
-                // The load column is stored as a whole percent, so 75.4 becomes 75. The
-                // temperature columns keep the parsed double.
-                if (e.ColumnIndex == 1)
-                    grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = (int)Math.Round(v, 0);
-                else
-                    grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = v;
 
                 grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ErrorText = string.Empty;
             }
