@@ -902,6 +902,7 @@ namespace Magellano.Tools
         //--
         private void GridItem_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex < 0) return;
             // Column 0 holds the model's index in UnitList. The grid is sorted by code, so the row
             // index cannot be used to find the model.
             int Uindex = Int32.Parse(((BasicGrid)sender).Rows[e.RowIndex].Cells[0].Value.ToString());

@@ -428,6 +428,7 @@ namespace Magellano.Tools
     #region [ RCDC ]
     private void GridItem_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
     {
+      if (e.RowIndex < 0) return;
       // The new detail tab is added to the tab control that hosts the tab page containing this
       // panel.
       TabControl rTab_ControlsGroup = (TradeWright.UI.Forms.TabControlExtra)Common.FindControl<System.Windows.Forms.TabPage>(this).Parent;
