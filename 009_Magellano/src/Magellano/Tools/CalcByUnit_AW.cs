@@ -1980,7 +1980,7 @@ namespace Magellano.Tools
                 if (unitDs.Messages.Count() == 0)
                     tInfo.Add(string.Empty);
                 else
-                    tInfo.AddRange(GetErrorText(unitDs.Messages, null, true));
+                    tInfo.AddRange(GetErrorText(unitDs.Messages, null, true, true));
 
                 string idx;
                 if (MySession.Current.User.ShowIndexes)

@@ -1929,15 +1929,17 @@ namespace Magellano.Tools
                     // one tooltip and removed from ds.Messages. A unit with only those warnings
                     // then counts as having no messages for the colouring below.
                     List<Generic.CalculationMessage> tmMes = ds.Messages.FindAll((Generic.CalculationMessage o) => o.IsWarning && (o.message == Generic.eCalcMessages.outOfAHRIBoundaries || o.message == Generic.eCalcMessages.cooling_outOfAHRIBoundaries || o.message == Generic.eCalcMessages.heating_outOfAHRIBoundaries || o.message == Generic.eCalcMessages.generic_outOfAHRIBoundaries || o.message == Generic.eCalcMessages.OutMinBoundariesFlow || o.message == Generic.eCalcMessages.InMinBoundariesFlow || o.message == Generic.eCalcMessages.OutMaxBoundariesFlow || o.message == Generic.eCalcMessages.InMaxBoundariesFlow));
+                    List<string> modelNotes = new List<string>();
                     if (tmMes.Count > 0)
                     {
-                        tiMessages.Add(Common.ResX(Generic.ResourceManagers.Selection, "alert_waterFlowOutOfSimulatedBoundaries"));
+                        modelNotes.Add(Common.ResX(Generic.ResourceManagers.Selection, "alert_waterFlowOutOfSimulatedBoundaries"));
                         foreach (Generic.CalculationMessage m in tmMes)
                         {
                             ds.Messages.Remove(m);
                         }
                     }
-                    tiMessages.AddRange(Common.GetErrorText(ds.Messages));
+                    modelNotes.AddRange(Common.GetErrorText(ds.Messages));
+                    tiMessages.Add(string.Join(Environment.NewLine, modelNotes));
                 }
                 if (MySession.Current.User.ShowIndexes)
                 {

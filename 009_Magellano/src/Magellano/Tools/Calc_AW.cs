@@ -1465,7 +1465,7 @@ namespace Magellano.Tools
                 if (thisUnit.Messages.Count == 0)
                     nwsMsg.Add(string.Empty);
                 else
-                    nwsMsg.AddRange(Common.GetErrorText(thisUnit.Messages, null, true));
+                    nwsMsg.AddRange(Common.GetErrorText(thisUnit.Messages, null, true, true));
 
                 strIndex = string.Empty;
                 if (zentaVio.MySession.Current.User.ShowIndexes)
