@@ -2230,7 +2230,7 @@ namespace Magellano.Tools
                         rCol.Add(UnitColor);
                         tiMessages.Add(string.Empty);
                     }
-                    row.Add(Generic.ConvertTo(ds.Results.Recovery.InnerExchanger.OutletTemperature + ds.Results.Recovery.InnerExchanger.ThermalStep, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    row.Add(Generic.ConvertTo(ds.Results.Recovery.InnerExchanger.OutletTemperature - ds.Results.Recovery.InnerExchanger.ThermalStep, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     rCol.Add(UnitColor);
                     tiMessages.Add(string.Empty);
                     row.Add(Generic.ConvertTo(ds.Results.Recovery.InnerExchanger.OutletTemperature, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
