@@ -320,8 +320,7 @@ namespace Magellano.Tools
                 cEnvironment.cool.glycolEnabled = (Cooling.Glycol.InputValue != 0);
                 if (cEnvironment.cool.glycolEnabled)
                 {
-                    // The same Glycol instance is assigned to both cooling and heating, so when
-                    // both are visible the heating percentage overwrites the cooling one.
+                    // Heating gets its own Glycol instance, so its percentage leaves this one.
                     cGlycol.Percentage = Cooling.Glycol.InputValue!.Value;
                     cEnvironment.cool.glycol = cGlycol;
                 }
@@ -354,8 +353,7 @@ namespace Magellano.Tools
                 cEnvironment.heat.glycolEnabled = (Heating.Glycol.InputValue != 0);
                 if (cEnvironment.heat.glycolEnabled)
                 {
-                    cGlycol.Percentage = Heating.Glycol.InputValue!.Value;
-                    cEnvironment.heat.glycol = cGlycol;
+                    cEnvironment.heat.glycol = new Aldenex.RalvaNo.Glycol { Type = cGlycol.Type, Percentage = Heating.Glycol.InputValue!.Value };
                 }
             }
 
