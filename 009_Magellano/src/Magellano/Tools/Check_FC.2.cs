@@ -23,12 +23,6 @@ namespace Magellano.Tools {
 			List<string> labels=new List<string>();
 			List<string> tags=new List<string>();
 			int selected=0;
-			// Outside plant management the list is built once; later calls keep the existing
-			// entries and selection.
-			if (!this.isPlantManaged && PlantType.Count>0) {
-				return;
-			}
-			
 			if (this.isPlantManaged) {
 				codes=UnitVersion.GetPlantListByCommercialCode(config.CommercialCode, this.powerSupply);
 				// With no coil and no extra coil the unit can use only plain piping layouts, so
