@@ -154,6 +154,32 @@ public class FanCoilCoolerScreenTests
         }
     }
 
+    // The search and the by-size list calculate a heating by its water flow (its outlet, 0 then, is no drop past the
+    // limit), and keep a cooling glycol apart from the heating's
+    [Fact]
+    public void FanCoilHeatingByWaterFlowWithItsOwnGlycol()
+    {
+        using (ShownTab(out TabPage tab))
+        {
+            BackPanel search = new Calc_FC(), bySize = new CalcByUnit_FC();
+            search.Show(tab);
+            Field<BasicComboRow>(search, "FanMotorType").SelectedIndex = 1;
+            ((Calc_FC)search).Cooling.OutTotalCapacity.InputValue = 1900;
+            bySize.Show(tab);
+            foreach (var screen in new[] { search, bySize })
+            {
+                BasicFCbox cooling = Field<BasicFCbox>(screen, "Cooling"), heating = Field<BasicFCbox>(screen, "Heating");
+                heating.WaterCalculationMethod.SelectedIndex = 1;
+                heating.WaterFlow.InputValue = 400;
+                cooling.Glycol.InputValue = 10;
+                heating.Glycol.InputValue = 20;
+                Assert.Null(Calculate(screen));
+                var room = Field<List<Aldenex.RalvaNo.PerformanceResults>>(screen, "performanceResults")[0].room;
+                Assert.Equal(new[] { 10.0, 20 }, new[] { room.cool.glycol.Percentage, room.heat.glycol.Percentage });
+            }
+        }
+    }
+
     [Fact]
     public void DryCoolerReportWithItsSoundChartSaved()
     {
