@@ -236,7 +236,7 @@ namespace Magellano.Tools
                 this.cb_SpraySystem.Checked = this.UnitData.Results.SpraySystem.isOnBoard;
                 this.cb_OxyVap.Checked = this.UnitData.Results.OxyVap.isOnBoard;
 
-                this.BoxMethod.InputValue = this.UnitData.Sounds.PressureDistance;
+                this.BoxMethod.InputValue = mSystem_converter.IsMetricLength() ? this.UnitData.Sounds.PressureDistance : zentaVio.Generic.ConvertTo((double)this.UnitData.Sounds.PressureDistance, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
                 this.AirTemperature.InputValue = this.UnitData.Results.Fans.InletTemperature;
                 this.LowAirTemperature.InputValue = this.UnitData.Results.Fans.LowTemperature;
                 // HeightASL is stored in metres. It is converted to feet only for display in

@@ -269,7 +269,7 @@ namespace Magellano.Tools
                     Glycol.SelectedIndex = 1;
                 }
 
-                BoxMethod.InputValue = UnitData.GeneralData.Cooling_Booster.SoundData.PressureDistance;
+                BoxMethod.InputValue = mSystem_converter.IsMetricLength() ? UnitData.GeneralData.Cooling_Booster.SoundData.PressureDistance : zentaVio.Generic.ConvertTo((double)UnitData.GeneralData.Cooling_Booster.SoundData.PressureDistance, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
 
                 Description_Text.Text = UnitData.Description;
 

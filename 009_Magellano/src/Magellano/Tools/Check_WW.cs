@@ -329,7 +329,7 @@ namespace Magellano.Tools {
                 Glycol.SelectedIndex = 1;
 
             // Set Data                        
-            BoxMethod.InputValue = (double)UnitData.Results.SoundPressureDistance;
+            BoxMethod.InputValue = mSystem_converter.IsMetricLength() ? (double)UnitData.Results.SoundPressureDistance : zentaVio.Generic.ConvertTo((double)UnitData.Results.SoundPressureDistance, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
             Description_Text.Text = UnitData.Description;
 
             Cooling.OuterWaterInTemperature.InputValue = UnitData.Results.Cooling.OuterExchanger.InletTemperature;
