@@ -137,7 +137,7 @@ namespace Magellano.Tools {
 						if (performanceResults[0].unitSetPerformance.unit.item.Trim()==codesInfo[selectedIndex].codes[0] &&
 							performanceResults[0].unitSetPerformance.unit.item_2.Trim()==codesInfo[selectedIndex].codes[1] &&
 							performanceResults[0].unitSetPerformance.unit.item_3.Trim()==codesInfo[selectedIndex].codes[2] &&
-							performanceResults[0].unitSetPerformance.unit.item_4.Trim()==codesInfo[selectedIndex].codes[3] &&
+							performanceResults[0].unitSetPerformance.unit.item_4?.Trim()==codesInfo[selectedIndex].codes[3] &&
 							performanceResults[0].unitSetPerformance.unit.item_5.Trim()==codesInfo[selectedIndex].codes[4] &&
 							((performanceResults[0].unitSelection.installationType==UnitInstallationType.Ducted && codesInfo[selectedIndex].IsDucted) || 
 							(performanceResults[0].unitSelection.installationType!=UnitInstallationType.Ducted && !codesInfo[selectedIndex].IsDucted))

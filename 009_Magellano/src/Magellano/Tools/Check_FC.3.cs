@@ -563,7 +563,7 @@ namespace Magellano.Tools
 						(
 							performanceResults[0].unitSetPerformance.unit.item_2.Trim() == oVersions[idx].codes[1] &&
 							performanceResults[0].unitSetPerformance.unit.item_3.Trim() == oVersions[idx].codes[2] &&
-							performanceResults[0].unitSetPerformance.unit.item_4.Trim() == oVersions[idx].codes[3] &&
+							performanceResults[0].unitSetPerformance.unit.item_4?.Trim() == oVersions[idx].codes[3] &&
 							performanceResults[0].unitSetPerformance.unit.item_5.Trim() == oVersions[idx].codes[4] &&
 							((Aldenex.Utilities.UnitVersion.VersionInfo)ApplicationLabel.SelectedValue).installation == oVersions[idx].installation
 						)
