@@ -758,6 +758,12 @@ namespace Magellano.Tools
         {
             pBar.Close();
 
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine + e.Error.Message, valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
             if (e.Cancelled)
                 return;
 
