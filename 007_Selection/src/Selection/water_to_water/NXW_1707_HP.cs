@@ -467,7 +467,7 @@ namespace Selection.water_to_water
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), key3, key4, DS.Results.Heating.PartLoadData,
                     DS.GeneralData.Heating.Capacity, DS.GeneralData.Heating.Power,
                     HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_USR_WATER_OUT_MIN, out lowTemp,
-                    DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient,
+                    DS.GeneralData.OuterExchanger.Kcoefficient2, DS.GeneralData.InnerExchanger.Kcoefficient2,
                     DS.GeneralData.CoolingCircuit.ThermalDispersion, partLoad_Load,
                     DS.Results.Heating.OuterPumps.DeepCopy(),
                     DS.Results.Heating.InnerPumps.DeepCopy(),

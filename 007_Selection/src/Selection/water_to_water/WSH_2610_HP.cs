@@ -474,7 +474,7 @@ namespace Selection.water_to_water {
 					DS.Results.Heating.PartLoadData[0].InnerWaterIn = DS.Results.Heating.InnerExchanger.InletTemperature;
 					DS.Results.Heating.PartLoadData[0].InnerWaterOut = DS.Results.Heating.InnerExchanger.OutletTemperature;
 					DS.Results.Heating.PartLoadData[0].InnerWaterDt = DS.Results.Heating.InnerExchanger.ThermalStep;
-					part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Heating.PartLoadData, DS.GeneralData.Heating.Capacity, DS.GeneralData.Heating.Power, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, out bool partLoad_withDropTemp, DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion, partLoadPercentage, null, null, true, Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, DS.CalculationRule);
+					part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Heating.PartLoadData, DS.GeneralData.Heating.Capacity, DS.GeneralData.Heating.Power, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, out bool partLoad_withDropTemp, DS.GeneralData.OuterExchanger.Kcoefficient2, DS.GeneralData.InnerExchanger.Kcoefficient2, DS.GeneralData.CoolingCircuit.ThermalDispersion, partLoadPercentage, null, null, true, Aldenex.ChillerSelector.partLoad.OperatingMode.Heating, DS.CalculationRule);
 					if (DS.Results.Heating.PartLoadData[0].Load == 100) {
 						DS.Results.Heating.PartLoadData[0].Capacity = DS.Results.Heating.Capacity;
 						DS.Results.Heating.PartLoadData[0].Power = DS.Results.Heating.Power;
