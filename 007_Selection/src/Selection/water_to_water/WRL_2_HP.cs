@@ -353,12 +353,12 @@ namespace Selection.water_to_water
 			}
 
 			// The inlet limits are the outlet limits shifted by the DT range. With standard DT the
-			// cooling geo inlet runs from 25-15=10 to 55-3=52. Out-of-range values reset to the DT
-			// default, not to a temperature.
+			// cooling geo inlet runs from 25-15=10 to 55-3=52. Out-of-range values reset to the default
+			// outlet less the default DT.
 			tbox.minimum_value = COOLING_GEO_WATER_OUT_MIN - dMax;
 			tbox.maximum_value = COOLING_GEO_WATER_OUT_MAX - dMin;
 
-			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = dDef;
+			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = COOLING_GEO_WATER_OUT - dDef;
 		}
 
 		private void UpdateHeatGeoTwout(Aldenex.ChillerSelector.Calculator.control_item tbox)
@@ -390,7 +390,7 @@ namespace Selection.water_to_water
 			tbox.minimum_value = HEATING_GEO_WATER_OUT_MIN + dMin;
 			tbox.maximum_value = HEATING_GEO_WATER_OUT_MAX + dMax;
 
-			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = dDef;
+			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = HEATING_GEO_WATER_OUT + dDef;
 		}
 
 		private void UpdateHeatUsrTwin(Aldenex.ChillerSelector.Calculator.control_item tbox)
@@ -411,7 +411,7 @@ namespace Selection.water_to_water
 			tbox.minimum_value = HEATING_USR_WATER_OUT_MIN - dMax;
 			tbox.maximum_value = HEATING_USR_WATER_OUT_MAX - dMin;
 
-			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = dDef;
+			if (val < tbox.minimum_value || val > tbox.maximum_value) tbox.value = HEATING_USR_WATER_OUT - dDef;
 		}
 
 		private void calcWorkingModes()
