@@ -505,10 +505,10 @@ namespace Magellano.Tools
                 else
                 {
                     double lp = Convert.ToDouble(grid.Rows[e.RowIndex].Cells[1].Value, numberFormatInfo) / 100.0;
-                    // Water-out is read from its formatted text with the current culture, so
-                    // validating the inlet cell assumes the outlet cell already holds a number; an
-                    // empty outlet cell makes this parse throw.
-                    double tw2 = Double.Parse(grid.Rows[e.RowIndex].Cells[4].FormattedValue.ToString());
+                    // Water-out is read from its formatted text with the current culture; an empty
+                    // outlet cell cancels the edit.
+                    double tw2;
+                    if (!Double.TryParse(grid.Rows[e.RowIndex].Cells[4].FormattedValue.ToString(), out tw2)) e.Cancel = true;
 
                     double dt;
 
