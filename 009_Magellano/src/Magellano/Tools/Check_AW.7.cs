@@ -183,7 +183,7 @@ namespace Magellano.Tools
 			if (this.mSystem_converter.IsMetricLength())
 				unitDS.Results.SoundPressureDistance = (int)this.BoxMethod.InputValue;
 			else
-				unitDS.Results.SoundPressureDistance = (int)zentaVio.Generic.ConvertTo(this.BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).Value;
+				unitDS.Results.SoundPressureDistance = (int)zentaVio.Generic.ConvertTo(this.BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter).Value;
 
             //prevalenza richiesta 
             if (this.RequiredPressure.Visible)

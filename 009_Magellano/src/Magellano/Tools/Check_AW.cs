@@ -382,7 +382,7 @@ namespace Magellano.Tools
                 Glycol.SelectedIndex = 1;
             }
 
-            BoxMethod.InputValue = UnitData.Results.SoundPressureDistance;
+            BoxMethod.InputValue = mSystem_converter.IsMetricLength() ? (double)UnitData.Results.SoundPressureDistance : zentaVio.Generic.ConvertTo((double)UnitData.Results.SoundPressureDistance, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot).FullValue;
 
             RequiredPressure.InputValue = UnitData.Results.FanRequestedAvailablePressure;
 
