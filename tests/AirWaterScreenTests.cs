@@ -61,15 +61,7 @@ public class AirWaterScreenTests
             var cooling = FanCoilCoolerScreenTests.Field<BasicAWbox>(search, "Cooling");
             cooling.OutCapacity.Percentage.SelectedIndex = 0;
             (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (45, 250000);
-            var worker = FanCoilCoolerScreenTests.Field<System.ComponentModel.BackgroundWorker>(search, "bWorker");
-            bool busy = false;
-            var end = DateTime.Now.AddSeconds(30);
-            using (var watch = new Timer { Interval = 1000, Enabled = true })
-            {
-                watch.Tick += (s, e) => { if (DateTime.Now > end && worker.IsBusy) { busy = true; worker.CancelAsync(); } };
-                Assert.Equal(valnoLio.Selection.noSelection, FanCoilCoolerScreenTests.Calculate(search));
-            }
-            Assert.False(busy);
+            Assert.Equal(valnoLio.Selection.noSelection, CalculatedInTime(search));
             (cooling.AirTemperature.InputValue, cooling.OutCapacity.InputValue) = (35, 200000);
             Assert.Null(FanCoilCoolerScreenTests.Calculate(search));
             var results = tab.Controls.OfType<BackPanel>().Single(p => p.Name == "calc_results");
@@ -89,15 +81,22 @@ public class AirWaterScreenTests
             var screen = new CalcByUnit_AW();
             screen.Show(tab);
             FanCoilCoolerScreenTests.Field<BasicSlider>(screen, "LengthCheck").Value = 1;
-            var worker = FanCoilCoolerScreenTests.Field<System.ComponentModel.BackgroundWorker>(screen, "bWorker");
-            bool busy = false;
-            var end = DateTime.Now.AddSeconds(30);
-            using (var watch = new Timer { Interval = 1000, Enabled = true })
-            {
-                watch.Tick += (s, e) => { if (DateTime.Now > end && worker.IsBusy) { busy = true; worker.CancelAsync(); } };
-                Assert.Equal(valnoLio.Selection.noSelection, FanCoilCoolerScreenTests.Calculate(screen));
-            }
+            Assert.Equal(valnoLio.Selection.noSelection, CalculatedInTime(screen));
+        }
+    }
+
+    // Calculates a search screen; one still busy after 30 s is cancelled, as its Cancel button would, and fails the test
+    static string CalculatedInTime(BackPanel screen)
+    {
+        var worker = FanCoilCoolerScreenTests.Field<System.ComponentModel.BackgroundWorker>(screen, "bWorker");
+        bool busy = false;
+        var end = DateTime.Now.AddSeconds(30);
+        using (var watch = new Timer { Interval = 1000, Enabled = true })
+        {
+            watch.Tick += (s, e) => { if (DateTime.Now > end && worker.IsBusy) { busy = true; worker.CancelAsync(); } };
+            var message = FanCoilCoolerScreenTests.Calculate(screen);
             Assert.False(busy);
+            return message;
         }
     }
 
