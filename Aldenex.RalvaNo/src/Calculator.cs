@@ -985,7 +985,7 @@ namespace Aldenex.RalvaNo
 
             double tempAirflow = 0;
             // No intersection yields 0.
-            if (airFlow.HasValue) tempAirflow = (double)airFlow.Value;
+            if (airFlow.HasValue) tempAirflow = airFlow.Value;
 
             return tempAirflow;
         }

@@ -43,7 +43,7 @@ namespace UnitsConversion
 			// Example: with Reference 1, source 100 gives 20. A zero source gives negative
 			// infinity and a negative source gives NaN. A zero Reference turns every positive
 			// source into positive infinity.
-			return System.Convert.ToDouble(10*Math.Log10(source/this.dbl_Reference));
+			return (10*Math.Log10(source/this.dbl_Reference));
 		}
 
 		public override bool AllowInverse {
