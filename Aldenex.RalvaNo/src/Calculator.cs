@@ -19,8 +19,7 @@ namespace Aldenex.RalvaNo
         {    
             // The array handed to GetYCurve is the curve coefficients with the x value appended as
             // the last element. Every GetYCurve call in this class follows that layout.
-            var aux = curveElectricalConsuption.Concat(new double[] { airFlow }).ToArray();
-            return Routines.GetYCurve(aux);
+            return Routines.GetYCurve(curveElectricalConsuption.Concat(new double[] { airFlow }).ToArray());
         }
 
         /// <summary>
@@ -169,8 +168,7 @@ namespace Aldenex.RalvaNo
 
         public static double CalculatePrevalence_Multispeed(double[] curveAFP, double airFlow)
         {
-            var aux = curveAFP.Concat(new double[] { airFlow }).ToArray();
-            return Routines.GetYCurve(aux);
+            return Routines.GetYCurve(curveAFP.Concat(new double[] { airFlow }).ToArray());
         }
 
         #endregion

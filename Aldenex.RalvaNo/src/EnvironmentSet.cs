@@ -365,8 +365,7 @@ namespace Aldenex.RalvaNo
 
             // A new MeasureSystem serves as the standard system, the one the defaults are built
             // in.
-            MeasureSystem tempExitMS = new MeasureSystem();
-            ConvertToMeasureSystem(tempExitMS, customMS);
+            ConvertToMeasureSystem(new MeasureSystem(), customMS);
             standardMeasureSystemsValues = false;
         }
 
