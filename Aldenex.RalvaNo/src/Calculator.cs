@@ -217,15 +217,15 @@ namespace Aldenex.RalvaNo
             // The diameter arrives in mm and is converted to m here.
             coilInternalDiameter /= 1000;
 
-            double cliguidKinViscosity = Routines.GetYCurve(new double[] { 1.65812E-05, -0.006117949, 0.02830342, 1000, temperatureWaterAVG });
-            double cliguidKinViscosity_15 = Routines.GetYCurve(new double[] { -3.414242E-13, 1.161963E-10, -1.618669E-08, 1.22692E-06, -5.78929E-05, 0.001780343, temperatureWaterAVG });
+            double liquidDensity = Routines.GetYCurve(new double[] { 1.65812E-05, -0.006117949, 0.02830342, 1000, temperatureWaterAVG });
+            double liquidDynamicViscosity = Routines.GetYCurve(new double[] { -3.414242E-13, 1.161963E-10, -1.618669E-08, 1.22692E-06, -5.78929E-05, 0.001780343, temperatureWaterAVG });
 
-            double _KviscTemp = cliguidKinViscosity_15 / cliguidKinViscosity; // Kin
+            double kinematicViscosity = liquidDynamicViscosity / liquidDensity; // Kin
 
             double circuitArea = Math.Pow(coilInternalDiameter, 2) * Math.PI / 4;
             // l/h to m³/s is × 0.001 / 3600, so 360 l/h gives 0.0001 m³/s. That is divided by the
             // circuit count and by the bore area to give the velocity per circuit.
-            return (waterFlow * 0.001 / 3600 / coilCircuit / circuitArea) * (coilInternalDiameter / _KviscTemp);
+            return (waterFlow * 0.001 / 3600 / coilCircuit / circuitArea) * (coilInternalDiameter / kinematicViscosity);
         }
 
         #endregion
