@@ -22,15 +22,15 @@ public class EngineTests
         var cooling = new AirToWater.UnitInfo { Capacity = 100000, Power = 30000, Current = 50, Air_temperature = 35, WaterOut_temperature = 7, DT = 5, DT_min = 3, DT_max = 8,
             Kcoefficient = 1.5e-7, Qmin = 5000, Qmax = 40000, coeff_capacity = Cap(7, 35), coeff_power = Pow(7, 35) };
         cooling.envelopes.Add(Box(-5, 20, 10, 46));
-        var ke = new sAWchiller();
-        ke.Results.Cooling.ToDo = true;
-        ke.Results.Cooling.AirExchanger.DryTemperature = air;
-        ke.Results.Cooling.WaterExchanger.OutletTemperature = waterOut;
-        ke.Results.Cooling.WaterExchanger.Glycol = glycol;
+        var ds = new sAWchiller();
+        ds.Results.Cooling.ToDo = true;
+        ds.Results.Cooling.AirExchanger.DryTemperature = air;
+        ds.Results.Cooling.WaterExchanger.OutletTemperature = waterOut;
+        ds.Results.Cooling.WaterExchanger.Glycol = glycol;
         var engine = new AirToWater(cooling, null, null, null, 400, 400, CalculationRules.none);
-        engine.Run(ke);
-        ke.Messages.AddRange(engine.Messages);
-        return ke;
+        engine.Run(ds);
+        ds.Messages.AddRange(engine.Messages);
+        return ds;
     }
 
     [Fact]
