@@ -390,7 +390,7 @@ namespace Aldenex.Configurator
                     int iStep = 0;
                     // With fixed-length options the limit of 998 allows only one pass of the loop
                     // below.
-                    int iStepLimit = 998; // #757: Surgical match
+                    int iStepLimit = 998; // Surgical match
                     pos = ConfigOptions.Count;
                     bool useCombinations = false;
                     int[] len = Enumerable.Repeat(-1, ConfigOptions.Count).ToArray();
@@ -1280,7 +1280,7 @@ namespace Aldenex.Configurator
                 UnitsConversion.Unit TU = new UnitsConversion.Unit(UnitsConversion.UnitTable.TemperatureTable);
                 if (configText.Length > 0)
                 {
-                    ConfigHelpers.Init(); // #648: Safety
+                    ConfigHelpers.Init(); // Safety
                     UnitsConversion.Unit converted;
 
                     // ” values are read as bar and converted to psi when the metric flag is set.
@@ -1477,7 +1477,7 @@ namespace Aldenex.Configurator
                     string[] valModel = new string[Indexes.Count];
                     int[] valIdxModel = new int[Indexes.Count];
 
-                    // #181: first, search in the new code
+                    // first, search in the new code
                     for (int i = 0; i < Names.Count; i++)
                     {
                         int itemIndex = 0;
@@ -1570,7 +1570,7 @@ namespace Aldenex.Configurator
                 {
                     _CommercialCode += Options[i][Indexes[i]];
 
-                    // #243: exit if there aren't any ConfigOptions
+                    // exit if there aren't any ConfigOptions
                     if (ConfigData.ConfigOptions.Count == 0)
                         break;
                 }
@@ -1649,7 +1649,6 @@ namespace Aldenex.Configurator
                         string[] keys = item.KeyTo.Split(';');
                         if (keys.Length > 1)
                         {
-                            // #908
                             for (int i = 0; i < keys.Length; i++)
                                 UnitLinkedRates[Convert.ToInt32(keys[i]) - sizeOffset] = 1;
                         }
@@ -1751,7 +1750,7 @@ namespace Aldenex.Configurator
                     UnitRateIta = Convert.ToDouble(dvRates_OldLogic[0]["ItaRate"]);
                     UnitRateExp = Convert.ToDouble(dvRates_OldLogic[0]["ExpRate"]);
 
-                    // #257: #ITA/EXP splitted in components
+                    // #ITA/EXP splitted in components
                     if (sizeKeyIndex != -1)
                     {
                         UnitSplittedItaRates[sizeKeyIndex] = UnitRateIta;
@@ -1789,7 +1788,7 @@ namespace Aldenex.Configurator
                     if ((rateKeys[i] == "*") || (rateKeys[i] == "+")) optionsToMatch++;
                 }
 
-                if ((optionCodes.Count == 0) || ((Names.Contains("model") && Options[GetKeyIndex("model")][0] == "°"))) // #1063
+                if ((optionCodes.Count == 0) || ((Names.Contains("model") && Options[GetKeyIndex("model")][0] == "°")))
                 {
                     optionCodes.Add(string.Empty);
                 }
@@ -1859,8 +1858,7 @@ namespace Aldenex.Configurator
                                     ratesOption += "-M";
                                 }
                             }
-                            // #1002
-                            // #756 - work on partials
+                            // work on partials
                             for (int p = optionCodes.Count; p >= 0; p--)
                             {
                                 dvRates_OldLogic.RowFilter = "Code = '" + filter + string.Join(string.Empty, optionCodes.GetRange(0, p).ToArray()) + "_(" + ratesOption + ")'";
@@ -2083,7 +2081,6 @@ namespace Aldenex.Configurator
                     string value = GetPairValue(pairPart);
 
                     // variable pair value check
-                    // #992
                     if (value.Contains("|") && !value.Contains("_") && value.Split('|').Contains(newConfiguration[validIndex]))
                         value = newConfiguration[validIndex];
 
@@ -2138,7 +2135,7 @@ namespace Aldenex.Configurator
                                 // Autofix: select a not conflicting value
                                 foreach (var otherPairPart in pairParts.Where(o => !o.Contains(GetPairName(newMapKey))))
                                 {
-                                    // #684: standard rule
+                                    // standard rule
                                     if (!matches.Contains(GetPairName(otherPairPart) + ":" + newConfiguration[GetPairIndex(otherPairPart)]))
                                         matches.Add(GetPairName(otherPairPart) + ":" + newConfiguration[GetPairIndex(otherPairPart)]);
                                 }
@@ -2148,7 +2145,7 @@ namespace Aldenex.Configurator
                                     // this part's own current value instead.
                                     foreach (var otherPairPart in pairParts.Where(o => !o.Contains(name)))
                                     {
-                                        // #1002: fallback to inverse rule
+                                        // fallback to inverse rule
                                         if (!matches.Contains(GetPairName(name) + ":" + newConfiguration[validIndex]))
                                             matches.Add(name + ":" + newConfiguration[validIndex]);
                                     }
@@ -2217,7 +2214,7 @@ namespace Aldenex.Configurator
                                     // Else: Just reset 
                                     foreach (var otherPairPart in pairParts.Where(o => !o.Contains(GetPairName(newMapKey))))
                                     {
-                                        // #684: standard rule
+                                        // standard rule
                                         if (!matches.Contains(GetPairName(otherPairPart) + ":" + newConfiguration[GetPairIndex(otherPairPart)]))
                                             matches.Add(GetPairName(otherPairPart) + ":" + newConfiguration[GetPairIndex(otherPairPart)]);
                                     }
@@ -2225,7 +2222,7 @@ namespace Aldenex.Configurator
                                     {
                                         foreach (var otherPairPart in pairParts.Where(o => !o.Contains(name)))
                                         {
-                                            // #1002: fallback to inverse rule
+                                            // fallback to inverse rule
                                             if (!matches.Contains(GetPairName(name) + ":" + newConfiguration[validIndex]))
                                                 matches.Add(name + ":" + newConfiguration[validIndex]);
                                         }

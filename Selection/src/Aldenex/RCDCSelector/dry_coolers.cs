@@ -236,7 +236,7 @@ namespace Aldenex.RCDCSelector
                         // The pressure-drop ceiling is Sizing_kPa_ric plus a glycol correction
                         // minus 15. With Sizing_kPa_ric at 95: glycol 0 gives 80 kPa; glycol 30
                         // gives 95 + (22.5 - 2.5) - 15 = 100 kPa.
-                        if (DeltaP > (Sizing_kPa_ric + ((0.025 * Math.Pow(glycol, 2) - (1.00 / 12.00) * glycol) - 15.00)))   // bug 66709
+                        if (DeltaP > (Sizing_kPa_ric + ((0.025 * Math.Pow(glycol, 2) - (1.00 / 12.00) * glycol) - 15.00)))
                         {
                             // Target feeders are half of (rows × tubes per row − 4). Example: 4
                             // rows, H_coil/pipesSpacing = 30, giving (120 − 4)/2 = 58.
@@ -262,7 +262,7 @@ namespace Aldenex.RCDCSelector
                     // Restricted units switch to the largest allowed feeder count when 90% of the
                     // drop is still above 1.35 times the glycol-adjusted ceiling, or when the drop
                     // exceeds 180 kPa.
-                    if (UnitWithRestrictedFeeders && ((DeltaP * 0.9) > (Sizing_kPa_ric + ((0.025 * Math.Pow(glycol, 2) - (1.00 / 12.00) * glycol) - 15.00)) * 1.35 || DeltaP > 180))  //Bug 66074
+                    if (UnitWithRestrictedFeeders && ((DeltaP * 0.9) > (Sizing_kPa_ric + ((0.025 * Math.Pow(glycol, 2) - (1.00 / 12.00) * glycol) - 15.00)) * 1.35 || DeltaP > 180))
                     {
                         // Uses the last, largest allowed feeder count.
                         _unit.Results.Exchangers.Feeders = _allowedFeeders[_allowedFeeders.Length-1];
@@ -288,7 +288,7 @@ namespace Aldenex.RCDCSelector
             // make the check fail, and warnings travel with the result.
             _unit.Messages = _unit.Messages.RemoveDuplicates();
             // A zero, negative or NaN capacity is always turned into a blocking error.
-            if (Capacity <= 0 || double.IsNaN(Capacity)) // JIRA #34772
+            if (Capacity <= 0 || double.IsNaN(Capacity))
                 _unit.Messages.Add(new zentaVio.Generic.CalculationMessage() 
                     { message = zentaVio.Generic.eCalcMessages.CapacityPower, IsWarning=false });
             if (_unit.Messages.Any(o => o.IsWarning == false))
@@ -1016,7 +1016,6 @@ namespace Aldenex.RCDCSelector
             // the allowed limit for half the tubes. The ReachedMaxFeeders pair is added only once.
             if (_unit.Results.Exchangers.Feeders > _allow[_allow.Length - 1] && _unit.Results.Exchangers.customFeeders == 0) 
             {                
-                //Bug 66509  --PART 1
                 int _temp = trovaLimiteAlimentazioni((int)Math.Round(((_unit.Exchangers.CoilRows * (_unit.Exchangers.H_coil / _unit.Exchangers.pipesSpacing)) - 4) / 2, 0), false);
                 if (_unit.Results.Exchangers.Feeders > _temp)
                 {
@@ -1068,7 +1067,7 @@ namespace Aldenex.RCDCSelector
             // target. 30000 steps bound the search.
             while (Math.Abs(massFlow - _unit.Results.Exchangers.OutletTemperature) > 0.05 && step <= 30000)
             {
-                H2O_flow = H2O_speed * _unit.Results.Exchangers.Feeders * Math.PI / 4 * Math.Pow(_unit.Exchangers.intDim / 1000.0, 2);// modificato per bug 58499
+                H2O_flow = H2O_speed * _unit.Results.Exchangers.Feeders * Math.PI / 4 * Math.Pow(_unit.Exchangers.intDim / 1000.0, 2);
                 H2O_Reynolds = (_unit.Exchangers.intDim / 1000.0) * H2O_speed * density / viscosity;
                 double rotolo = 9000;
                 double rotola = 2100;
@@ -1608,7 +1607,7 @@ namespace Aldenex.RCDCSelector
                 euristicPressureDrops = (2942.2 * System.Math.Pow(H2O_speed, 2) - 344.87 * H2O_speed + 41.375) / 1000.00;
                 resultPressureDrops = appo * 1.05 + 2 * euristicPressureDrops;
 
-                if (resultPressureDrops > (Sizing_kPa_ric * 1.2) && resultPressureDrops > (95 + ((0.025 * System.Math.Pow(_unit.Results.Exchangers.Glycol, 2) - (1.00 / 12.00) * _unit.Results.Exchangers.Glycol) - 15.00)))   // Bug 66074
+                if (resultPressureDrops > (Sizing_kPa_ric * 1.2) && resultPressureDrops > (95 + ((0.025 * System.Math.Pow(_unit.Results.Exchangers.Glycol, 2) - (1.00 / 12.00) * _unit.Results.Exchangers.Glycol) - 15.00)))
                 {
                     _unit.Results.Exchangers.Feeders = _allowedFeeders[_allowedFeeders.Length - 1];
                 }
