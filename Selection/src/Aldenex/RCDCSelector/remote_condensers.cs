@@ -183,7 +183,7 @@ namespace Aldenex.RCDCSelector
             _unit.Results.Fans.MaxAbsorbedPower = (int)maxData.Item1;
             _unit.Results.Fans.MaxAbsorbedCurrent = maxData.Item2;
             _unit.Results.Exchangers.ExternalArea = CoilExternalArea;
-            _unit.Results.Exchangers.Collectors = (int)_unit.Exchangers.N_coil; // Note: numero ritorni
+            _unit.Results.Exchangers.Collectors = _unit.Exchangers.N_coil; // Note: numero ritorni
             _unit.Results.Exchangers.ConnectionsPerCollector = ConnectionsPerCollectors.Single;
 
             // The per-collector capacity uses integer watts divided by N_coil.
@@ -416,7 +416,7 @@ namespace Aldenex.RCDCSelector
                     _unit.Results.Fans.MaxAbsorbedCurrent = maxData.Item2;
                     _unit.Results.Exchangers.CondensingTemperature = t_cond;
                     _unit.Results.Exchangers.ExternalArea = CoilExternalArea;
-                    _unit.Results.Exchangers.Collectors = (int)_unit.Exchangers.N_coil;
+                    _unit.Results.Exchangers.Collectors = _unit.Exchangers.N_coil;
                     _unit.Results.Exchangers.ConnectionsPerCollector = ConnectionsPerCollectors.Single;
                     // Unlike checkUnit, the whole unit capacity is passed here rather than
                     // capacity per N_coil.
@@ -541,7 +541,7 @@ namespace Aldenex.RCDCSelector
             double massflow_aria = Vel_Aria_front * (_unit.Exchangers.H_coil / 1000d) * (_unit.Exchangers.pipesLength / 1000d) * rho_aria * cp_aria_cond * 1000;
 
             #region Agg.Delta temperatura aria
-            DeltaT_aria_cond = (double)(_unit.Results.Exchangers.CondensingTemperature - inletAirTemperature);
+            DeltaT_aria_cond = _unit.Results.Exchangers.CondensingTemperature - inletAirTemperature;
             #endregion
 
             // Potenza lato aria (kW)

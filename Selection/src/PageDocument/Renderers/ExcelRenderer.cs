@@ -176,7 +176,7 @@ namespace PageDocument.Renderers
 						if (this.renderer.Workbook.Worksheets.Count == 1)
 						{
 							// The logo is drawn at half its own size.
-							Document.Image logo = new PageDocument.Document.Image((Image)Generic.GetImage(Generic.ImageSource.Logos, CompanyLogo));
+							Document.Image logo = new PageDocument.Document.Image(Generic.GetImage(Generic.ImageSource.Logos, CompanyLogo));
 							logo.Width		= logo.Width / 2;
 							logo.Height		= logo.Height / 2;
 							// The header lines start 2 rows below the position taken before the

@@ -675,7 +675,7 @@ namespace PageDocument.Renderers
                     for (int i = 0; i < xLabel.Length; ++i)
                     {
                         data[i] = "{ " +
-                                    "x: " + ((double)xLabel[i]).ToString(invariant) + ", " +
+                                    "x: " + xLabel[i].ToString(invariant) + ", " +
                                     "y: " + yLabel[i].ToString(invariant) + " }";
                     }
 
