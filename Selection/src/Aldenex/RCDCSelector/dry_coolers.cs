@@ -320,7 +320,7 @@ namespace Aldenex.RCDCSelector
             // passes.
             _unit.Results.Exchangers.ConnectionsOnOppositeSides = (_unit.Exchangers.H_coil / _unit.Exchangers.pipesSpacing * _unit.Exchangers.CoilRows / _unit.Results.Exchangers.Feeders) < 1.5;
             if (_unit.Results.AxiTop.isOnBoard)
-                _unit.Results.AxiTop.ExtraHeight = 250;
+                _unit.Results.AxiTop.ExtraHeight = Common.AxiTopExtraHeight;
             if (_unit.Results.SpraySystem.isOnBoard)
             {
                 _unit.Results.SpraySystem.numero_spraysystem = SpraySystem.numero_spraysystem;
@@ -659,7 +659,7 @@ namespace Aldenex.RCDCSelector
 
                                     if (_unit.Results.AxiTop.isOnBoard)
                                     {
-                                        _unit.Results.AxiTop.ExtraHeight = 250;
+                                        _unit.Results.AxiTop.ExtraHeight = Common.AxiTopExtraHeight;
                                         _unit.UpdateAccessoryQuantity(_unit.Results.AxiTop.AccessoryCode, 1);
                                     }
 

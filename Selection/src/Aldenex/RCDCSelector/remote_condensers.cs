@@ -197,7 +197,7 @@ namespace Aldenex.RCDCSelector
 
             // AxiTop adds a fixed 250 to the unit height.
             if (_unit.Results.AxiTop.isOnBoard)
-                _unit.Results.AxiTop.ExtraHeight = 250;
+                _unit.Results.AxiTop.ExtraHeight = Common.AxiTopExtraHeight;
 
             #region Aggr. esito verifiche SpraySystem
             if (_unit.Results.SpraySystem.isOnBoard)
@@ -435,7 +435,7 @@ namespace Aldenex.RCDCSelector
 
                     if (_unit.Results.AxiTop.isOnBoard)
                     {
-                        _unit.Results.AxiTop.ExtraHeight = 250;
+                        _unit.Results.AxiTop.ExtraHeight = Common.AxiTopExtraHeight;
                         _unit.UpdateAccessoryQuantity(_unit.Results.AxiTop.AccessoryCode, 1);
                     }
 
