@@ -1044,9 +1044,9 @@ namespace Aldenex.RCDCSelector
             if (_unit.Results.Fans.HeightASL > 0)
                 airDensity_outletAir *= -0.0001076555 * _unit.Results.Fans.HeightASL + 0.9975405;
             double cp_air = 0.0000003676324 * Math.Pow(inletAirTemperature, 2) + 0.0000165035 * inletAirTemperature + 1.005948;
-            // massFlow holds the computed outlet water temperature despite its name. The value
+            // computedOutlet holds the outlet water temperature computed in the loop. The value
             // 1000 only ensures the loop runs at least once.
-            double massFlow = 1000;
+            double computedOutlet = 1000;
             int step = 1;
             double scambiato = 0;
             double Sizing_US_app = alfa_alette_scambio;
@@ -1065,12 +1065,12 @@ namespace Aldenex.RCDCSelector
             }
             // The speed moves 0.001 m/s per step until the computed outlet is within 0.05 K of the
             // target. 30000 steps bound the search.
-            while (Math.Abs(massFlow - _unit.Results.Exchangers.OutletTemperature) > 0.05 && step <= 30000)
+            while (Math.Abs(computedOutlet - _unit.Results.Exchangers.OutletTemperature) > 0.05 && step <= 30000)
             {
                 H2O_flow = H2O_speed * _unit.Results.Exchangers.Feeders * Math.PI / 4 * Math.Pow(_unit.Exchangers.intDim / 1000.0, 2);
                 H2O_Reynolds = (_unit.Exchangers.intDim / 1000.0) * H2O_speed * density / viscosity;
-                double rotolo = 9000;
-                double rotola = 2100;
+                double reynoldsTurbulent = 9000;
+                double reynoldsLaminar = 2100;
                 //Dittus-Boelter
                 double hi_dittus = 0.023 * Math.Pow(H2O_Reynolds, 0.8) * Math.Pow(Prandtl_idro, 0.33) * conductivity / (_unit.Exchangers.intDim / 1000.0);
 
@@ -1081,11 +1081,11 @@ namespace Aldenex.RCDCSelector
                 double hi_hausen = Math.Pow((Math.Pow(appo, 3.0) + Math.Pow(appo1, 3)), 1.0 / 3.0) * conductivity / (_unit.Exchangers.intDim / 1000.0);     //calcolo del coefficiente convettivo
 
                 //Scelta convezione naturale - libera
-                double hi_inter = Math.Exp(Math.Log(hi_hausen) + ((Math.Log(hi_dittus) - Math.Log(hi_hausen)) / (Math.Log(rotolo) - Math.Log(rotola))) * (Math.Log(H2O_Reynolds) - Math.Log(rotola)));
+                double hi_inter = Math.Exp(Math.Log(hi_hausen) + ((Math.Log(hi_dittus) - Math.Log(hi_hausen)) / (Math.Log(reynoldsTurbulent) - Math.Log(reynoldsLaminar))) * (Math.Log(H2O_Reynolds) - Math.Log(reynoldsLaminar)));
                 double hi;
-                if (H2O_Reynolds > rotolo)
+                if (H2O_Reynolds > reynoldsTurbulent)
                     hi = hi_dittus;
-                else if (H2O_Reynolds < rotola)
+                else if (H2O_Reynolds < reynoldsLaminar)
                     hi = hi_hausen;
                 else
                     hi = hi_inter;
@@ -1146,23 +1146,23 @@ namespace Aldenex.RCDCSelector
                 }
 
                 if (inletAirTemperature < _unit.Results.Exchangers.OutletTemperature)
-                    massFlow = _unit.Results.Exchangers.InletTemperature - scambiato / (H2O_flow * density * thermal_cap * 1000);
+                    computedOutlet = _unit.Results.Exchangers.InletTemperature - scambiato / (H2O_flow * density * thermal_cap * 1000);
                 else
-                    massFlow = _unit.Results.Exchangers.InletTemperature + scambiato / (H2O_flow * density * thermal_cap * 1000);
+                    computedOutlet = _unit.Results.Exchangers.InletTemperature + scambiato / (H2O_flow * density * thermal_cap * 1000);
                 // When cooling, a computed outlet too warm means too much flow, so the speed
                 // drops. The heating branch mirrors this.
                 if (inletAirTemperature < _unit.Results.Exchangers.OutletTemperature)
                 {
-                    if (massFlow >= _unit.Results.Exchangers.OutletTemperature)
+                    if (computedOutlet >= _unit.Results.Exchangers.OutletTemperature)
                         H2O_speed -= 0.001;
-                    else if (massFlow < _unit.Results.Exchangers.OutletTemperature)
+                    else if (computedOutlet < _unit.Results.Exchangers.OutletTemperature)
                         H2O_speed += 0.001;
                 }
                 else
                 {
-                    if (massFlow >= _unit.Results.Exchangers.OutletTemperature)
+                    if (computedOutlet >= _unit.Results.Exchangers.OutletTemperature)
                         H2O_speed += 0.001;
-                    else if (massFlow < _unit.Results.Exchangers.OutletTemperature)
+                    else if (computedOutlet < _unit.Results.Exchangers.OutletTemperature)
                         H2O_speed -= 0.001;
                 }
                 step++;
@@ -1308,8 +1308,8 @@ namespace Aldenex.RCDCSelector
                 thermal_cap = Common.CalculationThermalCap(Temperature, _unit.Results.Exchangers.GlycolType, _unit.Results.Exchangers.Glycol) / 1000;
                 density = Common.CalculationDensity(Temperature, _unit.Results.Exchangers.GlycolType, _unit.Results.Exchangers.Glycol);
                 H2O_Reynolds = (_unit.Exchangers.intDim / 1000.0) * H2O_speed * density / viscosity;
-                double roto = 9000;
-                double rota = 2100;
+                double reynoldsTurbulent = 9000;
+                double reynoldsLaminar = 2100;
                 //Dittus-boelter
                 double hi_dittus = 0.023 * Math.Pow(H2O_Reynolds, 0.8) * Math.Pow(Prandtl_idro, 0.33) * conductivity / (_unit.Exchangers.intDim / 1000.0);
                 //Hausen
@@ -1318,11 +1318,11 @@ namespace Aldenex.RCDCSelector
                 double appo1 = 3.66;
                 double hi_hausen = Math.Pow((Math.Pow(appo, 3) + Math.Pow(appo1, 3)), 1.0 / 3.0) * conductivity / (_unit.Exchangers.intDim / 1000.0);     //calcolo del coefficiente convettivo
                 //Scelta convezione naturale - libera
-                double hi_inter = Math.Exp(Math.Log(hi_hausen) + ((Math.Log(hi_dittus) - Math.Log(hi_hausen)) / (Math.Log(roto) - Math.Log(rota))) * (Math.Log(H2O_Reynolds) - Math.Log(rota)));
+                double hi_inter = Math.Exp(Math.Log(hi_hausen) + ((Math.Log(hi_dittus) - Math.Log(hi_hausen)) / (Math.Log(reynoldsTurbulent) - Math.Log(reynoldsLaminar))) * (Math.Log(H2O_Reynolds) - Math.Log(reynoldsLaminar)));
                 double hi;
-                if (H2O_Reynolds > roto)
+                if (H2O_Reynolds > reynoldsTurbulent)
                     hi = hi_dittus;
-                else if (H2O_Reynolds < rota)
+                else if (H2O_Reynolds < reynoldsLaminar)
                     hi = hi_hausen;
                 else
                     hi = hi_inter;
