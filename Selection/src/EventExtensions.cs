@@ -183,12 +183,12 @@ public static class ListExtensions {
     /// </summary>
     public static bool IsInRangeOfXaxis(this List<Envelope> list, float value) {
 
-        const bool defaultIfEmpty = true;
+        const bool covered = true;
         bool result = false;
 
         foreach (Envelope envelope in list) {
             if (envelope != null && value >= envelope.MinX() && value <= envelope.MaxX())
-                result |= defaultIfEmpty;
+                result |= covered;
 
         }
 
@@ -201,12 +201,12 @@ public static class ListExtensions {
     /// </summary>
     public static bool IsInRangeOfYaxis(this List<Envelope> list, float value) {
 
-        const bool defaultIfEmpty = true;
+        const bool covered = true;
         bool result = false;
 
         foreach (Envelope envelope in list) {
             if (envelope != null && value >= envelope.MinY() && value <= envelope.MaxY())
-                result |= defaultIfEmpty;
+                result |= covered;
 
 
         }

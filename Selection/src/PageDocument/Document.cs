@@ -2304,8 +2304,8 @@ namespace PageDocument
             /// </summary>
             public void Add(TableColumn column)
             {
-                TableColumn foo;
-                if (TryGetValue(column.ColumnName, out foo))
+                TableColumn existing;
+                if (TryGetValue(column.ColumnName, out existing))
                     throw new Exception("Column name already exist");
 
                 List.Add(column);
@@ -2377,11 +2377,11 @@ namespace PageDocument
             /// </summary>
             public void Remove(string columnName)
             {
-                TableColumn foo = this[columnName];
-                if (foo != null)
+                TableColumn column = this[columnName];
+                if (column != null)
                 {
-                    int columnIndex = IndexOf(foo);
-                    Remove(foo);
+                    int columnIndex = IndexOf(column);
+                    Remove(column);
                     foreach (TableRow row in table.Rows)
                         row.RemoveColumn(columnIndex);
                 }
@@ -2393,10 +2393,10 @@ namespace PageDocument
             /// </summary>
             public void RemoveAt(int columnIndex)
             {
-                TableColumn foo = this[columnIndex];
-                if (foo != null)
+                TableColumn column = this[columnIndex];
+                if (column != null)
                 {
-                    Remove(foo);
+                    Remove(column);
                     foreach (TableRow row in table.Rows)
                         row.RemoveColumn(columnIndex);
                 }
@@ -2452,9 +2452,9 @@ namespace PageDocument
             private bool TryGetValue(string name, out TableColumn column)
             {
                 column = null;
-                foreach (TableColumn foo in List)
-                    if (foo.ColumnName == name)
-                        column = foo;
+                foreach (TableColumn candidate in List)
+                    if (candidate.ColumnName == name)
+                        column = candidate;
 
                 return column != null;
             }

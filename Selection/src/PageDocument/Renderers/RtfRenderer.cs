@@ -892,9 +892,9 @@ namespace PageDocument.Renderers
 
             internal void ConvertContentTo(HtmlAgilityPack.HtmlNode node, RtfFormattedParagraph paragraph, PreceedingDomTextInfo textInfo)
             {
-                foreach (HtmlAgilityPack.HtmlNode subon in node.ChildNodes)
+                foreach (HtmlAgilityPack.HtmlNode childNode in node.ChildNodes)
                 {
-                    ConvertTo(subon, paragraph, textInfo);
+                    ConvertTo(childNode, paragraph, textInfo);
                 }
             }
 
