@@ -1868,7 +1868,7 @@ namespace Aldenex.RCDCSelector
 
             double outletAirTemp;
 
-            double outletAirTempGuess = 80;
+            double outletRelativeHumidity = 80;
             double P = 101325;
             // Saturation vapour pressure in Pa from an exponential fit in °C. For example, at 25
             // °C this gives 1000·e^(16.6536−4030.183/260) ≈ 3.17 kPa.
@@ -1879,10 +1879,10 @@ namespace Aldenex.RCDCSelector
             double p_1 = (0.622 * (umidAriaPrimaSpray / 100) * Pvs_1) / (P - (umidAriaPrimaSpray / 100) * Pvs_1) * 1000;
             // Moist-air enthalpy in kJ/kg from dry-bulb temperature and humidity ratio. This is
             // the constant-enthalpy target for the spray process.
-            double hGuess = (1.005 * tempAriaDrybulb) + ((p_1 / 1000) * (2501.3 + 1.82 * tempAriaDrybulb));
+            double inletEnthalpy = (1.005 * tempAriaDrybulb) + ((p_1 / 1000) * (2501.3 + 1.82 * tempAriaDrybulb));
             // Polynomial in inlet enthalpy that gives a starting outlet temperature for the search
             // below, so the upward scan does not begin from zero.
-            double x = (-5.134377e-13 * Math.Pow(hGuess, 6)) + (4.651848e-10 * Math.Pow(hGuess, 5)) - (1.807704e-07 * Math.Pow(hGuess, 4)) + (4.023722e-05 * Math.Pow(hGuess, 3)) - (0.005923231 * Math.Pow(hGuess, 2)) + (0.6900102 * hGuess) - 5.999171;
+            double x = (-5.134377e-13 * Math.Pow(inletEnthalpy, 6)) + (4.651848e-10 * Math.Pow(inletEnthalpy, 5)) - (1.807704e-07 * Math.Pow(inletEnthalpy, 4)) + (4.023722e-05 * Math.Pow(inletEnthalpy, 3)) - (0.005923231 * Math.Pow(inletEnthalpy, 2)) + (0.6900102 * inletEnthalpy) - 5.999171;
             double Pvs_Guess, p_Guess = 0;
             double hCalculatedGuess = 0;
             double h = 100000;
@@ -1893,14 +1893,14 @@ namespace Aldenex.RCDCSelector
             // enthalpy is within 0.1% of the inlet enthalpy, capped at 30001 passes. If no match
             // is found, the last temperature reached is kept. Because the search only moves
             // upward, a starting guess already above the answer never converges.
-            while (!(Math.Abs(h - hGuess) / hGuess * 100 < 0.1) && i <= 30000)
+            while (!(Math.Abs(h - inletEnthalpy) / inletEnthalpy * 100 < 0.1) && i <= 30000)
             {
                 outletAirTemp = outletAirTemp + 0.01;
                 Pvs_Guess = 1000 * Math.Exp(16.6536 - (4030.183 / (outletAirTemp + 235)));
-                // The humidity term here is outletAirTempGuess (80) taken as a percentage, not the
+                // The humidity term here is outletRelativeHumidity (80) taken as a percentage, not the
                 // inlet humidity. The outlet state is therefore evaluated at a fixed 80% relative
                 // humidity.
-                p_Guess = ((0.622 * (outletAirTempGuess / 100) * Pvs_Guess) / (P - (outletAirTempGuess / 100) * Pvs_Guess) * 1000);
+                p_Guess = ((0.622 * (outletRelativeHumidity / 100) * Pvs_Guess) / (P - (outletRelativeHumidity / 100) * Pvs_Guess) * 1000);
                 hCalculatedGuess = 1.005 * outletAirTemp + p_Guess / 1000 * (2501.3 + 1.82 * (outletAirTemp));
                 h = hCalculatedGuess;
                 i++;
@@ -1916,14 +1916,12 @@ namespace Aldenex.RCDCSelector
             {
                 // Quadratic fit in dry-bulb temperature, used as the air mass per unit volume. At
                 // 0 °C it is about 1.293.
-                double conversionFactor1 = 0.00001431369 * Math.Pow(tempAriaDrybulb, 2) - 0.004722877 * tempAriaDrybulb + 1.292968;
-
-                double waterPerMeter = conversionFactor1;
+                double airDensity = 0.00001431369 * Math.Pow(tempAriaDrybulb, 2) - 0.004722877 * tempAriaDrybulb + 1.292968;
 
                 // Water demand equals airflow times an air density factor times the rise in
                 // humidity ratio, expressed in kg/kg. It is rounded up to the next multiple of 5.
                 // For example, a result of 1147.2 becomes 1150.
-                double totalWater = Math.Ceiling(portataAriaMacchinaConSpray * waterPerMeter * Math.Abs(p_Guess - p_1) / 1000 / 5) * 5;
+                double totalWater = Math.Ceiling(portataAriaMacchinaConSpray * airDensity * Math.Abs(p_Guess - p_1) / 1000 / 5) * 5;
 
                 results.WaterFlow = (int)Math.Round(totalWater, 0);
 
