@@ -72,9 +72,8 @@ namespace Aldenex.RCDCSelector
             // Wet bulb is taken from a polynomial fit on enthalpy EW in kJ/kg; it is only
             // meaningful within the range the fit covers.
             TWB = -0.0000000000005134377 * Math.Pow(EW,6) + 0.0000000004651848 * Math.Pow(EW, 5) - 0.0000001807704 * Math.Pow(EW, 4) + 0.00004023722 * Math.Pow(EW, 3) - 0.005923231 * Math.Pow(EW, 2) + 0.6900102 * EW - 5.999171;
-            double oxyArea1 = oxyArea;
             // Pressure is passed in hPa here, while Patm above is in Pa; the helpers expect hPa.
-            Tuple<double, int> calcOXYVAPResult = calcOXYVAP(tempAriaDrybulb, TWB, 1013.25, oxyArea1, airFlow);
+            Tuple<double, int> calcOXYVAPResult = calcOXYVAP(tempAriaDrybulb, TWB, 1013.25, oxyArea, airFlow);
 
             // The added weight is proportional to panel area, e.g. 2 m² gives 59 kg.
             ExtraW = Math.Round(29.33 * oxyArea, 0);
