@@ -1049,8 +1049,6 @@ namespace Aldenex.RCDCSelector
             double computedOutlet = 1000;
             int step = 1;
             double scambiato = 0;
-            double Sizing_US_app = alfa_alette_scambio;
-            double Vel_Aria_app = Vel_Aria_front;
             if (inletAirTemperature < _unit.Results.Exchangers.OutletTemperature)
             {
                 // Starting water speed in m/s from an air-side energy balance, spread over the
@@ -1091,7 +1089,7 @@ namespace Aldenex.RCDCSelector
                     hi = hi_inter;
                 // Fin-side and tube-side resistances in series, with the tube side scaled by the
                 // area ratio.
-                double Sizing_UStot = 1 / (1 / Sizing_US_app + MCOIL / hi);
+                double Sizing_UStot = 1 / (1 / alfa_alette_scambio + MCOIL / hi);
                 double Delta_7 = 0;
                 //Metodi delle moment
                 if (inletAirTemperature < _unit.Results.Exchangers.OutletTemperature)
@@ -1276,8 +1274,6 @@ namespace Aldenex.RCDCSelector
             // l/h converted to m³/s per coil.
             H2O_flow = WaterFlow / 1000 / 3600.00 / (_unit.Exchangers.N_coil);
             H2O_speed = H2O_flow / (_unit.Results.Exchangers.Feeders * Math.PI / 4.0 * Math.Pow(_unit.Exchangers.intDim / 1000.0, 2));
-            double Sizing_US_app = alfa_alette_scambio;
-            double Vel_Aria_app = Vel_Aria_front;
 
             if (inletAirTemperature < _unit.Results.Exchangers.InletTemperature)
             {
@@ -1327,7 +1323,7 @@ namespace Aldenex.RCDCSelector
                 else
                     hi = hi_inter;
 
-                double Sizing_UStot = 1 / (1 / Sizing_US_app + MCOIL / hi);
+                double Sizing_UStot = 1 / (1 / alfa_alette_scambio + MCOIL / hi);
 
                 //Metodo delle moment
                 if (inletAirTemperature < _unit.Results.Exchangers.OutletTemperature)     // freecooling

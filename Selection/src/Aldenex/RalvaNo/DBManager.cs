@@ -915,8 +915,7 @@ namespace Aldenex.RalvaNo
             }
             catch (Exception e)
             {
-                var msg = e.Message;
-                Console.WriteLine(msg);
+                Console.WriteLine(e.Message);
             }
             if (conn != null)
             {

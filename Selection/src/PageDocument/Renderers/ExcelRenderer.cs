@@ -1040,7 +1040,6 @@ namespace PageDocument.Renderers
                         }
                         if (!doConvertAtEnd && node.HasChildNodes)
                         {
-                            HtmlNode n = node;
                             PreceedingDomTextInfo newTextInfo;
                             if (!keepTextInfo)
                             {
@@ -1055,7 +1054,7 @@ namespace PageDocument.Renderers
                             {
                                 newTextInfo = textInfo;
                             }
-                            this.ConvertContentTo(n, newTextInfo);
+                            this.ConvertContentTo(node, newTextInfo);
                         }
                         break;
                 }

@@ -1108,8 +1108,6 @@ namespace PageDocument.Renderers
                         // output every child
                         if ((!dontOutputDescendants) && (node.HasChildNodes))
                         {
-                            HtmlAgilityPack.HtmlNode subNode= node;
-                            RtfFormattedParagraph subPar = paragraph;
                             PreceedingDomTextInfo info;
                             if (alreadyAdded)
                                 info = textInfo;
@@ -1120,7 +1118,7 @@ namespace PageDocument.Renderers
                                 info.Bold = bold;
                                 info.Italic = italic;
                             }
-                            ConvertContentTo(subNode, subPar, info);
+                            ConvertContentTo(node, paragraph, info);
                         }
                         // Only elements that created their own paragraph add it, so a paragraph
                         // passed in from above is never added twice.
