@@ -25,7 +25,7 @@ namespace Aldenex.ChillerSelector
 			}
 		}
 
-#if false // older copy of AirToWaterResults: Calculator.6.cs holds the one callers use
+#if false // older copy of AirToWaterResults: Calculator.ComponentData.cs holds the one callers use
 		public class AirToWaterResults
         {
             public class Data
