@@ -439,14 +439,14 @@ namespace Aldenex.ChillerSelector
                                     break;
                             }
 
-                            double dMiin = 10000000;
+                            double curveMinimum = 10000000;
                             foreach (var kvp in NRPoints[maxNR])
-                                dMiin = Math.Min(dMiin, kvp.Value);
+                                curveMinimum = Math.Min(curveMinimum, kvp.Value);
 
                             // Lowers each band by the height of its chosen curve above that
                             // curve's own minimum, so bands are compared after removing the curve
                             // shape.
-                            soundSpectrum_corrected[i - idx] -= (NRPoints[maxNR][bands[i]] - dMiin);
+                            soundSpectrum_corrected[i - idx] -= (NRPoints[maxNR][bands[i]] - curveMinimum);
                         }
                         double dMax_ = 0;
                         int dMax_idx = 0;

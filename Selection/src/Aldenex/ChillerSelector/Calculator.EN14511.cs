@@ -41,7 +41,7 @@ namespace Aldenex.ChillerSelector
                 double cooling_capacity = ds_unit.Results.Recovery_CoolData.Capacity;
                 // A copy of the uncorrected value is kept because the call below overwrites
                 // cooling_capacity through ref.
-                double cooling_current = cooling_capacity;
+                double uncorrected_cooling_capacity = cooling_capacity;
                 double recovery_capacity = ds_unit.Results.Recovery.Capacity;
                 double recovery_power = ds_unit.Results.Recovery.Power;
                 // Cooling and recovery run in one combined call, not two separate ones. The pump
@@ -63,7 +63,7 @@ namespace Aldenex.ChillerSelector
                 // Current stores how much the correction changed cooling capacity, not the
                 // capacity itself. For example, 100000 before and 100450 after gives 450. It is
                 // taken from the unrounded double, before the int cast.
-                ds_unit.Results.Recovery_CoolData.Current = cooling_capacity - cooling_current;
+                ds_unit.Results.Recovery_CoolData.Current = cooling_capacity - uncorrected_cooling_capacity;
                 ds_unit.Results.Recovery.Capacity = (int)recovery_capacity;
                 ds_unit.Results.Recovery.Power = (int)recovery_power;
             }

@@ -1189,21 +1189,21 @@ namespace Aldenex.ChillerSelector
         {
             // The current scales linearly with the voltage ratio. Example: 400 over 380 with 10 A
             // gives about 10.53 A.
-            double opero = (double)workPAss / (double)nomPAss;
+            double voltageRatio = (double)workPAss / (double)nomPAss;
 
-            return nomCurr * opero;
+            return nomCurr * voltageRatio;
         }
 
 
         public static double CalculateCurrent(int workPAss, int nomPAss, double nomCurr, int MapTo, int nomVolts)
         {
-            double opero = (double)workPAss / (double)nomPAss;
+            double voltageRatio = (double)workPAss / (double)nomPAss;
 
             // devo riportarmi a "nominale" per poterla poi rimappare a theoricalVoltages
             if (MapTo > 0 & MapTo != nomVolts) // 0 e' usato in alcuni casi; devo evitare di dividere per 0.
-                opero *= (double)nomVolts / (double)MapTo;            
+                voltageRatio *= (double)nomVolts / (double)MapTo;            
 
-            return nomCurr * opero;
+            return nomCurr * voltageRatio;
         }
 
 

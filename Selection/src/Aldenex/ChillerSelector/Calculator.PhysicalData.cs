@@ -334,29 +334,29 @@ namespace Aldenex.ChillerSelector
                     zentaVio.Generic.ReadUnitValue(ref dReader, out nominalData.referenceSoundAirTemperatureDB, "RefTemp1_IN", -1);
                     // The RefTemp columns here pack an inlet and an outlet temperature into one
                     // integer, four digits each, in hundredths.
-                    int HXTempTemp;
-                    zentaVio.Generic.ReadUnitValue(ref dReader, out HXTempTemp, "RefTemp1_OUT");
+                    int packedTemperatures;
+                    zentaVio.Generic.ReadUnitValue(ref dReader, out packedTemperatures, "RefTemp1_OUT");
                     // Values up to 999 are not treated as a packed pair, and the fields keep their
                     // previous values. For example, 12000700 splits into "1200" and "0700", giving
                     // 12.00 in and 7.00 out.
-                    if (HXTempTemp > 999)
+                    if (packedTemperatures > 999)
                     {
-                        nominalData.referenceSoundCoolingWaterTemperatureIN = double.Parse(HXTempTemp.ToString().Substring(0, 4)) / 100;
-                        nominalData.referenceSoundCoolingWaterTemperatureOUT = double.Parse(HXTempTemp.ToString().Substring(4)) / 100;
+                        nominalData.referenceSoundCoolingWaterTemperatureIN = double.Parse(packedTemperatures.ToString().Substring(0, 4)) / 100;
+                        nominalData.referenceSoundCoolingWaterTemperatureOUT = double.Parse(packedTemperatures.ToString().Substring(4)) / 100;
                     }
                     // RefTemp2_IN carries the recovery pair and RefTemp2_OUT carries the booster
                     // pair, both in the same packed format.
-                    zentaVio.Generic.ReadUnitValue(ref dReader, out HXTempTemp, "RefTemp2_IN");
-                    if (HXTempTemp > 999)
+                    zentaVio.Generic.ReadUnitValue(ref dReader, out packedTemperatures, "RefTemp2_IN");
+                    if (packedTemperatures > 999)
                     {
-                        nominalData.referenceSoundRecoveryWaterTemperatureIN = double.Parse(HXTempTemp.ToString().Substring(0, 4)) / 100;
-                        nominalData.referenceSoundRecoveryWaterTemperatureOUT = double.Parse(HXTempTemp.ToString().Substring(4)) / 100;
+                        nominalData.referenceSoundRecoveryWaterTemperatureIN = double.Parse(packedTemperatures.ToString().Substring(0, 4)) / 100;
+                        nominalData.referenceSoundRecoveryWaterTemperatureOUT = double.Parse(packedTemperatures.ToString().Substring(4)) / 100;
                     }
-                    zentaVio.Generic.ReadUnitValue(ref dReader, out HXTempTemp, "RefTemp2_OUT");
-                    if (HXTempTemp > 999)
+                    zentaVio.Generic.ReadUnitValue(ref dReader, out packedTemperatures, "RefTemp2_OUT");
+                    if (packedTemperatures > 999)
                     {
-                        nominalData.referenceSoundBoosterWaterTemperatureIN = double.Parse(HXTempTemp.ToString().Substring(0, 4)) / 100;
-                        nominalData.referenceSoundBoosterWaterTemperatureOUT = double.Parse(HXTempTemp.ToString().Substring(4)) / 100;
+                        nominalData.referenceSoundBoosterWaterTemperatureIN = double.Parse(packedTemperatures.ToString().Substring(0, 4)) / 100;
+                        nominalData.referenceSoundBoosterWaterTemperatureOUT = double.Parse(packedTemperatures.ToString().Substring(4)) / 100;
                     }
                     zentaVio.Generic.ReadUnitValue(ref dReader, out nominalData.SoundData.Power, "SoundPower", 2);
                     zentaVio.Generic.ReadUnitValue(ref dReader, out nominalData.SoundData.Pressure, "SoundPressure", 2);

@@ -40,10 +40,10 @@ namespace Aldenex.ChillerSelector
                 // The pumps are read from the target before anything is cleared or overwritten, so
                 // the choices made on it survive the rebuild. Each is deep-copied so later edits
                 // to the capsule lists cannot reach these saved sets.
-                var a = copyTo.Results.WorkingModes.CoolingOnly.Cooling.Pumps.DeepCopy(); // inner pumps in only cooling mode
-                var b = copyTo.Results.WorkingModes.RecoveryOnly.Recovery.Pumps.DeepCopy(); // inner pumps in only recovery mode
-                var c = copyTo.Results.WorkingModes.BoosterOnly.Booster.InnerPumps.DeepCopy(); // inner pumps in only booster mode
-                var d = copyTo.Results.WorkingModes.BoosterOnly.Booster.OuterPumps.DeepCopy(); // outer pumps in only booster mode
+                var coolingPumps = copyTo.Results.WorkingModes.CoolingOnly.Cooling.Pumps.DeepCopy(); // inner pumps in only cooling mode
+                var recoveryPumps = copyTo.Results.WorkingModes.RecoveryOnly.Recovery.Pumps.DeepCopy(); // inner pumps in only recovery mode
+                var boosterInnerPumps = copyTo.Results.WorkingModes.BoosterOnly.Booster.InnerPumps.DeepCopy(); // inner pumps in only booster mode
+                var boosterOuterPumps = copyTo.Results.WorkingModes.BoosterOnly.Booster.OuterPumps.DeepCopy(); // outer pumps in only booster mode
                 ClearData();
                 copyTo.EnergyAnalysis.Cooling.Clear();
 				copyTo.EnergyAnalysis.Heating.Clear();
@@ -60,27 +60,27 @@ namespace Aldenex.ChillerSelector
                 // The single cooling-only pump set is spread to every working mode that has a
                 // cooling side. Each mode gets its own deep copy, so editing one mode's pumps does
                 // not change another's.
-                Results.WorkingModes.CoolingOnly.Cooling.Pumps = a.DeepCopy();
-                Results.WorkingModes.CoolingAndRecovery.Cooling.Pumps = a.DeepCopy();
-                Results.WorkingModes.CoolingAndBooster.Cooling.Pumps = a.DeepCopy();
-                Results.WorkingModes.CoolingAndRecoveryAndBooster.Cooling.Pumps = a.DeepCopy();
+                Results.WorkingModes.CoolingOnly.Cooling.Pumps = coolingPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecovery.Cooling.Pumps = coolingPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndBooster.Cooling.Pumps = coolingPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecoveryAndBooster.Cooling.Pumps = coolingPumps.DeepCopy();
 
 				// Recovery pumps are shared the same way across every mode that includes recovery.
-				Results.WorkingModes.RecoveryOnly.Recovery.Pumps = b.DeepCopy();
-                Results.WorkingModes.CoolingAndRecovery.Recovery.Pumps = b.DeepCopy();
-                Results.WorkingModes.RecoveryAndBooster.Recovery.Pumps = b.DeepCopy();
-                Results.WorkingModes.CoolingAndRecoveryAndBooster.Recovery.Pumps = b.DeepCopy();
+				Results.WorkingModes.RecoveryOnly.Recovery.Pumps = recoveryPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecovery.Recovery.Pumps = recoveryPumps.DeepCopy();
+                Results.WorkingModes.RecoveryAndBooster.Recovery.Pumps = recoveryPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecoveryAndBooster.Recovery.Pumps = recoveryPumps.DeepCopy();
 
                 // Booster inner and outer pumps are kept as separate sets and given to every mode
                 // that includes the booster.
-                Results.WorkingModes.BoosterOnly.Booster.InnerPumps = c.DeepCopy();
-                Results.WorkingModes.BoosterOnly.Booster.OuterPumps = d.DeepCopy();
-                Results.WorkingModes.CoolingAndBooster.Booster.InnerPumps = c.DeepCopy();
-                Results.WorkingModes.CoolingAndBooster.Booster.OuterPumps = d.DeepCopy();
-                Results.WorkingModes.RecoveryAndBooster.Booster.InnerPumps = c.DeepCopy();
-                Results.WorkingModes.RecoveryAndBooster.Booster.OuterPumps = d.DeepCopy();
-                Results.WorkingModes.CoolingAndRecoveryAndBooster.Booster.InnerPumps = c.DeepCopy();
-                Results.WorkingModes.CoolingAndRecoveryAndBooster.Booster.OuterPumps = d.DeepCopy();
+                Results.WorkingModes.BoosterOnly.Booster.InnerPumps = boosterInnerPumps.DeepCopy();
+                Results.WorkingModes.BoosterOnly.Booster.OuterPumps = boosterOuterPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndBooster.Booster.InnerPumps = boosterInnerPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndBooster.Booster.OuterPumps = boosterOuterPumps.DeepCopy();
+                Results.WorkingModes.RecoveryAndBooster.Booster.InnerPumps = boosterInnerPumps.DeepCopy();
+                Results.WorkingModes.RecoveryAndBooster.Booster.OuterPumps = boosterOuterPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecoveryAndBooster.Booster.InnerPumps = boosterInnerPumps.DeepCopy();
+                Results.WorkingModes.CoolingAndRecoveryAndBooster.Booster.OuterPumps = boosterOuterPumps.DeepCopy();
 				#endregion
 
                 #region Results data
@@ -261,15 +261,15 @@ namespace Aldenex.ChillerSelector
 			{
 				// These are saved from the target before ClearData runs, for the same reason as in
 				// the capsule version: the chosen pumps must survive.
-				var a1 = copyTo.Results.Cooling.InnerPumps.DeepCopy(); // inner pumps of cooling mode
-				var a2 = copyTo.Results.Cooling.OuterPumps.DeepCopy(); // outer pumps of cooling mode
+				var coolingInnerPumps = copyTo.Results.Cooling.InnerPumps.DeepCopy(); // inner pumps of cooling mode
+				var coolingOuterPumps = copyTo.Results.Cooling.OuterPumps.DeepCopy(); // outer pumps of cooling mode
 
-				var b1 = copyTo.Results.Heating.InnerPumps.DeepCopy(); // inner pumps of heating mode
-				var b2 = copyTo.Results.Heating.OuterPumps.DeepCopy(); // outer pumps of heating mode
+				var heatingInnerPumps = copyTo.Results.Heating.InnerPumps.DeepCopy(); // inner pumps of heating mode
+				var heatingOuterPumps = copyTo.Results.Heating.OuterPumps.DeepCopy(); // outer pumps of heating mode
 
-				var c1 = copyTo.Results.Recovery.InnerPumps.DeepCopy(); // inner pumps of recovery mode
-                var d1 = copyTo.Results.JollyData.InnerPumps.DeepCopy(); // inner pumps of jolly mode
-                var d2 = copyTo.Results.JollyData.OuterPumps.DeepCopy(); // outer pumps of jolly mode
+				var recoveryInnerPumps = copyTo.Results.Recovery.InnerPumps.DeepCopy(); // inner pumps of recovery mode
+                var jollyInnerPumps = copyTo.Results.JollyData.InnerPumps.DeepCopy(); // inner pumps of jolly mode
+                var jollyOuterPumps = copyTo.Results.JollyData.OuterPumps.DeepCopy(); // outer pumps of jolly mode
 
                 this.ClearData();
 				copyTo.EnergyAnalysis.Cooling.Clear();
@@ -284,18 +284,18 @@ namespace Aldenex.ChillerSelector
                 #region Plant types & optional hydraulic pumps
                 // Each mode gets its own deep copy, so no two result blocks share the same pump
                 // list.
-                this.Results.Cooling.InnerPumps = a1.DeepCopy();
-                this.Results.Cooling.OuterPumps = a2.DeepCopy();
+                this.Results.Cooling.InnerPumps = coolingInnerPumps.DeepCopy();
+                this.Results.Cooling.OuterPumps = coolingOuterPumps.DeepCopy();
 
-                this.Results.Heating.InnerPumps = b1.DeepCopy();
-                this.Results.Heating.OuterPumps = b2.DeepCopy();
+                this.Results.Heating.InnerPumps = heatingInnerPumps.DeepCopy();
+                this.Results.Heating.OuterPumps = heatingOuterPumps.DeepCopy();
 
-                this.Results.Recovery.InnerPumps = c1.DeepCopy();
+                this.Results.Recovery.InnerPumps = recoveryInnerPumps.DeepCopy();
                 // The cooling-side data for the recovery mode reuses the inner pumps taken from
                 // cooling mode.
-                this.Results.Recovery_CoolData.InnerPumps = a1.DeepCopy();
-                this.Results.JollyData.InnerPumps = d1.DeepCopy();
-                this.Results.JollyData.OuterPumps = d2.DeepCopy();
+                this.Results.Recovery_CoolData.InnerPumps = coolingInnerPumps.DeepCopy();
+                this.Results.JollyData.InnerPumps = jollyInnerPumps.DeepCopy();
+                this.Results.JollyData.OuterPumps = jollyOuterPumps.DeepCopy();
 				#endregion
 
 				#region Results data
@@ -309,16 +309,16 @@ namespace Aldenex.ChillerSelector
                 #region Standard data
                 // The target's dimensions are captured once and passed to BoxMethod for every
                 // sound entry below.
-                var a = copyTo.GeneralData.Dimensions;
+                var unitDimensions = copyTo.GeneralData.Dimensions;
 
                 this.Results.Cooling.CopyToKeepingPumps(ref copyTo.Results.Cooling);
 				copyTo.Results.SoundPressureDistance = this.Results.SoundPressureDistance;
 				// Every sound entry is given the results' pressure distance before BoxMethod runs,
 				// because BoxMethod works from that distance.
-				copyTo.GeneralData.Cooling.SoundData.ForEach(s => { s.PressureDistance = this.Results.SoundPressureDistance; s.BoxMethod(a); });
+				copyTo.GeneralData.Cooling.SoundData.ForEach(s => { s.PressureDistance = this.Results.SoundPressureDistance; s.BoxMethod(unitDimensions); });
 
 				this.Results.Heating.CopyToKeepingPumps(ref copyTo.Results.Heating);
-				copyTo.GeneralData.Heating.SoundData.ForEach(s => { s.PressureDistance = this.Results.SoundPressureDistance; s.BoxMethod(a); });
+				copyTo.GeneralData.Heating.SoundData.ForEach(s => { s.PressureDistance = this.Results.SoundPressureDistance; s.BoxMethod(unitDimensions); });
 
 				this.Results.JollyData.CopyToKeepingPumps(ref copyTo.Results.JollyData);
 				this.Results.Recovery.CopyToKeepingPumps(ref copyTo.Results.Recovery);
