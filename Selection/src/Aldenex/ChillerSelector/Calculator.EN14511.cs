@@ -409,8 +409,8 @@ namespace Aldenex.ChillerSelector
             double user_coefficient = 0;
             double kit_absorbptions = 0.0;
             double panel_efficiency;
-            bool is_contribution_positive = false;
-            bool adjust_contribution = false;
+            bool has_pump_kit = false;
+            bool has_circulator = false;
 
             if (rule == CalculationRules.EN14511_2004)
             {
@@ -613,30 +613,30 @@ namespace Aldenex.ChillerSelector
                     power += pump.AbsorbedPower;
                     if (pump.Efficiency < panel_efficiency)
                         panel_efficiency = pump.Efficiency;
-                    // The |= keeps adjust_contribution true once any pump in the kit is a
+                    // The |= keeps has_circulator true once any pump in the kit is a
                     // circulator, whatever order the pumps come in.
-                    adjust_contribution |= pump.IsCirculator;
-                    is_contribution_positive = true;
+                    has_circulator |= pump.IsCirculator;
+                    has_pump_kit = true;
                 }
                 // The head used depends on whether a pump kit is fitted: with pumps the available
                 // head (water_heads) is used, without pumps the exchanger pressure drop
                 // (water_drops). panel_efficiency here is the lowest efficiency among the kit's
                 // pumps, or 1.0 when the kit is empty.
-                pump_contribition = CalculatePumpContrib_capacity_2018(water_flow, pump_kit.Count > 0 ? water_heads : water_drops, panel_efficiency, adjust_contribution, is_contribution_positive);
+                pump_contribition = CalculatePumpContrib_capacity_2018(water_flow, pump_kit.Count > 0 ? water_heads : water_drops, panel_efficiency, has_circulator, has_pump_kit);
                 // In cooling, a fitted kit raises capacity by the contribution and no kit lowers
-                // it. In heating the signs are reversed. is_contribution_positive is true only
+                // it. In heating the signs are reversed. has_pump_kit is true only
                 // when at least one pump was seen in the loop.
                 if (mode == OperatingMode.Cooling)
-                    capacity += pump_contribition * (is_contribution_positive ? 1 : -1);
+                    capacity += pump_contribition * (has_pump_kit ? 1 : -1);
                 else
-                    capacity += pump_contribition * (is_contribution_positive ? -1 : 1);
-                pump_contribition = CalculatePumpContrib_absorbed_2018(water_flow, pump_kit.Count > 0 ? water_heads : water_drops, adjust_contribution, is_contribution_positive);
+                    capacity += pump_contribition * (has_pump_kit ? -1 : 1);
+                pump_contribition = CalculatePumpContrib_absorbed_2018(water_flow, pump_kit.Count > 0 ? water_heads : water_drops, has_circulator, has_pump_kit);
                 // The absorbed-power correction has the opposite sign to the pump case in
                 // capacity. With a pump kit, the contribution is removed from power, since the
                 // kit's full absorbed power was already added in the loop. Without a kit, the
                 // contribution is added. The fan contribution is always subtracted, and it stays 0
                 // unless the fan branch set it.
-                power += pump_contribition * (is_contribution_positive ? -1 : 1) - fan_contribition;
+                power += pump_contribition * (has_pump_kit ? -1 : 1) - fan_contribition;
             }
 
             // Results are rounded to whole units here, so the int casts in the callers never lose
@@ -669,8 +669,8 @@ namespace Aldenex.ChillerSelector
             double user_coefficient = 0;
             double kit_absorbptions = 0.0;
             double panel_efficiency;
-            bool is_contribution_positive = false;
-            bool adjust_contribution = false;
+            bool has_pump_kit = false;
+            bool has_circulator = false;
 
             if (rule == CalculationRules.EN14511_2004)
             {
@@ -888,37 +888,37 @@ namespace Aldenex.ChillerSelector
                     power += pump.AbsorbedPower;
                     if (pump.Efficiency < panel_efficiency)
                         panel_efficiency = pump.Efficiency;
-                    adjust_contribution |= pump.IsCirculator;
-                    is_contribution_positive = true;
+                    has_circulator |= pump.IsCirculator;
+                    has_pump_kit = true;
                 }
                 // Plant-side correction, using the same head choice as the single-exchanger case:
                 // the available head with a kit, the pressure drop without one.
-                pump_contribition = CalculatePumpContrib_capacity_2018(plant_water_flow, plant_pump_kit.Count > 0 ? plant_water_heads : plant_water_drops, panel_efficiency, adjust_contribution, is_contribution_positive);
+                pump_contribition = CalculatePumpContrib_capacity_2018(plant_water_flow, plant_pump_kit.Count > 0 ? plant_water_heads : plant_water_drops, panel_efficiency, has_circulator, has_pump_kit);
                 if (mode == OperatingMode.Cooling)
-                    capacity += pump_contribition * (is_contribution_positive ? 1 : -1);
+                    capacity += pump_contribition * (has_pump_kit ? 1 : -1);
                 else
-                    capacity += pump_contribition * (is_contribution_positive ? -1 : 1);
-                pump_contribition = CalculatePumpContrib_absorbed_2018(plant_water_flow, plant_pump_kit.Count > 0 ? plant_water_heads : plant_water_drops, adjust_contribution, is_contribution_positive);
+                    capacity += pump_contribition * (has_pump_kit ? -1 : 1);
+                pump_contribition = CalculatePumpContrib_absorbed_2018(plant_water_flow, plant_pump_kit.Count > 0 ? plant_water_heads : plant_water_drops, has_circulator, has_pump_kit);
                 // With a plant kit, the absorbed-power contribution is subtracted, because the
                 // kit's full power was already added above. Without a kit, it is added.
-                power += pump_contribition * (is_contribution_positive ? -1 : 1);
+                power += pump_contribition * (has_pump_kit ? -1 : 1);
 
                 // The flags are reset here so the geo-side correction depends only on geo pumps.
                 // Without this reset, plant pumps would make the geo side be treated as having a
                 // kit.
-                adjust_contribution = false;
-                is_contribution_positive = false;
+                has_circulator = false;
+                has_pump_kit = false;
                 foreach (pumpData pump in geo_pump_kit)
                 {
                     power += pump.AbsorbedPower;
-                    adjust_contribution |= pump.IsCirculator;
-                    is_contribution_positive = true;
+                    has_circulator |= pump.IsCirculator;
+                    has_pump_kit = true;
                 }
                 // The geo side corrects absorbed power only. Capacity is measured on the plant
                 // side, so the geo loop never changes it.
-                pump_contribition = CalculatePumpContrib_absorbed_2018(geo_water_flow, geo_pump_kit.Count > 0 ? geo_water_heads : geo_water_drops, adjust_contribution, is_contribution_positive);
+                pump_contribition = CalculatePumpContrib_absorbed_2018(geo_water_flow, geo_pump_kit.Count > 0 ? geo_water_heads : geo_water_drops, has_circulator, has_pump_kit);
                 // Same sign rule, applied to the geo kit.
-                power += pump_contribition * (is_contribution_positive ? -1 : 1);
+                power += pump_contribition * (has_pump_kit ? -1 : 1);
             }
 
             // Same rounding as the single-exchanger overload, so callers can cast to int.

@@ -42,8 +42,8 @@ namespace Aldenex.ChillerSelector
             double PumpCirc_Contribution = 0;
             double circulatorHeat = 0;
             double totalHeat = 0;
-            bool savePump = false;
-            bool minimumIE = false;
+            bool hasPumpKit = false;
+            bool hasCirculator = false;
 
             switch (rule)
             {
@@ -209,47 +209,47 @@ namespace Aldenex.ChillerSelector
                 case CalculationRules.EN14511_2018:
                 case CalculationRules.EN14511_2022:
                     // Lato Recupero
-                    double eIE = 100;
-                    // eIE ends as the lowest Efficiency in the kit, or stays 100 when the kit is
-                    // empty. Any circulator in the kit sets minimumIE, and any pump at all sets
-                    // savePump.
+                    double lowestPumpEfficiency = 100;
+                    // lowestPumpEfficiency ends as the lowest Efficiency in the kit, or stays 100 when the kit is
+                    // empty. Any circulator in the kit sets hasCirculator, and any pump at all sets
+                    // hasPumpKit.
                     foreach (pumpData p in rec_pump_kit)
                     {
                         recPower += p.AbsorbedPower;
-                        if (p.Efficiency < eIE)
-                            eIE = p.Efficiency;
-                        minimumIE |= p.IsCirculator;
-                        savePump = true;
+                        if (p.Efficiency < lowestPumpEfficiency)
+                            lowestPumpEfficiency = p.Efficiency;
+                        hasCirculator |= p.IsCirculator;
+                        hasPumpKit = true;
                     }
 
                     // With a kit the pump head is used, and without one the exchanger pressure
-                    // drop. savePump then decides whether the correction is subtracted or added.
-                    Pump_Contribution = CalculatePumpContrib_capacity_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, eIE, minimumIE, savePump);
-                    recCapacity += Pump_Contribution * (savePump ? -1 : 1);
+                    // drop. hasPumpKit then decides whether the correction is subtracted or added.
+                    Pump_Contribution = CalculatePumpContrib_capacity_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, lowestPumpEfficiency, hasCirculator, hasPumpKit);
+                    recCapacity += Pump_Contribution * (hasPumpKit ? -1 : 1);
 
-                    Pump_Contribution = CalculatePumpContrib_absorbed_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, minimumIE, savePump);
-                    recPower += Pump_Contribution * (savePump ? -1 : 1);
+                    Pump_Contribution = CalculatePumpContrib_absorbed_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, hasCirculator, hasPumpKit);
+                    recPower += Pump_Contribution * (hasPumpKit ? -1 : 1);
 
                     // Lato Evaporatore
-                    eIE = 100;
-                    minimumIE = false;
-                    savePump = false;
+                    lowestPumpEfficiency = 100;
+                    hasCirculator = false;
+                    hasPumpKit = false;
                     foreach (pumpData p in cool_pump_kit)
                     {
                         recPower += p.AbsorbedPower;
-                        if (p.Efficiency < eIE)
-                            eIE = p.Efficiency;
-                        minimumIE |= p.IsCirculator;
-                        savePump = true;
+                        if (p.Efficiency < lowestPumpEfficiency)
+                            lowestPumpEfficiency = p.Efficiency;
+                        hasCirculator |= p.IsCirculator;
+                        hasPumpKit = true;
                     }
 
-                    Pump_Contribution = CalculatePumpContrib_capacity_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, eIE, minimumIE, savePump);
+                    Pump_Contribution = CalculatePumpContrib_capacity_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, lowestPumpEfficiency, hasCirculator, hasPumpKit);
                     // On the evaporator side the sign is the reverse of the recovery side: with a
                     // kit the correction is added to cooling capacity.
-                    coolCapacity += Pump_Contribution * (savePump ? 1 : -1);
+                    coolCapacity += Pump_Contribution * (hasPumpKit ? 1 : -1);
 
-                    Pump_Contribution = CalculatePumpContrib_absorbed_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, minimumIE, savePump);
-                    recPower += Pump_Contribution * (savePump ? -1 : 1);
+                    Pump_Contribution = CalculatePumpContrib_absorbed_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, hasCirculator, hasPumpKit);
+                    recPower += Pump_Contribution * (hasPumpKit ? -1 : 1);
                     break;
             }
 
@@ -289,8 +289,8 @@ namespace Aldenex.ChillerSelector
             double PumpCirc_Contribution = 0;
             double circulatorHeat = 0;
             double totalHeat = 0;
-            bool savePump = false;
-            bool minimumIE = false;
+            bool hasPumpKit = false;
+            bool hasCirculator = false;
 
             switch (rule)
             {
@@ -498,46 +498,46 @@ namespace Aldenex.ChillerSelector
                     if (coolCapacity > 0)
                     {
                         // Lato Evaporatore
-                        double eIE = 100;
+                        double lowestPumpEfficiency = 100;
                         // Flags are reset here because the recovery block below reuses them.
-                        minimumIE = false;
-                        savePump = false;
+                        hasCirculator = false;
+                        hasPumpKit = false;
                         foreach (pumpData p in cool_pump_kit)
                         {
                             totalPower += p.AbsorbedPower;
-                            if (p.Efficiency < eIE)
-                                eIE = p.Efficiency;
-                            minimumIE |= p.IsCirculator;
-                            savePump = true;
+                            if (p.Efficiency < lowestPumpEfficiency)
+                                lowestPumpEfficiency = p.Efficiency;
+                            hasCirculator |= p.IsCirculator;
+                            hasPumpKit = true;
                         }
 
-                        Pump_Contribution = CalculatePumpContrib_capacity_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, eIE, minimumIE, savePump);
-                        coolCapacity += Pump_Contribution * (savePump ? 1 : -1);
+                        Pump_Contribution = CalculatePumpContrib_capacity_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, lowestPumpEfficiency, hasCirculator, hasPumpKit);
+                        coolCapacity += Pump_Contribution * (hasPumpKit ? 1 : -1);
 
-                        Pump_Contribution = CalculatePumpContrib_absorbed_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, minimumIE, savePump);
-                        totalPower += Pump_Contribution * (savePump ? -1 : 1);
+                        Pump_Contribution = CalculatePumpContrib_absorbed_2018(cool_water_flow, cool_pump_kit.Count > 0 ? cool_water_heads : cool_water_drops, hasCirculator, hasPumpKit);
+                        totalPower += Pump_Contribution * (hasPumpKit ? -1 : 1);
                     }
                     
                     if (recCapacity > 0)
                     {
                         // Lato Recupero
-                        double eIE = 100;
-                        minimumIE = false;
-                        savePump = false;
+                        double lowestPumpEfficiency = 100;
+                        hasCirculator = false;
+                        hasPumpKit = false;
                         foreach (pumpData p in rec_pump_kit)
                         {
                             totalPower += p.AbsorbedPower;
-                            if (p.Efficiency < eIE)
-                                eIE = p.Efficiency;
-                            minimumIE |= p.IsCirculator;
-                            savePump = true;
+                            if (p.Efficiency < lowestPumpEfficiency)
+                                lowestPumpEfficiency = p.Efficiency;
+                            hasCirculator |= p.IsCirculator;
+                            hasPumpKit = true;
                         }
 
-                        Pump_Contribution = CalculatePumpContrib_capacity_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, eIE, minimumIE, savePump);
-                        recCapacity += Pump_Contribution * (savePump ? -1 : 1);
+                        Pump_Contribution = CalculatePumpContrib_capacity_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, lowestPumpEfficiency, hasCirculator, hasPumpKit);
+                        recCapacity += Pump_Contribution * (hasPumpKit ? -1 : 1);
 
-                        Pump_Contribution = CalculatePumpContrib_absorbed_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, minimumIE, savePump);
-                        totalPower += Pump_Contribution * (savePump ? -1 : 1);
+                        Pump_Contribution = CalculatePumpContrib_absorbed_2018(rec_water_flow, rec_pump_kit.Count > 0 ? rec_water_heads : rec_water_drops, hasCirculator, hasPumpKit);
+                        totalPower += Pump_Contribution * (hasPumpKit ? -1 : 1);
                     }
 
                     if (boostCapacity > 0)
