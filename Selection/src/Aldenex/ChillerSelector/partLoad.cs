@@ -1138,13 +1138,13 @@ namespace Aldenex.ChillerSelector
 
                     // The requested capacity is a share of the full-load reference. The top of the
                     // step range is the capacity of the last step.
-                    var hospowe = capacity_step * arrayload;
-                    var hospowa_upper = capacity[steps - 1];
+                    var loadCapacity = capacity_step * arrayload;
+                    var lastStepCapacity = capacity[steps - 1];
 
                     // The unit cycles (compressor on/off) when the request falls below the
                     // smallest step, by capacity or by load factor. Otherwise it modulates between
                     // two steps.
-                    var cycling = ((hospowe < hospowa_upper) || (arrayload < load[steps - 1]));
+                    var cycling = ((loadCapacity < lastStepCapacity) || (arrayload < load[steps - 1]));
 
                     // ricerca il valore di capacità di unità che si avvicina se più alto al valore di capacità
 
@@ -1152,31 +1152,31 @@ namespace Aldenex.ChillerSelector
                     {
                         to = s - 1;
                         from = s;
-                        if (hospowe > capacity[s]) break;
+                        if (loadCapacity > capacity[s]) break;
                     }
 
-                    Double hospowp = 0.0;
+                    Double loadEfficiency = 0.0;
                     if (cycling)
                     {
                         // Cycling degradation with a 0.9 coefficient: EER = EER_step·x/(0.9x+0.1),
                         // where x is the request over the step capacity. For example, x = 0.5
                         // gives 0.5/0.55 = 0.909 of the step EER.
-                        hospowp = (capacity[from] / power[from]) * ((arrayload * (capacity_step / capacity[from])) / (0.9 * (arrayload * (capacity_step / capacity[from])) + (1 - 0.9)));
+                        loadEfficiency = (capacity[from] / power[from]) * ((arrayload * (capacity_step / capacity[from])) / (0.9 * (arrayload * (capacity_step / capacity[from])) + (1 - 0.9)));
                     }
                     else
                     {
                         // Between steps, power is interpolated linearly against capacity fraction,
                         // and the resulting EER is request/power. If both bracketing steps have
                         // the same capacity the denominator is zero.
-                        hospowp = arrayload * capacity_step / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / capacity_step) - power[to] * (capacity[from] / capacity_step)) / ((capacity[to] / capacity_step) - (capacity[from] / capacity_step)));
+                        loadEfficiency = arrayload * capacity_step / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / capacity_step) - power[to] * (capacity[from] / capacity_step)) / ((capacity[to] / capacity_step) - (capacity[from] / capacity_step)));
                     }
                     // Absorbed power follows from capacity and EER, so Power and EER stay
                     // consistent before the glycol and offset adjustments.
-                    var hospowr = (hospowe / hospowp);
+                    var loadPower = (loadCapacity / loadEfficiency);
 
                     //aggiorna la riga Aldenex con le capacità in base a carico richiesto
-                    values[i].Capacity = (Int32)hospowe;
-                    values[i].Power = (Int32)hospowr;
+                    values[i].Capacity = (Int32)loadCapacity;
+                    values[i].Power = (Int32)loadPower;
                     // se richiesto e possibile trovare la nuova portata invernale
                     if ((CalculationMode == CalculationModes.WaterStep))
                     {
@@ -1579,9 +1579,9 @@ namespace Aldenex.ChillerSelector
                         load[s] = Round(((capacityFactor[s] * values[0].Capacity) / (capacityFactor[0] * values[0].Capacity)), 2);
                     }
 
-                    var hospowe = values[0].Capacity * arrayload;
-                    Double hospowr;
-                    Double hospowp;
+                    var loadCapacity = values[0].Capacity * arrayload;
+                    Double loadPower;
+                    Double loadEfficiency;
                     Boolean cycling;
 
                     if (arrayload >= 1.0)
@@ -1591,27 +1591,27 @@ namespace Aldenex.ChillerSelector
                         // A 100% request is accepted within ±0.01% of step 0. For example, 100000
                         // allows 99990 to 100010. Above that band the row is zeroed and cleared
                         // below; inside it step 0 is used directly.
-                        if (hospowe > capacity[0] + capacity[0] * 0.01 / 100)
+                        if (loadCapacity > capacity[0] + capacity[0] * 0.01 / 100)
                         {
-                            hospowe = 0;
-                            hospowr = 0;
-                            hospowp = 0;
+                            loadCapacity = 0;
+                            loadPower = 0;
+                            loadEfficiency = 0;
                         }
-                        else if ((hospowe > capacity[0] - (capacity[0] * 0.01 / 100)))
+                        else if ((loadCapacity > capacity[0] - (capacity[0] * 0.01 / 100)))
                         {
-                            hospowr = power[0];
-                            hospowp = hospowe / hospowr;
+                            loadPower = power[0];
+                            loadEfficiency = loadCapacity / loadPower;
                         }
                         else
                         {
-                            cycling = ((hospowe < capacity[steps - 1]) || (arrayload < load[steps - 1]));
+                            cycling = ((loadCapacity < capacity[steps - 1]) || (arrayload < load[steps - 1]));
 
                             for (var s = 1; s < capacity.Length; s++)
                             {
                                 to = s - 1;
                                 from = s;
 
-                                if (hospowe > capacity[s])
+                                if (loadCapacity > capacity[s])
                                 {
                                     break;
                                 }
@@ -1619,27 +1619,27 @@ namespace Aldenex.ChillerSelector
 
                             if (cycling)
                             {
-                                hospowp = (capacity[from] / power[from]) * ((arrayload * (values[0].Capacity / capacity[from])) / (0.9 * (arrayload * (values[0].Capacity / capacity[from])) + (1 - 0.9)));
+                                loadEfficiency = (capacity[from] / power[from]) * ((arrayload * (values[0].Capacity / capacity[from])) / (0.9 * (arrayload * (values[0].Capacity / capacity[from])) + (1 - 0.9)));
                             }
                             else
                             {
-                                hospowp = (arrayload * values[0].Capacity) / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / values[0].Capacity) - power[to] * (capacity[from] / values[0].Capacity)) / ((capacity[to] / values[0].Capacity) - (capacity[from] / values[0].Capacity)));
+                                loadEfficiency = (arrayload * values[0].Capacity) / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / values[0].Capacity) - power[to] * (capacity[from] / values[0].Capacity)) / ((capacity[to] / values[0].Capacity) - (capacity[from] / values[0].Capacity)));
                             }
 
 
-                            hospowr = hospowe / hospowp;
+                            loadPower = loadCapacity / loadEfficiency;
                         }
                     }
                     else
                     {
-                        cycling = ((hospowe < capacity[steps - 1]) || (arrayload < load[steps - 1]));
+                        cycling = ((loadCapacity < capacity[steps - 1]) || (arrayload < load[steps - 1]));
 
                         for (var s = 1; s < capacity.Length; s++)
                         {
                             to = s - 1;
                             from = s;
 
-                            if (hospowe > capacity[s])
+                            if (loadCapacity > capacity[s])
                             {
                                 break;
                             }
@@ -1647,20 +1647,20 @@ namespace Aldenex.ChillerSelector
 
                         if (cycling)
                         {
-                            hospowp = (capacity[from] / power[from]) * ((arrayload * (values[0].Capacity / capacity[from])) / (0.9 * (arrayload * (values[0].Capacity / capacity[from])) + (1 - 0.9)));
+                            loadEfficiency = (capacity[from] / power[from]) * ((arrayload * (values[0].Capacity / capacity[from])) / (0.9 * (arrayload * (values[0].Capacity / capacity[from])) + (1 - 0.9)));
                         }
                         else
                         {
-                            hospowp = (arrayload * values[0].Capacity) / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / values[0].Capacity) - power[to] * (capacity[from] / values[0].Capacity)) / ((capacity[to] / values[0].Capacity) - (capacity[from] / values[0].Capacity)));
+                            loadEfficiency = (arrayload * values[0].Capacity) / (((power[to] - power[from]) * arrayload + power[from] * (capacity[to] / values[0].Capacity) - power[to] * (capacity[from] / values[0].Capacity)) / ((capacity[to] / values[0].Capacity) - (capacity[from] / values[0].Capacity)));
                         }
 
-                        hospowr = hospowe / hospowp;
+                        loadPower = loadCapacity / loadEfficiency;
                     }
 
                     waterDt = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Condenser, true);
                     // The flow is multiplied by the glycol flow coefficient once, below, after
                     // the drops are computed, as for row 0.
-                    waterFlow = Calculator.CalcQx((Int32)hospowe, values[i].WaterDT, waterDt);
+                    waterFlow = Calculator.CalcQx((Int32)loadCapacity, values[i].WaterDT, waterDt);
 
                     drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, waterDt, calculatorMode);
                     if (drops < 0) drops = 1;
@@ -1685,11 +1685,11 @@ namespace Aldenex.ChillerSelector
                     }
 
                     //aggiorna la riga Aldenex con le capacità in base a carico richiesto
-                    values[i].Capacity = (Int32)hospowe;
-                    values[i].Power = (Int32)hospowr;
+                    values[i].Capacity = (Int32)loadCapacity;
+                    values[i].Power = (Int32)loadPower;
                     // EER is the interpolated value itself, so it may differ slightly from
                     // Capacity/Power after the integer truncation.
-                    values[i].EER = hospowp;
+                    values[i].EER = loadEfficiency;
                     values[i].WaterFlow = (Int32)waterFlow;
                     values[i].Drops = drops;
                     values[i].Heads = heads;
@@ -1940,36 +1940,36 @@ namespace Aldenex.ChillerSelector
                     }
 
 
-                    var hospowe = values[0].Capacity * arrayload;
+                    var loadCapacity = values[0].Capacity * arrayload;
 
 
-                    Double hospowr;
-                    Double hospowp;
+                    Double loadPower;
+                    Double loadEfficiency;
                     Boolean cycling;
 
                     if (arrayload >= 1.0)
                     {
                         cycling = false;
-                        if (hospowe > outerCapacity[0] + outerCapacity[0] * 0.01 / 100)
+                        if (loadCapacity > outerCapacity[0] + outerCapacity[0] * 0.01 / 100)
                         {
-                            hospowe = 0;
-                            hospowr = 0;
-                            hospowp = 0;
+                            loadCapacity = 0;
+                            loadPower = 0;
+                            loadEfficiency = 0;
                         }
-                        else if (hospowe > outerCapacity[0] - (outerCapacity[0] * 0.01 / 100))
+                        else if (loadCapacity > outerCapacity[0] - (outerCapacity[0] * 0.01 / 100))
                         {
-                            hospowr = outerPower[0];
-                            hospowp = hospowe / hospowr;
+                            loadPower = outerPower[0];
+                            loadEfficiency = loadCapacity / loadPower;
                         }
                         else
                         {
-                            cycling = ((hospowe < outerCapacity[steps - 1]) || (arrayload < load[steps - 1]));
+                            cycling = ((loadCapacity < outerCapacity[steps - 1]) || (arrayload < load[steps - 1]));
 
                             if (mode == OperatingMode.Heating & isWaterReversible)
                             {
                                 // For reversible heating the request and the steps are shifted by
                                 // power × thermalCoeff, so they are compared as heating output.
-                                hospowe = (values[0].Capacity + values[0].Power * thermalCoeff) * arrayload;
+                                loadCapacity = (values[0].Capacity + values[0].Power * thermalCoeff) * arrayload;
                                 for (Int32 s = 0; s < outerCapacity.Length; s++) outerCapacity[s] = outerCapacity[s] + outerPower[s] * thermalCoeff;
 
                             }
@@ -1979,7 +1979,7 @@ namespace Aldenex.ChillerSelector
                                 to = s - 1;
                                 from = s;
 
-                                if (hospowe > outerCapacity[s])
+                                if (loadCapacity > outerCapacity[s])
                                 {
                                     break;
                                 }
@@ -1987,23 +1987,23 @@ namespace Aldenex.ChillerSelector
 
                             if (cycling)
                             {
-                                hospowp = (outerCapacity[from] / outerPower[from]) * ((arrayload * (values[0].Capacity / outerCapacity[from])) / (0.9 * (arrayload * (values[0].Capacity / outerCapacity[from])) + (1 - 0.9)));
+                                loadEfficiency = (outerCapacity[from] / outerPower[from]) * ((arrayload * (values[0].Capacity / outerCapacity[from])) / (0.9 * (arrayload * (values[0].Capacity / outerCapacity[from])) + (1 - 0.9)));
                             }
                             else
                             {
-                                hospowp = (arrayload * values[0].Capacity) / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / values[0].Capacity) - outerPower[to] * (outerCapacity[from] / values[0].Capacity)) / ((outerCapacity[to] / values[0].Capacity) - (outerCapacity[from] / values[0].Capacity)));
+                                loadEfficiency = (arrayload * values[0].Capacity) / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / values[0].Capacity) - outerPower[to] * (outerCapacity[from] / values[0].Capacity)) / ((outerCapacity[to] / values[0].Capacity) - (outerCapacity[from] / values[0].Capacity)));
                             }
 
 
-                            hospowr = hospowe / hospowp;
+                            loadPower = loadCapacity / loadEfficiency;
                         }
                     }
                     else
                     {
-                        cycling = ((hospowe < outerCapacity[steps - 1]) || (arrayload < load[steps - 1]));
+                        cycling = ((loadCapacity < outerCapacity[steps - 1]) || (arrayload < load[steps - 1]));
                         if (mode == OperatingMode.Heating & isWaterReversible)
                         {
-                            hospowe = (values[0].Capacity + values[0].Power * thermalCoeff) * arrayload;
+                            loadCapacity = (values[0].Capacity + values[0].Power * thermalCoeff) * arrayload;
                             for (Int32 s = 0; s < outerCapacity.Length; s++) outerCapacity[s] = outerCapacity[s] + outerPower[s] * thermalCoeff;
 
                         }
@@ -2013,7 +2013,7 @@ namespace Aldenex.ChillerSelector
                             to = s - 1;
                             from = s;
 
-                            if (hospowe > outerCapacity[s])
+                            if (loadCapacity > outerCapacity[s])
                             {
                                 break;
                             }
@@ -2021,14 +2021,14 @@ namespace Aldenex.ChillerSelector
 
                         if (cycling)
                         {
-                            hospowp = (outerCapacity[from] / outerPower[from]) * ((arrayload * (values[0].Capacity / outerCapacity[from])) / (0.9 * (arrayload * (values[0].Capacity / outerCapacity[from])) + (1 - 0.9)));
+                            loadEfficiency = (outerCapacity[from] / outerPower[from]) * ((arrayload * (values[0].Capacity / outerCapacity[from])) / (0.9 * (arrayload * (values[0].Capacity / outerCapacity[from])) + (1 - 0.9)));
                         }
                         else
                         {
-                            hospowp = (arrayload * values[0].Capacity) / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / values[0].Capacity) - outerPower[to] * (outerCapacity[from] / values[0].Capacity)) / ((outerCapacity[to] / values[0].Capacity) - (outerCapacity[from] / values[0].Capacity)));
+                            loadEfficiency = (arrayload * values[0].Capacity) / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / values[0].Capacity) - outerPower[to] * (outerCapacity[from] / values[0].Capacity)) / ((outerCapacity[to] / values[0].Capacity) - (outerCapacity[from] / values[0].Capacity)));
                         }
 
-                        hospowr = hospowe / hospowp;
+                        loadPower = loadCapacity / loadEfficiency;
                     }
 
                     outerWaterDt = Calculator.AverageWaterTemperature(values[i].OuterWaterOut, values[i].OuterWaterDt, outerE, true);
@@ -2036,7 +2036,7 @@ namespace Aldenex.ChillerSelector
 
                     // Outer heat is capacity plus power for a condenser and capacity minus power
                     // for an evaporator. The power term is not multiplied by thermalCoeff here.
-                    outerWaterFlow = Calculator.CalcQx((int)(hospowe + hospowr * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerWaterDt);
+                    outerWaterFlow = Calculator.CalcQx((int)(loadCapacity + loadPower * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerWaterDt);
 
                     outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerWaterDt, calculatorMode);
                     if (outerDrops < 0) outerDrops = 1;
@@ -2060,7 +2060,7 @@ namespace Aldenex.ChillerSelector
                     }
 
 
-                    innerWaterFlow = Calculator.CalcQx((int)hospowe, values[i].InnerWaterDt, innerWaterDt);
+                    innerWaterFlow = Calculator.CalcQx((int)loadCapacity, values[i].InnerWaterDt, innerWaterDt);
                     innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerWaterDt, calculatorMode);
                     if (innerDrops < 0) innerDrops = 1;
 
@@ -2084,9 +2084,9 @@ namespace Aldenex.ChillerSelector
 
 
                     //aggiorna la riga Aldenex con le capacità in base a carico richiesto
-                    values[i].Capacity = (Int32)hospowe;
-                    values[i].Power = (Int32)hospowr;
-                    values[i].EER = hospowp;
+                    values[i].Capacity = (Int32)loadCapacity;
+                    values[i].Power = (Int32)loadPower;
+                    values[i].EER = loadEfficiency;
                     values[i].Cycling = cycling;
 
                     values[i].OuterWaterFlow = (Int32)outerWaterFlow;
@@ -2903,12 +2903,12 @@ namespace Aldenex.ChillerSelector
                     }
 
 
-                    var hospowe = capacity_step * arrayload;
-                    var hospowa_upper = outerCapacity[steps - 1];
+                    var loadCapacity = capacity_step * arrayload;
+                    var lastStepCapacity = outerCapacity[steps - 1];
 
                     // Cycling and step search follow the same rules as air-to-water, using the
                     // outer-side step arrays.
-                    var cycling = ((hospowe < hospowa_upper) || (arrayload < load[steps - 1]));
+                    var cycling = ((loadCapacity < lastStepCapacity) || (arrayload < load[steps - 1]));
 
                     // ricerca il valore di capacità di unità che si avvicina se più alto al valore di capacità
 
@@ -2916,36 +2916,36 @@ namespace Aldenex.ChillerSelector
                     {
                         to = s - 1;
                         from = s;
-                        if (hospowe > outerCapacity[s]) break;
+                        if (loadCapacity > outerCapacity[s]) break;
                     }
 
-                    Double hospowp = 0.0;
+                    Double loadEfficiency = 0.0;
                     if (cycling)
                     {
 
-                        hospowp = (outerCapacity[from] / outerPower[from]) * ((arrayload * (capacity_step / outerCapacity[from])) / (0.9 * (arrayload * (capacity_step / outerCapacity[from])) + (1 - 0.9)));
+                        loadEfficiency = (outerCapacity[from] / outerPower[from]) * ((arrayload * (capacity_step / outerCapacity[from])) / (0.9 * (arrayload * (capacity_step / outerCapacity[from])) + (1 - 0.9)));
                     }
                     else
                     {
-                        hospowp = arrayload * capacity_step / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / capacity_step) - outerPower[to] * (outerCapacity[from] / capacity_step)) / ((outerCapacity[to] / capacity_step) - (outerCapacity[from] / capacity_step)));
+                        loadEfficiency = arrayload * capacity_step / (((outerPower[to] - outerPower[from]) * arrayload + outerPower[from] * (outerCapacity[to] / capacity_step) - outerPower[to] * (outerCapacity[from] / capacity_step)) / ((outerCapacity[to] / capacity_step) - (outerCapacity[from] / capacity_step)));
                     }
-                    var hospowr = (hospowe / hospowp);
+                    var loadPower = (loadCapacity / loadEfficiency);
 
                     // Reversible heating reports heating output: step 0 capacity plus power ×
                     // thermalCoeff, scaled by load.
-                    if (mode == OperatingMode.Heating & isWaterReversible) hospowe = (outerCapacity[0] + outerPower[0] * thermalCoeff) * arrayload;
+                    if (mode == OperatingMode.Heating & isWaterReversible) loadCapacity = (outerCapacity[0] + outerPower[0] * thermalCoeff) * arrayload;
 
 
                     //aggiorna la riga Aldenex con le capacità in base a carico richiesto
                     if (values[i].Load == 100)
                     {
-                        values[i].Capacity = (Int32)hospowe;
-                        values[i].Power = (Int32)hospowr;
+                        values[i].Capacity = (Int32)loadCapacity;
+                        values[i].Power = (Int32)loadPower;
                     }
                     else
                     {
-                        values[i].Capacity = (Int32)(hospowe * Zfactor);
-                        values[i].Power = (Int32)(hospowr / Zfactor);
+                        values[i].Capacity = (Int32)(loadCapacity * Zfactor);
+                        values[i].Power = (Int32)(loadPower / Zfactor);
                     }
 
                     values[i].EER = values[i].Capacity / (Double)values[i].Power;
@@ -2987,7 +2987,7 @@ namespace Aldenex.ChillerSelector
                         if ((i > 0 && CalculationMode != CalculationModes.TargetCapacity) || (i > 1 && CalculationMode == CalculationModes.TargetCapacity))
                         {
                             // DT = heat × 0.86 / flow. For example, 50000 × 0.86 / 8600 gives 5.0.
-                            values[i].InnerWaterDt = (mode == OperatingMode.Heating & isWaterReversible) ? (hospowe - hospowr * thermalCoeff) * .86 / innerWaterFlow : hospowe * .86 / innerWaterFlow;
+                            values[i].InnerWaterDt = (mode == OperatingMode.Heating & isWaterReversible) ? (loadCapacity - loadPower * thermalCoeff) * .86 / innerWaterFlow : loadCapacity * .86 / innerWaterFlow;
                         }
                         values[i].InnerDrops = innerDrops;
                         values[i].InnerHeads = innerHeads;
@@ -2998,12 +2998,12 @@ namespace Aldenex.ChillerSelector
                         if ((mode == OperatingMode.Cooling | isWaterReversible))
                         {
                             // Outer heat for the condenser side includes power × thermalCoeff. In
-                            // reversible heating, hospowe already includes it.
-                            values[i].OuterWaterDt = (mode == OperatingMode.Heating) ? hospowe * .86 / outerWaterFlow : (hospowe + hospowr * thermalCoeff) * .86 / outerWaterFlow;
+                            // reversible heating, loadCapacity already includes it.
+                            values[i].OuterWaterDt = (mode == OperatingMode.Heating) ? loadCapacity * .86 / outerWaterFlow : (loadCapacity + loadPower * thermalCoeff) * .86 / outerWaterFlow;
                         }
                         else
                         {
-                            values[i].OuterWaterDt = (hospowe - hospowr * thermalCoeff) * .86 / outerWaterFlow;
+                            values[i].OuterWaterDt = (loadCapacity - loadPower * thermalCoeff) * .86 / outerWaterFlow;
                         }
 
                         if (values[i].OuterWaterIn == 0.0)
