@@ -1487,7 +1487,7 @@ namespace Aldenex.ChillerSelector
         public Boolean Calculate4AHRI(String unitCode, String unitSize, String unitModel, String unitVersion, List<AirToWaterGridRow> values, Double Kcoeff, List<pumpData> pumpKit, OperatingMode mode)
         {
             Double waterFlow = 0.0;
-            Double waterDt = 0.0;
+            Double averageWaterTemperature = 0.0;
             Double drops = 0.0;
             Double heads = 0.0;
             Double pumpsPower = 0.0;
@@ -1518,13 +1518,13 @@ namespace Aldenex.ChillerSelector
                 var FoulingFactor = (mode == OperatingMode.Heating) ? CalculateCondenserFoulingFactor(values[0].Fouling) : CalculateEvaporatorFoulingFactor(values[0].Fouling);
 
                 //calcola portata e perdite a pieno carico
-                waterDt = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[0].WaterOut, values[0].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[0].WaterOut, values[0].WaterDT, ExchangersAs.Condenser, true);
-                waterFlow = Calculator.CalcQx(values[0].Capacity, values[0].WaterDT, waterDt);
-                drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, waterDt, calculatorMode);
+                averageWaterTemperature = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[0].WaterOut, values[0].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[0].WaterOut, values[0].WaterDT, ExchangersAs.Condenser, true);
+                waterFlow = Calculator.CalcQx(values[0].Capacity, values[0].WaterDT, averageWaterTemperature);
+                drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, averageWaterTemperature, calculatorMode);
                 if (drops < 0) drops = 1;
 
-                waterFlow = waterFlow * glycol.GetFlowCoefficient(waterDt);
-                drops = drops * glycol.GetDropsCoefficient(waterDt);
+                waterFlow = waterFlow * glycol.GetFlowCoefficient(averageWaterTemperature);
+                drops = drops * glycol.GetDropsCoefficient(averageWaterTemperature);
 
                 if (pumpKit.Count == 0)
                 {
@@ -1657,16 +1657,16 @@ namespace Aldenex.ChillerSelector
                         loadPower = loadCapacity / loadEfficiency;
                     }
 
-                    waterDt = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Condenser, true);
+                    averageWaterTemperature = (mode == OperatingMode.Cooling) ? Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Evaporator, true) : Calculator.AverageWaterTemperature(values[i].WaterOut, values[i].WaterDT, ExchangersAs.Condenser, true);
                     // The flow is multiplied by the glycol flow coefficient once, below, after
                     // the drops are computed, as for row 0.
-                    waterFlow = Calculator.CalcQx((Int32)loadCapacity, values[i].WaterDT, waterDt);
+                    waterFlow = Calculator.CalcQx((Int32)loadCapacity, values[i].WaterDT, averageWaterTemperature);
 
-                    drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, waterDt, calculatorMode);
+                    drops = Calculator.CalcDPx((Int32)waterFlow, Kcoeff, averageWaterTemperature, calculatorMode);
                     if (drops < 0) drops = 1;
 
-                    waterFlow = waterFlow * glycol.GetFlowCoefficient(waterDt);
-                    drops = drops * glycol.GetDropsCoefficient(waterDt);
+                    waterFlow = waterFlow * glycol.GetFlowCoefficient(averageWaterTemperature);
+                    drops = drops * glycol.GetDropsCoefficient(averageWaterTemperature);
 
                     if (pumpKit.Count == 0)
                     {
@@ -1728,13 +1728,13 @@ namespace Aldenex.ChillerSelector
         public Boolean Calculate4AHRI(String unitCode, String unitSize, String unitModel, String unitVersion, List<WaterToWaterGridRow> values, Double outerKcoeff, Double innerKcoeff, Double thermalCoeff, List<pumpData> outerPumpKit, List<pumpData> innerPumpKit, Boolean isWaterReversible, OperatingMode mode)
         {
             Double outerWaterFlow = 0.0;
-            Double outerWaterDt = 0.0;
+            Double outerAverageTemperature = 0.0;
             Double outerDrops = 0.0;
             Double outerHeads = 0.0;
             Double outerPumpsPower = 0.0;
 
             Double innerWaterFlow = 0.0;
-            Double innerWaterDt = 0.0;
+            Double innerAverageTemperature = 0.0;
             Double innerDrops = 0.0;
             Double innerHeads = 0.0;
             Double innerPumpsPower = 0.0;
@@ -1797,15 +1797,15 @@ namespace Aldenex.ChillerSelector
                     if (values[0].OuterWaterIn == 0.0)
                     {
                         values[0].OuterWaterIn = values[0].OuterWaterOut - values[0].OuterWaterDt;
-                        outerWaterDt = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
+                        outerAverageTemperature = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
                         // Condenser heat is capacity plus the share thermalCoeff of absorbed
                         // power. The evaporator case below subtracts it instead.
-                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity + values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerWaterDt);
+                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity + values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerAverageTemperature);
                     }
                     else
                     {
-                        outerWaterDt = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
-                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity + values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerWaterDt);
+                        outerAverageTemperature = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
+                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity + values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerAverageTemperature);
                     }
                 }
                 else
@@ -1813,23 +1813,23 @@ namespace Aldenex.ChillerSelector
                     if (values[0].OuterWaterIn == 0.0)
                     {
                         values[0].OuterWaterIn = values[0].OuterWaterOut + values[0].OuterWaterDt;
-                        outerWaterDt = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
-                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity - values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerWaterDt);
+                        outerAverageTemperature = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
+                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity - values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerAverageTemperature);
                     }
                     else
                     {
-                        outerWaterDt = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
-                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity - values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerWaterDt);
+                        outerAverageTemperature = Calculator.AverageWaterTemperature(values[0].OuterWaterIn, values[0].OuterWaterDt, outerE, false);
+                        outerWaterFlow = Calculator.CalcQx((int)(values[0].Capacity - values[0].Power * thermalCoeff), values[0].OuterWaterDt, outerAverageTemperature);
                     }
                 }
 
 
-                outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerWaterDt, (outerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
+                outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerAverageTemperature, (outerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
 
                 if (outerDrops < 0) outerDrops = 1;
 
-                outerDrops = outerDrops * outerGlycol.GetDropsCoefficient(outerWaterDt);
-                outerWaterFlow = outerWaterFlow * outerGlycol.GetFlowCoefficient(outerWaterDt);
+                outerDrops = outerDrops * outerGlycol.GetDropsCoefficient(outerAverageTemperature);
+                outerWaterFlow = outerWaterFlow * outerGlycol.GetFlowCoefficient(outerAverageTemperature);
 
                 outerPumpsPower = 0.0;
                 if (outerPumpKit.Count == 0)
@@ -1845,14 +1845,14 @@ namespace Aldenex.ChillerSelector
                     if (outerHeads < 0) outerHeads = 1;
                 }
 
-                innerWaterDt = Calculator.AverageWaterTemperature(values[0].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
-                innerWaterFlow = Calculator.CalcQx(values[0].Capacity, values[0].InnerWaterDt, innerWaterDt);
-                innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerWaterDt, (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
+                innerAverageTemperature = Calculator.AverageWaterTemperature(values[0].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
+                innerWaterFlow = Calculator.CalcQx(values[0].Capacity, values[0].InnerWaterDt, innerAverageTemperature);
+                innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerAverageTemperature, (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
                 if (innerDrops < 0) innerDrops = 1;
 
 
-                innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerWaterDt);
-                innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerWaterDt);
+                innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerAverageTemperature);
+                innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerAverageTemperature);
 
                 innerPumpsPower = 0.0;
                 if (innerPumpKit.Count == 0)
@@ -2031,18 +2031,18 @@ namespace Aldenex.ChillerSelector
                         loadPower = loadCapacity / loadEfficiency;
                     }
 
-                    outerWaterDt = Calculator.AverageWaterTemperature(values[i].OuterWaterOut, values[i].OuterWaterDt, outerE, true);
-                    innerWaterDt = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
+                    outerAverageTemperature = Calculator.AverageWaterTemperature(values[i].OuterWaterOut, values[i].OuterWaterDt, outerE, true);
+                    innerAverageTemperature = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
 
                     // Outer heat is capacity plus power for a condenser and capacity minus power
                     // for an evaporator. The power term is not multiplied by thermalCoeff here.
-                    outerWaterFlow = Calculator.CalcQx((int)(loadCapacity + loadPower * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerWaterDt);
+                    outerWaterFlow = Calculator.CalcQx((int)(loadCapacity + loadPower * ((outerE == ExchangersAs.Condenser) ? 1.0 : -1.0)), values[i].OuterWaterDt, outerAverageTemperature);
 
-                    outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerWaterDt, calculatorMode);
+                    outerDrops = Calculator.CalcDPx((Int32)outerWaterFlow, outerKcoeff, outerAverageTemperature, calculatorMode);
                     if (outerDrops < 0) outerDrops = 1;
 
-                    outerWaterFlow = outerWaterFlow * outerGlycol.GetFlowCoefficient(outerWaterDt);
-                    outerDrops = outerDrops * outerGlycol.GetDropsCoefficient(outerWaterDt);
+                    outerWaterFlow = outerWaterFlow * outerGlycol.GetFlowCoefficient(outerAverageTemperature);
+                    outerDrops = outerDrops * outerGlycol.GetDropsCoefficient(outerAverageTemperature);
 
                     outerPumpsPower = 0.0;
                     if (outerPumpKit.Count == 0)
@@ -2060,12 +2060,12 @@ namespace Aldenex.ChillerSelector
                     }
 
 
-                    innerWaterFlow = Calculator.CalcQx((int)loadCapacity, values[i].InnerWaterDt, innerWaterDt);
-                    innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerWaterDt, calculatorMode);
+                    innerWaterFlow = Calculator.CalcQx((int)loadCapacity, values[i].InnerWaterDt, innerAverageTemperature);
+                    innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerAverageTemperature, calculatorMode);
                     if (innerDrops < 0) innerDrops = 1;
 
-                    innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerWaterDt);
-                    innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerWaterDt);
+                    innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerAverageTemperature);
+                    innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerAverageTemperature);
 
                     innerPumpsPower = 0.0;
                     if (innerPumpKit.Count == 0)
@@ -2339,7 +2339,7 @@ namespace Aldenex.ChillerSelector
             Double outerDrops = 0.0;
             Double outerHeads = 0.0;
             Double innerWaterFlow = 0.0;
-            Double innerWaterDt = 0.0;
+            Double innerAverageTemperature = 0.0;
             Double innerDrops = 0.0;
             Double innerHeads = 0.0;
             Double capacity_step = 0.0;
@@ -2591,13 +2591,13 @@ namespace Aldenex.ChillerSelector
                             {
                                 values[0].InnerWaterDt = Calculator.CalcDTx((int)outerCapacity[0], values[0].InnerWaterFlow, values[0].InnerWaterOut, nominalInnerDt, values[0].InnerGlycol, values[0].InnerGlycolType, innerE, true);
                             }
-                            innerWaterDt = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
-                            innerWaterFlow = values[0].InnerWaterFlow / innerGlycol.GetFlowCoefficient(innerWaterDt);
+                            innerAverageTemperature = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
+                            innerWaterFlow = values[0].InnerWaterFlow / innerGlycol.GetFlowCoefficient(innerAverageTemperature);
                         }
                         else
                         {
-                            innerWaterDt = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
-                            innerWaterFlow = Calculator.CalcQx((int)outerCapacity[0], values[0].InnerWaterDt, innerWaterDt);
+                            innerAverageTemperature = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[0].InnerWaterDt, innerE, true);
+                            innerWaterFlow = Calculator.CalcQx((int)outerCapacity[0], values[0].InnerWaterDt, innerAverageTemperature);
                         }
 
                         if (values[0].InnerWaterIn == 0.0)
@@ -2611,11 +2611,11 @@ namespace Aldenex.ChillerSelector
                                 values[0].InnerWaterIn = values[0].InnerWaterOut + values[0].InnerWaterDt;
                             }
                         }
-                        innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerWaterDt, (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
+                        innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, innerAverageTemperature, (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
                         // correzioni per la presenza del glicole
-                        innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerWaterDt);
+                        innerDrops = innerDrops * innerGlycol.GetDropsCoefficient(innerAverageTemperature);
                         // correzione per i parametri di funzionamento
-                        innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerWaterDt);
+                        innerWaterFlow = innerWaterFlow * innerGlycol.GetFlowCoefficient(innerAverageTemperature);
                         if (values[0].InnerWaterFlow == 0) values[0].InnerWaterFlow = (Int32)innerWaterFlow;
 
                         if (innerPumpKit.Count == 0)
@@ -2684,8 +2684,8 @@ namespace Aldenex.ChillerSelector
                         // target capacity. The outer figures carry over from row 0.
                         if ((i == 1) && (CalculationMode == CalculationModes.TargetCapacity)) // improve gestione tabelle con target su STEP
                         {
-                            innerWaterDt = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
-                            innerWaterFlow = Calculator.CalcQx((int)(capacity_step * arrayload), values[i].InnerWaterDt, innerWaterDt);
+                            innerAverageTemperature = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
+                            innerWaterFlow = Calculator.CalcQx((int)(capacity_step * arrayload), values[i].InnerWaterDt, innerAverageTemperature);
                             innerDrops = Calculator.CalcDPx((Int32)innerWaterFlow, innerKcoeff, Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true), (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
                             // correzioni per la presenza del glicole
                             var innerAverageTemp = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
@@ -2957,8 +2957,8 @@ namespace Aldenex.ChillerSelector
                     // se richiesto e possibile trovare la nuova portata invernale
                     if ((CalculationMode == CalculationModes.WaterStep))
                     {
-                        innerWaterDt = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
-                        values[i].InnerWaterFlow = Calculator.CalcQx(values[i].Capacity, values[i].InnerWaterDt, innerWaterDt);
+                        innerAverageTemperature = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
+                        values[i].InnerWaterFlow = Calculator.CalcQx(values[i].Capacity, values[i].InnerWaterDt, innerAverageTemperature);
                         values[i].InnerDrops = Calculator.CalcDPx((Int32)values[i].InnerWaterFlow, innerKcoeff, Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true), (innerE == ExchangersAs.Condenser) ? Calculator.OperatingMode.Heating : Calculator.OperatingMode.Cooling);
                         // correzioni per la presenza del glicole
                         var innerAverageTemp = Calculator.AverageWaterTemperature(values[i].InnerWaterOut, values[i].InnerWaterDt, innerE, true);
