@@ -231,7 +231,7 @@ namespace Aldenex.ChillerSelector
                     Pressure = 0;
                     return;
                 }
-                double A, B;
+                double A;
                 double D = PressureDistance;
                 double LW = Power;
                 double I = (double)dimensions.B / 1000d;
@@ -242,8 +242,7 @@ namespace Aldenex.ChillerSelector
                 // x 1 x 1 m unit at 10 m: 21*21 + 2*(11*42) = 1365.
                 A = (2 * D + H) * (2 * D + I) + 2 * ((D + L) * (4 * D + H + I));
                 // Lp = Lw - 10 log10(A); with Lw 80 and A 1365 that is about 48.6.
-                B = LW - 10 * Math.Log10(A);
-                Pressure = B;
+                Pressure = LW - 10 * Math.Log10(A);
             }
 
             public class SoundSpectrum

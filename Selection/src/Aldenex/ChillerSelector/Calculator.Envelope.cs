@@ -743,8 +743,7 @@ namespace Aldenex.ChillerSelector
             {
                 List<PointF> list = new List<PointF>();
                 if (string.IsNullOrEmpty(envelope)) throw new Exception("Envelope is empty.");
-                string tempOut = envelope;
-                string[] arr = tempOut.Split(new char[] { ',' });
+                string[] arr = envelope.Split(new char[] { ',' });
                 if (arr.Length < 3) throw new Exception("Too few points parsing the envelope.");
                 foreach (string str in arr)
                 {
