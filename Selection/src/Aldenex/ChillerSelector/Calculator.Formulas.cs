@@ -853,17 +853,17 @@ namespace Aldenex.ChillerSelector
                 // Iniziamo a calcolare.
                 double TotRate = unitRate * installer1; // applicazione moltiplicatore installatore
                                                      // calcolo percentuale del listino unità
-                double EGR_unit = TotRate * (double)EGRunit[1] / 100;
+                double EGR_unit = TotRate * EGRunit[1] / 100;
 
                 // The per-circuit price is the main rate times the unit factor times the
                 // compressor count. Single-compressor units get the extra fixed term.
-                double EGR_circuits = (double)EGRmain[1] * (double)EGRunit[0]  *   (double)compressorNumber;
+                double EGR_circuits = EGRmain[1] * EGRunit[0]  *   (double)compressorNumber;
 
                 if (compressorNumber == 1)
-                    EGR_circuits += (double)EGRmain[2]; // se il chiller ha un solo compressore, va aggiunto questo parametro.
+                    EGR_circuits += EGRmain[2]; // se il chiller ha un solo compressore, va aggiunto questo parametro.
 
                 // attenzione, prezzo intero non divisio per compressore!!
-                double EGR_full = TotRate * (double)EGRmain[0] / 100;
+                double EGR_full = TotRate * EGRmain[0] / 100;
 
                 // prezzo minimo
                 EGRrate = EGR_unit + EGR_circuits;
@@ -894,7 +894,7 @@ namespace Aldenex.ChillerSelector
                 return false;
             if (data.IdProvincia == 0 || data.IdComune == 0)
                 return false;
-            if (data.Pn <= (double)0.0 || data.COP <= (double)0.0 || String.IsNullOrEmpty(data.ZonaClimatica))
+            if (data.Pn <= 0.0 || data.COP <= 0.0 || String.IsNullOrEmpty(data.ZonaClimatica))
                 return false;
             if (data.ZonaClimatica.Length != 1)
                 return false;
@@ -960,7 +960,7 @@ namespace Aldenex.ChillerSelector
                 return false;
             if (data.IdProvincia == 0 || data.IdComune == 0)
                 return false;
-            if (data.Prated <= (double)0.0 || data.SCOP <= (double)0.0 || String.IsNullOrEmpty(data.ZonaClimatica))
+            if (data.Prated <= 0.0 || data.SCOP <= 0.0 || String.IsNullOrEmpty(data.ZonaClimatica))
                 return false;
             if (data.ZonaClimatica.Length != 1)
                 return false;
@@ -1225,13 +1225,13 @@ namespace Aldenex.ChillerSelector
             // Piecewise linear approximation. Example: 30 gives 30 * 0.6414 + 1.5931 = 20.835, and
             // 0 gives -1.
             if (dryBulbAirTemperature > 20)
-                return ((double)dryBulbAirTemperature * 0.6414) + 1.5931;
+                return (dryBulbAirTemperature * 0.6414) + 1.5931;
             else if (dryBulbAirTemperature > 12)
-                return ((double)dryBulbAirTemperature * 0.34) + 6.95;
+                return (dryBulbAirTemperature * 0.34) + 6.95;
             else if (dryBulbAirTemperature >= -10)
-                return (double)dryBulbAirTemperature - 1;
+                return dryBulbAirTemperature - 1;
             else
-                return (double)dryBulbAirTemperature + (-0.09 * (double)dryBulbAirTemperature - 1.9);
+                return dryBulbAirTemperature + (-0.09 * dryBulbAirTemperature - 1.9);
         }
 
         public static Tuple<double, double> CalculateAltitudeFactor(double heightASL)

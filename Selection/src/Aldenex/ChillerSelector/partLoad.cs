@@ -2242,7 +2242,7 @@ namespace Aldenex.ChillerSelector
         public Boolean CalculateWithTargetCapacity(Int32 targetLoad, Int32 targetCapacity, String unitCode, String unitSize, String unitModel, String unitVersion, List<AirToWaterGridRow> values, Int32 nominalCapacity, Int32 nominalPower, Double nominalDt, Double Kcoeff, Double Zfactor, List<pumpData> pumpKit, OperatingMode mode, CalculationRules rule)
         {
             // Calcola il fattore di carico
-            var fullLoadPerc = (Double)(targetLoad / 100.0);
+            var fullLoadPerc = targetLoad / 100.0;
             // Original load values are saved so the caller's grid can be restored after the
             // temporary changes.
             var load = new Int32[values.Count];
@@ -2292,7 +2292,7 @@ namespace Aldenex.ChillerSelector
         public Boolean CalculateWithTargetCapacity(Int32 targetLoad, Int32 targetCapacity, String unitCode, String unitSize, String unitModel, String unitVersion, List<WaterToWaterGridRow> values, Int32 nominalCapacity, Int32 nominalPower, Double nominalOuterDt, Double nominalInnerDt, Double outerMinTemp, out Boolean outerMinError, Double outerKcoeff, Double innerKcoeff, Double thermalCoeff, Double Zfactor, List<pumpData> outerPumpKit, List<pumpData> innerPumpKit, Boolean isWaterReversible, OperatingMode mode, CalculationRules rule)
         {
             // Calcola il fattore di carico
-            var fullLoadPerc = (Double)(targetLoad / 100.0);
+            var fullLoadPerc = targetLoad / 100.0;
             var load = new Int32[values.Count];
 
             // copia degli step di caricp
