@@ -199,7 +199,7 @@ namespace Selection.air_to_water
                 DCPXon = false;
             }
 
-            // #1657 ESEER per ErP
+            // ESEER per ErP
             if (ke.CalculationRule == CalculationRules.EN14511_2013)
             {
                 // ESEER is zeroed first. It stays zero if the curve file cannot be read or the

@@ -672,9 +672,9 @@ namespace Selection.air_to_water
 
             //calculate
             nswC = new AirToWater(coolingInfo, null, null, recoveryInfo, nominalVolt, unitVolt, ke.CalculationRule);
-            nswC.IsVBlock = true; //#4189
+            nswC.IsVBlock = true;
             nswC.HasOptionalXP10 = hasOptionalXP10;
-            nswC.SkipStatusOnErrors = SkipStatusOnErrors; //#4371
+            nswC.SkipStatusOnErrors = SkipStatusOnErrors;
             nswC.Run(ke);
 
             //DCPX can be enabled by the polynomials

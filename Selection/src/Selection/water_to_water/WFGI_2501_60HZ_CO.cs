@@ -446,7 +446,6 @@ namespace Selection.water_to_water
             double value = COOLING_GEO_WATER_OUT;
             double current_value = Math.Round(tbox_wout.value, 5);
 
-            //#20253
             if (selType == zentaVio.Generic.eSelectionType.Checking)
             {
                 //inquinamento inteferenza
@@ -485,7 +484,6 @@ namespace Selection.water_to_water
             // recovery.
             if (selType == zentaVio.Generic.eSelectionType.Checking && unitConfig.IsValue("heat_recovery", "T"))
             {
-                //#20253
                 //inquinamento inteferenza
                 //prendiamo in analisi i valori dei parametri di limite massimi in raffreddamento
                 var envs = loadEnvelopes(zentaVio.Generic.eCalcWhere.Cooling);
