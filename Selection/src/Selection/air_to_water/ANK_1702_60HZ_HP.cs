@@ -241,16 +241,16 @@ namespace Selection.air_to_water
                 // Tolerance is a percentage, and the bounds are truncated to whole numbers. For
                 // example, 100 with 10% gives (90, 110).
                 searchedCoolingCapacityRange = new Tuple<int, int>(
-                        (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                        (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                        referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                        referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
             Tuple<int, int> searchedHeatingCapacityRange = new Tuple<int, int>(0, 0);
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
                 searchedHeatingCapacityRange = new Tuple<int, int>(
-                        (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                        (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                        referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                        referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
             }
 
             var sizes = FindUnitRange(unitCode, null, searchedCoolingCapacityRange, searchedHeatingCapacityRange);

@@ -173,8 +173,8 @@ namespace Selection.air_to_water
             // The tolerance is a percentage. For example, 100 kW asked at 10 % gives the range
             // 90..110, truncated to int. Zero or negative asked capacity leaves the range at (0,
             // 0).
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) { Crange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))); }
-            if (referenceDS.Results.Heating.Capacity_Asked > 0) { Hrange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))); }
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) { Crange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)); }
+            if (referenceDS.Results.Heating.Capacity_Asked > 0) { Hrange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)); }
             FilteredUnits = Generic.FindUnitRange(unitCode, null, Crange, Hrange);
             if (FilteredUnits == null || FilteredUnits.Rows.Count == 0) { return units; }
 

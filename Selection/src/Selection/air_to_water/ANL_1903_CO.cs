@@ -314,8 +314,8 @@ namespace Selection.air_to_water
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
                 // The cast truncates, so 100 kW with 7.5 % gives 92 and 107.
-                int capMin = (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
-                int capMax = (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+                int capMin = referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100);
+                int capMax = referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100);
                 capacity = new Tuple<int, int>(capMin, capMax);
             }
 

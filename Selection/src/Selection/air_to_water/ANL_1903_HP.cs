@@ -230,11 +230,11 @@ namespace Selection.air_to_water
             if (!searchedKeys.Contains("version-standard")) return available_list;
             //Calcolo i range di potenza frigorifera e calorifera chiesti
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                rangeCooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                rangeCooling = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
-                rangeHeating = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                rangeHeating = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
             //Ricerco le taglie compatibili nel DB
             units_range = FindUnitRange(unitCode, null, rangeCooling, rangeHeating);
             if (units_range == null || units_range.Rows.Count == 0) return available_list;

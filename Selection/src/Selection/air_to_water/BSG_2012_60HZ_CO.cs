@@ -336,8 +336,8 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
             // capacity range
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 capacity = new Tuple<int, int>(
-                          (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
-                          , (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+                          referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
+                          , referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
                       );
 
             choosen = Generic.FindUnitRange(this.unitCode, versions.ToArray(), capacity);

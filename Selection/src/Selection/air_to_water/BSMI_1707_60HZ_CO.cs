@@ -323,8 +323,8 @@ namespace Selection.air_to_water
             // 105), truncated to int. With no asked capacity the window stays (0, 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 cap = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)))
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
                     );
 
             resultSet = Generic.FindUnitRange(unitCode, keys.ToArray(), cap);

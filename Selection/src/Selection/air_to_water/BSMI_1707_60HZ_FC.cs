@@ -340,14 +340,14 @@ namespace Selection.air_to_water
             // 110. A range of (0, 0) means no capacity was asked.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 coolingCapacityRange = new Tuple<int, int>(
-                    (int) (referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int) (referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             var freecoolingCapacityRange = new Tuple<int, int>(0, 0);
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
                 freecoolingCapacityRange = new Tuple<int, int>(
-                    (int) (referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
-                    (int) (referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100));
 
             // start search of compatible models using nonstandard version
             var res = Generic_.FindUnitRange(unitCode, excluded_versions.ToArray(), coolingCapacityRange, null, freecoolingCapacityRange);

@@ -296,7 +296,7 @@ namespace Selection.air_to_water
             // The tolerance is a percentage band around the requested capacity, truncated to whole
             // numbers. For 100 asked with 10%, the band is 90 to 110. With no request the band
             // stays (0, 0).
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) tol = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) tol = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             tbl = Generic.FindUnitRange(unitCode, versions.ToArray(), tol, null, null);
             if (tbl == null || tbl.Rows.Count == 0) return availableUnits;
 

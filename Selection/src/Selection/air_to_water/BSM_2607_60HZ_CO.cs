@@ -252,8 +252,8 @@ namespace Selection.air_to_water
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
                 capacityRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
             tblFound = FindUnitRange(unitCode, units.ToArray(), capacityRange, null, null);

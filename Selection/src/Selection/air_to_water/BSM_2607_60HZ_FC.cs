@@ -225,8 +225,8 @@ namespace Selection.air_to_water
 			{
 				// The tolerance is a percentage. For example, 100 asked with 10 gives the range
 				// 90..110, truncated to int. When nothing is asked the range stays (0, 0).
-				capacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-											   (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+				capacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+											   referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 			}
 
 			allModels = Generic.FindUnitRange(unitCode, models_version.ToArray(), capacity);

@@ -185,8 +185,8 @@ namespace Selection.air_to_water
             if (!searchedKeys.Contains("version-standard")) return unitList; 
             // The bounds are the asked capacity reduced and increased by the tolerance percentage,
             // truncated to int. With nothing asked they stay (0, 0).
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingCapacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1-(referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
-            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingCapacity = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingCapacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1-(referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingCapacity = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 
             DataTable dt = FindUnitRange(unitCode, null, coolingCapacity, heatingCapacity);
             if (dt == null || dt.Rows.Count == 0) return unitList;

@@ -387,10 +387,10 @@ namespace Selection.air_to_water
             // truncated: 100 kW with 10% gives 90 to 110. A zero request leaves the range at (0,
             // 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                cooling_capacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                cooling_capacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
-                heating_capacity = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                heating_capacity = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 
             machines = Generic.FindUnitRange(unitCode, null, cooling_capacity, heating_capacity);
             if (machines == null || machines.Rows.Count == 0) return retList;

@@ -222,15 +222,15 @@ namespace Selection.air_to_water
                 // at 10 % gives 90 to 110. A zero request keeps (0, 0).
                 requestedResults_Cooling =
                     new Tuple<int, int>(
-                        (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                        (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                        referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                        referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
                 requestedResults_Heating =
                     new Tuple<int, int>(
-                        (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                        (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                        referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                        referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
             }
             fromDB = FindUnitRange(unitCode: unitCode, null, requestedResults_Cooling, requestedResults_Heating);
             if (fromDB == null || fromDB.Rows.Count == 0) return ret;

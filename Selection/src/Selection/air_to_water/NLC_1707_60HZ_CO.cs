@@ -298,7 +298,7 @@ namespace Selection.air_to_water
             {
                 // Example: 100 kW asked with 10% tolerance gives a 90–110 range; a non-positive
                 // request keeps 0–0.
-                capa_rng = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capa_rng = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             dTable = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capa_rng);

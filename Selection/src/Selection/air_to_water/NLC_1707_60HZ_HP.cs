@@ -421,14 +421,14 @@ namespace Selection.air_to_water
 			{
 				// Tolerance is a percentage: 100 kW asked with 10 % gives a range of 90 to 110,
 				// each end truncated to int. An asked capacity of zero leaves the range at (0, 0).
-				RequestedPowerRange_cooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-																 (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+				RequestedPowerRange_cooling = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+																 referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 			}
 
 			if (referenceDS.Results.Heating.Capacity_Asked > 0)
 			{
-				RequestedPowerRange_heating = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                                                                  (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+				RequestedPowerRange_heating = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                                                                  referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 			}
 
 			var units = FindUnitRange(unitCode, matchingVersion.ToArray(), RequestedPowerRange_cooling, RequestedPowerRange_heating);

@@ -285,15 +285,15 @@ namespace Selection.air_to_water
 			{
 				// The asked capacity is widened by the tolerance percentage, and the limits are
 				// cut to whole units. Example: 100 kW with 10% gives the range 90 to 110.
-				int tmin = (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
-				int tmax = (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+				int tmin = referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100);
+				int tmax = referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100);
 				qrangecool = new Tuple<int, int>(tmin, tmax);
 			}
 
 			if (referenceDS.Results.Heating.Capacity_Asked > 0)
 			{
-				int tmin = (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
-				int tmax = (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
+				int tmin = referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100);
+				int tmax = referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100);
 				qrangeheat = new Tuple<int, int>(tmin, tmax);
 			}
 

@@ -315,8 +315,8 @@ namespace Selection.air_to_water
             // Fractions are truncated by the int cast. With no capacity asked, the range stays (0,
             // 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                capacityRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                capacityRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 
             //ricerca lista matricole buone
             ret = FindUnitRange(this.unitCode, searchedVersions.ToArray(), capacityRange);

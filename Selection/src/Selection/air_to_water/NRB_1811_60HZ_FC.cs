@@ -379,14 +379,14 @@ namespace Selection.air_to_water
             // tolerance %: 100 kW at 5% gives (95, 105), truncated to integers.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 cool_range = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
                     );
 
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
                 fc_range = new Tuple<int, int>(
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)
                     );
 
             DataTable dt = zentaVio.Generic.FindUnitRange(this.unitCode, versList.ToArray(), cool_range, null, fc_range);

@@ -258,8 +258,8 @@ namespace Selection.air_to_water
                 // The capacity window is the asked capacity plus or minus the tolerance percent,
                 // truncated to whole numbers: 100 with 10 % gives 90..110. With no asked capacity
                 // the window stays 0..0.
-                capacity_range = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                                     (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capacity_range = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                                     referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             dt = zentaVio.Generic.FindUnitRange(unitCode, vers.ToArray(), capacity_range, null, null);

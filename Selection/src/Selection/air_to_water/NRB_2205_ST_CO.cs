@@ -299,8 +299,8 @@ namespace Selection.air_to_water
 			// With no capacity asked, the range stays (0, 0).
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
 				range = new Tuple<int, int>(
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+					referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+					referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 			data = Generic.FindUnitRange(unitCode, versionList.ToArray(), range); 
 
 			if (data == null || data.Rows.Count == 0) return list;

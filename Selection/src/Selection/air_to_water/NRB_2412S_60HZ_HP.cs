@@ -268,13 +268,13 @@ namespace Selection.air_to_water
                 // The range is the asked capacity ± the tolerance percent, truncated to whole
                 // numbers. For example, 100 with 10 % gives (90, 110). A request of zero leaves
                 // (0, 0).
-                capRange = Tuple.Create((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capRange = Tuple.Create(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             //Searching of heating capacity range
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
-                resRange = Tuple.Create((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+                resRange = Tuple.Create(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
             }
 
             unitRange = Generic.FindUnitRange(unitCode, versionList.ToArray(), capRange, resRange, null);

@@ -289,8 +289,8 @@ namespace Selection.air_to_water
             // percent: 100 kW at 10% gives 90 to 110 kW, truncated to whole numbers.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
-                capacityRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capacityRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             foundUnits = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capacityRange, null, null);

@@ -248,8 +248,8 @@ namespace Selection.air_to_water
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0) {
 				// The capacity window is the asked capacity plus or minus the tolerance percent,
 				// truncated to int. For example, 100 with 10 % gives (90, 110).
-				tolerance = new Tuple<int, int>((int) (referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-				                                (int) (referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+				tolerance = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+				                                referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 			}
 
 			var targetUnits = FindUnitRange(

@@ -201,8 +201,8 @@ namespace Selection.air_to_water
             // percent, truncated, e.g. 100 kW at 10 % gives 90..110.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             { range = new Tuple<int, int>(
-                (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+                referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
             ); }
 
             dt = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), range);

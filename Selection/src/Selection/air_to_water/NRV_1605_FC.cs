@@ -286,15 +286,15 @@ namespace Selection.air_to_water
                 // The search window is the asked capacity ± tolerance percent. For example, 500 kW
                 // with 10 % gives 450 to 550, truncated to int.
                 coolingCapacity = Tuple.Create(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
             {
                 freeCoolingCapacity = Tuple.Create(
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100));
             }
 
             res = FindUnitRange(unitCode, versions.ToArray(), coolingCapacity, null, freeCoolingCapacity);

@@ -228,8 +228,8 @@ namespace Selection.air_to_water
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
                 capRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
             DataTable data = Generic.FindUnitRange(unitCode, fam.ToArray(), capRange);
             if (data == null || data.Rows.Count == 0) { return retval_u; }

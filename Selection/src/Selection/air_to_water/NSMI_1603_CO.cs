@@ -311,8 +311,8 @@ namespace Selection.air_to_water
             // or minus the tolerance percentage, e.g. 100 kW at 10% gives 90 to 110.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 capacity = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             selectedRange = FindUnitRange(unitCode, versions.ToArray(), capacity);
 

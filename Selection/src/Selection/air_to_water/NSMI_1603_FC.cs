@@ -261,12 +261,12 @@ namespace Selection.air_to_water {
             // Capacity bounds are the asked value ± tolerance percent, truncated to int. For
             // example, 100 kW at 10% gives (90, 110). Zero asked capacity leaves (0, 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0) {
-                dummyCap = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                               (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                dummyCap = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                               referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0) {
-                dummyCapFC = new Tuple<int, int>((int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
-                                                 (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
+                dummyCapFC = new Tuple<int, int>(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100),
+                                                 referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100));
             }
 
             tbl = Generic.FindUnitRange(unitCode, tmpList2.ToArray(), dummyCap, null, dummyCapFC);

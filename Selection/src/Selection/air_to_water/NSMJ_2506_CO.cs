@@ -204,7 +204,7 @@ namespace Selection.air_to_water
             // gives 90 to 110, cut to whole numbers. With no asked capacity the range stays (0,
             // 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                capacityRange = Tuple.Create((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                capacityRange = Tuple.Create(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             units_matched = Generic.FindUnitRange(unitCode, version_selected.ToArray(), capacityRange);
             if (units_matched == null || units_matched.Rows.Count == 0) return result;
 

@@ -388,13 +388,13 @@ namespace Selection.air_to_water
             // gives 450..550. A window of (0, 0) is left when nothing is asked.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
-                capacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                                                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                capacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                                                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
             {
-                freecooling = new Tuple<int, int>((int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))),
-                                                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))));
+                freecooling = new Tuple<int, int>(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
+                                                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
             }
 
             t = FindUnitRange(unitCode, versions.ToArray(), capacity, null, freecooling);   // FreeCooling

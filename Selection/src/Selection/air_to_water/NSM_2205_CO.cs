@@ -387,8 +387,8 @@ namespace Selection.air_to_water
                 // Capacity tolerance is a percentage. For example, an asked capacity of 100 with
                 // 10 % tolerance searches from 90 to 110, truncated to whole numbers. A (0,0)
                 // range means no capacity filter.
-                searchRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                searchRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             //find units

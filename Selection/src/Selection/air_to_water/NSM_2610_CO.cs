@@ -346,8 +346,8 @@ namespace Selection.air_to_water
                 // 500 kW with 10 % gives a range of 450 to 550. With no capacity asked, the range
                 // stays (0, 0).
                 capacityRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
             unitRange = Generic.FindUnitRange(unitCode, autocompleteFromKeys.ToArray(), capacityRange);

@@ -285,7 +285,7 @@ namespace Selection.air_to_water
                 return list;
 
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                capacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             dt = Generic.FindUnitRange(this.unitCode, null, capacity, null);
             if (dt == null || dt.Rows.Count == 0)

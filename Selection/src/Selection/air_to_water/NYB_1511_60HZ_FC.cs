@@ -302,13 +302,13 @@ namespace Selection.air_to_water
             // example 300 kW at 10 % gives 270 to 330; the cast truncates toward zero.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 capRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
                 fcapRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100));
 
             dtbl = zentaVio.Generic.FindUnitRange(unitCode, versions.ToArray(), capRange, null, fcapRange);
             if (dtbl == null || dtbl.Rows.Count == 0) return res;

@@ -258,8 +258,8 @@ namespace Selection.air_to_water
 			// stays (0, 0).
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
 				capReq = new Tuple<int, int>(
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+					referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+					referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 
 			DataTable matches = Generic.FindUnitRange(unitCode, null, capReq, null, null);
 			if (matches == null || matches.Rows.Count == 0)

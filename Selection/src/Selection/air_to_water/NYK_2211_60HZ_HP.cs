@@ -319,14 +319,14 @@ namespace Selection.air_to_water
             // integers; for example 100 kW with 10 % gives 90 to 110.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 cond = new Tuple<Int32, Int32>(
-                    (Int32)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (Int32)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
                     );
 
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
                 evap = new Tuple<Int32, Int32>(
-                    (Int32)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-                    (Int32)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)
                     );
 
             #endregion

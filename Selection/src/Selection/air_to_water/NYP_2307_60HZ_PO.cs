@@ -289,12 +289,12 @@ namespace Selection.air_to_water
 			// The tolerance is a percentage and the band is truncated to int. Example: 100 asked
 			// with 10% gives (90, 110). A request of zero or less leaves (0, 0).
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-				c = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked*(1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance/100)),
-				                        (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+				c = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked*(1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance/100),
+				                        referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
 			if (referenceDS.Results.Heating.Capacity_Asked > 0)
-				h = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-				                        (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+				h = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+				                        referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
 			dt = Generic.FindUnitRange(unitCode, null, c, h, null);
 

@@ -257,11 +257,11 @@ namespace Selection.air_to_water
 			// Tolerance is a percentage. For example, 100 kW asked at 10 gives the integer range
 			// 90 to 110. A zero ask leaves the range at 0 to 0.
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-				coolingRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-								(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+				coolingRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+								referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 			if (referenceDS.Results.Heating.Capacity_Asked > 0)
-				heatingRange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-								(int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+				heatingRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+								referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
 			dt = FindUnitRange(unitCode, sizes.ToArray(), coolingRange, heatingRange, null);
 

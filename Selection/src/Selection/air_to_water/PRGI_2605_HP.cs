@@ -291,14 +291,14 @@ namespace Selection.air_to_water
                 // The capacity window is the request plus or minus its tolerance percentage, cut
                 // to an integer. Example: 100 kW with a 10% tolerance gives 90..110. A request of
                 // zero or less leaves the window at (0,0).
-                capRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                                               (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                capRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                                               referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
             var heatRange = new Tuple<int, int>(0, 0);
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
-                heatRange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                                                (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                heatRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                                                referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 
             }
 

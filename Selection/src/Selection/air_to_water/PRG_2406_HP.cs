@@ -308,12 +308,12 @@ namespace Selection.air_to_water
                 // The asked capacity is widened by its tolerance percentage on both sides, and the
                 // (int) casts truncate both bounds toward zero. A zero asked capacity keeps the
                 // range at (0, 0).
-                coolingRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance) / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance) / 100)));
+                coolingRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance) / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance) / 100));
             }
 
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
-                heatingRange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance) / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance) / 100)));
+                heatingRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance) / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance) / 100));
             }
 
             // se non ci sono taglie comprese negli intervalli non c'è alternativa

@@ -269,15 +269,15 @@ namespace Selection.air_to_water
                 // The tolerance is a percentage, so a 100 kW request at 10 % gives a 90–110 kW
                 // window. The casts truncate both bounds.
                 coolMinMaxRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
                     );
             }
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
                 heatMinMaxRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))
+                    referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)
                     );
             }
             dt = FindUnitRange(unitCode, versions.ToArray(), coolMinMaxRange, heatMinMaxRange);

@@ -274,13 +274,13 @@ namespace Selection.air_to_water
 			// cast truncates both limits.
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
 				potentialCapacity = new Tuple<int, int>(
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+					referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+					referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 
 			if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
                 potentialFCCapacity = new Tuple<int, int>(
-					(int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))),
-					(int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))));
+					referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)),
+					referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
 
 			dtResult = Generic.FindUnitRange(unitCode, potentialVersions.ToArray(), potentialCapacity, null, potentialFCCapacity);
 

@@ -380,7 +380,7 @@ namespace Selection.air_to_water
             // The capacity window is the asked value plus or minus the tolerance in percent,
             // truncated to whole numbers: 100 asked at 10 gives 90 to 110. With no asked capacity
             // the range stays 0 to 0.
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) capacity_range = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) capacity_range = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             units = Generic.FindUnitRange(unitCode, versionToSearch.ToArray(), capacity_range, null);
             if (units == null || units.Rows.Count == 0) return availableUnits;

@@ -269,11 +269,11 @@ namespace Selection.air_to_water
             {
                 // The allowed capacity band is asked ± tolerance percent, truncated to whole
                 // numbers: 100 kW at 10 % gives 90 to 110.
-                Range_Cooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                Range_Cooling = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
             {
-                Range_FreeCooling = new Tuple<int, int>((int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100))));
+                Range_FreeCooling = new Tuple<int, int>(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.FreeCooling.Capacity_Asked * (1 + (referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
             }
             tbl_Units = Generic.FindUnitRange(unitCode, TempVersions.ToArray(), Range_Cooling, null, Range_FreeCooling);
             if (tbl_Units == null || tbl_Units.Rows.Count == 0)

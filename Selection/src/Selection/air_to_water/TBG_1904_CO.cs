@@ -266,8 +266,8 @@ namespace Selection.air_to_water
 
             // Get capacity
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-                capacity = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                               (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capacity = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                               referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             // Get compatible units
             unit_table = FindUnitRange(unitCode, searchForVersions.ToArray(), capacity);

@@ -298,11 +298,11 @@ namespace Selection.air_to_water
                 // Capacity window from the asked value and its percent tolerance, truncated to
                 // int. For example, 100 kW with 10% gives (90, 110). A zero asked capacity leaves
                 // (0, 0).
-                cooling_range = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                cooling_range = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
             if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
             {
-                freecooling_range = new Tuple<int, int>((int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100)));
+                freecooling_range = new Tuple<int, int>(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100));
             }
             searchset = Generic.FindUnitRange(unitCode, versions.ToArray(), cooling_range, null, freecooling_range);
             if (searchset == null || searchset.Rows.Count == 0)

@@ -202,7 +202,7 @@ namespace Selection.air_to_water
             // tolerance gives (90, 110), truncated to int.
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
-                range_cool = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                range_cool = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             }
 
             valori = Generic.FindUnitRange(unitCode, fan_groups.ToArray(), range_cool, null, null);

@@ -229,8 +229,8 @@ namespace Selection.air_to_water
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
             {
                 capacity_range = new Tuple<int, int>(
-                (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             dt = Generic.FindUnitRange(unitCode, versions.ToArray(), capacity_range);

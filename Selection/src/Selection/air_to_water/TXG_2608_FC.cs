@@ -223,8 +223,8 @@ namespace Selection.air_to_water
                 // The tolerance is a percentage, so 100 kW at 10 % gives a range of 90 to 110 kW.
                 // The bounds are truncated to int. With no asked capacity, the range stays at (0,
                 // 0).
-                capacityTolerancePair = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                                            (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capacityTolerancePair = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                                            referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             c = Generic.FindUnitRange(unitCode, list.ToArray(), capacityTolerancePair);

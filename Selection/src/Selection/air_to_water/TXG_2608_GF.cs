@@ -196,8 +196,8 @@ namespace Selection.air_to_water
                 // Capacity window from the asked capacity and its tolerance percentage. For
                 // example, 500 with 10 gives 450 to 550, with both ends truncated to int. With no
                 // asked capacity the range stays (0,0).
-                capRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                                               (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                capRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                                               referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
             List<string> selOptions;
             dt = Generic.FindUnitRange(unitCode, versFilterList.ToArray(), capRange, null, null);

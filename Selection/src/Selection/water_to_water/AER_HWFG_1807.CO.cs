@@ -562,13 +562,13 @@ namespace Selection.water_to_water
             // the range stays (0, 0).
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 capacityRangeCooling = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
 
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
                 capacityRangeHeating = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+                    referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+                    referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
             var dt = Generic.FindUnitRange(this.unitCode, versions.ToArray(), capacityRangeCooling, capacityRangeHeating);
 

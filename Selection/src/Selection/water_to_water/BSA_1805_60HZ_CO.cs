@@ -337,8 +337,8 @@ namespace Selection.water_to_water
             // The tolerance is a percentage. For example, 100 asked with a 10 % tolerance gives
             // the range (90, 110), truncated to whole numbers. A range of (0,0) means that mode is
             // not filtered.
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) rangeCooling = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
-            if (referenceDS.Results.Heating.Capacity_Asked > 0) rangeHeating = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) rangeCooling = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+            if (referenceDS.Results.Heating.Capacity_Asked > 0) rangeHeating = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
 
 

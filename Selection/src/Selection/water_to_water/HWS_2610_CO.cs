@@ -280,8 +280,8 @@ namespace Selection.water_to_water
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
 			{
 				searchedCoolingCapacityRange = new Tuple<int, int>(
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
-					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))
+					referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100),
+					referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)
 				);
 			}
 
@@ -289,8 +289,8 @@ namespace Selection.water_to_water
 			if (referenceDS.Results.Heating.Capacity_Asked > 0)
 			{
 				searchedHeatingCapacityRange = new Tuple<int, int>(
-					(int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
-					(int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))
+					referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100),
+					referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)
 				);
 			}
 

@@ -246,8 +246,8 @@ namespace Selection.water_to_water
             // The tolerance is a percentage. For example, asked 100 kW with tolerance 10 gives
             // (90, 110), with each bound truncated to int. A value of 0 or less leaves the range
             // (0, 0).
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
-            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingRange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
             tbl = Generic.FindUnitRange(unitCode, null, coolingRange, heatingRange);
             if (tbl == null || tbl.Rows.Count == 0) return retUnits;

@@ -350,8 +350,8 @@ namespace Selection.water_to_water
                 var valRange = (referenceDS.Results.Cooling.Capacity_Asked * referenceDS.Results.Cooling.Capacity_Asked_Tolerance) / 100;
 
                 rangeCapacity = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked - valRange),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked + valRange));
+                    referenceDS.Results.Cooling.Capacity_Asked - valRange,
+                    referenceDS.Results.Cooling.Capacity_Asked + valRange);
             }
 
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
@@ -359,8 +359,8 @@ namespace Selection.water_to_water
                 var valRange = (referenceDS.Results.Heating.Capacity_Asked * referenceDS.Results.Heating.Capacity_Asked_Tolerance) / 100;
 
                 rangeHeating = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Heating.Capacity_Asked - valRange),
-                    (int)(referenceDS.Results.Heating.Capacity_Asked + valRange));
+                    referenceDS.Results.Heating.Capacity_Asked - valRange,
+                    referenceDS.Results.Heating.Capacity_Asked + valRange);
             }
 
             // A range of (0,0) means the capacity in that mode was not asked for.

@@ -221,8 +221,8 @@ namespace Selection.water_to_water
             // The tolerance is a percentage band around the requested capacity, cut to whole
             // numbers. Example: 100 asked with a tolerance of 10 gives 90 to 110. A range of (0,0)
             // means that duty was not requested.
-            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingRange = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
-            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingRange = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
+            if (referenceDS.Results.Cooling.Capacity_Asked > 0) coolingRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+            if (referenceDS.Results.Heating.Capacity_Asked > 0) heatingRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
 
             rangeData = Generic.FindUnitRange(unitCode, versions.ToArray(), coolingRange, heatingRange);
             if (rangeData == null || rangeData.Rows.Count == 0) return res;

@@ -270,12 +270,12 @@ namespace Selection.water_to_water
             //  calculate capacity ranges to search the right unit
             if (referenceDS.Results.Cooling.Capacity_Asked > 0)
                 capacityCoolingRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
                 capacityHeatingRange = new Tuple<int, int>(
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))),
-                    (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+                    referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)),
+                    referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 
             //  query the db searching for the units that answer the given parameters
             dtAvailable = Generic.FindUnitRange(unitCode, packageKeys.ToArray(), capacityCoolingRange, capacityHeatingRange);

@@ -204,10 +204,10 @@ namespace Selection.water_to_water {
 			// asked with a tolerance of 10 gives the range 90 to 110. A zero or negative request
 			// leaves that interval at (0, 0).
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0) {
-				cooling_interval = new Tuple<int, int>((int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100))));
+				cooling_interval = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Cooling.Capacity_Asked * (1 + (referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100)));
 			}
 			if (referenceDS.Results.Heating.Capacity_Asked > 0) {
-				heating_interval = new Tuple<int, int>((int)(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))), (int)(referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
+				heating_interval = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)), referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100)));
 			}
 			foundList = zentaVio.Generic.FindUnitRange(unitCode, versionCodes.ToArray(), cooling_interval, heating_interval);
 			// An empty version list still reaches FindUnitRange. When nothing matches, the empty
