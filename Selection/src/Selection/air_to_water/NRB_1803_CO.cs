@@ -276,7 +276,7 @@ namespace Selection.air_to_water
             {
                 // Index 0 of the option list holds the size.
                 options[0] = dr["Size"].ToString();
-                options[(int)unitConfig.GetKeyIndex("version")] = dr["Version"].ToString();
+                options[unitConfig.GetKeyIndex("version")] = dr["Version"].ToString();
 
                 foreach (var fant in unitConfig.GetKeyOptionList("fan_group"))
                 {
@@ -287,19 +287,19 @@ namespace Selection.air_to_water
                     // at most one unit: the first application whose configuration is valid and
                     // whose cooling envelope contains the requested water outlet.
                     found = false;
-                    options[(int)unitConfig.GetKeyIndex("fan_group")] = fant;
+                    options[unitConfig.GetKeyIndex("fan_group")] = fant;
 
                     foreach (var appl in unitConfig.GetKeyOptionList("application"))
                     {
                         if (found) continue;
 
-                        options[(int)unitConfig.GetKeyIndex("application")] = appl;
+                        options[unitConfig.GetKeyIndex("application")] = appl;
 
                         if (unitConfig.CheckConfiguration(options) &&
-                            loadEnvelopes(options[(int)unitConfig.GetKeyIndex("size")],
-                                          zentaVio.Generic.BuildDbVersion(options[(int)unitConfig.GetKeyIndex("application")],
-                                                                          options[(int)unitConfig.GetKeyIndex("version")],
-                                                                          options[(int)unitConfig.GetKeyIndex("fan_group")]),
+                            loadEnvelopes(options[unitConfig.GetKeyIndex("size")],
+                                          zentaVio.Generic.BuildDbVersion(options[unitConfig.GetKeyIndex("application")],
+                                                                          options[unitConfig.GetKeyIndex("version")],
+                                                                          options[unitConfig.GetKeyIndex("fan_group")]),
                                           Generic.eCalcWhere.Cooling).IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature))
                         {
                             units.Add(new(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", options.ToArray())));

@@ -56,8 +56,8 @@ namespace Selection.air_to_water
 
             // The free-cooling inlet range is the cooling outlet range plus the cooling ΔT range:
             // -6 + 3 = -3 and 18 + 10 = 28.
-            FREECOOLING_WATER_IN_MIN = (double)COOLING_WATER_OUT_MIN + (double)COOLING_WATER_DT_MIN;
-            FREECOOLING_WATER_IN_MAX = (double)COOLING_WATER_OUT_MAX + (double)COOLING_WATER_DT_MAX;
+            FREECOOLING_WATER_IN_MIN = COOLING_WATER_OUT_MIN + COOLING_WATER_DT_MIN;
+            FREECOOLING_WATER_IN_MAX = COOLING_WATER_OUT_MAX + COOLING_WATER_DT_MAX;
             FREECOOLING_AIR_MIN = -20;
             // The maximum air temperature stays 2 degrees under the maximum inlet water, 28 - 2 =
             // 26.

@@ -393,7 +393,7 @@ namespace Selection.air_to_water
         private List<Envelope> loadEnvelopes(eCalcWhere operationMode)
         {
             // Envelopes depend only on series, size and version; the fan group plays no part.
-            return Generic.LoadEnvelopes(unitCode, unitConfig.GetKey("size"), (string)unitConfig.GetKey("version"), operationMode, eCalcWhere.None);
+            return Generic.LoadEnvelopes(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("version"), operationMode, eCalcWhere.None);
         }
 
         private double GetEfficiencyRatio()
@@ -403,7 +403,7 @@ namespace Selection.air_to_water
 
         private double[] GetEfficiencyData(string curve_type, string sp_type)
         {
-            return Generic.LoadGenericDiagram(unitCode, (string)unitConfig.GetKey("size"), (string)unitConfig.GetKey("version"), curve_type, sp_type);
+            return Generic.LoadGenericDiagram(unitCode, unitConfig.GetKey("size"), unitConfig.GetKey("version"), curve_type, sp_type);
         }
         #endregion
     }

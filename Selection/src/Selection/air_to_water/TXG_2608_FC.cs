@@ -541,7 +541,7 @@ namespace Selection.air_to_water
         {
             // The database is always queried for cooling, even when free cooling is asked for,
             // because the free envelope is split against the cooling standard envelope.
-            var ret = LoadEnvelopes(unitCode, (String)unitConfig.GetKey("size"), BuildDbVersion(unitConfig.GetKey("application"), unitConfig.GetKey("version")), eCalcWhere.Cooling, eCalcWhere.None);
+            var ret = LoadEnvelopes(unitCode, unitConfig.GetKey("size"), BuildDbVersion(unitConfig.GetKey("application"), unitConfig.GetKey("version")), eCalcWhere.Cooling, eCalcWhere.None);
             if (operationMode == eCalcWhere.FreeCooling)
             {
                 Envelope freeEnvelope = new Envelope();

@@ -578,7 +578,7 @@ namespace Selection.water_to_water
             {
                 // A deep copy lets the heating coefficients and envelopes be replaced without
                 // altering the cooling setup. Exchanger limits stay the cooling ones.
-                heatingInfo = (WaterToWater.UnitInfo)coolingInfo.DeepCopy();
+                heatingInfo = coolingInfo.DeepCopy();
 
                 heatingInfo.coeff_capacity = loadPolyData(ePolyType.HeatingCapacity);
                 heatingInfo.coeff_power = loadPolyData(ePolyType.HeatingAbsorbed);

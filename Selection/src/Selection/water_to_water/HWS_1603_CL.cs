@@ -301,7 +301,7 @@ namespace Selection.water_to_water
 
             // The envelopes depend on the outlet temperature held in results, because the valve
             // choice changes their shape.
-            unitInfo.envelopes = loadEnvelopes((double)DS.Results.Cooling.InnerExchanger.OutletTemperature);
+            unitInfo.envelopes = loadEnvelopes(DS.Results.Cooling.InnerExchanger.OutletTemperature);
 
             var unitRecovery = new WaterToWater.UnitInfo();
             if (DS.Results.Recovery.ToDo)
@@ -340,7 +340,7 @@ namespace Selection.water_to_water
             var outWaterCondensingTemperature = (unitType == ePolyType.CondensingCapacity ||
                                                  unitType == ePolyType.CondensingAbsorbed ||
                                                  unitType == ePolyType.PartialRecoveryCapacity) ?
-                                                 (double)DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
+                                                 DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
             return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, temperature: outWaterCondensingTemperature);
         }
 

@@ -117,7 +117,7 @@ namespace Selection.water_to_water
 
         // The size is read before the parse-error check, so a code that fails to parse returns
         // false before DS is cleared or reloaded.
-        DS.UnitSize = (string)unitConfig.GetKey("size");
+        DS.UnitSize = unitConfig.GetKey("size");
         if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
         {
           return false;
@@ -210,7 +210,7 @@ namespace Selection.water_to_water
         }
       }
 
-      var value = (string)unitConfig.GetKey("model");
+      var value = unitConfig.GetKey("model");
       // The second key is always empty for this unit, so polynomials are looked up by model alone.
       var value2 = string.Empty;
       return Tuple.Create(value, value2);

@@ -387,37 +387,37 @@ namespace Selection.water_to_water
                     PageDocument.Document.TableRow tr = tblPartLoad.NewRow();
                     // The four rows follow fixed load steps, air temperatures (°C, converted for
                     // display) and weight coefficients. Only the EER column comes from the data.
-                    tr[0].Cell.Add(((int)100).ToString());
+                    tr[0].Cell.Add(100.ToString());
                     f.Convert(35, zentaVio.FloatingDot.Units.AirTemperature);
                     tr[1].Cell.Add(f.ToString());
-                    tr[2].Cell.Add(((int)1).ToString());
+                    tr[2].Cell.Add(1.ToString());
                     f.Convert(heatingValues[1], zentaVio.FloatingDot.Units.CoolingCOP_chiller);
                     tr[3].Cell.Add(f.ToString());
                     tblPartLoad.Rows.Add(tr);
                     //74 (75)		26.65 (26.7)	0.42	4.514
                     tr = tblPartLoad.NewRow();
-                    tr[0].Cell.Add(((int)75).ToString());
+                    tr[0].Cell.Add(75.ToString());
                     f.Convert(26.65, zentaVio.FloatingDot.Units.AirTemperature);
                     tr[1].Cell.Add(f.ToString());
-                    tr[2].Cell.Add(((int)42).ToString());
+                    tr[2].Cell.Add(42.ToString());
                     f.Convert(heatingValues[2], zentaVio.FloatingDot.Units.CoolingCOP_chiller);
                     tr[3].Cell.Add(f.ToString());
                     tblPartLoad.Rows.Add(tr);
                     //49 (50)		18.35 (18.4)	0.45	3.925
                     tr = tblPartLoad.NewRow();
-                    tr[0].Cell.Add(((int)50).ToString());
+                    tr[0].Cell.Add(50.ToString());
                     f.Convert(18.35, zentaVio.FloatingDot.Units.AirTemperature);
                     tr[1].Cell.Add(f.ToString());
-                    tr[2].Cell.Add(((int)45).ToString());
+                    tr[2].Cell.Add(45.ToString());
                     f.Convert(heatingValues[3], zentaVio.FloatingDot.Units.CoolingCOP_chiller);
                     tr[3].Cell.Add(f.ToString());
                     tblPartLoad.Rows.Add(tr);
                     //24 (25)		12.8 (12.8)		0.12	4.535
                     tr = tblPartLoad.NewRow();
-                    tr[0].Cell.Add(((int)25).ToString());
+                    tr[0].Cell.Add(25.ToString());
                     f.Convert(12.8, zentaVio.FloatingDot.Units.AirTemperature);
                     tr[1].Cell.Add(f.ToString());
-                    tr[2].Cell.Add(((int)12).ToString());
+                    tr[2].Cell.Add(12.ToString());
                     f.Convert(heatingValues[4], zentaVio.FloatingDot.Units.CoolingCOP_chiller);
                     tr[3].Cell.Add(f.ToString());
                     tblPartLoad.Rows.Add(tr);

@@ -679,14 +679,14 @@ namespace Selection.water_to_water
             DS.Results.Heating.OuterPumps = DS.Results.Cooling.OuterPumps.DeepCopy();
 
             // adds the pumps' current to the unit FLA/LRA
-            foreach (var item in (List<pumpData>)DS.Results.Cooling.InnerPumps)
+            foreach (var item in DS.Results.Cooling.InnerPumps)
             {
                 // Pump current is added only to FLA/LRA values already above zero, so a zero stays
                 // zero. Each pump adds its maximum current to both.
                 if (DS.GeneralData.Electrics.FLA > 0) DS.GeneralData.Electrics.FLA += item.MaximumInputCurrent;
                 if (DS.GeneralData.Electrics.LRA > 0) DS.GeneralData.Electrics.LRA += item.MaximumInputCurrent;
             }
-            foreach (var item in (List<pumpData>)DS.Results.Cooling.OuterPumps)
+            foreach (var item in DS.Results.Cooling.OuterPumps)
             {
                 if (DS.GeneralData.Electrics.FLA > 0) DS.GeneralData.Electrics.FLA += item.MaximumInputCurrent;
                 if (DS.GeneralData.Electrics.LRA > 0) DS.GeneralData.Electrics.LRA += item.MaximumInputCurrent;

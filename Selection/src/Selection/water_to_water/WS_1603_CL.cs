@@ -330,7 +330,7 @@ namespace Selection.water_to_water
             var outWaterCondensingTemperature = (unitType == ePolyType.CondensingCapacity ||
                                                  unitType == ePolyType.CondensingAbsorbed ||
                                                  unitType == ePolyType.PartialRecoveryCapacity) ?
-                                                 (double)DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
+                                                 DS.Results.Cooling.OuterExchanger.CondensingTemperature : double.NaN;
             return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, temperature: outWaterCondensingTemperature);
         }
 
