@@ -416,7 +416,7 @@ namespace Selection.air_to_water
             List<string> actualOptions = unitConfig.GetChosenOptions();
 
             // checks if it is matching
-            bool alwaysMacthing = false;
+            bool matchFound = false;
 
             // actualOptions is one shared list, changed in place for every candidate. Only the
             // positions set below change, and the other options keep the current configuration.
@@ -439,7 +439,7 @@ namespace Selection.air_to_water
                             continue;
 
                         // reset matching flag
-                        alwaysMacthing = false;
+                        matchFound = false;
 
                         // matching for fan
                         actualOptions[unitConfig.GetKeyIndex("fan_group")] = current_fan_option_name;
@@ -450,7 +450,7 @@ namespace Selection.air_to_water
                             // The first application that passes for a size, version, soft-start
                             // and fan combination is listed. Later applications for that
                             // combination are skipped until the next fan option resets the flag.
-                            if (!alwaysMacthing)
+                            if (!matchFound)
                             {
                                 actualOptions[unitConfig.GetKeyIndex("application")] = application_name;
 
@@ -483,7 +483,7 @@ namespace Selection.air_to_water
                                         // UnitName is followed by all option codes joined with no
                                         // separator. This string is the display value paired with
                                         // the unit code.
-                                        alwaysMacthing = true;
+                                        matchFound = true;
                                     }
                                 }
                             }

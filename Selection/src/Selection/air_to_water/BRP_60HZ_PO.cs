@@ -214,7 +214,7 @@ namespace Selection.air_to_water
       ISDIAGRAMS Curvs;
       Aldenex.ChillerSelector.AirToWater sw;
       AirToWater.UnitInfo hotMode;
-      AirToWater.UnitInfo freeClingMode;
+      AirToWater.UnitInfo freeCoolingMode;
       AirToWater.UnitInfo coldMode = new AirToWater.UnitInfo();
       AirToWater.UnitInfo recoveryMode = new AirToWater.UnitInfo();
 
@@ -280,12 +280,12 @@ namespace Selection.air_to_water
       if (unitConfig.IsValue("application", "2"))
       {
         ke.Results.FreeCooling = ke.Results.Heating.DeepCopy();
-        freeClingMode = hotMode.DeepCopy();
-        freeClingMode.Kcoefficient = coldMode.Kcoefficient;
+        freeCoolingMode = hotMode.DeepCopy();
+        freeCoolingMode.Kcoefficient = coldMode.Kcoefficient;
       }
       else
       {
-        freeClingMode = null;
+        freeCoolingMode = null;
         ke.Results.Recovery = ke.Results.Heating.DeepCopy();
       }
 
@@ -312,7 +312,7 @@ namespace Selection.air_to_water
 
       // The performance run receives all four modes. A null free-cooling mode means none is
       // calculated.
-      sw = new Aldenex.ChillerSelector.AirToWater(coldMode, freeClingMode, hotMode, recoveryMode, nominalVolt, unitVolt, ke.CalculationRule);
+      sw = new Aldenex.ChillerSelector.AirToWater(coldMode, freeCoolingMode, hotMode, recoveryMode, nominalVolt, unitVolt, ke.CalculationRule);
       sw.IsPolyvalent = true;
       sw.SkipStatusOnErrors = SkipStatusOnErrors;
       sw.Run(ke);

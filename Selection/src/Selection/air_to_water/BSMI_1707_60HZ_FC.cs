@@ -637,7 +637,7 @@ namespace Selection.air_to_water
             if (CalculationMode == SelectionCalculationMode.none)
                 return;
 
-            var keStd = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
+            var polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             part_load.hasOptionalXP10 = hasOptionalXP10;
 
             if (ke.Results.Cooling.PartLoadData.Count > 0)
@@ -649,17 +649,17 @@ namespace Selection.air_to_water
 
                 // The pumps are passed as a deep copy so the part-load calculation cannot change
                 // the unit's pump list.
-                part_load.Calculate4AHRI(unitCode, unitConfig.GetKey("size"), keStd.Item1, keStd.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.WaterExchanger.Kcoefficient, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling);
+                part_load.Calculate4AHRI(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, ke.Results.Cooling.PartLoadData, ke.GeneralData.WaterExchanger.Kcoefficient, ke.Results.Cooling.Pumps.DeepCopy(), partLoad.OperatingMode.Cooling);
             }
 
             if (ke.Results.FreeCooling.Status)
-                awUnit.Calculate_FreeCooling_EnergyAnalysis(ref ke, unitCode, keStd.Item1, keStd.Item2, COOLING_WATER_DT, 1, freecooling, unit, nominalVolt, unitVolt);
+                awUnit.Calculate_FreeCooling_EnergyAnalysis(ref ke, unitCode, polyKeys.Item1, polyKeys.Item2, COOLING_WATER_DT, 1, freecooling, unit, nominalVolt, unitVolt);
         }
 
         private double[] loadPolyData(Generic_.ePolyType unitType)
         {
             double ambientTemperature;
-            var keStd = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
+            var polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             switch (unitType)
             {
@@ -680,7 +680,7 @@ namespace Selection.air_to_water
                     break;
             }
 
-            return Generic_.LoadPolynomial(unitCode, unitConfig.GetKey("size"), keStd.Item1, keStd.Item2, unitType, 0, ambientTemperature, 0);
+            return Generic_.LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, 0, ambientTemperature, 0);
         }
 
         private void loadPlumbingData()

@@ -232,10 +232,10 @@ namespace Selection.air_to_water
                 return;
 
             //NOTA:Ulteriori calcoli per determinare i dati effettivi di funzionamento in mancanza di condizioni nominali e per calcolare i dati in part-load
-            string hsxtype = "ANKI_1603_HP";
-            string hsxsize = unitConfig.GetKey("size");
+            string partLoadCode = "ANKI_1603_HP";
+            string partLoadSize = unitConfig.GetKey("size");
             string fan_speed = "H";
-            string hsxpermitt = "";
+            string partLoadVersion = "";
 
             // Part-load data is read from another table, so unit sizes are mapped to its sizes,
             // with several unit sizes sharing one entry; a size not listed here is passed through
@@ -245,17 +245,17 @@ namespace Selection.air_to_water
                 case "040":
                 case "060":
                 case "080":
-                    hsxsize = "020";
+                    partLoadSize = "020";
                     break;
                 case "100":
-                    hsxsize = "040";
+                    partLoadSize = "040";
                     break;
                 case "120":
                 case "140":    
-                    hsxsize = "045";
+                    partLoadSize = "045";
                     break;
                 case "160":
-                    hsxsize = "070";
+                    partLoadSize = "070";
                     break;
             }
 
@@ -269,7 +269,7 @@ namespace Selection.air_to_water
 
                 // The pump list is passed as a deep copy so the part-load calculation cannot alter
                 // the pumps stored in the cooling results.
-                part_load.Calculate(hsxtype, hsxsize, fan_speed, hsxpermitt, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ke.Results.Cooling.Pumps.DeepCopy<List<pumpData>>(), partLoad.OperatingMode.Cooling, Calculator.CalculationRules.none);
+                part_load.Calculate(partLoadCode, partLoadSize, fan_speed, partLoadVersion, ke.Results.Cooling.PartLoadData, ke.GeneralData.Cooling.Capacity, ke.GeneralData.Cooling.Power, COOLING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ke.Results.Cooling.Pumps.DeepCopy<List<pumpData>>(), partLoad.OperatingMode.Cooling, Calculator.CalculationRules.none);
 
                 // A 100% first row is overwritten with the full-load results so that part-load
                 // table and main results agree.
@@ -288,7 +288,7 @@ namespace Selection.air_to_water
                 if (ke.Results.Heating.PartLoadData[0].WaterDT == 0)
                     ke.Results.Heating.PartLoadData[0].WaterFlow = ke.Results.Heating.WaterExchanger.Flow;
 
-                part_load.Calculate(hsxtype, hsxsize, fan_speed, hsxpermitt, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power , HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ke.Results.Heating.Pumps.DeepCopy<List<pumpData>>(), partLoad.OperatingMode.Heating, Calculator.CalculationRules.none);
+                part_load.Calculate(partLoadCode, partLoadSize, fan_speed, partLoadVersion, ke.Results.Heating.PartLoadData, ke.GeneralData.Heating.Capacity, ke.GeneralData.Heating.Power , HEATING_WATER_DT, ke.GeneralData.WaterExchanger.Kcoefficient, 1.0, ke.Results.Heating.Pumps.DeepCopy<List<pumpData>>(), partLoad.OperatingMode.Heating, Calculator.CalculationRules.none);
 
                 // A 100% heating row is aligned with the full-load heating results; the COP goes
                 // into the EER field.

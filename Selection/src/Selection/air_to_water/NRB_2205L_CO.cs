@@ -858,7 +858,7 @@ namespace Selection.air_to_water
 		/// </summary>
 		private double[] loadPolyData(ePolyType unitType)
 		{
-			double Twobind;
+			double temperature;
 			Tuple<string, string> searchKeys;
 
 			switch (unitType)
@@ -866,32 +866,32 @@ namespace Selection.air_to_water
 				case ePolyType.CoolingCapacity:
 				case ePolyType.CoolingAbsorbed:
 					// Cooling
-					Twobind = ke.Results.Cooling.AirExchanger.DryTemperature;
+					temperature = ke.Results.Cooling.AirExchanger.DryTemperature;
 					searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 					break;
 
 				case ePolyType.PartialRecoveryCapacity:
 					// Air Recovery
-					Twobind = ke.Results.Cooling.AirExchanger.DryTemperature;
+					temperature = ke.Results.Cooling.AirExchanger.DryTemperature;
 					searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Air_Recovery, unitConfig.CommercialCode);
 					break;
 
 				case ePolyType.TotalRecoveryCapacity:
 				case ePolyType.TotalRecoveryAbsorbed:
 					// Water Recovery
-					Twobind = ke.Results.Recovery.WaterExchanger.OutletTemperature;
+					temperature = ke.Results.Recovery.WaterExchanger.OutletTemperature;
 					searchKeys = PolynomialSearchKeys(partLoad.OperatingMode.Water_Recovery, unitConfig.CommercialCode);
 					break;
 
 				default: // per prevenire warnings
 					// An unknown type gives a NaN bind temperature and empty keys.
-					Twobind = double.NaN;
+					temperature = double.NaN;
 					searchKeys = Tuple.Create(string.Empty, string.Empty);
 					break;
 			}
 
 			// caricamento
-			return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, 0, Twobind);
+			return Generic.LoadPolynomial(unitCode, unitConfig.GetKey("size"), searchKeys.Item1, searchKeys.Item2, unitType, 0, temperature);
 		}
 		#endregion _Inviluppo Polinomi dei Mapping
 

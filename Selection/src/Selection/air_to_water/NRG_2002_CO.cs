@@ -315,10 +315,10 @@ namespace Selection.air_to_water
                     // combination adds at most one application, the first that passes.
                     foundMatchinUnit = false;
                     cnfList[unitConfig.GetKeyIndex(ConfigEngine.FieldNames.FanGroup)] = fan;
-                    foreach (var builing in unitConfig.GetKeyOptionList(ConfigEngine.FieldNames.Application))
+                    foreach (var application in unitConfig.GetKeyOptionList(ConfigEngine.FieldNames.Application))
                     {
                         if (foundMatchinUnit) continue;
-                        cnfList[unitConfig.GetKeyIndex(ConfigEngine.FieldNames.Application)] = builing;
+                        cnfList[unitConfig.GetKeyIndex(ConfigEngine.FieldNames.Application)] = application;
                         // An option set is listed only if the engine accepts it and the requested
                         // chilled water outlet falls inside its cooling envelope x range.
                         if (unitConfig.CheckConfiguration(cnfList) &&

@@ -647,12 +647,12 @@ namespace Selection.air_to_water
             // the limits form a single envelope. This only happens when both are present.
             if (unitConfig.IsValue("heat_recovery", "D"))
             {
-                Envelope drv = evlp.Find(env => env.Tag == "dcp");
+                Envelope dcp = evlp.Find(env => env.Tag == "dcp");
                 Envelope std = evlp.Find(env => env.Type == Envelope.EnvelopeType.Standard);
-                if (std != null & drv != null)
+                if (std != null & dcp != null)
                 {
-                    std.MergeWith(drv);
-                    evlp.Remove(drv);
+                    std.MergeWith(dcp);
+                    evlp.Remove(dcp);
                 }
             }
 

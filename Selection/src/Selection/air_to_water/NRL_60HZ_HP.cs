@@ -360,12 +360,12 @@ namespace Selection.air_to_water
                 {
                     cc[unitConfig.GetKeyIndex("version")] = tb;
 
-                    foreach (string vaa in unitConfig.GetKeyOptionList("fan_group"))
+                    foreach (string fanGroup in unitConfig.GetKeyOptionList("fan_group"))
                     {
                         // Reset per fan group so the first valid application found is the only one
                         // listed for it.
                         hasMatch = false;
-                        cc[unitConfig.GetKeyIndex("fan_group")] = vaa;
+                        cc[unitConfig.GetKeyIndex("fan_group")] = fanGroup;
 
                         foreach (string rf in unitConfig.GetKeyOptionList("application"))
                         {

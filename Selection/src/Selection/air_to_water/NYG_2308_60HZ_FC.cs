@@ -211,8 +211,8 @@ namespace Selection.air_to_water
 		{
 			var ret = new List<Tuple<string, string>>();
 			DataTable rng;
-			Tuple<int, int> cooling_awered_range = new Tuple<int, int>(0, 0);
-			Tuple<int, int> freecooling_awered_range = new Tuple<int, int>(0, 0);
+			Tuple<int, int> cooling_asked_range = new Tuple<int, int>(0, 0);
+			Tuple<int, int> freecooling_asked_range = new Tuple<int, int>(0, 0);
 
 			if (!searchedKeys.Contains("air_freecooling")) return ret;
 
@@ -220,18 +220,18 @@ namespace Selection.air_to_water
 			// tolerance gives (450, 550), with the bounds truncated toward zero. A request of zero
 			// or less leaves (0, 0).
 			if (referenceDS.Results.Cooling.Capacity_Asked > 0)
-				cooling_awered_range = new Tuple<int, int>(
+				cooling_asked_range = new Tuple<int, int>(
 					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d)),
 					(int)(referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100d))
 					);
 
 			if (referenceDS.Results.FreeCooling.Capacity_Asked > 0)
-				freecooling_awered_range = new Tuple<int, int>(
+				freecooling_asked_range = new Tuple<int, int>(
 					(int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 - referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100d)),
 					(int)(referenceDS.Results.FreeCooling.Capacity_Asked * (1 + referenceDS.Results.FreeCooling.Capacity_Asked_Tolerance / 100d))
 					);
 
-			rng = Generic.FindUnitRange(unitCode, null, cooling_awered_range, null, freecooling_awered_range);
+			rng = Generic.FindUnitRange(unitCode, null, cooling_asked_range, null, freecooling_asked_range);
 			if (rng == null || rng.Rows.Count == 0) return ret;
 			List<string> searchable = unitConfig.GetChosenOptions();
 			foreach (DataRow rw in rng.Rows)

@@ -675,15 +675,15 @@ namespace Selection.air_to_water
 			{
 				if (ke != null && unitConfig.IsValue("application", "G"))
 				{
-					Envelope hightWaterBox = new Envelope();
+					Envelope highWaterBox = new Envelope();
 
-					hightWaterBox.Add(10f, 56f);
-					hightWaterBox.Add(10f, 60f);
-					hightWaterBox.Add(42f, 60f);
-					hightWaterBox.Add(42f, 56f);
+					highWaterBox.Add(10f, 56f);
+					highWaterBox.Add(10f, 60f);
+					highWaterBox.Add(42f, 60f);
+					highWaterBox.Add(42f, 56f);
 
 					// The point is converted to single precision because the envelope works with PointF.
-					if (hightWaterBox.Contains(new PointF((float)ke.Results.Heating.AirExchanger.DryTemperature, (float)ke.Results.Heating.WaterExchanger.OutletTemperature)))
+					if (highWaterBox.Contains(new PointF((float)ke.Results.Heating.AirExchanger.DryTemperature, (float)ke.Results.Heating.WaterExchanger.OutletTemperature)))
 					{
 						for (int aaa = 0; aaa < res.Length; aaa++)
 						{

@@ -154,7 +154,7 @@ namespace Selection.chilled_beam {
 
             // se la potenza in acqua viene calcolata tramite la portata massica, utilizza un goal seeking per calcolare il "dT" nelle condizioni impostate
             if (data.CalcMethod == zentaVio.Generic.sChilledBeam.UnitResults.Data.CalcWith.MassFlow) {
-                var gs_algorithms = new CoolingFormula {
+                var formula = new CoolingFormula {
                     ActiveLength = data.ActiveLength,
                     AirFlow = airFlow,
                     HeatCapacity = HEAT_CAPACITY_WATER,
@@ -165,7 +165,7 @@ namespace Selection.chilled_beam {
                     WaterTemperature = data.WaterInletTemperature
                 };
 
-                GoalSeek goal = new GoalSeek(gs_algorithms);
+                GoalSeek goal = new GoalSeek(formula);
 
                 // Seeks the water temperature step for which CoolingFormula returns 1000. Its
                 // result equals 1000 when capacity/(step*mass*cp) is 1, so the step found
@@ -179,7 +179,7 @@ namespace Selection.chilled_beam {
                 data.CapacityWater = (int) (data.ThermalStep * data.MassFlow * HEAT_CAPACITY_WATER);
 
                 // aggiornamento della temperatura di mandata
-                data.WaterOutletTemperature = data.WaterInletTemperature + (gs_algorithms.DeltaTheta == 0 ? 0 : data.ThermalStep);
+                data.WaterOutletTemperature = data.WaterInletTemperature + (formula.DeltaTheta == 0 ? 0 : data.ThermalStep);
             }
             else {
                 // calcolo di deltaT termico in base alle condizioni impostate
@@ -260,7 +260,7 @@ namespace Selection.chilled_beam {
 
             // se la potenza in acqua viene calcolata tramite la portata massica, utilizza un goal seeking per calcolare il "dT" nelle condizioni impostate
             if (data.CalcMethod == zentaVio.Generic.sChilledBeam.UnitResults.Data.CalcWith.MassFlow) {
-                var gs_algorithms = new HeatingFormula {
+                var formula = new HeatingFormula {
                     ActiveLength = data.ActiveLength,
                     AirFlow = airFlow,
                     HeatCapacity = HEAT_CAPACITY_WATER,
@@ -271,7 +271,7 @@ namespace Selection.chilled_beam {
                     WaterTemperature = data.WaterInletTemperature
                 };
 
-                GoalSeek goal = new GoalSeek(gs_algorithms);
+                GoalSeek goal = new GoalSeek(formula);
 
                 GoalSeekResult result = goal.SeekResult(1000, 5);
                 if (result.InputVariable == null) {
@@ -282,7 +282,7 @@ namespace Selection.chilled_beam {
                 data.CapacityWater = (int) (data.ThermalStep * data.MassFlow * HEAT_CAPACITY_WATER);
 
                 // aggiornamento della temperatura di mandata
-                data.WaterOutletTemperature = data.WaterInletTemperature - (gs_algorithms.DeltaTheta == 0 ? 0 : data.ThermalStep);
+                data.WaterOutletTemperature = data.WaterInletTemperature - (formula.DeltaTheta == 0 ? 0 : data.ThermalStep);
             }
             else {
                 // calcolo di deltaT termico in base alle condizioni impostate

@@ -441,7 +441,7 @@ namespace Selection.heat_recovery
         bool CheckAirFlow(ref int flow, ref double effPressure, ref int fanSpeed, bool freshSide)
         {
             double[,] puntiBase2;
-            double[] pLulu;
+            double[] curveCoeffs;
 
             double ASRF;
             double P;
@@ -486,13 +486,13 @@ namespace Selection.heat_recovery
             }
 
             // Estrazione coefficienti
-            pLulu = getCoeff(puntiBase2, LunCurve);
+            curveCoeffs = getCoeff(puntiBase2, LunCurve);
 
             // Calcolo Diametro Ventilatore
             ASRF = P / Math.Pow(ASR, 2d);
 
             // Cerco la Portata che simula il passo precedente
-            testP = getFlow(pLulu, ASRF);
+            testP = getFlow(curveCoeffs, ASRF);
             // Calcolo prevalenza in base
             k1 = ASRF * Math.Pow(testP, 2d);
             prec = 1;
@@ -502,7 +502,7 @@ namespace Selection.heat_recovery
             double P00 = 0;
             double ASR000 = 0;
             double P000 = 0;
-            double[,] puntiNestur = new double[LunCurve, numCol];
+            double[,] scaledPoints = new double[LunCurve, numCol];
 
             // Ciclo verso l'alto per dimensionare il Ventilatore
             do
@@ -514,13 +514,13 @@ namespace Selection.heat_recovery
                 P00 = k1;
 
                 // Ridimensiono i Punti
-                puntiNestur = ridimPoints(puntiBase2, prec);
+                scaledPoints = ridimPoints(puntiBase2, prec);
 
                 // Estrazione coefficienti
-                pLulu = getCoeff(puntiNestur, LunCurve);
+                curveCoeffs = getCoeff(scaledPoints, LunCurve);
 
                 // Cerco la Portata che simula il passo precedente
-                testP = getFlow(pLulu, ASRF);
+                testP = getFlow(curveCoeffs, ASRF);
                 // Calcolo prevalenza in base
                 k1 = ASRF * Math.Pow(testP, 2d);
 
@@ -604,13 +604,13 @@ namespace Selection.heat_recovery
             }
 
             // Calcolo ridimensionamento punti
-            double[,] puntiNestur = ridimPoints(puntiBase2, 20 - fanSpeed);
+            double[,] scaledPoints = ridimPoints(puntiBase2, 20 - fanSpeed);
 
             // Estrazione coefficienti
-            double[] pLulu = getCoeff(puntiNestur, iRows);
+            double[] curveCoeffs = getCoeff(scaledPoints, iRows);
             // Estrazione Prevalenza Finale
 
-            double P = Math.Round(pLulu[3] * Math.Pow(flow, 3d) + pLulu[2] * Math.Pow(flow, 2d) + pLulu[1] * flow + pLulu[0], 1);
+            double P = Math.Round(curveCoeffs[3] * Math.Pow(flow, 3d) + curveCoeffs[2] * Math.Pow(flow, 2d) + curveCoeffs[1] * flow + curveCoeffs[0], 1);
 
             // Eseguo verifica per questa ulteriore richiesta 
             if ((P < (DVC[funzione].Curv.YMin[1] * 0.98d)) | (P > (DVC[funzione].Curv.YMax[1] * 1.02d)))

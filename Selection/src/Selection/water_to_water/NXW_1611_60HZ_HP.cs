@@ -347,7 +347,7 @@ namespace Selection.water_to_water
             if (res == null || res.Rows.Count == 0) return units;
 
             List<string> selOpts = unitConfig.GetChosenOptions();
-            List<Aldenex.ChillerSelector.Calculator.Envelope> eeh;
+            List<Aldenex.ChillerSelector.Calculator.Envelope> heatingEnvelopes;
             bool found;
 
             foreach (DataRow item1 in res.Rows)
@@ -368,12 +368,12 @@ namespace Selection.water_to_water
                             selOpts[unitConfig.GetKeyIndex("application")] = item2;
                             if (unitConfig.CheckConfiguration(selOpts) == true)
                             {
-                                List<Aldenex.ChillerSelector.Calculator.Envelope> eec = loadEnvelopes(selOpts[unitConfig.GetKeyIndex("size")], string.Empty,  selOpts[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Cooling, referenceDS.Results.Cooling.InnerExchanger.OutletTemperature);
-                                eeh = loadEnvelopes(selOpts[unitConfig.GetKeyIndex("size")], string.Empty, selOpts[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Heating, referenceDS.Results.Heating.OuterExchanger.OutletTemperature);
+                                List<Aldenex.ChillerSelector.Calculator.Envelope> coolingEnvelopes = loadEnvelopes(selOpts[unitConfig.GetKeyIndex("size")], string.Empty,  selOpts[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Cooling, referenceDS.Results.Cooling.InnerExchanger.OutletTemperature);
+                                heatingEnvelopes = loadEnvelopes(selOpts[unitConfig.GetKeyIndex("size")], string.Empty, selOpts[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Heating, referenceDS.Results.Heating.OuterExchanger.OutletTemperature);
                                 // The cooling check uses the envelope X axis. The heating source
                                 // outlet check uses the Y axis.
-                                if (eec.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && 
-                                    eeh.IsInRangeOfYaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature))
+                                if (coolingEnvelopes.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && 
+                                    heatingEnvelopes.IsInRangeOfYaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature))
                                 {
                                     // We can manage by lower or upper exchanger... this is not the case as plumbing diagram are parametrized on user fluid
                                     units.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", selOpts.ToArray())));

@@ -346,10 +346,10 @@ namespace Selection.water_to_water
           // Only the first application whose configuration is valid and whose envelopes cover the
           // reference temperatures is listed for each size, version and setup. Later applications
           // are skipped.
-          bool athend = false;
+          bool applicationFound = false;
           foreach (string applic in unitConfig.GetKeyOptionList("application"))
           {
-            if (!athend)
+            if (!applicationFound)
             {
               options[unitConfig.GetKeyIndex("application")] = applic;
               if (unitConfig.CheckConfiguration(options))
@@ -372,7 +372,7 @@ namespace Selection.water_to_water
                 {
                   // The unit name has all the option values appended with no separator.
                   list.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", options.ToArray())));
-                  athend = true;
+                  applicationFound = true;
                 }
               }
             }

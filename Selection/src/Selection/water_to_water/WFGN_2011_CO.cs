@@ -297,7 +297,7 @@ namespace Selection.water_to_water {
             List<string> configSettings = unitConfig.GetChosenOptions();
 
             List<Aldenex.ChillerSelector.Calculator.Envelope> cool_envelope, heat_envelope;
-            bool doggy;
+            bool applicationFound;
             foreach (DataRow row in table.Rows) {
                 // The code is built by overwriting slots in the chosen options. This relies on
                 // slot 0 being the size; the other slots are found through GetKeyIndex.
@@ -312,11 +312,11 @@ namespace Selection.water_to_water {
 
                     // Only the first application that passes the checks is added for each size,
                     // version and setup. The flag then skips the rest.
-                    doggy = false;
+                    applicationFound = false;
 
                     // filters application level
                     foreach (string a in unitConfig.GetKeyOptionList("application")) {
-                        if (!doggy) {
+                        if (!applicationFound) {
                             configSettings[unitConfig.GetKeyIndex("application")] = a;
 
                             if (unitConfig.CheckConfiguration(configSettings)) {
@@ -329,7 +329,7 @@ namespace Selection.water_to_water {
                                 if (cool_envelope.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) &&
                                     heat_envelope.IsInRangeOfYaxis((float)referenceDS.Results.Heating.OuterExchanger.OutletTemperature)) {
                                     data.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", configSettings.ToArray())));
-                                    doggy = true;
+                                    applicationFound = true;
                                 }
                             }
                         }
@@ -383,9 +383,9 @@ namespace Selection.water_to_water {
             // Only Checking selections with recovery option "T" take their range from the cooling
             // envelope Y extremes. The nominal value is clamped to the new upper bound.
             if (selType == eSelectionType.Checking && unitConfig.IsValue("heat_recovery", "T")) {
-                var coolinglet = loadEnvelopes(eCalcWhere.Cooling);
-                recovery_lower = coolinglet.Min(envelope => envelope.MinY());
-                recovery_upper = coolinglet.Max(envelope => envelope.MaxY());
+                var coolingEnvelopes = loadEnvelopes(eCalcWhere.Cooling);
+                recovery_lower = coolingEnvelopes.Min(envelope => envelope.MinY());
+                recovery_upper = coolingEnvelopes.Max(envelope => envelope.MaxY());
 
                 if (recovery_nominal > recovery_upper) recovery_nominal = recovery_upper;
             }
@@ -608,7 +608,7 @@ namespace Selection.water_to_water {
         }
 
         private double[] loadPolyData(ePolyType unitType) {
-            double ecoo;
+            double outletWater;
             Tuple<string, string> kind = PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
 
             // The heating polynomials are stored under the cooling types. The type is remapped
@@ -617,26 +617,26 @@ namespace Selection.water_to_water {
             switch (unitType) {
                 case ePolyType.CoolingCapacity:
                 case ePolyType.CoolingAbsorbed:
-                    ecoo = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, COOLING_GEO_WATER_DT, DS.Results.Cooling.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Cooling);
+                    outletWater = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, COOLING_GEO_WATER_DT, DS.Results.Cooling.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Cooling);
                     break;
                 case ePolyType.HeatingCapacity:
                     unitType = ePolyType.CoolingCapacity;
-                    ecoo = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature, HEATING_GEO_WATER_DT, DS.Results.Heating.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
+                    outletWater = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature, HEATING_GEO_WATER_DT, DS.Results.Heating.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
                     break;
                 case ePolyType.HeatingAbsorbed:
                     unitType = ePolyType.CoolingAbsorbed;
-                    ecoo = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature, HEATING_GEO_WATER_DT, DS.Results.Heating.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
+                    outletWater = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Heating.OuterExchanger.InletTemperature, DS.Results.Heating.OuterExchanger.OutletTemperature, HEATING_GEO_WATER_DT, DS.Results.Heating.OuterExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
                     break;
                 case ePolyType.PartialRecoveryCapacity:
                 case ePolyType.TotalRecoveryCapacity:
-                    ecoo = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Recovery.InnerExchanger.InletTemperature, DS.Results.Recovery.InnerExchanger.OutletTemperature, RECOVERY_WATER_DT, DS.Results.Recovery.InnerExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
+                    outletWater = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Recovery.InnerExchanger.InletTemperature, DS.Results.Recovery.InnerExchanger.OutletTemperature, RECOVERY_WATER_DT, DS.Results.Recovery.InnerExchanger.ThermalStep, Aldenex.ChillerSelector.Calculator.OperatingMode.Heating);
                     break;
                 default:
-                    ecoo = double.NaN;
+                    outletWater = double.NaN;
                     break;
             }
 
-            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, unitType, temperature: ecoo);
+            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), kind.Item1, kind.Item2, unitType, temperature: outletWater);
         }
 
         // loads the evelope with the engineEx settings

@@ -688,37 +688,37 @@ namespace Selection.water_to_water {
 		/// </summary>
 		/// <param name="unitType">Polynomials type</param>
 		private double[] loadPolyData(ePolyType unitType) {
-			double recJa;
+			double outletWater;
 			// Keys come from the current commercial code, so the configuration must already be
 			// set.
 			Tuple<string, string> polyKeys = this.PolynomialSearchKeys(partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
 			switch (unitType) {
 				case ePolyType.CoolingCapacity:
 				case ePolyType.CoolingAbsorbed:
-					recJa = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Cooling.OuterExchanger.InletTemperature, this.DS.Results.Cooling.OuterExchanger.OutletTemperature, this.COOLING_GEO_WATER_DT, this.DS.Results.Cooling.OuterExchanger.ThermalStep, Calculator.OperatingMode.Cooling);
+					outletWater = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Cooling.OuterExchanger.InletTemperature, this.DS.Results.Cooling.OuterExchanger.OutletTemperature, this.COOLING_GEO_WATER_DT, this.DS.Results.Cooling.OuterExchanger.ThermalStep, Calculator.OperatingMode.Cooling);
 					break;
 				case ePolyType.HeatingCapacity:
 					// Heating uses the cooling polynomial types, looked up at the heating
 					// outlet-water point.
 					unitType = ePolyType.CoolingCapacity;
-					recJa = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Heating.OuterExchanger.InletTemperature, this.DS.Results.Heating.OuterExchanger.OutletTemperature, this.HEATING_GEO_WATER_DT, this.DS.Results.Heating.OuterExchanger.ThermalStep, Calculator.OperatingMode.Heating);
+					outletWater = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Heating.OuterExchanger.InletTemperature, this.DS.Results.Heating.OuterExchanger.OutletTemperature, this.HEATING_GEO_WATER_DT, this.DS.Results.Heating.OuterExchanger.ThermalStep, Calculator.OperatingMode.Heating);
 					break;
 				case ePolyType.HeatingAbsorbed:
 					unitType = ePolyType.CoolingAbsorbed;
-					recJa = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Heating.OuterExchanger.InletTemperature, this.DS.Results.Heating.OuterExchanger.OutletTemperature, this.HEATING_GEO_WATER_DT, this.DS.Results.Heating.OuterExchanger.ThermalStep, Calculator.OperatingMode.Heating);
+					outletWater = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Heating.OuterExchanger.InletTemperature, this.DS.Results.Heating.OuterExchanger.OutletTemperature, this.HEATING_GEO_WATER_DT, this.DS.Results.Heating.OuterExchanger.ThermalStep, Calculator.OperatingMode.Heating);
 					break;
 				case ePolyType.PartialRecoveryCapacity:
 				case ePolyType.TotalRecoveryCapacity:
-					recJa = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Recovery.InnerExchanger.InletTemperature, this.DS.Results.Recovery.InnerExchanger.OutletTemperature, this.RECOVERY_WATER_DT, this.DS.Results.Recovery.InnerExchanger.ThermalStep, Calculator.OperatingMode.Heating);
+					outletWater = Aldenex.ChillerSelector.WaterToWater.CalculatePolynomialOutletWater(this.DS.Results.Recovery.InnerExchanger.InletTemperature, this.DS.Results.Recovery.InnerExchanger.OutletTemperature, this.RECOVERY_WATER_DT, this.DS.Results.Recovery.InnerExchanger.ThermalStep, Calculator.OperatingMode.Heating);
 					break;
 				// Any other type looks up with a NaN water value.
 				default:
-					recJa = double.NaN;
+					outletWater = double.NaN;
 					break;
 			}
 			// The heating cases above change unitType before this call, so the lookup always uses
 			// the mapped type.
-			return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, 0, recJa);
+			return Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, 0, outletWater);
 		}
 
 		/// <summary>

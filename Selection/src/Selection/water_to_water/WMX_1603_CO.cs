@@ -190,12 +190,12 @@ namespace Selection.water_to_water
 
 			var unitRange = new DataTable();
 			var versions = new List<string>();
-			var seRigs = new List<string>();
+			var models = new List<string>();
             var refCapacity = new Tuple<int, int>(0, 0);
             var refHWcapacity = new Tuple<int, int>(0, 0);
 
-			seRigs.Add("A");
-			seRigs.Add("U");
+			models.Add("A");
+			models.Add("U");
 
 			if (searchedKeys.Contains("version-highefficiency"))
 				versions.Add("°");
@@ -212,7 +212,7 @@ namespace Selection.water_to_water
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
                 refHWcapacity = new Tuple<int, int>((int)((double)referenceDS.Results.Heating.Capacity_Asked * (1 - (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))), (int)((double)referenceDS.Results.Heating.Capacity_Asked * (1 + (referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100))));
 
-			unitRange = Generic.FindUnitRange(unitCode, seRigs.ToArray(), refCapacity, refHWcapacity);
+			unitRange = Generic.FindUnitRange(unitCode, models.ToArray(), refCapacity, refHWcapacity);
 			if ((unitRange == null) || (unitRange.Rows.Count == 0))
 				return retValue;
 

@@ -292,9 +292,9 @@ namespace Selection.water_to_water
                 // place for every combination tried.
                 options[0] = sz;
 
-                foreach (string utsp in this.unitConfig.GetKeyOptionList("soft_start"))
+                foreach (string softStart in this.unitConfig.GetKeyOptionList("soft_start"))
                 {
-                    options[this.unitConfig.GetKeyIndex("soft_start")] = utsp;
+                    options[this.unitConfig.GetKeyIndex("soft_start")] = softStart;
                     // At most one application is accepted per size and soft-start pair. The first
                     // one whose envelopes cover the reference temperatures wins.
                     done = false;
@@ -696,7 +696,7 @@ namespace Selection.water_to_water
         {
             // The search keys are mode-independent here, so the cooling keys serve the heating
             // polynomials too.
-            Tuple<string, string> kys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
+            Tuple<string, string> polyKeys = this.PolynomialSearchKeys(Aldenex.ChillerSelector.partLoad.OperatingMode.Cooling, this.unitConfig.CommercialCode);
             double tgeo;
             switch (unitType)
             {
@@ -712,7 +712,7 @@ namespace Selection.water_to_water
                 default:
                     tgeo = double.NaN; break;
             }
-            return zentaVio.Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), kys.Item1, kys.Item2, unitType, 0, tgeo, 0);
+            return zentaVio.Generic.LoadPolynomial(this.unitCode, this.unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, 0, tgeo, 0);
         }
 
         private void loadPlumbingData()

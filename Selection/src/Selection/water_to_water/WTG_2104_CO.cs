@@ -419,13 +419,13 @@ namespace Selection.water_to_water
 
         private double[] loadPolyData(ePolyType unitType)
         {
-            var khKeySearch = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
+            var polyKeys = PolynomialSearchKeys(partLoad.OperatingMode.Cooling, unitConfig.CommercialCode);
             // The polynomial is read at the source outlet temperature derived from the current
             // source-side results and the default delta.
-            var khTemp = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, COOLING_GEO_WATER_DT,
+            var outletWater = WaterToWater.CalculatePolynomialOutletWater(DS.Results.Cooling.OuterExchanger.InletTemperature, DS.Results.Cooling.OuterExchanger.OutletTemperature, COOLING_GEO_WATER_DT,
                                                                      DS.Results.Cooling.OuterExchanger.ThermalStep, OperatingMode.Cooling);
 
-            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), khKeySearch.Item1, khKeySearch.Item2, unitType, 0, khTemp);
+            return LoadPolynomial(unitCode, unitConfig.GetKey("size"), polyKeys.Item1, polyKeys.Item2, unitType, 0, outletWater);
         }
 
         private partLoad.WaterToWaterGridRow checkPartLoadEnvelopes()

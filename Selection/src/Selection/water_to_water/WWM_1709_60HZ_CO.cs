@@ -249,8 +249,8 @@ namespace Selection.water_to_water
             List<Tuple<string, string>> result = new List<Tuple<string, string>>();
             DataTable dtUnit;
             List<string> modelIndex = new List<string>();
-            Tuple<int, int> capdwater = new Tuple<int, int>(0, 0);
-            Tuple<int, int> caduwater = new Tuple<int, int>(0, 0);
+            Tuple<int, int> coolingRange = new Tuple<int, int>(0, 0);
+            Tuple<int, int> heatingRange = new Tuple<int, int>(0, 0);
 
             //it's not our gig if this has no problem with refrigerant searches
             if (!searchedKeys.Contains("water_chiller")) return result;
@@ -270,20 +270,20 @@ namespace Selection.water_to_water
             {
                 // The band is truncated to integers. Example: 100 asked with 10 % tolerance gives
                 // (90, 110). A request of 0 leaves (0, 0), which means no cooling filter.
-                capdwater = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
+                coolingRange = new Tuple<int, int>(referenceDS.Results.Cooling.Capacity_Asked * (1 - referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100), referenceDS.Results.Cooling.Capacity_Asked * (1 + referenceDS.Results.Cooling.Capacity_Asked_Tolerance / 100));
             }
 
             //heating tolerance is ignored if reference is 0 or user didn't request one
             if (referenceDS.Results.Heating.Capacity_Asked > 0)
             {
-                caduwater = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
+                heatingRange = new Tuple<int, int>(referenceDS.Results.Heating.Capacity_Asked * (1 - referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100), referenceDS.Results.Heating.Capacity_Asked * (1 + referenceDS.Results.Heating.Capacity_Asked_Tolerance / 100));
             }
 
             //actual search
             dtUnit = Generic.FindUnitRange(unitCode,
                 modelIndex.ToArray(),
-                capdwater,
-                caduwater,
+                coolingRange,
+                heatingRange,
                 null);
 
             if ((dtUnit == null) || (dtUnit.Rows.Count == 0))

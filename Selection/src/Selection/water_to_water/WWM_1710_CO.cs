@@ -296,7 +296,7 @@ namespace Selection.water_to_water
 
             // The constant 1 is passed unchanged to both energy analyses and both part-load
             // calculations.
-            double correi = 1;
+            double zFactor = 1;
 
             // Chilled ============================================
             cooling.outer_exchanger.WaterOut_temperature    = COOLING_GEO_WATER_OUT;                                 //[°C]
@@ -357,11 +357,11 @@ namespace Selection.water_to_water
 
             if (DS.Results.Cooling.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, partLoad.OperatingMode.Cooling))
                 lino.Calculate_Cooling_EnergyAnalysis(ref DS, unitCode, keys.Item1, keys.Item2
-                    , COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, correi, true);
+                    , COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN, zFactor, true);
 
             if (DS.Results.Heating.Status && Aldenex.ChillerSelector.partLoad.CanPartload(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, partLoad.OperatingMode.Heating))
                 lino.Calculate_Heating_EnergyAnalysis(ref DS, unitCode, keys.Item1, keys.Item2
-                    , HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, correi, true);
+                    , HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_GEO_WATER_OUT_MIN, zFactor, true);
 
 
 
@@ -385,7 +385,7 @@ namespace Selection.water_to_water
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Cooling.PartLoadData,
                     DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power, COOLING_GEO_WATER_DT, COOLING_USR_WATER_DT, COOLING_GEO_WATER_OUT_MIN,
                     out coolingLowTemperature, DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion,
-                    correi, (List<pumpData>)null, (List<pumpData>)null, true, partLoad.OperatingMode.Cooling, DS.CalculationRule);
+                    zFactor, (List<pumpData>)null, (List<pumpData>)null, true, partLoad.OperatingMode.Cooling, DS.CalculationRule);
 
                 // workaround: update the check data (otherwise set to 0)
                 if (DS.Results.Cooling.PartLoadData[0].Load == 100)
@@ -417,7 +417,7 @@ namespace Selection.water_to_water
                 part_load.Calculate(unitCode, unitConfig.GetKey("size"), keys.Item1, keys.Item2, DS.Results.Heating.PartLoadData,
                     DS.GeneralData.Cooling.Capacity, DS.GeneralData.Cooling.Power, HEATING_GEO_WATER_DT, HEATING_USR_WATER_DT, HEATING_USR_WATER_OUT_MIN,
                     out heatingLowTemperature, DS.GeneralData.OuterExchanger.Kcoefficient, DS.GeneralData.InnerExchanger.Kcoefficient, DS.GeneralData.CoolingCircuit.ThermalDispersion,
-                    correi, (List<pumpData>)null, (List<pumpData>)null, true, partLoad.OperatingMode.Heating, DS.CalculationRule);
+                    zFactor, (List<pumpData>)null, (List<pumpData>)null, true, partLoad.OperatingMode.Heating, DS.CalculationRule);
 
                 // workaround: update the check data (otherwise set to 0)
                 if (DS.Results.Heating.PartLoadData[0].Load == 100)
