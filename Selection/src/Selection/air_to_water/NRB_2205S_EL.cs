@@ -242,7 +242,7 @@ namespace Selection.air_to_water
             return notes;
         }
 
-        #region moah
+        #region Private helpers
 
         private void UpdateCoolTBS(Aldenex.ChillerSelector.Calculator.control_item tbox)
         {
