@@ -6,7 +6,7 @@ using zentaVio;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using f = Aldenex.ChillerSelector.AirToWater;
+using AirToWater = Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water
 {
@@ -318,9 +318,9 @@ namespace Selection.air_to_water
         /// </summary>
         private void calcWorkingModes()
         {
-            f.UnitInfo data, noSupcData = null, halfData = null, noSupcHalfData = null;
+            AirToWater.UnitInfo data, noSupcData = null, halfData = null, noSupcHalfData = null;
             
-            data = new f.UnitInfo()
+            data = new AirToWater.UnitInfo()
             {
                 Capacity = ke.GeneralData.Cooling.Capacity,
                 Power = ke.GeneralData.Cooling.Power,
@@ -334,7 +334,7 @@ namespace Selection.air_to_water
                 envelopes = loadEnvelopes(Generic.eCalcWhere.Cooling),
             };
 
-            f worker = new f(data, noSupcData, halfData, noSupcHalfData,
+            AirToWater worker = new AirToWater(data, noSupcData, halfData, noSupcHalfData,
                              nominalVolt, unitVolt, ke.CalculationRule);
             worker.IsVBlock = true;
             worker.SkipStatusOnErrors = SkipStatusOnErrors;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Metodi = zentaVio.Generic;
-using CalcEngine0 = Aldenex.ChillerSelector.AirToWater;
+using AirToWater = Aldenex.ChillerSelector.AirToWater;
 
 namespace Selection.air_to_water
 {
@@ -296,9 +296,9 @@ namespace Selection.air_to_water
         private void calcWorkingModes()
         {
             // Only the cooling mode is built; the heating and hot-water slots are null.
-            var calculator = new CalcEngine0(
+            var calculator = new AirToWater(
                 //raffreddamento
-                new CalcEngine0.UnitInfo { Capacity = ke.GeneralData.Cooling.Capacity, Power = ke.GeneralData.Cooling.Power, Current = ke.GeneralData.Cooling.Current, Air_temperature = COOLING_AIR, Evaporating_temperature = COOLING_EVAPORATING, coeff_capacity = loadPolyData(Metodi.ePolyType.CoolingCapacity), coeff_power = loadPolyData(Metodi.ePolyType.CoolingAbsorbed), envelopes = loadEnvelopes(Metodi.eCalcWhere.Cooling) },
+                new AirToWater.UnitInfo { Capacity = ke.GeneralData.Cooling.Capacity, Power = ke.GeneralData.Cooling.Power, Current = ke.GeneralData.Cooling.Current, Air_temperature = COOLING_AIR, Evaporating_temperature = COOLING_EVAPORATING, coeff_capacity = loadPolyData(Metodi.ePolyType.CoolingCapacity), coeff_power = loadPolyData(Metodi.ePolyType.CoolingAbsorbed), envelopes = loadEnvelopes(Metodi.eCalcWhere.Cooling) },
                 //riscaldamento
                 null, null,
                 //acs...
