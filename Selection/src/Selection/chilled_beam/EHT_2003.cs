@@ -134,14 +134,14 @@ namespace Selection.chilled_beam {
             }
 
             // impostazione dei dati geometrici
-            int i1 = unitConfig.Indexes[unitConfig.GetKeyIndex("length")];
-            int i2 = unitConfig.Indexes[unitConfig.GetKeyIndex("rod_size")];
-            data.NominalLength = nominalLengths[i1];
+            int lengthIndex = unitConfig.Indexes[unitConfig.GetKeyIndex("length")];
+            int rodIndex = unitConfig.Indexes[unitConfig.GetKeyIndex("rod_size")];
+            data.NominalLength = nominalLengths[lengthIndex];
             // Active length is always the nominal length minus 0.22 m, so the shortest length
             // gives 0.68 m and the longest gives 2.78 m. Every per-metre value divides by this.
-            data.ActiveLength = nominalLengths[i1] - 0.22;
-            data.NozzleRodType = nozzleRods[i2];
-            data.NozzleSpacing = nozzleSpacings[i2];
+            data.ActiveLength = nominalLengths[lengthIndex] - 0.22;
+            data.NozzleRodType = nozzleRods[rodIndex];
+            data.NozzleSpacing = nozzleSpacings[rodIndex];
 
             // calcolo della potenza in aria
             double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.CubicMeterPerHour).Value / data.ActiveLength;
@@ -158,7 +158,7 @@ namespace Selection.chilled_beam {
                     ActiveLength = data.ActiveLength,
                     AirFlow = airFlow,
                     HeatCapacity = HEAT_CAPACITY_WATER,
-                    NozzleDiameter = nozzleDiameters[i2],
+                    NozzleDiameter = nozzleDiameters[rodIndex],
                     NozzleSpacing = data.NozzleSpacing,
                     RoomTemperature = data.RoomTemperature,
                     WaterMass = data.MassFlow,
@@ -187,18 +187,18 @@ namespace Selection.chilled_beam {
 
                 // ThermalStep divides here and again in the next line, so a zero step gives an
                 // infinite or NaN capacity; the input range keeps it at 0.1 or more.
-                data.CapacityWater = (int) ((1 / data.ThermalStep) * ((28.3 * Math.Pow(0.849, nozzleDiameters[i2])) + (0.132 * data.NozzleSpacing) - 1.3) * Math.Pow(airFlow, 0.676) * Math.Pow(deltaTheta, Math.Pow(data.ThermalStep, 0.284)) * data.ActiveLength);
+                data.CapacityWater = (int) ((1 / data.ThermalStep) * ((28.3 * Math.Pow(0.849, nozzleDiameters[rodIndex])) + (0.132 * data.NozzleSpacing) - 1.3) * Math.Pow(airFlow, 0.676) * Math.Pow(deltaTheta, Math.Pow(data.ThermalStep, 0.284)) * data.ActiveLength);
                 data.MassFlow = data.CapacityWater / data.ThermalStep / HEAT_CAPACITY_WATER;
 
                 // aggiornamento della temperatura di mandata
                 data.WaterOutletTemperature = data.WaterInletTemperature + (deltaTheta == 0 ? 0 : data.ThermalStep);
             }
 
-            data.InductionRatio = (0.044 * data.NozzleSpacing) + (5.6 * Math.Pow(0.981, Math.Pow(nozzleDiameters[i2], 2)));
+            data.InductionRatio = (0.044 * data.NozzleSpacing) + (5.6 * Math.Pow(0.981, Math.Pow(nozzleDiameters[rodIndex], 2)));
             // Nozzle outlet area per metre: two rows of circular nozzles of diameter d (mm) at the
             // given spacing (mm). Pressure is 0.61 times air velocity (flow in m3/s per metre over
             // that area) raised to 2.03.
-            data.PlenumPressure = (int) (Math.Pow((airFlow / 1000) / (Math.Pow(nozzleDiameters[i2] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d)), 2.03) * 0.61);
+            data.PlenumPressure = (int) (Math.Pow((airFlow / 1000) / (Math.Pow(nozzleDiameters[rodIndex] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d)), 2.03) * 0.61);
 
             // Below 50 and from 200 upward are separate checks, so one result can never raise both
             // messages.
@@ -227,7 +227,7 @@ namespace Selection.chilled_beam {
             }
 
             // calcolo della potenza sonora
-            data.SoundPower = (int) ((soundCoefficients[(int) soundLabels.a] * Math.Log(Math.Pow(data.PlenumPressure / 0.61, 0.4926108374384237))) - soundCoefficients[(int) soundLabels.K1_b1] + ((soundCoefficients[(int) soundLabels.k] * (Math.Log10(Math.Pow(nozzleDiameters[i2] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d) * 1000d) - Math.Log10(Math.Pow(0.0025, 2) * Math.PI * 2 / 0.05 * 1000d))) + soundCoefficients[(int) soundLabels.q]) + (soundCoefficients[(int) soundLabels.K1_b1] * Math.Exp(-soundCoefficients[(int) soundLabels.K2] * ((-data.ActiveLength / 0.98) + 2.836734693877551))));
+            data.SoundPower = (int) ((soundCoefficients[(int) soundLabels.a] * Math.Log(Math.Pow(data.PlenumPressure / 0.61, 0.4926108374384237))) - soundCoefficients[(int) soundLabels.K1_b1] + ((soundCoefficients[(int) soundLabels.k] * (Math.Log10(Math.Pow(nozzleDiameters[rodIndex] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d) * 1000d) - Math.Log10(Math.Pow(0.0025, 2) * Math.PI * 2 / 0.05 * 1000d))) + soundCoefficients[(int) soundLabels.q]) + (soundCoefficients[(int) soundLabels.K1_b1] * Math.Exp(-soundCoefficients[(int) soundLabels.K2] * ((-data.ActiveLength / 0.98) + 2.836734693877551))));
 
             // perdita del carico dell'acqua
             data.PressureDrops = 0.000085624559679722d * data.ActiveLength / 0.98 * Math.Pow(data.MassFlow * 3600, 2);
@@ -245,12 +245,12 @@ namespace Selection.chilled_beam {
             }
 
             // impostazione dei dati geometrici
-            int i1 = unitConfig.Indexes[unitConfig.GetKeyIndex("length")];
-            int i2 = unitConfig.Indexes[unitConfig.GetKeyIndex("rod_size")];
-            data.NominalLength = nominalLengths[i1];
-            data.ActiveLength = nominalLengths[i1] - 0.22;
-            data.NozzleRodType = nozzleRods[i2];
-            data.NozzleSpacing = nozzleSpacings[i2];
+            int lengthIndex = unitConfig.Indexes[unitConfig.GetKeyIndex("length")];
+            int rodIndex = unitConfig.Indexes[unitConfig.GetKeyIndex("rod_size")];
+            data.NominalLength = nominalLengths[lengthIndex];
+            data.ActiveLength = nominalLengths[lengthIndex] - 0.22;
+            data.NozzleRodType = nozzleRods[rodIndex];
+            data.NozzleSpacing = nozzleSpacings[rodIndex];
 
             // calcolo della potenza in aria
             double airFlow = zentaVio.Generic.ConvertTo((double) data.FreshAirFlow, zentaVio.Generic.AldenexSystem.AirFlow, UnitsConversion.Unit.FlowRate.CubicMeterPerHour).Value / data.ActiveLength;
@@ -264,7 +264,7 @@ namespace Selection.chilled_beam {
                     ActiveLength = data.ActiveLength,
                     AirFlow = airFlow,
                     HeatCapacity = HEAT_CAPACITY_WATER,
-                    NozzleDiameter = nozzleDiameters[i2],
+                    NozzleDiameter = nozzleDiameters[rodIndex],
                     NozzleSpacing = data.NozzleSpacing,
                     RoomTemperature = data.RoomTemperature,
                     WaterMass = data.MassFlow,
@@ -288,15 +288,15 @@ namespace Selection.chilled_beam {
                 // calcolo di deltaT termico in base alle condizioni impostate
                 double deltaTheta = -Math.Min(data.RoomTemperature - (data.WaterInletTemperature + (data.ThermalStep / 2)), 0);
 
-                data.CapacityWater = (int) ((33.2 * Math.Pow(0.597, nozzleDiameters[i2]) + 0.012 * data.NozzleSpacing + 5.3) * Math.Pow(airFlow, 0.333) * deltaTheta * data.ActiveLength);
+                data.CapacityWater = (int) ((33.2 * Math.Pow(0.597, nozzleDiameters[rodIndex]) + 0.012 * data.NozzleSpacing + 5.3) * Math.Pow(airFlow, 0.333) * deltaTheta * data.ActiveLength);
                 data.MassFlow = data.CapacityWater / data.ThermalStep / HEAT_CAPACITY_WATER;
 
                 // aggiornamento della temperatura di mandata
                 data.WaterOutletTemperature = data.WaterInletTemperature - (deltaTheta == 0 ? 0 : data.ThermalStep);
             }
 
-            data.InductionRatio = (0.044 * data.NozzleSpacing) + (5.6 * Math.Pow(0.981, Math.Pow(nozzleDiameters[i2], 2)));
-            data.PlenumPressure = (int) (Math.Pow((airFlow / 1000) / (Math.Pow(nozzleDiameters[i2] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d)), 2.03) * 0.61);
+            data.InductionRatio = (0.044 * data.NozzleSpacing) + (5.6 * Math.Pow(0.981, Math.Pow(nozzleDiameters[rodIndex], 2)));
+            data.PlenumPressure = (int) (Math.Pow((airFlow / 1000) / (Math.Pow(nozzleDiameters[rodIndex] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d)), 2.03) * 0.61);
 
             if (data.PlenumPressure < 50) {
                 DS.Messages.Add(new zentaVio.Generic.CalculationMessage {
@@ -322,7 +322,7 @@ namespace Selection.chilled_beam {
             }
 
             // calcolo della potenza sonora
-            data.SoundPower = (int) ((soundCoefficients[(int) soundLabels.a] * Math.Log(Math.Pow(data.PlenumPressure / 0.61, 0.4926108374384237))) - soundCoefficients[(int) soundLabels.K1_b1] + ((soundCoefficients[(int) soundLabels.k] * (Math.Log10(Math.Pow(nozzleDiameters[i2] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d) * 1000d) - Math.Log10(Math.Pow(0.0025, 2) * Math.PI * 2 / 0.05 * 1000d))) + soundCoefficients[(int) soundLabels.q]) + (soundCoefficients[(int) soundLabels.K1_b1] * Math.Exp(-soundCoefficients[(int) soundLabels.K2] * ((-data.ActiveLength / 0.98) + 2.836734693877551))));
+            data.SoundPower = (int) ((soundCoefficients[(int) soundLabels.a] * Math.Log(Math.Pow(data.PlenumPressure / 0.61, 0.4926108374384237))) - soundCoefficients[(int) soundLabels.K1_b1] + ((soundCoefficients[(int) soundLabels.k] * (Math.Log10(Math.Pow(nozzleDiameters[rodIndex] / 1000d / 2, 2) * Math.PI * 2 / (data.NozzleSpacing / 1000d) * 1000d) - Math.Log10(Math.Pow(0.0025, 2) * Math.PI * 2 / 0.05 * 1000d))) + soundCoefficients[(int) soundLabels.q]) + (soundCoefficients[(int) soundLabels.K1_b1] * Math.Exp(-soundCoefficients[(int) soundLabels.K2] * ((-data.ActiveLength / 0.98) + 2.836734693877551))));
 
             // perdita del carico dell'acqua
             data.PressureDrops = 0.000085624559679722d * data.ActiveLength / 0.98 * Math.Pow(data.MassFlow * 3600, 2);
