@@ -35,7 +35,7 @@ namespace Magellano.Tools {
         private Generic.MeasureSystems mSystem;
         private Generic.MeasureSystem mSystem_converter = MySession.Current.AppSystem;
         private string current_language;
-        // the items of operationMode, in the order Check_WW.5 gives them
+        // the items of operationMode, in the order FillUpData (Check_WW.Inputs.cs) gives them
         private enum OperationModesIndex { Cooling, Heating, Both }
 
         // unit data
