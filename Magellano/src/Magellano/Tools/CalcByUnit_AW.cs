@@ -1453,7 +1453,7 @@ namespace Magellano.Tools
         {
             double? value;
 
-            if (sender == (BasicInputRow)Heating.Glycol)
+            if (sender == Heating.Glycol)
             {
                 value = Heating.Glycol.InputValue;
                 // Heating glycol drives the glycol value only when it is the sender. Every other
@@ -1470,11 +1470,11 @@ namespace Magellano.Tools
                 UpdateBasicInputRows(updateOnChange);
 
             // The wet bulb follows the heating dry bulb only while the heating box is shown.
-            if (Heating.Visible && sender == (BasicInputRow)Heating.AirTemperature)
+            if (Heating.Visible && sender == Heating.AirTemperature)
                 Heating.AirTemperatureWB.InputValue = CalculateWetBulbAirTemperature(Heating.AirTemperature.InputValue.Value);
 
             bool withErrors;
-            if (sender == (BasicInputRow)Cooling.WaterInTemperature)
+            if (sender == Cooling.WaterInTemperature)
             {
                 value = Cooling.WaterInTemperature.InputValue;
                 // Cooling inlet must lie between outlet plus the minimum and outlet plus the
@@ -1494,7 +1494,7 @@ namespace Magellano.Tools
                     Cooling.WaterOutTemperature.RaiseError(withErrors ? BasicInputRow.Errors.OutOfTheRange : BasicInputRow.Errors.OK);
             }
 
-            if (sender == (BasicInputRow)Cooling.WaterOutTemperature)
+            if (sender == Cooling.WaterOutTemperature)
             {
                 value = Cooling.WaterInTemperature.InputValue;
                 if (value < (Cooling.WaterOutTemperature.InputValue + uCalc.COOLING_WATER_DT_MIN) | value > (Cooling.WaterOutTemperature.InputValue + uCalc.COOLING_WATER_DT_MAX))
@@ -1508,7 +1508,7 @@ namespace Magellano.Tools
                     Cooling.WaterInTemperature.RaiseError(withErrors ? BasicInputRow.Errors.OutOfTheRange : BasicInputRow.Errors.OK);
             }
 
-            if (sender == (BasicInputRow)Heating.WaterInTemperature)
+            if (sender == Heating.WaterInTemperature)
             {
                 value = Heating.WaterInTemperature.InputValue;
                 // Heating and recovery inlets sit below the outlet. With outlet 45 and differences
@@ -1524,7 +1524,7 @@ namespace Magellano.Tools
                     Heating.WaterOutTemperature.RaiseError(withErrors ? BasicInputRow.Errors.OutOfTheRange : BasicInputRow.Errors.OK);
             }
 
-            if (sender == (BasicInputRow)Heating.WaterOutTemperature)
+            if (sender == Heating.WaterOutTemperature)
             {
                 value = Heating.WaterInTemperature.InputValue;
                 if (value < (Heating.WaterOutTemperature.InputValue - uCalc.HEATING_WATER_DT_MAX) | value > (Heating.WaterOutTemperature.InputValue - uCalc.HEATING_WATER_DT_MIN))
@@ -1538,7 +1538,7 @@ namespace Magellano.Tools
                     Heating.WaterInTemperature.RaiseError(withErrors ? BasicInputRow.Errors.OutOfTheRange : BasicInputRow.Errors.OK);
             }
 
-            if (sender == (BasicInputRow)Recovery.WaterInTemperature)
+            if (sender == Recovery.WaterInTemperature)
             {
                 value = Recovery.WaterInTemperature.InputValue;
                 if (value < (Recovery.WaterOutTemperature.InputValue - uCalc.RECOVERY_WATER_DT_MAX) | value > (Recovery.WaterOutTemperature.InputValue - uCalc.RECOVERY_WATER_DT_MIN))
@@ -1552,7 +1552,7 @@ namespace Magellano.Tools
                     Recovery.WaterOutTemperature.RaiseError(withErrors ? BasicInputRow.Errors.OutOfTheRange : BasicInputRow.Errors.OK);
             }
 
-            if (sender == (BasicInputRow)Recovery.WaterOutTemperature)
+            if (sender == Recovery.WaterOutTemperature)
             {
                 value = Recovery.WaterInTemperature.InputValue;
                 if (value < (Recovery.WaterOutTemperature.InputValue - uCalc.RECOVERY_WATER_DT_MAX) | value > (Recovery.WaterOutTemperature.InputValue - uCalc.RECOVERY_WATER_DT_MIN))

@@ -922,8 +922,8 @@ namespace Magellano.Tools
         /// </summary>
         private void BIR_ValueChanged(object sender, BasicInputRow.ValidatingErrors e)
         {
-            if ((BasicInputRow)sender == Heating.Glycol) UpdateGlycolCombos((double)Heating.Glycol.InputValue.Value);
-            else UpdateGlycolCombos((double)Cooling.Glycol.InputValue.Value);
+            if ((BasicInputRow)sender == Heating.Glycol) UpdateGlycolCombos(Heating.Glycol.InputValue.Value);
+            else UpdateGlycolCombos(Cooling.Glycol.InputValue.Value);
 
             if (Heating.Visible)
             {
@@ -1520,21 +1520,21 @@ namespace Magellano.Tools
 
                 if (zentaVio.Generic.CountryInfo.IsEuropeanCatalog())
                 {
-                    bool flag1 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                    bool flag1 = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp);
 
                     strValues.Add(flag1 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
                     fColor.Add(Common.GetResultColor(flag1 ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag2 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                    bool flag2 = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp);
 
                     strValues.Add(flag2 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
                     fColor.Add(Common.GetResultColor(flag2 ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag3 = (((Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication)thisUnit.EnergyData.EnergyApplications &
+                    bool flag3 = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp);
 
                     strValues.Add(flag3 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
@@ -1596,11 +1596,11 @@ namespace Magellano.Tools
                     // Inlet water temperature is rebuilt as outlet plus thermal step, which
                     // mirrors how SetOperatingData split it. Example: outlet 7 with step 5 gives
                     // 12.
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Cooling.WaterExchanger.OutletTemperature + (double)thisUnit.Results.Cooling.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Cooling.WaterExchanger.OutletTemperature + thisUnit.Results.Cooling.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Cooling.WaterExchanger.OutletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Cooling.WaterExchanger.OutletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
@@ -1608,7 +1608,7 @@ namespace Magellano.Tools
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Cooling.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Cooling.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
                 }
@@ -1687,11 +1687,11 @@ namespace Magellano.Tools
 
                     // The free-cooling inlet uses the cooling thermal step, because free cooling
                     // carries no step of its own.
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.FreeCooling.WaterExchanger.InletTemperature + (double)thisUnit.Results.Cooling.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.FreeCooling.WaterExchanger.InletTemperature + thisUnit.Results.Cooling.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.FreeCooling.WaterExchanger.InletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.FreeCooling.WaterExchanger.InletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
@@ -1699,7 +1699,7 @@ namespace Magellano.Tools
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.FreeCooling.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.FreeCooling.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
                 }
@@ -1752,11 +1752,11 @@ namespace Magellano.Tools
                     nwsMsg.Add(string.Empty);
 
                     // For heating, inlet is outlet minus thermal step, since the water is warmed.
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Heating.WaterExchanger.OutletTemperature - (double)thisUnit.Results.Heating.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Heating.WaterExchanger.OutletTemperature - thisUnit.Results.Heating.WaterExchanger.ThermalStep, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Heating.WaterExchanger.OutletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Heating.WaterExchanger.OutletTemperature, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
@@ -1764,7 +1764,7 @@ namespace Magellano.Tools
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
 
-                    strValues.Add(zentaVio.Generic.ConvertTo((double)thisUnit.Results.Heating.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
+                    strValues.Add(zentaVio.Generic.ConvertTo(thisUnit.Results.Heating.WaterExchanger.PressureDrops, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).ToString());
                     fColor.Add(fixColor);
                     nwsMsg.Add(string.Empty);
                 }

@@ -218,7 +218,7 @@ namespace Magellano.Tools
 
             // One item per row, in argument order, carrying the current value, decimals and
             // bounds, so the calculator can adjust them.
-            foreach (var q in (BasicInputRow[])args)
+            foreach (var q in args)
                 items.Add(new Aldenex.ChillerSelector.Calculator.control_item()
                 {
                     value = q.InputValue.Value,
@@ -237,7 +237,7 @@ namespace Magellano.Tools
                 if (this.BottomButtonState(BottomButtons.SuperUser))
                     args[i].UpdateBounds(items[i].minimum_value, items[i].maximum_value);
                 else
-                    args[i].Setup((double )items[i].value, items[i].minimum_value, items[i].maximum_value);
+                    args[i].Setup(items[i].value, items[i].minimum_value, items[i].maximum_value);
                 // These flags record whether any row belongs to a section with glycol. The combos
                 // are then refreshed once after the loop, not once per row.
                 updateGlycol_COOL |= args[i].Parent == Cooling;

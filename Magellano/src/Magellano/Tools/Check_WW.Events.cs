@@ -41,7 +41,7 @@ namespace Magellano.Tools
                 // that pair.
                 if (Cooling.OuterCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Cooling.OuterWaterInTemperature)
+                    if (bir == Cooling.OuterWaterInTemperature)
                     {
                         a = Cooling.OuterWaterInTemperature.RoundedValue;
                         // Cooling outer water must warm by between DT_MIN and DT_MAX. So the inlet
@@ -62,7 +62,7 @@ namespace Magellano.Tools
                             if (Cooling.OuterWaterOutTemperature.IsInRange()) Cooling.OuterWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Cooling.OuterWaterOutTemperature)
+                    if (bir == Cooling.OuterWaterOutTemperature)
                     {
                         a = Cooling.OuterWaterInTemperature.RoundedValue;
                         b = Cooling.OuterWaterOutTemperature.RoundedValue - uCalc.COOLING_GEO_WATER_DT_MAX;
@@ -80,7 +80,7 @@ namespace Magellano.Tools
 
                 if (Cooling.InnerCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Cooling.InnerWaterInTemperature)
+                    if (bir == Cooling.InnerWaterInTemperature)
                     {
                         a = Cooling.InnerWaterInTemperature.RoundedValue;
                         // Cooling inner water must cool by between DT_MIN and DT_MAX. So the inlet
@@ -95,7 +95,7 @@ namespace Magellano.Tools
                             if (Cooling.InnerWaterOutTemperature.IsInRange()) Cooling.InnerWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Cooling.InnerWaterOutTemperature)
+                    if (bir == Cooling.InnerWaterOutTemperature)
                     {
                         a = Cooling.InnerWaterInTemperature.RoundedValue;
                         b = Cooling.InnerWaterOutTemperature.RoundedValue + uCalc.COOLING_USR_WATER_DT_MIN;
@@ -111,7 +111,7 @@ namespace Magellano.Tools
 
                 if (Heating.OuterCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Heating.OuterWaterInTemperature)
+                    if (bir == Heating.OuterWaterInTemperature)
                     {
                         a = Heating.OuterWaterInTemperature.RoundedValue;
                         // Heating outer water must cool by between DT_MIN and DT_MAX. So the inlet
@@ -125,7 +125,7 @@ namespace Magellano.Tools
                             if (Heating.OuterWaterOutTemperature.IsInRange()) Heating.OuterWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Heating.OuterWaterOutTemperature)
+                    if (bir == Heating.OuterWaterOutTemperature)
                     {
                         a = Heating.OuterWaterInTemperature.RoundedValue;
                         b = Heating.OuterWaterOutTemperature.RoundedValue + uCalc.HEATING_GEO_WATER_DT_MIN;
@@ -141,7 +141,7 @@ namespace Magellano.Tools
 
                 if (Heating.InnerCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Heating.InnerWaterInTemperature)
+                    if (bir == Heating.InnerWaterInTemperature)
                     {
                         a = Heating.InnerWaterInTemperature.RoundedValue;
                         // Heating inner water must warm by between DT_MIN and DT_MAX. So the inlet
@@ -156,7 +156,7 @@ namespace Magellano.Tools
                             if (Heating.InnerWaterOutTemperature.IsInRange()) Heating.InnerWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Heating.InnerWaterOutTemperature)
+                    if (bir == Heating.InnerWaterOutTemperature)
                     {
                         a = Heating.InnerWaterInTemperature.RoundedValue;
                         b = Heating.InnerWaterOutTemperature.RoundedValue - uCalc.HEATING_USR_WATER_DT_MAX;
@@ -172,7 +172,7 @@ namespace Magellano.Tools
 
                 if (Recovery.OuterCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Recovery.OuterWaterInTemperature)
+                    if (bir == Recovery.OuterWaterInTemperature)
                     {
                         a = Recovery.OuterWaterInTemperature.RoundedValue;
                         // Recovery outer water uses the heating-outer direction, with the shared
@@ -186,7 +186,7 @@ namespace Magellano.Tools
                             if (Recovery.OuterWaterOutTemperature.IsInRange()) Recovery.OuterWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Recovery.OuterWaterOutTemperature)
+                    if (bir == Recovery.OuterWaterOutTemperature)
                     {
                         a = Recovery.OuterWaterInTemperature.RoundedValue;
                         b = Recovery.OuterWaterOutTemperature.RoundedValue + uCalc.RECOVERY_WATER_DT_MIN;
@@ -202,7 +202,7 @@ namespace Magellano.Tools
 
                 if (Recovery.InnerCalculationMethod.SelectedIndex == 0)
                 {
-                    if (bir == (BasicInputRow)Recovery.InnerWaterInTemperature)
+                    if (bir == Recovery.InnerWaterInTemperature)
                     {
                         a = Recovery.InnerWaterInTemperature.RoundedValue;
                         // Recovery inner water uses the heating-inner direction, with the same
@@ -216,7 +216,7 @@ namespace Magellano.Tools
                             if (Recovery.InnerWaterOutTemperature.IsInRange()) Recovery.InnerWaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                         }
                     }
-                    if (bir == (BasicInputRow)Recovery.InnerWaterOutTemperature)
+                    if (bir == Recovery.InnerWaterOutTemperature)
                     {
                         a = Recovery.InnerWaterInTemperature.RoundedValue;
                         b = Recovery.InnerWaterOutTemperature.RoundedValue - uCalc.RECOVERY_WATER_DT_MAX;
