@@ -49,7 +49,7 @@ namespace Magellano.Tools
         {
             UnitPriceGrid.IsPartial = config.UnitRatePartial;
 
-            string diveIn = null;
+            string partialInfo = null;
             if (config.UnitRatePartial)
             {
                 // The missing-rate list depends on the active price list, ITA or export. Null
@@ -57,13 +57,13 @@ namespace Magellano.Tools
                 var missing = (string[])(Settings.Prices.Which == zentaVio.Generic.IndexNumbers.ITA ? config.engine.UnitMissingItaRates.Clone() : config.engine.UnitMissingExpRates.Clone());
                 if (missing.Any(o => o != null))
                 {
-                    diveIn = Common.ResX(ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
+                    partialInfo = Common.ResX(ResourceManagers.UM, "UnitPartialRate_MissingList", current_language);
                     var count = 0;
                     foreach (var text in missing)
                     {
                         if (text != null)
                         {
-                            diveIn += Environment.NewLine + text + " - " + config.engine.GetFieldText(config.engine.Names[count], text, current_language);
+                            partialInfo += Environment.NewLine + text + " - " + config.engine.GetFieldText(config.engine.Names[count], text, current_language);
                         }
                         count++;
                     }
@@ -78,7 +78,7 @@ namespace Magellano.Tools
                 );
 
             // Unit rates are indexed by the numeric value of the active price list.
-            UnitPriceGrid.Row("unit", config.CommercialCode, 1, 1, false, false, config.UnitRates[(int)Settings.Prices.Which], 0D, config.UnitRatePartial, diveIn);
+            UnitPriceGrid.Row("unit", config.CommercialCode, 1, 1, false, false, config.UnitRates[(int)Settings.Prices.Which], 0D, config.UnitRatePartial, partialInfo);
 
             foreach (var o in Accessory.GetSelected(UnitAccessories))
             {
@@ -489,10 +489,10 @@ namespace Magellano.Tools
             // calculation. The unit data check below is also allowed to fail without stopping it.
             if (!BottomButtonState(BottomButtons.SuperUser))
             {
-                var cEr = control_container.Controls.OfType<BasicAWbox>().Count(o => o.HasError() && o.Visible);
-                cEr += control_container.Controls.OfType<BasicInputRow>().Count(o => o.HasError && o.Visible);
+                var errorCount = control_container.Controls.OfType<BasicAWbox>().Count(o => o.HasError() && o.Visible);
+                errorCount += control_container.Controls.OfType<BasicInputRow>().Count(o => o.HasError && o.Visible);
 
-                if (cEr > 0)
+                if (errorCount > 0)
                 {
                     MessageBox.Show(FindForm(), valnoLio.LocMain.Selection_MaskErrors, valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
@@ -689,8 +689,8 @@ namespace Magellano.Tools
             var ID = -1;
             try
             {
-                var S = new CloudingService.magCloud();
-                ID = S.AddSelection(
+                var client = new CloudingService.magCloud();
+                ID = client.AddSelection(
                     Current.User.Email,
                     zentaVio.Generic.EncryptString(Current.User.Password, zentaVio.Generic.Fmt_3d(-1, null)),
                     Common.ApplicationInfo.ProductFullVersion,

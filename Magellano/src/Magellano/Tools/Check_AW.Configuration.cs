@@ -26,12 +26,12 @@ namespace Magellano.Tools
         /// </summary>
         private void config_Changed(object sender, ConfigBuilder.OptionArgs e)
         {
-            bool b4AHRI = false;
-            // Two copies of the chosen options. wd_conf1 goes to the anti-vibration kit lookup and
-            // wd_conf2 to the wiring diagram lookup. Both have a fixed 12 slots, so more than 12
+            bool hasOptionalGas = false;
+            // Two copies of the chosen options. kitOptions goes to the anti-vibration kit lookup and
+            // wiringOptions to the wiring diagram lookup. Both have a fixed 12 slots, so more than 12
             // chosen options would overflow the copy loop below.
-            string[] wd_conf1 = new string[12];
-            string[] wd_conf2 = new string[12];
+            string[] kitOptions = new string[12];
+            string[] wiringOptions = new string[12];
 
 
             Title = config.CommercialCode;
@@ -163,25 +163,25 @@ namespace Magellano.Tools
             int counter = 0;
             foreach (string et in config.GetChosenOptions())
             {
-                wd_conf1[counter] = et;
-                wd_conf2[counter++] = et;
+                kitOptions[counter] = et;
+                wiringOptions[counter++] = et;
             }
 
             // A two-character plumbing code other than "00" is cut to its first character for the
-            // wiring diagram lookup only. For example, "09" becomes "0" in wd_conf2 while wd_conf1
+            // wiring diagram lookup only. For example, "09" becomes "0" in wiringOptions while kitOptions
             // keeps "09". This assumes GetKeyIndex matches the position in GetChosenOptions.
             if (config.GetKey("plumbing").Length == 2 && !config.IsValue("plumbing", "00"))
             {
-                wd_conf2[config.GetKeyIndex("plumbing")] = config.GetKey("plumbing").Substring(0, 1);
+                wiringOptions[config.GetKeyIndex("plumbing")] = config.GetKey("plumbing").Substring(0, 1);
             }
 
             // Pads unused slots with empty strings so the lookups never see null entries.
-            if (counter < wd_conf1.Length)
+            if (counter < kitOptions.Length)
             {
-                for (; counter < wd_conf1.Length; counter++)
+                for (; counter < kitOptions.Length; counter++)
                 {
-                    wd_conf1[counter] = string.Empty;
-                    wd_conf2[counter] = string.Empty;
+                    kitOptions[counter] = string.Empty;
+                    wiringOptions[counter] = string.Empty;
                 }
             }
 
@@ -228,7 +228,7 @@ namespace Magellano.Tools
                     break;
                 case "BNS_60HZ_CO":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "BRB_1504_60HZ_CO":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
@@ -252,7 +252,7 @@ namespace Magellano.Tools
                     break;
                 case "BSM_1501_60HZ_CO":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "BSM_2607_60HZ_CO":
                     Recovery.Preset = BasicAWbox.Presets.TotalRecovery;
@@ -263,7 +263,7 @@ namespace Magellano.Tools
                 case "BSMI_1707_60HZ_CO":
                 case "BSMI_1707_60HZ_FC":
                     UpdateBasicInputRows(Cooling.AirTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "CL_CO":
                 case "CL_HP":
@@ -390,7 +390,7 @@ namespace Magellano.Tools
                     break;
                 case "NS_HP":
                     UpdateBasicInputRows(Cooling.AirTemperature, Heating.AirTemperature, Cooling.WaterOutTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "NS_FC":
                 case "NS_GF":
@@ -405,21 +405,21 @@ namespace Magellano.Tools
                 case "NSM_1505_FC":
                 case "NSM_1505_GF":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "NSM_2610_CO":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
                     break;
                 case "NSMI_1603_CO":        // Arcade
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "NSMI_2610_CO":
                     UpdateBasicInputRows(Cooling.AirTemperature, Cooling.WaterOutTemperature);
                     break;
                 case "NSMI_1603_FC":        // Arcade
                     UpdateBasicInputRows(Cooling.AirTemperature);
-                    b4AHRI = true;
+                    hasOptionalGas = true;
                     break;
                 case "NSMJ_2506_CO":        // Arcade Delta
                 case "NSMJ_2506_FC":        // Arcade Delta
@@ -540,17 +540,17 @@ namespace Magellano.Tools
             }
 
             // Downloads
-            BottomButtonEnable(BottomButtons.AntivibrationKits, Generic.GetAntiVibrationKit(this.unit_code, wd_conf1, ref anti_vibrations));
+            BottomButtonEnable(BottomButtons.AntivibrationKits, Generic.GetAntiVibrationKit(this.unit_code, kitOptions, ref anti_vibrations));
             // Always enabled. The diagram list is filled separately, using the shortened plumbing
-            // code in wd_conf2.
+            // code in wiringOptions.
             BottomButtonEnable(BottomButtons.WiringDiagrams, true); // Wiring diagram download by size (test weight)
-            Generic.GetWiringDiagrams(this.unit_code, wd_conf2, ref wiring_diagrams);
+            Generic.GetWiringDiagrams(this.unit_code, wiringOptions, ref wiring_diagrams);
             BottomButtonEnable(BottomButtons.exportBIM, Generic.GetCadDocument(this.unit_code, "BIM", config.GetChosenOptions().ToArray()) != null);
             BottomButtonEnable(BottomButtons.exportDWG, Generic.GetCadDocument(this.unit_code, "DWG", GetDwgConfig()) != null);
 
             // The operation mode choice is offered only for heat pumps that also cool.
             operationMode.Visible = isHeatPump & !hideCooling;
-            optionalGasChoose.Visible = b4AHRI;
+            optionalGasChoose.Visible = hasOptionalGas;
             #endregion
 
             if (disableEN14511)
@@ -616,10 +616,10 @@ namespace Magellano.Tools
                             // the user entered survive a configuration change.
                             if (Cooling.PartloadBox4AHRI.DataRow.Count == 0)
                             {
-                                var aux1 = new List<AirToWaterGridRow>();
-                                aux1.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.COOLING_AIR, WaterIn = uCalc.COOLING_WATER_OUT + uCalc.COOLING_WATER_DT, WaterOut = uCalc.COOLING_WATER_OUT });
+                                var defaultRows = new List<AirToWaterGridRow>();
+                                defaultRows.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.COOLING_AIR, WaterIn = uCalc.COOLING_WATER_OUT + uCalc.COOLING_WATER_DT, WaterOut = uCalc.COOLING_WATER_OUT });
                                 Cooling.PartloadBox4AHRI.WaterFlow = 0;
-                                Cooling.PartloadBox4AHRI.DataRow = aux1;
+                                Cooling.PartloadBox4AHRI.DataRow = defaultRows;
                             }
                         }
                         else
@@ -631,8 +631,8 @@ namespace Magellano.Tools
 
                             if (Cooling.PartloadBox.DataRow.Count == 0)
                             {
-                                var aux1 = new List<AirToWaterGridRow>();
-                                aux1.Add(new AirToWaterGridRow
+                                var defaultRows = new List<AirToWaterGridRow>();
+                                defaultRows.Add(new AirToWaterGridRow
                                 {
                                     Load = 100,
                                     AirTemperature = Cooling.AirTemperature.InputValue.Value,
@@ -643,7 +643,7 @@ namespace Magellano.Tools
                                 // The thermal step is set only together with the default row, so
                                 // an existing grid keeps its step.
                                 Cooling.PartloadBox.ThermalStep = Cooling.WaterInTemperature.MaximumValue.Value - Cooling.WaterOutTemperature.MaximumValue.Value;
-                                Cooling.PartloadBox.DataRow = aux1;
+                                Cooling.PartloadBox.DataRow = defaultRows;
                             }
                         }
                     }
@@ -685,10 +685,10 @@ namespace Magellano.Tools
 
                             if (Heating.PartloadBox4AHRI.DataRow.Count == 0)
                             {
-                                var aux1 = new List<AirToWaterGridRow>();
-                                aux1.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.HEATING_AIR, WaterIn = uCalc.HEATING_WATER_OUT - uCalc.HEATING_WATER_DT, WaterOut = uCalc.HEATING_WATER_OUT });
+                                var defaultRows = new List<AirToWaterGridRow>();
+                                defaultRows.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.HEATING_AIR, WaterIn = uCalc.HEATING_WATER_OUT - uCalc.HEATING_WATER_DT, WaterOut = uCalc.HEATING_WATER_OUT });
                                 Heating.PartloadBox4AHRI.WaterFlow = 0;
-                                Heating.PartloadBox4AHRI.DataRow = aux1;
+                                Heating.PartloadBox4AHRI.DataRow = defaultRows;
                             }
                         }
                         else
@@ -700,8 +700,8 @@ namespace Magellano.Tools
 
                             if (Heating.PartloadBox.DataRow.Count == 0)
                             {
-                                var aux1 = new List<AirToWaterGridRow>();
-                                aux1.Add(new AirToWaterGridRow
+                                var defaultRows = new List<AirToWaterGridRow>();
+                                defaultRows.Add(new AirToWaterGridRow
                                 {
                                     Load = 100,
                                     AirTemperature = Heating.AirTemperature.InputValue.Value,
@@ -710,7 +710,7 @@ namespace Magellano.Tools
                                 });
 
                                 Heating.PartloadBox.ThermalStep = Heating.WaterOutTemperature.InputValue.Value - Heating.WaterInTemperature.InputValue.Value;
-                                Heating.PartloadBox.DataRow = aux1;
+                                Heating.PartloadBox.DataRow = defaultRows;
                             }
                         }
                     }
@@ -755,10 +755,10 @@ namespace Magellano.Tools
 
                         if (Recovery.PartloadBox4AHRI.DataRow.Count == 0)
                         {
-                            var aux1 = new List<AirToWaterGridRow>();
-                            aux1.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.RECOVERY_AIR, WaterIn = uCalc.RECOVERY_WATER_OUT - uCalc.RECOVERY_WATER_DT, WaterOut = uCalc.RECOVERY_WATER_OUT });
+                            var defaultRows = new List<AirToWaterGridRow>();
+                            defaultRows.Add(new AirToWaterGridRow { Load = 100, AirTemperature = uCalc.RECOVERY_AIR, WaterIn = uCalc.RECOVERY_WATER_OUT - uCalc.RECOVERY_WATER_DT, WaterOut = uCalc.RECOVERY_WATER_OUT });
                             Recovery.PartloadBox4AHRI.WaterFlow = 0;
-                            Recovery.PartloadBox4AHRI.DataRow = aux1;
+                            Recovery.PartloadBox4AHRI.DataRow = defaultRows;
                         }
                     }
                     else
@@ -770,8 +770,8 @@ namespace Magellano.Tools
 
                         if (Recovery.PartloadBox.DataRow.Count == 0)
                         {
-                            var aux1 = new List<AirToWaterGridRow>();
-                            aux1.Add(new AirToWaterGridRow
+                            var defaultRows = new List<AirToWaterGridRow>();
+                            defaultRows.Add(new AirToWaterGridRow
                             {
                                 Load = 100,
                                 AirTemperature = Recovery.AirTemperature.InputValue.Value,
@@ -780,7 +780,7 @@ namespace Magellano.Tools
                             });
 
                             Recovery.PartloadBox.ThermalStep = Recovery.WaterOutTemperature.InputValue.Value - Recovery.WaterInTemperature.InputValue.Value;
-                            Recovery.PartloadBox.DataRow = aux1;
+                            Recovery.PartloadBox.DataRow = defaultRows;
                         }
 
                     }

@@ -37,7 +37,7 @@ namespace Magellano.Tools
             // Both arrays are fixed at 12 slots. If more than 12 options are chosen, the fill loop
             // below writes past the end and throws IndexOutOfRangeException. Unused slots are
             // padded with empty strings so no element is left null.
-            var allow = new string[12];
+            var wiringOptions = new string[12];
 
             // Titolo passato all'UserControl
             Title = config.CommercialCode;
@@ -170,12 +170,12 @@ namespace Magellano.Tools
             var i2 = 0;
 
             // Each chosen option code is copied into both arrays at the same index. The chosen
-            // array goes to the anti-vibration kit lookup and the allow array goes to the
+            // array goes to the anti-vibration kit lookup and the wiringOptions array goes to the
             // wiring-diagram lookup.
             foreach (var code in config.GetChosenOptions())
             {
                 chosen[i2] = code;
-                allow[i2++] = code;
+                wiringOptions[i2++] = code;
             }
 
             // Normalizzo il costruire delle stringhe per poter validare i codici all'interno di AntiVibrationKit
@@ -186,7 +186,7 @@ namespace Magellano.Tools
                 for (; i2 < chosen.Length; i2++)
                 {
                     chosen[i2] = string.Empty;
-                    allow[i2] = string.Empty;
+                    wiringOptions[i2] = string.Empty;
                 }
             }
 
@@ -891,10 +891,10 @@ namespace Magellano.Tools
                                 Generic.GetAntiVibrationKit(unit_code, chosen, ref anti_vibrations));
 
             // Always enabled. The diagram list is filled right after, using the unfiltered model
-            // code and the allow array.
+            // code and the wiringOptions array.
             BottomButtonEnable(BottomButtons.WiringDiagrams, true);
 
-            Generic.GetWiringDiagrams(ConfigHelpers.RemoveTwinSuffix(unit_code), allow, ref wiring_diagrams);
+            Generic.GetWiringDiagrams(ConfigHelpers.RemoveTwinSuffix(unit_code), wiringOptions, ref wiring_diagrams);
 
             // The BIM and DWG buttons are enabled only when a CAD document exists for the chosen
             // options. GetChosenOptions is enumerated again for each lookup.
