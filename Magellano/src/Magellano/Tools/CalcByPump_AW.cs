@@ -642,8 +642,8 @@ namespace Magellano.Tools
 				e.handled = true;
 				DocTable dt = null;
 				DocDoc theDoc = new DocDoc();
-				var ttp = Common.FindControl<BackPanel>(sender); if (ttp == null) return; // find the grid
-				var rGrid = ttp.data_container.Controls.OfType<BasicGrid>().FirstOrDefault();
+				var backPanel = Common.FindControl<BackPanel>(sender); if (backPanel == null) return; // find the grid
+				var rGrid = backPanel.data_container.Controls.OfType<BasicGrid>().FirstOrDefault();
 				if (rGrid != null) {
 					dt = rGrid.ToTable();
 					if (dt.Rows.Count == 0) {	// empty list

@@ -895,10 +895,10 @@ namespace Magellano.Tools
                         if (backPanel == null)
                             break;
 
-                        var flex = backPanel.data_container.Controls.OfType<BasicGrid>().FirstOrDefault();
-                        if (flex != null)
+                        var grid = backPanel.data_container.Controls.OfType<BasicGrid>().FirstOrDefault();
+                        if (grid != null)
                         {
-                            dGrid = flex.ToTable();
+                            dGrid = grid.ToTable();
 
                             if (dGrid.Rows.Count == 0)
                             {

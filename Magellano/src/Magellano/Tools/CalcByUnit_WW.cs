@@ -297,10 +297,10 @@ namespace Magellano.Tools
         /// </summary>
         private void UpdateModel(object sender, BasicComboRow.SelectedItem e)
         {
-            string modelon = calc_UnitModel.SelectedValue.ToString();
+            string model = calc_UnitModel.SelectedValue.ToString();
             List<string> units = new List<string>();
             List<string> unitCodes = new List<string>();
-            DataTable dt2 = Generic.GetCatalogData("UNITLIST_NO-OOP", modelon);
+            DataTable dt2 = Generic.GetCatalogData("UNITLIST_NO-OOP", model);
             if (dt2 == null)
             {
                 return;
@@ -313,20 +313,20 @@ namespace Magellano.Tools
                     unitCodes.Add(dr["Code"].ToString());
                 }
             }
-            isGasReversible = modelon == "water_heatpump";
-            isPolyvalent = modelon == "water_multifunction";
-            isCondenserLess = modelon == "water_condenserless";
+            isGasReversible = model == "water_heatpump";
+            isPolyvalent = model == "water_multifunction";
+            isCondenserLess = model == "water_condenserless";
             Cooling.Visible = !isCondenserLess;
             CondenserLess.Visible = isCondenserLess;
             Heating.Visible = isGasReversible;
             // The two single-mode families override the visibility derived above, so exactly one
             // of Cooling and Heating is shown.
-            if (modelon == "water_coolingonly")
+            if (model == "water_coolingonly")
             {
                 Cooling.Visible = true;
                 Heating.Visible = false;
             }
-            if (modelon == "water_heatingonly")
+            if (model == "water_heatingonly")
             {
                 Cooling.Visible = false;
                 Heating.Visible = true;

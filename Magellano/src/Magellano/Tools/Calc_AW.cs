@@ -128,10 +128,10 @@ namespace Magellano.Tools
             Heating.WaterOutTemperature.ValueChanged += BIR_ValueChanged;
             //----
 
-            var uC = typeof(zentaVio.Generic).Assembly;
+            var selectionAssembly = typeof(zentaVio.Generic).Assembly;
             // A generic calculator supplies the default limits used by FillUpData, before any real
             // unit is chosen.
-            uCalc = (Selection.air_to_water._Base)uC.CreateInstance("Selection.air_to_water._Empty");
+            uCalc = (Selection.air_to_water._Base)selectionAssembly.CreateInstance("Selection.air_to_water._Empty");
 
             FillUpData();
 
@@ -470,7 +470,7 @@ namespace Magellano.Tools
             string whichUnit = string.Empty;
             string energyWhat = string.Empty;
             Selection.air_to_water._Base thisUnit;
-            var uC = typeof(zentaVio.Generic).Assembly;
+            var selectionAssembly = typeof(zentaVio.Generic).Assembly;
             DataTable availableUnits = null;
 
             // Every read of controls and every database call goes through Invoke so it runs on the
@@ -582,7 +582,7 @@ namespace Magellano.Tools
                         // The class name is derived from the unit code without its twin suffix.
                         // Twin versions therefore reuse the single-unit calculator, while Init
                         // still gets the full code.
-                        thisUnit = (Selection.air_to_water._Base)uC.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
+                        thisUnit = (Selection.air_to_water._Base)selectionAssembly.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
                         thisUnit.Init(DS.UnitCode, zentaVio.Generic.eSelectionType.AerBase, DS.CommercialCode);
                         thisUnit.CalculationMode = SelectionCalculationMode.Full;
                         // The R513A refrigerant choice is passed to the calculator as an optional
@@ -686,7 +686,7 @@ namespace Magellano.Tools
 
                         if (DS.UnitCode != _thisUnit)
                         {
-                            thisUnit = (Selection.air_to_water._Base)uC.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
+                            thisUnit = (Selection.air_to_water._Base)selectionAssembly.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
                             thisUnit.Init(DS.UnitCode, zentaVio.Generic.eSelectionType.AerBase, DS.CommercialCode);
                             thisUnit.CalculationMode = SelectionCalculationMode.Full;
                             if (hasXP10) thisUnit.hasOptionalXP10 = true;
@@ -777,7 +777,7 @@ namespace Magellano.Tools
 
                         if (DS.UnitCode != _thisUnit)
                         {
-                            thisUnit = (Selection.air_to_water._Base)uC.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
+                            thisUnit = (Selection.air_to_water._Base)selectionAssembly.CreateInstance("Selection.air_to_water." + ConfigHelpers.RemoveTwinSuffix(DS.UnitCode));
                             thisUnit.Init(DS.UnitCode, zentaVio.Generic.eSelectionType.AerBase, DS.CommercialCode);
                             thisUnit.CalculationMode = SelectionCalculationMode.Full;
                             if (hasXP10) thisUnit.hasOptionalXP10 = true;
@@ -907,8 +907,8 @@ namespace Magellano.Tools
             // index cannot be used to find the model.
             int Uindex = Int32.Parse(((BasicGrid)sender).Rows[e.RowIndex].Cells[0].Value.ToString());
 
-            var gUnit = new Calc_OpenWith() { UnitData = UnitList[Uindex] };
-            gUnit.ShowDialog(this);
+            var openWith = new Calc_OpenWith() { UnitData = UnitList[Uindex] };
+            openWith.ShowDialog(this);
         }
         //----------------------------------------------------
 
@@ -1205,7 +1205,7 @@ namespace Magellano.Tools
             int nchecked = 0;
             int capAsk = 0, capAskTo = 0;
             string firstPath = string.Empty;
-            string mSel = string.Empty;
+            string searchFilter = string.Empty;
 
             // Operating data is filled first because the capacity band below is taken from unitDS
             // rather than straight from the controls.
@@ -1328,7 +1328,7 @@ namespace Magellano.Tools
                 // reach at least a unit's lower catalogue limit, and the lower bound (asked minus
                 // tolerance) must not pass its upper limit. A NULL upper limit means the unit
                 // range is open-ended, so that side always passes.
-                mSel += string.Format(
+                searchFilter += string.Format(
 @" AND ({0} >= Unit1_from + 0 AND CASE WHEN Unit1_to IS NULL THEN 1 = 1 ELSE {1} <= Unit1_to + 0 END)",
                     capAsk,
                     capAskTo);
@@ -1339,7 +1339,7 @@ namespace Magellano.Tools
 
                 capAskTo = (int)(unitDS.Results.Heating.Capacity_Asked * (1 - unitDS.Results.Heating.Capacity_Asked_Tolerance / 100.0));
 
-                mSel = string.Format(
+                searchFilter = string.Format(
 @" AND ({0} >= Unit2_from + 0 AND CASE WHEN Unit2_to IS NULL THEN 1 = 1 ELSE {1} <= Unit2_to + 0 END)",
                     capAsk,
                     capAskTo);
@@ -1350,7 +1350,7 @@ namespace Magellano.Tools
             // requested symbols. Every quoted value has single quotes doubled so it stays inside
             // its SQL literal. The capacity clause built above is appended at the end, so it must
             // start with " AND ".
-            mSel = string.Format(
+            searchFilter = string.Format(
 @"Code IN (SELECT Code FROM CatalogsUnits WHERE Catalog = '{0}') AND isObsolete = 0 AND SubType = '{1}' AND " +
             "Code IN " +
             "(SELECT unitCode FROM SymbolsXRef WHERE symbolCode in ({2}) " +
@@ -1360,9 +1360,9 @@ namespace Magellano.Tools
                 calc_UnitModel.SelectedValue.ToString().Replace("'", "''"),
                 string.Join(", ", featureChecked.Select(e => "'" + e.Replace("'", "''") + "'").ToArray()),
                 nchecked) +
-                mSel;
+                searchFilter;
 
-            return zentaVio.Generic.GetCatalogData("SEARCH_UNITS", mSel);
+            return zentaVio.Generic.GetCatalogData("SEARCH_UNITS", searchFilter);
         }
         /// <summary>
         /// Builds columns and then rows. For every cell, one value, one colour and one tooltip
@@ -1520,25 +1520,25 @@ namespace Magellano.Tools
 
                 if (zentaVio.Generic.CountryInfo.IsEuropeanCatalog())
                 {
-                    bool flag1 = ((thisUnit.EnergyData.EnergyApplications &
+                    bool comfortLowTemp = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_LowTemp);
 
-                    strValues.Add(flag1 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
-                    fColor.Add(Common.GetResultColor(flag1 ? AttributeResult.OK : AttributeResult.Error));
+                    strValues.Add(comfortLowTemp ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
+                    fColor.Add(Common.GetResultColor(comfortLowTemp ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag2 = ((thisUnit.EnergyData.EnergyApplications &
+                    bool comfortHighTemp = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Comfort_HighTemp);
 
-                    strValues.Add(flag2 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
-                    fColor.Add(Common.GetResultColor(flag2 ? AttributeResult.OK : AttributeResult.Error));
+                    strValues.Add(comfortHighTemp ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
+                    fColor.Add(Common.GetResultColor(comfortHighTemp ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
 
-                    bool flag3 = ((thisUnit.EnergyData.EnergyApplications &
+                    bool processHighTemp = ((thisUnit.EnergyData.EnergyApplications &
                                    Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp) == Aldenex.ChillerSelector.Calculator.EnergyData.EnergyApplication.Process_HighTemp);
 
-                    strValues.Add(flag3 ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
-                    fColor.Add(Common.GetResultColor(flag3 ? AttributeResult.OK : AttributeResult.Error));
+                    strValues.Add(processHighTemp ? valnoLio.LocMain.button_Yes : valnoLio.LocMain.button_No);
+                    fColor.Add(Common.GetResultColor(processHighTemp ? AttributeResult.OK : AttributeResult.Error));
                     nwsMsg.Add(string.Empty);
                 }
 
