@@ -274,24 +274,24 @@ namespace Magellano.Tools
         {
             // Heating-only mode is refused for a unit with partial recovery. The user is warned
             // and the selection is moved to cooling plus heating.
-            if (operationMode.SelectedIndex == 1 && hasPartialRecovery)
+            if (operationMode.SelectedIndex == (int)OperationModesIndex.Heating && hasPartialRecovery)
             {
                 MessageBox.Show(FindForm(), valnoLio.Selection.alert_DesuperHeaterWithCooling, Common.ApplicationInfo.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 // In this branch, section visibility is not set here, so it depends on the change
                 // to index 2 reaching this handler again.
-                operationMode.SelectedIndex = 2;
+                operationMode.SelectedIndex = (int)OperationModesIndex.Both;
             }
             else
                 switch (operationMode.SelectedIndex)
                 {
-                    case 0: //cooling
+                    case (int)OperationModesIndex.Cooling: //cooling
                         Cooling.Visible = true;
                         Heating.Visible = false;
                         // The recovery section is shown only when the unit has partial or total
                         // recovery. It is never shown in heating-only mode.
                         Recovery.Visible = hasPartialRecovery || hasTotalRecovery;
                         break;
-                    case 1: //heating
+                    case (int)OperationModesIndex.Heating: //heating
                         Cooling.Visible = false;
                         Heating.Visible = true;
                         Recovery.Visible = false;

@@ -249,7 +249,7 @@ public partial class Check_WW : BackPanel
 			// The water station only works in cooling, so the mode picker is hidden and reset to
 			// the first entry.
 			operationMode.Visible = false;
-			operationMode.SelectedIndex = 0;
+			operationMode.SelectedIndex = (int)OperationModesIndex.Cooling;
 		}
 		if(e.Checked)
 		{

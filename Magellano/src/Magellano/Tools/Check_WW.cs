@@ -275,7 +275,7 @@ namespace Magellano.Tools {
 
             // change default operating mode
             if (isGasReversible) {
-                operationMode.SelectedIndex = 2;
+                operationMode.SelectedIndex = (int)OperationModesIndex.Both;
                 operationMode_ItemChanged(operationMode, new BasicComboRow.SelectedItem());
             }
 
