@@ -20,20 +20,20 @@ namespace Magellano.Tools
         private void FillUpData()
         {
             string[] certifications = zentaVio.Generic.GetUnitCertifications(UnitCode);
-            double num = 0d;
-            double num2 = 0.0002;
+            double defaultFouling = 0d;
+            double maxFouling = 0.0002;
 
             // Without a matching certification, fouling defaults to zero with a maximum of 0.0002.
             // If both certifications are present, the second check wins because it runs last.
             if (zentaVio.Generic.CheckCertification(certifications, "AHRI-air-550"))
             {
-                num = 1.76110194E-05;
-                num2 = 0.00017611;
+                defaultFouling = 1.76110194E-05;
+                maxFouling = 0.00017611;
             }
             if (zentaVio.Generic.CheckCertification(certifications, "AHRI-air-551"))
             {
-                num = 1.8E-05;
-                num2 = 0.00018;
+                defaultFouling = 1.8E-05;
+                maxFouling = 0.00018;
             }
 
             // The distance box is set up as 10 in a range of 1 to 99 in metres. For imperial
@@ -44,11 +44,11 @@ namespace Magellano.Tools
 
             else
             {
-                UnitsConversion.Unit unit4 = zentaVio.Generic.ConvertTo(10, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-                double value2 = unit4.Value;
-                double value3 = unit4.Convert(1, (int)UnitsConversion.Unit.Length.Foot).Value;
-                double value4 = unit4.Convert(99, (int)UnitsConversion.Unit.Length.Foot).Value;
-                BoxMethod.Setup((double?)value2, (double?)value3, (double?)value4, unit4.UnitSymbol);
+                UnitsConversion.Unit distance = zentaVio.Generic.ConvertTo(10, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
+                double distanceDefault = distance.Value;
+                double distanceMin = distance.Convert(1, (int)UnitsConversion.Unit.Length.Foot).Value;
+                double distanceMax = distance.Convert(99, (int)UnitsConversion.Unit.Length.Foot).Value;
+                BoxMethod.Setup((double?)distanceDefault, (double?)distanceMin, (double?)distanceMax, distance.UnitSymbol);
             }
 
             Cooling.AirTemperature.Setup(uCalc.COOLING_AIR, uCalc.COOLING_AIR_MIN, uCalc.COOLING_AIR_MAX, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
@@ -60,7 +60,7 @@ namespace Magellano.Tools
             // Tag false marks the glycol value as not yet set by the user.
             Cooling.Glycol.Tag = false;
             Cooling.Glycol.Setup(0, 0, 55, "%");
-            Cooling.Fouling.Setup(num, 0d, num2, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
+            Cooling.Fouling.Setup(defaultFouling, 0d, maxFouling, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
             // The low-air temperature is capped at 5, which is also its default, and goes down to
             // -40.
             Cooling.LowAirTemperature.Setup(5d, -40d, 5d, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
@@ -74,7 +74,7 @@ namespace Magellano.Tools
             Recovery.WaterFlow.TextNote = valnoLio.Selection.GlycoledWaterFlow;
             Recovery.Glycol.Tag = false;
             Recovery.Glycol.Setup(0, 0, 55, "%");
-            Recovery.Fouling.Setup(num, 0d, num2, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
+            Recovery.Fouling.Setup(defaultFouling, 0d, maxFouling, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
 
             Booster.WaterInTemperature.Setup(uCalc.BOOSTER_WATER_IN, uCalc.BOOSTER_WATER_IN_MIN, uCalc.BOOSTER_WATER_IN_MAX, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
             Booster.WaterOutTemperature.Setup(uCalc.BOOSTER_WATER_OUT, uCalc.BOOSTER_WATER_OUT_MIN, uCalc.BOOSTER_WATER_OUT_MAX, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
@@ -82,7 +82,7 @@ namespace Magellano.Tools
             Booster.WaterFlow.TextNote = valnoLio.Selection.GlycoledWaterFlow;
             Booster.Glycol.Tag = false;
             Booster.Glycol.Setup(0, 0, 55, "%");
-            Booster.Fouling.Setup(num, 0d, num2, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
+            Booster.Fouling.Setup(defaultFouling, 0d, maxFouling, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
 
         }
 
@@ -94,7 +94,7 @@ namespace Magellano.Tools
         {
             // The length kind is captured before switching, so the distance box is converted only
             // when metric/imperial length actually changes.
-            bool flag = mSystem_converter.IsMetricLength();
+            bool wasMetricLength = mSystem_converter.IsMetricLength();
             switch (mSystem)
             {
                 case MeasureSystems.AldenexUnit:
@@ -118,19 +118,19 @@ namespace Magellano.Tools
             if (uCalc != null)
                 uCalc.MeasureSystem = mSystem;
 
-            if (flag != mSystem_converter.IsMetricLength())
+            if (wasMetricLength != mSystem_converter.IsMetricLength())
             {
                 if (mSystem_converter.IsMetricLength())
                 {
-                    UnitsConversion.Unit unit2 = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
+                    UnitsConversion.Unit distance = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
                     // After a unit switch, the limits are reset to 0 to 99 in the new unit without
                     // converting them, and only the current value is converted.
-                    BoxMethod.Setup(unit2.Value, 0, 99, Common.Usymb[30]);
+                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[30]);
                 }
                 else
                 {
-                    UnitsConversion.Unit unit4 = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-                    BoxMethod.Setup(unit4.Value, 0, 99, Common.Usymb[32]);
+                    UnitsConversion.Unit distance = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
+                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[32]);
                 }
             }
             Cooling.AirTemperature.MeasureSystem = mSystem;
@@ -213,9 +213,9 @@ namespace Magellano.Tools
         private void UpdateBasicInputRows(params BasicInputRow[] args)
         {
             List<control_item> list = new List<control_item>();
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
+            bool coolingTouched = false;
+            bool recoveryTouched = false;
+            bool boosterTouched = false;
 
 
             foreach (BasicInputRow basicInputRow in args)
@@ -245,23 +245,23 @@ namespace Magellano.Tools
                     args[j].Setup(list[j].value, list[j].minimum_value, list[j].maximum_value);
                 }
 
-                flag = (args[j].Parent == Cooling || flag);
-                flag2 = (args[j].Parent == Recovery || flag2);
-                flag3 = (args[j].Parent == Booster || flag3);
+                coolingTouched = (args[j].Parent == Cooling || coolingTouched);
+                recoveryTouched = (args[j].Parent == Recovery || recoveryTouched);
+                boosterTouched = (args[j].Parent == Booster || boosterTouched);
             }
 
-            if (flag)
+            if (coolingTouched)
             {
                 // NaN tells the glycol refresh that no new percentage is given.
                 UpdateGlycolCombos(eCalcWhere.AxW, double.NaN, false);
             }
 
-            if (flag2)
+            if (recoveryTouched)
             {
                 UpdateGlycolCombos(eCalcWhere.AxR, double.NaN, false);
             }
 
-            if (flag3)
+            if (boosterTouched)
             {
                 UpdateGlycolCombos(eCalcWhere.HR, double.NaN, false);
             }
@@ -348,24 +348,24 @@ namespace Magellano.Tools
                 {
                     if (basicInputRow == Cooling.WaterInTemperature)
                     {
-                        double? val = Cooling.WaterInTemperature.RoundedValue;
-                        double? val2 = Cooling.WaterOutTemperature.RoundedValue;
+                        double? inlet = Cooling.WaterInTemperature.RoundedValue;
+                        double? outlet = Cooling.WaterOutTemperature.RoundedValue;
                         // Cooling water must enter warmer than it leaves. The check is done on
                         // rounded values: with outlet 7 and a permitted difference of 3 to 8, an
                         // inlet between 10 and 15 passes and 9 or 16 is flagged.
-                        bool flag = val < val2 + uCalc.COOLING_WATER_DT_MIN || val > val2 + uCalc.COOLING_WATER_DT_MAX;
+                        bool deltaOutOfRange = inlet < outlet + uCalc.COOLING_WATER_DT_MIN || inlet > outlet + uCalc.COOLING_WATER_DT_MAX;
                         if (!Cooling.WaterInTemperature.HasError && !Cooling.WaterOutTemperature.HasError)
                         {
                             // The delta error is only written when neither row already carries an
                             // error. This keeps a range error from being overwritten by a delta
                             // result.
-                            Cooling.WaterInTemperature.RaiseError(flag ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Cooling.WaterInTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
                         // When the difference is valid, this row's error is cleared
                         // unconditionally. The partner row is cleared only if it is inside its own
                         // range, so its range error survives.
-                        if (!flag)
+                        if (!deltaOutOfRange)
                         {
                             Cooling.WaterInTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Cooling.WaterOutTemperature.IsInRange())
@@ -377,15 +377,15 @@ namespace Magellano.Tools
 
                     if (basicInputRow == Cooling.WaterOutTemperature)
                     {
-                        double? val = Cooling.WaterInTemperature.RoundedValue;
-                        double? val2 = Cooling.WaterOutTemperature.RoundedValue;
-                        bool flag2 = val < val2 + uCalc.COOLING_WATER_DT_MIN || val > val2 + uCalc.COOLING_WATER_DT_MAX;
+                        double? inlet = Cooling.WaterInTemperature.RoundedValue;
+                        double? outlet = Cooling.WaterOutTemperature.RoundedValue;
+                        bool deltaOutOfRange = inlet < outlet + uCalc.COOLING_WATER_DT_MIN || inlet > outlet + uCalc.COOLING_WATER_DT_MAX;
                         if (!Cooling.WaterOutTemperature.HasError && !Cooling.WaterInTemperature.HasError)
                         {
-                            Cooling.WaterOutTemperature.RaiseError(flag2 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Cooling.WaterOutTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
-                        if (!flag2)
+                        if (!deltaOutOfRange)
                         {
                             Cooling.WaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Cooling.WaterInTemperature.IsInRange())
@@ -400,18 +400,18 @@ namespace Magellano.Tools
                 {
                     if (basicInputRow == Recovery.WaterInTemperature)
                     {
-                        double? val = Recovery.WaterInTemperature.RoundedValue;
-                        double? val2 = Recovery.WaterOutTemperature.RoundedValue;
+                        double? inlet = Recovery.WaterInTemperature.RoundedValue;
+                        double? outlet = Recovery.WaterOutTemperature.RoundedValue;
                         // Recovery heats the water, so the inlet must be colder than the outlet.
                         // With outlet 45 and a permitted difference of 5 to 10, an inlet from 35
                         // to 40 passes.
-                        bool flag3 = val < val2 - uCalc.RECOVERY_WATER_DT_MAX || val > val2 - uCalc.RECOVERY_WATER_DT_MIN;
+                        bool deltaOutOfRange = inlet < outlet - uCalc.RECOVERY_WATER_DT_MAX || inlet > outlet - uCalc.RECOVERY_WATER_DT_MIN;
                         if (!Recovery.WaterInTemperature.HasError && !Recovery.WaterOutTemperature.HasError)
                         {
-                            Recovery.WaterInTemperature.RaiseError(flag3 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Recovery.WaterInTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
-                        if (!flag3)
+                        if (!deltaOutOfRange)
                         {
                             Recovery.WaterInTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Recovery.WaterOutTemperature.IsInRange())
@@ -423,15 +423,15 @@ namespace Magellano.Tools
 
                     if (basicInputRow == Recovery.WaterOutTemperature)
                     {
-                        double? val = Recovery.WaterInTemperature.RoundedValue;
-                        double? val2 = Recovery.WaterOutTemperature.RoundedValue;
-                        bool flag4 = val < val2 - uCalc.RECOVERY_WATER_DT_MAX || val > val2 - uCalc.RECOVERY_WATER_DT_MIN;
+                        double? inlet = Recovery.WaterInTemperature.RoundedValue;
+                        double? outlet = Recovery.WaterOutTemperature.RoundedValue;
+                        bool deltaOutOfRange = inlet < outlet - uCalc.RECOVERY_WATER_DT_MAX || inlet > outlet - uCalc.RECOVERY_WATER_DT_MIN;
                         if (!Recovery.WaterOutTemperature.HasError && !Recovery.WaterInTemperature.HasError)
                         {
-                            Recovery.WaterOutTemperature.RaiseError(flag4 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Recovery.WaterOutTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
-                        if (!flag4)
+                        if (!deltaOutOfRange)
                         {
                             Recovery.WaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Recovery.WaterInTemperature.IsInRange())
@@ -446,42 +446,42 @@ namespace Magellano.Tools
                 {
                     if (basicInputRow == Booster.WaterInTemperature)
                     {
-                        double? val = Booster.WaterInTemperature.RoundedValue;
-                        double? val2 = Booster.WaterOutTemperature.RoundedValue;
+                        double? inlet = Booster.WaterInTemperature.RoundedValue;
+                        double? outlet = Booster.WaterOutTemperature.RoundedValue;
                         // Booster uses the same heating rule as recovery, with its own difference
                         // limits.
-                        bool flag5 = val < val2 - uCalc.BOOSTER_WATER_DT_MAX || val > val2 - uCalc.BOOSTER_WATER_DT_MIN;
+                        bool deltaOutOfRange = inlet < outlet - uCalc.BOOSTER_WATER_DT_MAX || inlet > outlet - uCalc.BOOSTER_WATER_DT_MIN;
                         if (!Booster.WaterInTemperature.HasError && !Booster.WaterOutTemperature.HasError)
                         {
-                            Booster.WaterInTemperature.RaiseError(flag5 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Booster.WaterInTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
-                        if (!flag5)
+                        if (!deltaOutOfRange)
                         {
                             Booster.WaterInTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Booster.WaterOutTemperature.IsInRange())
                             {
-                                Booster.WaterOutTemperature.RaiseError(flag5 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                                Booster.WaterOutTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                             }
                         }
                     }
 
                     if (basicInputRow == Booster.WaterOutTemperature)
                     {
-                        double? val = Booster.WaterInTemperature.RoundedValue;
-                        double? val2 = Booster.WaterOutTemperature.RoundedValue;
-                        bool flag6 = val < val2 - uCalc.BOOSTER_WATER_DT_MAX || val > val2 - uCalc.BOOSTER_WATER_DT_MIN;
+                        double? inlet = Booster.WaterInTemperature.RoundedValue;
+                        double? outlet = Booster.WaterOutTemperature.RoundedValue;
+                        bool deltaOutOfRange = inlet < outlet - uCalc.BOOSTER_WATER_DT_MAX || inlet > outlet - uCalc.BOOSTER_WATER_DT_MIN;
                         if (!Booster.WaterOutTemperature.HasError && !Booster.WaterInTemperature.HasError)
                         {
-                            Booster.WaterOutTemperature.RaiseError(flag6 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                            Booster.WaterOutTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                         }
 
-                        if (!flag6)
+                        if (!deltaOutOfRange)
                         {
                             Booster.WaterOutTemperature.RaiseError(BasicInputRow.Errors.None);
                             if (Booster.WaterInTemperature.IsInRange())
                             {
-                                Booster.WaterInTemperature.RaiseError(flag6 ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
+                                Booster.WaterInTemperature.RaiseError(deltaOutOfRange ? BasicInputRow.Errors.DeltaTemperatureOutOfRange : BasicInputRow.Errors.None);
                             }
                         }
                     }
