@@ -451,36 +451,36 @@ namespace Magellano.Tools
             var slider = sender as BasicSlider;
             if (UnitData != null && UnitData.Fans.isInverter)
             {
-                Color cc;
-                string mm;
+                Color barColor;
+                string modulationNote;
                 // Bands: below Item2 is low, below Item3 is medium, otherwise high.
                 if (slider.Value < FanBounds.Item2)
                 {
-                    cc = Color.OrangeRed;
-                    mm = valnoLio.Selection.Fans_LowModulation;
+                    barColor = Color.OrangeRed;
+                    modulationNote = valnoLio.Selection.Fans_LowModulation;
                 }
                 else if (slider.Value < FanBounds.Item3)
                 {
-                    cc = Color.Gold;
-                    mm = valnoLio.Selection.Fans_MediumModulation;
+                    barColor = Color.Gold;
+                    modulationNote = valnoLio.Selection.Fans_MediumModulation;
                 }
                 else
                 {
-                    cc = Color.LimeGreen;
-                    mm = valnoLio.Selection.Fans_HighModulation;
+                    barColor = Color.LimeGreen;
+                    modulationNote = valnoLio.Selection.Fans_HighModulation;
                 }
-                slider.BarColor = cc;
-                slider.NoteText = mm;
+                slider.BarColor = barColor;
+                slider.NoteText = modulationNote;
                 if (UnitData != null)
                 {
                     // The rpm is scaled from allSpeeds[0] and never drops below the last entry.
                     // Example: 900 rpm at 50 % gives 450; with a last entry of 500 it shows 500.
-                    var ff = (int)(UnitData.Fans.allSpeeds[0].Speed * (slider.Value / 100d));
-                    if (ff < UnitData.Fans.allSpeeds[UnitData.Fans.allSpeeds.Length - 1].Speed)
+                    var rpm = (int)(UnitData.Fans.allSpeeds[0].Speed * (slider.Value / 100d));
+                    if (rpm < UnitData.Fans.allSpeeds[UnitData.Fans.allSpeeds.Length - 1].Speed)
                     {
-                        ff = UnitData.Fans.allSpeeds[UnitData.Fans.allSpeeds.Length - 1].Speed;
+                        rpm = UnitData.Fans.allSpeeds[UnitData.Fans.allSpeeds.Length - 1].Speed;
                     }
-                    slider.NoteText = $"{ff} rpm - {slider.NoteText}";
+                    slider.NoteText = $"{rpm} rpm - {slider.NoteText}";
                 }
 
             }
@@ -1027,11 +1027,11 @@ namespace Magellano.Tools
         private int UploadToCloud()
         {
             // uploads the current selection to the user magellano cloud account
-            int aaa = -1;
+            int result = -1;
             try
             {
                 magCloud CS = new magCloud();
-                aaa = CS.AddSelection(
+                result = CS.AddSelection(
                     MySession.Current.User.Email,
                     Generic.EncryptString(MySession.Current.User.Password, Generic.Fmt_3d(-1.0, null)),
                     Common.ApplicationInfo.ProductFullVersion,
@@ -1048,7 +1048,7 @@ namespace Magellano.Tools
                 Logger.WriteLine($"Check_DC -> Saving to Cloud: {ex.Message}", true);
                 return -1;
             }
-            return aaa;
+            return result;
         }
 
 
@@ -1516,15 +1516,15 @@ namespace Magellano.Tools
         /// <summary>
         /// Builds the report: header, warnings, configuration table, prices, certifications, notes,
         /// then the performance, fan, exchanger, sound and size sections. compactPrintout drops the
-        /// picture table, spectrum, chart and print page breaks. A and B are the small and large
+        /// picture table, spectrum, chart and print page breaks. smallGap and largeGap are the small and large
         /// spacings.
         /// </summary>
         private void BuildDocument(PageDocument.Document document, bool compactPrintout)
         {
             PageDocument.Document.Table tt;
             PageDocument.Document.TableRow r;
-            int A = 5;
-            int B = 15;
+            int smallGap = 5;
+            int largeGap = 15;
             var h = new zentaVio.FloatingDot();
             h.SetConversions(mSystem_converter);
             h.SetLocalization(current_language);
@@ -1538,7 +1538,7 @@ namespace Magellano.Tools
             // document
             document.Add(new PageDocument.Document.Section(Common.ResX(Generic.ResourceManagers.Form, "Title", current_language)));
             var p = new PageDocument.Document.Paragraph(Common.ResX(Generic.ResourceManagers.Page, "Model", current_language) + UnitData.CommercialCode, PageDocument.Document.TextFormat.Bold);
-            p.Margin = new Padding(0, 0, 0, B);
+            p.Margin = new Padding(0, 0, 0, largeGap);
             document.Add(p);
             // The serialized selection is embedded in the document.
             document.SelectionData = this.SaveSelectionData();
@@ -1547,7 +1547,7 @@ namespace Magellano.Tools
             if (!string.IsNullOrEmpty(UnitData.Description))
             {
                 p = new PageDocument.Document.Paragraph(Common.ResX(Generic.ResourceManagers.Main, "Cloud_Description", current_language) + ": " + UnitData.Description);
-                p.Margin = new Padding(0, 0, 0, B);
+                p.Margin = new Padding(0, 0, 0, largeGap);
                 document.Add(p);
             }
             if (Generic.IsOOP(unit_code))
@@ -1555,7 +1555,7 @@ namespace Magellano.Tools
                 var b2 = new PageDocument.Document.Box();
                 b2.Preset = PageDocument.Document.Box.Presets.Smart;
                 b2.Padding = new Padding(20);
-                b2.Margin = new Padding(0, 0, 0, B);
+                b2.Margin = new Padding(0, 0, 0, largeGap);
                 b2.Value.Add(new PageDocument.Document.FormattedText(Common.ResX(Generic.ResourceManagers.Main, "Discontinued", current_language), PageDocument.Document.TextFormat.Bold));
                 document.Add(b2);
             }
@@ -1566,7 +1566,7 @@ namespace Magellano.Tools
                 var b2 = new PageDocument.Document.Box();
                 b2.Preset = PageDocument.Document.Box.Presets.Smart;
                 b2.Padding = new Padding(20);
-                b2.Margin = new Padding(0, 0, 0, B);
+                b2.Margin = new Padding(0, 0, 0, largeGap);
                 foreach (var txt in Common.ResX(Generic.ResourceManagers.Page, "SuperUser", current_language).Split(new string[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     b2.Value.Add(new PageDocument.Document.FormattedText(txt, PageDocument.Document.TextFormat.Bold));
@@ -1583,7 +1583,7 @@ namespace Magellano.Tools
             var b = new PageDocument.Document.Box();
             b.Preset = PageDocument.Document.Box.Presets.Warning;
             b.Padding = new Padding(20);
-            b.Margin = new Padding(0, 0, 0, B);
+            b.Margin = new Padding(0, 0, 0, largeGap);
             b.GapBetweenValues = true;
 
             // Repeats the warning that a manual glycol value is below the air minimum.
@@ -1663,7 +1663,7 @@ namespace Magellano.Tools
                 }
                 tt.NewRow(new object[] { null, Common.ResX(zentaVio.Generic.ResourceManagers.Page, "CoilTitle", current_language), "<!>" + (UnitData.Exchangers.coilCode == "microcanale" ? Common.ResX(Generic.ResourceManagers.Tip, "RCDC_microcanale", current_language) : UnitData.Results.Exchangers.CoilDescription) });
                 document.Add(tt);
-                document.Add(new PageDocument.Document.Paragraph(Common.ResX(Generic.ResourceManagers.Main, "PictureForReference", current_language), PageDocument.Document.TextFormat.Italic) { FontSize = document.FontSize_Notes, Margin = new Padding(0, A, 0, B), ShowOnPrintOnly = true });
+                document.Add(new PageDocument.Document.Paragraph(Common.ResX(Generic.ResourceManagers.Main, "PictureForReference", current_language), PageDocument.Document.TextFormat.Italic) { FontSize = document.FontSize_Notes, Margin = new Padding(0, smallGap, 0, largeGap), ShowOnPrintOnly = true });
             }
 
             // The price table is printed only when prices are shown on the output and the total is
@@ -1671,7 +1671,7 @@ namespace Magellano.Tools
             if (UnitPriceGrid.ShowPricesOnPrintOutput && UnitPriceGrid.GrandTotal != 0)
             {
                 tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Main, "PriceCaption", current_language));
-                tt.Margin = new Padding(0, 0, 0, B);
+                tt.Margin = new Padding(0, 0, 0, largeGap);
                 tt.BorderedRows = true;
                 tt.ShowHeaderText = true;
                 tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 70, StringAlignment.Near));
@@ -1702,7 +1702,7 @@ namespace Magellano.Tools
             else
             {
                 tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Main, "PriceCaption", current_language));
-                tt.Margin = new Padding(0, 0, 0, B);
+                tt.Margin = new Padding(0, 0, 0, largeGap);
                 tt.BorderedRows = true;
                 tt.ShowHeaderText = true;
                 tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 60, StringAlignment.Near));
@@ -1735,12 +1735,12 @@ namespace Magellano.Tools
             if (UnitData.Certifications != null)
             {
                 tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Main, "Section_Certifications", current_language));
-                tt.Margin = new Padding(0, 0, 0, A);
+                tt.Margin = new Padding(0, 0, 0, smallGap);
                 document.Add(tt);
                 p = new PageDocument.Document.Paragraph();
                 p.FontSize = document.FontSize_Notes;
                 p.Format = PageDocument.Document.TextFormat.Italic;
-                p.Margin = new Padding(0, A, 0, B);
+                p.Margin = new Padding(0, smallGap, 0, largeGap);
                 foreach (var s in UnitData.Certifications)
                 {
                     var img = new PageDocument.Document.Image(Generic.GetImage(Generic.ImageSource.MarkString, s));
@@ -1756,10 +1756,10 @@ namespace Magellano.Tools
             if (notes.Count > 0)
             {
                 tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Main, "Section_Notes", current_language));
-                tt.Margin = new Padding(0, 0, 0, A);
+                tt.Margin = new Padding(0, 0, 0, smallGap);
                 document.Add(tt);
                 p = new PageDocument.Document.Paragraph();
-                p.Margin = new Padding(0, 0, 0, B);
+                p.Margin = new Padding(0, 0, 0, largeGap);
                 notes.Where(o => o is PageDocument.Document.FormattedText).ToList().ForEach(o => { p.Value.Add(new PageDocument.Document.NewLine()); p.Value.Add(((PageDocument.Document.FormattedText)o).Text); });
                 document.Add(p);
 
@@ -1776,7 +1776,7 @@ namespace Magellano.Tools
             document.Add(new PageDocument.Document.Section(Common.ResX(Generic.ResourceManagers.Main, "Section_SelectionData", current_language)));
 
             tt = new PageDocument.Document.Table();
-            tt.Margin = new Padding(0, 0, 0, B);
+            tt.Margin = new Padding(0, 0, 0, largeGap);
             tt.BorderedRows = true;
 
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 55, StringAlignment.Near));
@@ -1856,7 +1856,7 @@ namespace Magellano.Tools
 
             // sezione ventilatori
             tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Tip, "Title_FanSection", current_language));
-            tt.Margin = new Padding(0, 0, 0, B);
+            tt.Margin = new Padding(0, 0, 0, largeGap);
             tt.BorderedRows = true;
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 55, StringAlignment.Near));
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("label", 15, StringAlignment.Near));
@@ -1888,7 +1888,7 @@ namespace Magellano.Tools
             document.Add(tt);
             // sezione scambiatore
             tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Tip, "Title_ExchangerSection", current_language));
-            tt.Margin = new Padding(0, 0, 0, B);
+            tt.Margin = new Padding(0, 0, 0, largeGap);
             tt.BorderedRows = true;
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 55, StringAlignment.Near));
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("label", 15, StringAlignment.Near));
@@ -1920,7 +1920,7 @@ namespace Magellano.Tools
             if (!compactPrintout)
                 document.Add(new PageDocument.Document.PageBreak() { ShowOnPrintOnly = true });
             tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Tip, "Title_SoundSection", current_language));
-            tt.Margin = new Padding(0, 0, 0, B);
+            tt.Margin = new Padding(0, 0, 0, largeGap);
             tt.BorderedRows = true;
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 55, StringAlignment.Near));
             tt.Columns.Add(new PageDocument.Document.TableTextColumn("label", 15, StringAlignment.Near));
@@ -1937,7 +1937,7 @@ namespace Magellano.Tools
             if (!compactPrintout)
             {
                 tt = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.Tip, "SoundSpectrum", current_language));
-                tt.Margin = new Padding(0, 0, 0, B);
+                tt.Margin = new Padding(0, 0, 0, largeGap);
                 tt.BorderedRows = true;
                 tt.ShowHeaderText = true;
                 tt.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 20, StringAlignment.Near));
@@ -2020,7 +2020,7 @@ namespace Magellano.Tools
                 }
                 );
                 tt = new PageDocument.Document.Table();
-                tt.Margin = new Padding(0, 0, 0, B);
+                tt.Margin = new Padding(0, 0, 0, largeGap);
                 tt.Columns.Add(new PageDocument.Document.TableChartColumn("chart", 100));
                 tt.NewRow(cc);
                 document.Add(tt);
@@ -2062,7 +2062,7 @@ namespace Magellano.Tools
                 p = new PageDocument.Document.Paragraph();
                 p.FontSize = document.FontSize_Notes;
                 p.Format = PageDocument.Document.TextFormat.Italic;
-                p.Margin = new Padding(0, A, 0, A);
+                p.Margin = new Padding(0, smallGap, 0, smallGap);
                 p.Value.Add(Common.ResX(Generic.ResourceManagers.Page, "SizeAndWeight_NoPackaged", current_language));
                 document.Add(p);
             }
