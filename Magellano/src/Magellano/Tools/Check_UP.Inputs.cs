@@ -306,11 +306,9 @@ namespace Magellano.Tools
 
                 if (basicInputRow.Parent == Cooling)
                 {
-                    eCalcWhere where = eCalcWhere.AxW;
                     // The cast throws if the glycol percentage is empty. The glycol row must
                     // therefore hold a value whenever any cooling row raises this event.
-                    double? inputValue = Cooling.Glycol.InputValue;
-                    UpdateGlycolCombos(where, (double)inputValue, false);
+                    UpdateGlycolCombos(eCalcWhere.AxW, (double)Cooling.Glycol.InputValue, false);
                 }
 
                 if (basicInputRow == Recovery.Glycol)
@@ -320,9 +318,7 @@ namespace Magellano.Tools
 
                 if (basicInputRow.Parent == Recovery)
                 {
-                    eCalcWhere where2 = eCalcWhere.AxR;
-                    double? inputValue = Recovery.Glycol.InputValue;
-                    UpdateGlycolCombos(where2, (double)inputValue, false);
+                    UpdateGlycolCombos(eCalcWhere.AxR, (double)Recovery.Glycol.InputValue, false);
                 }
 
                 if (basicInputRow == Booster.Glycol)
@@ -332,9 +328,7 @@ namespace Magellano.Tools
 
                 if (basicInputRow.Parent == Booster)
                 {
-                    eCalcWhere where3 = eCalcWhere.HR;
-                    double? inputValue = Booster.Glycol.InputValue;
-                    UpdateGlycolCombos(where3, (double)inputValue, false);
+                    UpdateGlycolCombos(eCalcWhere.HR, (double)Booster.Glycol.InputValue, false);
                 }
 
                 // Rows listed in updateOnChange get their values and bounds recomputed by the
