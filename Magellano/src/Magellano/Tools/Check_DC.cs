@@ -1838,7 +1838,7 @@ namespace Magellano.Tools
             h.Convert((double)UnitData.Results.Exchangers.OutletTemperature, zentaVio.FloatingDot.Units.Temperature_Water);
             tt.NewRow(Common.ResX(Generic.ResourceManagers.Page, "tempWaterOut", current_language), h.Symbol, h.ToString());
             // Shown as an absolute difference, so it is never negative.
-            h.Convert((double)Math.Abs(UnitData.Results.Exchangers.InletTemperature - UnitData.Results.Exchangers.OutletTemperature), zentaVio.FloatingDot.Units.DeltaTemperature);
+            h.Convert(Math.Abs(UnitData.Results.Exchangers.InletTemperature - UnitData.Results.Exchangers.OutletTemperature), zentaVio.FloatingDot.Units.DeltaTemperature);
             tt.NewRow(Common.ResX(Generic.ResourceManagers.Page, "DeltaT", current_language), h.Symbol, h.ToString());
             if (UnitData.Results.Exchangers.GlycolType == glycolData.GlycolType.ETHYLENE)
             {

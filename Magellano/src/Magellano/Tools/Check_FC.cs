@@ -382,7 +382,7 @@ namespace Magellano.Tools
                             // from the one saved.
                             if (myrows[0].Item2 != row[1].ToString() || myrows[0].Item3 != (double)row[2])
                             {
-                                priceRowsChanged.Add(((JToken)row[1]).ToString());
+                                priceRowsChanged.Add(row[1].ToString());
                             }
                         }
                         else
