@@ -438,20 +438,20 @@ namespace Magellano.Tools
 
             Cooling.AirTemperature.Setup(room.cool.temperatureAirDryBulb, room.limits.cool.temperatureAirDryBulb.min, room.limits.cool.temperatureAirDryBulb.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
             Cooling.AirCalculationMethod.SelectedIndex = 1;
-            Cooling.RelativeHumidity.Setup(room.cool.relativeHumidity, room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.max, Common.Usymb[42]);
+            Cooling.RelativeHumidity.Setup(room.cool.relativeHumidity, room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             Cooling.WetAirTemperature.Setup(room.cool.temperatureAirWetBulb, room.limits.cool.temperatureAirWetBulb.min, room.limits.cool.temperatureAirWetBulb.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
             Cooling.WaterInTemperature.Setup(room.cool.temperatureWaterIn, room.limits.cool.temperatureWaterIn.min, room.limits.cool.temperatureWaterIn.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
             Cooling.WaterOutTemperature.Setup(room.cool.temperatureWaterOut, room.limits.cool.temperatureWaterOut.min, room.limits.cool.temperatureWaterOut.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
             Cooling.WaterFlow.Setup(0.0, 0.0, null, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterFlow));
             // Glycol percentage is limited to 0–35.
-            Cooling.Glycol.Setup((int)room.cool.glycol.Percentage, 0, 35, Common.Usymb[42]);
+            Cooling.Glycol.Setup((int)room.cool.glycol.Percentage, 0, 35, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             Heating.AirTemperature.Setup(room.heat.temperatureAirDryBulb, room.limits.heat.temperatureAirDryBulb.min, room.limits.heat.temperatureAirDryBulb.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
-            Heating.RelativeHumidity.Setup(room.heat.relativeHumidity, room.limits.heat.relativeHumidity.min, room.limits.heat.relativeHumidity.max, Common.Usymb[42]);
+            Heating.RelativeHumidity.Setup(room.heat.relativeHumidity, room.limits.heat.relativeHumidity.min, room.limits.heat.relativeHumidity.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             Heating.WaterInTemperature.Setup(room.heat.temperatureWaterIn, room.limits.heat.temperatureWaterIn.min, room.limits.heat.temperatureWaterIn.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
             Heating.WaterOutTemperature.Setup(room.heat.temperatureWaterOut, room.limits.heat.temperatureWaterOut.min, room.limits.heat.temperatureWaterOut.max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
             Heating.WaterFlow.Setup(0.0, 0.0, null, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterFlow));
-            Heating.Glycol.Setup((int)room.heat.glycol.Percentage, 0, 35, Common.Usymb[42]);
+            Heating.Glycol.Setup((int)room.heat.glycol.Percentage, 0, 35, Common.Usymb[(int)Common.ForceUnits.Percentage]);
         }
 
         /// <summary>
@@ -1105,7 +1105,7 @@ namespace Magellano.Tools
                 buffer_grid.Columns[4].SortMode = DataGridViewColumnSortMode.NotSortable;
                 buffer_grid.AddTextColumn("heads", valnoLio.Selection.EffectivePressure_air, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.AirEffectivePressure, zentaVio.MySession.Current.AppSystem.AirEffectivePressure).UnitSymbol);
                 buffer_grid.Columns[5].SortMode = DataGridViewColumnSortMode.NotSortable;
-                buffer_grid.AddTextColumn("sound", valnoLio.Selection.SoundPower, Common.Usymb[39]);
+                buffer_grid.AddTextColumn("sound", valnoLio.Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA]);
                 buffer_grid.Columns[6].SortMode = DataGridViewColumnSortMode.NotSortable;
                 buffer_grid.AddTextColumn("power", valnoLio.Selection.AbsorbedPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingAbsorbedPower_Terminal, zentaVio.MySession.Current.AppSystem.CoolingAbsorbedPower_Terminal).UnitSymbol);
                 buffer_grid.Columns[7].SortMode = DataGridViewColumnSortMode.NotSortable;
@@ -1568,7 +1568,7 @@ namespace Magellano.Tools
             rGrid.AddTextColumn("heatingPt", valnoLio.Selection.HeatingPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.HeatingCapacity_Terminal, mSystem_converter.HeatingCapacity_Terminal).UnitSymbol, c, Color.Black, true);
             rGrid.AddTextColumn("heatingDp", valnoLio.Selection.WaterPressureDrops, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterPressureDrops, mSystem_converter.WaterPressureDrops).UnitSymbol, c, Color.Black);
             rGrid.AddTextColumn("heads", valnoLio.Selection.EffectivePressure_air, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.AirEffectivePressure, mSystem_converter.AirEffectivePressure).UnitSymbol, Color.White, Color.Black, true);
-            rGrid.AddTextColumn("soundPower", valnoLio.Selection.SoundPower, Common.Usymb[39], Color.White, Color.Black, true);
+            rGrid.AddTextColumn("soundPower", valnoLio.Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], Color.White, Color.Black, true);
             rGrid.AddTextColumn("absPower", valnoLio.Selection.AbsorbedPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingAbsorbedPower_Terminal, mSystem_converter.CoolingAbsorbedPower_Terminal).UnitSymbol, Color.White, Color.Black);
             rGrid.AddImageColumn("speeds", valnoLio.Selection.AvailableFanSpeed, StringAlignment.Center, Color.White, Color.Black);
 

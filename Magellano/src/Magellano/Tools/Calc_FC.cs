@@ -204,7 +204,7 @@ namespace Magellano.Tools
             #endregion
 
             #region SoundPower
-            SoundPower.Setup(null, 0, null, Common.Usymb[39]);
+            SoundPower.Setup(null, 0, null, Common.Usymb[(int)Common.ForceUnits.dBA]);
             #endregion
 
             #region SizeHeight
@@ -259,7 +259,7 @@ namespace Magellano.Tools
             #endregion
 
             #region Cooling.RelativeHumidity
-            Cooling.RelativeHumidity.Setup(room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.max, Common.Usymb[42]);
+            Cooling.RelativeHumidity.Setup(room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.min, room.limits.cool.relativeHumidity.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             #endregion
 
             #region Cooling.WetAirTemperature
@@ -279,7 +279,7 @@ namespace Magellano.Tools
             #endregion
 
             #region Cooling.Glycol
-            Cooling.Glycol.Setup(room.cool.glycol.Percentage, room.limits.cool.glycolPercent.min, room.limits.cool.glycolPercent.max, Common.Usymb[42]);
+            Cooling.Glycol.Setup(room.cool.glycol.Percentage, room.limits.cool.glycolPercent.min, room.limits.cool.glycolPercent.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             #endregion
 
             #region Cooling.OutTotalCapacity
@@ -298,7 +298,7 @@ namespace Magellano.Tools
             #endregion
 
             #region Heating.RelativeHumidity
-            Heating.RelativeHumidity.Setup(room.heat.relativeHumidity, room.limits.heat.relativeHumidity.min, room.limits.heat.relativeHumidity.max, Common.Usymb[42]);
+            Heating.RelativeHumidity.Setup(room.heat.relativeHumidity, room.limits.heat.relativeHumidity.min, room.limits.heat.relativeHumidity.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             #endregion
 
             #region Heating.WaterInTemperature
@@ -314,7 +314,7 @@ namespace Magellano.Tools
             #endregion
 
             #region Heating.Glycol
-            Heating.Glycol.Setup(room.heat.glycol.Percentage, room.limits.heat.glycolPercent.min, room.limits.heat.glycolPercent.max, Common.Usymb[42]);
+            Heating.Glycol.Setup(room.heat.glycol.Percentage, room.limits.heat.glycolPercent.min, room.limits.heat.glycolPercent.max, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             #endregion
 
             #region Heating.OutTotalCapacity
@@ -732,7 +732,7 @@ namespace Magellano.Tools
                 wGrid.AddTextColumn("heads", Selection.EffectivePressure_air, Generic.ConvertTo(1, Generic.AldenexSystem.AirEffectivePressure, MySession.Current.AppSystem.AirEffectivePressure).UnitSymbol);
                 wGrid.Columns[5].SortMode = DataGridViewColumnSortMode.NotSortable;
 
-                wGrid.AddTextColumn("sound", Selection.SoundPower, Common.Usymb[39]);
+                wGrid.AddTextColumn("sound", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA]);
                 wGrid.Columns[6].SortMode = DataGridViewColumnSortMode.NotSortable;
 
                 wGrid.AddTextColumn("power", Selection.AbsorbedPower, Generic.ConvertTo(1, Generic.AldenexSystem.CoolingAbsorbedPower_Terminal, MySession.Current.AppSystem.CoolingAbsorbedPower_Terminal).UnitSymbol);
@@ -1253,7 +1253,7 @@ namespace Magellano.Tools
             rGrid.AddTextColumn("heatingPt", Selection.HeatingPower, Generic.ConvertTo(1, Generic.AldenexSystem.HeatingCapacity_Terminal, this.mSystem_converter.HeatingCapacity_Terminal).UnitSymbol, hColor, Color.Black, true);
             rGrid.AddTextColumn("heatingDp", Selection.WaterPressureDrops, Generic.ConvertTo(1, Generic.AldenexSystem.WaterPressureDrops, this.mSystem_converter.WaterPressureDrops).UnitSymbol, hColor, Color.Black);
             rGrid.AddTextColumn("heads", Selection.EffectivePressure_air, Generic.ConvertTo(1, Generic.AldenexSystem.AirEffectivePressure, this.mSystem_converter.AirEffectivePressure).UnitSymbol, Color.White, Color.Black, true);
-            rGrid.AddTextColumn("soundPower", Selection.SoundPower, Common.Usymb[39], Color.White, Color.Black, true);
+            rGrid.AddTextColumn("soundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], Color.White, Color.Black, true);
             rGrid.AddTextColumn("absPower", Selection.AbsorbedPower, Generic.ConvertTo(1, Generic.AldenexSystem.CoolingAbsorbedPower_Terminal, this.mSystem_converter.CoolingAbsorbedPower_Terminal).UnitSymbol, Color.White, Color.Black);
             
             // These two image columns must stay the last two: the click handler finds them by

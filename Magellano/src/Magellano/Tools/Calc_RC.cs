@@ -145,11 +145,11 @@ namespace Magellano.Tools
 			this.SpeedBar.Setup(Selection.FansModulation, 100, 50, 100, "%");
 
 			this.DimLimiters_Caption.Text = Selection.DimLimiters_Title;
-			this.maxLength.Label = Selection.LengthCheck + " [" + Common.Usymb[30] + "]";
+			this.maxLength.Label = Selection.LengthCheck + " [" + Common.Usymb[(int)Common.ForceUnits.m] + "]";
 			this.maxLength.MinValue = 0; this.maxLength.MaxValue = 150; this.maxLength.Value = 150;
-			this.maxWidth.Label = Selection.WidthCheck + " [" + Common.Usymb[30] + "]";
+			this.maxWidth.Label = Selection.WidthCheck + " [" + Common.Usymb[(int)Common.ForceUnits.m] + "]";
 			this.maxWidth.MinValue = 0; this.maxWidth.MaxValue = 30; this.maxWidth.Value = 30;
-			this.maxHeight.Label = Selection.HeightCheck + " [" + Common.Usymb[30] + "]";
+			this.maxHeight.Label = Selection.HeightCheck + " [" + Common.Usymb[(int)Common.ForceUnits.m] + "]";
 			this.maxHeight.MinValue = 0; this.maxHeight.MaxValue = 30; this.maxHeight.Value = 30;
 			this.DimLimiters_Note.Text = Selection.DimLimiters_Note;
 
@@ -224,11 +224,11 @@ namespace Magellano.Tools
 
 		private void FillUpData()
 		{
-			SoundCheck.Setup(0, 0, 120, Common.Usymb[39]);
+			SoundCheck.Setup(0, 0, 120, Common.Usymb[(int)Common.ForceUnits.dBA]);
 
 			if (mSystem_converter.IsMetricLength())
 			{
-				BoxMethod.Setup(10, 1, 99, Common.Usymb[30]);
+				BoxMethod.Setup(10, 1, 99, Common.Usymb[(int)Common.ForceUnits.m]);
 			}
 			else
 			{
@@ -247,13 +247,13 @@ namespace Magellano.Tools
 			LowAirTemperature.Setup(uCalc.LOWAIR, uCalc.LOWAIR_MIN, uCalc.LOWAIR_MAX, Common.GetMemberName(() => AldenexSystem.AirTemperature));
 			if (mSystem_converter.IsMetricLength())
 			{
-				HeightASL.Setup(0, 0, 3000, Common.Usymb[30]);
+				HeightASL.Setup(0, 0, 3000, Common.Usymb[(int)Common.ForceUnits.m]);
 			}
 			else
 			{
-				HeightASL.Setup(0, 0, 9900, Common.Usymb[32]);
+				HeightASL.Setup(0, 0, 9900, Common.Usymb[(int)Common.ForceUnits.foot]);
 			}
-			RelativeHumidity.Setup(uCalc.HUMIDITY, uCalc.HUMIDITY_MIN, uCalc.HUMIDITY_MAX, Common.Usymb[42]);
+			RelativeHumidity.Setup(uCalc.HUMIDITY, uCalc.HUMIDITY_MIN, uCalc.HUMIDITY_MAX, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 			CondensingTemperature.Setup(uCalc.EVAPORATING, uCalc.EVAPORATING_MIN, uCalc.EVAPORATING_MAX, Common.GetMemberName(() => AldenexSystem.AirTemperature));
 		}
 
@@ -506,16 +506,16 @@ namespace Magellano.Tools
 					// Converts the current entries before resetting the ranges, so the user's
 					// values carry over into the new unit.
 					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
-					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[30]);
+					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.m]);
 					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
-					HeightASL.Setup(h.Value, 0, 3000, Common.Usymb[30]);
+					HeightASL.Setup(h.Value, 0, 3000, Common.Usymb[(int)Common.ForceUnits.m]);
 				}
 				else
 				{
 					Unit h = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
-					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[32]);
+					BoxMethod.Setup(h.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.foot]);
 					h = HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
-					HeightASL.Setup(h.Value, 0, 9900, Common.Usymb[32]);
+					HeightASL.Setup(h.Value, 0, 9900, Common.Usymb[(int)Common.ForceUnits.foot]);
 				}
 			}
 		}
@@ -581,16 +581,16 @@ namespace Magellano.Tools
 			rGrid.AddTextColumn("Nindex", Selection.IndexNumber, "n.i.", Color.White, Color.Black, true);
 			rGrid.Columns[2].Visible = MySession.Current.User.ShowIndexes;
 			rGrid.AddTextColumn("capacity", Selection.CapacityPower, 1.0.ConvertTo(AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, Color.White, Color.Black, true);
-			rGrid.AddTextColumn("capacityDiff", Selection.ValueDeviation, Common.Usymb[42], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("capacityDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], Color.White, Color.Black, true);
 			rGrid.AddTextColumn("energyLabel", Selection.EnergyLabel_Calculation, null, Color.White, Color.Black, true);
-			rGrid.AddTextColumn("fanSpeed", Selection.FanSpeed, Common.Usymb[17], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("fanSpeed", Selection.FanSpeed, Common.Usymb[(int)Common.ForceUnits.rpm], Color.White, Color.Black, true);
 			rGrid.AddTextColumn("inverter", Selection.calc_UnitCompressor_inverter, null, Color.White, Color.Black, true);
-			rGrid.AddTextColumn("SoundPower", Selection.SoundPower, Common.Usymb[39], Color.White, Color.Black, true);
-			rGrid.AddTextColumn("SoundPressureQ1", Selection.SoundPressure + " Q = 1", Common.Usymb[39], Color.White, Color.Black, true);
-			rGrid.AddTextColumn("SoundPressureQ2", Selection.SoundPressure + " Q = 2", Common.Usymb[39], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("SoundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("SoundPressureQ1", Selection.SoundPressure + " Q = 1", Common.Usymb[(int)Common.ForceUnits.dBA], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("SoundPressureQ2", Selection.SoundPressure + " Q = 2", Common.Usymb[(int)Common.ForceUnits.dBA], Color.White, Color.Black, true);
 			rGrid.AddTextColumn("powerSupply", GeneralData.PowerSupply, null, Color.White, Color.Black, true);
 			rGrid.AddTextColumn("power", Selection.AbsorbedPower, 1.0.ConvertTo(AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, Color.White, Color.Black, true);
-			rGrid.AddTextColumn("current", Selection.InputCurrent, Common.Usymb[24], Color.White, Color.Black, true);
+			rGrid.AddTextColumn("current", Selection.InputCurrent, Common.Usymb[(int)Common.ForceUnits.A], Color.White, Color.Black, true);
 			rGrid.AddTextColumn("dim_A", GeneralData.Dimension_A, 1.0.ConvertTo(AldenexSystem.Length, mSystem_converter.Length).UnitSymbol, Color.White, Color.Black, true);
 			rGrid.AddTextColumn("dim_B", GeneralData.Dimension_B, 1.0.ConvertTo(AldenexSystem.Length, mSystem_converter.Length).UnitSymbol, Color.White, Color.Black, true);
 			rGrid.AddTextColumn("dim_C", GeneralData.Dimension_C, 1.0.ConvertTo(AldenexSystem.Length, mSystem_converter.Length).UnitSymbol, Color.White, Color.Black, true);

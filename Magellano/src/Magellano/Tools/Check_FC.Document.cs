@@ -258,7 +258,7 @@ namespace Magellano.Tools {
                 doc.Columns[0].HeaderUnit = null;
                 doc.Columns[0].HeaderFormat = PageDocument.Document.TextFormat.Bold;
                 doc.Columns[1].HeaderText = Common.ResX(ResourceManagers.prw_manager, "Quantity", current_language);
-                doc.Columns[1].HeaderUnit = Common.Usymb[44];
+                doc.Columns[1].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n];
                 doc.Columns[1].HeaderFormat = PageDocument.Document.TextFormat.Bold;
                 doc.Columns[2].HeaderText = Common.ResX(ResourceManagers.common_manager, "Price", current_language);
                 doc.Columns[2].HeaderUnit = UnitPriceGrid.Currency;
@@ -306,7 +306,7 @@ namespace Magellano.Tools {
                 doc.Columns[0].HeaderUnit = null;
                 doc.Columns[0].HeaderFormat = PageDocument.Document.TextFormat.Bold;
                 doc.Columns[1].HeaderText = Common.ResX(ResourceManagers.prw_manager, "Quantity", current_language);
-                doc.Columns[1].HeaderUnit = Common.Usymb[44];
+                doc.Columns[1].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n];
                 doc.Columns[1].HeaderFormat = PageDocument.Document.TextFormat.Bold;
 
                 foreach (var item in UnitPriceGrid.GetItems()) {
@@ -466,9 +466,9 @@ namespace Magellano.Tools {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "tempWaterOut", current_language), susd.Symbol, susd.ToString());
                 }
                 if (performanceResults[0].room.cool.glycol.Type == GlycolType.EthyleneGlycol) {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[42], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
                 } else {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[42], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
                 }
                 document.Add(doc);
 
@@ -497,9 +497,9 @@ namespace Magellano.Tools {
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
                 if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.V], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
                 // The air columns follow the selection mode. Mode 1 shows air flow only, mode 2
@@ -530,9 +530,9 @@ namespace Magellano.Tools {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("qa", nHalfSize, StringAlignment.Center) { HeaderText = "Qa", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
-                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[39], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dBA], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 if (isElaboratedSPTotal) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[38], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dB], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
                 susd.Convert(1, FloatingDot.Units.ElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -765,9 +765,9 @@ namespace Magellano.Tools {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "tempWaterOut", current_language), susd.Symbol, susd.ToString());
                 }
                 if (performanceResults[0].room.heat.glycol.Type == GlycolType.EthyleneGlycol) {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[42], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));
                 } else {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[42], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));
                 }
                 document.Add(doc);
 
@@ -793,9 +793,9 @@ namespace Magellano.Tools {
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
                 if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.V], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
                 if (GroupVentilation.Visible) {
@@ -820,9 +820,9 @@ namespace Magellano.Tools {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("qa", nHalfSize, StringAlignment.Center) { HeaderText = "Qa", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
-                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[39], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dBA], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 if (isElaboratedSPTotal) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[38], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dB], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -1044,9 +1044,9 @@ namespace Magellano.Tools {
                 int iWidthHalf = nHalfSize * nColumns < 100 ? nHalfSize + (100 - nHalfSize * nColumns) : nHalfSize;
 
                 if (performanceResults[0].unitPerformance.engineType == UnitEngineType.Multispeed) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[44], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("fs", iWidthHalf, StringAlignment.Center) { HeaderText = "Fs", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 } else {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[26], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("vi", iWidthHalf, StringAlignment.Center) { HeaderText = "Vi", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.V], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
                 if (GroupVentilation.Visible) {
@@ -1071,9 +1071,9 @@ namespace Magellano.Tools {
                     doc.Columns.Add(new PageDocument.Document.TableTextColumn("qa", nHalfSize, StringAlignment.Center) { HeaderText = "Qa", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
 
-                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[39], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                doc.Columns.Add(new PageDocument.Document.TableTextColumn("lw", nHalfSize, StringAlignment.Center) { HeaderText = "LwA", HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dBA], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 if (isElaboratedSPTotal) {
-                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[38], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
+                    doc.Columns.Add(new PageDocument.Document.TableTextColumn("nr", nHalfSize, StringAlignment.Center) { HeaderText = "NR" + (soundFucker.Visible && soundFucker.InputValue > 0 ? "*" : ""), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dB], IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
                 }
                 susd.Convert(1, FloatingDot.Units.HeatingElectricPower);
                 doc.Columns.Add(new PageDocument.Document.TableTextColumn("pe", nHalfSize, StringAlignment.Center) { HeaderText = "Pe", HeaderUnit = susd.Symbol, IsSortable = false, HeaderFormat = PageDocument.Document.TextFormat.Bold, HeaderBackgroundColor = TableColumnGray });
@@ -1542,7 +1542,7 @@ namespace Magellano.Tools {
             }
 
             if (WASoundSpectrum) {
-                PageDocument.Document.Chart chart = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPower", current_language) + " " + Common.Usymb[39] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[27], Common.Usymb[39], false, false, false);
+                PageDocument.Document.Chart chart = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPower", current_language) + " " + Common.Usymb[(int)Common.ForceUnits.dBA] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[(int)Common.ForceUnits.Hz], Common.Usymb[(int)Common.ForceUnits.dBA], false, false, false);
                 // There are eight slots: seven octave bands plus the overall LwA value in slot 7.
                 string[] labels = new string[] { "125", "250", "500", "1000", "2000", "4000", "8000", "LwA" };
 
@@ -1585,7 +1585,7 @@ namespace Magellano.Tools {
                         ChartType = PageDocument.Charting.SeriesChartType.Line
                     });
                 } else if (performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwASuctionBody != null && performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwASuctionBody.usable) {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_SuctionBody", current_language), Common.Usymb[39], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwASuctionBody.value));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_SuctionBody", current_language), Common.Usymb[(int)Common.ForceUnits.dBA], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwASuctionBody.value));
 
                 }
 
@@ -1608,7 +1608,7 @@ namespace Magellano.Tools {
                         ChartType = PageDocument.Charting.SeriesChartType.Line
                     });
                 } else if (performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwADischarge != null && performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwADischarge.usable) {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_Discharge", current_language), Common.Usymb[39], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwADischarge.value));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_Discharge", current_language), Common.Usymb[(int)Common.ForceUnits.dBA], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwADischarge.value));
 
                 }
 
@@ -1631,7 +1631,7 @@ namespace Magellano.Tools {
                         ChartType = PageDocument.Charting.SeriesChartType.Line
                     });
                 } else if (performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwATotal != null && performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwATotal.usable) {
-                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_Total", current_language), Common.Usymb[39], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwATotal.value));
+                    doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Sound_Total", current_language), Common.Usymb[(int)Common.ForceUnits.dBA], Fmt_1d(performanceResults[0].runsets[performanceResults[0].runsets.indexSet].soundPowerLwATotal.value));
                 }
 
                 // When there is at least one series, the chart and a band table are printed, and
@@ -1693,8 +1693,8 @@ namespace Magellano.Tools {
             }
 
             if (WASoundPressure) {
-                PageDocument.Document.Chart chartA = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPressure", current_language) + " " + Common.Usymb[38] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[27], Common.Usymb[38], false, false, false);
-                PageDocument.Document.Chart chart = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPressure", current_language) + " " + Common.Usymb[39] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[27], Common.Usymb[39], false, false, false);
+                PageDocument.Document.Chart chartA = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPressure", current_language) + " " + Common.Usymb[(int)Common.ForceUnits.dB] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[(int)Common.ForceUnits.Hz], Common.Usymb[(int)Common.ForceUnits.dB], false, false, false);
+                PageDocument.Document.Chart chart = new PageDocument.Document.Chart(Common.ResX(ResourceManagers.chiller_manager, "SoundPressure", current_language) + " " + Common.Usymb[(int)Common.ForceUnits.dBA] + " - " + Common.ResX(ResourceManagers.chiller_manager, "SoundSpectrum", current_language), Common.Usymb[(int)Common.ForceUnits.Hz], Common.Usymb[(int)Common.ForceUnits.dBA], false, false, false);
                 // The dB chart has nine slots: seven bands, overall Lp in slot 7 and NR in slot 8.
                 // The dBA chart has eight: seven bands and LpA.
                 string[] labels = new string[] { "125", "250", "500", "1000", "2000", "4000", "8000", "Lp", "NR" };
@@ -1897,7 +1897,7 @@ namespace Magellano.Tools {
                         susd.Convert(soundParams.DistanceFrom * 1000, FloatingDot.Units.MediumSmall);
                         para.Value.Add(Common.ResX(ResourceManagers.common_manager, "SoundParameters_DistanceFrom", current_language) + ": " + susd.ToString() + " " + susd.Symbol + "; ");
 
-                        para.Value.Add(Common.ResX(ResourceManagers.common_manager, "SoundParameters_ReverbTime", current_language) + ": " + Fmt_1d(soundParams.ReverberationTime) + " " + Common.Usymb[46] + "; ");
+                        para.Value.Add(Common.ResX(ResourceManagers.common_manager, "SoundParameters_ReverbTime", current_language) + ": " + Fmt_1d(soundParams.ReverberationTime) + " " + Common.Usymb[(int)Common.ForceUnits.s] + "; ");
 
                         para.Value.Add(Common.ResX(ResourceManagers.common_manager, "SoundParameters_DirFactor", current_language) + ": " + Fmt_0d(soundParams.DirectionFactor));
                     }

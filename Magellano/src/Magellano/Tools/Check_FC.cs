@@ -697,7 +697,7 @@ namespace Magellano.Tools
             this.Cooling.RelativeHumidity.Setup(room.cool.relativeHumidity,
                                                 room.limits.cool.relativeHumidity.min,
                                                 room.limits.cool.relativeHumidity.max,
-                                                Common.Usymb[42]);
+                                                Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             this.Cooling.WetAirTemperature.Setup(room.cool.temperatureAirWetBulb,
                                                  room.limits.cool.temperatureAirWetBulb.min,
@@ -719,7 +719,7 @@ namespace Magellano.Tools
 
             // The glycol percent is cut to a whole number and limited to 0 to 35.
             this.Cooling.Glycol.Setup((int)room.cool.glycol.Percentage, 0, 35,
-                                      Common.Usymb[42]);
+                                      Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             // Recupero dei dati in ingresso per il riscaldamento
 
@@ -731,7 +731,7 @@ namespace Magellano.Tools
             this.Heating.RelativeHumidity.Setup(room.heat.relativeHumidity,
                                                 room.limits.heat.relativeHumidity.min,
                                                 room.limits.heat.relativeHumidity.max,
-                                                Common.Usymb[42]);
+                                                Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             this.Heating.WaterInTemperature.Setup(room.heat.temperatureWaterIn,
                                                   room.limits.heat.temperatureWaterIn.min,
@@ -746,7 +746,7 @@ namespace Magellano.Tools
             this.Heating.WaterFlow.Setup(0.0, 0.0, null, Common.GetMemberName(() => Generic.AldenexSystem.WaterFlow));
 
             this.Heating.Glycol.Setup((int)room.heat.glycol.Percentage, 0, 35,
-                                      Common.Usymb[42]);
+                                      Common.Usymb[(int)Common.ForceUnits.Percentage]);
         }
         #endregion
     }

@@ -1071,7 +1071,7 @@ namespace Magellano.Tools
             {
                 // Sound distance defaults to 10 m and ranges 1–99. For feet, 10 m converts to
                 // about 32.8 ft, and the bounds are passed through Convert on the same unit.
-                this.BoxMethod.Setup(10, 1, 99, Common.Usymb[30]);
+                this.BoxMethod.Setup(10, 1, 99, Common.Usymb[(int)Common.ForceUnits.m]);
             }
             else
             {
@@ -1091,22 +1091,22 @@ namespace Magellano.Tools
             if (mSystem_converter.IsMetricLength() == true)
             {
                 // Height ranges 0–3000 m, or 0–9900 ft in imperial lengths.
-                this.HeightASL.Setup(0d, 0d, 3000d, Common.Usymb[30]);
+                this.HeightASL.Setup(0d, 0d, 3000d, Common.Usymb[(int)Common.ForceUnits.m]);
             }
             else
             {
-                this.HeightASL.Setup(0d, 0d, 9900d, Common.Usymb[32]);
+                this.HeightASL.Setup(0d, 0d, 9900d, Common.Usymb[(int)Common.ForceUnits.foot]);
             }
 
-            this.RelativeHumidity.Setup(this.uCalc.HUMIDITY, this.uCalc.HUMIDITY_MIN, this.uCalc.HUMIDITY_MAX, Common.Usymb[42]);
+            this.RelativeHumidity.Setup(this.uCalc.HUMIDITY, this.uCalc.HUMIDITY_MIN, this.uCalc.HUMIDITY_MAX, Common.Usymb[(int)Common.ForceUnits.Percentage]);
             this.CondensingTemperature.Setup(this.uCalc.EVAPORATING, this.uCalc.EVAPORATING_MIN, this.uCalc.EVAPORATING_MAX, Common.GetMemberName(() => Generic.AldenexSystem.AirTemperature));
 
             this.SU_FinsSpacing.ForceDecimals = 1;
             // Superuser fins spacing ranges 1.6–4.2 (default 2.1, one decimal). Kair ranges 0.5–2
             // (default 1, two decimals).
-            this.SU_FinsSpacing.Setup(2.1, 1.6, 4.2, Common.Usymb[28]);
+            this.SU_FinsSpacing.Setup(2.1, 1.6, 4.2, Common.Usymb[(int)Common.ForceUnits.mm]);
             this.SU_Kair.ForceDecimals = 2;
-            this.SU_Kair.Setup(1d, 0.50, 2d, Common.Usymb[44]);
+            this.SU_Kair.Setup(1d, 0.50, 2d, Common.Usymb[(int)Common.ForceUnits.n]);
         }
         /// <summary>
         /// Switches the converter to the chosen system. Length inputs are re-expressed only when
@@ -1154,18 +1154,18 @@ namespace Magellano.Tools
                 if (mSystem_converter.IsMetricLength() == true)
                 {
                     UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
-                    this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[30]);
+                    this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[(int)Common.ForceUnits.m]);
 
                     minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
-                    this.HeightASL.Setup(minor.Value, 0d, 3000d, Common.Usymb[30]);
+                    this.HeightASL.Setup(minor.Value, 0d, 3000d, Common.Usymb[(int)Common.ForceUnits.m]);
                 }
                 else
                 {
                     UnitsConversion.Unit minor = zentaVio.Generic.ConvertTo((double)this.BoxMethod.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-                    this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[32]);
+                    this.BoxMethod.Setup(minor.Value, 0d, 99d, Common.Usymb[(int)Common.ForceUnits.foot]);
 
                     minor = zentaVio.Generic.ConvertTo((double)this.HeightASL.InputValue, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-                    this.HeightASL.Setup(minor.Value, 0d, 9900d, Common.Usymb[32]);
+                    this.HeightASL.Setup(minor.Value, 0d, 9900d, Common.Usymb[(int)Common.ForceUnits.foot]);
                 }
             }
 
@@ -1360,13 +1360,13 @@ namespace Magellano.Tools
 
             if (code == "CK")
             {
-                attributed += string.Format(" {0} {1}-{2} [{3}]", Common.Usymb[43], Aldenex.RCDCSelector.Common.DiametroAttacchiIngressoCondRemoti(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Results.Capacity), Aldenex.RCDCSelector.Common.DiametroAttacchiUscitaCondRemoti(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Results.Capacity), Common.Usymb[28]);
+                attributed += string.Format(" {0} {1}-{2} [{3}]", Common.Usymb[(int)Common.ForceUnits.Diameter], Aldenex.RCDCSelector.Common.DiametroAttacchiIngressoCondRemoti(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Results.Capacity), Aldenex.RCDCSelector.Common.DiametroAttacchiUscitaCondRemoti(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Results.Capacity), Common.Usymb[(int)Common.ForceUnits.mm]);
             }
             else if (code == "DC" && this.uCalc != null)
             {
                 // Each of the two coils gets an equal share of capacity. Example: 100 kW over
                 // N_coil 2 gives 50 kW per coil for the connection sizes.
-                attributed += string.Format(" 2 x {0} {1} [{3}] - 2 x {0} {2} [{3}]", Common.Usymb[43], this.uCalc.CustomizeInletConnections(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Exchangers.N_coil, this.UnitData.Results.Capacity / this.UnitData.Exchangers.N_coil), this.uCalc.CustomizeOutletConnections(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Exchangers.N_coil, this.UnitData.Results.Capacity / this.UnitData.Exchangers.N_coil), Common.Usymb[28]);
+                attributed += string.Format(" 2 x {0} {1} [{3}] - 2 x {0} {2} [{3}]", Common.Usymb[(int)Common.ForceUnits.Diameter], this.uCalc.CustomizeInletConnections(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Exchangers.N_coil, this.UnitData.Results.Capacity / this.UnitData.Exchangers.N_coil), this.uCalc.CustomizeOutletConnections(this.UnitData.Refrigerant, this.UnitData.Exchangers.coilCode, this.UnitData.Exchangers.N_coil, this.UnitData.Results.Capacity / this.UnitData.Exchangers.N_coil), Common.Usymb[(int)Common.ForceUnits.mm]);
             }
 
             return attributed;
@@ -1625,7 +1625,7 @@ namespace Magellano.Tools
                 table.Columns[0].HeaderUnit = null;
                 table.Columns[0].HeaderFormat = Document.TextFormat.Bold;
                 table.Columns[1].HeaderText = Common.ResX(ResourceManagers.config, "Quantity", this.current_language);
-                table.Columns[1].HeaderUnit = Common.Usymb[44];
+                table.Columns[1].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n];
                 table.Columns[1].HeaderFormat = Document.TextFormat.Bold;
 
                 LoadLocalizationsForAccessories(this.current_language);
@@ -1794,7 +1794,7 @@ namespace Magellano.Tools
             table.Columns[0].CellBackgroundColor = Document.TableColumnGray;
             table.Columns[1].CellBackgroundColor = Document.TableColumnGray;
             table.NewRow(Common.ResX(ResourceManagers.main, "UnitCode", this.current_language), string.Empty, this.cbo_FanFamilies.SelectedValue.ToString());
-            table.NewRow(Common.ResX(ResourceManagers.constant, "FanNumber", this.current_language), Common.Usymb[44], this.cbo_FanNumbers.SelectedValue.ToString());
+            table.NewRow(Common.ResX(ResourceManagers.constant, "FanNumber", this.current_language), Common.Usymb[(int)Common.ForceUnits.n], this.cbo_FanNumbers.SelectedValue.ToString());
             dot.Convert((double)this.UnitData.Fans.Diameter, FloatingDot.Units.LengthMillimeters);
             table.NewRow(Common.ResX(ResourceManagers.config, "Diameter", this.current_language), dot.Symbol, dot.ToString());
             // Key suffix "1" means no inverter, "2" means inverter.
@@ -1835,15 +1835,15 @@ namespace Magellano.Tools
             table.Columns[1].CellBackgroundColor = Document.TableColumnGray;
             table.NewRow(Common.ResX(ResourceManagers.config, "CoilTitle", this.current_language), string.Empty, this.UnitData.Exchangers.coilCode == "microcanale" ? Common.ResX(ResourceManagers.constant, "RCDC_microcanale", this.current_language) : this.UnitData.Results.Exchangers.CoilDescription);
             table.NewRow(Common.ResX(ResourceManagers.constant, "GasType", this.current_language), string.Empty, this.UnitData.Refrigerant.ToString());
-            table.NewRow(Common.ResX(ResourceManagers.config, "FeedersNumber", this.current_language), Common.Usymb[44], this.UnitData.Results.Exchangers.Feeders.ToString());
-            table.NewRow(Common.ResX(ResourceManagers.constant, "CoilRows", this.current_language), Common.Usymb[44], this.UnitData.Exchangers.CoilRows.ToString());
+            table.NewRow(Common.ResX(ResourceManagers.config, "FeedersNumber", this.current_language), Common.Usymb[(int)Common.ForceUnits.n], this.UnitData.Results.Exchangers.Feeders.ToString());
+            table.NewRow(Common.ResX(ResourceManagers.constant, "CoilRows", this.current_language), Common.Usymb[(int)Common.ForceUnits.n], this.UnitData.Exchangers.CoilRows.ToString());
             table.NewRow(Common.ResX(ResourceManagers.constant, "FinsType", this.current_language), string.Empty, Common.ResX(ResourceManagers.constant, "FinsType_" + (this.cbo_FinsType.SelectedIndex + 1).ToString(), this.current_language));
 
             table.NewRow(Common.ResX(ResourceManagers.constant, "ConnectionType", this.current_language), string.Empty, Common.ResX(ResourceManagers.constant, "ConnectionType_" + ((int)this.UnitData.Exchangers.ConnectionsType).ToString(), this.current_language));
-            table.NewRow(string.Format("{0} ({1})", Common.ResX(ResourceManagers.constant, "GasConnections", this.current_language), Common.ResX(ResourceManagers.constant, "WaterConnectionsIn", this.current_language)), Common.Usymb[28], zentaVio.Generic.SepAdjust(this.UnitData.Results.Exchangers.ConnectionsIn.ToString()));
-            table.NewRow(string.Format("{0} ({1})", Common.ResX(ResourceManagers.constant, "LiquidConnections", this.current_language), Common.ResX(ResourceManagers.constant, "WaterConnectionsOut", this.current_language)), Common.Usymb[28], zentaVio.Generic.SepAdjust(this.UnitData.Results.Exchangers.ConnectionsOut.ToString()));
+            table.NewRow(string.Format("{0} ({1})", Common.ResX(ResourceManagers.constant, "GasConnections", this.current_language), Common.ResX(ResourceManagers.constant, "WaterConnectionsIn", this.current_language)), Common.Usymb[(int)Common.ForceUnits.mm], zentaVio.Generic.SepAdjust(this.UnitData.Results.Exchangers.ConnectionsIn.ToString()));
+            table.NewRow(string.Format("{0} ({1})", Common.ResX(ResourceManagers.constant, "LiquidConnections", this.current_language), Common.ResX(ResourceManagers.constant, "WaterConnectionsOut", this.current_language)), Common.Usymb[(int)Common.ForceUnits.mm], zentaVio.Generic.SepAdjust(this.UnitData.Results.Exchangers.ConnectionsOut.ToString()));
             // The same collector count is printed for inlet and outlet.
-            table.NewRow(Common.ResX(ResourceManagers.config, "InOutCollectors", this.current_language), Common.Usymb[44], string.Format("{0} / {0}", this.UnitData.Results.Exchangers.Collectors.ToString()));
+            table.NewRow(Common.ResX(ResourceManagers.config, "InOutCollectors", this.current_language), Common.Usymb[(int)Common.ForceUnits.n], string.Format("{0} / {0}", this.UnitData.Results.Exchangers.Collectors.ToString()));
             if (this.UnitData.Results.Exchangers.ConnectionsPerCollector == ConnectionsPerCollectors.Single)
             {
                 table.NewRow(Common.ResX(ResourceManagers.config, "CollectorConnections", this.current_language), string.Empty, Common.ResX(ResourceManagers.config, "CollectorConnections_Single", this.current_language));
@@ -1852,8 +1852,8 @@ namespace Magellano.Tools
             {
                 table.NewRow(Common.ResX(ResourceManagers.config, "CollectorConnections", this.current_language), string.Empty, Common.ResX(ResourceManagers.config, "CollectorConnections_Double", this.current_language));
             }
-            table.NewRow(Common.ResX(ResourceManagers.config, "InternalVolume", this.current_language), Common.Usymb[37], zentaVio.Generic.Fmt_1d(this.UnitData.Exchangers.internalVolume));
-            table.NewRow(Common.ResX(ResourceManagers.config, "ExchangerExternalArea", this.current_language), Common.Usymb[36], zentaVio.Generic.Fmt_1d(this.UnitData.Results.Exchangers.ExternalArea));
+            table.NewRow(Common.ResX(ResourceManagers.config, "InternalVolume", this.current_language), Common.Usymb[(int)Common.ForceUnits.dm3], zentaVio.Generic.Fmt_1d(this.UnitData.Exchangers.internalVolume));
+            table.NewRow(Common.ResX(ResourceManagers.config, "ExchangerExternalArea", this.current_language), Common.Usymb[(int)Common.ForceUnits.m2], zentaVio.Generic.Fmt_1d(this.UnitData.Results.Exchangers.ExternalArea));
             document.Add(table);
 
             //
@@ -1872,9 +1872,9 @@ namespace Magellano.Tools
 
             dot.Convert((double)this.UnitData.Sounds.PressureDistance, FloatingDot.Units.Length_M2);
             // Same distance and sound level printed for directivity Q = 1 and Q = 2.
-            table.NewRow(string.Format(Common.ResX(ResourceManagers.constant, "SoundPressureAt", this.current_language), dot.ToString() + " " + dot.Symbol, "- Q = 1"), Common.Usymb[39], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1));
-            table.NewRow(string.Format(Common.ResX(ResourceManagers.constant, "SoundPressureAt", this.current_language), dot.ToString() + " " + dot.Symbol, "- Q = 2"), Common.Usymb[39], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ2));
-            table.NewRow(Common.ResX(ResourceManagers.constant, "SoundPower", this.current_language) + " - Lw", Common.Usymb[39], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.Power));
+            table.NewRow(string.Format(Common.ResX(ResourceManagers.constant, "SoundPressureAt", this.current_language), dot.ToString() + " " + dot.Symbol, "- Q = 1"), Common.Usymb[(int)Common.ForceUnits.dBA], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1));
+            table.NewRow(string.Format(Common.ResX(ResourceManagers.constant, "SoundPressureAt", this.current_language), dot.ToString() + " " + dot.Symbol, "- Q = 2"), Common.Usymb[(int)Common.ForceUnits.dBA], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ2));
+            table.NewRow(Common.ResX(ResourceManagers.constant, "SoundPower", this.current_language) + " - Lw", Common.Usymb[(int)Common.ForceUnits.dBA], zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.Power));
             document.Add(table);
 
             //
@@ -1899,28 +1899,28 @@ namespace Magellano.Tools
                 table.Columns[0].HeaderUnit = null;
                 table.Columns[0].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[1].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[0].ToString();
-                table.Columns[1].HeaderUnit = Common.Usymb[27];
+                table.Columns[1].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[1].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[2].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[1].ToString();
-                table.Columns[2].HeaderUnit = Common.Usymb[27];
+                table.Columns[2].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[2].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[3].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[2].ToString();
-                table.Columns[3].HeaderUnit = Common.Usymb[27];
+                table.Columns[3].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[3].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[4].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[3].ToString();
-                table.Columns[4].HeaderUnit = Common.Usymb[27];
+                table.Columns[4].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[4].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[5].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[4].ToString();
-                table.Columns[5].HeaderUnit = Common.Usymb[27];
+                table.Columns[5].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[5].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[6].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[5].ToString();
-                table.Columns[6].HeaderUnit = Common.Usymb[27];
+                table.Columns[6].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[6].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[7].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[6].ToString();
-                table.Columns[7].HeaderUnit = Common.Usymb[27];
+                table.Columns[7].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[7].HeaderBackgroundColor = Document.TableColumnGray;
                 table.Columns[8].HeaderText = Aldenex.ChillerSelector.Calculator.SoundData.SoundSpectrum.OctaveBandValues[7].ToString();
-                table.Columns[8].HeaderUnit = Common.Usymb[27];
+                table.Columns[8].HeaderUnit = Common.Usymb[(int)Common.ForceUnits.Hz];
                 table.Columns[8].HeaderBackgroundColor = Document.TableColumnGray;
                 // Spectrum arrays are read at indexes 0–7, one per band column.
                 table.NewRow(Common.ResX(ResourceManagers.constant, "SoundPressure", this.current_language) + " Q = 1", zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[0]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[1]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[2]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[3]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[4]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[5]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[6]), zentaVio.Generic.Fmt_1d(this.UnitData.Sounds.PressureQ1Spectrum[7]));
@@ -1929,7 +1929,7 @@ namespace Magellano.Tools
 
                 document.Add(table);
 
-                Document.Chart mumbleModeChart = new Document.Chart(Common.ResX(ResourceManagers.main, "Section_SoundCharts", this.current_language) + " " + Common.Usymb[39] + " - " + Common.ResX(ResourceManagers.constant, "SoundSpectrum", this.current_language), string.Empty, Common.Usymb[39], false, false, false);
+                Document.Chart mumbleModeChart = new Document.Chart(Common.ResX(ResourceManagers.main, "Section_SoundCharts", this.current_language) + " " + Common.Usymb[(int)Common.ForceUnits.dBA] + " - " + Common.ResX(ResourceManagers.constant, "SoundSpectrum", this.current_language), string.Empty, Common.Usymb[(int)Common.ForceUnits.dBA], false, false, false);
 
                 // Axis labels are the eight octave-band centres in Hz, matching the eight spectrum
                 // values.

@@ -1209,7 +1209,7 @@ namespace Magellano.Tools
             mDot.Convert(rData.runsets[0].cool.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "tempWaterOut", current_language), mDot.Symbol, mDot.ToString());
 
-            mTable.NewRow(UnitData.Plenum.room.cool.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[42], Fmt_0d(UnitData.Plenum.room.cool.glycol.Percentage));
+            mTable.NewRow(UnitData.Plenum.room.cool.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.cool.glycol.Percentage));
 
             mDot.Convert(rData.runsets[0].cool.waterFlow, FloatingDot.Units.WaterFlow);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterFlow", current_language), mDot.Symbol, mDot.ToString());
@@ -1237,7 +1237,7 @@ namespace Magellano.Tools
             mDot.Convert(rData.runsets[0].heat.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "tempWaterOut", current_language), mDot.Symbol, mDot.ToString());
 
-            mTable.NewRow(UnitData.Plenum.room.heat.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[42], Fmt_0d(UnitData.Plenum.room.heat.glycol.Percentage));
+            mTable.NewRow(UnitData.Plenum.room.heat.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.heat.glycol.Percentage));
 
             mDot.Convert(rData.runsets[0].heat.waterFlow, FloatingDot.Units.WaterFlow);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterFlow", current_language), mDot.Symbol, mDot.ToString());
@@ -1268,10 +1268,10 @@ namespace Magellano.Tools
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecHeatingPower", current_language), mDot.Symbol, mDot.ToString());
         mDot.Convert(UnitData.AbsorbedPower, FloatingDot.Units.ElectricPower);
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "AbsorbedPower", current_language), mDot.Symbol, mDot.ToString());
-        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoveryEfficiency", current_language), Common.Usymb[42], Fmt_0d(UnitData.Efficiency));
+        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoveryEfficiency", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Efficiency));
         // Specific fan power is absorbed power divided by fresh air flow converted to cubic metres
         // per hour. For example, 150 / 300 m³/h gives 0.50. A zero fresh flow divides by zero.
-        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoverySFP", current_language), (Common.Usymb[0] + " / " + Common.Usymb[12]), Fmt_2d(UnitData.AbsorbedPower / Generic.ConvertTo((double)UnitData.AmbientSide.Flow, AldenexSystem.AirFlow, FlowRate.CubicMeterPerHour).Value));
+        mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "RecoverySFP", current_language), (Common.Usymb[(int)Common.ForceUnits.W] + " / " + Common.Usymb[(int)Common.ForceUnits.m3_h]), Fmt_2d(UnitData.AbsorbedPower / Generic.ConvertTo((double)UnitData.AmbientSide.Flow, AldenexSystem.AirFlow, FlowRate.CubicMeterPerHour).Value));
         mDot.Convert(UnitData.Moisture, FloatingDot.Units.WaterFlow);
         mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterProduced", current_language), mDot.Symbol, mDot.ToString());
         document.Add(mTable);
@@ -1306,11 +1306,11 @@ namespace Magellano.Tools
         mTable.Margin = new Padding(0, 0, 0, mhSpace);
         mTable.BorderedRows = true;
         mTable.ShowHeaderText = true;
-        mTable.Columns.Add(new TableTextColumn("fs", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "FanSpeed", current_language), HeaderUnit = Common.Usymb[44], HeaderFormat = TextFormat.Bold });
+        mTable.Columns.Add(new TableTextColumn("fs", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "FanSpeed", current_language), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n], HeaderFormat = TextFormat.Bold });
         // Converting 1 only serves to obtain the unit symbol of the current system.
         mTable.Columns.Add(new TableTextColumn("af", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "AirFlow", current_language), HeaderUnit = Generic.ConvertTo(1d, AldenexSystem.AirFlow, mSystem_converter.AirFlow).UnitSymbol, HeaderFormat = TextFormat.Bold });
         mTable.Columns.Add(new TableTextColumn("ep", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "EffectivePressure_air", current_language), HeaderUnit = Generic.ConvertTo(1d, AldenexSystem.AirEffectivePressure, mSystem_converter.AirEffectivePressure).UnitSymbol, HeaderFormat = TextFormat.Bold });
-        mTable.Columns.Add(new TableTextColumn("sp", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "SoundPower", current_language), HeaderUnit = Common.Usymb[39], HeaderFormat = TextFormat.Bold });
+        mTable.Columns.Add(new TableTextColumn("sp", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "SoundPower", current_language), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dBA], HeaderFormat = TextFormat.Bold });
         int mskip = 1;
         // Thins the fan table by the number of points minus one. For 1 to 6 points every point is
         // shown. For 7 to 11 points every 2nd is shown, for 12 to 16 every 3rd, and for 17 to 21
@@ -1387,10 +1387,10 @@ namespace Magellano.Tools
         mTable.Margin = new Padding(0, 0, 0, mhSpace);
         mTable.BorderedRows = true;
         mTable.ShowHeaderText = true;
-        mTable.Columns.Add(new TableTextColumn("fs", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "FanSpeed", current_language), HeaderUnit = Common.Usymb[44], HeaderFormat = TextFormat.Bold });
+        mTable.Columns.Add(new TableTextColumn("fs", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "FanSpeed", current_language), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.n], HeaderFormat = TextFormat.Bold });
         mTable.Columns.Add(new TableTextColumn("af", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "AirFlow", current_language), HeaderUnit = Generic.ConvertTo(1d, AldenexSystem.AirFlow, mSystem_converter.AirFlow).UnitSymbol, HeaderFormat = TextFormat.Bold });
         mTable.Columns.Add(new TableTextColumn("ep", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "EffectivePressure_air", current_language), HeaderUnit = Generic.ConvertTo(1d, AldenexSystem.AirEffectivePressure, mSystem_converter.AirEffectivePressure).UnitSymbol, HeaderFormat = TextFormat.Bold });
-        mTable.Columns.Add(new TableTextColumn("sp", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "SoundPower", current_language), HeaderUnit = Common.Usymb[39], HeaderFormat = TextFormat.Bold });
+        mTable.Columns.Add(new TableTextColumn("sp", 25, System.Drawing.StringAlignment.Center) { HeaderText = Common.ResX(ResourceManagers.Report_Offer, "SoundPower", current_language), HeaderUnit = Common.Usymb[(int)Common.ForceUnits.dBA], HeaderFormat = TextFormat.Bold });
         mskip = 1;
         // Same thinning rule as the exhaust fan table. With 16 points, every 3rd is shown: 0, 3,
         // 6, 9, 12, 15.

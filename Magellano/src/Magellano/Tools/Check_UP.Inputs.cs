@@ -40,7 +40,7 @@ namespace Magellano.Tools
             // length, the same default and limits are converted to feet, e.g. 10 m is about 32.8
             // ft.
             if (mSystem_converter.IsMetricLength())
-                BoxMethod.Setup(10, 1, 99, Common.Usymb[30]);
+                BoxMethod.Setup(10, 1, 99, Common.Usymb[(int)Common.ForceUnits.m]);
 
             else
             {
@@ -125,12 +125,12 @@ namespace Magellano.Tools
                     UnitsConversion.Unit distance = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
                     // After a unit switch, the limits are reset to 0 to 99 in the new unit without
                     // converting them, and only the current value is converted.
-                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[30]);
+                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.m]);
                 }
                 else
                 {
                     UnitsConversion.Unit distance = zentaVio.Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[32]);
+                    BoxMethod.Setup(distance.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.foot]);
                 }
             }
             Cooling.AirTemperature.MeasureSystem = mSystem;
