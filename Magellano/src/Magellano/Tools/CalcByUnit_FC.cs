@@ -519,16 +519,16 @@ namespace Magellano.Tools
                 // absent, the four-pipe entries shift down by one.
                 switch (room.systemPipesType)
                 {
-                    case UnitSystemPipesType.TwoPipes:
+                    case UnitSystemPipesType.TwoPipe:
                         selected = 0;
                         break;
-                    case UnitSystemPipesType.TwoPipesWithElectricalResistance:
+                    case UnitSystemPipesType.TwoPipeResistance:
                         selected = 1;
                         break;
-                    case UnitSystemPipesType.FourPipes:
+                    case UnitSystemPipesType.FourPipe:
                         selected = configs.Contains("2T_RX") ? 2 : 1;
                         break;
-                    case UnitSystemPipesType.FourPipesWithElectricalResistance:
+                    case UnitSystemPipesType.FourPipeResistance:
                         selected = configs.Contains("2T_RX") ? 3 : 2;
                         break;
                 }
@@ -1290,19 +1290,19 @@ namespace Magellano.Tools
             // Piping
             if (PlantType.SelectedValue.ToString() == "2T")
             {
-                buffer_room.systemPipesType = UnitSystemPipesType.TwoPipes;
+                buffer_room.systemPipesType = UnitSystemPipesType.TwoPipe;
             }
             else if (PlantType.SelectedValue.ToString() == "2T_RX")
             {
-                buffer_room.systemPipesType = UnitSystemPipesType.TwoPipesWithElectricalResistance;
+                buffer_room.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
             }
             else if (PlantType.SelectedValue.ToString() == "4T_RX")
             {
-                buffer_room.systemPipesType = UnitSystemPipesType.FourPipesWithElectricalResistance;
+                buffer_room.systemPipesType = UnitSystemPipesType.FourPipeResistance;
             }
             else
             {
-                buffer_room.systemPipesType = UnitSystemPipesType.FourPipes;
+                buffer_room.systemPipesType = UnitSystemPipesType.FourPipe;
             }
 
             buffer_room.powerSupply = powerSupply;
@@ -1366,7 +1366,7 @@ namespace Magellano.Tools
             buffer_room.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(buffer_room.heat.temperatureAirDryBulb, buffer_room.heat.relativeHumidity);
 
             // Heating - Water
-            if (buffer_room.systemPipesType != UnitSystemPipesType.TwoPipesWithElectricalResistance)
+            if (buffer_room.systemPipesType != UnitSystemPipesType.TwoPipeResistance)
             {
                 buffer_room.heat.temperatureWaterIn = Heating.WaterInTemperature.InputValue.Value;
                 if (Heating.WaterCalculationMethod.SelectedIndex == 1)
@@ -1483,7 +1483,7 @@ namespace Magellano.Tools
 
             if (buffer_room.heat.enabled)
             {
-                if (buffer_room.systemPipesType != UnitSystemPipesType.TwoPipesWithElectricalResistance)
+                if (buffer_room.systemPipesType != UnitSystemPipesType.TwoPipeResistance)
                 {
                     if (!buffer_room.heat.waterFlowSelected & buffer_room.heat.temperatureWaterOut >= buffer_room.heat.temperatureWaterIn)
                     {

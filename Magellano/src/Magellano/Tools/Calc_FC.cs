@@ -1006,13 +1006,13 @@ namespace Magellano.Tools
             // Reject when no fan motor is chosen; the placeholder item carries a null value.
             if (this.FanMotorType.SelectedValue == null) return false;
             if (this.Glycol.SelectedIndex == 0) tempGlycol.Type = GlycolType.Ethylene;
-            // Maps the plant combo's string tags to pipe systems. "2T" → PipeSystem2_Cooling,
-            // "2T_RX" → PipeSystem2, "4T_RX" → PipeSystem4_Separated, and anything else →
-            // PipeSystem4. The tags must match those set in FillUpData.
-            if (this.PlantType.SelectedValue.ToString() == "2T") tempEnvSet.systemPipesType = UnitSystemPipesType.PipeSystem2_Cooling;
-            else if (this.PlantType.SelectedValue.ToString() == "2T_RX") tempEnvSet.systemPipesType = UnitSystemPipesType.PipeSystem2;
-            else if (this.PlantType.SelectedValue.ToString() == "4T_RX") tempEnvSet.systemPipesType = UnitSystemPipesType.PipeSystem4_Separated;
-            else tempEnvSet.systemPipesType = UnitSystemPipesType.PipeSystem4;
+            // Maps the plant combo's string tags to pipe systems. "2T" → TwoPipe,
+            // "2T_RX" → TwoPipeResistance, "4T_RX" → FourPipeResistance, and anything else →
+            // FourPipe. The tags must match those set in FillUpData.
+            if (this.PlantType.SelectedValue.ToString() == "2T") tempEnvSet.systemPipesType = UnitSystemPipesType.TwoPipe;
+            else if (this.PlantType.SelectedValue.ToString() == "2T_RX") tempEnvSet.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
+            else if (this.PlantType.SelectedValue.ToString() == "4T_RX") tempEnvSet.systemPipesType = UnitSystemPipesType.FourPipeResistance;
+            else tempEnvSet.systemPipesType = UnitSystemPipesType.FourPipe;
             tempEnvSet.powerSupply = this.powerSupply;
             #endregion
 
@@ -1082,9 +1082,9 @@ namespace Magellano.Tools
             tempEnvSet.heat.temperatureAirDryBulb = this.Heating.AirTemperature.InputValue.Value;
             tempEnvSet.heat.relativeHumidity = this.Heating.RelativeHumidity.InputValue.Value;
             tempEnvSet.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(tempEnvSet.heat.temperatureAirDryBulb, tempEnvSet.heat.relativeHumidity);
-            // With PipeSystem2 ("2T_RX"), heating water inputs are not read at all. The heat water
+            // With TwoPipeResistance ("2T_RX"), heating water inputs are not read at all. The heat water
             // fields keep the defaults of a new EnvironmentSet.
-            if (tempEnvSet.systemPipesType != UnitSystemPipesType.PipeSystem2)
+            if (tempEnvSet.systemPipesType != UnitSystemPipesType.TwoPipeResistance)
             {
                 tempEnvSet.heat.temperatureWaterIn = this.Heating.WaterInTemperature.InputValue.Value;
                 if (this.Heating.WaterCalculationMethod.SelectedIndex == 1)
@@ -1198,12 +1198,12 @@ namespace Magellano.Tools
             }
             if (tempEnvSet.heat.enabled)
             {
-                if (tempEnvSet.systemPipesType != UnitSystemPipesType.PipeSystem2)
+                if (tempEnvSet.systemPipesType != UnitSystemPipesType.TwoPipeResistance)
                 {
                     if (!tempEnvSet.heat.waterFlowSelected & tempEnvSet.heat.temperatureWaterOut >= tempEnvSet.heat.temperatureWaterIn) return false;
                 }
                 // This heating ΔT limit is applied for every plant type unless water flow was
-                // given, including PipeSystem2 where the water fields were not read.
+                // given, including TwoPipeResistance where the water fields were not read.
                 if (!tempEnvSet.heat.waterFlowSelected && tempEnvSet.heat.temperatureWaterIn - tempEnvSet.heat.temperatureWaterOut > MAX_HEAT_DT) return false;
             }
             #endregion

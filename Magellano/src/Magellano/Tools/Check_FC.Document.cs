@@ -71,8 +71,8 @@ namespace Magellano.Tools {
             if (!string.IsNullOrEmpty(performanceResults[0].unitSetPerformance.unit.item_5)) {
                 para.Value.Add(" + " + performanceResults[0].unitSetPerformance.unit.item_5.Trim());
             }
-            // Four-pipe split plants get the plant type added in brackets.
-            if (performanceResults[0].room.systemPipesType == UnitSystemPipesType.FourPipesSplit) {
+            // Four-pipe plants without resistance get the plant type added in brackets.
+            if (performanceResults[0].room.systemPipesType == UnitSystemPipesType.FourPipe) {
                 para.Value.Add(" (" + valnoLio.Selection.PlantType_4pipes + ")");
             }
 

@@ -794,13 +794,13 @@ namespace Magellano.Tools
 
 			// Save this hot/cold
 			if (((Aldenex.Utilities.UnitVersion.VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T")
-				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.direct;
+				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.TwoPipe;
 			else if (((Aldenex.Utilities.UnitVersion.VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T_RX")
-				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.indirect;
+				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.TwoPipeResistance;
 			else if (((Aldenex.Utilities.UnitVersion.VersionInfo)ApplicationLabel.SelectedValue).plantType == "4T_RX")
-				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.primary_secondary;
+				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.FourPipeResistance;
 			else
-				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.four_pipes;
+				room.systemPipesType = Aldenex.RalvaNo.UnitSystemPipesType.FourPipe;
 
 			// Filter options
 			UpdateOptions();

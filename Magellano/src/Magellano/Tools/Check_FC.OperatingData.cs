@@ -148,15 +148,15 @@ namespace Magellano.Tools
             var nUS = new UnitSelection();
 
             // The plant type string picks the pipe arrangement; any type other than the three
-            // listed falls back to _2_4Pipes.
+            // listed falls back to FourPipe.
             if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T")
-                cNS.systemPipesType = UnitSystemPipesType._2Pipes;
+                cNS.systemPipesType = UnitSystemPipesType.TwoPipe;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T_RX")
-                cNS.systemPipesType = UnitSystemPipesType._2_2Pipes;
+                cNS.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "4T_RX")
-                cNS.systemPipesType = UnitSystemPipesType._4Pipes;
+                cNS.systemPipesType = UnitSystemPipesType.FourPipeResistance;
             else
-                cNS.systemPipesType = UnitSystemPipesType._2_4Pipes;
+                cNS.systemPipesType = UnitSystemPipesType.FourPipe;
 
             cNS.powerSupply = powerSupply;
             cNS.cool.enabled = nominal_data.coolEnabled;
@@ -262,13 +262,13 @@ namespace Magellano.Tools
             #endregion
 
             if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T")
-                cEnvironment.systemPipesType = UnitSystemPipesType._2Pipes;
+                cEnvironment.systemPipesType = UnitSystemPipesType.TwoPipe;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T_RX")
-                cEnvironment.systemPipesType = UnitSystemPipesType._2_2Pipes;
+                cEnvironment.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "4T_RX")
-                cEnvironment.systemPipesType = UnitSystemPipesType._4Pipes;
+                cEnvironment.systemPipesType = UnitSystemPipesType.FourPipeResistance;
             else
-                cEnvironment.systemPipesType = UnitSystemPipesType._2_4Pipes;
+                cEnvironment.systemPipesType = UnitSystemPipesType.FourPipe;
             cEnvironment.powerSupply = powerSupply;
 
             // Modalità di funzionamento: Raffrescamento - Riscaldamento - Entrambe
