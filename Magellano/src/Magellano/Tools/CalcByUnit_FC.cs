@@ -160,7 +160,7 @@ namespace Magellano.Tools
             }
             if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.User)
             {
-                mSystem = zentaVio.Generic.MeasureSystems.User;
+                mSystem = zentaVio.Generic.MeasureSystems.UserDefined;
             }
 
             mSystem_converter = zentaVio.MySession.Current.AppSystem;
@@ -822,7 +822,7 @@ namespace Magellano.Tools
                     // Choosing the system already in use does nothing.
                     if ((mSystem == zentaVio.Generic.MeasureSystems.International) && ((zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.International)) return;
                     if ((mSystem == zentaVio.Generic.MeasureSystems.Imperial) && ((zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.Imperial)) return;
-                    if ((mSystem == zentaVio.Generic.MeasureSystems.User) && ((zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.User)) return;
+                    if ((mSystem == zentaVio.Generic.MeasureSystems.UserDefined) && ((zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.UserDefined)) return;
                     mSystem = (zentaVio.Generic.MeasureSystems)e.Data;
                     UpdateMeasureSystem();
                 }
@@ -1242,7 +1242,7 @@ namespace Magellano.Tools
                 case zentaVio.Generic.MeasureSystems.Aldenex:
                     mSystem_converter.SetAldenexSystem();
                     break;
-                case zentaVio.Generic.MeasureSystems.User:
+                case zentaVio.Generic.MeasureSystems.UserDefined:
                     // The User system replaces the converter reference instead of reconfiguring
                     // the session AppSystem instance used by the other cases.
                     mSystem_converter = zentaVio.MySession.Current.UserSystem;

@@ -103,7 +103,7 @@ namespace Magellano.Tools
       // Imperial maps to Imperial, the customized system to NotSet (the user's), and anything else stays International.
       // BottomButtons_Click compares against this value to skip reselecting the current system.
       if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Imperial) mSystem = zentaVio.Generic.MeasureSystems.Imperial;
-      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Customized) mSystem = zentaVio.Generic.MeasureSystems.NotSet;
+      if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.Customized) mSystem = zentaVio.Generic.MeasureSystems.UserDefined;
       mSystem_converter = zentaVio.MySession.Current.AppSystem;
 
       #region [ Initialize Limits and Button Events ]
@@ -349,7 +349,7 @@ namespace Magellano.Tools
         {
           if (mSystem == zentaVio.Generic.MeasureSystems.International && (zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.International) return;
           if (mSystem == zentaVio.Generic.MeasureSystems.Imperial && (zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.Imperial) return;
-          if (mSystem == zentaVio.Generic.MeasureSystems.NotSet && (zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.NotSet) return;
+          if (mSystem == zentaVio.Generic.MeasureSystems.UserDefined && (zentaVio.Generic.MeasureSystems)e.Data == zentaVio.Generic.MeasureSystems.UserDefined) return;
           mSystem = (zentaVio.Generic.MeasureSystems)e.Data;
           UpdateMeasureSystem();
         }
@@ -494,7 +494,7 @@ namespace Magellano.Tools
         case zentaVio.Generic.MeasureSystems.Aldenex:
           mSystem_converter.SetAldenexSystem();
           break;
-        case zentaVio.Generic.MeasureSystems.NotSet:
+        case zentaVio.Generic.MeasureSystems.UserDefined:
           mSystem_converter = zentaVio.MySession.Current.UserSystem;
           break;
         default:

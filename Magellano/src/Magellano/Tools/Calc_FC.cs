@@ -88,9 +88,9 @@ namespace Magellano.Tools
             Heating.BringToFront();
 
             // Setup Measure System
-            this.mSystem = MeasureSystems.Internationa;
+            this.mSystem = MeasureSystems.International;
             if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial) this.mSystem = MeasureSystems.Imperial;
-            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.User) this.mSystem = MeasureSystems.User;
+            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.User) this.mSystem = MeasureSystems.UserDefined;
             // The converter starts from the session system, not from mSystem. The two agree only
             // until the measure system is changed.
             this.mSystem_converter = MySession.Current.AppSystem;
@@ -345,9 +345,9 @@ namespace Magellano.Tools
                 e.handled = true;
                 if (e.Data != null)
                 {
-                    if (this.mSystem == MeasureSystems.Internationa && (MeasureSystems)e.Data == MeasureSystems.Internationa) return;
+                    if (this.mSystem == MeasureSystems.International && (MeasureSystems)e.Data == MeasureSystems.International) return;
                     if (this.mSystem == MeasureSystems.Imperial && (MeasureSystems)e.Data == MeasureSystems.Imperial) return;
-                    if (this.mSystem == MeasureSystems.User && (MeasureSystems)e.Data == MeasureSystems.User) return;
+                    if (this.mSystem == MeasureSystems.UserDefined && (MeasureSystems)e.Data == MeasureSystems.UserDefined) return;
 
                     this.mSystem = (MeasureSystems)e.Data;
                     UpdateMeasureSystem();
@@ -955,9 +955,9 @@ namespace Magellano.Tools
             switch (this.mSystem)
             {
                 case MeasureSystems.Aldenex: this.mSystem_converter.SetAldenexSystem(); break;
-                case MeasureSystems.User: this.mSystem_converter = MySession.Current.UserSystem; break;
+                case MeasureSystems.UserDefined: this.mSystem_converter = MySession.Current.UserSystem; break;
                 case MeasureSystems.Imperial: this.mSystem_converter.SetImperialSystem(); break;
-                case MeasureSystems.Internationa: this.mSystem_converter.SetInternationalSystem(); break;
+                case MeasureSystems.International: this.mSystem_converter.SetInternationalSystem(); break;
                 default: return;
             }
 

@@ -118,7 +118,7 @@ namespace Magellano.Tools
 			// setting is neither Imperial nor UserStd.
 			mSystem = MeasureSystems.International;
 			if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial) mSystem = MeasureSystems.Imperial;
-			if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.UserStd) mSystem = MeasureSystems.UserStd;
+			if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.UserStd) mSystem = MeasureSystems.UserDefined;
 			mSystem_converter = MySession.Current.AppSystem;
 
 			this.cbo_FanTypes.Setup(new string[] {GeneralData.RCDC_FanTypes_All, 
@@ -341,7 +341,7 @@ namespace Magellano.Tools
 				// again.
 				if (mSystem == MeasureSystems.International && (MeasureSystems)e.Data == MeasureSystems.International) return;
 				if (mSystem == MeasureSystems.Imperial && (MeasureSystems)e.Data == MeasureSystems.Imperial) return;
-				if (mSystem == MeasureSystems.UserStd && (MeasureSystems)e.Data == MeasureSystems.UserStd) return;
+				if (mSystem == MeasureSystems.UserDefined && (MeasureSystems)e.Data == MeasureSystems.UserDefined) return;
 				mSystem = (MeasureSystems)e.Data;
 				UpdateMeasureSystem();
 			}
@@ -479,10 +479,10 @@ namespace Magellano.Tools
 			bool oldLength = mSystem_converter.IsMetricLength();
 			switch (mSystem)
 			{
-				case MeasureSystems.International2:
+				case MeasureSystems.Aldenex:
 					mSystem_converter.SetAldenexSystem();
 					break;
-				case MeasureSystems.UserStd:
+				case MeasureSystems.UserDefined:
 					mSystem_converter = MySession.Current.UserSystem;
 					break;
 				case MeasureSystems.Imperial:

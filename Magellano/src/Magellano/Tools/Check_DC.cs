@@ -187,7 +187,7 @@ namespace Magellano.Tools
             }
             if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Personalized)
             {
-                mSystem = Generic.MeasureSystems.Personalized;
+                mSystem = Generic.MeasureSystems.UserDefined;
             }
             mSystem_converter = MySession.Current.AppSystem;
 
@@ -861,7 +861,7 @@ namespace Magellano.Tools
                     {
                         return;
                     }
-                    if (mSystem == Generic.MeasureSystems.Personalized && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.Personalized)
+                    if (mSystem == Generic.MeasureSystems.UserDefined && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.UserDefined)
                     {
                         return;
                     }
@@ -1152,7 +1152,7 @@ namespace Magellano.Tools
                 case Generic.MeasureSystems.Aldenex:
                     mSystem_converter.SetAldenexSystem();
                     break;
-                case Generic.MeasureSystems.Personalized:
+                case Generic.MeasureSystems.UserDefined:
                     mSystem_converter = MySession.Current.UserSystem;
                     break;
                 case Generic.MeasureSystems.Imperial:

@@ -142,11 +142,11 @@ namespace Magellano.Tools
 				{
 					// Each repeated choice of the active system is ignored to avoid a needless
 					// rebuild; any other value, including international, is applied.
-					if ((mSystem == Generic.MeasureSystems.international_ITpreview2015) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.international_ITpreview2015))
+					if ((mSystem == Generic.MeasureSystems.International) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.International))
 						return;
-					if ((mSystem == Generic.MeasureSystems.imperial) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.imperial))
+					if ((mSystem == Generic.MeasureSystems.Imperial) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.Imperial))
 						return;
-					if ((mSystem == Generic.MeasureSystems.myCompanySystem) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.myCompanySystem))
+					if ((mSystem == Generic.MeasureSystems.UserDefined) && ((Generic.MeasureSystems)(e.Data) == Generic.MeasureSystems.UserDefined))
 						return;
 
 					mSystem = (Generic.MeasureSystems)e.Data;
@@ -666,16 +666,16 @@ namespace Magellano.Tools
 		{
 			switch (mSystem)
 			{
-				case Generic.MeasureSystems.international:
+				case Generic.MeasureSystems.Aldenex:
 					mSystem_converter.SetAldenexSystem();
 					break;
-				case Generic.MeasureSystems.myCompanySystem:
+				case Generic.MeasureSystems.UserDefined:
 					mSystem_converter = MySession.Current.UserSystem;
 					break;
-				case Generic.MeasureSystems.imperial:
+				case Generic.MeasureSystems.Imperial:
 					mSystem_converter.SetImperialSystem();
 					break;
-				case Generic.MeasureSystems.international_ITpreview2015:
+				case Generic.MeasureSystems.International:
 					mSystem_converter.SetInternationalSystem();
 					break;
 				default:

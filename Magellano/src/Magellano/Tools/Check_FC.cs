@@ -440,9 +440,9 @@ namespace Magellano.Tools
             Heating.Preset = BasicFCbox.Presets.Heating;
 
             current_language = null;
-            mSystem = Generic.MeasureSystems.Predefined;
-            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Inch) { mSystem = Generic.MeasureSystems.MIPE; }
-            else if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.SI) { mSystem = Generic.MeasureSystems.SI; }
+            mSystem = Generic.MeasureSystems.UserDefined;
+            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Inch) { mSystem = Generic.MeasureSystems.Imperial; }
+            else if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.SI) { mSystem = Generic.MeasureSystems.International; }
             mSystem_converter = MySession.Current.AppSystem;
             result_document = new Document();
 

@@ -160,7 +160,7 @@ namespace Magellano.Tools
             if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial)
                 this.mSystem = MeasureSystems.Imperial;        // Imperial
             if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Custom)
-                this.mSystem = MeasureSystems.Custom;          // Userdefined
+                this.mSystem = MeasureSystems.UserDefined;          // Userdefined
 
             this.mSystem_converter = MySession.Current.AppSystem;
 
@@ -833,7 +833,7 @@ namespace Magellano.Tools
                         return;
                     if (mSystem == MeasureSystems.Imperial && (MeasureSystems)e.Data == MeasureSystems.Imperial)
                         return;
-                    if (mSystem == MeasureSystems.Custom && (MeasureSystems)e.Data == MeasureSystems.Custom)
+                    if (mSystem == MeasureSystems.UserDefined && (MeasureSystems)e.Data == MeasureSystems.UserDefined)
                         return;
 
                     mSystem = (MeasureSystems)e.Data;
@@ -1127,7 +1127,7 @@ namespace Magellano.Tools
                     mSystem_converter.SetInternationalSystem();
                     break;
 
-                case MeasureSystems.Custom:
+                case MeasureSystems.UserDefined:
                     // Custom uses the user's own converter object instead of reconfiguring the
                     // session one.
                     mSystem_converter = MySession.Current.UserSystem;

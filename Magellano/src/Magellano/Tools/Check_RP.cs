@@ -188,7 +188,7 @@ namespace Magellano.Tools
         }
         if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.User)
         {
-          mSystem = MeasureSystems.User;
+          mSystem = MeasureSystems.UserDefined;
         }
         mSystem_converter = MySession.Current.AppSystem;
 
@@ -504,7 +504,7 @@ namespace Magellano.Tools
             { return; }
             if (mSystem == MeasureSystems.Imperial && (MeasureSystems)e.Data == MeasureSystems.Imperial)
             { return; }
-            if (mSystem == MeasureSystems.User && (MeasureSystems)e.Data == MeasureSystems.User)
+            if (mSystem == MeasureSystems.UserDefined && (MeasureSystems)e.Data == MeasureSystems.UserDefined)
             { return; }
 
             mSystem = (MeasureSystems)e.Data;
@@ -824,7 +824,7 @@ namespace Magellano.Tools
           case MeasureSystems.Aldenex:
             mSystem_converter.SetAldenexSystem();
             break;
-          case MeasureSystems.User:
+          case MeasureSystems.UserDefined:
             mSystem_converter = MySession.Current.UserSystem;
             break;
           case MeasureSystems.Imperial:

@@ -119,9 +119,9 @@ namespace Magellano.Tools
                 {
                     // Picking the measure system already in use returns early, so units are only
                     // converted on a real change.
-                    if (mSystem == Generic.MeasureSystems.SI && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.SI) return;
-                    if (mSystem == Generic.MeasureSystems.IP && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.IP) return;
-                    if (mSystem == Generic.MeasureSystems.US && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.US) return;
+                    if (mSystem == Generic.MeasureSystems.International && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.International) return;
+                    if (mSystem == Generic.MeasureSystems.Imperial && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.Imperial) return;
+                    if (mSystem == Generic.MeasureSystems.Imperial && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.Imperial) return;
 
                     mSystem = (Generic.MeasureSystems)e.Data;
                     UpdateMeasureSystem();

@@ -97,18 +97,18 @@ namespace Magellano.Tools
             bool wasMetricLength = mSystem_converter.IsMetricLength();
             switch (mSystem)
             {
-                case MeasureSystems.AldenexUnit:
+                case MeasureSystems.Aldenex:
                     mSystem_converter.SetAldenexSystem();
                     break;
-                case MeasureSystems.Users:
+                case MeasureSystems.UserDefined:
                     // For the user system, the session's converter object replaces the current one
                     // instead of being reconfigured.
                     mSystem_converter = MySession.Current.UserSystem;
                     break;
-                case MeasureSystems.IP:
+                case MeasureSystems.Imperial:
                     mSystem_converter.SetImperialSystem();
                     break;
-                case MeasureSystems.SI:
+                case MeasureSystems.International:
                     mSystem_converter.SetInternationalSystem();
                     break;
                 default:

@@ -405,7 +405,7 @@ namespace Magellano.Tools
                 }
                 if (Settings.MeasureSystem.SystemIndex == zentaVio.Generic.MeasureSystem.Systems.SI)
                 {
-                    mSystem = zentaVio.Generic.MeasureSystems.SI;
+                    mSystem = zentaVio.Generic.MeasureSystems.International;
                 }
             }
 
