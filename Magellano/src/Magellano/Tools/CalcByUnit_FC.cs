@@ -1672,7 +1672,7 @@ namespace Magellano.Tools
                     else
                     {
                         values.Add("-");
-                        colors.Add(Common.GetResultColor(AttributeResult.Attention));
+                        colors.Add(Common.GetResultColor(AttributeResult.InTolerance));
                         tooltips.Add(valnoLio.Selection.alert_PartialRateIndex);
                     }
                 }
@@ -1687,7 +1687,7 @@ namespace Magellano.Tools
                     else
                     {
                         values.Add("-");
-                        colors.Add(Common.GetResultColor(AttributeResult.Attention));
+                        colors.Add(Common.GetResultColor(AttributeResult.InTolerance));
                         tooltips.Add(valnoLio.Selection.alert_PartialRateIndex);
                     }
                 }

@@ -179,7 +179,7 @@ namespace Magellano.Tools
         WaterFlow.InputValue = remoteCalculation.waterFlow;
         // Remote injection always supplies a flow, so it uses the flow calculation method.
         CalculationMethod.SelectedIndex = 1;
-        Glycol.SelectedIndex = remoteCalculation.glycolType == Aldenex.ChillerSelector.glycolData.GlycolType.EG_Ethylene? 0 : 1;
+        Glycol.SelectedIndex = remoteCalculation.glycolType == Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene? 0 : 1;
         GlycolValue.InputValue = remoteCalculation.glycolValue;
         AskedCapacity.Enabled = false;
         WaterInTemperature.Enabled = false;
@@ -466,8 +466,8 @@ namespace Magellano.Tools
       {
         double ValWater = 0;
         double ValAir = 0;
-        Aldenex.ChillerSelector.glycolData.GlycolType gCheck = Aldenex.ChillerSelector.glycolData.GlycolType.EG_Ethylene;
-        if (Glycol.SelectedIndex == 1) gCheck = Aldenex.ChillerSelector.glycolData.GlycolType.PG_Propylene;
+        Aldenex.ChillerSelector.glycolData.GlycolType gCheck = Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene;
+        if (Glycol.SelectedIndex == 1) gCheck = Aldenex.ChillerSelector.glycolData.GlycolType.Propylene;
         ValWater = Aldenex.ChillerSelector.glycolData.GetMinimumGlycolByWater(WaterOutTemperature.InputValue.Value, gCheck);
         ValAir = Aldenex.ChillerSelector.glycolData.GetMinimumGlycolByAir(LowAirTemperature.InputValue.Value, gCheck);
         if (newValue < ValWater) newValue = ValWater;
@@ -561,7 +561,7 @@ namespace Magellano.Tools
       // value to be calculated.
       this.UnitData.Results.Exchangers.OutletTemperature = CalculationMethod.SelectedIndex == 0 ? WaterOutTemperature.InputValue.Value : 0; //0 var mancante, non posso impostare tout, ma nemmeno tin poichè pieno.
       this.UnitData.Results.Exchangers.Flow = CalculationMethod.SelectedIndex == 1 ? (int)WaterFlow.InputValue.Value : 0;
-      this.UnitData.Results.Exchangers.GlycolType = Glycol.SelectedIndex == 0 ? Aldenex.ChillerSelector.glycolData.GlycolType.EG_Ethylene : Aldenex.ChillerSelector.glycolData.GlycolType.PG_Propylene;
+      this.UnitData.Results.Exchangers.GlycolType = Glycol.SelectedIndex == 0 ? Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene : Aldenex.ChillerSelector.glycolData.GlycolType.Propylene;
       this.UnitData.Results.Exchangers.Glycol = (int)GlycolValue.InputValue.Value;
 
       // The sound pressure distance is also passed in meters and truncated to an int.

@@ -127,8 +127,8 @@ namespace Magellano.Tools
             // The DB manager is created once and reused by later calculations.
             if (this.dbManager == null) this.dbManager = new DBManager(Generic.DB_FANCOIL);
 
-            this.dbCool = this.dbManager.GetCoefficientsConversion(Aldenex.RalvaNo.EnvironmentType.Cooling);
-            this.dbHeat = this.dbManager.GetCoefficientsConversion(Aldenex.RalvaNo.EnvironmentType.Heating);
+            this.dbCool = this.dbManager.GetCoefficientsConversion(Aldenex.RalvaNo.EnvironmentType.Cool);
+            this.dbHeat = this.dbManager.GetCoefficientsConversion(Aldenex.RalvaNo.EnvironmentType.Heat);
             this.nrPoints = this.dbManager.GetNRPoints();
         }
 
@@ -900,9 +900,9 @@ namespace Magellano.Tools
         {
             Image resultImage;
 
-            if (reynolds == AttributeResult.HighSelection)
+            if (reynolds == AttributeResult.Good)
                 resultImage = Resources.icoOK;
-            else if (reynolds == AttributeResult.AverageSelection)
+            else if (reynolds == AttributeResult.InTolerance)
                 resultImage = Resources.icoOK;
             else
                 resultImage = Resources.icoALERT;
@@ -914,9 +914,9 @@ namespace Magellano.Tools
         {
             string reynoldsTag;
 
-            if (reynolds == AttributeResult.HighSelection)
+            if (reynolds == AttributeResult.Good)
                 reynoldsTag = Selection.Reynolds_score_high;
-            else if (reynolds == AttributeResult.AverageSelection)
+            else if (reynolds == AttributeResult.InTolerance)
                 reynoldsTag = Selection.Reynolds_score_avg;
             else
                 reynoldsTag = Selection.Reynolds_score_low;
@@ -1347,9 +1347,9 @@ namespace Magellano.Tools
                     else
                     {
                         values.Add("-");
-                        // A missing index is flagged with the Suspicious colour and a
+                        // A missing index is flagged with the InTolerance colour and a
                         // partial-index tooltip.
-                        colors.Add(Common.GetResultColor(AttributeResult.Suspicious));
+                        colors.Add(Common.GetResultColor(AttributeResult.InTolerance));
                         tooltips.Add(Selection.alert_PartialRateIndex);
                     }
                 }
@@ -1364,7 +1364,7 @@ namespace Magellano.Tools
                     else
                     {
                         values.Add("-");
-                        colors.Add(Common.GetResultColor(AttributeResult.Suspicious));
+                        colors.Add(Common.GetResultColor(AttributeResult.InTolerance));
                         tooltips.Add(Selection.alert_PartialRateIndex);
                     }
                 }

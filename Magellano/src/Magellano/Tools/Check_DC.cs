@@ -290,7 +290,7 @@ namespace Magellano.Tools
                 CalculationMethod.SetByValue((int)UnitData.Results.Exchangers.CalculationMethod);
                 WaterOutTemperature.InputValue = UnitData.Results.Exchangers.OutletTemperature;
                 WaterFlow.InputValue = UnitData.Results.Exchangers.Flow;
-                if (UnitData.Results.Exchangers.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.PROPYLENE)
+                if (UnitData.Results.Exchangers.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.Propylene)
                 {
                     Glycol.SelectedIndex = 1;
                 }
@@ -1291,9 +1291,9 @@ namespace Magellano.Tools
         private void UpdateGlycolCombos(bool resetValue = false)
         {
             double MinWater = 0, MinAir = 0;
-            glycolData.GlycolType gly_ty = glycolData.GlycolType.ETHYLENE;
+            glycolData.GlycolType gly_ty = glycolData.GlycolType.Ethylene;
 
-            if (Glycol.SelectedIndex == 1) gly_ty = glycolData.GlycolType.PROPYLENE;
+            if (Glycol.SelectedIndex == 1) gly_ty = glycolData.GlycolType.Propylene;
             // Changing the glycol type clears the value and manual flag, so it is recomputed from
             // zero.
             if (resetValue)
@@ -1433,9 +1433,9 @@ namespace Magellano.Tools
             UnitData.Description = Description_Text.Text;
 
             if (Glycol.SelectedIndex == 1)
-                GD.Glycol = glycolData.GlycolType.PROPYLENE;
+                GD.Glycol = glycolData.GlycolType.Propylene;
             else
-                GD.Glycol = glycolData.GlycolType.ETHYLENE;
+                GD.Glycol = glycolData.GlycolType.Ethylene;
             GD.GlycolPercentage = (int)GlycolValue.InputValue;
             if (mSystem_converter.IsMetricLength())
             {
@@ -1840,7 +1840,7 @@ namespace Magellano.Tools
             // Shown as an absolute difference, so it is never negative.
             h.Convert(Math.Abs(UnitData.Results.Exchangers.InletTemperature - UnitData.Results.Exchangers.OutletTemperature), zentaVio.FloatingDot.Units.DeltaTemperature);
             tt.NewRow(Common.ResX(Generic.ResourceManagers.Page, "DeltaT", current_language), h.Symbol, h.ToString());
-            if (UnitData.Results.Exchangers.GlycolType == glycolData.GlycolType.ETHYLENE)
+            if (UnitData.Results.Exchangers.GlycolType == glycolData.GlycolType.Ethylene)
             {
                 tt.NewRow(Common.ResX(Generic.ResourceManagers.Page, "Glycol_Ethylene", current_language), Common.Usymb[(int)Generic.Units.Type.RelativeHumidity], ((double)UnitData.Results.Exchangers.Glycol).Fmt_0d());
             }

@@ -465,7 +465,7 @@ namespace Magellano.Tools {
                     susd.Convert(performanceResults[0].room.cool.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "tempWaterOut", current_language), susd.Symbol, susd.ToString());
                 }
-                if (performanceResults[0].room.cool.glycol.Type == GlycolType.EthyleneGlycol) {
+                if (performanceResults[0].room.cool.glycol.Type == GlycolType.Ethylene) {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
                 } else {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.cool.glycol.Percentage));
@@ -764,7 +764,7 @@ namespace Magellano.Tools {
                     susd.Convert(performanceResults[0].room.heat.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "tempWaterOut", current_language), susd.Symbol, susd.ToString());
                 }
-                if (performanceResults[0].room.heat.glycol.Type == GlycolType.EthyleneGlycol) {
+                if (performanceResults[0].room.heat.glycol.Type == GlycolType.Ethylene) {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Ethylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));
                 } else {
                     doc.NewRow(Common.ResX(ResourceManagers.prw_manager, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(performanceResults[0].room.heat.glycol.Percentage));

@@ -424,11 +424,11 @@ namespace Magellano.Tools
         Image GetReynoldsImage(AttributeResult reynolds)
         {
             Image img;
-            // Green and Orange both show the OK icon; only the remaining values show the alert
+            // Good and InTolerance both show the OK icon; only the remaining values show the alert
             // icon.
-            if (reynolds == AttributeResult.Green)
+            if (reynolds == AttributeResult.Good)
                 img = Magellano.Properties.Resources.icoOK;
-            else if (reynolds == AttributeResult.Orange)
+            else if (reynolds == AttributeResult.InTolerance)
                 img = Magellano.Properties.Resources.icoOK;
             else
                 img = Magellano.Properties.Resources.icoALERT;
@@ -440,9 +440,9 @@ namespace Magellano.Tools
         string GetReynoldsTag(AttributeResult reynolds)
         {
             string stag;
-            if (reynolds == AttributeResult.Green)
+            if (reynolds == AttributeResult.Good)
                 stag = Common.ResX(Generic.ResourceManagers.FanCoil, "Reynolds_score_high", current_language);
-            else if (reynolds == AttributeResult.Orange)
+            else if (reynolds == AttributeResult.InTolerance)
                 stag = Common.ResX(Generic.ResourceManagers.FanCoil, "Reynolds_score_avg", current_language);
             else
                 stag = Common.ResX(Generic.ResourceManagers.FanCoil, "Reynolds_score_low", current_language);

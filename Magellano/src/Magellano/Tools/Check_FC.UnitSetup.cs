@@ -441,11 +441,11 @@ namespace Magellano.Tools {
 			}
 			if (hasConfig) {
 				unitGreyed=config.UnitRatePartial;
-				unitRate = Settings.Prices.Which == Generic.IndexNumbers.I01
+				unitRate = Settings.Prices.Which == Generic.IndexNumbers.Italy
 					? config.UnitRateIta
 					: config.UnitRateExp;
 			} else {
-				if (Settings.Prices.Which == Generic.IndexNumbers.I01) {
+				if (Settings.Prices.Which == Generic.IndexNumbers.Italy) {
 					unitGreyed=!unitPerformances[0].units[0].rateItaly.HasValue;
 					unitRate=unitPerformances[0].units[0].rateItaly.GetValueOrDefault();
 				} else {

@@ -270,7 +270,7 @@ namespace Magellano.Tools
           WaterPlenum.WaterOutTemperature.InputValue = UnitData.Plenum.room.cool.temperatureWaterOut;
           WaterPlenum.WaterFlow.InputValue = 0;
         }
-        WaterPlenum.TypeOfGlycol = (UnitData.Plenum.room.cool.glycol.Type == Aldenex.RalvaNo.GlycolType.Ethylene_Glycol ? glycolData.GlycolType.Ethylene_Glycol : glycolData.GlycolType.Propylene_Glycol);
+        WaterPlenum.TypeOfGlycol = (UnitData.Plenum.room.cool.glycol.Type == Aldenex.RalvaNo.GlycolType.Ethylene ? glycolData.GlycolType.Ethylene : glycolData.GlycolType.Propylene);
         WaterPlenum.Glycol.InputValue = (double)UnitData.Plenum.room.cool.glycol.Percentage;
 
         Description_Caption.Focus();
@@ -964,7 +964,7 @@ namespace Magellano.Tools
           // The plenum is sized on the fresh air flow.
           unitDS.Plenum.selection.airFlow = unitDS.AmbientSide.Flow;
           unitDS.Plenum.room.cool.temperatureWaterIn = Math.Round(WaterPlenum.WaterInTemperature.InputValue.Value, 5);
-          unitDS.Plenum.room.cool.glycol.Type = WaterPlenum.GlycolType.SelectedIndex == 0 ? Aldenex.RalvaNo.GlycolType.Ethylene_Glycol : Aldenex.RalvaNo.GlycolType.Ethylene_Glycol;
+          unitDS.Plenum.room.cool.glycol.Type = WaterPlenum.GlycolType.SelectedIndex == 0 ? Aldenex.RalvaNo.GlycolType.Ethylene : Aldenex.RalvaNo.GlycolType.Ethylene;
           unitDS.Plenum.room.cool.glycol.Percentage = WaterPlenum.Glycol.InputValue.Value;
           // Glycol is enabled only for a percentage above zero.
           unitDS.Plenum.room.cool.glycolEnabled = WaterPlenum.Glycol.InputValue.Value > 0d;
@@ -985,7 +985,7 @@ namespace Magellano.Tools
           }
 
           unitDS.Plenum.room.heat.temperatureWaterIn = Math.Round(WaterPlenum.WaterInTemperature.InputValue.Value, 5);
-          unitDS.Plenum.room.heat.glycol.Type = WaterPlenum.GlycolType.SelectedIndex == 0 ? Aldenex.RalvaNo.GlycolType.Ethylene_Glycol : Aldenex.RalvaNo.GlycolType.Ethylene_Glycol;
+          unitDS.Plenum.room.heat.glycol.Type = WaterPlenum.GlycolType.SelectedIndex == 0 ? Aldenex.RalvaNo.GlycolType.Ethylene : Aldenex.RalvaNo.GlycolType.Ethylene;
           unitDS.Plenum.room.heat.glycol.Percentage = WaterPlenum.Glycol.InputValue.Value;
           unitDS.Plenum.room.heat.glycolEnabled = WaterPlenum.Glycol.InputValue.Value > 0d;
           if (WaterPlenum.CalculationMethod.SelectedIndex == 1)
@@ -1209,7 +1209,7 @@ namespace Magellano.Tools
             mDot.Convert(rData.runsets[0].cool.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "tempWaterOut", current_language), mDot.Symbol, mDot.ToString());
 
-            mTable.NewRow(UnitData.Plenum.room.cool.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.cool.glycol.Percentage));
+            mTable.NewRow(UnitData.Plenum.room.cool.glycol.Type == GlycolType.Ethylene ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.cool.glycol.Percentage));
 
             mDot.Convert(rData.runsets[0].cool.waterFlow, FloatingDot.Units.WaterFlow);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterFlow", current_language), mDot.Symbol, mDot.ToString());
@@ -1237,7 +1237,7 @@ namespace Magellano.Tools
             mDot.Convert(rData.runsets[0].heat.temperatureWaterOut, FloatingDot.Units.WaterTemperature);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "tempWaterOut", current_language), mDot.Symbol, mDot.ToString());
 
-            mTable.NewRow(UnitData.Plenum.room.heat.glycol.Type == GlycolType.Ethylene_Glycol ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.heat.glycol.Percentage));
+            mTable.NewRow(UnitData.Plenum.room.heat.glycol.Type == GlycolType.Ethylene ? Common.ResX(ResourceManagers.Report_Offer, "Glycol_Ethylene", current_language) : Common.ResX(ResourceManagers.Report_Offer, "Glycol_Propylene", current_language), Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_0d(UnitData.Plenum.room.heat.glycol.Percentage));
 
             mDot.Convert(rData.runsets[0].heat.waterFlow, FloatingDot.Units.WaterFlow);
             mTable.NewRow(Common.ResX(ResourceManagers.Report_Offer, "WaterFlow", current_language), mDot.Symbol, mDot.ToString());

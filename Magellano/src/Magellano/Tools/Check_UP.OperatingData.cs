@@ -37,7 +37,7 @@ namespace Magellano.Tools
             // SetOperatingData maps it the same way, so the two must stay in step.
             glycolData.GlycolType glycolsel = glycolData.GlycolType.Ethylene;
             if (Glycol.SelectedIndex == 1)
-                glycolsel = glycolData.GlycolType.Propilene;
+                glycolsel = glycolData.GlycolType.Propylene;
             // The part-load boxes get the glycol type here so it matches the type used for the
             // minimums, even before SetOperatingData runs.
             Cooling.PartloadBox.GlycolType = glycolsel;
@@ -220,7 +220,7 @@ namespace Magellano.Tools
             // Same index mapping as in UpdateGlycolCombos. glyCalc carries the type for the flow
             // coefficient calculations below.
             if (Glycol.SelectedIndex == 1)
-                glycolsel = glycolData.GlycolType.Propilene;
+                glycolsel = glycolData.GlycolType.Propylene;
             else
                 glycolsel = glycolData.GlycolType.Ethylene;
 

@@ -264,7 +264,7 @@ namespace Magellano.Tools
 
                 // Only propylene needs a change here, since index 0 (ethylene) was already
                 // selected above.
-                if (UnitData.Results.WorkingModes.CoolingOnly.Cooling.WaterExchanger.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.PG)
+                if (UnitData.Results.WorkingModes.CoolingOnly.Cooling.WaterExchanger.GlycolType == Aldenex.ChillerSelector.glycolData.GlycolType.Propylene)
                 {
                     Glycol.SelectedIndex = 1;
                 }
