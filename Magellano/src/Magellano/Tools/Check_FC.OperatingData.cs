@@ -144,50 +144,50 @@ namespace Magellano.Tools
         /// </summary>
         void CalculateNominalPowers()
         {
-            var cNS = new EnvironmentSet();
-            var nUS = new UnitSelection();
+            var nominalRoom = new EnvironmentSet();
+            var nominalSelection = new UnitSelection();
 
             // The plant type string picks the pipe arrangement; any type other than the three
             // listed falls back to FourPipe.
             if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T")
-                cNS.systemPipesType = UnitSystemPipesType.TwoPipe;
+                nominalRoom.systemPipesType = UnitSystemPipesType.TwoPipe;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "2T_RX")
-                cNS.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
+                nominalRoom.systemPipesType = UnitSystemPipesType.TwoPipeResistance;
             else if (((VersionInfo)ApplicationLabel.SelectedValue).plantType == "4T_RX")
-                cNS.systemPipesType = UnitSystemPipesType.FourPipeResistance;
+                nominalRoom.systemPipesType = UnitSystemPipesType.FourPipeResistance;
             else
-                cNS.systemPipesType = UnitSystemPipesType.FourPipe;
+                nominalRoom.systemPipesType = UnitSystemPipesType.FourPipe;
 
-            cNS.powerSupply = powerSupply;
-            cNS.cool.enabled = nominal_data.coolEnabled;
-            cNS.cool.temperatureAirDryBulb = nominal_data.coolAirTempDB;
-            cNS.cool.temperatureAirWetBulb = nominal_data.coolAirTempWB;
+            nominalRoom.powerSupply = powerSupply;
+            nominalRoom.cool.enabled = nominal_data.coolEnabled;
+            nominalRoom.cool.temperatureAirDryBulb = nominal_data.coolAirTempDB;
+            nominalRoom.cool.temperatureAirWetBulb = nominal_data.coolAirTempWB;
             // The RH is derived from the nominal DB/WB pair.
-            wbAirCalculator.SetTempDB(cNS.cool.temperatureAirDryBulb);
-            wbAirCalculator.SetTempWB(cNS.cool.temperatureAirWetBulb);
-            cNS.cool.relativeHumidity = wbAirCalculator.GetRH();
+            wbAirCalculator.SetTempDB(nominalRoom.cool.temperatureAirDryBulb);
+            wbAirCalculator.SetTempWB(nominalRoom.cool.temperatureAirWetBulb);
+            nominalRoom.cool.relativeHumidity = wbAirCalculator.GetRH();
 
-            cNS.cool.temperatureWaterIn = nominal_data.coolWaterIn;
-            cNS.cool.temperatureWaterOut = nominal_data.coolWaterOut;
+            nominalRoom.cool.temperatureWaterIn = nominal_data.coolWaterIn;
+            nominalRoom.cool.temperatureWaterOut = nominal_data.coolWaterOut;
 
-            cNS.heat.enabled = nominal_data.heatEnabled;
-            cNS.heat.temperatureAirDryBulb = nominal_data.heatAirTemp;
+            nominalRoom.heat.enabled = nominal_data.heatEnabled;
+            nominalRoom.heat.temperatureAirDryBulb = nominal_data.heatAirTemp;
             // The heating wet bulb uses heat.relativeHumidity, which this method never sets, so it
             // carries the EnvironmentSet default.
-            cNS.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(cNS.heat.temperatureAirDryBulb, cNS.heat.relativeHumidity);
+            nominalRoom.heat.temperatureAirWetBulb = wbAirCalculator.CalculateTemperatureWB(nominalRoom.heat.temperatureAirDryBulb, nominalRoom.heat.relativeHumidity);
 
-            cNS.heat.temperatureWaterIn = nominal_data.heatWaterIn;
-            cNS.heat.temperatureWaterOut = nominal_data.heatWaterOut;
+            nominalRoom.heat.temperatureWaterIn = nominal_data.heatWaterIn;
+            nominalRoom.heat.temperatureWaterOut = nominal_data.heatWaterOut;
 
             // The rated air flow of the first unit is the flow whose result is picked below;
             // heating flow is used when cooling is disabled.
             if (nominal_data.coolEnabled)
-                nUS.airFlow = unitPerformances[0].cool.nominalAirFlow;
+                nominalSelection.airFlow = unitPerformances[0].cool.nominalAirFlow;
             else
-                nUS.airFlow = unitPerformances[0].heat.nominalAirFlow;
+                nominalSelection.airFlow = unitPerformances[0].heat.nominalAirFlow;
 
             if (unitPerformances[0].prevalenceNominal > 0)
-                nUS.installationType = UnitInstallationType.Ducted;
+                nominalSelection.installationType = UnitInstallationType.Ducted;
 
             // Results are cleared first, so a failed or missing run leaves 0 rather than stale
             // figures.
@@ -200,14 +200,14 @@ namespace Magellano.Tools
             if (!nominal_data.coolEnabled && !nominal_data.heatEnabled && !nominal_data.showHeat70)
                 return;
 
-            selector = new PerformanceSelector(nUS, cNS, unitPerformances, dbCool, dbHeat, nrPoints, new MeasureSystem(), false);
+            selector = new PerformanceSelector(nominalSelection, nominalRoom, unitPerformances, dbCool, dbHeat, nrPoints, new MeasureSystem(), false);
             selector.Run();
 
             if (!selector.error && selector.results[0].runsets.usable)
             {
                 // Exact equality on doubles: the run must contain a point at exactly the rated
                 // flow, or no capacity is read.
-                RunsetResults? resultRunset = selector.results[0].runsets.Find(o => (o.airFlow.value == nUS.airFlow));
+                RunsetResults? resultRunset = selector.results[0].runsets.Find(o => (o.airFlow.value == nominalSelection.airFlow));
 
                 if (resultRunset != null)
                 {

@@ -663,7 +663,7 @@ namespace Magellano.Tools
             List<Tuple<string, UnitPowerSupply>> psupplies = UnitVersion.GetPowerSupplies(unit_code);
             string[] _powerSupplies = new string[psupplies.Count];
             object[] _psuppliesObject = new object[psupplies.Count];
-            int tmpind = 0;
+            int selectedSupply = 0;
             for (int i = 0; i < psupplies.Count; i++)
             {
                 _powerSupplies[i] = psupplies[i].Item1;
@@ -675,11 +675,11 @@ namespace Magellano.Tools
                 {
                     if (performanceResults[0].unitPerformance.powerSupply == psupplies[i].Item2)
                     {
-                        tmpind = i;
+                        selectedSupply = i;
                     }
                 }
             }
-            PowerSupplyType.Setup(_powerSupplies, _psuppliesObject, tmpind);
+            PowerSupplyType.Setup(_powerSupplies, _psuppliesObject, selectedSupply);
             // The power supply choice is shown only when the unit has more than one.
             PowerSupplyType.Visible = (_powerSupplies.Length > 1);
             // With no supplies listed, SelectedValue would give no value and this cast would fail.

@@ -16,8 +16,8 @@ namespace Magellano.Tools
 
         void BottomButtons_Click(object sender, ButtonsArgs e)
         {
-            System.Windows.Forms.Control l_sender = (System.Windows.Forms.Control)sender;
-            if (l_sender.Enabled == false) { return; }
+            System.Windows.Forms.Control pressedButton = (System.Windows.Forms.Control)sender;
+            if (pressedButton.Enabled == false) { return; }
             #region FiredButtons
             if (e.FiredButton == BottomButtons.SaveToDisk)
             {
@@ -260,7 +260,7 @@ namespace Magellano.Tools
 
             // The sender stays disabled during the calculation. Every early return after this
             // point re-enables it, and the guard at the top ignores clicks while it is disabled.
-            l_sender.Enabled = false;
+            pressedButton.Enabled = false;
             e.handled = true;
             Cursor = Cursors.WaitCursor;
             
@@ -278,7 +278,7 @@ namespace Magellano.Tools
             {
                 Cursor = Cursors.Default;
                 System.Windows.Forms.MessageBox.Show(FindForm(), valnoLio.Selection.PartLoad_BadValues, valnoLio.Selection.PartLoad_Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                l_sender.Enabled = true;
+                pressedButton.Enabled = true;
                 return;
             }
 
@@ -293,7 +293,7 @@ namespace Magellano.Tools
             {
                 Cursor = Cursors.Default;
                 System.Windows.Forms.MessageBox.Show(FindForm(), valnoLio.Selection.noSelection + Environment.NewLine + Environment.NewLine + String.Join(Environment.NewLine, Common.GetErrorText(UnitData.Messages, null).ToArray()), valnoLio.Selection.Calculate, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                l_sender.Enabled = true;
+                pressedButton.Enabled = true;
                 return;
             }
 
@@ -336,7 +336,7 @@ namespace Magellano.Tools
             Cursor = Cursors.Default;
             show_results.Show(Parent);
 
-            l_sender.Enabled = true;
+            pressedButton.Enabled = true;
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Magellano.Tools
         /// </summary>
         public void Clone()
         {
-            sCapsule _assCalculus = new sCapsule();
+            sCapsule cloneData = new sCapsule();
 
             TabPage _customPage = new TabPage();
             TradeWright.UI.Forms.TabControlExtra _tabControlExtra = null;
@@ -542,9 +542,9 @@ namespace Magellano.Tools
 
             }
 
-            _assCalculus.UnitCode = unit_code;
-            _assCalculus.CommercialCode = config.CommercialCode;
-            SetOperatingData(_assCalculus);
+            cloneData.UnitCode = unit_code;
+            cloneData.CommercialCode = config.CommercialCode;
+            SetOperatingData(cloneData);
 
             _customPage.Text = valnoLio.LocMain.SelLabel;
             _customPage.Tag = "selection";
@@ -555,7 +555,7 @@ namespace Magellano.Tools
 
             _tabControlExtra.TabPages.Add(_customPage);
             _tabControlExtra.SelectedTab = _customPage;
-            new Check_UP(_assCalculus) { Title = this.UnitFullName }.Show(_customPage);
+            new Check_UP(cloneData) { Title = this.UnitFullName }.Show(_customPage);
         }
 
     }
