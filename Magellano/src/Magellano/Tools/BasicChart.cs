@@ -211,7 +211,7 @@ namespace Magellano.Tools
 				{
 					if (bitmap != null)
 					{
-						((IDisposable)bitmap).Dispose();
+						bitmap.Dispose();
 					}
 				}
 				Size = size;
@@ -534,7 +534,7 @@ namespace Magellano.Tools
 						// 10 px of the point on both axes.
 						if (hitTestResult.Series.ChartType == System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Column)
 						{
-							text = ((IEnumerable<double>)dataPoint.YValues).First().ToString("0.##");
+							text = dataPoint.YValues.First().ToString("0.##");
 						}
 						else if (Math.Abs(location.X - num) < 10.0 && Math.Abs(location.Y - num2) < 10.0)
 						{
@@ -543,7 +543,7 @@ namespace Magellano.Tools
 								dataPoint.MarkerSize = collection[Series.IndexOf(hitTestResult.Series)].MarkerSize;
 								dataPoint.MarkerStyle = System.Windows.Forms.DataVisualization.Charting.MarkerStyle.Circle;
 							}
-							text = $"{dataPoint.XValue:0.##} : {((IEnumerable<double>)dataPoint.YValues).First():0.##}";
+							text = $"{dataPoint.XValue:0.##} : {dataPoint.YValues.First():0.##}";
 						}
 						if (!string.IsNullOrEmpty(text))
 						{
@@ -642,7 +642,7 @@ namespace Magellano.Tools
 					System.Windows.Forms.DataVisualization.Charting.DataPoint dataPoint = Series[l].Points[num2];
 					// Points with a Y value of exactly zero are left out of the tooltip and are
 					// not highlighted.
-					if (((IEnumerable<double>)dataPoint.YValues).First() != 0.0)
+					if (dataPoint.YValues.First() != 0.0)
 					{
 						string text2;
 						if (!string.IsNullOrEmpty(collection[l].Legend))
@@ -655,7 +655,7 @@ namespace Magellano.Tools
 						}
 						if (collection[l].ShowToolTip)
 						{
-							list.Add(string.Format("  " + text2 + ": {0:F2}", ((IEnumerable<double>)dataPoint.YValues).First()));
+							list.Add(string.Format("  " + text2 + ": {0:F2}", dataPoint.YValues.First()));
 						}
 						dataPoint.MarkerSize = collection[l].MarkerSize;
 						dataPoint.MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)collection[l].MarkerStyle;

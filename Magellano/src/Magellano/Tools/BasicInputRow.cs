@@ -605,7 +605,7 @@ namespace Magellano.Tools
                 format = MeUnit.UnitFormat;
                 // An integer row is inferred from the unit format having no decimal point. This
                 // overrides the flag set by the Setup overload that was called.
-                isInteger = ((int)format.IndexOf('.') == -1);
+                isInteger = (format.IndexOf('.') == -1);
                 if (value != null)
                 {
                     this.value = MeUnit.FullValue;

@@ -590,7 +590,7 @@ namespace Magellano.Tools
             string strSeparatoreMigliaia = this.numberFormatInfo.NumberGroupSeparator;
             string strNegativo = this.numberFormatInfo.NegativeSign;
 
-            string strInput = ((char)e.KeyChar).ToString();
+            string strInput = e.KeyChar.ToString();
 
             // Se è stato digitato il tasto "decimal" 
             if (this.numPadComma == true)

@@ -173,11 +173,11 @@ namespace Magellano.Tools
                         switch (SaveDialog.FilterIndex)
                         {
                             // Save   
-                            case 1: Common.SavePDF(SaveDialog.FileName, UnitData.CommercialCode, this.result_document as PageDocument.Document); break;
+                            case 1: Common.SavePDF(SaveDialog.FileName, UnitData.CommercialCode, this.result_document); break;
                             // Export 
-                            case 2: Common.SaveRTF(SaveDialog.FileName, UnitData.CommercialCode, this.result_document as PageDocument.Document); break;
+                            case 2: Common.SaveRTF(SaveDialog.FileName, UnitData.CommercialCode, this.result_document); break;
                             // Export 
-                            case 3: Common.SaveXLS(SaveDialog.FileName, UnitData.CommercialCode, this.result_document as PageDocument.Document); break;
+                            case 3: Common.SaveXLS(SaveDialog.FileName, UnitData.CommercialCode, this.result_document); break;
                         }
                         Cursor = Cursors.Default;
                     }
@@ -186,7 +186,7 @@ namespace Magellano.Tools
 
                 case BackPanel.BottomButtons.SendViaMail:
                     e.handled = true;
-                    Common.SendViaMail(UnitData.CommercialCode, this.result_document as PageDocument.Document, null);
+                    Common.SendViaMail(UnitData.CommercialCode, this.result_document, null);
                     break;
 
                 case BackPanel.BottomButtons.Print:
@@ -195,7 +195,7 @@ namespace Magellano.Tools
                     // The PDF stream is handed back through e.Data only when it was written
                     // successfully. e.handled is left unset so the caller carries out the
                     // printing.
-                    if (Common.SavePDF(_memStream, false, UnitData.CommercialCode, this.result_document as PageDocument.Document))
+                    if (Common.SavePDF(_memStream, false, UnitData.CommercialCode, this.result_document))
                         e.Data = _memStream;
                     break;
 

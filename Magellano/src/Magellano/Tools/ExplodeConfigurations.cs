@@ -178,7 +178,7 @@ namespace Magellano.Tools
 
                         // The code is the unit name followed by every chosen value with no
                         // separator, e.g. "X" with "10", "A", "B" gives "X10AB".
-                        string uName = ((ConfigEngine)engine).UnitName + string.Join(string.Empty, mysingle);
+                        string uName = engine.UnitName + string.Join(string.Empty, mysingle);
                         foundUnits.Add(uName);
 
                     }

@@ -922,7 +922,7 @@ namespace Magellano.Tools
         {
             // The label sits inside the panel, so its click point is used as an approximate
             // position relative to the panel.
-            Control c = (Control)((Control)sender).Parent;
+            Control c = ((Control)sender).Parent;
             c.ContextMenuStrip.Show(c.PointToScreen(e.Location));
         }
 

@@ -256,7 +256,7 @@ namespace Magellano.Tools
                 // blocks this handler until the dialog is closed, either by cancelling or by
                 // RunWorkerCompleted.
                 bWorker.RunWorkerAsync();
-                pBar.ShowDialog((IWin32Window)this);
+                pBar.ShowDialog(this);
             }
         }
 

@@ -278,7 +278,7 @@ namespace Magellano.Tools
 
                 // Expects a TabControlExtra among this control's ancestors to host the
                 // documentation tab.
-                TabControlExtra tabs = (TabControlExtra)Common.FindControl<TabControlExtra>(this);
+                TabControlExtra tabs = Common.FindControl<TabControlExtra>(this);
                 tabs.TabPages.Add(tPage);
                 tabs.SelectedTab = tPage;
 

@@ -207,7 +207,7 @@ namespace Magellano.Tools
 				// The cursor is reset before Show, and the button is only re-enabled after Show
 				// returns.
 				base.Cursor = Cursors.Default;
-				show_results.Show((IWin32Window)base.Parent);
+				show_results.Show(base.Parent);
 				control.Enabled = true;
 			}
 		}
