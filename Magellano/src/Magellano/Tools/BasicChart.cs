@@ -452,8 +452,7 @@ namespace Magellano.Tools
 				array[0].Series.Enabled = !array[0].Series.Enabled;
 			}
 			array = HitTest(e.X, e.Y, false, ChartElementType.PlottingArea);
-			HitTestResult[] array2 = array;
-			foreach (HitTestResult hitTestResult in array2)
+			foreach (HitTestResult hitTestResult in array)
 			{
 				if (hitTestResult.ChartElementType == ChartElementType.PlottingArea)
 				{
@@ -591,8 +590,7 @@ namespace Magellano.Tools
 					}
 				}
 			}
-			HitTestResult[] array2 = array;
-			foreach (HitTestResult hitTestResult in array2)
+			foreach (HitTestResult hitTestResult in array)
 			{
 				if (hitTestResult.ChartElementType != ChartElementType.PlottingArea)
 				{

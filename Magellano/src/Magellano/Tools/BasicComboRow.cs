@@ -156,10 +156,9 @@ namespace Magellano.Tools {
         }
 
         public void Setup(string[] items, int selected_index = 0) {
-            string[] sa = items;
             // Each label doubles as its own value, so SelectedValue returns the label text.
             object[] oa = items;
-            Setup(sa, oa, selected_index);
+            Setup(items, oa, selected_index);
         }
 
         public void Setup(string[] items, object[] values, int selected_index = 0) {
@@ -189,10 +188,8 @@ namespace Magellano.Tools {
         }
 
         public void Setup(string caption, string[] items, int selected_index = 0) {
-            string s = caption;
-            string[] sa = items;
             object[] oa = items;
-            Setup(s, sa, oa, selected_index);
+            Setup(caption, items, oa, selected_index);
         }
 
         public void Setup(string caption, string[] items, object[] values, int selected_index) {
