@@ -157,18 +157,18 @@ namespace Magellano.Tools
 
     private void ControlBox_Resize(object sender, EventArgs e)
     {
-      Accessory ctrl = UnitAccessories.Find((Accessory o) => o.Name == ((Control)sender).Name && !o.Name.StartsWith("fb_"));
-      if (ctrl != null)
+      Accessory accessory = UnitAccessories.Find((Accessory o) => o.Name == ((Control)sender).Name && !o.Name.StartsWith("fb_"));
+      if (accessory != null)
       {
-        this.Trim((Control) sender, Accessory.GetTitle(ctrl, null) + " - " + ctrl.Description);
+        this.Trim((Control) sender, Accessory.GetTitle(accessory, null) + " - " + accessory.Description);
       }
     }
 
     private void FactoryBox_Click(object sender, EventArgs e)
     {
       // "fb_" is three characters long. Removing it yields the accessory name.
-      Accessory fingestPump = UnitAccessories.Find((Accessory o) => o.Name == ((Control)sender).Name.Substring(3));
-      fingestPump.RequestFactoryInstallation = ((CheckBox)sender).Checked;
+      Accessory accessory = UnitAccessories.Find((Accessory o) => o.Name == ((Control)sender).Name.Substring(3));
+      accessory.RequestFactoryInstallation = ((CheckBox)sender).Checked;
     }
 
     private void ResolveRadioTag(int index)

@@ -66,30 +66,30 @@ namespace Magellano.Tools
 			combo_comuni.DropDownClosed += combo_DropDownClosed;
 
 			#region Caricamento elenco unità
-			DataTable ddtA = Generic.GetCatalogData("UNITLIST_NO-OOP", "air_heatpump");
-			DataTable ddtB = Generic.GetCatalogData("UNITLIST_NO-OOP", "air_multifunction");
+			DataTable dtAir = Generic.GetCatalogData("UNITLIST_NO-OOP", "air_heatpump");
+			DataTable dtMulti = Generic.GetCatalogData("UNITLIST_NO-OOP", "air_multifunction");
 			// With no heat-pump catalog, the unit combo is left empty.
-			if (ddtA != null)
+			if (dtAir != null)
 			{
 				List<string> display_members = new List<string>();
 				List<object> value_members = new List<object>();
 
-				if (ddtB != null)
+				if (dtMulti != null)
 				{
 					// Carico anche le CF
-					foreach (DataRow dr in ddtB.Rows)
+					foreach (DataRow dr in dtMulti.Rows)
 					{
 						// Codes containing "_UP" in the multifunction list are left out.
 						if (!dr["Code"].ToString().Contains("_UP"))
-							ddtA.Rows.Add(dr.ItemArray);
+							dtAir.Rows.Add(dr.ItemArray);
 					}
 
 					// Sorting is only needed once the two lists have been merged. A single
 					// heat-pump list keeps its catalog order.
-					ddtA.DefaultView.Sort = "ShortName";
+					dtAir.DefaultView.Sort = "ShortName";
 				}
 
-				foreach (DataRowView drv in ddtA.DefaultView)
+				foreach (DataRowView drv in dtAir.DefaultView)
 				{
 					// Only selectable codes are offered. Display and value lists stay
 					// index-aligned.

@@ -950,7 +950,7 @@ namespace Magellano.Tools
 
             if (this.engine.IsValue("version", "C"))
             {
-                #region Seeress
+                #region Suction side
 
                 // On C units, suction is bottom_4..bottom_1 (indices 7..10) and delivery is
                 // top_1..top_4 (indices 1..4). The side positions are not counted here.
@@ -971,7 +971,7 @@ namespace Magellano.Tools
 
                 #endregion
 
-                #region Swallow
+                #region Delivery side
 
                 int sw_first = ((int)Flanges_type.top_1);
                 int sw_last = ((int)Flanges_type.top_4);
@@ -1124,13 +1124,13 @@ namespace Magellano.Tools
 
                 #endregion
 
-                #region Phecda
+                #region Inner positions
 
                 // These count used positions among indices 7..10 and 1..4, the inner bottom and
                 // top flanges. Any use there on a U unit only adds the ConfigurationNotAvailable
                 // tip.
-                var flop_top = this.flanges_size.Skip(7).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
-                var flop_bottom = this.flanges_size.Skip(1).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
+                var inner_bottom_count = this.flanges_size.Skip(7).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
+                var inner_top_count = this.flanges_size.Skip(1).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
 
                 #endregion
 
@@ -1205,7 +1205,7 @@ namespace Magellano.Tools
                         this.messages.Add(new MessageType { Message = Flanges_messages.AtLeastAllMinusOne });
                 }
 
-                if ((flop_bottom != 0) || (flop_top != 0)) this.messages.Add(new MessageType { Message = Flanges_messages.ConfigurationNotAvailable });
+                if ((inner_top_count != 0) || (inner_bottom_count != 0)) this.messages.Add(new MessageType { Message = Flanges_messages.ConfigurationNotAvailable });
             }
 
             // The messages must be classified before the bitmap is taken, and the bitmap is

@@ -138,10 +138,10 @@ namespace Magellano.Tools
             List<string> modelvals = new List<string>();
             
 
-            var qs = Generic.GetCatalogData("UNITLIST_NO-OOP", seltyp);
-            if (qs == null) { return; }
+            var unitList = Generic.GetCatalogData("UNITLIST_NO-OOP", seltyp);
+            if (unitList == null) { return; }
 
-            foreach (DataRow dr in qs.Rows)
+            foreach (DataRow dr in unitList.Rows)
             {
                 // Codes that are not selectable, or that contain "_UP", are left out of the list.
                 if (Generic.IsSelectable(dr["Code"].ToString()) && dr["Code"].ToString().Contains("_UP") == false)
