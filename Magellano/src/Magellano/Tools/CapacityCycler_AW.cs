@@ -321,7 +321,7 @@ namespace Magellano.Tools
         /// </summary>
         private string[] RowValues(DataRowView rw, Func<FloatingDot, string> text)
         {
-            var units = ColumnUnits(rw[1].ToString() == "Heating");
+            var units = ColumnUnits(rw[(int)table_data.mode].ToString() == "Heating");
             return units.Select((u, i) =>
             {
                 if (i == (int)table_data.mode) return rw[i].ToString().ToLower();

@@ -1670,7 +1670,7 @@ namespace Magellano.Tools
             bool alternateRow = false;
             foreach (DataRowView rw in sourceTable.DefaultView)
             {
-                mode = rw[1].ToString();
+                mode = rw[(int)table_data.mode].ToString();
                 if (isPolyvalent)
                 {
                     // Polyvalent rows carry internal labels that are mapped here to output modes.
@@ -1896,7 +1896,7 @@ namespace Magellano.Tools
             bool alternateRow = false;
             foreach (DataRowView rw in sourceTable.DefaultView)
             {
-                mode = rw[1].ToString();
+                mode = rw[(int)table_data.mode].ToString();
                 if (isPolyvalent)
                 {
                     // Same label mapping as saveToXML. The output of both formats depends on these

@@ -1129,8 +1129,8 @@ namespace Magellano.Tools
                 // These count used positions among indices 7..10 and 1..4, the inner bottom and
                 // top flanges. Any use there on a U unit only adds the ConfigurationNotAvailable
                 // tip.
-                var inner_bottom_count = this.flanges_size.Skip(7).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
-                var inner_top_count = this.flanges_size.Skip(1).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
+                var inner_bottom_count = this.flanges_size.Skip((int)Flanges_type.bottom_4).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
+                var inner_top_count = this.flanges_size.Skip((int)Flanges_type.top_1).Take(4).Where(o => { return o != Flanges_sizes[(int)Flanges_legend.Empty]; }).Count();
 
                 #endregion
 
