@@ -122,11 +122,11 @@ namespace Magellano.Tools
             this.panel_configurator.Controls.Clear();
             this.panel_configurator.Controls.Add(this.config);
 
-            Assembly _Asm = typeof(zentaVio.Generic).Assembly;
+            Assembly assembly = typeof(zentaVio.Generic).Assembly;
             // The calculator type is resolved by name: the namespace plus the unit code with ".UE"
             // removed. A ".UE" variant therefore shares the calculator of its base code, and a
             // code with no matching class gives no instance.
-            this.uCalc = (_Base)_Asm.CreateInstance(string.Concat("Selection.air_to_water.", code.Replace(".UE", "")));
+            this.uCalc = (_Base)assembly.CreateInstance(string.Concat("Selection.air_to_water.", code.Replace(".UE", "")));
 
             // The calculator is initialised with the new configurator's engine, so it must be
             // created after config is replaced.

@@ -108,11 +108,11 @@ namespace Magellano.Tools
             panel_configurator.Controls.Clear();
             panel_configurator.Controls.Add(config);
 
-            System.Reflection.Assembly o = typeof(Generic).Assembly;
+            System.Reflection.Assembly assembly = typeof(Generic).Assembly;
             // The calculator class is chosen by name, which is the unit code without ".UE".
             // Assembly.CreateInstance returns null when no such type exists, and the Init call
             // then throws.
-            uCalc = (_Base)o.CreateInstance("Selection.air_to_water." + code.Replace(".UE", ""));
+            uCalc = (_Base)assembly.CreateInstance("Selection.air_to_water." + code.Replace(".UE", ""));
             uCalc.Init(config.engine);
             uCalc.SkipStatusOnErrors = MySession.Current.User.IsFunzionario();
         }

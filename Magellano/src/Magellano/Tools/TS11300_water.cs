@@ -127,8 +127,8 @@ namespace Magellano.Tools
         private void UpdateModel(object sender, BasicComboRow.SelectedItem e)
         {
             string type = calc_UnitModel.SelectedValue.ToString();
-            List<string> acaps = new List<string>();
-            List<string> acaps2 = new List<string>();
+            List<string> texts = new List<string>();
+            List<string> values = new List<string>();
             // The list name depends on IsFunzionario. A null table leaves the unit code list and
             // the flags unchanged.
             DataTable dt = GetCatalogData("UNITLIST_" + (MySession.Current.User.IsFunzionario() ? "WITH" : "NO") + "-OOP", type);
@@ -140,8 +140,8 @@ namespace Magellano.Tools
             {
                 if (IsSelectable(dr["Code"].ToString()))
                 {
-                    acaps.Add(dr["FullName"].ToString());
-                    acaps2.Add(dr["Code"].ToString());
+                    texts.Add(dr["FullName"].ToString());
+                    values.Add(dr["Code"].ToString());
                 }
             }
 
@@ -153,7 +153,7 @@ namespace Magellano.Tools
             // in heating.
             isWaterReversible = type == "water_chiller";
 
-            calc_UnitCode.Setup(acaps.ToArray(), acaps2.ToArray());
+            calc_UnitCode.Setup(texts.ToArray(), values.ToArray());
         }
 
         private void UpdateCode(object sender, BasicComboRow.SelectedItem e)
