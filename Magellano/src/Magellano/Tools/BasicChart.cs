@@ -287,27 +287,27 @@ namespace Magellano.Tools
 				Array.Sort(array);
 				// With more than 12 distinct X values, only every second one gets a label. For
 				// example, 20 values give 10 labels.
-				int num = (array.Length <= 12) ? 1 : 2;
-				int i2 = 0;
-				while (i2 < array.Length)
+				int labelStep = (array.Length <= 12) ? 1 : 2;
+				int labelIndex = 0;
+				while (labelIndex < array.Length)
 				{
 					CustomLabel customLabel = new CustomLabel();
 					if (ChartAreas[0].AxisX.IsLogarithmic)
 					{
 						// Each label spans ±1 around its value. On a logarithmic axis that span is
 						// in log units.
-						customLabel.FromPosition = Math.Log(array[i2], ChartAreas[0].AxisX.LogarithmBase) - 1.0;
-						customLabel.ToPosition = Math.Log(array[i2], ChartAreas[0].AxisX.LogarithmBase) + 1.0;
+						customLabel.FromPosition = Math.Log(array[labelIndex], ChartAreas[0].AxisX.LogarithmBase) - 1.0;
+						customLabel.ToPosition = Math.Log(array[labelIndex], ChartAreas[0].AxisX.LogarithmBase) + 1.0;
 					}
 					else
 					{
-						customLabel.FromPosition = array[i2] - 1.0;
-						customLabel.ToPosition = array[i2] + 1.0;
+						customLabel.FromPosition = array[labelIndex] - 1.0;
+						customLabel.ToPosition = array[labelIndex] + 1.0;
 					}
-					customLabel.Text = array[i2].ToString();
+					customLabel.Text = array[labelIndex].ToString();
 					customLabel.GridTicks = GridTickTypes.All;
 					ChartAreas[0].AxisX.CustomLabels.Add(customLabel);
-					i2 += num;
+					labelIndex += labelStep;
 				}
 			}
 			ChartAreas[0].AxisX.LabelStyle.Angle = AxisXLabelsAngle;
@@ -396,14 +396,14 @@ namespace Magellano.Tools
 				legendItem.Cells.Add(LegendCellType.SeriesSymbol, string.Empty, ContentAlignment.TopLeft);
 				// Shows the Legend text when it is set, otherwise the series name.
 				string text = ((!string.IsNullOrEmpty(collection[Series.IndexOf(series)].Legend)) ? collection[Series.IndexOf(series)].Legend : series.Name);
-				int num = 52;
+				int wrapWidth = 52;
 				Legend legend = Legends.Single((Legend o) => o.Name == series.Legend);
 				// A legend docked at the side wraps its text at 16 characters instead of 52.
 				if (legend.Docking == Docking.Left || legend.Docking == Docking.Right)
 				{
-					num = 16;
+					wrapWidth = 16;
 				}
-				legendItem.Cells.Add(LegendCellType.Text, WrapText(text, num), ContentAlignment.TopLeft);
+				legendItem.Cells.Add(LegendCellType.Text, WrapText(text, wrapWidth), ContentAlignment.TopLeft);
 				if (series.Enabled)
 				{
 					legendItem.Color = series.Color;
@@ -523,8 +523,8 @@ namespace Magellano.Tools
 					if (dataPoint != null)
 					{
 						string text = string.Empty;
-						double num = hitTestResult.ChartArea.AxisX.ValueToPixelPosition(dataPoint.XValue);
-						double num2 = hitTestResult.ChartArea.AxisY.ValueToPixelPosition(dataPoint.YValues[0]);
+						double pointX = hitTestResult.ChartArea.AxisX.ValueToPixelPosition(dataPoint.XValue);
+						double pointY = hitTestResult.ChartArea.AxisY.ValueToPixelPosition(dataPoint.YValues[0]);
 						if (collection.Count > 0 && !collection[Series.IndexOf(hitTestResult.Series)].ShowToolTip)
 						{
 							continue;
@@ -535,7 +535,7 @@ namespace Magellano.Tools
 						{
 							text = dataPoint.YValues.First().ToString("0.##");
 						}
-						else if (Math.Abs(location.X - num) < 10.0 && Math.Abs(location.Y - num2) < 10.0)
+						else if (Math.Abs(location.X - pointX) < 10.0 && Math.Abs(location.Y - pointY) < 10.0)
 						{
 							if (collection.Count > 0 && dataPoint.MarkerStyle == System.Windows.Forms.DataVisualization.Charting.MarkerStyle.None)
 							{
@@ -554,16 +554,16 @@ namespace Magellano.Tools
 				{
 					// Coordinates snap to the nearest 0.5. For example, 3.26 becomes round(6.52) /
 					// 2 = 3.5.
-					double position = Math.Round(hitTestResult.ChartArea.AxisX.PixelPositionToValue(location.X) * 2.0, MidpointRounding.AwayFromZero) / 2.0;
-					double position2 = Math.Round(hitTestResult.ChartArea.AxisY.PixelPositionToValue(location.Y) * 2.0, MidpointRounding.AwayFromZero) / 2.0;
-					basicToolTip1.Show($"{position:0.0} : {position2:0.0}", this, location.X + 7, location.Y + 12);
+					double xPosition = Math.Round(hitTestResult.ChartArea.AxisX.PixelPositionToValue(location.X) * 2.0, MidpointRounding.AwayFromZero) / 2.0;
+					double yPosition = Math.Round(hitTestResult.ChartArea.AxisY.PixelPositionToValue(location.Y) * 2.0, MidpointRounding.AwayFromZero) / 2.0;
+					basicToolTip1.Show($"{xPosition:0.0} : {yPosition:0.0}", this, location.X + 7, location.Y + 12);
 				}
 			}
 		}
 
 		private void XYlines_SetToolTipText(object sender, ToolTipEventArgs e)
 		{
-			double num = 0.0;
+			double cursorX = 0.0;
 			string text = string.Empty;
 			List<string> list = new List<string>();
 			HitTestResult[] array = HitTest(e.X, e.Y, false, ChartElementType.PlottingArea);
@@ -596,21 +596,21 @@ namespace Magellano.Tools
 				{
 					continue;
 				}
-				num = ChartAreas[0].AxisX.PixelPositionToValue(e.X);
+				cursorX = ChartAreas[0].AxisX.PixelPositionToValue(e.X);
 				if (ChartAreas[0].AxisX.IsLogarithmic)
 				{
 					// On a log axis the pixel position gives the exponent, which is turned back
 					// into a data value here.
-					num = Math.Pow(ChartAreas[0].AxisX.LogarithmBase, num);
+					cursorX = Math.Pow(ChartAreas[0].AxisX.LogarithmBase, cursorX);
 				}
 				for (int l = 0; l < Series.Count; l++)
 				{
-					int num2 = 0;
-					double num3 = 10.0;
-					bool flag = false;
+					int pointIndex = 0;
+					double tolerance = 10.0;
+					bool found = false;
 					// Skips a series if the mouse is more than 25 X units past its last point, or
 					// if the series is hidden, not in the legend, or has tooltips off.
-					if (Series[l].Points.Count == 0 || num > Series[l].Points[Series[l].Points.Count - 1].XValue + 25.0 || !Series[l].Enabled || !Series[l].IsVisibleInLegend || !collection[l].ShowToolTip)
+					if (Series[l].Points.Count == 0 || cursorX > Series[l].Points[Series[l].Points.Count - 1].XValue + 25.0 || !Series[l].Enabled || !Series[l].IsVisibleInLegend || !collection[l].ShowToolTip)
 					{
 						continue;
 					}
@@ -618,42 +618,42 @@ namespace Magellano.Tools
 					// apart, it shrinks to ±0.001.
 					if (Series[l].Points.Count > 1 && Series[l].Points[1].XValue - Series[l].Points[0].XValue < 0.1)
 					{
-						num3 = 0.001;
+						tolerance = 0.001;
 					}
 					for (int m = 0; m < Series[l].Points.Count; m++)
 					{
-						if (Series[l].Points[m].XValue > num - num3 && Series[l].Points[m].XValue < num + num3)
+						if (Series[l].Points[m].XValue > cursorX - tolerance && Series[l].Points[m].XValue < cursorX + tolerance)
 						{
-							flag = true;
-							num2 = m;
-							// The first point in the window wins, and num snaps to its X. That
+							found = true;
+							pointIndex = m;
+							// The first point in the window wins, and cursorX snaps to its X. That
 							// snapped X is then used to match the next series and is shown as the
 							// tooltip header.
-							num = Series[l].Points[m].XValue;
+							cursorX = Series[l].Points[m].XValue;
 							break;
 						}
 					}
-					if (!flag)
+					if (!found)
 					{
 						continue;
 					}
-					System.Windows.Forms.DataVisualization.Charting.DataPoint dataPoint = Series[l].Points[num2];
+					System.Windows.Forms.DataVisualization.Charting.DataPoint dataPoint = Series[l].Points[pointIndex];
 					// Points with a Y value of exactly zero are left out of the tooltip and are
 					// not highlighted.
 					if (dataPoint.YValues.First() != 0.0)
 					{
-						string text2;
+						string seriesLabel;
 						if (!string.IsNullOrEmpty(collection[l].Legend))
 						{
-							text2 = collection[l].Legend;
+							seriesLabel = collection[l].Legend;
 						}
 						else
 						{
-							text2 = Series[l].Name;
+							seriesLabel = Series[l].Name;
 						}
 						if (collection[l].ShowToolTip)
 						{
-							list.Add(string.Format("  " + text2 + ": {0:F2}", dataPoint.YValues.First()));
+							list.Add(string.Format("  " + seriesLabel + ": {0:F2}", dataPoint.YValues.First()));
 						}
 						dataPoint.MarkerSize = collection[l].MarkerSize;
 						dataPoint.MarkerStyle = (System.Windows.Forms.DataVisualization.Charting.MarkerStyle)collection[l].MarkerStyle;
@@ -664,7 +664,7 @@ namespace Magellano.Tools
 			{
 				// The first line is the shared X value, followed by one indented "legend: Y" line
 				// for each series.
-				text = $"{num:0.##}" + Environment.NewLine + string.Join(Environment.NewLine, list.ToArray());
+				text = $"{cursorX:0.##}" + Environment.NewLine + string.Join(Environment.NewLine, list.ToArray());
 				basicToolTip1.Show(text, this, e.X + 20, e.Y + 20);
 			}
 			else
