@@ -77,8 +77,8 @@ namespace Magellano.Tools
 
 		private void UpdateModel(object sender, BasicComboRow.SelectedItem e)
 		{
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> names = new List<string>();
+			List<string> codes = new List<string>();
 			DataTable catalogData = GetCatalogData("UNITLIST_NO-OOP", (string)calc_UnitModel.SelectedValue);
 			if (catalogData != null)
 			{
@@ -95,13 +95,13 @@ namespace Magellano.Tools
 							// is empty, so nothing is dropped yet.
 							if (calc_UnitModel.SelectedIndex != 1 || !skipIf.Contains(row["ShortName"].ToString()))
 							{
-								list.Add(row["FullName"].ToString());
-								list2.Add(row["Code"].ToString());
+								names.Add(row["FullName"].ToString());
+								codes.Add(row["Code"].ToString());
 							}
 						}
 					}
 				}
-				calc_UnitCode.Setup(list.ToArray(), list2.ToArray());
+				calc_UnitCode.Setup(names.ToArray(), codes.ToArray());
 			}
 		}
 
@@ -232,7 +232,7 @@ namespace Magellano.Tools
 			double[] array = new double[0];
 			// Base vertical spacing in the document. The first table uses twice this value as its
 			// bottom margin.
-			int num = 20;
+			int spacing = 20;
 			FloatingDot floatingDot = new FloatingDot();
 			floatingDot.SetConversions(MySession.Current.AppSystem);
 			floatingDot.SetLocalization(null);
@@ -242,10 +242,10 @@ namespace Magellano.Tools
 			document.PrintPageNumbers = false;
 			document.Add(new PageDocument.Document.Section(Common.ResX(Generic.ResourceManagers.magellano, "ValCEE_Title", document.Language)));
 			PageDocument.Document.Paragraph norm = new PageDocument.Document.Paragraph(Common.ResX(Generic.ResourceManagers.magellano, "ValCEE_Description", document.Language));
-			norm.Margin = new System.Windows.Forms.Padding(0, 0, 0, num);
+			norm.Margin = new System.Windows.Forms.Padding(0, 0, 0, spacing);
 			document.Add(norm);
 			PageDocument.Document.Table table = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.magellano_desc, "Title", document.Language));
-			table.Margin = new System.Windows.Forms.Padding(0, 0, 0, num * 2);
+			table.Margin = new System.Windows.Forms.Padding(0, 0, 0, spacing * 2);
 			table.AlternateRows = true;
 			table.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 30, StringAlignment.Near));
 			table.Columns.Add(new PageDocument.Document.TableTextColumn("label", 70, StringAlignment.Near));
@@ -257,7 +257,7 @@ namespace Magellano.Tools
 			document.Add(table);
 			document.Add(new PageDocument.Document.NewLine());
 			table = new PageDocument.Document.Table(Common.ResX(Generic.ResourceManagers.calc_form, "prw_TechData", document.Language));
-			table.Margin = new System.Windows.Forms.Padding(0, 0, 0, num);
+			table.Margin = new System.Windows.Forms.Padding(0, 0, 0, spacing);
 			table.AlternateRows = true;
 			table.Columns.Add(new PageDocument.Document.TableTextColumn("caption", 45, StringAlignment.Near));
 			table.Columns.Add(new PageDocument.Document.TableTextColumn("temp", 15, StringAlignment.Far));
@@ -347,24 +347,24 @@ namespace Magellano.Tools
 				{
 					floatingDot.Convert(array[0], FloatingDot.Units.kW);
 					// A capacity of zero or less is shown as "-".
-					string arg = ((array[0] > 0.0) ? floatingDot.ToString(1) : "-");
+					string capacity = ((array[0] > 0.0) ? floatingDot.ToString(1) : "-");
 					// floatingDot is reused for each conversion, so the kW text and symbol are
 					// captured before it is converted to the temperature.
 					string symbol = floatingDot.Symbol;
 					floatingDot.Convert(0.0, FloatingDot.Units.Celsius);
 					// "**" refers to the ValCEE_AWconditions paragraph. "***" is added only when
 					// fan_group is "J", and it pairs with the ValCEE_fansAtMaxSpeed paragraph.
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, arg + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, capacity + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
 					floatingDot.Convert(array[1], FloatingDot.Units.kW);
-					arg = ((array[1] > 0.0) ? floatingDot.ToString(1) : "-");
+					capacity = ((array[1] > 0.0) ? floatingDot.ToString(1) : "-");
 					symbol = floatingDot.Symbol;
 					floatingDot.Convert(-4.0, FloatingDot.Units.Celsius);
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, arg + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, capacity + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
 					floatingDot.Convert(array[2], FloatingDot.Units.kW);
-					arg = ((array[2] > 0.0) ? floatingDot.ToString(1) : "-");
+					capacity = ((array[2] > 0.0) ? floatingDot.ToString(1) : "-");
 					symbol = floatingDot.Symbol;
 					floatingDot.Convert(-8.0, FloatingDot.Units.Celsius);
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, arg + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_form, "tempCondens", document.Language) + " - " + Common.ResX(Generic.ResourceManagers.calc_form, "tempAir", document.Language), floatingDot.ToString(real: true) + "**", symbol, capacity + ((!config.IsValue("fan_group", "J")) ? string.Empty : "***"));
 				}
 				// High-pressure and low-pressure floating are always reported as Yes for these
 				// families.

@@ -181,7 +181,7 @@ namespace Magellano.Tools
                 return;
             }
 
-            TradeWright.UI.Forms.TabControlExtra tsm = null;
+            TradeWright.UI.Forms.TabControlExtra tabs = null;
             // The owner is expected to belong to a MainForm; the cast fails with any other owner.
             MainForm mf = (MainForm)Owner.FindForm();
             string docName = (string)docGrid.Rows[e.RowIndex].Cells["docID"].Value;
@@ -237,11 +237,11 @@ namespace Magellano.Tools
             {
                 if (cc is TabControlExtra)
                 {
-                    tsm = (TabControlExtra)cc;
+                    tabs = (TabControlExtra)cc;
                 }
             }
 
-            if (tsm != null)
+            if (tabs != null)
             {
                 BackPanel bp = new BackPanel();
                 TabPage tabPage = new TabPage();
@@ -255,8 +255,8 @@ namespace Magellano.Tools
                 tabPage.Tag = "documentation";
                 tabPage.BackColor = System.Drawing.SystemColors.Control;
                 tabPage.Padding = new Padding(20);
-                tsm.TabPages.Add(tabPage);
-                tsm.SelectedTab = tabPage;
+                tabs.TabPages.Add(tabPage);
+                tabs.SelectedTab = tabPage;
                 bp.ShowBackButton(false);
                 bp.Show(tabPage, docName, null);
             }
