@@ -136,10 +136,10 @@ namespace Magellano.Tools
 			#endregion
 
 			#region *** CALCULATOR ***
-			Assembly a = typeof(Generic).Assembly;
+			Assembly assembly = typeof(Generic).Assembly;
 
 			// gestione calcolo/dati unità
-			uCalc = (Selection.air_to_water._Base)a.CreateInstance("Selection.air_to_water." + unit_code.Replace(".UE", string.Empty));
+			uCalc = (Selection.air_to_water._Base)assembly.CreateInstance("Selection.air_to_water." + unit_code.Replace(".UE", string.Empty));
 			uCalc.Init(config.engine);
 			#endregion
 
