@@ -1,5 +1,5 @@
 // Stand-in for the update server that Updater.cs calls (foo.asp, dbVersions.json and the files it downloads), and for
-// the sign-in (ping.asp, gus.asp) and alert (aab.asp) services that Common.cs and MainForm.2.cs call.
+// the sign-in (ping.asp, gus.asp) and alert (aab.asp) services that Common.cs and MainForm.Startup.cs call.
 // It serves a folder of this machine on 127.0.0.1 and answers from what the folder holds:
 //   app/<version>/<setup>.msi  the application versions (the highest is offered)
 //   doc/docTable.edb           the documentation table;  doc/<folder>/<file>: the documents
