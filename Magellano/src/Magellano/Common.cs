@@ -284,17 +284,17 @@ namespace Magellano
                     Logger.WriteLine("Client: miss shared databases reverting to installed ones", true);
                 }
             }
-            string shared2 = zentaVio.Generic.DB_DATA;
+            string dataPath = zentaVio.Generic.DB_DATA;
 
             // A UNC path gets two more leading backslashes, so \\server\share\DBdata comes back as
             // \\\\server\share\DBdata. Every caller that builds a "Data Source" string from this
             // result relies on that prefix.
-            if (shared2.StartsWith(@"\\"))
+            if (dataPath.StartsWith(@"\\"))
             {
                 // DB_DATA itself keeps the single UNC prefix. Only the returned copy is doubled.
-                shared2 = @"\\" + shared2;
+                dataPath = @"\\" + dataPath;
             }
-            return shared2;
+            return dataPath;
         }
 
         /// <summary>

@@ -619,7 +619,7 @@ namespace Magellano
             return docElements.ToArray();
         }
 
-        private Button getDocumentationRow(bool isChild, bool isObsolete, string folderPath, string filePath, string captionText, string captionNote, string captionTooltip, bool MOD)
+        private Button getDocumentationRow(bool isChild, bool isObsolete, string folderPath, string filePath, string captionText, string captionNote, string captionTooltip, bool fromWeb)
         {
             Uri docWebPath = new Uri(Settings.Application.DocumentationWebPath);
             Button btn = new Button();
@@ -650,7 +650,7 @@ namespace Magellano
                 btn.Click += docFamilyUnitDoc_MouseClick;
                 btn.MouseLeave += docLink_MouseLeave;
                 btn.MouseHover += docLink_MouseHover;
-                if (MOD)
+                if (fromWeb)
                 {
                     // Relative Uri resolution: if DocumentationWebPath does not end in "/", its
                     // last segment is replaced by folderPath.

@@ -543,8 +543,8 @@ namespace Magellano
 		
 		void Pagination_ClickedButton(object sender, int pageIndex)
 		{
-			Pagination entOwner = (Pagination)sender;
-			BackPanel bpOwner = (BackPanel)FindControl<BackPanel>(entOwner);
+			Pagination pagination = (Pagination)sender;
+			BackPanel bpOwner = (BackPanel)FindControl<BackPanel>(pagination);
 			
 			bpOwner.SuspendLayout();
 			
@@ -557,11 +557,11 @@ namespace Magellano
 			// selFamily_MouseClick and viewOtherFamilies add them: 0 table, 1 unit tag, 2 labels,
 			// 3 symbols, 4 check type, 5 click callback. Inserting or reordering an entry breaks
 			// every cast here.
-			DataTable dt = (DataTable)(entOwner.DataObjects)[0];
-            object unitTag = (entOwner.DataObjects)[1];
-			Dictionary<string, string> labelDetails = (Dictionary<string, string>)(entOwner.DataObjects)[2];
-			Dictionary<string, string> naSymbolsDetails = (Dictionary<string, string>)(entOwner.DataObjects)[3];
-			UnitBox.CheckType cType = (UnitBox.CheckType)(entOwner.DataObjects)[4];
+			DataTable dt = (DataTable)(pagination.DataObjects)[0];
+            object unitTag = (pagination.DataObjects)[1];
+			Dictionary<string, string> labelDetails = (Dictionary<string, string>)(pagination.DataObjects)[2];
+			Dictionary<string, string> naSymbolsDetails = (Dictionary<string, string>)(pagination.DataObjects)[3];
+			UnitBox.CheckType cType = (UnitBox.CheckType)(pagination.DataObjects)[4];
 
 			// pageIndex is checked against MAX_PAGINATION_UNITS, the page size, not against the
 			// page count. The row range below is clamped to the table size, so an index past the
@@ -581,7 +581,7 @@ namespace Magellano
 			{
 				UnitBox unit = new UnitBox();
 				
-				unit.ClickedButton += new EventHandler<EventArgs>((Action<object, EventArgs>)entOwner.DataObjects[5]);
+				unit.ClickedButton += new EventHandler<EventArgs>((Action<object, EventArgs>)pagination.DataObjects[5]);
 
 				// A string tag of the form "table#Column" makes each box take its tag from that
 				// column of its own row. Any other tag, including the object[] set by

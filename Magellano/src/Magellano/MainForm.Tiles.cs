@@ -614,7 +614,7 @@ namespace Magellano
             try
             {
 
-                string toUpper = ((ToolStripMenuItem)sender).Tag.ToString();
+                string catalog = ((ToolStripMenuItem)sender).Tag.ToString();
 
                 step++;
 
@@ -624,8 +624,8 @@ namespace Magellano
 
                 step++;
 
-                zentaVio.Generic.CountryInfo.SetCatalog(toUpper);
-                Settings.Application.Catalog = toUpper;
+                zentaVio.Generic.CountryInfo.SetCatalog(catalog);
+                Settings.Application.Catalog = catalog;
 
                 step++;
 

@@ -24,10 +24,10 @@ namespace Magellano
     public static class Updater
     {
         #region "PRIVATE MEMBERS"
-        private static BackgroundWorker aWorker = new();
-        private static BackgroundWorker bWorker = new();
-        private static BackgroundWorker dWorker = new();
-        private static BackgroundWorker fCleaner = new();
+        private static BackgroundWorker applicationWorker = new();
+        private static BackgroundWorker databaseWorker = new();
+        private static BackgroundWorker documentationWorker = new();
+        private static BackgroundWorker orphansCleaner = new();
         private static WebClient webClient = new WebClient();
         private static List<string> docFolders = [];
         private static List<Tuple<string, string>> dbFiles = [];
@@ -417,32 +417,32 @@ namespace Magellano
                 return;
 
             StopUpdateTileText();
-            if (appPending & aWorker.IsBusy && appAbort)
+            if (appPending & applicationWorker.IsBusy && appAbort)
             {
-                aWorker.CancelAsync();
-                while (aWorker.IsBusy)
+                applicationWorker.CancelAsync();
+                while (applicationWorker.IsBusy)
                     Application.DoEvents();
             }
-            if (dbaPending && bWorker.IsBusy)
+            if (dbaPending && databaseWorker.IsBusy)
             {
                 while (waitWhileUpdatingDB) //Wait while databases are upgraded.
                     Application.DoEvents();
-                bWorker.CancelAsync();
-                while (bWorker.IsBusy)
+                databaseWorker.CancelAsync();
+                while (databaseWorker.IsBusy)
                     Application.DoEvents();
             }
-            if (docPending && dWorker.IsBusy)
+            if (docPending && documentationWorker.IsBusy)
             {
                 while (waitWhileUpdatingDB) //Wait while db table is updated.
                     Application.DoEvents();
-                dWorker.CancelAsync();
-                while (dWorker.IsBusy)
+                documentationWorker.CancelAsync();
+                while (documentationWorker.IsBusy)
                     Application.DoEvents();
             }
-            if (fCleaner.IsBusy)
+            if (orphansCleaner.IsBusy)
             {
-                fCleaner.CancelAsync();
-                while (fCleaner.IsBusy)
+                orphansCleaner.CancelAsync();
+                while (orphansCleaner.IsBusy)
                     Application.DoEvents();
             }
 
@@ -470,28 +470,28 @@ namespace Magellano
                 workersInitialized = true;
 
                 //Applications updater
-                aWorker.WorkerReportsProgress = true;
-                aWorker.WorkerSupportsCancellation = true;
-                aWorker.DoWork += ApplicationCheckFor;
-                aWorker.ProgressChanged += ApplicationProgress;
-                aWorker.RunWorkerCompleted += ApplicationCompleted;
+                applicationWorker.WorkerReportsProgress = true;
+                applicationWorker.WorkerSupportsCancellation = true;
+                applicationWorker.DoWork += ApplicationCheckFor;
+                applicationWorker.ProgressChanged += ApplicationProgress;
+                applicationWorker.RunWorkerCompleted += ApplicationCompleted;
                 //Databases updater
-                bWorker.WorkerReportsProgress = true;
-                bWorker.WorkerSupportsCancellation = true;
-                bWorker.DoWork += DataBasesCheckFor;
-                bWorker.ProgressChanged += DataBasesProgress;
-                bWorker.RunWorkerCompleted += DataBasesCompleted;
+                databaseWorker.WorkerReportsProgress = true;
+                databaseWorker.WorkerSupportsCancellation = true;
+                databaseWorker.DoWork += DataBasesCheckFor;
+                databaseWorker.ProgressChanged += DataBasesProgress;
+                databaseWorker.RunWorkerCompleted += DataBasesCompleted;
                 //Documentation updater
-                dWorker.WorkerReportsProgress = true;  //If true can report progress
-                dWorker.WorkerSupportsCancellation = true; //If true can cancel
-                dWorker.DoWork += DocumentationCheckFor;
-                dWorker.ProgressChanged += DocumentationProgress;
-                dWorker.RunWorkerCompleted += DocumentationCompleted;
+                documentationWorker.WorkerReportsProgress = true;  //If true can report progress
+                documentationWorker.WorkerSupportsCancellation = true; //If true can cancel
+                documentationWorker.DoWork += DocumentationCheckFor;
+                documentationWorker.ProgressChanged += DocumentationProgress;
+                documentationWorker.RunWorkerCompleted += DocumentationCompleted;
                 //Orphan files cleaner
-                fCleaner.WorkerReportsProgress = false;  //If true can report progress
-                fCleaner.WorkerSupportsCancellation = true; //If true can cancel
-                fCleaner.DoWork += OrphanFilesCleaning;
-                fCleaner.RunWorkerCompleted += OrphanFilesCompleted;
+                orphansCleaner.WorkerReportsProgress = false;  //If true can report progress
+                orphansCleaner.WorkerSupportsCancellation = true; //If true can cancel
+                orphansCleaner.DoWork += OrphanFilesCleaning;
+                orphansCleaner.RunWorkerCompleted += OrphanFilesCompleted;
             }
         }
         private static void BuildRemoteCommand(string what)
@@ -581,7 +581,7 @@ namespace Magellano
         private static void UpdateApplication()
         {
             Logger.WriteLine("Updater: start application download.", true);
-            aWorker.RunWorkerAsync(remoteCommand[1]);
+            applicationWorker.RunWorkerAsync(remoteCommand[1]);
         }
         private static void ApplicationCheckFor(object? sender, DoWorkEventArgs e)
         {
@@ -606,7 +606,7 @@ namespace Magellano
                 {
                     Application.DoEvents();
                     bytesRead = s.Read(buffer, 0, 8192);
-                    if (aWorker.CancellationPending)
+                    if (applicationWorker.CancellationPending)
                     {
                         try
                         {
@@ -627,7 +627,7 @@ namespace Magellano
                     if (percentComplete > lastReportedProgress)
                     {
                         lastReportedProgress = percentComplete;
-                        aWorker.ReportProgress(lastReportedProgress);
+                        applicationWorker.ReportProgress(lastReportedProgress);
                     }
                 } while (true);
                 s.Close();
@@ -874,7 +874,7 @@ namespace Magellano
 
             Logger.WriteLine("Updater: start databases download.", true);
             dbaPending = true;
-            bWorker.RunWorkerAsync(isFilteredOpened);
+            databaseWorker.RunWorkerAsync(isFilteredOpened);
         }
         private static void DataBasesCheckFor(object? sender, DoWorkEventArgs e)
         {
@@ -892,7 +892,7 @@ namespace Magellano
                     System.IO.Compression.ZipFile.ExtractToDirectory(localDiskFile, tempFolder);
                     Logger.WriteLine("Updater: unzipped database " + item.Item2, true);
 
-                    if (bWorker.CancellationPending)
+                    if (databaseWorker.CancellationPending)
                     {
                         e.Cancel = true;
                         return;
@@ -1058,7 +1058,7 @@ namespace Magellano
             }
 
             Logger.WriteLine("Updater: start documentation check.", true);
-            dWorker.RunWorkerAsync();
+            documentationWorker.RunWorkerAsync();
         }
         private static void DocumentationCheckFor(object? sender, DoWorkEventArgs e)
         {
@@ -1089,7 +1089,7 @@ namespace Magellano
                     Logger.WriteLine(ex.Message, false);
                 }
                 waitWhileUpdatingDB = false;
-                if (dWorker.CancellationPending)
+                if (documentationWorker.CancellationPending)
                 {
                     e.Cancel = true;
                     return;
@@ -1174,7 +1174,7 @@ namespace Magellano
                 Settings.Updater.SizeSHEETS = sizeSHEETS;
                 Settings.Updater.Write(); //Salvo i dati sulla cache su file.
 
-                if (dWorker.CancellationPending)
+                if (documentationWorker.CancellationPending)
                 {
                     e.Cancel = true;
                     return;
@@ -1183,7 +1183,7 @@ namespace Magellano
                 if (!foldersEmpty)
                 {
                     Logger.WriteLine("Updater: start to clean orphans.", true);
-                    fCleaner.RunWorkerAsync(magiSet);
+                    orphansCleaner.RunWorkerAsync(magiSet);
                 }
 
                 if (!somethingToUpdate)
@@ -1199,8 +1199,8 @@ namespace Magellano
                     DownloadFiles(downloadUrls.Dequeue());
                     status = (int)Math.Round(((double)(docPercentage * stepProgress / 100.0f) + (count - downloadUrls.Count) * stepProgress));
                     if (status > 100) status = 100;
-                    dWorker.ReportProgress(status);
-                    if (dWorker.CancellationPending)
+                    documentationWorker.ReportProgress(status);
+                    if (documentationWorker.CancellationPending)
                     {
                         e.Cancel = true;
                         return;
@@ -1263,13 +1263,13 @@ namespace Magellano
             List<string> orphans = [];
             try
             {
-                DataSet hSet = (DataSet)e.Argument;
+                DataSet documentList = (DataSet)e.Argument;
                 string fileName;
                 foreach (string sourcePath in docFolders)
                 {
                     foreach (var row in Directory.GetFiles(Path.Combine(Generic.PRODUCT_DOCUMENTS, sourcePath)))
                     {
-                        if (fCleaner.CancellationPending)
+                        if (orphansCleaner.CancellationPending)
                         {
                             e.Cancel = true;
                             return;
@@ -1279,7 +1279,7 @@ namespace Magellano
                             fileName = Path.GetFileName(row).Replace("'", "''").Replace("[", "~lb~").Replace("]", "~rb~");
                             fileName = fileName.Replace("~lb~", "[[]").Replace("~rb~", "[]]").Replace("*", "[*]").Replace("%", "[%]");
                             //check if file is to be deleted
-                            if (hSet.Tables["File"].Select("Path LIKE '%" + fileName + "'").Length == 0 && !orphans.Contains(row))
+                            if (documentList.Tables["File"].Select("Path LIKE '%" + fileName + "'").Length == 0 && !orphans.Contains(row))
                                 orphans.Add(row);
                         }
                         catch (System.Exception ex)
@@ -1291,7 +1291,7 @@ namespace Magellano
                 //finally if any, deletes appropriate files
                 foreach (var row in orphans)
                 {
-                    if (fCleaner.CancellationPending)
+                    if (orphansCleaner.CancellationPending)
                     {
                         e.Cancel = true;
                         return;
@@ -1319,7 +1319,7 @@ namespace Magellano
         }
         private static void cancelDoc_Click(object? sender, EventArgs e)
         {
-            dWorker.CancelAsync();
+            documentationWorker.CancelAsync();
         }
         private static void DownloadFiles(string url)
         {
@@ -1408,9 +1408,9 @@ namespace Magellano
                 string binStr;
                 binStr = Convert.ToString(chNum, 8).PadLeft(8, '0');
                 //Base64 Encode
-                var isbn = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
-                var outStr = isbn.Substring(Convert.ToInt32(binStr.Substring(0, 2), 8), 1) + isbn.Substring(Convert.ToInt32(binStr.Substring(2, 2), 8), 1) +
-                                 isbn.Substring(Convert.ToInt32(binStr.Substring(4, 2), 8), 1) + isbn.Substring(Convert.ToInt32(binStr.Substring(6, 2), 8), 1);
+                var alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+                var outStr = alphabet.Substring(Convert.ToInt32(binStr.Substring(0, 2), 8), 1) + alphabet.Substring(Convert.ToInt32(binStr.Substring(2, 2), 8), 1) +
+                                 alphabet.Substring(Convert.ToInt32(binStr.Substring(4, 2), 8), 1) + alphabet.Substring(Convert.ToInt32(binStr.Substring(6, 2), 8), 1);
 
                 returnValue += outStr;
             }
@@ -1448,7 +1448,7 @@ namespace Magellano
 
                 for (int shiftVal = 0; shiftVal <= 3; shiftVal++)
                 {
-                    var isbn = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+                    var alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
                     string bchar = inputString.Substring(i + shiftVal, 1);
 
                     if (bchar == "=")
@@ -1457,7 +1457,7 @@ namespace Magellano
                         padding = 0;
                     }
                     else
-                        padding = isbn.IndexOf(bchar);
+                        padding = alphabet.IndexOf(bchar);
 
                     if (padding == -1)
                         return string.Empty;

@@ -304,15 +304,15 @@ namespace Magellano.Tools
         {
             if ((ModifierKeys == Keys.Control) && MySession.Current.User.isMe())
             {
-                var O = clientsGrid.Rows[e.RowIndex].Tag == null ? string.Empty : clientsGrid.Rows[e.RowIndex].Tag.ToString();
+                var extraOptions = clientsGrid.Rows[e.RowIndex].Tag == null ? string.Empty : clientsGrid.Rows[e.RowIndex].Tag.ToString();
 
-                var P = InputBoxDialog.InputBox.Show("Inserisci/Modifica", "Opzioni aggiuntive", O, null);
+                var input = InputBoxDialog.InputBox.Show("Inserisci/Modifica", "Opzioni aggiuntive", extraOptions, null);
 
-                if (P.OK)
+                if (input.OK)
                 {
                     // The text is trimmed before storing, so surrounding spaces never reach the
                     // file.
-                    clientsGrid.Rows[e.RowIndex].Tag = P.Text.Trim();
+                    clientsGrid.Rows[e.RowIndex].Tag = input.Text.Trim();
                 }
             }
         }
@@ -661,9 +661,9 @@ namespace Magellano.Tools
         {
             // Text that is not a number reverts to the last stored port. Setting Text fires this
             // handler again, and that time the parse succeeds.
-            if (int.TryParse(proxy_port.Text, out int R))
+            if (int.TryParse(proxy_port.Text, out int port))
             {
-                Settings.Proxy.Port = R;
+                Settings.Proxy.Port = port;
             }
             else
             {

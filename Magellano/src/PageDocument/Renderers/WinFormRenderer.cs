@@ -432,8 +432,8 @@ namespace PageDocument.Renderers
                 return ParseChart((Document.Chart)paragraph.Value[0]);
             }
 
-            var rtf = new HtmlRenderer();
-            control = ParseHTML(new Document.HtmlText(rtf.ParseParagraph(paragraph)));
+            var html = new HtmlRenderer();
+            control = ParseHTML(new Document.HtmlText(html.ParseParagraph(paragraph)));
             control.Margin = paragraph.Margin;
             control.ForeColor = paragraph.FontColor;
 
