@@ -220,7 +220,7 @@ namespace Magellano
             unitBackPanel.ResumeLayout();
             this.Cursor = Cursors.Default;
 
-            unitBackPanel.Show(Common.FindControl<TabPage>((Control)theSender));
+            unitBackPanel.Show(Common.FindControl<TabPage>(theSender));
 
             TabPage unitTabPage = Common.FindControl<TabPage>(sender);
             // The tab containing the sender gets the unit's short name appended, e.g.

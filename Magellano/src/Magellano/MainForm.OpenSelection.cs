@@ -142,12 +142,11 @@ namespace Magellano
             string theFileContent = null;
             var fileDialog = new OpenFileDialog();
             {
-                var withBlock = fileDialog;
-                withBlock.CheckFileExists = true;            // must pre-exist
-                withBlock.CheckPathExists = true;            // must pre-exist in file system
-                withBlock.Multiselect = false;               // one file at a time
-                withBlock.Filter = "pdf files (*.pdf)|*.pdf";
-                withBlock.FilterIndex = 1;
+                fileDialog.CheckFileExists = true;            // must pre-exist
+                fileDialog.CheckPathExists = true;            // must pre-exist in file system
+                fileDialog.Multiselect = false;               // one file at a time
+                fileDialog.Filter = "pdf files (*.pdf)|*.pdf";
+                fileDialog.FilterIndex = 1;
             }
             if (fileDialog.ShowDialog(mainForm) == DialogResult.OK)
             {
@@ -326,13 +325,12 @@ namespace Magellano
         {
             var selPage = new TabPage();
             {
-                var withBlock = selPage;
-                withBlock.Text = Common.ResX(zentaVio.Generic.ResourceManagers.Local, "ExpCfg_Title");
-                withBlock.Tag = "expCfg";
-                withBlock.BackColor = Color.White;
-                withBlock.AutoScroll = true;
-                withBlock.AutoScrollMargin = new Size(20, 20);
-                withBlock.Padding = new Padding(20);
+                selPage.Text = Common.ResX(zentaVio.Generic.ResourceManagers.Local, "ExpCfg_Title");
+                selPage.Tag = "expCfg";
+                selPage.BackColor = Color.White;
+                selPage.AutoScroll = true;
+                selPage.AutoScrollMargin = new Size(20, 20);
+                selPage.Padding = new Padding(20);
                 mainTabControl.TabPages.Add(selPage);
                 mainTabControl.SelectedTab = selPage;
                 var frm = new ExplodeConfigurations() { Title = selPage.Text };
@@ -539,11 +537,10 @@ namespace Magellano
                     Tuple<string, string[,]> cache = zentaVio.Generic.GetWiringDiagramsFromAPI(tx.Text);
                     var frmw = new Magellano.Tools.docList();                    // pagina di visualizzazione di tutti i documenti module-drawing
                     {
-                        var withBlock = frmw;
-                        withBlock.Documents = cache.Item2;
-                        withBlock.DocumentsType = Magellano.Tools.docList.documentType.WiringDiagram;
-                        withBlock.OptionalTabDescription = tx.Text;
-                        withBlock.ShowDialog(FindForm());
+                        frmw.Documents = cache.Item2;
+                        frmw.DocumentsType = Magellano.Tools.docList.documentType.WiringDiagram;
+                        frmw.OptionalTabDescription = tx.Text;
+                        frmw.ShowDialog(FindForm());
                     }
                 }
                 catch

@@ -544,7 +544,7 @@ namespace Magellano
 		void Pagination_ClickedButton(object sender, int pageIndex)
 		{
 			Pagination pagination = (Pagination)sender;
-			BackPanel bpOwner = (BackPanel)FindControl<BackPanel>(pagination);
+			BackPanel bpOwner = FindControl<BackPanel>(pagination);
 			
 			bpOwner.SuspendLayout();
 			

@@ -695,8 +695,7 @@ namespace Magellano
             TimeSpan splashTimer;
             do
             {
-                DateTime nowTime = DateTime.Now;
-                splashTimer = nowTime.Subtract(startTime);
+                splashTimer = DateTime.Now.Subtract(startTime);
             }
             while (splashTimer.TotalSeconds < 3);
 

@@ -96,7 +96,7 @@ namespace MapiWrapper {
 				int size = Marshal.SizeOf(recipientType);
 				// All entries sit back to back in one block. For example, three recipients with a
 				// 24-byte struct take 72 bytes, and entry i starts at handle + i * 24.
-				this._handle = Marshal.AllocHGlobal(((int)(this._count * size)));
+				this._handle = Marshal.AllocHGlobal(this._count * size);
 				IntPtr currentHandle = this._handle;
 				foreach (Recipient recipient in outer) 
 				{
@@ -126,7 +126,7 @@ namespace MapiWrapper {
 					{
 						// This frees the strings StructureToPtr allocated for each entry, before
 						// the block itself is freed.
-						Marshal.DestroyStructure(((IntPtr)(currentHandle)), recipientType);
+						Marshal.DestroyStructure(currentHandle, recipientType);
 						currentHandle = currentHandle + size;
 					}
 					Marshal.FreeHGlobal(this._handle);
