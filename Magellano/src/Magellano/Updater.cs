@@ -706,7 +706,7 @@ namespace Magellano
                     if (!silentUpdater)
                         _ = MessageBox.Show(form, LocMain.Updater_InstallUpdate, LocMain.Updater_Title, MessageBoxButtons.OK, MessageBoxIcon.Question);
                     Logger.WriteLine("Updater: if any, other instances will be closed.", true);
-                    form.SendMessage(0X10);
+                    form.SendMessage(MainForm.WM_CLOSE);
                     Logger.WriteLine("Updater: restart the application to install the new version.", true);
                     Logger.NewLine();
 
@@ -728,7 +728,7 @@ namespace Magellano
             Settings.Updater.Write();
 
             Logger.WriteLine("Updater: if any, other instances will be closed.", true);
-            form.SendMessage(0X10);
+            form.SendMessage(MainForm.WM_CLOSE);
             Logger.WriteLine("Updater: restart the application to install the new version.", true);
             Logger.NewLine();
             //Stop all pending updates

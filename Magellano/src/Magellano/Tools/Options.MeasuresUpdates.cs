@@ -135,7 +135,7 @@ namespace Magellano.Tools
                 // change whenever this filter does.
                 if (cU.UnitCode == (int)Unit.Pressure.Pascal 
                  || cU.UnitCode == (int)Unit.Pressure.MillimeterOfWaterColumn 
-                 || cU.UnitCode == 8)
+                 || cU.UnitCode == (int)Unit.Pressure.InchOfWaterColumn)
                 {
                     combo_airDrops.Items.Add($"{cU.UnitSymbol} - {cU.UnitName}");
                     combo_airHeads.Items.Add($"{cU.UnitSymbol} - {cU.UnitName}");
