@@ -6,7 +6,7 @@ using System.Linq;
 using Xunit;
 using zentaVio;
 
-/// <summary>The databases the build makes (bin/DBdata, bin/docs), read through Generic as the program sets it up (009 Common).</summary>
+/// <summary>The databases the build makes (bin/DBdata, bin/docs), read through Generic as the program sets it up (Magellano's Common).</summary>
 public class DataTests
 {
     static DataTests()

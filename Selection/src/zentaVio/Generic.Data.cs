@@ -12,7 +12,7 @@ using Aldenex.ChillerSelector;
 namespace zentaVio
 {
     /// <summary>
-    /// The data of the program: connection strings of the databases (set by the program, 009 Common), and the readers
+    /// The data of the program: connection strings of the databases (set by the program, Magellano's Common), and the readers
     /// of the catalogue (magData.0), the chiller data (magData.4) and the documents (docTable).
     /// </summary>
     public static partial class Generic
