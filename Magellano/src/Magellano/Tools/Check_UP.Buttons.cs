@@ -120,8 +120,8 @@ namespace Magellano.Tools
                     // Picking the measure system already in use returns early, so units are only
                     // converted on a real change.
                     if (mSystem == Generic.MeasureSystems.International && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.International) return;
-                    if (mSystem == Generic.MeasureSystems.Imperial && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.Imperial) return;
-                    if (mSystem == Generic.MeasureSystems.Imperial && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.Imperial) return;
+                    if (mSystem == Generic.MeasureSystems.IP && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.IP) return;
+                    if (mSystem == Generic.MeasureSystems.US && (Generic.MeasureSystems)e.Data == Generic.MeasureSystems.US) return;
 
                     mSystem = (Generic.MeasureSystems)e.Data;
                     UpdateMeasureSystem();
