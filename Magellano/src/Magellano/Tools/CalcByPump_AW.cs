@@ -200,10 +200,10 @@ namespace Magellano.Tools
 			Cooling.WaterOutTemperature.Setup(this.uCalc.COOLING_WATER_OUT, this.uCalc.COOLING_WATER_OUT_MIN, this.uCalc.COOLING_WATER_OUT_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
 			Cooling.WaterFlow.Setup(0,0,null, Common.GetMemberName(() => Generic.AldenexSystem.WaterFlow));
 			Cooling.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-			Cooling.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+			Cooling.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 			Cooling.Fouling.Setup(minFouling, 0, maxFouling, Common.GetMemberName(() => Generic.AldenexSystem.Fouling));
-			if (MySession.Current.AppSystem.IsMetricLength()) Cooling.HeightASL.Setup(0, 0, 2000, Common.Usymb[30]);
-			else Cooling.HeightASL.Setup(0, 0, 6561, Common.Usymb[32]);
+			if (MySession.Current.AppSystem.IsMetricLength()) Cooling.HeightASL.Setup(0, 0, 2000, Common.Usymb[(int)Common.ForceUnits.m]);
+			else Cooling.HeightASL.Setup(0, 0, 6561, Common.Usymb[(int)Common.ForceUnits.foot]);
 			// The low-air range runs from -40 to 5, with 5 as the default.
 			Cooling.LowAirTemperature.Setup(5.0, -40, 5.0, Common.GetMemberName(() => Generic.AldenexSystem.AirTemperature));
 			// free Cooling
@@ -215,7 +215,7 @@ namespace Magellano.Tools
 			Heating.WaterOutTemperature.Setup(this.uCalc.HEATING_WATER_OUT, this.uCalc.HEATING_WATER_OUT_MIN, this.uCalc.HEATING_WATER_OUT_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
 			Heating.WaterFlow.Setup(0,0,null, Common.GetMemberName(() => Generic.AldenexSystem.WaterFlow));
 			Heating.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-			Heating.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+			Heating.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 			Heating.Fouling.Setup(minFouling, 0, maxFouling, Common.GetMemberName(() => Generic.AldenexSystem.Fouling));
 			// recovery
 			Recovery.AirTemperature.Setup(this.uCalc.HEATING_AIR, this.uCalc.HEATING_AIR_MIN, this.uCalc.HEATING_AIR_MAX, Common.GetMemberName(() => Generic.AldenexSystem.AirTemperature));
@@ -223,7 +223,7 @@ namespace Magellano.Tools
 			Recovery.WaterOutTemperature.Setup(this.uCalc.RECOVERY_WATER_OUT, this.uCalc.RECOVERY_WATER_OUT_MIN, this.uCalc.RECOVERY_WATER_OUT_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
 			Recovery.WaterFlow.Setup(0, 0, null, Common.GetMemberName(() => Generic.AldenexSystem.WaterFlow));
 			Recovery.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-			Recovery.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+			Recovery.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 			Recovery.Fouling.Setup(minFouling, 0, maxFouling, Common.GetMemberName(() => Generic.AldenexSystem.Fouling));
 		}
 		// model / certification selecting
@@ -961,8 +961,8 @@ namespace Magellano.Tools
 			Cooling.Fouling.MeasureSystem = this.mSystem;
 			// The height row is set up again with its current value and the range for the new
 			// unit: 0 to 2000 m or 0 to 6561 ft.
-			if (this.mSystem_converter.IsMetricLength()) Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Common.Usymb[30]);
-			else Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Common.Usymb[32]);
+			if (this.mSystem_converter.IsMetricLength()) Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Common.Usymb[(int)Common.ForceUnits.m]);
+			else Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Common.Usymb[(int)Common.ForceUnits.foot]);
 			Cooling.LowAirTemperature.MeasureSystem = this.mSystem;
 			FreeCooling.AirTemperature.MeasureSystem = this.mSystem;
 			FreeCooling.WaterInTemperature.MeasureSystem = this.mSystem;
@@ -1112,40 +1112,40 @@ namespace Magellano.Tools
 			rGrid.AddTextColumn("dim_B", valnoLio.GeneralData.Dimension_B, Generic.ConvertTo(1d, Generic.AldenexSystem.Length, this.mSystem_converter.Length).UnitSymbol, Color.White, Color.Black, true);
 			rGrid.AddTextColumn("dim_C", valnoLio.GeneralData.Dimension_C, Generic.ConvertTo(1d, Generic.AldenexSystem.Length, this.mSystem_converter.Length).UnitSymbol, Color.White, Color.Black, true);
 			Color sColor = rGrid.PresetColor(BasicGrid.ColorPresets.Green);
-			rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Common.Usymb[39], sColor, Color.Black, true);
+			rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], sColor, Color.Black, true);
 			rGrid.AddTextColumn("coolingPt", Selection.CapacityPower, Generic.ConvertTo(1d, Generic.AldenexSystem.CoolingCapacity_Chiller, this.mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, sColor, Color.Black, true);
 			rGrid.AddTextColumn("coolingPa", Selection.AbsorbedPower, Generic.ConvertTo(1d, Generic.AldenexSystem.CoolingAbsorbedPower_Chiller, this.mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, sColor, Color.Black, true);
-			rGrid.AddTextColumn("coolingEf", Selection.EER, Common.Usymb[4], sColor, Color.Black, true);
+			rGrid.AddTextColumn("coolingEf", Selection.EER, Common.Usymb[(int)Common.ForceUnits.W_W], sColor, Color.Black, true);
 			rGrid.AddTextColumn("coolingWi", Selection.tempWaterIn, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 			rGrid.AddTextColumn("coolingWo", Selection.tempWaterOut, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 			rGrid.AddTextColumn("coolingQw", Selection.WaterFlow, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterFlow, this.mSystem_converter.WaterFlow).UnitSymbol, sColor, Color.Black);
 			rGrid.AddTextColumn("coolingDp", Selection.EffectivePressure_water, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterEffectivePressure, this.mSystem_converter.WaterEffectivePressure).UnitSymbol, sColor, Color.Black);
-			rGrid.AddTextColumn("coolingDpDiff", Selection.ValueDeviation, Common.Usymb[42], sColor, Color.Black, true);
+			rGrid.AddTextColumn("coolingDpDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], sColor, Color.Black, true);
 			//
 			if (this.isFreeCooling)
 			{
 				sColor = rGrid.PresetColor(BasicGrid.ColorPresets.Blue);
 				rGrid.AddTextColumn("freecoolingPt", Selection.CapacityPower, Generic.ConvertTo(1d, Generic.AldenexSystem.CoolingCapacity_Chiller, this.mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, sColor, Color.Black, true);
 				rGrid.AddTextColumn("freecoolingPa", Selection.AbsorbedPower, Generic.ConvertTo(1d, Generic.AldenexSystem.CoolingAbsorbedPower_Chiller, this.mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, sColor, Color.Black, true);
-				rGrid.AddTextColumn("freecoolingEf", Selection.EER, Common.Usymb[4], sColor, Color.Black, true);
+				rGrid.AddTextColumn("freecoolingEf", Selection.EER, Common.Usymb[(int)Common.ForceUnits.W_W], sColor, Color.Black, true);
 				rGrid.AddTextColumn("freecoolingWi", Selection.tempWaterIn, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("freecoolingWo", Selection.tempWaterOut, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("freecoolingQw", Selection.WaterFlow, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterFlow, this.mSystem_converter.WaterFlow).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("freecoolingDp", Selection.EffectivePressure_water, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterEffectivePressure, this.mSystem_converter.WaterEffectivePressure).UnitSymbol, sColor, Color.Black);
-				rGrid.AddTextColumn("freecoolingDpDiff", Selection.ValueDeviation, Common.Usymb[42], sColor, Color.Black, true);
+				rGrid.AddTextColumn("freecoolingDpDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], sColor, Color.Black, true);
 			}
 			if (this.isHeatPump)
 			{
 				sColor = rGrid.PresetColor(BasicGrid.ColorPresets.Red);
-				rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Common.Usymb[39], sColor, Color.Black, true);
+				rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], sColor, Color.Black, true);
 				rGrid.AddTextColumn("heatingPt", Selection.CapacityPower, Generic.ConvertTo(1d, Generic.AldenexSystem.HeatingCapacity_Chiller, this.mSystem_converter.HeatingCapacity_Chiller).UnitSymbol, sColor, Color.Black, true);
 				rGrid.AddTextColumn("heatingPa", Selection.AbsorbedPower, Generic.ConvertTo(1d, Generic.AldenexSystem.HeatingAbsorbedPower_Chiller, this.mSystem_converter.HeatingAbsorbedPower_Chiller).UnitSymbol, sColor, Color.Black, true);
-				rGrid.AddTextColumn("heatingEf", Selection.COP, Common.Usymb[4], sColor, Color.Black, true);
+				rGrid.AddTextColumn("heatingEf", Selection.COP, Common.Usymb[(int)Common.ForceUnits.W_W], sColor, Color.Black, true);
 				rGrid.AddTextColumn("heatingWi", Selection.tempWaterIn, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("heatingWo", Selection.tempWaterOut, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterTemperature, this.mSystem_converter.WaterTemperature).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("heatingQw", Selection.WaterFlow, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterFlow, this.mSystem_converter.WaterFlow).UnitSymbol, sColor, Color.Black);
 				rGrid.AddTextColumn("heatingDp", Selection.EffectivePressure_water, Generic.ConvertTo(1d, Generic.AldenexSystem.WaterEffectivePressure, this.mSystem_converter.WaterEffectivePressure).UnitSymbol, sColor, Color.Black);
-				rGrid.AddTextColumn("heatingDpDiff", Selection.ValueDeviation, Common.Usymb[42], sColor, Color.Black, true);
+				rGrid.AddTextColumn("heatingDpDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], sColor, Color.Black, true);
 			}
 			if (this.Recovery.Visible)
 			{

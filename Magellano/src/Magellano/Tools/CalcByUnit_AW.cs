@@ -207,11 +207,11 @@ namespace Magellano.Tools
 
             // The sound limit starts at 120 within 50 to 120, and the length limit starts at its
             // maximum. By default, then, neither limit rejects any unit.
-            SoundCheck.Setup(120, 50, 120, Usymb[39]);
+            SoundCheck.Setup(120, 50, 120, Usymb[(int)ForceUnits.dBA]);
             if (MySession.Current.AppSystem.IsMetricLength())
-                LengthCheck.Setup(30, 1, 30, Usymb[30]);
+                LengthCheck.Setup(30, 1, 30, Usymb[(int)ForceUnits.m]);
             else
-                LengthCheck.Setup(100, 3, 100, Usymb[32]);
+                LengthCheck.Setup(100, 3, 100, Usymb[(int)ForceUnits.foot]);
 
             RequiredPressure.Setup(0, null, null, GetMemberName(() => AldenexSystem.AirEffectivePressure));
 
@@ -220,13 +220,13 @@ namespace Magellano.Tools
             Cooling.WaterOutTemperature.Setup(uCalc.COOLING_WATER_OUT, uCalc.COOLING_WATER_OUT_MIN, uCalc.COOLING_WATER_OUT_MAX, GetMemberName(() => AldenexSystem.WaterTemperature));
             Cooling.WaterFlow.Setup(0, 0, null, GetMemberName(() => AldenexSystem.WaterFlow));
             Cooling.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-            Cooling.Glycol.Setup(0, 0, 55, Usymb[42]);
+            Cooling.Glycol.Setup(0, 0, 55, Usymb[(int)ForceUnits.Percentage]);
             Cooling.Fouling.Setup(foulingMin, 0, foulingMax, GetMemberName(() => AldenexSystem.Fouling));
             // 6561 ft corresponds to the 2000 m metric limit.
             if (MySession.Current.AppSystem.IsMetricLength())
-                Cooling.HeightASL.Setup(0, 0, 2000, Usymb[30]);
+                Cooling.HeightASL.Setup(0, 0, 2000, Usymb[(int)ForceUnits.m]);
             else
-                Cooling.HeightASL.Setup(0, 0, 6561, Usymb[32]);
+                Cooling.HeightASL.Setup(0, 0, 6561, Usymb[(int)ForceUnits.foot]);
             // The lowest air temperature defaults to 5 and may go down to -40. It feeds the glycol
             // minimum in UpdateGlycolCombos.
             Cooling.LowAirTemperature.Setup(5, -40, 5, GetMemberName(() => AldenexSystem.AirTemperature));
@@ -246,7 +246,7 @@ namespace Magellano.Tools
             Heating.WaterOutTemperature.Setup(uCalc.HEATING_WATER_OUT, uCalc.HEATING_WATER_OUT_MIN, uCalc.HEATING_WATER_OUT_MAX, GetMemberName(() => AldenexSystem.WaterTemperature));
             Heating.WaterFlow.Setup(0, 0, null, GetMemberName(() => AldenexSystem.WaterFlow));
             Heating.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-            Heating.Glycol.Setup(0, 0, 55, Usymb[42]);
+            Heating.Glycol.Setup(0, 0, 55, Usymb[(int)ForceUnits.Percentage]);
             Heating.Fouling.Setup(foulingMin, 0, foulingMax, GetMemberName(() => AldenexSystem.Fouling));
             Heating.OutCapacity.Setup(null, 0, null, GetMemberName(() => AldenexSystem.HeatingCapacity_Chiller));
 
@@ -255,7 +255,7 @@ namespace Magellano.Tools
             Recovery.WaterOutTemperature.Setup(uCalc.RECOVERY_WATER_OUT, uCalc.RECOVERY_WATER_OUT_MIN, uCalc.RECOVERY_WATER_OUT_MAX, GetMemberName(() => AldenexSystem.WaterTemperature));
             Recovery.WaterFlow.Setup(0, 0, null, GetMemberName(() => AldenexSystem.WaterFlow));
             Recovery.WaterFlow.TextNote = Selection.GlycoledWaterFlow;
-            Recovery.Glycol.Setup(0, 0, 55, Usymb[42]);
+            Recovery.Glycol.Setup(0, 0, 55, Usymb[(int)ForceUnits.Percentage]);
             Recovery.Fouling.Setup(foulingMin, 0, foulingMax, GetMemberName(() => AldenexSystem.Fouling));
         }
 
@@ -1636,9 +1636,9 @@ namespace Magellano.Tools
             Cooling.WaterFlow.MeasureSystem = mSystem;
             Cooling.Fouling.MeasureSystem = mSystem;
             if (mSystem_converter.IsMetricLength())
-                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Usymb[30]);
+                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Usymb[(int)ForceUnits.m]);
             else
-                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Usymb[32]);
+                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Usymb[(int)ForceUnits.foot]);
             Cooling.LowAirTemperature.MeasureSystem = mSystem;
             Cooling.OutCapacity.MeasureSystem = mSystem;
 
@@ -1887,11 +1887,11 @@ namespace Magellano.Tools
             }
 
             var color = rGrid.PresetColor(BasicGrid.ColorPresets.Green);
-            rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Usymb[39], color, System.Drawing.Color.Black, true);
+            rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Usymb[(int)ForceUnits.dBA], color, System.Drawing.Color.Black, true);
             rGrid.AddTextColumn("coolingPt", Selection.CapacityPower, ConvertTo(1, AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-            rGrid.AddTextColumn("coolingPtDiff", Selection.ValueDeviation, Usymb[42], color, System.Drawing.Color.Black, true);
+            rGrid.AddTextColumn("coolingPtDiff", Selection.ValueDeviation, Usymb[(int)ForceUnits.Percentage], color, System.Drawing.Color.Black, true);
             rGrid.AddTextColumn("coolingPa", Selection.AbsorbedPower, ConvertTo(1, AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-            rGrid.AddTextColumn("coolingEf", Selection.EER, Usymb[4], color, System.Drawing.Color.Black, true);
+            rGrid.AddTextColumn("coolingEf", Selection.EER, Usymb[(int)ForceUnits.W_W], color, System.Drawing.Color.Black, true);
             if (!EvaporatorLess.Visible)
             {
                 rGrid.AddTextColumn("coolingWi", Selection.tempWaterIn, ConvertTo(1, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, color, System.Drawing.Color.Black);
@@ -1910,9 +1910,9 @@ namespace Magellano.Tools
             {
                 color = rGrid.PresetColor(BasicGrid.ColorPresets.Blue);
                 rGrid.AddTextColumn("freecoolingPt", Selection.CapacityPower, ConvertTo(1, AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-                rGrid.AddTextColumn("freecoolingPtDiff", Selection.ValueDeviation, Usymb[42], color, System.Drawing.Color.Black, true);
+                rGrid.AddTextColumn("freecoolingPtDiff", Selection.ValueDeviation, Usymb[(int)ForceUnits.Percentage], color, System.Drawing.Color.Black, true);
                 rGrid.AddTextColumn("freecoolingPa", Selection.AbsorbedPower, ConvertTo(1, AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-                rGrid.AddTextColumn("freecoolingEf", Selection.EER, Usymb[4], color, System.Drawing.Color.Black, true);
+                rGrid.AddTextColumn("freecoolingEf", Selection.EER, Usymb[(int)ForceUnits.W_W], color, System.Drawing.Color.Black, true);
                 rGrid.AddTextColumn("freecoolingWi", Selection.tempWaterIn, ConvertTo(1, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, color, System.Drawing.Color.Black);
                 rGrid.AddTextColumn("freecoolingWo", Selection.tempWaterOut, ConvertTo(1, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, color, System.Drawing.Color.Black);
                 rGrid.AddTextColumn("freecoolingQw", Selection.WaterFlow, ConvertTo(1, AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, color, System.Drawing.Color.Black);
@@ -1925,11 +1925,11 @@ namespace Magellano.Tools
             if (isHeatPump)
             {
                 color = rGrid.PresetColor(BasicGrid.ColorPresets.Red);
-                rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Usymb[39], color, System.Drawing.Color.Black, true);
+                rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Usymb[(int)ForceUnits.dBA], color, System.Drawing.Color.Black, true);
                 rGrid.AddTextColumn("heatingPt", Selection.CapacityPower, ConvertTo(1, AldenexSystem.HeatingCapacity_Chiller, mSystem_converter.HeatingCapacity_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-                rGrid.AddTextColumn("heatingPtDiff", Selection.ValueDeviation, Usymb[42], color, System.Drawing.Color.Black, true);
+                rGrid.AddTextColumn("heatingPtDiff", Selection.ValueDeviation, Usymb[(int)ForceUnits.Percentage], color, System.Drawing.Color.Black, true);
                 rGrid.AddTextColumn("heatingPa", Selection.AbsorbedPower, ConvertTo(1, AldenexSystem.HeatingAbsorbedPower_Chiller, mSystem_converter.HeatingAbsorbedPower_Chiller).UnitSymbol, color, System.Drawing.Color.Black, true);
-                rGrid.AddTextColumn("heatingEf", Selection.COP, Usymb[4], color, System.Drawing.Color.Black, true);
+                rGrid.AddTextColumn("heatingEf", Selection.COP, Usymb[(int)ForceUnits.W_W], color, System.Drawing.Color.Black, true);
                 rGrid.AddTextColumn("heatingWi", Selection.tempWaterIn, ConvertTo(1, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, color, System.Drawing.Color.Black);
                 rGrid.AddTextColumn("heatingWo", Selection.tempWaterOut, ConvertTo(1, AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, color, System.Drawing.Color.Black);
                 rGrid.AddTextColumn("heatingQw", Selection.WaterFlow, ConvertTo(1, AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, color, System.Drawing.Color.Black);

@@ -229,16 +229,16 @@ namespace Magellano.Tools
             }, 0);
             // The sound limit starts at its maximum of 120, so by default no unit is filtered out
             // by sound.
-            SoundCheck.Setup(120, 50, 120, Common.Usymb[39]);
+            SoundCheck.Setup(120, 50, 120, Common.Usymb[(int)Common.ForceUnits.dBA]);
             // The length limit starts at its maximum in either unit system, which also means no
             // unit is filtered by default.
             if (MySession.Current.AppSystem.IsMetricLength())
             {
-                LengthCheck.Setup(30, 1, 30, Common.Usymb[30]);
+                LengthCheck.Setup(30, 1, 30, Common.Usymb[(int)Common.ForceUnits.m]);
             }
             else
             {
-                LengthCheck.Setup(100, 3, 100, Common.Usymb[32]);
+                LengthCheck.Setup(100, 3, 100, Common.Usymb[(int)Common.ForceUnits.foot]);
             }
             Cooling.OuterWaterInTemperature.Setup(uCalc.COOLING_GEO_WATER_IN, uCalc.COOLING_GEO_WATER_IN_MIN, uCalc.COOLING_GEO_WATER_IN_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
             Cooling.OuterWaterOutTemperature.Setup(uCalc.COOLING_GEO_WATER_OUT, uCalc.COOLING_GEO_WATER_OUT_MIN, uCalc.COOLING_GEO_WATER_OUT_MAX, Common.GetMemberName(() => Generic.AldenexSystem.WaterTemperature));
@@ -1808,11 +1808,11 @@ namespace Magellano.Tools
             if (Cooling.Visible)
             {
                 Color UnitColor3 = rGrid.PresetColor(BasicGrid.ColorPresets.Green);
-                rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Common.Usymb[39], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("coolingSoundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("coolingPt", Selection.CapacityPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
-                rGrid.AddTextColumn("coolingPtDiff", Selection.ValueDeviation, Common.Usymb[42], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("coolingPtDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("coolingPa", Selection.AbsorbedPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
-                rGrid.AddTextColumn("coolingEf", Selection.EER, Common.Usymb[4], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("coolingEf", Selection.EER, Common.Usymb[(int)Common.ForceUnits.W_W], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("coolingOWi", Selection.tempWaterIn + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
                 rGrid.AddTextColumn("coolingOWo", Selection.tempWaterOut + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
                 rGrid.AddTextColumn("coolingOQw", Selection.WaterFlow + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, UnitColor3, Color.Black);
@@ -1826,7 +1826,7 @@ namespace Magellano.Tools
                 else
                 {
                     rGrid.AddTextColumn("coolingODp", Selection.EffectivePressure_water + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterEffectivePressure, mSystem_converter.WaterEffectivePressure).UnitSymbol, UnitColor3, Color.Black);
-                    rGrid.AddTextColumn("coolingODpDiff", Selection.ValueDeviation, Common.Usymb[42], UnitColor3, Color.Black);
+                    rGrid.AddTextColumn("coolingODpDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], UnitColor3, Color.Black);
                 }
                 rGrid.AddTextColumn("coolingIWi", Selection.tempWaterIn + " (" + Selection.WaterCircuit_systemSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
                 rGrid.AddTextColumn("coolingIWo", Selection.tempWaterOut + " (" + Selection.WaterCircuit_systemSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
@@ -1843,11 +1843,11 @@ namespace Magellano.Tools
             if (Heating.Visible)
             {
                 Color UnitColor3 = rGrid.PresetColor(BasicGrid.ColorPresets.Red);
-                rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Common.Usymb[39], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("heatingSoundPower", Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("heatingPt", Selection.CapacityPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.HeatingCapacity_Chiller, mSystem_converter.HeatingCapacity_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
-                rGrid.AddTextColumn("heatingPtDiff", Selection.ValueDeviation, Common.Usymb[42], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("heatingPtDiff", Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("heatingPa", Selection.AbsorbedPower, Generic.ConvertTo(1.0, Generic.AldenexSystem.HeatingAbsorbedPower_Chiller, mSystem_converter.HeatingAbsorbedPower_Chiller).UnitSymbol, UnitColor3, Color.Black, enableSort: true);
-                rGrid.AddTextColumn("heatingEf", Selection.COP, Common.Usymb[4], UnitColor3, Color.Black, enableSort: true);
+                rGrid.AddTextColumn("heatingEf", Selection.COP, Common.Usymb[(int)Common.ForceUnits.W_W], UnitColor3, Color.Black, enableSort: true);
                 rGrid.AddTextColumn("heatingOWi", Selection.tempWaterIn + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
                 rGrid.AddTextColumn("heatingOWo", Selection.tempWaterOut + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, UnitColor3, Color.Black);
                 rGrid.AddTextColumn("heatingOQw", Selection.WaterFlow + " (" + Selection.WaterCircuit_sourceSide + ")", Generic.ConvertTo(1.0, Generic.AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, UnitColor3, Color.Black);

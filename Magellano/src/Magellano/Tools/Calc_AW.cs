@@ -268,13 +268,13 @@ namespace Magellano.Tools
 
             // Sound limit slider spans 50 to 120 and starts at the maximum, so it filters nothing
             // by default.
-            SoundCheck.Setup(120, 50, 120, Common.Usymb[39]);
+            SoundCheck.Setup(120, 50, 120, Common.Usymb[(int)Common.ForceUnits.dBA]);
 
             // Length limit starts at its maximum, 30 metres or 100 feet.
             if (zentaVio.MySession.Current.AppSystem.IsMetricLength())
-                LengthCheck.Setup(30, 1, 30, Common.Usymb[30]);
+                LengthCheck.Setup(30, 1, 30, Common.Usymb[(int)Common.ForceUnits.m]);
             else
-                LengthCheck.Setup(100, 3, 100, Common.Usymb[32]);
+                LengthCheck.Setup(100, 3, 100, Common.Usymb[(int)Common.ForceUnits.foot]);
 
             //---
             Cooling.AirTemperature.Setup(uCalc.COOLING_AIR,
@@ -298,15 +298,15 @@ namespace Magellano.Tools
                                             Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
 
             // Glycol percentage ranges from 0 to 55.
-            Cooling.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+            Cooling.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             Cooling.Fouling.Setup(0, 0.00005, 0.0002, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
 
             // 6561 feet matches the 2000 metre limit.
             if (zentaVio.MySession.Current.AppSystem.IsMetricLength())
-                Cooling.HeightASL.Setup(0, 0, 2000, Common.Usymb[30]);
+                Cooling.HeightASL.Setup(0, 0, 2000, Common.Usymb[(int)Common.ForceUnits.m]);
             else
-                Cooling.HeightASL.Setup(0, 0, 6561, Common.Usymb[32]);
+                Cooling.HeightASL.Setup(0, 0, 6561, Common.Usymb[(int)Common.ForceUnits.foot]);
 
             // Lowest air temperature ranges from -40 to 5 and defaults to 5.
             Cooling.LowAirTemperature.Setup(5, -40, 5, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
@@ -321,7 +321,7 @@ namespace Magellano.Tools
                                         uCalc.FREECOOLING_AIR_MAX,
                                         Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
 
-            FreeCooling.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+            FreeCooling.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             FreeCooling.OutCapacity.Setup(null, 0, null, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.CoolingCapacity_Chiller));
             FreeCooling.OutCapacity.Percentage.SelectedIndex = 1;
@@ -352,7 +352,7 @@ namespace Magellano.Tools
                                             uCalc.HEATING_WATER_OUT_MAX,
                                             Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.WaterTemperature));
 
-            Heating.Glycol.Setup(0, 0, 55, Common.Usymb[42]);
+            Heating.Glycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
 
             Heating.Fouling.Setup(0, 0.00005, 0.0002, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
 
@@ -1033,9 +1033,9 @@ namespace Magellano.Tools
             Cooling.Fouling.MeasureSystem = mSystem;
 
             if (mSystem_converter.IsMetricLength())
-                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Common.Usymb[30]);
+                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 2000, Common.Usymb[(int)Common.ForceUnits.m]);
             else
-                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Common.Usymb[32]);
+                Cooling.HeightASL.Setup(Cooling.HeightASL.InputValue, 0, 6561, Common.Usymb[(int)Common.ForceUnits.foot]);
 
             Cooling.LowAirTemperature.MeasureSystem = mSystem;
             Cooling.OutCapacity.MeasureSystem = mSystem;
@@ -1404,11 +1404,11 @@ namespace Magellano.Tools
             //-----
             Color fixColor = rGrid.PresetColor(BasicGrid.ColorPresets.Green);
 
-            rGrid.AddTextColumn("coolingSoundPower", valnoLio.Selection.SoundPower, Common.Usymb[39], fixColor, Color.Black, true);
+            rGrid.AddTextColumn("coolingSoundPower", valnoLio.Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], fixColor, Color.Black, true);
             rGrid.AddTextColumn("coolingPt", valnoLio.Selection.CapacityPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, fixColor, Color.Black, true);
-            rGrid.AddTextColumn("coolingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[42], fixColor, Color.Black, true);  // % symbol
+            rGrid.AddTextColumn("coolingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], fixColor, Color.Black, true);  // % symbol
             rGrid.AddTextColumn("coolingPa", valnoLio.Selection.AbsorbedPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, fixColor, Color.Black, true);
-            rGrid.AddTextColumn("coolingEf", valnoLio.Selection.EER, Common.Usymb[4], fixColor, Color.Black, true);
+            rGrid.AddTextColumn("coolingEf", valnoLio.Selection.EER, Common.Usymb[(int)Common.ForceUnits.W_W], fixColor, Color.Black, true);
             rGrid.AddTextColumn("coolingWi", valnoLio.Selection.tempWaterIn, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
             rGrid.AddTextColumn("coolingWo", valnoLio.Selection.tempWaterOut, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
             rGrid.AddTextColumn("coolingQw", valnoLio.Selection.WaterFlow, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, fixColor, Color.Black);
@@ -1419,9 +1419,9 @@ namespace Magellano.Tools
                 fixColor = rGrid.PresetColor(BasicGrid.ColorPresets.Blue);
 
                 rGrid.AddTextColumn("freecoolingPt", valnoLio.Selection.CapacityPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingCapacity_Chiller, mSystem_converter.CoolingCapacity_Chiller).UnitSymbol, fixColor, Color.Black, true);
-                rGrid.AddTextColumn("freecoolingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[42], fixColor, Color.Black, true);  // % symbol
+                rGrid.AddTextColumn("freecoolingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], fixColor, Color.Black, true);  // % symbol
                 rGrid.AddTextColumn("freecoolingPa", valnoLio.Selection.AbsorbedPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.CoolingAbsorbedPower_Chiller, mSystem_converter.CoolingAbsorbedPower_Chiller).UnitSymbol, fixColor, Color.Black, true);
-                rGrid.AddTextColumn("freecoolingEf", valnoLio.Selection.EER, Common.Usymb[4], fixColor, Color.Black, true);
+                rGrid.AddTextColumn("freecoolingEf", valnoLio.Selection.EER, Common.Usymb[(int)Common.ForceUnits.W_W], fixColor, Color.Black, true);
                 rGrid.AddTextColumn("freecoolingWi", valnoLio.Selection.tempWaterIn, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
                 rGrid.AddTextColumn("freecoolingWo", valnoLio.Selection.tempWaterOut, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
                 rGrid.AddTextColumn("freecoolingQw", valnoLio.Selection.WaterFlow, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, fixColor, Color.Black);
@@ -1432,11 +1432,11 @@ namespace Magellano.Tools
             {
                 fixColor = rGrid.PresetColor(BasicGrid.ColorPresets.Red);
 
-                rGrid.AddTextColumn("heatingSoundPower", valnoLio.Selection.SoundPower, Common.Usymb[39], fixColor, Color.Black, true);
+                rGrid.AddTextColumn("heatingSoundPower", valnoLio.Selection.SoundPower, Common.Usymb[(int)Common.ForceUnits.dBA], fixColor, Color.Black, true);
                 rGrid.AddTextColumn("heatingPt", valnoLio.Selection.CapacityPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.HeatingCapacity_Chiller, mSystem_converter.HeatingCapacity_Chiller).UnitSymbol, fixColor, Color.Black, true);
-                rGrid.AddTextColumn("heatingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[42], fixColor, Color.Black, true);  // % symbol
+                rGrid.AddTextColumn("heatingPtDiff", valnoLio.Selection.ValueDeviation, Common.Usymb[(int)Common.ForceUnits.Percentage], fixColor, Color.Black, true);  // % symbol
                 rGrid.AddTextColumn("heatingPa", valnoLio.Selection.AbsorbedPower, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.HeatingAbsorbedPower_Chiller, mSystem_converter.HeatingAbsorbedPower_Chiller).UnitSymbol, fixColor, Color.Black, true);
-                rGrid.AddTextColumn("heatingEf", valnoLio.Selection.COP, Common.Usymb[4], fixColor, Color.Black, true);
+                rGrid.AddTextColumn("heatingEf", valnoLio.Selection.COP, Common.Usymb[(int)Common.ForceUnits.W_W], fixColor, Color.Black, true);
                 rGrid.AddTextColumn("heatingWi", valnoLio.Selection.tempWaterIn, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
                 rGrid.AddTextColumn("heatingWo", valnoLio.Selection.tempWaterOut, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterTemperature, mSystem_converter.WaterTemperature).UnitSymbol, fixColor, Color.Black);
                 rGrid.AddTextColumn("heatingQw", valnoLio.Selection.WaterFlow, zentaVio.Generic.ConvertTo(1.0, zentaVio.Generic.AldenexSystem.WaterFlow, mSystem_converter.WaterFlow).UnitSymbol, fixColor, Color.Black);

@@ -247,7 +247,7 @@ namespace Magellano.Tools {
             row1_fixedvalues.Setup(fixed_caption, fixed_note, fixed_values, minimum_value, maximum_value, measure_system);
             // The glycol minimum is held as an integer from 0 to 55. Row1MinGlycol casts it to
             // int, which truncates any fraction.
-            row1_minGlycol.Setup(0, 0, 55, Common.Usymb[42]);
+            row1_minGlycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
         }//----------------------------------------------------------------------------------------------------------------------
 
         public void SetupRow2(string caption, string note, string fixed_caption, string fixed_note, double minimum_value, double maximum_value, double full_value, double[] fixed_values,
@@ -259,7 +259,7 @@ namespace Magellano.Tools {
             row2_step.Setup(step_value, step_minimum_value, step_maximum_value, measure_system + ((measure_system.Contains("Temperature")) ? "Diff" : ""));
             row2_note.Text = (note == null) ? string.Empty : note.Trim();
             row2_fixedvalues.Setup(fixed_caption, fixed_note, fixed_values, minimum_value, maximum_value, measure_system);
-            row2_minGlycol.Setup(0, 0, 55, Common.Usymb[42]);
+            row2_minGlycol.Setup(0, 0, 55, Common.Usymb[(int)Common.ForceUnits.Percentage]);
         }//----------------------------------------------------------------------------------------------------------------------
 
         public void SetupRow1SecondValue(string caption, double value, double minimum_value, double maximum_value, string measure_system) {

@@ -307,7 +307,7 @@ namespace Magellano.Tools
         private string[] loadSymbols(bool heating)
         {
             fDot.SetConversions(MySession.Current.AppSystem);
-            return ColumnUnits(heating).Select((u, i) => u == null ? (i < 2 ? "[text]" : i == (int)table_data.GlycolValue || i == (int)table_data.Load ? Common.Usymb[42] : string.Empty) : Symbol(u.Value)).ToArray();
+            return ColumnUnits(heating).Select((u, i) => u == null ? (i < 2 ? "[text]" : i == (int)table_data.GlycolValue || i == (int)table_data.Load ? Common.Usymb[(int)Common.ForceUnits.Percentage] : string.Empty) : Symbol(u.Value)).ToArray();
         }
 
         private string Symbol(FloatingDot.Units u)

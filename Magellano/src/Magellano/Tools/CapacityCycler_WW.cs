@@ -1611,11 +1611,11 @@ namespace Magellano.Tools
             symbols[(int)table_data.ColdGlycolType] = string.Empty;
 
             // glycol value
-            symbols[(int)table_data.HotGlycolValue] = Common.Usymb[42];
-            symbols[(int)table_data.ColdGlycolValue] = Common.Usymb[42];
+            symbols[(int)table_data.HotGlycolValue] = Common.Usymb[(int)Common.ForceUnits.Percentage];
+            symbols[(int)table_data.ColdGlycolValue] = Common.Usymb[(int)Common.ForceUnits.Percentage];
 
             // load percent symbol
-            symbols[(int)table_data.Load] = Common.Usymb[42];
+            symbols[(int)table_data.Load] = Common.Usymb[(int)Common.ForceUnits.Percentage];
             symbols[(int)table_data.Cycling] = string.Empty;
 
             return symbols;

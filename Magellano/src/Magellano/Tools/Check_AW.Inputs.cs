@@ -25,7 +25,7 @@ namespace Magellano.Tools
                         2);
 
             if ( this.mSystem_converter.IsMetricLength() ) {
-                BoxMethod.Setup(10, 1, 99, Common.Usymb[30]);
+                BoxMethod.Setup(10, 1, 99, Common.Usymb[(int)Common.ForceUnits.m]);
             }
             else {
                 // In imperial lengths the default of 10 m is shown as about 32.8 ft. The 1 and 99
@@ -52,10 +52,10 @@ namespace Magellano.Tools
             Cooling.Fouling.Setup(fouling_value, 0, fouling_max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
 
             if (this.mSystem_converter.IsMetricLength() ) {
-                Cooling.HeightASL.Setup(0d, 0d, 2000d, Common.Usymb[30]);
+                Cooling.HeightASL.Setup(0d, 0d, 2000d, Common.Usymb[(int)Common.ForceUnits.m]);
             }
             else {
-                Cooling.HeightASL.Setup(0d, 0d, 6500d, Common.Usymb[32]);
+                Cooling.HeightASL.Setup(0d, 0d, 6500d, Common.Usymb[(int)Common.ForceUnits.foot]);
             }
             // Low air temperature starts at its own maximum of 5 and may go down to -40.
             Cooling.LowAirTemperature.Setup( 5d, -40d, 5d, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.AirTemperature));
@@ -74,7 +74,7 @@ namespace Magellano.Tools
             Heating.Glycol.Setup(0, 0, 55, "%");
             Heating.Fouling.Setup(fouling_value, 0, fouling_max, Common.GetMemberName(() => zentaVio.Generic.AldenexSystem.Fouling));
             // Heating height above sea level has no limits and keeps the metric symbol.
-            Heating.HeightASL.Setup(0d, null, null, Common.Usymb[30] );
+            Heating.HeightASL.Setup(0d, null, null, Common.Usymb[(int)Common.ForceUnits.m] );
 
             // Only this unit code starts with the third heating calculation method selected.
             if( unit_code == "ANKI_1903_60HZ_HP" ) {
@@ -126,15 +126,15 @@ namespace Magellano.Tools
                     // a value from being converted twice. For example, 10 m becomes about 32.8 ft
                     // (1 ft = 0.3048 m), and switching back turns 32.8 ft into 10 m again.
                     var q = BoxMethod.InputValue.Value.ConvertTo( Unit.Length.Foot, Unit.Length.Meter );
-                    BoxMethod.Setup( q.Value, 0, 99, Common.Usymb[30] );
+                    BoxMethod.Setup( q.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.m] );
                     q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Foot, Unit.Length.Meter);
-                    Cooling.HeightASL.Setup(q.Value, 0, 2000, Common.Usymb[30]);
+                    Cooling.HeightASL.Setup(q.Value, 0, 2000, Common.Usymb[(int)Common.ForceUnits.m]);
                 }
                 else {
                     var q = BoxMethod.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
-                    BoxMethod.Setup(q.Value, 0, 99, Common.Usymb[32]);
+                    BoxMethod.Setup(q.Value, 0, 99, Common.Usymb[(int)Common.ForceUnits.foot]);
                     q = Cooling.HeightASL.InputValue.Value.ConvertTo(Unit.Length.Meter, Unit.Length.Foot);
-                    Cooling.HeightASL.Setup(q.Value, 0, 6500, Common.Usymb[32]);
+                    Cooling.HeightASL.Setup(q.Value, 0, 6500, Common.Usymb[(int)Common.ForceUnits.foot]);
                 }
 
             }

@@ -29,7 +29,7 @@ public partial class Check_WW : BackPanel
 		}, 0);
 		if (mSystem_converter.IsMetricLength())
 		{
-			BoxMethod.Setup(10, 1, 99, Common.Usymb[30]);
+			BoxMethod.Setup(10, 1, 99, Common.Usymb[(int)Common.ForceUnits.m]);
 		}
 		else
 		{
@@ -137,12 +137,12 @@ public partial class Check_WW : BackPanel
 			if (mSystem_converter.IsMetricLength())
 			{
 				Unit unit = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Foot, UnitsConversion.Unit.Length.Meter);
-				BoxMethod.Setup(unit.Value, 0.0, 99.0, Common.Usymb[30]);
+				BoxMethod.Setup(unit.Value, 0.0, 99.0, Common.Usymb[(int)Common.ForceUnits.m]);
 			}
 			else
 			{
 				Unit unit2 = Generic.ConvertTo(BoxMethod.InputValue.Value, UnitsConversion.Unit.Length.Meter, UnitsConversion.Unit.Length.Foot);
-				BoxMethod.Setup(unit2.Value, 0.0, 99.0, Common.Usymb[32]);
+				BoxMethod.Setup(unit2.Value, 0.0, 99.0, Common.Usymb[(int)Common.ForceUnits.foot]);
 			}
 		}
 		Cooling.PartloadBox.MeasureSystem = mSystem;

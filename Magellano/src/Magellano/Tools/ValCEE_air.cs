@@ -272,18 +272,18 @@ namespace Magellano.Tools
 					// BASTEM is compared exactly with 1.0. That value labels the rows "35 °C", and
 					// any other value labels them "55 °C".
 					string text = ((!(UnitData.EnergyData.BASTEM == 1.0)) ? "55 °C" : "35 °C");
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), text, Common.Usymb[1], Fmt_2d(UnitData.EnergyData.PNOMIN));
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), text, Common.Usymb[42], Fmt_2d(UnitData.EnergyData.ETAS));
-					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), text, Common.Usymb[4], Fmt_2d(CalculateSCOP(UnitData.EnergyData.ETAS)));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), text, Common.Usymb[(int)Common.ForceUnits.kW], Fmt_2d(UnitData.EnergyData.PNOMIN));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), text, Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_2d(UnitData.EnergyData.ETAS));
+					table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), text, Common.Usymb[(int)Common.ForceUnits.W_W], Fmt_2d(CalculateSCOP(UnitData.EnergyData.ETAS)));
 					// A second 35 °C block is added only when the first block was 55 °C and both
 					// PRATBA and NSBA are non-zero.
 					if (UnitData.EnergyData.BASTEM != 1.0 && UnitData.EnergyData.PRATBA != 0.0 && UnitData.EnergyData.NSBA != 0.0)
 					{
 						table.NewRow(string.Empty, string.Empty, string.Empty, string.Empty);
 						text = "35 °C";
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), text, Common.Usymb[1], Fmt_2d(UnitData.EnergyData.PRATBA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), text, Common.Usymb[42], Fmt_2d(UnitData.EnergyData.NSBA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), text, Common.Usymb[4], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSBA)));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), text, Common.Usymb[(int)Common.ForceUnits.kW], Fmt_2d(UnitData.EnergyData.PRATBA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), text, Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_2d(UnitData.EnergyData.NSBA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), text, Common.Usymb[(int)Common.ForceUnits.W_W], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSBA)));
 					}
 				}
 				else
@@ -292,9 +292,9 @@ namespace Magellano.Tools
 					// rows already exist above it.
 					if (UnitData.EnergyData.NSMA != 0.0)
 					{
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), "55 °C", Common.Usymb[1], Fmt_2d(UnitData.EnergyData.PRATMA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), "55 °C", Common.Usymb[42], Fmt_2d(UnitData.EnergyData.NSMA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), "55 °C", Common.Usymb[4], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSMA)));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.kW], Fmt_2d(UnitData.EnergyData.PRATMA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_2d(UnitData.EnergyData.NSMA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.W_W], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSMA)));
 					}
 					if (UnitData.EnergyData.NSBA != 0.0)
 					{
@@ -302,9 +302,9 @@ namespace Magellano.Tools
 						{
 							table.NewRow(string.Empty, string.Empty, string.Empty, string.Empty);
 						}
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), "35 °C", Common.Usymb[1], Fmt_2d(UnitData.EnergyData.PRATBA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), "35 °C", Common.Usymb[42], Fmt_2d(UnitData.EnergyData.NSBA));
-						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), "35 °C", Common.Usymb[4], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSBA)));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Pdesignh", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.kW], Fmt_2d(UnitData.EnergyData.PRATBA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_eta", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.Percentage], Fmt_2d(UnitData.EnergyData.NSBA));
+						table.NewRow(Common.ResX(Generic.ResourceManagers.calc_details, "Energy_Scop", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.W_W], Fmt_2d(CalculateSCOP(UnitData.EnergyData.NSBA)));
 					}
 				}
 			}

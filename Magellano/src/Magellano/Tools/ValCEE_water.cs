@@ -254,18 +254,18 @@ namespace Magellano.Tools
                 if (UnitData.EnergyData.MODENE == "H")
                 {
                     String ft = UnitData.EnergyData.BASTEM == 1 ? "35 °C" : "55 °C";
-                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), ft, Common.Usymb[1], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PNOMIN));
-                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), ft, Common.Usymb[42], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.ETAS));
-                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), ft, Common.Usymb[4], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.ETAS, true)));
+                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.kW], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PNOMIN));
+                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.Percentage], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.ETAS));
+                    table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.W_W], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.ETAS, true)));
                     // A second 35 °C block is added only when the base was 55 °C and both
                     // low-temperature values are non-zero, so 35 °C never appears twice.
                     if (UnitData.EnergyData.BASTEM != 1 && UnitData.EnergyData.PRATBA != 0 && UnitData.EnergyData.NSBA != 0)
                     {
                         table.NewRow(string.Empty, string.Empty, string.Empty, string.Empty);
                         ft = "35 °C";
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), ft, Common.Usymb[1], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATBA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), ft, Common.Usymb[42], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSBA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), ft, Common.Usymb[4], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSBA, true)));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.kW], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATBA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.Percentage], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSBA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), ft, Common.Usymb[(int)Common.ForceUnits.W_W], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSBA, true)));
                     }
                 }
                 else
@@ -273,9 +273,9 @@ namespace Magellano.Tools
                     // MEDIA
                     if (UnitData.EnergyData.NSMA != 0)
                     {
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), "55 °C", Common.Usymb[1], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATMA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), "55 °C", Common.Usymb[42], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSMA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), "55 °C", Common.Usymb[4], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSMA, true)));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.kW], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATMA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.Percentage], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSMA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), "55 °C", Common.Usymb[(int)Common.ForceUnits.W_W], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSMA, true)));
                     }
                     // BASSA
                     if (UnitData.EnergyData.NSBA != 0)
@@ -284,9 +284,9 @@ namespace Magellano.Tools
                         // rows, so the table never starts with an empty line.
                         if (table.Rows.Count > 0)
                             table.NewRow(string.Empty, string.Empty, string.Empty, string.Empty);
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), "35 °C", Common.Usymb[1], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATBA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), "35 °C", Common.Usymb[42], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSBA));
-                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), "35 °C", Common.Usymb[4], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSBA, true)));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Pdesignh", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.kW], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.PRATBA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_eta", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.Percentage], zentaVio.Generic.Fmt_2d(UnitData.EnergyData.NSBA));
+                        table.NewRow(Common.ResX(zentaVio.Generic.ResourceManagers.VARIE4, "Energy_Scop", document.Language), "35 °C", Common.Usymb[(int)Common.ForceUnits.W_W], zentaVio.Generic.Fmt_2d(zentaVio.Generic.CalculateSCOP(UnitData.EnergyData.NSBA, true)));
                     }
                 }
             }
