@@ -39,10 +39,11 @@ public class UnitsConversionTests
     [Fact]
     public void XmlTableReadsLinearConversionsAndRejectsBadTags()
     {
-        var xml = "<UnitTable><Units><Unit name='Meter' symbol='m' format='0' code='0'/><Unit name='Kilometer' symbol='km' format='0.000' code='1'/></Units>"
-            + "<Conversions><Linear srcCode='0' destCode='1' factor='0.001' deltha='2'/></Conversions></UnitTable>";
+        var xml = "<UnitTable><Units><Unit name='Meter' symbol='m' format='0' code='0'/><Unit name='Kilometer' symbol='km' format='0.000' code='1'/><Unit name='Area' symbol='m2' format='0' code='2'/></Units>"
+            + "<Conversions><Linear srcCode='0' destCode='1' factor='0.001' deltha='2'/><PowLinear srcCode='0' destCode='2' factor='2' pow='2'/></Conversions></UnitTable>";
         var table = new XmlUnitTable(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
         Assert.Equal(500.0, new Unit(1, 2.5, table).Convert(0).FullValue, 9);
+        Assert.Equal(3.0, new Unit(2, 18, table).Convert(0).FullValue, 9);       // the inverse of 2 * 3^2 takes the square root
         var e = Assert.Throws<ConversionCreationException>(() => new XmlUnitTable(new MemoryStream(Encoding.UTF8.GetBytes(xml.Replace("destCode", "dest")))));
         Assert.Equal("Conversion tag error", e.Message);
     }

@@ -3,7 +3,7 @@ using System;
 namespace UnitsConversion
 {	
 	/// <summary>
-	/// Converts source value into destination value according to equation y = (x/Factor)^Pow. This is an inverted version of <see cref="PowLinearConverter"/>.
+	/// Converts source value into destination value according to equation y = (x/Factor)^(1/Pow). This is an inverted version of <see cref="PowLinearConverter"/>.
 	/// </summary>
 	internal class InversePowLinearConverter : Converter {
 		/// <summary>
@@ -33,7 +33,7 @@ namespace UnitsConversion
 		}
 
 		/// <summary>
-		/// Exponent of the equation. Value can't be zero.
+		/// Exponent of the forward equation, whose root this one takes. Value can't be zero.
 		/// </summary>
 		/// <remarks>Contructors don't check for value correctness.</remarks>
 		public double Pow
@@ -52,7 +52,7 @@ namespace UnitsConversion
 		/// Initializes a new instance of the <see cref="InversePowLinearConverter"/> class.
 		/// </summary>
 		/// <param name="factor">Factor of the equation.</param>
-		/// <param name="pow">Exponent of the equation.</param>
+		/// <param name="pow">Exponent of the forward equation.</param>
 		public InversePowLinearConverter(double factor, double pow) {
 			// Not validated, so a zero Factor coming from a PowLinearConverter built with its
 			// default constructor and setter reaches Convert unchanged.
@@ -69,9 +69,9 @@ namespace UnitsConversion
 		}
 
 		public override double Convert(double source) {
-			// Divides first, then raises. Example: Factor 2 and Pow 1 map 6 to 3. A Factor of 0
-			// gives infinity or NaN.
-			return (Math.Pow(source/this.dbl_Factor, this.dbl_Pow));
+			// Divides first, then takes the Pow-th root. Example: Factor 2 and Pow 2 map 18 to 3. A
+			// Factor of 0 gives infinity or NaN.
+			return (Math.Pow(source/this.dbl_Factor, 1/this.dbl_Pow));
 		}
 
 		public override bool AllowInverse {
