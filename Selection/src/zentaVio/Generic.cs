@@ -42,7 +42,7 @@ namespace zentaVio
         public enum eSelectionMode { Standard, Manual, Nominal, Rough }
         public enum eMinMaxValues { T_AIN, T_HLWT, T_LWTOUT }
         public enum eESEER { Eurovent }
-        public enum eKcoefficient { Cooling }
+        public enum eKcoefficient { Cooling, Heating }
         public enum eCapacity { Standard }
         public enum eCalculationModes { JustSelect, OnlyNominal, PerformanceVerification, SkipPartialLoads }
         public enum eWorkingMode { OnlyMainDS }

@@ -477,7 +477,7 @@ namespace Selection.air_to_water
             hInfo.DT_max = HEATING_WATER_DT_MAX;
             if (ke.Results.Heating.Pumps.Count > 0)
             {    // in presence of pump, we use the standard curve Kcoeff with user's HeatingDT (DB12538)
-                hInfo.Kcoefficient = Calculator.CalcKcoeff((int)D.Curv.C[(int)Generic.eStandardRegulation.EN14511, (int)Generic.eCapacity.Standard, (int)Generic.ePlumbingRegulation.NoPump], D.Curv.C[(int)Generic.eStandardRegulation.EN14511, (int)Generic.eKcoefficient.Cooling, (int)Generic.ePlumbingRegulation.NoPump]);
+                hInfo.Kcoefficient = Calculator.CalcKcoeff((int)D.Curv.C[(int)Generic.eStandardRegulation.EN14511, (int)Generic.eCapacity.Standard, (int)Generic.ePlumbingRegulation.NoPump], D.Curv.C[(int)Generic.eStandardRegulation.EN14511, (int)Generic.eKcoefficient.Heating, (int)Generic.ePlumbingRegulation.NoPump]);
             }
             else
             {
