@@ -268,12 +268,12 @@ namespace Selection.air_to_water
 
                     foreach (string fg in unitConfig.GetKeyOptionList("fan_group"))
                     {
-                        // Resetting this per fan group means only the first matching refrigerant
+                        // Resetting this per fan group means only the first matching application
                         // option is listed for each size, version and fan group.
                         unitFound = false;
                         unitOptions[unitConfig.GetKeyIndex("fan_group")] = fg;
 
-                        foreach (string app in unitConfig.GetKeyOptionList("refrigerant"))
+                        foreach (string app in unitConfig.GetKeyOptionList("application"))
                         {
                             if (!unitFound)
                             {
