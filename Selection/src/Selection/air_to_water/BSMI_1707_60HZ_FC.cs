@@ -399,8 +399,9 @@ namespace Selection.air_to_water
         {
             if (ke == null || unitConfig == null)
                 return null;
-            // EC fans and inverter exclude each other: fan group J gives neither, version E gives
-            // EC, otherwise DCPXon gives the inverter. DCPXon comes from the last calculation.
+            // Fan group J gives neither flag. Version E or an active DCPX gives EC; an active DCPX
+            // on a unit that is not version E also gives the inverter, so both can be set, as in
+            // the sibling models. DCPXon comes from the last calculation.
             var hasEC = !unitConfig.IsValue("fan_group", "J") && (DCPXon || unitConfig.IsValue("version", "E"));
             var hasInverter = DCPXon && (!unitConfig.IsValue("fan_group", "J") && !unitConfig.IsValue("version", "E"));
 
