@@ -378,7 +378,7 @@ namespace Selection.air_to_water
                 // unit.
                 if (unitConfig.IsValue("application", "4"))
                 {
-                    RemoveCertification(ke.Certifications, "EUROVENT");
+                    ke.Certifications = RemoveCertification(ke.Certifications, "EUROVENT");
                 }
 
                 // Size thresholds choose the dimension drawing: recessed fans up to 0350, inline

@@ -180,6 +180,7 @@ namespace Selection.air_to_water
             if (hasOptionalXP10)
             {
                 ke.GeneralData.CoolingCircuit.GasType = GasTypes.R513A;
+                ke.Certifications = RemoveCertification(ke.Certifications, "EUROVENT");
             }
             else
             {

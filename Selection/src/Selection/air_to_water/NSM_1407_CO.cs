@@ -201,6 +201,7 @@ namespace Selection.air_to_water
             if (hasOptionalXP10)
             {
                 ke.GeneralData.CoolingCircuit.GasType = Aldenex.ChillerSelector.Calculator.CoolingCircuitType.GasTypes.R513A;
+                ke.Certifications = RemoveCertification(ke.Certifications, "EUROVENT");
             }
             else
             {

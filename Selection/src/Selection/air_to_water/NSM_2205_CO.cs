@@ -230,9 +230,10 @@ namespace Selection.air_to_water
             if (hasOptionalXP10)
             {
                 // The optional XP10 replaces the gas type, and in that case the Eurovent mark is
-                // not added back. Without it, the type read on first load is restored on every
-                // call, because the cached data may have been changed.
+                // taken off. Without it, the type read on first load is restored on every call,
+                // because the cached data may have been changed.
                 ke.GeneralData.CoolingCircuit.GasType = CoolingCircuitType.GasTypes.R513A;
+                ke.Certifications = Generic.RemoveCertification(ke.Certifications, "EUROVENT");
             }
             else
             {

@@ -153,6 +153,7 @@ namespace Selection.air_to_water
             if (this.hasOptionalXP10)
             {
                 ke.GeneralData.CoolingCircuit.GasType = Aldenex.ChillerSelector.Calculator.CoolingCircuitType.GasTypes.R513A;
+                ke.Certifications = Generic.RemoveCertification(ke.Certifications, "EUROVENT");
             }
             else
             {

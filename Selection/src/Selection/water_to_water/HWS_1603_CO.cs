@@ -235,6 +235,7 @@ namespace Selection.water_to_water
             if (hasOptionalXP10)
             {
                 DS.GeneralData.CoolingCircuit.GasType = Aldenex.ChillerSelector.Calculator.CoolingCircuitType.GasTypes.R513A;
+                DS.Certifications = RemoveCertification(DS.Certifications, "EUROVENT");
             }
             else
             {

@@ -189,6 +189,7 @@ namespace Selection.water_to_water
             if (hasOptionalXP10)
             {
                 DS.GeneralData.CoolingCircuit.GasType = CoolingCircuitType.GasTypes.R513A;
+                DS.Certifications = Generic.RemoveCertification(DS.Certifications, "EUROVENT");
             }
             else
             {
