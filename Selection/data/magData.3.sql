@@ -55,6 +55,8 @@ INSERT INTO ConfigSizes VALUES('REPURO','100',0,1,'#'),('REPURO','170',0,1,'#');
 -- NRGI_2002_CO's nominal tables by size; the AVX accessory's price (NI, as the accessory list reads it).
 UPDATE ConfigDefinition SET NoD_Keys = 'size' WHERE Code = 'NRGI_2002_CO';
 UPDATE AccexDefinition SET NI = 380 WHERE accID = 'AVX';
+-- NGW_2410_HP's AVN accessory has no price (NULL NI and NIinstalled, as the list reads an accessory with no rate row).
+INSERT INTO AccexDefinition VALUES('AVN','AVN','NGW_2410_HP','NGW%',NULL,NULL,1,0,'antivibration','',1,0,0,0);
 -- NRGI_2002_HP (NRGH, model H), sizes 0800 and 1000, with or without the P1 pump.
 INSERT INTO ConfigDefinition VALUES('NRGI_2002_HP','NRGH',1,'size|0800:1000 model|H version|A fan_group|0 plumbing|00:P1 heat_recovery|°','','','','size');
 INSERT INTO ConfigSizes VALUES('NRGI_2002_HP','0800',0,1,'#_H_A_0_00_°'),('NRGI_2002_HP','1000',0,1,'#_H_A_0_00_°');

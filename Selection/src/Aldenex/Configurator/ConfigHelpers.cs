@@ -865,11 +865,11 @@ namespace Aldenex.Configurator
                             addItem.Id = reader["accID"].ToString();
                             addItem.Name = reader["accName"].ToString();
                             addItem.Description = reader["Description"].ToString();
-                            addItem.Rate = Convert.ToDouble(reader["NI"]);
-                            addItem.RateFactoryInstalled = Convert.ToDouble(reader["NIinstalled"]);
-                            // -9999 marks a missing price. It is shown as 0 with RateMissing set,
-                            // so totals do not go negative. Only NI is checked, NIinstalled is
-                            // kept as read.
+                            addItem.Rate = reader["NI"] == DBNull.Value ? -9999 : Convert.ToDouble(reader["NI"]);
+                            addItem.RateFactoryInstalled = reader["NIinstalled"] == DBNull.Value ? 0 : Convert.ToDouble(reader["NIinstalled"]);
+                            // -9999 (or NULL, no rate row) marks a missing price. It is shown as 0 with
+                            // RateMissing set, so totals do not go negative. Only NI is checked, a NULL
+                            // NIinstalled reads as 0 (no factory installation offered).
                             if (addItem.Rate == -9999)
                             {
                                 addItem.Rate = 0;
