@@ -109,6 +109,15 @@ public class ReportTests
         Assert.True(reader.IsGenuineDocument(file));
         Assert.Equal("<selection unit='A1'/>", reader.GetUnitSelection(file));
 
+        var stream = new MemoryStream(); // the print buttons render to a stream: it must hold one whole PDF
+        new PdfRenderer { Author = "Evterix", Producer = "fenlavik v1" }.RenderPDF(Report("<selection unit='A1'/>"), stream, false);
+        var streamed = Temp(".pdf");
+        File.WriteAllBytes(streamed, stream.ToArray());
+        var text = File.ReadAllText(streamed);
+        Assert.True(text.StartsWith("%PDF-") && text.IndexOf("%PDF-", 1) < 0);
+        Assert.True(reader.IsGenuineDocument(streamed));
+        Assert.Equal("<selection unit='A1'/>", reader.GetUnitSelection(streamed));
+
         var foreign = Temp(".pdf");
         var other = new PdfDocument();
         other.AddPage();

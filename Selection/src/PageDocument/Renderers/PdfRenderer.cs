@@ -91,7 +91,8 @@ public class PdfRenderer
     /// <summary>
     /// Renders the report to a PDF stream. The document is rendered and saved first; when selection
     /// data exists, the saved PDF is reopened from the same stream so the compressed,
-    /// Base64-encoded data can be added to the Info dictionary under "/mData" and saved again.
+    /// Base64-encoded data can be added to the Info dictionary under "/mData", and the stream is
+    /// emptied and the PDF saved again in place of the first.
     /// </summary>
     public void RenderPDF(Document page, Stream stream, bool closeStream)
     {
@@ -114,6 +115,9 @@ public class PdfRenderer
             // The data is deflated and then Base64-encoded so it fits in a PDF string entry;
             // GetUnitSelection reverses these steps in the opposite order.
             temp.Info.Elements.Add("/mData", new PdfString(Convert.ToBase64String(Filtering.FlateDecode.Encode(page.SelectionData))));
+            // Open leaves the position inside the first PDF and Save writes at the position, so
+            // the stream is emptied (which puts the position at 0) to hold the second PDF alone.
+            stream.SetLength(0);
             temp.Save(stream, closeStream);
         }
         else if (closeStream)
