@@ -138,6 +138,16 @@ public class AirToWaterModelTests
     }
 
     [Fact]
+    public void DataNotLoadedFailsAgainOnTheSameObject()
+    {
+        var model = Model();
+        var ds = Point(35, 7);
+        ds.CommercialCode = "BSM1500E°00°°";                                // version E parses but has no performances in the data
+        Assert.False(model.GetUnitData(ref ds));
+        Assert.False(model.GetUnitData(ref ds));                            // the same object again, as the check screen passes it
+    }
+
+    [Fact]
     public void CapsuleBoosterInletFollowsItsOutlet()
     {
         var model = Model("CPS_2007_UP", null);

@@ -43,8 +43,8 @@ INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO',
 INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
 -- Rate_Keys (one mark per key) selects the legacy price lookup on old_rates; these units are priced by the rates rows.
 UPDATE ConfigDefinition SET Rate_Keys = '' WHERE Code IN ('NRGI_2002_CO','NGW_2410_HP');
--- part-models-a1: BSM_1501_60HZ_CO (sizes 150 and 200).
-INSERT INTO ConfigDefinition VALUES('BSM_1501_60HZ_CO','BSM',1,'size|150:200 model|0 version|A fan_group|°:J plumbing|00:P1 heat_recovery|°:D application|°:Y','','','','');
+-- part-models-a1: BSM_1501_60HZ_CO (sizes 150 and 200; version E has no catalogue rows).
+INSERT INTO ConfigDefinition VALUES('BSM_1501_60HZ_CO','BSM',1,'size|150:200 model|0 version|A:E fan_group|°:J plumbing|00:P1 heat_recovery|°:D application|°:Y','','','','');
 INSERT INTO ConfigSizes VALUES('BSM_1501_60HZ_CO','150',0,1,'#_0_A_°_00_°_°'),('BSM_1501_60HZ_CO','200',0,1,'#_0_A_°_00_°_°');
 -- A 60 Hz water-to-water family (WWM_1709_60HZ_CO), two sizes: rated without the energy table.
 INSERT INTO ConfigDefinition VALUES('WWM_1709_60HZ_CO','WWM',1,'size|0050:0060 model|1:2 power_supply|°:6 hydro_kit|°:P power_connection|°:S','','','','');

@@ -154,7 +154,7 @@ namespace Selection.air_to_water
                 // up.
                 if (!ke.LoadValues(Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                    (unitConfig.IsValue("heat_recovery", "°") ? "" : Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"))), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"),
-                                   Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), unitConfig.GetKey("version"), Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"))) return false;
+                                   Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), unitConfig.GetKey("version"), Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"))) { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet temperature is the outlet plus the design delta T. With the
