@@ -148,7 +148,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
                 if (!ke.LoadValues(string.Empty, string.Empty, this.unitConfig.GetKey("plumbing"),
                     this.unitConfig.IsValue("heat_recovery", "°") ? "" : this.unitConfig.GetKey("heat_recovery"),
                     this.unitConfig.GetKey("heat_recovery"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty))
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -135,6 +135,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("plumbing"), string.Empty,
                                    unitConfig.GetKey("plumbing"), string.Empty))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

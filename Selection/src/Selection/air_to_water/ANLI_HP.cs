@@ -101,7 +101,7 @@ namespace Selection.air_to_water
             else
             {
                 // From here on ke refers to the caller's data. The cache key is updated before
-                // loading, so a load that fails after the size check still marks this code as seen.
+                // loading and cleared again when the size check or the load below fails.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -147,6 +147,7 @@ namespace Selection.air_to_water
                         message = Generic.eCalcMessages.DataLoading,
                         Clearable = false,
                     });
+                    oldComCode = string.Empty;
                     return false;
                 }
 

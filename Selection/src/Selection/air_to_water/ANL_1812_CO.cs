@@ -119,7 +119,7 @@ namespace Selection.air_to_water
                                    unitConfig.GetKey("version"),
                                    BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                    string.Empty))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet water temperature is the outlet plus the DT, so with the

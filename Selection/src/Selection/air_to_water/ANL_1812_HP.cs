@@ -139,7 +139,7 @@ namespace Selection.air_to_water
                                    Generic.BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("soft_start")),
                                    unitConfig.GetKey("version"),
                                    Generic.BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
-                    return false;
+                { oldComCode = string.Empty; return false; }
                 #endregion
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -153,7 +153,7 @@ using ConfigEngine = Aldenex.Configurator.ConfigEngine;
 
                 if (!ke.LoadValues(this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
                     this.unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty))
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
 
                 // The evaporating reference is stored in the condensing-temperature field.

@@ -146,9 +146,8 @@ namespace Selection.air_to_water
             {
                 // reset data
                 ke = unitDS;
-                // The new code is cached before loading. If loading fails, the next call with the
-                // same code takes the cached branch without reloading; a code that does not parse
-                // is forgotten again.
+                // The new code is cached before loading. A code that does not parse or load is
+                // forgotten again, so the next call with it reloads.
                 this.oldComCode = unitDS.CommercialCode;
                 if (!this.isEngineLinked)
                 {
@@ -181,7 +180,7 @@ namespace Selection.air_to_water
                                    BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("soft_start")),
                                    unitConfig.GetKey("version"),
                                    BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), string.Empty))
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 // setup working point
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -156,6 +156,7 @@ namespace Selection.air_to_water
                         Clearable = false
                     });
 
+                    oldComCode = string.Empty;
                     return false;
                 }
 

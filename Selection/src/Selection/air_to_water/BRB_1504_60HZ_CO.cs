@@ -168,6 +168,7 @@ namespace Selection.air_to_water
                                     BuildDbVersion(unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                     unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -88,9 +88,8 @@ namespace Selection.air_to_water
             }
             else
             {
-                // ke takes the caller's structure, and oldComCode is set before loading, so a
-                // failed load below still counts as loaded for this code on the next call. A code
-                // that does not parse is forgotten again.
+                // ke takes the caller's structure, and oldComCode is set before loading. A code
+                // that does not parse or load is forgotten again, so the next call reloads it.
                 ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -132,6 +131,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(this.unitCode, this.unitVersion, string.Empty))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 

@@ -140,7 +140,7 @@ namespace Selection.air_to_water
                 // copio i dati nella struttura temporanea
                 ke = unitDS;
                 // The code is stored before loading, so a later call with the same code takes the
-                // reuse branch even when this load fails below, unless the code does not parse.
+                // reuse branch, unless the code does not parse or this load fails below.
                 oldComCode = unitDS.CommercialCode;
 
                 // forzo la costruzione del commerciale senza passare dalla UI unitConfig.build...
@@ -179,7 +179,7 @@ namespace Selection.air_to_water
                     Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),
                     Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                     Generic_.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 #region set default data
 

@@ -128,6 +128,7 @@ namespace Selection.air_to_water
 				nominalVolt = 440; // FAKE DATA
 				if (!ke.LoadValues("", "", "", "", "", "", "", "", "", ""))
 				{
+					oldComCode = string.Empty;
 					return false;
 				}
 
