@@ -116,8 +116,8 @@ namespace Selection.air_to_water
             else
             {
                 // From here on ke is the working data set. oldComCode is stored before the loading
-                // steps below, so a later call with the same code takes the cached path even if
-                // this load fails partway, unless the code does not parse.
+                // steps below, so a later call with the same code takes the cached path, unless the
+                // code does not parse or this load fails.
                 ke = unitDS;
                 oldComCode = ke.CommercialCode;
 
@@ -167,6 +167,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
                     ke.Messages.Add(new CalculationMessage { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 

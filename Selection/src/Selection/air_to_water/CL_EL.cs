@@ -79,7 +79,7 @@ namespace Selection.air_to_water
             {
                 // New commercial code: unitDS becomes the cache and everything below is reloaded;
                 // oldComCode is updated before the loading can fail, so a later call with this
-                // code takes the cached branch unless the code could not be parsed.
+                // code takes the cached branch unless the code could not be parsed or loaded.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine is owned by the caller and keeps its own code; only a private
@@ -133,6 +133,7 @@ namespace Selection.air_to_water
                 if (ke.LoadOldValues(this.unitCode, this.unitVersion, string.Empty) == false)
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -101,7 +101,8 @@ namespace Selection.air_to_water
                 // From here on ke and the caller's set are the same object until it is handed back
                 // at the end.
                 ke = unitDS;
-                // Stored before loading, so the next call with this code takes the cached branch.
+                // Stored before loading and cleared again if parsing or loading fails, so the next
+                // call with this code takes the cached branch only once it has loaded.
                 oldComCode = unitDS.CommercialCode;
 
                 // A linked engine belongs to the caller and already carries its code, so it is not
@@ -124,6 +125,7 @@ namespace Selection.air_to_water
 
                 if (!ke.LoadValues("", "", "", "", "", "", "", "", "", ""))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

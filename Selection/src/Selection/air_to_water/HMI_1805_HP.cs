@@ -116,7 +116,7 @@ namespace Selection.air_to_water
                     unitVolt = 400;
                     nominalVolt = 400;
                 }
-                if (!ke.LoadValues(unitConfig.GetKey("power_supply"), "", "", "", "", "", unitConfig.GetKey("power_supply"), "", "", "")) { return false; }
+                if (!ke.LoadValues(unitConfig.GetKey("power_supply"), "", "", "", "", "", unitConfig.GetKey("power_supply"), "", "", "")) { oldComCode = string.Empty; return false; }
 
                 //REFERENCES
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;

@@ -100,8 +100,8 @@ namespace Selection.air_to_water
             else
             {
                 // From here on ke and unitDS are the same object, and oldComCode already holds the
-                // new code. That happens before parsing, so an early return below still counts
-                // this code as loaded, except for a code that does not parse.
+                // new code. That happens before parsing, so each early return below clears it
+                // again.
                 ke = unitDS;
                 oldComCode = unitDS.CommercialCode;
 
@@ -128,6 +128,7 @@ namespace Selection.air_to_water
 
                 if (!ke.LoadValues("", "", "", "", "", "", "", "", "", ""))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -135,6 +135,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadValues(unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
                                   unitConfig.GetKey("power_supply"), string.Empty, string.Empty, string.Empty))
                 {
+                    oldComCode = string.Empty;
                     return false; // required stop elaboration for critical errors
                 }
 
