@@ -123,7 +123,7 @@ namespace Selection
 						unitConfig.GetKey("version"),
 						unitConfig.GetKey("version")
 					))
-						return false;
+					{ oldComCode = string.Empty; return false; }
 
 					ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 					// Reference inlet is outlet plus the design DT; with the defaults set in

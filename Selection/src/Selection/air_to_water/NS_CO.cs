@@ -130,6 +130,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -119,7 +119,7 @@ namespace Selection.air_to_water
                 ke.UnitSize = unitConfig.GetKey("size");
 
                 if (unitConfig.Message.Item3 == ConfigEngine.MessageTypes.ParsingCodeError)
-                    return false;
+                { oldComCode = String.Empty; return false; }
 
                 unitVersion = unitConfig.ReadDbSearchVersion();
 
@@ -166,6 +166,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
                     ke.Messages.Add(new CalculationMessage { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = String.Empty;
                     return false;
                 }
 

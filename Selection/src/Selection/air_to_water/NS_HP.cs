@@ -73,8 +73,8 @@ namespace Selection.air_to_water
             }
             else
             {
-                // Both the data set and the code are cached before loading. A failed load
-                // therefore still marks the code as seen.
+                // Both the data set and the code are cached before loading. A failed parse or
+                // load clears the code again.
                 this.ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -115,11 +115,12 @@ namespace Selection.air_to_water
                         this.nominalVolt = 400;
                         break;
                 }
-                // A failed load adds a message that cannot be cleared, so the code stays in error
-                // until it changes.
+                // A failed load adds a message that cannot be cleared and forgets the code, so the
+                // next call with it loads again.
                 if (!ke.LoadOldValues(this.unitCode, unitVersion, unitConfig.GetKey("heat_recovery")))
                 {
                     ke.Messages.Add(new Generic.CalculationMessage() {message = Generic.eCalcMessages.DataLoading, Clearable = false});
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 

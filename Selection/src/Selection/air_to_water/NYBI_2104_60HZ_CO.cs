@@ -152,6 +152,7 @@ namespace Selection.air_to_water
                 // string is built from fan_group and power_supply, in that order.
                 if (!ke.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("fan_group"), string.Empty, unitConfig.IsValue("heat_recovery", "°") ? "" : unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("heat_recovery"), string.Empty, zentaVio.Generic.BuildDbVersion(new[] { unitConfig.GetKey("fan_group"), unitConfig.GetKey("power_supply") }), string.Empty, unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -95,7 +95,7 @@ namespace Selection.air_to_water
                 // Copy the basic informations
                 ke = unitDS;
                 // The code is stored before loading, so a later call with the same code takes the
-                // short path; a code that cannot be parsed clears it again.
+                // short path; a code that cannot be parsed or loaded clears it again.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked) unitConfig.CommercialCode = ke.CommercialCode;
 
@@ -143,6 +143,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version")
                     ))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

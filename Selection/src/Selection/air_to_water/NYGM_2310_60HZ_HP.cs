@@ -119,8 +119,8 @@ namespace Selection.air_to_water
                 // From here ke and the caller's unitDS are the same object, so the changes below
                 // show up in the caller's structure too.
                 this.ke = unitDS;
-                // Stored before loading, so a code that failed to load is still treated as cached
-                // on the next call with the same code; a code that fails to parse clears it again.
+                // Stored before loading; a code that fails to parse or to load clears it again, so
+                // the next call with the same code loads it again.
                 this.oldComCode = unitDS.CommercialCode;
 
                 if (!this.isEngineLinked)
@@ -173,7 +173,7 @@ namespace Selection.air_to_water
                     string.Empty,
                     this.unitConfig.GetKey("fan_group"),
                     string.Empty))
-                        return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 this.ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Inlet is the outlet plus the design difference: 6.67 + 5.56 = 12.23 °C.

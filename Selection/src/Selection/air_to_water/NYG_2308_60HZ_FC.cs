@@ -152,7 +152,7 @@ namespace Selection.air_to_water
 						   string.Empty,
 						   unitConfig.GetKey("fan_group"),
 						   string.Empty)))
-					return false;
+				{ oldComCode = string.Empty; return false; }
 
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 				ke.GeneralData.Cooling.referenceWaterTemperatureIN = COOLING_WATER_OUT + COOLING_WATER_DT;

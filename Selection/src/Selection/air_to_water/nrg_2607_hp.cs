@@ -94,7 +94,7 @@ namespace Selection.air_to_water
                 if (CalculateToo)
                 {
                     // Restores the cached unit data into the caller's structure while keeping the
-                    // pumps already chosen there; any load messages stored in the cache abort the
+                    // pumps already chosen there; any messages left in the cache abort the
                     // calculation before it runs.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
                     if (ke.Messages.Count > 0)
@@ -150,7 +150,7 @@ namespace Selection.air_to_water
                     BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group"), unitConfig.GetKey("plumbing")),   // heat_plumb
                     unitConfig.GetKey("version"))                                               // heat_plumb
                     )
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 // Unit rated setting
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
