@@ -137,6 +137,7 @@ namespace Selection.air_to_water
                     unitConfig.GetKey("version"),
                     ""))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -108,7 +108,8 @@ namespace Selection.air_to_water
 			else
 			{
 				// The cached set and the code are recorded before loading, so the next call with
-				// the same code takes the fast path above unless the code could not be parsed.
+				// the same code takes the fast path above unless the code could not be parsed or
+				// loaded.
 				ke = unitDS;
 				oldComCode = unitDS.CommercialCode;
 				
@@ -146,7 +147,7 @@ namespace Selection.air_to_water
 					Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),                                              //FreeCooling + Fans
 					Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), //Heat recovery
 					Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))                                              //Heat recovery + Fans
-					return false;
+				{ oldComCode = String.Empty; return false; }
 
 				ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
 				// The reference inlet is outlet plus delta T: 7 + 5 = 12.

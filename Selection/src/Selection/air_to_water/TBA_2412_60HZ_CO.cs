@@ -301,7 +301,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadValues(unitConfig.GetKey("power_supply"), unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing"),
                     string.Empty, unitConfig.GetKey("heat_recovery"), string.Empty,
                     Generic.BuildDbVersion(unitConfig.GetKey("power_supply"), unitConfig.GetKey("plumbing")), unitConfig.GetKey("version"), unitConfig.GetKey("version"), string.Empty))
-                    return false;
+                { oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // Reference inlet water is outlet plus rated temperature difference: 6.67 + 5.56 =

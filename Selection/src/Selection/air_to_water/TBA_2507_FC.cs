@@ -130,6 +130,7 @@ namespace Selection.air_to_water
                                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")),
                                    Generic.BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -133,7 +133,7 @@ namespace Selection.air_to_water
                                    BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version")),   //refrigerant charge correction
                                    BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("heat_recovery"), unitConfig.GetKey("version"), unitConfig.GetKey("plumbing")), //recovery 
                                    BuildDbVersion(unitConfig.GetKey("model"), unitConfig.GetKey("version"))))  //fans
-                    return false;
+                { this.oldComCode = string.Empty; return false; }
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The reference inlet is the outlet plus the DT: 7 + 5 = 12.

@@ -104,8 +104,8 @@ namespace Selection.air_to_water
             else
             {
                 // The caller's object becomes the cached data, and oldComCode is updated straight
-                // away, so a later call with the same code takes the cheaper branch above even if
-                // loading below returns early, unless the code could not be parsed.
+                // away, so a later call with the same code takes the cheaper branch above, unless
+                // the code could not be parsed or loading below returns early.
                 this.ke = unitDS;
                 this.oldComCode = unitDS.CommercialCode;
 
@@ -147,6 +147,7 @@ namespace Selection.air_to_water
                 Generic.BuildDbVersion(this.unitConfig.GetKey("heat_recovery"), this.unitConfig.GetKey("version"), this.unitConfig.GetKey("plumbing")), // drawingLabel
                 this.unitConfig.GetKey("version"))) // pressureLabel
                 {
+                    this.oldComCode = string.Empty;
                     return false;
                 }
 

@@ -91,9 +91,8 @@ namespace Selection.air_to_water
                 // From here on ke and unitDS are the same object, so everything loaded below also
                 // lands in the caller's structure before the final assignment.
                 ke = unitDS;
-                // The cache key is recorded before the load succeeds, so a failed load for this
-                // code is not retried by a later call with the same code; that call goes straight
-                // to the copy branch. A code that cannot be parsed clears the key again.
+                // The cache key is recorded before the load succeeds. A code that cannot be parsed
+                // or loaded clears the key again, so a later call with it loads again.
                 oldComCode = unitDS.CommercialCode;
                 // A linked engine is owned by the caller and already carries its code; only a
                 // private engine gets the code pushed into it here.
@@ -128,6 +127,7 @@ namespace Selection.air_to_water
                 // file unit
                 if (!ke.LoadValues(BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("fan_group")), unitConfig.GetKey("version"), "", "", unitConfig.GetKey("version"), BuildDbVersion(unitConfig.GetKey("version"), unitConfig.GetKey("power_supply")), unitConfig.GetKey("version"), unitConfig.GetKey("version"), unitConfig.GetKey("version")))
                 {
+                    oldComCode = string.Empty;
                     return false;
                 }
 

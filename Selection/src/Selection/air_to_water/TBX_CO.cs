@@ -107,7 +107,7 @@ namespace Selection.air_to_water
             {
                 ke = unitDS;
                 // The code is remembered before loading starts, so a later call with the same code
-                // takes the reuse branch above unless the code could not be parsed.
+                // takes the reuse branch above unless the code could not be parsed or loaded.
                 oldComCode = unitDS.CommercialCode;
                 if (!isEngineLinked) { unitConfig.CommercialCode = ke.CommercialCode; }
 
@@ -130,6 +130,7 @@ namespace Selection.air_to_water
                 if (!ke.LoadOldValues(unitCode, unitVersion, String.Empty))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });
+                    oldComCode = string.Empty;
                     return false;
                 }
 

@@ -71,8 +71,8 @@ namespace Selection.air_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
-                    // Errors kept from the last full load are handed back unchanged, so a code
-                    // that failed once keeps failing until the code changes.
+                    // Messages left on the cached set are handed back unchanged, and the call fails
+                    // without recalculating.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
                     if (ke.Messages.Count > 0)
                     {
@@ -87,8 +87,8 @@ namespace Selection.air_to_water
                 // reloads everything; the same code with CalculateToo only recopies the cached
                 // data into the caller's set, keeping its pumps, and recalculates.
                 ke = unitDS;
-                // Stored before loading finishes; a parse error clears it again, while a later early
-                // return still leaves this code marked as loaded and the next call takes the recopy path.
+                // Stored before loading finishes; a parse error or a failed load clears it again, so
+                // the next call loads again instead of taking the recopy path.
                 oldComCode = unitDS.CommercialCode;
 
                 if (!isEngineLinked)
@@ -127,6 +127,7 @@ namespace Selection.air_to_water
                     Generic.BuildDbVersion(new string[] { unitConfig.GetKey("version"), unitConfig.GetKey("plumbing") }), //versione costruttiva+idraulica per la lettura delle pompe
                     String.Empty))
                 {
+                    oldComCode = String.Empty;
                     return false;
                 }
 
