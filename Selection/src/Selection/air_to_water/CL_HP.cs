@@ -156,8 +156,8 @@ namespace Selection.air_to_water
                 }
 
                 // Loading fails when no stored data exists for this unit, version and
-                // heat-recovery key. The message is not clearable, so the selection stays in
-                // error.
+                // heat-recovery key. The message is not clearable, and the code is forgotten so
+                // the next call loads it again.
                 if (!ke.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
                     ke.Messages.Add(new zentaVio.Generic.CalculationMessage() { message = zentaVio.Generic.eCalcMessages.DataLoading, Clearable = false });

@@ -113,8 +113,8 @@ namespace Selection.air_to_water
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
-                    // Messages left on the cached set mean the last load failed, so recalculating
-                    // would repeat the failure.
+                    // Messages left on the cached set stop the call, which fails without
+                    // recalculating.
                     if (ke.Messages.Count > 0)
                     {
                         unitDS.Messages = ke.Messages;

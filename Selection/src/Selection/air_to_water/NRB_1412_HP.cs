@@ -96,8 +96,8 @@ namespace Selection.air_to_water
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.ke);
-                    // Messages left from the earlier load are treated as blocking here, so a
-                    // cached unit whose load failed never recalculates.
+                    // Messages left on ke after the copy are treated as blocking here, and the
+                    // call fails without recalculating.
                     if (this.ke.Messages.Count > 0)
                     {
                         unitDS.Messages = this.ke.Messages;

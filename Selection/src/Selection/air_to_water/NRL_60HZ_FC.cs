@@ -86,8 +86,8 @@ namespace Selection.air_to_water
         public override bool GetUnitData(ref sAWchiller unitDS, bool CalculateToo = true)
         {
             // Results are cached per commercial code. On a repeat call only the working data is
-            // cleared and recalculated, and pump selections from the earlier load are kept. A
-            // loading error already recorded in ke stops this path.
+            // cleared and recalculated, and pump selections from the earlier load are kept. Any
+            // message left on ke after the copy stops this path.
             if (oldComCode == unitDS.CommercialCode)
             {
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;

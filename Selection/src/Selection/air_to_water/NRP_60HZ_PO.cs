@@ -139,8 +139,8 @@ namespace Selection.air_to_water
                 }
 
 
-                // A failed data load adds a message that cannot be cleared, so this selection
-                // stays in error.
+                // A failed data load adds a message that cannot be cleared and forgets the code,
+                // so the next call loads it again.
                 if (!ke.LoadOldValues(unitCode, unitVersion, "T", new double[] { COOLING_WATER_DT, 5, 5, 5 }, new double[] { 9.48, 9.5, 42.5, 42.5}))
                 {
                     ke.Messages.Add(new zentaVio.Generic.CalculationMessage { message = zentaVio.Generic.eCalcMessages.DataLoading, Clearable = false });

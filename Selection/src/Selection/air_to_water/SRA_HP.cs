@@ -136,8 +136,8 @@ namespace Selection.air_to_water
                     nominalVolt = 400;
                 }
 
-                // Without stored unit data nothing can be rated; the message is not clearable so
-                // it survives later clears.
+                // Without stored unit data nothing can be rated; the message is not clearable, and
+                // the code is forgotten so the next call loads it again.
                 if (!ke.LoadOldValues(unitCode, unitVersion, "°"))
                 {
                     ke.Messages.Add(new CalculationMessage() { message = eCalcMessages.DataLoading, Clearable = false });

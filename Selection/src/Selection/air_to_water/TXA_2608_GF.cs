@@ -103,8 +103,7 @@ namespace Selection.air_to_water
                 if (CalculateToo)
                 {
                     // Any message already stored on the cached sheet is returned to the caller and
-                    // stops the calculation, so an error from the first load persists for that
-                    // code.
+                    // stops the calculation.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref ke);
                     if (ke.Messages.Count > 0)
                     {

@@ -84,7 +84,7 @@ namespace Selection.water_to_water
                 if (CalculateToo)
                 {
                     // The cached data is copied into the caller's object, but the caller's pumps
-                    // are kept. Messages left from an earlier load failure stop the call here.
+                    // are kept. Messages left on DS after the copy stop the call here.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
                     if (DS.Messages.Count > 0)
                     {

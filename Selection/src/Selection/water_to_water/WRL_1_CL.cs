@@ -142,8 +142,8 @@ namespace Selection.water_to_water
                         break;
                 }
 
-                // This message is not clearable, so this code path stays failed until the
-                // commercial code changes and data reloads.
+                // This message is not clearable. The code is not cached yet, so the next call
+                // loads it again.
                 if (!DS.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery")))
                 {
                     DS.Messages.Add(new CalculationMessage { message = eCalcMessages.DataLoading, Clearable = false });

@@ -172,8 +172,8 @@ namespace Selection.water_to_water
                 }
                 if (!DS.LoadOldValues(unitCode, unitVersion, unitConfig.GetKey("heat_recovery"), null, null))
                 {
-                    // This message is not clearable, so the failure survives later ClearAndCopy
-                    // calls.
+                    // This message is not clearable. The code is not cached yet, so the next call
+                    // loads it again.
                     DS.Messages.Add(new Generic.CalculationMessage() { message = Generic.eCalcMessages.DataLoading, Clearable = false });
                     return false;
                 }

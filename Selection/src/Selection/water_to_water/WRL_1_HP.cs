@@ -96,9 +96,8 @@ namespace Selection.water_to_water
           // kept, so the pump selections made on the caller's side survive a recalculation of the
           // same unit.
           unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);
-          // Messages left over from the earlier load, such as a data-loading or pump mismatch
-          // error, are handed back at once, and the calculation is not run again on data that
-          // failed to load.
+          // Messages left on DS after the copy are handed back at once, and the calculation
+          // is not run again.
           if (this.DS.Messages.Count > 0)
           {
             unitDS.Messages = this.DS.Messages;

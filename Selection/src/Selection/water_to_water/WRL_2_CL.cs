@@ -87,8 +87,8 @@ namespace Selection.water_to_water
                 {
                     // riassegno solo eventuali modifiche da parte dell'utente
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
-                    // Messages left from the earlier load (data loading, pump mismatch) are passed
-                    // back, and the call fails before any calculation.
+                    // Messages left on DS after the copy are passed back, and the call fails before
+                    // any calculation.
                     if (DS.Messages.Count > 0)
                     {
                         // eventuali errori
