@@ -87,9 +87,8 @@ namespace Selection.water_to_water
                 if (CalculateToo)
                 {
                     // This copies the cached results into the caller's structure but keeps the
-                    // caller's pumps. Cached messages are returned as a failure without
-                    // recalculating, so a code that failed once keeps failing until the commercial
-                    // code changes.
+                    // caller's pumps. Messages left on DS after the copy are returned as a failure
+                    // without recalculating.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);
                     if (this.DS.Messages.Count > 0)
                     {

@@ -107,8 +107,8 @@ namespace Selection.water_to_water
                     //  Exit if unit selection results in errors.
                     if (DS.Messages.Count > 0)
                     {
-                        // A cached selection that already failed returns its messages at once,
-                        // with no recalculation.
+                        // Messages left on DS after the copy (only non-clearable ones are kept)
+                        // are returned at once, with no recalculation.
                         unitDS.Messages = DS.Messages;
                         return false;
                     }

@@ -139,8 +139,8 @@ namespace Selection.water_to_water
 				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo)
 				{
-					// On the cached path, messages from the previous calculation block the result,
-					// so an earlier failure keeps failing until the code changes.
+					// On the cached path, messages left on DS after the copy (only non-clearable
+					// ones are kept) block the result.
 					unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
 					if (DS.Messages.Count > 0)
 					{

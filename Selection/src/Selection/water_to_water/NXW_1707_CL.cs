@@ -76,8 +76,8 @@ namespace Selection.water_to_water
         {
             // The cache is keyed on the commercial code. With the same code, the data loaded
             // earlier in DS is copied back into the caller's structure, keeping its pumps. Any
-            // message already present stops the call with false, so an earlier failure keeps
-            // failing until the code changes.
+            // message left on DS after the copy stops the call with false. A code that failed to
+            // parse or load is not cached, so it is loaded again.
             if (oldComCode == unitDS.CommercialCode)
             {
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;

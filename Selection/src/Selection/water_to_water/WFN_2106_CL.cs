@@ -98,8 +98,8 @@ namespace Selection.water_to_water
                 if (CalculateToo)
                 {
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
-                    // Messages left from the previous run of this unit are returned at once, so an
-                    // unchanged unit that failed before keeps failing without another calculation.
+                    // Messages left on DS after the copy (only non-clearable ones are kept) are
+                    // returned at once, without another calculation.
                     if (DS.Messages.Count > 0)
                     {
                         unitDS.Messages = DS.Messages;

@@ -102,8 +102,8 @@ namespace Selection.water_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
-                    // Cached messages are handed back with a false result, so a failed
-                    // configuration keeps failing until the commercial code changes.
+                    // Messages left on DS after the copy are handed back with a false result. A
+                    // code that failed to parse or load is not cached.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref this.DS);
 
                     if (this.DS.Messages.Count > 0)

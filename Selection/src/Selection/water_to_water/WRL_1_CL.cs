@@ -87,8 +87,7 @@ namespace Selection.water_to_water
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
                 if (CalculateToo)
                 {
-                    // Stored messages on the cached DS mean the last run already failed, so this
-                    // run stops before recalculating.
+                    // Messages left on DS after the copy stop this run before recalculating.
                     unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
 
                     if (DS.Messages.Count > 0)

@@ -82,9 +82,8 @@ namespace Selection.water_to_water {
 				if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
 				if (CalculateToo) {
 					unitDS.ClearAndCopyDataButKeepingPumps(ref DS);
-					// Messages already in the cached DS are handed back and the call fails before
-					// any recalculation, so a code that produced errors keeps failing until a
-					// different code is loaded.
+					// Messages left on DS after the copy (only non-clearable ones are kept) are
+					// handed back and the call fails before any recalculation.
 					if (DS.Messages.Count > 0) {
 						unitDS.Messages = DS.Messages;
 						return false;
