@@ -148,6 +148,17 @@ public class AirToWaterModelTests
     }
 
     [Fact]
+    public void PumpMismatchFailsAgainOnTheSameObject()
+    {
+        var model = Model();
+        var ds = Point(35, 7);
+        ds.CommercialCode = "BSM1500A°P1°°";                                // plumbing P1 has no pump in the data
+        Assert.False(model.GetUnitData(ref ds));
+        Assert.False(model.GetUnitData(ref ds));                            // the same object again: the mismatch is kept, not cleared with it
+        Assert.Contains(ds.Messages, m => m.message == Generic.eCalcMessages.PumpMissedMatch);
+    }
+
+    [Fact]
     public void CapsuleBoosterInletFollowsItsOutlet()
     {
         var model = Model("CPS_2007_UP", null);

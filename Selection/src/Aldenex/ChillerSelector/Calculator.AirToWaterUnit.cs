@@ -197,6 +197,9 @@ namespace Aldenex.ChillerSelector
                 // copied afterwards (pressures, height, low air temperature, sound distance,
                 // description, rule) are not touched by ClearData, so they still hold the source
                 // values.
+                // The messages copyTo keeps are taken first: when the caller passes the cached
+                // object itself, ClearData would empty them.
+                var keptMessages = copyTo.Messages.Where(x => !x.Clearable).ToList();
                 ClearData();
                 copyTo.EnergyAnalysis.Cooling.Clear();
                 copyTo.EnergyAnalysis.Heating.Clear();
@@ -205,7 +208,7 @@ namespace Aldenex.ChillerSelector
                 copyTo.Description = Description;
                 // Messages marked non-clearable survive on copyTo; all others are dropped. A list
                 // with only clearable messages becomes empty.
-                copyTo.Messages = copyTo.Messages.Where(x => !x.Clearable).ToList(); // Conserva solo i messaggi rilevanti per il layout tecnico (BTI+schema)
+                copyTo.Messages = keptMessages; // Conserva solo i messaggi rilevanti per il layout tecnico (BTI+schema)
                 copyTo.CalculationRule = CalculationRule;
                 Results.Cooling.Pumps = ObjectExtensions.DeepCopy(CoolingPumps);
                 // FreeCooling and Recovery_CoolData have no pumps of their own in the snapshot;

@@ -44,6 +44,9 @@ namespace Aldenex.ChillerSelector
                 var recoveryPumps = copyTo.Results.WorkingModes.RecoveryOnly.Recovery.Pumps.DeepCopy(); // inner pumps in only recovery mode
                 var boosterInnerPumps = copyTo.Results.WorkingModes.BoosterOnly.Booster.InnerPumps.DeepCopy(); // inner pumps in only booster mode
                 var boosterOuterPumps = copyTo.Results.WorkingModes.BoosterOnly.Booster.OuterPumps.DeepCopy(); // outer pumps in only booster mode
+                // Taken first too: when the caller passes the cached object itself, ClearData
+                // would empty the messages kept below.
+                var keptMessages = copyTo.Messages.Where(x => x.Clearable == false).ToList();
                 ClearData();
                 copyTo.EnergyAnalysis.Cooling.Clear();
 				copyTo.EnergyAnalysis.Heating.Clear();
@@ -53,7 +56,7 @@ namespace Aldenex.ChillerSelector
 
 				// Only messages flagged as not clearable are kept. The data-loading error written
 				// by LoadValues is one of these, so it survives every recalculation.
-				copyTo.Messages = copyTo.Messages.Where(x => x.Clearable == false).ToList();
+				copyTo.Messages = keptMessages;
 
                 copyTo.CalculationRule = CalculationRule;
                 #region Plant types & optional hydraulic pumps
@@ -270,6 +273,9 @@ namespace Aldenex.ChillerSelector
 				var recoveryInnerPumps = copyTo.Results.Recovery.InnerPumps.DeepCopy(); // inner pumps of recovery mode
                 var jollyInnerPumps = copyTo.Results.JollyData.InnerPumps.DeepCopy(); // inner pumps of jolly mode
                 var jollyOuterPumps = copyTo.Results.JollyData.OuterPumps.DeepCopy(); // outer pumps of jolly mode
+                // Taken first too: when the caller passes the cached object itself, ClearData
+                // would empty the messages kept below.
+                var keptMessages = copyTo.Messages.Where(x => x.Clearable == false).ToList();
 
                 this.ClearData();
 				copyTo.EnergyAnalysis.Cooling.Clear();
@@ -278,7 +284,7 @@ namespace Aldenex.ChillerSelector
 				copyTo.Description = this.Description;
                 // Only non-clearable messages stay on the target. Load errors stay visible after a
                 // recalculation.
-                copyTo.Messages = copyTo.Messages.Where(x => x.Clearable == false).ToList();
+                copyTo.Messages = keptMessages;
                 copyTo.CalculationRule = this.CalculationRule;
 
                 #region Plant types & optional hydraulic pumps
