@@ -104,6 +104,23 @@ public class WaterToWaterModelTests
     }
 
     [Fact]
+    public void HeatPumpHeatingPartLoadStartsFromTheHeatingRating()
+    {
+        var unit = Model<Selection.water_to_water._Base>("water_to_water", "WWMG_2510_60HZ_HP");
+        unit.Init("WWMG_2510_60HZ_HP", Generic.eSelectionType.Checking, "WWMG00501°°°");
+        var DS = new sWWchiller { UnitCode = "WWMG_2510_60HZ_HP", CommercialCode = "WWMG00501°°°" };
+        DS.Results.Heating.ToDo = true;                                   // 12.22/6.67 °C source water, 35/40.56 °C user water
+        DS.Results.Heating.OuterExchanger.OutletTemperature = 6.67; DS.Results.Heating.InnerExchanger.OutletTemperature = 40.56;
+        DS.Results.Heating.PartLoadData.Add(new Aldenex.ChillerSelector.partLoad.WaterToWaterGridRow { Load = 100, OuterWaterOut = 6.67, OuterWaterDt = 5.55, InnerWaterOut = 40.56, InnerWaterDt = 5.56 });
+        DS.Results.Heating.PartLoadData.Add(new Aldenex.ChillerSelector.partLoad.WaterToWaterGridRow { Load = 50, OuterWaterIn = 12.22, OuterWaterDt = 2.8, InnerWaterIn = 35, InnerWaterDt = 2.8 });
+        Assert.True(unit.GetUnitData(ref DS), string.Join(",", DS.Messages.Select(m => m.message)));
+        Assert.Equal(60000, DS.GeneralData.Heating.Capacity);
+        var steps = DS.Results.Heating.PartLoadData;
+        Assert.Equal(new[] { 60000, 14000 }, new[] { steps[0].Capacity, steps[0].Power });   // the heating rating, not the cooling one (50300, 11200)
+        Assert.InRange(steps[1].Capacity, 29000, 31000);                 // half of it
+    }
+
+    [Fact]
     public void DryCoolerVerifiedByItsFamily()
     {
         var unit = new Aldenex.RCDCSelector.Calculator.sRCDC { UnitFamily = "WDR" };

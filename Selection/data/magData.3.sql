@@ -49,6 +49,9 @@ INSERT INTO ConfigSizes VALUES('BSM_1501_60HZ_CO','150',0,1,'#_0_A_°_00_°_°')
 -- A 60 Hz water-to-water family (WWM_1709_60HZ_CO), two sizes: rated without the energy table.
 INSERT INTO ConfigDefinition VALUES('WWM_1709_60HZ_CO','WWM',1,'size|0050:0060 model|1:2 power_supply|°:6 hydro_kit|°:P power_connection|°:S','','','','');
 INSERT INTO ConfigSizes VALUES('WWM_1709_60HZ_CO','0050',0,1,'#_1_°_°_°'),('WWM_1709_60HZ_CO','0060',0,1,'#_1_°_°_°');
+-- A 60 Hz water-to-water heat pump reversing on the refrigerant side (WWMG_2510_60HZ_HP), one size.
+INSERT INTO ConfigDefinition VALUES('WWMG_2510_60HZ_HP','WWMG',1,'size|0050 model|1 power_supply|°:6 hydro_kit|°:P power_connection|°:S','','','','');
+INSERT INTO ConfigSizes VALUES('WWMG_2510_60HZ_HP','0050',0,1,'#_1_°_°_°');
 -- The heat recovery unit REPURO, sizes 100 and 170.
 INSERT INTO ConfigDefinition VALUES('REPURO','REP',1,'size|100:170','','','','');
 INSERT INTO ConfigSizes VALUES('REPURO','100',0,1,'#'),('REPURO','170',0,1,'#');

@@ -133,6 +133,22 @@ INSERT INTO Polynomial VALUES('WWM_1709_60HZ_CO','0050','°','1','cooling','capa
 INSERT INTO Envelopes VALUES('WWM_1709_60HZ_CO','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'4 25, 18 25, 18 55, 4 55');
 -- its sizes by model (Version '1'), as the search by capacity lists them (Generic.FindUnitRange)
 INSERT INTO Performances VALUES('WWM_1709_60HZ_CO','0050','1','cooling',50300,11200,24.0),('WWM_1709_60HZ_CO','0060','1','cooling',61000,13500,29.0);
+-- WWMG_2510_60HZ_HP (water-to-water heat pump, 60 Hz), size 0050: heating polynomials in two part-load steps
+-- (x the source outlet, y the user outlet).
+INSERT INTO Performances VALUES('WWMG_2510_60HZ_HP','0050','%','cooling',50300,11200,24.0),('WWMG_2510_60HZ_HP','0050','%','heating',60000,14000,28.0);
+INSERT INTO Generic VALUES('WWMG_2510_60HZ_HP','0050','%','0','0',5.1,0,0,0,0,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Exchangers VALUES('WWMG_2510_60HZ_HP','0050','%',0,0,1,0,'2"','2"',4.0,4300,14500,19.0,21.0,0,0,0,0),('WWMG_2510_60HZ_HP','0050','%',1,0,1,0,'2"','2"',4.0,5200,17500,18.0,20.0,0,0,0,0);
+INSERT INTO CoolingCircuits VALUES('WWMG_2510_60HZ_HP','0050','%',0,0,2,12.0,0,1,0.03,0);
+INSERT INTO Currents VALUES('WWMG_2510_60HZ_HP','0050','%',26.0,98.0,30.0,45.0,5);
+INSERT INTO SizeWeights VALUES('WWMG_2510_60HZ_HP','0050','%',330,345,1400,0,0,800,0,0,1000,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('WWMG_2510_60HZ_HP','0050','%',600,600,600,600,0,0,0,0);
+INSERT INTO Polynomial VALUES('WWMG_2510_60HZ_HP','0050','1','','cooling','capacity',0,-20,80,0.85,0.030,-0.004,0,0,0,0,0,0,0),
+('WWMG_2510_60HZ_HP','0050','1','','cooling','absorbed',0,-20,80,0.63,-0.008,0.011,0,0,0,0,0,0,0),
+('WWMG_2510_60HZ_HP','0050','1','','heating','capacity',0,-20,80,0.915,0.025,-0.002,0,0,0,0,0,0,0),
+('WWMG_2510_60HZ_HP','0050','1','','heating','absorbed',0,-20,80,0.547,-0.006,0.011,0,0,0,0,0,0,0),
+('WWMG_2510_60HZ_HP','0050','1','','heating','capacity',1,-20,80,0.4575,0.0125,-0.001,0,0,0,0,0,0,0),
+('WWMG_2510_60HZ_HP','0050','1','','heating','absorbed',1,-20,80,0.3282,-0.0036,0.0066,0,0,0,0,0,0,0);
+INSERT INTO Envelopes VALUES('WWMG_2510_60HZ_HP','%','%','cooling',0,'std','Envelope_Standard','Standard','',0,0,0,1,0,'4 25, 18 25, 18 55, 4 55');
 -- EHT_2003 (chilled beam) EHT2012A: key 0 dimensions A, B, C and weight; key 1 nominal data.
 INSERT INTO Generic VALUES('EHT_2003','2012A','%','0','0',1200,593,210,24,NULL,NULL,NULL,NULL,NULL,NULL),('EHT_2003','2012A','%','1','0',16,4.5,0.04,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
 -- REPURO (heat recovery): fan curves 1 (G4 filters) and 2 (F7) of sizes 100 and 170, one line (P 1) of flow (m3/h) and

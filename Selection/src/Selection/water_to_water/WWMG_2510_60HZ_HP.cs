@@ -524,8 +524,8 @@ namespace Selection.water_to_water
             }
             if (DS.Results.Heating.PartLoadData.Count > 0)
             {
-                DS.Results.Heating.PartLoadData[0].Capacity = DS.GeneralData.Cooling.Capacity;
-                DS.Results.Heating.PartLoadData[0].Power = DS.GeneralData.Cooling.Power;
+                DS.Results.Heating.PartLoadData[0].Capacity = DS.GeneralData.Heating.Capacity;
+                DS.Results.Heating.PartLoadData[0].Power = DS.GeneralData.Heating.Power;
                 part_load.Calculate4AHRI(unitCode, unitConfig.GetKey("size"), heat_keys.Item1, heat_keys.Item2,
                                          DS.Results.Heating.PartLoadData,
                                          DS.GeneralData.OuterExchanger.Kcoefficient,
