@@ -707,8 +707,8 @@ namespace Selection.water_to_water
             var tv = tValves.Find(unitApplication);
             // Only the "X" valve can turn the whole envelope into a dashed, unfilled outline, and
             // only when a datasheet is already loaded. Every other valve always splits the
-            // envelope at its slicers.
-            if (tv.Name == "X") // expansion valve
+            // envelope at its slicers; an application with no valve (e.g. "Z") keeps it whole.
+            if (tv != null && tv.Name == "X") // expansion valve
             {
                 if (DS != null)
                 {
@@ -731,7 +731,7 @@ namespace Selection.water_to_water
                     }
                 }
             }
-            else
+            else if (tv != null)
             {
                 foreach (Envelope e in curves)
                     e.SplitFromXvalue(tv.Slicers, tv.EnvelopeIndex);

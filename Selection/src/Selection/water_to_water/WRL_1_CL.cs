@@ -499,8 +499,8 @@ namespace Selection.water_to_water
         {
             List<Envelope> list = new List<Envelope>();
             Envelope crvs;
-            // The valve for the application key is dereferenced below. Only "°" and "Y" are
-            // registered in Setup.
+            // The valve for the application key. Only "°" and "Y" are registered in Setup, so
+            // any other application (e.g. "Z") finds none and keeps the whole envelope.
             ThermostaticValve TV = tValves.Find(unitConfig.GetKey("application"));
 
             //Configuration 7 (standard)
@@ -516,7 +516,7 @@ namespace Selection.water_to_water
             crvs.Type = Envelope.EnvelopeType.Standard;
             // Splits the outline at the valve's slicer values, e.g. 4 for both "°" and "Y", and
             // keeps the part chosen by EnvelopeIndex (1 or 0).
-            crvs.SplitFromXvalue(TV.Slicers, TV.EnvelopeIndex);
+            if (TV != null) crvs.SplitFromXvalue(TV.Slicers, TV.EnvelopeIndex);
             list.Add(crvs, eCalcWhere.Cooling);
 
             return list;

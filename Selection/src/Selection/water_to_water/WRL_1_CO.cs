@@ -725,7 +725,7 @@ namespace Selection.water_to_water
             explicitEnvelope = new Envelope();
             // One polygon with x = user outlet (-8..18) and y = geo outlet (25..55). The valve's
             // slicers and envelope index then narrow it, so the usable area depends on the
-            // application.
+            // application; one with no registered valve (e.g. "Z") keeps the whole polygon.
             explicitEnvelope.Add(-8, 25);
             explicitEnvelope.Add(-8, 44);
             explicitEnvelope.Add(4, 55);
@@ -733,7 +733,7 @@ namespace Selection.water_to_water
             explicitEnvelope.Add(18, 31);
             explicitEnvelope.Add(10, 25);
             explicitEnvelope.Type = Envelope.EnvelopeType.Standard;
-            explicitEnvelope.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
+            if (tValve != null) explicitEnvelope.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
             environments.Add(explicitEnvelope, operationMode);
             return environments;
         }

@@ -629,8 +629,9 @@ namespace Selection.water_to_water
 
             // With valve "X", an outlet below its slicer draws the whole envelope dashed and
             // unfilled and turns on the valve-change warning, without splitting it; the check is
-            // skipped while no unit data are loaded.
-            if (tValve.Name == "X" && DS != null)
+            // skipped while no unit data are loaded. An application with no valve (e.g. "Z")
+            // keeps the whole envelope.
+            if (tValve != null && tValve.Name == "X" && DS != null)
             {
                 if (outletTemperature < tValve.Slicers[0])
                 {
@@ -645,7 +646,7 @@ namespace Selection.water_to_water
                     tmp.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
                 }
             }
-            else
+            else if (tValve != null)
             {
                 tmp.SplitFromXvalue(tValve.Slicers, tValve.EnvelopeIndex);
             }
