@@ -161,22 +161,22 @@ namespace Selection.water_to_water
 
                 // Loadig available values
                 if (DS.LoadValues(
-                   unitConfig.GetKey("version"),            // Heat Recovery version
-                   string.Empty,                            // Gas variations
-                   unitConfig.GetKey("version"),            // Heat Recovery
-                   string.Empty,                            // Defrost unit
-                   string.Empty,                            // Heat Recovery pump
-                   unitConfig.GetKey("version"),            // Antifreeze system (electric heater)
-                   unitConfig.GetKey("version"),   // Hydraulic Kit
-                   unitConfig.GetKey("setup"),              // Setup
+                   unitConfig.GetKey("version"),            // Performances
+                   string.Empty,                            // Outer exchangers (none: condenserless)
+                   unitConfig.GetKey("version"),            // Inner exchangers
+                   string.Empty,                            // Recovery exchanger (none)
+                   string.Empty,                            // Recovery code
+                   unitConfig.GetKey("version"),            // Cooling circuits
+                   unitConfig.GetKey("version"),            // Currents
+                   unitConfig.GetKey("setup"),              // Sound data
                    zentaVio.Generic.BuildDbVersion(
                       new[]{
                             unitConfig.GetKey("version"),
                             unitConfig.GetKey("setup"),
                             unitConfig.GetKey("heat_recovery")
-                         }),                                // Egeo configuration
-                   string.Empty,                            // Root file path
-                   false                                    // Won't recalc
+                         }),                                // Sizes and weights
+                   string.Empty,                            // Security area
+                   false                                    // Exchangers not swapped
                    ))
                 {
                     // Kept so the refrigerant can be restored when the XP10 option is later
