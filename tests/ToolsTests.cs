@@ -62,6 +62,21 @@ public class ToolsTests
         Assert.Equal(System.Drawing.Color.White, Field<Panel>(price, "MultiplierPanel").BackColor);
     }
 
+    // A grid's rows exported for a sheet: a cell takes its own italic or bold, not those of the cells before it
+    [Fact]
+    public void ExportedCellKeepsItsOwnFontStyle()
+    {
+        var grid = (DataGridView)Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Magellano.Tools.BasicGrid"));
+        foreach (var name in new[] { "key", "a", "b" })
+            grid.GetType().GetMethod("AddTextColumn", new[] { typeof(string), typeof(string), typeof(string) }).Invoke(grid, new object[] { name, name, "" });
+        grid.GetType().GetMethod("AddRow", new[] { typeof(object[]) }).Invoke(grid, new object[] { new object[] { "k", "italic", "plain" } });
+        grid.Rows[0].Cells[1].Style.Font = new System.Drawing.Font(grid.Font, System.Drawing.FontStyle.Italic);
+        grid.Width = 300;       // the grid takes its columns' width
+        var table = (PageDocument.Document.Table)grid.GetType().GetMethod("ToTable").Invoke(grid, null);
+        Assert.Equal(PageDocument.Document.TextFormat.Italic, table.Rows[0][0].Cell.Format);
+        Assert.Equal(PageDocument.Document.TextFormat.Normal, table.Rows[0][1].Cell.Format);
+    }
+
     [Fact]
     public void UnitDocumentsListedByKind()
     {

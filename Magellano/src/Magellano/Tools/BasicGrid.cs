@@ -249,11 +249,10 @@ namespace Magellano.Tools
 			foreach (DataGridViewRow row in Rows)
 			{
 				TableRow newRow = table.NewRow();
-				// The format is set once per row and only gains flags, so once a cell is italic or
-				// bold, every later cell in that row is marked the same.
-				TextFormat align = TextFormat.Normal;
 				for (int c = 1; c < this.Columns.Count; c++)
 				{
+					// Each cell starts plain and takes only its own italic and bold.
+					TextFormat align = TextFormat.Normal;
 					if (row.Cells[c].InheritedStyle.Font.Italic) align |= TextFormat.Italic;
 					if (row.Cells[c].InheritedStyle.Font.Bold) align |= TextFormat.Bold;
 
