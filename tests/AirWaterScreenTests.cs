@@ -161,9 +161,35 @@ public class AirWaterScreenTests
             box.DataRow = new[] { Row(100) }.ToList();
             box.DataRow = new[] { Row(100), Row(75), Row(50) }.ToList();
             Assert.Equal(new[] { 100, 75, 50 }, box.DataRow.Select(r => r.Load));
+            typeof(BasicAWPartloadBox).GetMethod("newrow_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { null, EventArgs.Empty });
+            FanCoilCoolerScreenTests.Field<DataGridView>(box, "grid").Rows[3].Cells[1].Value = 25;      // the added row, filled
+            Assert.Equal(new[] { 100, 75, 50, 25 }, box.DataRow.Select(r => r.Load));
+            box.DataRow = new[] { Row(100), Row(75), Row(50) }.ToList();
             box.MeasureSystem = zentaVio.Generic.MeasureSystems.Imperial;
             box.MeasureSystem = zentaVio.Generic.MeasureSystems.International;
             Assert.Equal(46, FanCoilCoolerScreenTests.Field<double>(box, "ec_maximum"), 1);     // °C
+        }
+    }
+
+    // The AHRI part-load grid with its first row not locked: rows set through DataRow, and a row added by the new-row
+    // button and filled, are read back
+    [Fact]
+    public void AhriPartloadGridReadsUnlockedRows()
+    {
+        using (var box = new BasicAWPartloadBox4AHRI { MeasureSystem = zentaVio.Generic.MeasureSystems.International })
+        {
+            box.Setup(-10, 46, 5, 18, 5, 2, 8);
+            Aldenex.ChillerSelector.partLoad.AirToWaterGridRow Row(int load) => new Aldenex.ChillerSelector.partLoad.AirToWaterGridRow { Load = load, AirTemperature = 35, WaterIn = 12, WaterOut = 7 };
+            box.DataRow = new[] { Row(100), Row(75) }.ToList();
+            Assert.Equal(new[] { 100, 75 }, box.DataRow.Select(r => r.Load));
+            typeof(BasicAWPartloadBox4AHRI).GetMethod("newrow_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { null, EventArgs.Empty });
+            FanCoilCoolerScreenTests.Field<DataGridView>(box, "grid").Rows[2].Cells[1].Value = 50;
+            Assert.Equal(new[] { 100, 75, 50 }, box.DataRow.Select(r => r.Load));
+        }
+        using (var box = new BasicWWPartloadBox4AHRI())      // the water-to-water one, the same
+        {
+            box.DataRow = new[] { 100, 75 }.Select(load => new Aldenex.ChillerSelector.partLoad.WaterToWaterGridRow { Load = load, OuterWaterIn = 30, OuterWaterOut = 35, InnerWaterIn = 12, InnerWaterOut = 7 }).ToList();
+            Assert.Equal(new[] { 100, 75 }, box.DataRow.Select(r => r.Load));
         }
     }
 

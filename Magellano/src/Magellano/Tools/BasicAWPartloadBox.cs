@@ -338,12 +338,13 @@ namespace Magellano.Tools
         {
             for (int i = 0; i < grid.Rows.Count; i++)
             {
-                for (int j = 0; j < grid.Columns.Count; j++)
+                for (int j = 1; j < grid.Columns.Count; j++)
                 {
                     if (j != 2 || showAverageEfficiency.Checked)
                     {
                         // The weight column is only checked while it is shown; a cell fails on
-                        // error text or a null value.
+                        // error text or a null value. Column 0 holds only the delete or lock
+                        // icon, which a row added by the new-row button does not have.
                         if (!String.IsNullOrEmpty(grid.Rows[i].Cells[j].ErrorText) | grid.Rows[i].Cells[j].Value == null)
                         {
                             return false;

@@ -351,10 +351,10 @@ namespace Magellano.Tools
         {
             for (int rows = 0; rows < grid.Rows.Count; rows++)
             {
-                for (int column = 0; column < grid.Columns.Count; column++)
+                for (int column = 1; column < grid.Columns.Count; column++)
                 {
-                    // A single empty cell, including the image cell of column 0, counts as not
-                    // validated.
+                    // A single empty cell counts as not validated; column 0 holds only the
+                    // delete or lock icon, which rows added empty do not have.
                     if (!String.IsNullOrEmpty(grid.Rows[rows].Cells[column].ErrorText) | grid.Rows[rows].Cells[column].Value == null)
                     {
                         return false;

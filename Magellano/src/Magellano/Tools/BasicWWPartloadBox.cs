@@ -370,10 +370,11 @@ namespace Magellano.Tools
         {
             for (int i = 0; i < this.grid.Rows.Count; i++)
             {
-                for (int j = 0; j < this.grid.Columns.Count; j++)
+                for (int j = 1; j < this.grid.Columns.Count; j++)
                 {
                     // The weight column is skipped while it is hidden, so empty weights do not
-                    // block validation.
+                    // block validation; column 0 holds only the delete or lock icon, which a row
+                    // added by the new-row button does not have.
                     if (j == 2 && !showAverageEfficiency.Checked) continue;
                     // The non-short-circuit | evaluates both checks; either an error text or a
                     // null value fails the whole grid.

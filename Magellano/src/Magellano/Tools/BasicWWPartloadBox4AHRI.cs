@@ -537,10 +537,10 @@ namespace Magellano.Tools
         {
             for (int i = 0; i < grid.Rows.Count; i++)
             {
-                for (int j = 0; j < grid.Columns.Count; j++)
+                for (int j = 1; j < grid.Columns.Count; j++)
                 { 
-                    // Any error text or empty cell, including the image column, makes the whole
-                    // grid invalid.
+                    // Any error text or empty cell makes the whole grid invalid; column 0 holds
+                    // only the delete or lock icon, which rows added empty do not have.
                     if( !string.IsNullOrEmpty(grid.Rows[i].Cells[j].ErrorText) | grid.Rows[i].Cells[j].Value == null)
                         return false;
                 }
