@@ -67,10 +67,6 @@ namespace Magellano.Tools
                     true)[0];
                 }
 
-                // This is stored before the limit check, so a refused click still updates
-                // AldenexSystemWorkingPoint while WorkingPoint keeps its previous value.
-                AldenexSystemWorkingPoint = sink;
-                
                 // The limit check uses the converted point, since the envelopes are tested in that
                 // system. A super user skips it, and so can pick points outside every envelope.
                 if (!(zentaVio.MySession.Current.SuperUser) && envelopes.Count(o => o.Contains(sink)) == 0)
@@ -78,6 +74,10 @@ namespace Magellano.Tools
                     return;
                 }
 
+                // Stored only once the point is accepted, so a refused click leaves it in step
+                // with WorkingPoint.
+                AldenexSystemWorkingPoint = sink;
+                
                 // The displayed point stays in chart units, not the converted ones.
                 SetWorkingPoint(aPoint);
                 
