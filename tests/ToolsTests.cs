@@ -62,6 +62,24 @@ public class ToolsTests
         Assert.Equal(System.Drawing.Color.White, Field<Panel>(price, "MultiplierPanel").BackColor);
     }
 
+    // A discount typed on a "#"-linked row goes into the unit row's combined subtotal, and one typed on the unit row keeps
+    // the linked rows in it, so the grand total counts each row once
+    [Fact]
+    public void DiscountEditKeepsLinkedRowsInTheUnitSubtotal()
+    {
+        var grid = new BasicPriceGrid();
+        grid.Setup(1, 0, "#");
+        grid.Row("unit", "unit", 1, 1, false, false, 1000D);
+        grid.Row("#kit", "kit", 1, 1, false, false, 100D);
+        Assert.Equal(1100, grid.GrandTotal, 6);
+        var validating = typeof(BasicPriceGrid).GetMethod("CellGrid_Validating", BindingFlags.NonPublic | BindingFlags.Instance);
+        void Discount(int row, string percent) => validating.Invoke(grid, new object[] { null, Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs), BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance, null, new object[] { 4, row, percent }, null) });
+        Discount(1, "10");
+        Assert.Equal(1000 + 90, grid.GrandTotal, 6);
+        Discount(0, "10");
+        Assert.Equal(900 + 90, grid.GrandTotal, 6);
+    }
+
     // A grid's rows exported for a sheet: a cell takes its own italic or bold, not those of the cells before it
     [Fact]
     public void ExportedCellKeepsItsOwnFontStyle()

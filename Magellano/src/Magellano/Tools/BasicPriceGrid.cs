@@ -412,6 +412,10 @@ namespace Magellano.Tools
 
                 grid.Rows[ e.RowIndex ].Cells[ (int)Columns.SubTotal ].Value = Math.Round( subtotal, 1, MidpointRounding.AwayFromZero );
                 grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = string.Empty;
+                // As in UpdateRow: the new discount is in the cell before CheckQuantities moves a
+                // "#"-linked row's subtotal into the unit row and sums the unit row again.
+                grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].Value = percentage;
+                CheckQuantities();
 
                 UpdateGrandTotal();
             }
