@@ -78,6 +78,8 @@ public class ToolsTests
         Assert.Equal(1000 + 90, grid.GrandTotal, 6);
         Discount(0, "10");
         Assert.Equal(900 + 90, grid.GrandTotal, 6);
+        Discount(1, "x");       // refused: the kit keeps its 10 %
+        Assert.Equal(900 + 90, grid.GrandTotal, 6);
     }
 
     // A grid's rows exported for a sheet: a cell takes its own italic or bold, not those of the cells before it

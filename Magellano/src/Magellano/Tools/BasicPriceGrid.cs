@@ -397,11 +397,10 @@ namespace Magellano.Tools
         {
             if( e.ColumnIndex == (int) Columns.PercentOff )
             {
-                // The parse result is overwritten by the range check only when out of range; an
-                // unparsable value gives percentage 0, which passes the range check, so the
-                // subtotal below is computed with 0 while the edit stays cancelled.
+                // An unparsable or out-of-range value is refused and flagged, leaving the
+                // subtotals as they were.
                 e.Cancel = !int.TryParse( e.FormattedValue.ToString(), NumberStyles.Float, CultureInfo.CurrentCulture.NumberFormat, out int percentage );
-                if( percentage < 0 || percentage > 100 )
+                if( e.Cancel || percentage < 0 || percentage > 100 )
                 {
                     e.Cancel = true;
                     grid.Rows[ e.RowIndex ].Cells[ e.ColumnIndex ].ErrorText = valnoLio.Selection.PartLoad_BadValues;
