@@ -365,8 +365,8 @@ namespace Magellano.Tools
                 switch (value)
                 {
                     case MeasureSystems.Aldenex:         mSystem_converter.SetAldenexSystem(); break;
-                    // User swaps in the session's user system object, while the other cases change
-                    // the current object in place.
+                    // User takes a copy of the session's user system (a value), while the other cases
+                    // change the box's own copy.
                     case MeasureSystems.User:           mSystem_converter = MySession.Current.UserSystem; break;
                     case MeasureSystems.Imperial:       mSystem_converter.SetImperialSystem(); break;
                     case MeasureSystems.International:  mSystem_converter.SetInternationalSystem(); break;

@@ -946,8 +946,8 @@ namespace Magellano.Tools
 			switch (this.mSystem)
 			{
 				case Generic.MeasureSystems.Aldenex: this.mSystem_converter.SetAldenexSystem(); break;
-				// Mixed switches to the user's own measure system object instead of changing the
-				// current one.
+				// Mixed (the user's system) takes a copy of the user's measure system instead of
+				// changing the current one.
 				case Generic.MeasureSystems.Mixed: this.mSystem_converter = MySession.Current.UserSystem; break;
 				case Generic.MeasureSystems.Imperial: this.mSystem_converter.SetImperialSystem(); break;
 				case Generic.MeasureSystems.International: this.mSystem_converter.SetInternationalSystem(); break;

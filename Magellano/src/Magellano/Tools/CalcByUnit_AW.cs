@@ -1610,8 +1610,8 @@ namespace Magellano.Tools
                     }
                 case MeasureSystems.User:
                     {
-                        // The user system replaces the converter object, while the other systems
-                        // reconfigure the current object in place.
+                        // The user system replaces the converter with a copy of the user's (a value),
+                        // while the other systems reconfigure the screen's own copy.
                         mSystem_converter = MySession.Current.UserSystem;
                         break;
                     }

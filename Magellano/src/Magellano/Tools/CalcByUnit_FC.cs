@@ -1243,8 +1243,8 @@ namespace Magellano.Tools
                     mSystem_converter.SetAldenexSystem();
                     break;
                 case zentaVio.Generic.MeasureSystems.UserDefined:
-                    // The User system replaces the converter reference instead of reconfiguring
-                    // the session AppSystem instance used by the other cases.
+                    // The User system replaces the converter with a copy of the user's (a value); the
+                    // other cases reconfigure the screen's own copy of the session AppSystem.
                     mSystem_converter = zentaVio.MySession.Current.UserSystem;
                     break;
                 case zentaVio.Generic.MeasureSystems.Imperial:

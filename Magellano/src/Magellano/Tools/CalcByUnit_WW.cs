@@ -1485,8 +1485,8 @@ namespace Magellano.Tools
 
         /// <summary>
         /// Only known systems switch the rows. For any other value the method returns early, so the
-        /// converter and the rows are left unchanged. User switches to the session's own converter
-        /// object, while the other systems reconfigure the current one in place.
+        /// converter and the rows are left unchanged. User takes a copy of the session's user
+        /// system (a value), while the other systems reconfigure the screen's own one.
         /// </summary>
         private void UpdateMeasureSystem()
         {

@@ -1008,8 +1008,8 @@ namespace Magellano.Tools
                     break;
 
                 case zentaVio.Generic.MeasureSystems.UserDefined:
-                    // The user system replaces the converter reference itself, while the other
-                    // systems reconfigure the current converter in place.
+                    // The user system replaces the converter with a copy of the user's (a value),
+                    // while the other systems reconfigure the screen's own converter.
                     mSystem_converter = zentaVio.MySession.Current.UserSystem;
                     break;
 

@@ -100,8 +100,8 @@ namespace Magellano.Tools
             switch (mSystem)
             {
                 case MeasureSystems.Aldenex: this.mSystem_converter.SetAldenexSystem(); break;
-                // The custom system replaces the converter with the session's own object. The
-                // other systems change the current converter in place.
+                // The custom system replaces the converter with a copy of the session's user system
+                // (a value). The other systems change the screen's own converter.
                 case MeasureSystems.Custom: this.mSystem_converter = zentaVio.MySession.Current.UserSystem; break;
                 case MeasureSystems.Imperial: this.mSystem_converter.SetImperialSystem(); break;
                 case MeasureSystems.International: this.mSystem_converter.SetInternationalSystem(); break;

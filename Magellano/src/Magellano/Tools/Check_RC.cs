@@ -1128,8 +1128,8 @@ namespace Magellano.Tools
                     break;
 
                 case MeasureSystems.UserDefined:
-                    // Custom uses the user's own converter object instead of reconfiguring the
-                    // session one.
+                    // Custom takes a copy of the user's system (a value) instead of reconfiguring the
+                    // screen's own one.
                     mSystem_converter = MySession.Current.UserSystem;
                     break;
 

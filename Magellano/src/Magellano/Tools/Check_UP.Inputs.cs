@@ -101,8 +101,8 @@ namespace Magellano.Tools
                     mSystem_converter.SetAldenexSystem();
                     break;
                 case MeasureSystems.UserDefined:
-                    // For the user system, the session's converter object replaces the current one
-                    // instead of being reconfigured.
+                    // For the user system, a copy of the session's user system (a value) replaces the
+                    // current one instead of being reconfigured.
                     mSystem_converter = MySession.Current.UserSystem;
                     break;
                 case MeasureSystems.Imperial:
