@@ -193,6 +193,31 @@ public class AirWaterScreenTests
         }
     }
 
+    // The search by pump kit of a user of the customized system (its capacity in tons) opens in that system: SI picked
+    // there shows SI units
+    [Fact]
+    public void PumpSearchOfCustomizedSystemSwitchesToSI()
+    {
+        var (index, app, user) = (SettingsManager.Settings.MeasureSystem.SystemIndex, zentaVio.MySession.Current.AppSystem, zentaVio.MySession.Current.UserSystem);
+        try
+        {
+            SettingsManager.Settings.MeasureSystem.SystemIndex = zentaVio.Generic.MeasureSystem.Systems.Customized;
+            zentaVio.MySession.Current.AppSystem = zentaVio.MySession.Current.UserSystem = new zentaVio.Generic.MeasureSystem(zentaVio.Generic.MeasureSystems.Imperial);
+            using (FanCoilCoolerScreenTests.ShownTab(out TabPage tab))
+            {
+                var screen = new CalcByPump_AW();
+                screen.Show(tab);
+                typeof(CalcByPump_AW).GetMethod("BottomButtons_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { screen,
+                    new BackPanel.ButtonsArgs { FiredButton = BackPanel.BottomButtons.ChangeMeasureSystem, Data = zentaVio.Generic.MeasureSystems.International } });
+                Assert.Equal(new zentaVio.Generic.MeasureSystem().CoolingCapacity_Chiller, FanCoilCoolerScreenTests.Field<zentaVio.Generic.MeasureSystem>(screen, "mSystem_converter").CoolingCapacity_Chiller);
+            }
+        }
+        finally
+        {
+            (SettingsManager.Settings.MeasureSystem.SystemIndex, zentaVio.MySession.Current.AppSystem, zentaVio.MySession.Current.UserSystem) = (index, app, user);
+        }
+    }
+
     // A by-size or by-pump list saved by a user who is not shown the index numbers: the sheet leaves out the hidden index
     // column and keeps every other column of the list, Dimension B among them.
     [Theory]

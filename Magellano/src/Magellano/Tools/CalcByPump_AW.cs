@@ -73,7 +73,7 @@ namespace Magellano.Tools
 			Recovery.BringToFront();
 			this.mSystem = Generic.MeasureSystems.International;
 			if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial) this.mSystem = Generic.MeasureSystems.Imperial;
-			if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Mixed) this.mSystem = Generic.MeasureSystems.Mixed;
+			if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Customized) this.mSystem = Generic.MeasureSystems.Mixed;
 			this.mSystem_converter = MySession.Current.AppSystem;
 			Glycol.Setup(new string[] { Selection.Glycol_Ethylene, Selection.Glycol_Propylene });
 			// now that all BasicRows are in place we can apply resources
