@@ -121,6 +121,15 @@ public class WaterToWaterModelTests
     }
 
     [Fact]
+    public void ChillerWithoutValveForItsApplicationKeepsTheWholeEnvelope()
+    {
+        var unit = Model<Selection.water_to_water._Base>("water_to_water", "WRL_1_CL");
+        unit.Init("WRL_1_CL", Generic.eSelectionType.Checking, "WRL0200Z°");
+        var envelope = Assert.Single(unit.GetEnvelopes("WRL0200Z°", Generic.eCalcWhere.Cooling));
+        Assert.Equal(new[] { -8.0, 18.0 }, new[] { envelope.MinX(), envelope.MaxX() });   // application "Z": neither side of 4 °C cut away
+    }
+
+    [Fact]
     public void DryCoolerVerifiedByItsFamily()
     {
         var unit = new Aldenex.RCDCSelector.Calculator.sRCDC { UnitFamily = "WDR" };

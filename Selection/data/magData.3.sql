@@ -66,3 +66,6 @@ INSERT INTO ConfigSizes VALUES('NRGI_2002_HP','0800',0,1,'#_H_A_0_00_°'),('NRGI
 -- CPS_2007_UP (CPS), sizes 0150 and 0200, its recovery loop with the R1 pump.
 INSERT INTO ConfigDefinition VALUES('CPS_2007_UP','CPS',1,'size|0150:0200 fan_group|°:J plumbing|00 rec_plumbing|R1 coil|°','','','','');
 INSERT INTO ConfigSizes VALUES('CPS_2007_UP','0150',0,1,'#_°_00_R1_°'),('CPS_2007_UP','0200',0,1,'#_°_00_R1_°');
+-- WRL_1_CL (WRL), one size, with the application "Z" that has no thermostatic valve of its own.
+INSERT INTO ConfigDefinition VALUES('WRL_1_CL','WRL',1,'size|0200 application|°:Y:Z heat_recovery|°:D','','','','');
+INSERT INTO ConfigSizes VALUES('WRL_1_CL','0200',0,1,'#_°_°');
