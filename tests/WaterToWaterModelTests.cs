@@ -121,6 +121,17 @@ public class WaterToWaterModelTests
     }
 
     [Fact]
+    public void HeatPumpListedOnlyInTheAskedVersion()
+    {
+        var unit = Model<Selection.water_to_water._Base>("water_to_water", "WSH_HP");
+        unit.Init("WSH_HP", Generic.eSelectionType.OnlyCoolingHeatingCapacity, null);
+        var asked = new sWWchiller();
+        asked.Results.Cooling.InnerExchanger.OutletTemperature = 7;
+        asked.Results.Heating.OuterExchanger.OutletTemperature = 5; asked.Results.Heating.InnerExchanger.OutletTemperature = 45;
+        Assert.Equal(new[] { "WSH0500L°" }, unit.GetAvailableUnits(new List<string> { "water_heatpump", "version-lownoise-standard" }, asked).Select(u => u.Item2));
+    }
+
+    [Fact]
     public void ChillerWithoutValveForItsApplicationKeepsTheWholeEnvelope()
     {
         var unit = Model<Selection.water_to_water._Base>("water_to_water", "WRL_1_CL");

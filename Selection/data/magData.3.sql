@@ -69,3 +69,6 @@ INSERT INTO ConfigSizes VALUES('CPS_2007_UP','0150',0,1,'#_°_00_R1_°'),('CPS_2
 -- WRL_1_CL (WRL), one size, with the application "Z" that has no thermostatic valve of its own.
 INSERT INTO ConfigDefinition VALUES('WRL_1_CL','WRL',1,'size|0200 application|°:Y:Z heat_recovery|°:D','','','','');
 INSERT INTO ConfigSizes VALUES('WRL_1_CL','0200',0,1,'#_°_°');
+-- WSH_HP (WSH), one size, in the standard and the low-noise version.
+INSERT INTO ConfigDefinition VALUES('WSH_HP','WSH',1,'size|0500 version|°:L application|°','','','','');
+INSERT INTO ConfigSizes VALUES('WSH_HP','0500',0,1,'#_°_°');

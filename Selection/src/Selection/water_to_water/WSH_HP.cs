@@ -256,24 +256,28 @@ namespace Selection.water_to_water
             {
                 // The size is written at position 0, which assumes "size" is the first key.
                 codes[0] = size;
-                found = false;
-                foreach (var version in unitConfig.GetKeyOptionList("application"))
+                foreach (var searchedVersion in versions)
                 {
-                    // After the first application that fits a size, the remaining applications are
-                    // skipped, so each size is listed at most once.
-                    if (found == true) continue;
-                    codes[unitConfig.GetKeyIndex("application")] = version;
-                    if (unitConfig.CheckConfiguration(codes))
+                    codes[unitConfig.GetKeyIndex("version")] = searchedVersion;
+                    found = false;
+                    foreach (var version in unitConfig.GetKeyOptionList("application"))
                     {
-                        eCooling = loadEnvelopes(codes[unitConfig.GetKeyIndex("size")], codes[unitConfig.GetKeyIndex("application")], eCalcWhere.Cooling, referenceDS.Results.Cooling.InnerExchanger.OutletTemperature);
-                        eHeating = loadEnvelopes(codes[unitConfig.GetKeyIndex("size")], codes[unitConfig.GetKeyIndex("application")], eCalcWhere.Heating, referenceDS.Results.Heating.OuterExchanger.OutletTemperature);
-                        // A size fits when the requested cooling user outlet lies in the cooling
-                        // envelope's x range and the heating user outlet lies in the heating
-                        // envelope's y range.
-                        if (eCooling.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && eHeating.IsInRangeOfYaxis((float)referenceDS.Results.Heating.InnerExchanger.OutletTemperature))
+                        // After the first application that fits a size and version, the remaining
+                        // applications are skipped, so each pair is listed at most once.
+                        if (found == true) continue;
+                        codes[unitConfig.GetKeyIndex("application")] = version;
+                        if (unitConfig.CheckConfiguration(codes))
                         {
-                            availableUnits.Add(new System.Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", codes.ToArray())));
-                            found = true;
+                            eCooling = loadEnvelopes(codes[unitConfig.GetKeyIndex("size")], codes[unitConfig.GetKeyIndex("application")], eCalcWhere.Cooling, referenceDS.Results.Cooling.InnerExchanger.OutletTemperature);
+                            eHeating = loadEnvelopes(codes[unitConfig.GetKeyIndex("size")], codes[unitConfig.GetKeyIndex("application")], eCalcWhere.Heating, referenceDS.Results.Heating.OuterExchanger.OutletTemperature);
+                            // A size fits when the requested cooling user outlet lies in the cooling
+                            // envelope's x range and the heating user outlet lies in the heating
+                            // envelope's y range.
+                            if (eCooling.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.InnerExchanger.OutletTemperature) && eHeating.IsInRangeOfYaxis((float)referenceDS.Results.Heating.InnerExchanger.OutletTemperature))
+                            {
+                                availableUnits.Add(new System.Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", codes.ToArray())));
+                                found = true;
+                            }
                         }
                     }
                 }
