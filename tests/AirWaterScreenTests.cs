@@ -134,6 +134,14 @@ public class AirWaterScreenTests
         Assert.Equal(49023, results.Heating.Capacity);
     }
 
+    // The open-with box of a listed water-to-water unit with a pump kit: no pump tool takes it, so its pump tile is greyed
+    [Fact]
+    public void WaterToWaterPumpTileGreyed()
+    {
+        using (var openWith = new Calc_OpenWith { UnitData = new Aldenex.ChillerSelector.Calculator.sWWchiller { UnitCode = "NGW_2410_HP" } })
+            Assert.False(FanCoilCoolerScreenTests.Field<Control>(openWith, "hydro").Enabled);
+    }
+
     // A water-to-water selection saved with ethylene glycol opens again with it: the same flow once calculated.
     [Fact]
     public void WaterToWaterSelectionOpensAgainWithItsGlycol()

@@ -52,8 +52,8 @@ namespace Magellano.Tools
             set
             {
                 _unitData = value;
-                // Air-cooled units get orange tiles and "air|..." tags, water-cooled get purple
-                // and "water|..."; any other value disables both tiles and clears the stored unit.
+                // Air-cooled units get orange tiles and "air|..." tags, water-cooled a purple
+                // check tile and "water|..."; any other value disables both tiles and clears the stored unit.
                 if (value is sAWchiller)
                 {
                     check.Tag = "air|check";
@@ -74,13 +74,11 @@ namespace Magellano.Tools
                     check.Tag = "water|check";
                     check.Style = MetroFramework.MetroColorStyle.Purple;
                     hydro.Tag = "water|bypump";
-                    hydro.Style = MetroFramework.MetroColorStyle.Purple;
                     _unitCode = ((sWWchiller)value).UnitCode;
-                    if (!Generic.HasPumps(_unitCode))
-                    {
-                        hydro.Enabled = false;
-                        hydro.Style = MetroFramework.MetroColorStyle.Silver;
-                    }
+                    // No pump tool takes a water-cooled unit (the selection panel hides its pump
+                    // tile), so the tile is greyed even when the code has a pump kit.
+                    hydro.Enabled = false;
+                    hydro.Style = MetroFramework.MetroColorStyle.Silver;
                 }
                 else
                 {
@@ -148,8 +146,7 @@ namespace Magellano.Tools
             check.Enabled = false;
             hydro.Enabled = false;
 
-            // Only air-cooled units open a pump tool here; for a water-cooled unit the dialog just
-            // closes without adding a tab.
+            // Only air-cooled units have a pump tool; the tile is greyed for water-cooled ones.
             if (_unitData is sAWchiller)
             {
                 tabControl.TabPages.Add(page);
