@@ -97,6 +97,17 @@ public class ToolsTests
         Assert.Equal(PageDocument.Document.TextFormat.Normal, table.Rows[0][1].Cell.Format);
     }
 
+    // Two cells compared for a sort, one holding no value, as .NET's grid asks (Mono's grid sorts by itself): left to the text order
+    [Fact]
+    public void GridSortComparesACellWithNoValue()
+    {
+        var grid = (DataGridView)Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Magellano.Tools.BasicGrid"));
+        grid.Columns.Add("n", "n");
+        var compare = new DataGridViewSortCompareEventArgs(grid.Columns[0], null, "9", 0, 1);
+        grid.GetType().GetMethod("grid_SortCompare", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { grid, compare });
+        Assert.False(compare.Handled);
+    }
+
     [Fact]
     public void UnitDocumentsListedByKind()
     {

@@ -723,10 +723,10 @@ namespace Magellano.Tools
 			double n1;
 			double n2;
 			// Both values must parse as numbers, so the single & that evaluates both parses does
-			// no harm; otherwise the default text order applies. A null cell value would throw on
-			// ToString.
-			if (double.TryParse(e.CellValue1.ToString(), out n1) &
-				(double.TryParse(e.CellValue2.ToString(), out n2)))
+			// no harm; otherwise the default text order applies. A cell with no value does not
+			// parse, so it takes the text order too.
+			if (double.TryParse(e.CellValue1?.ToString(), out n1) &
+				(double.TryParse(e.CellValue2?.ToString(), out n2)))
 			{
 				e.SortResult = (n1).CompareTo(n2);
 				e.Handled = true;
