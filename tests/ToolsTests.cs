@@ -40,8 +40,24 @@ public class ToolsTests
         Assert.True(config.SetKey("size", "1000"));
         Assert.True(config.SetKey("plumbing", "P1"));
         Assert.Equal("NRGI10000A0P1°", config.CommercialCode);
-        using (var accessories = new Accessories { engine = config.engine })     // an accessory's rule: each "_" stands for the key's own character
+        using (var accessories = new Accessories { engine = config.engine, UnitAccessories = ConfigHelpers.Accessory.LoadAccessories("NRGI_2002_CO", config.CommercialCode) })
+        {
+            // an accessory's rule: each "_" stands for the key's own character
             Assert.True((bool)typeof(Accessories).GetMethod("ExecuteRules", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(accessories, new object[] { 0, Tuple.Create("", "size == _0_0", false) }));
+            // AVX ticked, its factory box ticked, then AVX unticked: the factory request goes with it
+            accessories.FillList();
+            accessories.Show();
+            void Tick(string name, bool on, string handler)
+            {
+                var box = (CheckBox)accessories.Controls.Find(name, true)[0];
+                box.Checked = on;
+                typeof(Accessories).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(accessories, new object[] { box, EventArgs.Empty });
+            }
+            Tick("AVX", true, "ControlBox_Click");
+            Tick("fb_AVX", true, "FactoryBox_Click");
+            Tick("AVX", false, "ControlBox_Click");
+            Assert.False(Assert.Single(accessories.UnitAccessories).RequestFactoryInstallation);
+        }
 
         var grid = new BasicPriceGrid();
         grid.Setup(1, 0, "#");

@@ -55,9 +55,10 @@ INSERT INTO ConfigSizes VALUES('WWMG_2510_60HZ_HP','0050',0,1,'#_1_°_°_°');
 -- The heat recovery unit REPURO, sizes 100 and 170.
 INSERT INTO ConfigDefinition VALUES('REPURO','REP',1,'size|100:170','','','','');
 INSERT INTO ConfigSizes VALUES('REPURO','100',0,1,'#'),('REPURO','170',0,1,'#');
--- NRGI_2002_CO's nominal tables by size; the AVX accessory's price (NI, as the accessory list reads it).
+-- NRGI_2002_CO's nominal tables by size; the AVX accessory's price and its price fitted in the factory (NI and
+-- NIinstalled, as the accessory list reads them).
 UPDATE ConfigDefinition SET NoD_Keys = 'size' WHERE Code = 'NRGI_2002_CO';
-UPDATE AccexDefinition SET NI = 380 WHERE accID = 'AVX';
+UPDATE AccexDefinition SET NI = 380, NIinstalled = 400 WHERE accID = 'AVX';
 -- NGW_2410_HP's AVN accessory has no price (NULL NI and NIinstalled, as the list reads an accessory with no rate row).
 INSERT INTO AccexDefinition VALUES('AVN','AVN','NGW_2410_HP','NGW%',NULL,NULL,1,0,'antivibration','',1,0,0,0);
 -- NRGI_2002_HP (NRGH, model H), sizes 0800 and 1000, with or without the P1 pump.

@@ -144,6 +144,7 @@ namespace Magellano.Tools
       if (!panel1.Controls.Find("fb_" + ((Control)sender).Name, true)[0].Visible)
       {
         ((CheckBox)panel1.Controls.Find("fb_" + ((Control)sender).Name, true)[0]).Checked = false;
+        UnitAccessories[index].RequestFactoryInstallation = false;
       }
       else if (UnitAccessories[index].FactoryInstallatedOnly)
       {
@@ -249,6 +250,7 @@ namespace Magellano.Tools
           if (!this.panel1.Controls.Find("fb_" + this.UnitAccessories[targetAccessoryIndex].Name, true)[0].Visible)
           {
             ((CheckBox)this.panel1.Controls.Find("fb_" + this.UnitAccessories[targetAccessoryIndex].Name, true)[0]).Checked = false;
+            this.UnitAccessories[targetAccessoryIndex].RequestFactoryInstallation = false;
           }
           else if (this.UnitAccessories[targetAccessoryIndex].FactoryInstallatedOnly)
           {
@@ -290,6 +292,7 @@ namespace Magellano.Tools
             this.UnitAccessories[targetAccessoryIndex].Selected = false;
             this.panel1.Controls.Find("fb_" + this.UnitAccessories[targetAccessoryIndex].Name, true)[0].Visible = false;
             ((CheckBox)this.panel1.Controls.Find("fb_" + this.UnitAccessories[targetAccessoryIndex].Name, true)[0]).Checked = false;
+            this.UnitAccessories[targetAccessoryIndex].RequestFactoryInstallation = false;
           }
         }
         else if (accessoryNames[0].StartsWith("-") && this.ExecuteRules(accessoryIndex, pair))
