@@ -180,7 +180,7 @@ public class AirWaterScreenTests
     }
 
     // The AHRI part-load grid with its first row not locked: rows set through DataRow, and a row added by the new-row
-    // button and filled, are read back
+    // button and filled, are read back, also after a switch of measure system while the added row was still empty
     [Fact]
     public void AhriPartloadGridReadsUnlockedRows()
     {
@@ -191,13 +191,19 @@ public class AirWaterScreenTests
             box.DataRow = new[] { Row(100), Row(75) }.ToList();
             Assert.Equal(new[] { 100, 75 }, box.DataRow.Select(r => r.Load));
             typeof(BasicAWPartloadBox4AHRI).GetMethod("newrow_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { null, EventArgs.Empty });
+            box.MeasureSystem = zentaVio.Generic.MeasureSystems.Imperial;          // while the added row's load is empty: the rows stay, in °F
+            box.MeasureSystem = zentaVio.Generic.MeasureSystems.International;
             FanCoilCoolerScreenTests.Field<DataGridView>(box, "grid").Rows[2].Cells[1].Value = 50;
             Assert.Equal(new[] { 100, 75, 50 }, box.DataRow.Select(r => r.Load));
+            Assert.Equal(35, box.DataRow[2].AirTemperature, 1);
         }
         using (var box = new BasicWWPartloadBox4AHRI())      // the water-to-water one, the same
         {
             box.DataRow = new[] { 100, 75 }.Select(load => new Aldenex.ChillerSelector.partLoad.WaterToWaterGridRow { Load = load, OuterWaterIn = 30, OuterWaterOut = 35, InnerWaterIn = 12, InnerWaterOut = 7 }).ToList();
             Assert.Equal(new[] { 100, 75 }, box.DataRow.Select(r => r.Load));
+            typeof(BasicWWPartloadBox4AHRI).GetMethod("newrow_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { null, EventArgs.Empty });
+            box.MeasureSystem = zentaVio.Generic.MeasureSystems.Imperial;
+            Assert.Equal(3, FanCoilCoolerScreenTests.Field<DataGridView>(box, "grid").Rows.Count);
         }
     }
 

@@ -262,7 +262,30 @@ namespace Magellano.Tools
                 dt_minimum = temperatureDiff_converter.Convert(dt_minimum, oldDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
                 dt_maximum = temperatureDiff_converter.Convert(dt_maximum, oldDiff, (int)mSystem_converter.WaterTemperatureDiff).Value;
 
-                this.DataRow = tmp;
+                // While a cell is empty or flagged, DataRow is empty and writing it back would clear
+                // the grid, so the rows stay and each parseable temperature cell is converted in place.
+                if (tmp.Count == 0)
+                {
+                    foreach (DataGridViewRow r in grid.Rows)
+                    {
+                        ConvertCell(r.Cells["Ec"], oldAir, (int)mSystem_converter.AirTemperature);
+                        ConvertCell(r.Cells["Wi"], oldWater, (int)mSystem_converter.WaterTemperature);
+                        ConvertCell(r.Cells["Wo"], oldWater, (int)mSystem_converter.WaterTemperature);
+                    }
+                }
+                else
+                {
+                    this.DataRow = tmp;
+                }
+            }
+        }
+
+        private void ConvertCell(DataGridViewCell cell, int fromUnit, int toUnit)
+        {
+            double v;
+            if (cell.Value != null && double.TryParse(cell.Value.ToString(), NumberStyles.Float, numberFormatInfo, out v))
+            {
+                cell.Value = temperature_converter.Convert(v, fromUnit, toUnit).ToString();
             }
         }
 

@@ -389,11 +389,25 @@ namespace Magellano.Tools
                 grid.Columns[4].HeaderText = Selection.tempWaterIn + Environment.NewLine + "(" + Selection.WaterCircuit_systemSide + ")" + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
                 grid.Columns[5].HeaderText = Selection.tempWaterOut + Environment.NewLine + "(" + Selection.WaterCircuit_systemSide + ")" + Environment.NewLine + temperature_converter.Convert((int)mSystem_converter.WaterTemperature).UnitSymbol;
 
-                // If the grid was invalid, data is empty, and the grid ends up cleared apart from
-                // a locked first row.
-                DataRow = data;
+                // If the grid was invalid, data is empty and writing it back would clear the grid, so
+                // the rows stay and each parseable temperature cell is converted in place.
+                if (data.Count == 0)
+                {
+                    foreach (DataGridViewRow r in grid.Rows)
+                        foreach (string name in new[] { "Gi", "Go", "Wi", "Wo" })
+                            ConvertCell(r.Cells[name], oldT);
+                }
+                else
+                    DataRow = data;
 
             }
+        }
+
+        private void ConvertCell(DataGridViewCell cell, int fromUnit)
+        {
+            double v;
+            if (cell.Value != null && double.TryParse(cell.Value.ToString(), NumberStyles.Float, numberFormatInfo, out v))
+                cell.Value = temperature_converter.Convert(v, fromUnit, (int)mSystem_converter.WaterTemperature).ToString();
         }
         
 
