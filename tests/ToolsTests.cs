@@ -198,6 +198,26 @@ public class ToolsTests
         Assert.Equal(Generic.IndexNumbers.FOREIGN, SettingsManager.Settings.Prices.Which);
     }
 
+    // The headless clients saved while a row just added with the Add button has no id yet: the other rows are kept
+    [Fact]
+    public void ClientsSavedBesideARowWithNoId()
+    {
+        var docs = Generic.PRODUCT_DOCUMENTS;
+        Generic.PRODUCT_DOCUMENTS = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).FullName;
+        try
+        {
+            using (var options = new Options())
+            {
+                var grid = Field<DataGridView>(options, "clientsGrid");
+                grid.Rows.Add("ACME", false, true, true);
+                grid.Rows.Add();
+                typeof(Options).GetMethod("clientsGrid_Save", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(options, null);
+            }
+            Assert.Contains("id=\"ACME\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Generic.PRODUCT_DOCUMENTS, "clients.xml")));
+        }
+        finally { Generic.PRODUCT_DOCUMENTS = docs; }
+    }
+
     [Fact]
     public void ImpersonatedLevelKeptWhenTheProfileIsReloaded()
     {

@@ -513,9 +513,9 @@ namespace Magellano.Tools
                 }
             }
 
-            // If any id is empty, the whole grid is reset to the default row alone before writing,
-            // and the other rows are discarded.
-            if (E3) { clientsGrid_BuildDefaultRow(true); }
+            // If any id is empty (as in a row just added with the Add button), the rows with no id
+            // cannot be written and are removed before writing; the other rows are kept.
+            if (E3) { for (int i = clientsGrid.Rows.Count - 1; i >= 0; i--) if (string.IsNullOrEmpty((string)clientsGrid.Rows[i].Cells[0].Value)) clientsGrid.Rows.RemoveAt(i); }
 
             XmlDocument writeToDoc = new XmlDocument();
             string docFull = Path.Combine(Generic.PRODUCT_DOCUMENTS, "clients.xml");
