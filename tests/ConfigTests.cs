@@ -40,6 +40,7 @@ public class ConfigTests
     {
         var accessory = Assert.Single(ConfigHelpers.Accessory.LoadAccessories("NRGI_2002_CO", "NRGI08000A000°", "it"));
         Assert.Equal("Antivibranti a molla", accessory.Description);
+        Assert.Equal("Anti-vibration", accessory.FamilyDescription);   // no Italian header label: English one
         Assert.True(Assert.Single(ConfigHelpers.Accessory.LoadAccessories("NGW_2410_HP", "NGW0150S", "en")).RateMissing);   // no price
         Assert.Equal(new[] { 0.02, 0.005, 0.01 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRvisit));
         Assert.Equal(new[] { 0.021, 0.35, 2 }, (double[])ConfigHelpers.GetPriceMultiplier(ConfigHelpers.PriceType.EGRunit, "NRGI_2002_CO"));
