@@ -89,6 +89,15 @@ public class AirToWaterModelTests
     }
 
     [Fact]
+    public void HeatPumpListedAtTheDefaultHeatingOutlet()
+    {
+        var ds = new sAWchiller();
+        ds.Results.Cooling.WaterExchanger.OutletTemperature = 7;
+        ds.Results.Heating.WaterExchanger.OutletTemperature = 45;             // on the water axis (y) of the heating envelope, 25 to 60 °C
+        Assert.Equal(new[] { "CL100°00°" }, Model("CL_HP", null, Generic.eSelectionType.AerBase).GetAvailableUnits(new List<string> { "air_heatpump", "version-standard" }, ds).Select(u => u.Item2));
+    }
+
+    [Fact]
     public void ChillerListedWithinTolerance()
     {
         var model = Model("NRGI_2002_CO", null, Generic.eSelectionType.AerBase);

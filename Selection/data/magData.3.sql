@@ -73,3 +73,6 @@ INSERT INTO ConfigSizes VALUES('WRL_1_CL','0200',0,1,'#_°_°');
 -- WSH_HP (WSH), one size, in the standard and the low-noise version.
 INSERT INTO ConfigDefinition VALUES('WSH_HP','WSH',1,'size|0500 version|°:L application|°','','','','');
 INSERT INTO ConfigSizes VALUES('WSH_HP','0500',0,1,'#_°_°');
+-- CL_HP (CL), one size, standard version, no pump.
+INSERT INTO ConfigDefinition VALUES('CL_HP','CL',1,'size|100 version|° plumbing|00 application|°','','','','');
+INSERT INTO ConfigSizes VALUES('CL_HP','100',0,1,'#_°_00_°');

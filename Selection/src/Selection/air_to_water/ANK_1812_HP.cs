@@ -200,8 +200,9 @@ namespace Selection.air_to_water
                         List<Envelope> coolEnvelopes = loadEnvelopes(unitOptions[unitConfig.GetKeyIndex("size")], unitOptions[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Cooling);
                         heatEnvelopes = loadEnvelopes(unitOptions[unitConfig.GetKeyIndex("size")], unitOptions[unitConfig.GetKeyIndex("application")], Generic.eCalcWhere.Heating);
                         // A unit is accepted only if the requested cooling and heating outlet
-                        // temperatures both fall inside its envelopes' x ranges.
-                        if (coolEnvelopes.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) && heatEnvelopes.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+                        // temperatures both fall inside its envelopes' water ranges: x in cooling,
+                        // y in heating.
+                        if (coolEnvelopes.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) && heatEnvelopes.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
                         {
                             units.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", unitOptions.ToArray())));
                             found = true;

@@ -267,7 +267,7 @@ namespace Selection.air_to_water
                                 eCalcWhere.Heating);
                             //Controllo se la Temperatura di uscita dell'acqua sia ammissibile nell'inviluppo
                             if (listC.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) &&
-                                listE.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+                                listE.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
                             {
                                 available_list.Add(new Tuple<string, string>(unitConfig.UnitCode,
                                     unitConfig.UnitName + string.Join("", indexValues.ToArray())));

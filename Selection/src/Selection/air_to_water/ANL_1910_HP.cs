@@ -472,10 +472,10 @@ namespace Selection.air_to_water
                                                                         double.NaN);
 
                                     // A candidate is listed only when both the cooling and heating
-                                    // outlet temperatures fall inside the X range of their
-                                    // envelopes.
+                                    // outlet temperatures fall inside the water range of their
+                                    // envelopes: X in cooling, Y in heating.
                                     if (coolingEnvelope.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) &&
-                                        heatingEnvelope.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+                                        heatingEnvelope.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
                                     {
                                         // we got it!
                                         availableList.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + String.Join("", actualOptions.ToArray())));

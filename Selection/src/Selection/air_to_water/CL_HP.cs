@@ -390,7 +390,7 @@ namespace Selection.air_to_water
                             var envelopes_heating = loadEnvelopes(List[unitConfig.GetKeyIndex("size")], List[unitConfig.GetKeyIndex("application")], zentaVio.Generic.eCalcWhere.Heating);
 
                             if (envelopes_cooling.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature)
-                                && envelopes_heating.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+                                && envelopes_heating.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
                             {
                                 tmps.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", List.ToArray())));
                                 findGoodCombo = true;
@@ -875,7 +875,8 @@ namespace Selection.air_to_water
         }
 
         /// <summary>
-        /// The water outlet temperature is the first coordinate and the air temperature the second.
+        /// In cooling the water outlet temperature is the first coordinate and the air temperature
+        /// the second; in heating the air temperature comes first.
         /// Only cooling envelopes are split at the valve slicers.
         /// </summary>
         private List<Aldenex.ChillerSelector.Calculator.Envelope> loadEnvelopes(string unitSize, string unitVersion, zentaVio.Generic.eCalcWhere operationMode)

@@ -380,7 +380,7 @@ namespace Selection.air_to_water
                                     envC = loadEnvelopes(cc[unitConfig.GetKeyIndex("application")], cc[unitConfig.GetKeyIndex("fan_group")], Generic.eCalcWhere.Cooling);
                                     List<Envelope> envH = loadEnvelopes(cc[unitConfig.GetKeyIndex("application")], cc[unitConfig.GetKeyIndex("fan_group")], Generic.eCalcWhere.Heating);
 
-                                    if (envC.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) && envH.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+                                    if (envC.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) && envH.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
                                     {
                                         res.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", cc.ToArray())));
                                         // exit from "rf" loop

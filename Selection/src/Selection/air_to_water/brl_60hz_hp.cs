@@ -288,7 +288,7 @@ namespace Selection.air_to_water
 									}
 									filterEnvelope = loadEnvelopes(chosenOptions[unitConfig.GetKeyIndex("size")], chosenOptions[unitConfig.GetKeyIndex("application")], eCalcWhere.Heating);
 									if (_filterOnCool.IsInRangeOfXaxis((float)referenceDS.Results.Cooling.WaterExchanger.OutletTemperature) &&
-										filterEnvelope.IsInRangeOfXaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
+										filterEnvelope.IsInRangeOfYaxis((float)referenceDS.Results.Heating.WaterExchanger.OutletTemperature))
 									{
 										result.Add(new Tuple<string, string>(unitConfig.UnitCode, unitConfig.UnitName + string.Join("", chosenOptions.ToArray())));
 										alreadyFound = true;
