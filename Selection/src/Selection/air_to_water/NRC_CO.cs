@@ -368,7 +368,7 @@ namespace Selection.air_to_water
             }
 
             val = Math.Round(tbox_tbs.value, 5);
-            if (val < minTws | val > maxTws) tbox_tbs.value = COOLING_AIR;
+            if (val < COOLING_AIR_MIN | val > maxTws) tbox_tbs.value = COOLING_AIR;
 
             tbox_tbs.minimum_value = minTws;
             tbox_tbs.maximum_value = maxTws;

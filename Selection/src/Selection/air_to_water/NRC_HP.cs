@@ -434,7 +434,7 @@ namespace Selection.air_to_water
             if (!unitConfig.IsValue("version", "°")) maxPaDefault = 41;
 
             valore = Math.Round(tbox_tbs.value, 5);
-            if (valore < minPaDefault | valore > maxPaDefault) tbox_tbs.value = COOLING_AIR;
+            if (valore < COOLING_AIR_MIN | valore > maxPaDefault) tbox_tbs.value = COOLING_AIR;
             tbox_tbs.minimum_value = minPaDefault;
             tbox_tbs.maximum_value = maxPaDefault;
 
