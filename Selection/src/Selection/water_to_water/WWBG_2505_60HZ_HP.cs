@@ -93,8 +93,8 @@ namespace Selection.water_to_water
 
         public override bool GetUnitData(ref sWWchiller unitDS, bool CalculateToo = true)
         {
-            // Same code as the last call: the loaded data is reused, and only the results are
-            // cleared and copied while the pumps are kept.
+            // Same code as the last successful load: the loaded data is reused, and only the
+            // results are cleared and copied while the pumps are kept.
             if (oldComCode == unitDS.CommercialCode)
             {
                 if (!isEngineLinked) unitConfig.CommercialCode = unitDS.CommercialCode;
@@ -126,7 +126,7 @@ namespace Selection.water_to_water
                     return false;
 
                 // Clearing happens only after a successful parse, so a bad code returns with the
-                // previous data still in place.
+                // caller's record untouched and no code cached.
                 DS.ClearData();
 
                 DS.rateItaly = unitConfig.UnitRateIta;

@@ -103,8 +103,9 @@ namespace Selection.water_to_water
         /// <returns>Returns <b><u>true</u></b> if no error occurred, otherwise <b><u>false</u></b>.</returns>
         public override bool GetUnitData(ref sWWchiller unitDS, bool CalculateToo = true)
         {
-            // Data is reloaded only when the commercial code changes; a repeated call with the
-            // same code reuses the cached DS and only recalculates when CalculateToo is set.
+            // Data is reloaded when the commercial code is not the one last loaded (a code that
+            // failed to parse or load is not kept); a repeated call with that code reuses the
+            // cached DS and only recalculates when CalculateToo is set.
             if (oldComCode != unitDS.CommercialCode)
             {
                 DS = unitDS;
@@ -114,8 +115,8 @@ namespace Selection.water_to_water
 
                 DS.UnitSize = unitConfig.GetKey("size");
 
-                // A code that cannot be parsed stops the load before DS is cleared, so the
-                // previous data stays intact.
+                // A code that cannot be parsed stops the load before DS (the caller's record) is
+                // cleared; oldComCode stays empty, so the next call with this code parses again.
                 if (unitConfig.Message.Item3 == Aldenex.Configurator.ConfigEngine.MessageTypes.ParsingCodeError) return false;
 
                 // Clearing must come after the size key is read and before LoadValues fills the

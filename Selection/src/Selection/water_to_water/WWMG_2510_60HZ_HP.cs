@@ -92,7 +92,7 @@ namespace Selection.water_to_water
         public override bool GetUnitData(ref Aldenex.ChillerSelector.Calculator.sWWchiller unitDS, bool CalculateToo = true)
         {
 
-            // A repeat call for the same commercial code skips loading and only refreshes the
+            // A repeat call for the code last loaded skips loading and only refreshes the
             // results from the cached DS, keeping the pumps already chosen. Any change of code,
             // even back to an earlier one, reloads the whole unit.
             if (oldComCode == unitDS.CommercialCode)
@@ -129,7 +129,7 @@ namespace Selection.water_to_water
                     return false;
                 }
                 // Clears the earlier results only after the new code has parsed, so a bad code
-                // leaves the previous data as it was.
+                // leaves the caller's record as it was, with no code cached.
                 DS.ClearData();
 
                 // The power supply key sets both the unit voltage and the nominal voltage. An
