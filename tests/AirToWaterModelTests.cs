@@ -108,6 +108,24 @@ public class AirToWaterModelTests
     }
 
     [Fact]
+    public void HeatPumpSpecialPointLeavesTheDataAlone()
+    {
+        var model = Model("NRB_1412_HP", "NRB2600HE000°");
+        sAWchiller ds = null;
+        foreach (var water in new[] { 35, 45 })                              // size 2600 E at 7 °C air / 35 °C water, step 5, has a fixed heating power
+        {
+            ds = new sAWchiller { UnitCode = "NRB_1412_HP", CommercialCode = "NRB2600HE000°" };
+            var h = ds.Results.Heating;
+            h.ToDo = true;
+            h.AirExchanger.DryTemperature = 7;
+            h.WaterExchanger.OutletTemperature = water;
+            h.WaterExchanger.ThermalStep = 5;
+            Assert.True(model.GetUnitData(ref ds));
+        }
+        Assert.Equal(64000, ds.Results.Heating.Power);                       // the data's, at its rating point
+    }
+
+    [Fact]
     public void CapsuleWeighsTheSameWhenCalculatedAgain()
     {
         var model = Model("CPS_2007_UP", "CPS0150°00R1°");

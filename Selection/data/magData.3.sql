@@ -76,3 +76,6 @@ INSERT INTO ConfigSizes VALUES('WSH_HP','0500',0,1,'#_°_°');
 -- CL_HP (CL), one size, standard version, no pump.
 INSERT INTO ConfigDefinition VALUES('CL_HP','CL',1,'size|100 version|° plumbing|00 application|°','','','','');
 INSERT INTO ConfigSizes VALUES('CL_HP','100',0,1,'#_°_00_°');
+-- NRB_1412_HP (NRB, model H), size 2600, version E, no pump.
+INSERT INTO ConfigDefinition VALUES('NRB_1412_HP','NRB',1,'size|2600 model|H version|E fan_group|0 plumbing|00 heat_recovery|°','','','','');
+INSERT INTO ConfigSizes VALUES('NRB_1412_HP','2600',0,1,'#_H_E_0_00_°');

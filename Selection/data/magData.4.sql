@@ -279,3 +279,17 @@ INSERT INTO pump_data VALUES('C40K','Circulator 40, power in kW',230,50,1,2,0.5,
   130,0,-0.00000004,NULL,NULL,NULL,NULL,NULL,NULL,NULL,0.3,0.00001,0,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
 -- EHT_2003 EHT2015A, the 1.5 m chilled beam: dimensions and weight, nominal data.
 INSERT INTO Generic VALUES('EHT_2003','2015A','%','0','0',1500,593,210,29,NULL,NULL,NULL,NULL,NULL,NULL),('EHT_2003','2015A','%','1','0',20,4.5,0.05,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+-- NRB_1412_HP (NRB, model H, version E), size 2600: NRGI_2002_HP's size 0800 data (W), polynomials and envelopes.
+INSERT INTO Performances VALUES('NRB_1412_HP','2600','E','cooling',195000,63000,114.0),('NRB_1412_HP','2600','E','heating',210000,64000,116.0);
+INSERT INTO Generic VALUES('NRB_1412_HP','2600','%','3','0',400,50,3,0,0,NULL,NULL,NULL,NULL,NULL),('NRB_1412_HP','2600','%','70','0',15.0,15.0,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),
+('NRB_1412_HP','2600','%','70','1',6.2,6.2,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL),('NRB_1412_HP','2600','%','0','0',0.93,0.88,0.81,NULL,NULL,NULL,NULL,NULL,NULL,NULL);
+INSERT INTO Fans VALUES('NRB_1412_HP','2600','%','cooling',1,0,4,62000,1900,2200,0),('NRB_1412_HP','2600','%','heating',1,0,4,62000,1900,2200,0);
+INSERT INTO Exchangers VALUES('NRB_1412_HP','2600','%',0,0,1,1,'3"','3"',18.5,17300,57600,6.9E-9,7.5E-9,1,24,0,0);
+INSERT INTO CoolingCircuits VALUES('NRB_1412_HP','2600','%',2,0,4,0,74000,2,0.03,0);
+INSERT INTO Currents VALUES('NRB_1412_HP','2600','%',150.0,150.0,168.0,200.0,10);
+INSERT INTO SizeWeights VALUES('NRB_1412_HP','2600','%',1950,1990,2450,0,0,2200,0,0,4750,0,0,0,0,0);
+INSERT INTO SecurityAreas VALUES('NRB_1412_HP','2600','%',1500,1500,1500,1500,0,0,0,0);
+INSERT INTO Polynomial SELECT 'NRB_1412_HP', '2600', model, 'E', mode, type, step, branch_min, branch_max, value_0, value_1, value_2, value_3, value_4, value_5, value_6, value_7, value_8, value_9
+  FROM Polynomial WHERE code = 'NRGI_2002_HP' AND size = '0800';
+INSERT INTO Envelopes SELECT 'NRB_1412_HP', Size, Version, Mode, Type, Tag, LocalizationTag, Description, Rules, OrderBy, Step, Hide, Fill, Color, Points
+  FROM Envelopes WHERE Code = 'NRGI_2002_HP';

@@ -22,6 +22,8 @@ namespace Selection.air_to_water
         private Generic.eSelectionType selType;
         private string oldComCode = string.Empty;
         private int standby_pumps = 0;
+        /// <summary>The heating power as loaded, which fakeValues puts back on ke outside its special point.</summary>
+        private int catalogueHeatingPower;
 
         public override void Init(string unit_code, Generic.eSelectionType sel_type, string commercial_code)
         {
@@ -146,6 +148,7 @@ namespace Selection.air_to_water
                     return false;
                 }
                 oldComCode = unitDS.CommercialCode;
+                catalogueHeatingPower = ke.GeneralData.Heating.Power;
 
                 ke.GeneralData.Cooling.referenceAirTemperatureDB = COOLING_AIR;
                 // The cooling reference inlet is the outlet plus the design step. With the
@@ -668,7 +671,9 @@ namespace Selection.air_to_water
         {
             // This applies only to size 2600, version E, at 7 °C air, 35 °C water out, step 5,
             // with no glycol and no fouling. For that point the catalogue heating power is
-            // replaced by a fixed value.
+            // replaced by a fixed value; at any other point it is the catalogue value again, as ke
+            // keeps its data for later calls with the same code.
+            ke.GeneralData.Heating.Power = catalogueHeatingPower;
             if (this.unitConfig.IsSizeEqualTo("2600") && this.unitConfig.IsValue("version", "E")
                 && ke.Results.Heating.AirExchanger.DryTemperature == 7 && ke.Results.Heating.WaterExchanger.OutletTemperature == 35 && ke.Results.Heating.WaterExchanger.ThermalStep == 5
                 && ke.Results.Heating.WaterExchanger.Glycol == 0 && ke.Results.Heating.WaterExchanger.Fouling == 0)
