@@ -278,8 +278,10 @@ namespace Selection.water_to_water
             // valid value.
             double value = Math.Round(ctrl.value, 5);
 
+            // An out-of-range inlet is reset to the default outlet less the default step (30, or
+            // 11 with V).
             if (value < ctrl.minimum_value || value > ctrl.maximum_value)
-                ctrl.value = Tdef;
+                ctrl.value = COOLING_GEO_WATER_OUT - Tdef;
 
             // aggiornamento temperatura acqua per selezione ritardata
             if (unitConfig.IsKeyChanged("application") & unitConfig.IsValue("application", "V"))
@@ -418,10 +420,12 @@ namespace Selection.water_to_water
                     }
                     DS.Results.Cooling.OuterExchanger.ThermalStep = a;
                 }
+                // The curves have no 24 K set: the 5 K ones are taken relative to their value at the
+                // 24 K default (as the 8 K and 5.17 K sets are), so no step jumps beside it.
                 if (DS.Results.Cooling.OuterExchanger.ThermalStep != PVALVE_WATER_DT)
                 {
-                    CapacityTmp = (int)(CapacityTmp * Calculator.fcPf_Cond(DS.Results.Cooling.OuterExchanger.ThermalStep, 5.0));
-                    PowerTmp = (int)(PowerTmp * Calculator.fcPa_Cond(DS.Results.Cooling.OuterExchanger.ThermalStep, 5.0));
+                    CapacityTmp = (int)(CapacityTmp * Calculator.fcPf_Cond(DS.Results.Cooling.OuterExchanger.ThermalStep, 5.0) / Calculator.fcPf_Cond(PVALVE_WATER_DT, 5.0));
+                    PowerTmp = (int)(PowerTmp * Calculator.fcPa_Cond(DS.Results.Cooling.OuterExchanger.ThermalStep, 5.0) / Calculator.fcPa_Cond(PVALVE_WATER_DT, 5.0));
                 }
             }
             else // Regolazione idraulica
@@ -626,11 +630,12 @@ namespace Selection.water_to_water
                 DS.Results.Heating.OuterExchanger.ThermalStep = a;
             }
             // The outer correction comes before the inner one, and the inner step is derived from
-            // the already corrected capacity. Changing this order changes both results.
+            // the already corrected capacity. Changing this order changes both results. The outer
+            // correction is referenced to the 3 K default, which has its own set.
             if (DS.Results.Heating.OuterExchanger.ThermalStep != HEATING_GEO_WATER_DT)
             {
-                CapacityTmp = (int)(CapacityTmp * Calculator.fcPf_Evap(DS.Results.Heating.OuterExchanger.ThermalStep, 5.0));
-                PowerTmp = (int)(PowerTmp * Calculator.fcPa_Evap(DS.Results.Heating.OuterExchanger.ThermalStep, 5.0));
+                CapacityTmp = (int)(CapacityTmp * Calculator.fcPf_Evap(DS.Results.Heating.OuterExchanger.ThermalStep, HEATING_GEO_WATER_DT));
+                PowerTmp = (int)(PowerTmp * Calculator.fcPa_Evap(DS.Results.Heating.OuterExchanger.ThermalStep, HEATING_GEO_WATER_DT));
             }
             if (DS.Results.Heating.InnerExchanger.CalcMethod == WaterExchangerResultsData.CalcWith.WaterFlow)
             {
