@@ -492,7 +492,7 @@ namespace Selection.water_to_water
             tbox.minimum_value = COOLING_GEO_WATER_OUT_MIN - maxDT;
             tbox.maximum_value = COOLING_GEO_WATER_OUT_MAX - minDT;
             // An out-of-range entry is replaced with the default outlet less the default
-            // difference (5.17, or 15 with pump_geo "V").
+            // difference: an inlet of 34.75 - 5.17 = 29.58, or 34.75 - 15 = 19.75 with pump_geo "V".
             if (iVal < tbox.minimum_value | iVal > tbox.maximum_value)
                 tbox.value = COOLING_GEO_WATER_OUT - defDT;
         }
