@@ -96,6 +96,16 @@ public class ToolsTests
         Assert.Equal(900 + 90, grid.GrandTotal, 6);
         Discount(1, "x");       // refused: the kit keeps its 10 %
         Assert.Equal(900 + 90, grid.GrandTotal, 6);
+        grid.UpdateInfo(1.234, "#");        // a multiplier from the dialog: the kit stays in the unit row, rounded as the edits round
+        Assert.Equal(1110.6 + 111.1, grid.GetItems()[0].Item6, 6);
+        Assert.Equal(1110.6 + 111.1, grid.GrandTotal, 6);
+        // print prices unticked, then prices shown: still not printed
+        SettingsManager.Settings.Prices.Show = true;
+        grid = new BasicPriceGrid();
+        grid.Controls.OfType<CheckBox>().Single().Checked = false;
+        grid.ShowPrices = true;
+        SettingsManager.Settings.Prices.Show = false;
+        Assert.False(grid.ShowPricesOnPrintOutput);
     }
 
     // A grid's rows exported for a sheet: a cell takes its own italic or bold, not those of the cells before it

@@ -34,10 +34,9 @@ namespace Magellano.Tools
                 PriceAlert.Visible = value;
                 multiplierLabel.Visible = value;
 
-                // The prices are printed only when the user setting, the print checkbox and
-                // ShowPrices all allow it; note that this uses the setting rather than the
-                // checkbox state.
-                ShowPricesOnPrintOutput = Settings.Prices.Show & value;
+                // The prices are printed only when the print checkbox (which starts from the
+                // user setting) and ShowPrices both allow it.
+                ShowPricesOnPrintOutput = cb_PrintPrices.Checked & value;
             }
         }
         [Browsable( false )] public bool ShowPricesOnPrintOutput { get; private set; }
@@ -163,8 +162,7 @@ namespace Magellano.Tools
         }
 
         /// <summary>
-        /// Unlike the edit paths, subtotals recomputed here are stored without rounding to one
-        /// decimal.
+        /// As in the edit paths, subtotals recomputed here are rounded to one decimal.
         /// </summary>
         public void UpdateInfo( double multiplier, string currency )
         {
@@ -173,10 +171,11 @@ namespace Magellano.Tools
             grid.Columns[(int)Columns.SubTotal].HeaderText = LocMain.PriceSubTotal + " [" + Currency + "]";
             GrandTotalLabel.Text = LocMain.PriceGrandTotal + " [" + Currency + "]";
             multiplierLabel.Text = LocMain.PriceMultiplier + " [" + Multiplier.ToString( "#0.00" ) + "]";
-            // "#"-linked rows and the combined unit subtotal are recomputed individually here,
-            // without calling CheckQuantities.
+            // Every row is recomputed, then CheckQuantities moves the "#"-linked rows into the
+            // combined unit subtotal, as the edit paths do.
             foreach( DataGridViewRow row in grid.Rows )
-                row.Cells[(int)Columns.SubTotal].Value = UpdateSubTotal( (double)row.Cells[(int)Columns.NIndex].Value, (double)row.Cells[(int)Columns.NIMountIndex].Value, (int)row.Cells[(int)Columns.Quantity].Value, (int)row.Cells[(int)Columns.PercentOff].Value );
+                row.Cells[(int)Columns.SubTotal].Value = Math.Round( UpdateSubTotal( (double)row.Cells[(int)Columns.NIndex].Value, (double)row.Cells[(int)Columns.NIMountIndex].Value, (int)row.Cells[(int)Columns.Quantity].Value, (int)row.Cells[(int)Columns.PercentOff].Value ), 1, MidpointRounding.AwayFromZero );
+            CheckQuantities();
             UpdateGrandTotal();
         }
 
