@@ -123,6 +123,19 @@ public class ToolsTests
         Assert.Equal(PageDocument.Document.TextFormat.Normal, table.Rows[0][1].Cell.Format);
     }
 
+    // Radio rows whose group key is an equal string built apart: a radio checked, added or clicked, clears the others
+    [Fact]
+    public void RadioGroupKeysComparedByValue()
+    {
+        var grid = (DataGridView)Activator.CreateInstance(typeof(MainForm).Assembly.GetType("Magellano.Tools.BasicGrid"));
+        grid.GetType().GetMethod("AddRadioColumn", new[] { typeof(string) }).Invoke(grid, new object[] { "radio" });
+        foreach (var on in new[] { true, true, false })
+            grid.GetType().GetMethod("AddRow", new[] { typeof(object[]) }).Invoke(grid, new object[] { new object[] { new object[] { on, new string('g', 1) } } });
+        Assert.False((bool)grid.Rows[0].Cells[0].Value);
+        grid.GetType().GetMethod("grid_CellContentClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { grid, new DataGridViewCellEventArgs(0, 2) });
+        Assert.Equal(new[] { false, false, true }, grid.Rows.Cast<DataGridViewRow>().Select(r => (bool)r.Cells[0].Value));
+    }
+
     // Two cells compared for a sort, one holding no value, as .NET's grid asks (Mono's grid sorts by itself): left to the text order
     [Fact]
     public void GridSortComparesACellWithNoValue()

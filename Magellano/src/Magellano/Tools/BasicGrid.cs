@@ -599,10 +599,10 @@ namespace Magellano.Tools
 					{
 						// Adding a checked radio unchecks the earlier rows of that column with the
 						// same group key, so one stays checked per group. The keys are compared
-						// with ==, as object references.
+						// by value.
 						for (int r = 0; r < Rows.Count - 1; r++)
 						{
-							if (Rows[r].Cells[c].Tag == rowValues[1])
+							if (Equals(Rows[r].Cells[c].Tag, rowValues[1]))
 								Rows[r].Cells[c].Value = false;
 						}
 					}
@@ -847,7 +847,7 @@ namespace Magellano.Tools
 			{
 				for (int r = 0; r < Rows.Count; r++)
 				{
-					if (Rows[r].Cells[e.ColumnIndex].Tag == Rows[e.RowIndex].Cells[e.ColumnIndex].Tag)
+					if (Equals(Rows[r].Cells[e.ColumnIndex].Tag, Rows[e.RowIndex].Cells[e.ColumnIndex].Tag))
 						Rows[r].Cells[e.ColumnIndex].Value = (r == e.RowIndex);
 				}
 			}
