@@ -207,10 +207,13 @@ public class AirWaterScreenTests
         }
     }
 
-    // The search by pump kit of a user of the customized system (its capacity in tons) opens in that system: SI picked
-    // there shows SI units
-    [Fact]
-    public void PumpSearchOfCustomizedSystemSwitchesToSI()
+    // The search by pump kit, by features or by size of a user of the customized system (its capacity in tons) opens in
+    // that system: SI picked there shows SI units, the water inlets' as the outlets'
+    [Theory]
+    [InlineData(typeof(CalcByPump_AW))]
+    [InlineData(typeof(Calc_AW))]
+    [InlineData(typeof(CalcByUnit_AW))]
+    public void PumpSearchOfCustomizedSystemSwitchesToSI(Type kind)
     {
         var (index, app, user) = (SettingsManager.Settings.MeasureSystem.SystemIndex, zentaVio.MySession.Current.AppSystem, zentaVio.MySession.Current.UserSystem);
         try
@@ -219,11 +222,13 @@ public class AirWaterScreenTests
             zentaVio.MySession.Current.AppSystem = zentaVio.MySession.Current.UserSystem = new zentaVio.Generic.MeasureSystem(zentaVio.Generic.MeasureSystems.Imperial);
             using (FanCoilCoolerScreenTests.ShownTab(out TabPage tab))
             {
-                var screen = new CalcByPump_AW();
+                var screen = (BackPanel)Activator.CreateInstance(kind);
                 screen.Show(tab);
-                typeof(CalcByPump_AW).GetMethod("BottomButtons_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { screen,
+                kind.GetMethod("BottomButtons_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { screen,
                     new BackPanel.ButtonsArgs { FiredButton = BackPanel.BottomButtons.ChangeMeasureSystem, Data = zentaVio.Generic.MeasureSystems.International } });
                 Assert.Equal(new zentaVio.Generic.MeasureSystem().CoolingCapacity_Chiller, FanCoilCoolerScreenTests.Field<zentaVio.Generic.MeasureSystem>(screen, "mSystem_converter").CoolingCapacity_Chiller);
+                foreach (var box in new[] { "Cooling", "Heating" }.Select(n => FanCoilCoolerScreenTests.Field<BasicAWbox>(screen, n)))
+                    Assert.Equal(box.WaterOutTemperature.Symbol, box.WaterInTemperature.Symbol);
             }
         }
         finally

@@ -956,6 +956,7 @@ namespace Magellano.Tools
 			this.PlantDrops.MeasureSystem = this.mSystem;
 			this.RequiredPressure.MeasureSystem = this.mSystem;
 			Cooling.AirTemperature.MeasureSystem = this.mSystem;
+			Cooling.WaterInTemperature.MeasureSystem = this.mSystem;
 			Cooling.WaterOutTemperature.MeasureSystem = this.mSystem;
 			Cooling.WaterFlow.MeasureSystem = this.mSystem;
 			Cooling.Fouling.MeasureSystem = this.mSystem;
@@ -968,10 +969,12 @@ namespace Magellano.Tools
 			FreeCooling.WaterInTemperature.MeasureSystem = this.mSystem;
 			Heating.AirTemperature.MeasureSystem = this.mSystem;
 			Heating.AirTemperatureWB.MeasureSystem = this.mSystem;
+			Heating.WaterInTemperature.MeasureSystem = this.mSystem;
 			Heating.WaterOutTemperature.MeasureSystem = this.mSystem;
 			Heating.WaterFlow.MeasureSystem = this.mSystem;
 			Heating.Fouling.MeasureSystem = this.mSystem;
 			Recovery.AirTemperature.MeasureSystem = this.mSystem;
+			Recovery.WaterInTemperature.MeasureSystem = this.mSystem;
 			Recovery.WaterOutTemperature.MeasureSystem = this.mSystem;
 			Recovery.WaterFlow.MeasureSystem = this.mSystem;
 			Recovery.Fouling.MeasureSystem = this.mSystem;

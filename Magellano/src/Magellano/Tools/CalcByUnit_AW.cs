@@ -1632,6 +1632,7 @@ namespace Magellano.Tools
             
             RequiredPressure.MeasureSystem = mSystem;
             Cooling.AirTemperature.MeasureSystem = mSystem;
+            Cooling.WaterInTemperature.MeasureSystem = mSystem;
             Cooling.WaterOutTemperature.MeasureSystem = mSystem;
             Cooling.WaterFlow.MeasureSystem = mSystem;
             Cooling.Fouling.MeasureSystem = mSystem;
@@ -1652,12 +1653,14 @@ namespace Magellano.Tools
 
             Heating.AirTemperature.MeasureSystem = mSystem;
             Heating.AirTemperatureWB.MeasureSystem = mSystem;
+            Heating.WaterInTemperature.MeasureSystem = mSystem;
             Heating.WaterOutTemperature.MeasureSystem = mSystem;
             Heating.WaterFlow.MeasureSystem = mSystem;
             Heating.Fouling.MeasureSystem = mSystem;
             Heating.OutCapacity.MeasureSystem = mSystem;
 
             Recovery.AirTemperature.MeasureSystem = mSystem;
+            Recovery.WaterInTemperature.MeasureSystem = mSystem;
             Recovery.WaterOutTemperature.MeasureSystem = mSystem;
             Recovery.WaterFlow.MeasureSystem = mSystem;
             Recovery.Fouling.MeasureSystem = mSystem;

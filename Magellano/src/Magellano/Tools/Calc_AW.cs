@@ -1028,6 +1028,7 @@ namespace Magellano.Tools
 
             Cooling.AirTemperature.MeasureSystem = mSystem;
 
+            Cooling.WaterInTemperature.MeasureSystem = mSystem;
             Cooling.WaterOutTemperature.MeasureSystem = mSystem;
             Cooling.WaterFlow.MeasureSystem = mSystem;
             Cooling.Fouling.MeasureSystem = mSystem;
@@ -1046,6 +1047,7 @@ namespace Magellano.Tools
 
             Heating.AirTemperature.MeasureSystem = mSystem;
             Heating.AirTemperatureWB.MeasureSystem = mSystem;
+            Heating.WaterInTemperature.MeasureSystem = mSystem;
             Heating.WaterOutTemperature.MeasureSystem = mSystem;
             Heating.WaterFlow.MeasureSystem = mSystem;
             Heating.Fouling.MeasureSystem = mSystem;
