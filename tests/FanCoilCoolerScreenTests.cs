@@ -287,6 +287,9 @@ public class FanCoilCoolerScreenTests
             Func<string, string> label = caption => Field<PageDocument.Document>(again, "result_document").Controls.OfType<PageDocument.Document.Table>().SelectMany(t => t.Rows.Cast<PageDocument.Document.TableRow>()).Where(r => string.Concat(r[0].Cell.Get()) == Common.ResX(Generic.ResourceManagers.Report_Offer, caption)).Select(r => string.Concat(r[1].Cell.Get())).Single();
             Assert.Equal(new[] { label("RecHeatingPower"), Common.Usymb[0] + " / " + Common.Usymb[12] }, new[] { label("AbsorbedPower"), label("RecoverySFP") });   // the report's absorbed power in W as its heating power, its SFP in W per m³/h
             Assert.Equal(screen.UnitData.Plenum.results.runsets[0].cool.powerTotal.value, again.UnitData.Plenum.results.runsets[0].cool.powerTotal.value);
+            typeof(Check_RP).GetMethod("BottomButtons_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { screen,
+                new BackPanel.ButtonsArgs { FiredButton = BackPanel.BottomButtons.ChangeMeasureSystem, Data = Generic.MeasureSystems.Imperial } });
+            Assert.Equal("°F", OpenedAgain(main, screen).FreshAir.AirTemperature.Symbol);     // saved in imperial units, it opens again in them
         }
     }
 

@@ -180,14 +180,18 @@ namespace Magellano.Tools
             Common.FindControl<TabPage>(this).Text = Title;
             Generic.GetUnitNames(unit_code, out unit_shortName, out unit_fullName);
             current_language = null;
-            mSystem = Generic.MeasureSystems.International;
-            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial)
+            // A reopened selection keeps the system OnLoad restored from its options.
+            if (jsonFormOptions == null)
             {
-                mSystem = Generic.MeasureSystems.Imperial;
-            }
-            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Personalized)
-            {
-                mSystem = Generic.MeasureSystems.UserDefined;
+                mSystem = Generic.MeasureSystems.International;
+                if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Imperial)
+                {
+                    mSystem = Generic.MeasureSystems.Imperial;
+                }
+                if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Personalized)
+                {
+                    mSystem = Generic.MeasureSystems.UserDefined;
+                }
             }
             mSystem_converter = MySession.Current.AppSystem;
 

@@ -440,9 +440,13 @@ namespace Magellano.Tools
             Heating.Preset = BasicFCbox.Presets.Heating;
 
             current_language = null;
-            mSystem = Generic.MeasureSystems.UserDefined;
-            if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Inch) { mSystem = Generic.MeasureSystems.Imperial; }
-            else if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.SI) { mSystem = Generic.MeasureSystems.International; }
+            // A reopened selection keeps the system OnLoad restored from its options.
+            if (jsonFormOptions == null)
+            {
+                mSystem = Generic.MeasureSystems.UserDefined;
+                if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.Inch) { mSystem = Generic.MeasureSystems.Imperial; }
+                else if (Settings.MeasureSystem.SystemIndex == Generic.MeasureSystem.Systems.SI) { mSystem = Generic.MeasureSystems.International; }
+            }
             mSystem_converter = MySession.Current.AppSystem;
             result_document = new Document();
 

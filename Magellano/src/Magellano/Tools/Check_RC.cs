@@ -155,12 +155,15 @@ namespace Magellano.Tools
             // set current language to application default
             this.current_language = null;
 
-            // Measure
-            this.mSystem = MeasureSystems.International;   // International
-            if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial)
-                this.mSystem = MeasureSystems.Imperial;        // Imperial
-            if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Custom)
-                this.mSystem = MeasureSystems.UserDefined;          // Userdefined
+            // Measure: a reopened selection keeps the system OnLoad restored from its options
+            if (this.jsonFormOptions == null)
+            {
+                this.mSystem = MeasureSystems.International;   // International
+                if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial)
+                    this.mSystem = MeasureSystems.Imperial;        // Imperial
+                if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Custom)
+                    this.mSystem = MeasureSystems.UserDefined;          // Userdefined
+            }
 
             this.mSystem_converter = MySession.Current.AppSystem;
 

@@ -181,14 +181,18 @@ namespace Magellano.Tools
 
         current_language = null;
 
-        mSystem = MeasureSystems.International;
-        if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial)
+        // A reopened selection keeps the system OnLoad restored from its options.
+        if (jsonFormOptions == null)
         {
-          mSystem = MeasureSystems.Imperial;
-        }
-        if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.User)
-        {
-          mSystem = MeasureSystems.UserDefined;
+          mSystem = MeasureSystems.International;
+          if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.Imperial)
+          {
+            mSystem = MeasureSystems.Imperial;
+          }
+          if (Settings.MeasureSystem.SystemIndex == MeasureSystem.Systems.User)
+          {
+            mSystem = MeasureSystems.UserDefined;
+          }
         }
         mSystem_converter = MySession.Current.AppSystem;
 
