@@ -100,6 +100,22 @@ public class FanCoilCoolerScreenTests
         }
     }
 
+    // The dry coolers' search: a water outlet typed down to -10 °C raises the glycol to its minimum for that water
+    [Fact]
+    public void DryCoolerSearchRaisesGlycolForColdWater()
+    {
+        using (ShownTab(out TabPage tab))
+        {
+            var search = new Calc_DC();
+            search.Show(tab);
+            search.GlycolValue.InputValue = 0;
+            var waterOut = Field<BasicInputRow>(search, "WaterOutTemperature");
+            Field<TextBox>(waterOut, "tValue").Text = "-10";
+            waterOut.ReCheck();
+            Assert.Equal(Aldenex.ChillerSelector.glycolData.GetMinimumGlycolByWater(-10, Aldenex.ChillerSelector.glycolData.GlycolType.Ethylene), search.GlycolValue.InputValue);
+        }
+    }
+
     [Fact]
     public void RemoteCondenserCheckedInItsScreen()
     {

@@ -201,6 +201,7 @@ namespace Magellano.Tools
       AirTemperature.ValueChanged += BIR_ValueChanged;
       LowAirTemperature.ValueChanged += BIR_ValueChanged;
       WaterInTemperature.ValueChanged += BIR_ValueChanged;
+      WaterOutTemperature.ValueChanged += BIR_ValueChanged;
       CalculationMethod.ItemChanged += CalculationMethod_ItemChanged;
       Glycol.ItemChanged += Glycols_ItemChanged;
       GlycolValue.ValueChanged += BIR_ValueChanged;
