@@ -82,6 +82,9 @@ public class ConfigTests
         Assert.Equal(zentaVio.ConfigEngine.MessageTypes.ParsingCode, cfg.Message.Item3);
         cfg.CommercialCode = "ANL 020°D°°M°";                       // a space before the size
         Assert.Equal("ANL020°D°°M°", cfg.CommercialCode);
+        Assert.Equal("Standard", cfg.GetFieldText("version", "°"));   // "#.D.N.." wants plumbing N too
+        Assert.True(cfg.SetKey("plumbing", "N"));
+        Assert.Equal("Recovery, plumbing N", cfg.GetFieldText("version", "°"));
     }
 
     [Fact]

@@ -41,6 +41,8 @@ INSERT INTO ConfigGenericModel VALUES('EHT_2003','EHT_LONG','length >= 21'),('EH
 INSERT INTO ConfigDefinition VALUES('ANL_1_CO','ANL',1,'model|°:L heat_recovery|°:D application|°:Y:Z plumbing|°:N:Q power_supply|°:M version|°:P','# # # # # #','','','');
 INSERT INTO ConfigSizes VALUES('ANL_1_CO','020',0,1,'°°°°°°'),('ANL_1_CO','025',0,1,'°°°°°°');
 INSERT INTO ConfigPairs VALUES('ANL_1_CO','025','heat_recovery:D -plumbing:Q',0,'');
+-- A version label with a second text for units with heat recovery D and plumbing N (OnlyIF: '.' any option).
+INSERT INTO ConfigLabels(Lang, Code, Item, Option, OnlyIF, Text) VALUES('en','ANL_1_CO','version','°','','Standard'),('en','ANL_1_CO','version','°','#.D.N..','Recovery, plumbing N');
 -- Rate_Keys (one mark per key) selects the legacy price lookup on old_rates; these units are priced by the rates rows.
 UPDATE ConfigDefinition SET Rate_Keys = '' WHERE Code IN ('NRGI_2002_CO','NGW_2410_HP');
 -- part-models-a1: BSM_1501_60HZ_CO (sizes 150 and 200; version E has no catalogue rows).

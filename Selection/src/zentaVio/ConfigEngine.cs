@@ -1080,6 +1080,7 @@ namespace zentaVio
                                 // Me aseguro que el código inicia con el mismo UnitName_Size
                                 if (lstOptions[0] == lstFilter[0])
                                 {
+                                    bMatch = true;
                                     // Vamos comparando cada clave con el filtro
                                     for (int j = 1; j < lstOptions.Count; j++)
                                     {
@@ -1088,7 +1089,7 @@ namespace zentaVio
                                         if (lstFilter[j] != ".".PadLeft(lstOptions[j].Length, '.'))
                                         {
                                             bMatch = (lstFilter[j] == lstOptions[j]);
-                                            if (bMatch) break;
+                                            if (!bMatch) break;
                                         }
                                     }
                                     if (bMatch)
