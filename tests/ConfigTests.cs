@@ -92,6 +92,7 @@ public class ConfigTests
     {
         var perf = new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "VCZ", "", "", "", false)[0];
         Assert.Equal(1.9, perf.cool.nominalPowerTotal);
+        Assert.Equal("open_all", perf.accessoryKitValve);          // acc_kit_valvola (acc_filtro empty)
         Assert.Equal(UnitPowerSupply.PS230V50Hz, perf.powerSupply);
         Assert.Equal(476, perf.unitSet.rateItaly);                  // FCZ200 412 + VCZ 64
         Assert.Empty(new DBManager(Generic.DB_FANCOIL).GetUnitPerformance("FCZ200", "", "", "", "", true));

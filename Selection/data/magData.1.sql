@@ -64,7 +64,7 @@ INSERT INTO RalvaNo_unit_performance(id_performance_user, unita, modello, voltag
   cool_pct, cool_pcs, cool_qw, cool_dp, cool_port_aria, heat_70_ph, heat_70_qw, heat_70_dp, heat_70_port_aria, portata_min, portata_max)
 VALUES('FCZ400','1','FCZ400','230/50/1','FLSTAN','PL','2T','G2',3,4.0,3.1,690,14.0,680,9.2,690,12.0,680,300,1200);
 UPDATE RalvaNo_unit_performance SET coeff_corr_pot_t_risc_pa_d = 6, pot_elettr_v1_coeff_c = 12, pot_elettr_v2_coeff_c = 18, pot_elettr_v3_coeff_c = 25,
-  pot_sonora_coeff_a = 20, pot_sonora_coeff_b = 0.1 WHERE id_performance_user = 'FCZ200';
+  pot_sonora_coeff_a = 20, pot_sonora_coeff_b = 0.1, acc_kit_valvola = 'open_all' WHERE id_performance_user = 'FCZ200';
 UPDATE RalvaNo_unit_performance SET pl_v1_d = 300, pl_v2_d = 420, pl_v3_d = 520, coeff_corr_pot_t_pa_d = 5.6, coeff_corr_pot_s_pa_d = 4.3,
   coeff_corr_pot_t_risc_pa_d = 6, cool_port_aria = 520, heat_70_port_aria = 520, pot_elettr_v1_coeff_c = 15, pot_elettr_v2_coeff_c = 22,
   pot_elettr_v3_coeff_c = 30, pot_sonora_coeff_a = 22, pot_sonora_coeff_b = 0.07 WHERE id_performance_user = 'FCZ300';

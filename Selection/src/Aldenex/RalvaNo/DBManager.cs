@@ -1426,10 +1426,8 @@ namespace Aldenex.RalvaNo
             // voltage_frequency, tipo_unita or tipo_motore text returns null and the cast throws.
             unitPerf.powerSupply = (UnitPowerSupply)ConvertStringDBToType<UnitPowerSupply>(readColumn<string>(ref myReader, "voltage_frequency"));
             unitPerf.accessoryBattery = readColumn<string>(ref myReader, "acc_batteria");
-            // acc_kit_valvola is stored into accessoryFilter and acc_filtro into
-            // accessoryKitValve; the column-to-property pairing is kept as written.
-            unitPerf.accessoryFilter = readColumn<string>(ref myReader, "acc_kit_valvola");
-            unitPerf.accessoryKitValve = readColumn<string>(ref myReader, "acc_filtro");
+            unitPerf.accessoryKitValve = readColumn<string>(ref myReader, "acc_kit_valvola");
+            unitPerf.accessoryFilter = readColumn<string>(ref myReader, "acc_filtro");
             unitPerf.installationType = (UnitInstallationType)ConvertStringDBToType<UnitInstallationType>(readColumn<string>(ref myReader, "tipo_unita"));
             unitPerf.engineType = (UnitEngineType)ConvertStringDBToType<UnitEngineType>(readColumn<string>(ref myReader, "tipo_motore"));
             unitPerf.prevalenceNominal = readColumn<double>(ref myReader, "v_nom_preval");
