@@ -89,6 +89,25 @@ public class ReportTests
         }
     }
 
+    // A radio column (checked flag, group name): only the chosen option carries the mark, in every renderer.
+    [Fact]
+    public void RadioButtonsMarkOnlyTheChosenOption()
+    {
+        var report = Report();
+        var table = new Document.Table("Choice");
+        table.Columns.Add(new Document.TableRadioButtonColumn("pick", 20));
+        table.NewRow(new object[] { new object[] { true, "g" } });
+        table.NewRow(new object[] { new object[] { false, "g" } });
+        report.Add(table);
+        var file = Temp(".xlsx");
+        Assert.True(new ExcelRenderer().Render(report, file));
+        using (var package = new ExcelPackage(new FileInfo(file)))
+            Assert.Single(package.Workbook.Worksheets.SelectMany(s => s.Cells.Where(c => c.Text == "P").Select(c => c.Start.Row)).Distinct());   // merged across columns
+        new PdfRenderer().RenderPDF(report, Temp(".pdf"));
+        Assert.Contains(@"\f1\fs24 P", new PdfRenderer().RenderRTF(report));
+        Assert.Contains("<input type=\"radio\" name=\"g\" value=\"\" checked />", new HtmlRenderer().Render(report));
+    }
+
     [Fact]
     public void Html_HasTable()
     {

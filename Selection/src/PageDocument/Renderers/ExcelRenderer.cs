@@ -794,9 +794,9 @@ namespace PageDocument.Renderers
 										{
 											eCell.Value				= System.Convert.ToChar(80).ToString();
 										}
-										else if((bool)cell.Get()[(int)PageDocument.Document.TableRadioButtonState.UnChecked])
+										else
 										{
-											eCell.Value				= System.Convert.ToChar(80).ToString();
+											eCell.Value				= string.Empty;
 										}
 									}
 								}

@@ -1284,10 +1284,10 @@ namespace PageDocument.Renderers
                 // cell therefore passes the outer test and must be told apart here.
                 if (cell is TableRadioButtonCell)
                 {
-                    // For a radio cell, _cell[0] is the group name and _cell[1] is the checked
-                    // flag. Radios that share a name act as one choice group in the browser.
-                    str = string.Format("<input type=\"radio\" name=\"{0}\" value=\"\"{1} />", (string)cell._cell[0],
-                        ((bool)cell._cell[1]) ? " checked" : string.Empty);
+                    // For a radio cell, _cell[0] is the checked flag and _cell[1] is the group
+                    // name. Radios that share a name act as one choice group in the browser.
+                    str = string.Format("<input type=\"radio\" name=\"{0}\" value=\"\"{1} />", (string)cell._cell[1],
+                        ((bool)cell._cell[0]) ? " checked" : string.Empty);
                 }
                 else
                 {

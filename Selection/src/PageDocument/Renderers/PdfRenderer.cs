@@ -1109,9 +1109,9 @@ public class PdfRenderer
                 {
                     if (cell is Document.TableRadioButtonCell)
                     {
-                        // For a radio cell the value at index 1 decides whether the mark is shown;
-                        // for a plain check box it is index 0. False cells stay blank.
-                        if ((bool)cell.Get()[1]) // only display the radio buttons that are true
+                        // A radio cell holds its checked flag at index 0 and its group name at
+                        // index 1, like a plain check box's flag at index 0. False cells stay blank.
+                        if ((bool)cell.Get()[0]) // only display the radio buttons that are true
                         {
                             // This character, in the column's Wingdings 2 font, forms the mark;
                             // see the font set on the column above.

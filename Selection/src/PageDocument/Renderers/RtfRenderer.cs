@@ -788,14 +788,14 @@ namespace PageDocument.Renderers
                             else if (textCell is Document.TableCheckBoxCell) // Checkbox [ò]
                             {
                                 // TableRadioButtonCell is tested inside the checkbox branch, so a
-                                // radio cell must also be a TableCheckBoxCell to get here. Radio
-                                // cells read their checked flag from Get()[1], plain checkboxes
-                                // from Get()[0].
+                                // radio cell must also be a TableCheckBoxCell to get here. Both
+                                // read their checked flag from Get()[0]; a radio cell's Get()[1]
+                                // is its group name.
                                 if (textCell is Document.TableRadioButtonCell) // Radio button [þ]
                                 {
                                     // The mark is character 80 in font index 1 at 12 pt. Unchecked
                                     // cells stay empty.
-                                    if ((Boolean)textCell.Get()[1])
+                                    if ((Boolean)textCell.Get()[0])
                                         cell.AppendText(new RtfFormattedText(((Char)80).ToString(), 1, 12));
                                 }
                                 else  // Checkbox
