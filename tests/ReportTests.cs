@@ -117,6 +117,9 @@ public class ReportTests
         var cells = page.DocumentNode.SelectNodes("//table//td").Select(n => n.InnerText).ToList();
         Assert.Contains("Cooling capacity", cells);
         Assert.NotNull(page.DocumentNode.SelectSingleNode("//canvas[@id='canvas_of_curve']"));
+        var nameless = Report();
+        nameless.Add(new Document.Chart("Curve", "x", "y", false, false, false) { Series = { new zentaVio.Generic.ChartSerie { xValue = new[] { 1.0 }, yValue = new[] { 2.0 } } } });
+        Assert.False(new HtmlRenderer().Render(nameless, Temp(".htm")));   // a chart without a name fails the page
     }
 
     [Fact]

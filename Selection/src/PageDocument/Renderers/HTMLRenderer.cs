@@ -182,8 +182,8 @@ namespace PageDocument.Renderers
             string page;
             string body = "body { margin: 0; padding-left: 20px; padding-right: 20px; -webkit-user-select:none; }";
 
-            // Any exception during assembly, including one thrown by ParseChart, turns the result
-            // into an empty string.
+            // Any exception during assembly, including one thrown by ParseChart, reaches the
+            // caller.
             try
             {
 
@@ -237,7 +237,7 @@ namespace PageDocument.Renderers
             }
             catch
             {
-                page = string.Empty;
+                throw;
             }
 
             return page;
@@ -252,8 +252,8 @@ namespace PageDocument.Renderers
 
             try
             {
-                // The file is always written as UTF-8. Any I/O failure returns false instead of
-                // throwing.
+                // The file is always written as UTF-8. A render or I/O failure returns false
+                // instead of throwing, and a failed render writes no file.
                 File.WriteAllText(filePath, Render(document), Encoding.UTF8);
             }
             catch
