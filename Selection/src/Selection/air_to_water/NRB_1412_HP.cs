@@ -22,7 +22,7 @@ namespace Selection.air_to_water
         private Generic.eSelectionType selType;
         private string oldComCode = string.Empty;
         private int standby_pumps = 0;
-        /// <summary>The heating power as loaded, which fakeValues puts back on ke outside its special point.</summary>
+        /// <summary>The heating power as loaded; fakeValues puts it back before its special-point check.</summary>
         private int catalogueHeatingPower;
 
         public override void Init(string unit_code, Generic.eSelectionType sel_type, string commercial_code)
